@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Data;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Media;
+
+using AvaloniaMVVM.ViewModels;
+
+using Dorbevo;
+
+namespace Dorbevo;
+
+partial class winAdditionalStackAllocationTypes : Window, _g2799
+	{
+		public _g2797 _g2797 {get; private set;} = _g2797.Cancel;
+
+		private readonly AdditionalStackAllocationTypesViewModel _viewModel;
+
+		public winAdditionalStackAllocationTypes()
+		{
+			this.InitializeComponent();
+
+			if (Avalonia.Controls.Design.IsDesignMode)
+				return;
+
+			this.Title = "Additional Stack Allocation Types";
+			_viewModel = new AdditionalStackAllocationTypesViewModel();
+			_viewModel.SortList();
+
+			grdAdditionalStackAllocationTypes.DataContext = _viewModel;
+
+			EnableOrDisableEditAndDeleteAbility();
+		}
+
+		protected override void OnOpened(EventArgs e)
+		{
+			base.OnOpened(e);
+			if (Avalonia.Controls.Design.IsDesignMode)
+				return;
+			_g2545._g2558(this);
+		}
+
+		protected override void OnClosing(WindowClosingEventArgs e)
+		{
+			base.OnClosing(e);
+
+			_g2545._g2559(this);
+		}
+
+		private async void cmdAdd_Click(object sender, RoutedEventArgs e)
+		{
+			_g843 newStackAllocation = new _g843("", false, false, false);
+
+			var inst = new winAdditionalStackAllocationTypeItem(newStackAllocation);
+			await inst.ShowDialog((Window)this);
+
+			if (inst._g2797 == _g2797.OK)
+			{
+				_viewModel._forcedStackAllocationList.Add(inst.NewStackAllocation);
+				_viewModel.SortList();
+
+				//Refresh the grid with the new item.
+				grdAdditionalStackAllocationTypes.DataContext = null;
+				grdAdditionalStackAllocationTypes.DataContext = _viewModel;
+
+				EnableOrDisableEditAndDeleteAbility();
+			}
+		}
+
+		private async void cmdEdit_Click(object sender, RoutedEventArgs e)
+		{
+			await EditSelectedItem();
+		}
+
+		private async void grdAdditionalStackAllocationTypes_DoubleTapped(object sender, TappedEventArgs e)
+		{
+			await EditSelectedItem();
+		}
+
+		private async System.Threading.Tasks.Task EditSelectedItem()
+		{
+			if (grdAdditionalStackAllocationTypes.SelectedItem != null)
+			{
+				var selectedItem = grdAdditionalStackAllocationTypes.SelectedItem as _g843;
+
+				var inst = new winAdditionalStackAllocationTypeItem(selectedItem);
+				await inst.ShowDialog((Window)this);
+
+				if (inst._g2797 == _g2797.OK)
+				{
+					int selectedIndex = grdAdditionalStackAllocationTypes.SelectedIndex;
+					_viewModel._forcedStackAllocationList.RemoveAt(selectedIndex);
+					_viewModel._forcedStackAllocationList.Insert(selectedIndex, inst.NewStackAllocation);
+
+					_viewModel.SortList();
+
+					//Refresh the grid with the new item.
+					grdAdditionalStackAllocationTypes.DataContext = null;
+					grdAdditionalStackAllocationTypes.DataContext = _viewModel;
+				}
+			}
+		}
+
+		private void cmdDelete_Click(object sender, RoutedEventArgs e)
+		{
+			if (grdAdditionalStackAllocationTypes.SelectedItem != null)
+			{
+				_viewModel._forcedStackAllocationList.Remove(grdAdditionalStackAllocationTypes.SelectedItem as _g843);
+				EnableOrDisableEditAndDeleteAbility();
+			}
+		}
+
+		private void grdAdditionalStackAllocationTypes_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			EnableOrDisableEditAndDeleteAbility();
+		}
+
+		public void cmdOK_Click(object sender, RoutedEventArgs e)
+		{
+			_g1805._g1863(new List<_g843>(_viewModel._forcedStackAllocationList));
+
+			_g2797 = _g2797.OK;
+			this.Close();
+		}
+
+		private void EnableOrDisableEditAndDeleteAbility()
+		{
+			cmdEdit.IsEnabled = (grdAdditionalStackAllocationTypes.SelectedIndex > -1);
+			cmdDelete.IsEnabled = (grdAdditionalStackAllocationTypes.SelectedIndex > -1);
+		}
+
+		public void cmdCancel_Click(object sender, RoutedEventArgs e)
+		{
+			this.Close();
+		}
+
+		public async void cmdHelp_Click(object sender, RoutedEventArgs e)
+		{
+			await new winHelp(this.Title, _g845.ElvaLin_g521).ShowDialog((Window)this);
+		}
+	}

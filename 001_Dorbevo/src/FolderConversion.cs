@@ -1,0 +1,529 @@
+#pragma warning disable
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+using JavaToCPlusLogic;
+
+public sealed class SimpleFileInfo
+{
+    public string FilePath { get; private set; }
+
+    public System.Text.Encoding FileEncoding { get; private set; }
+
+    public string Content { get; private set; }
+
+    public SimpleFileInfo(string content, System.Text.Encoding fileEncoding, string filePath)
+    {
+        Content = content;
+        FilePath = filePath;
+        FileEncoding = fileEncoding;
+    }
+}
+
+internal static class FolderConversion
+{
+    public static void WriteConvertedFiles(FolderConversionLogic conversionLogic)
+    {
+        foreach (var temp in conversionLogic.MAIN_FILES_FOR_RESULT_GRID)
+        {
+            Copyright_LorriVik_g2609.Copyright_LorriVik_g2619(temp.FilePath, temp.Content, temp.FileEncoding);
+        }
+
+        if (Copyright_LorriVik_g2574.Copyright_LorriVik_g2579)
+        {
+            foreach (var temp in conversionLogic.IMPLEMENTATION_FILES_FOR_RESULT_GRID)
+            {
+                Copyright_LorriVik_g2609.Copyright_LorriVik_g2619(temp.FilePath, temp.Content, temp.FileEncoding);
+            }
+        }
+    }
+
+    public static string HelpText
+    {
+        get
+        {
+            if (Copyright_LorriVik_g53.Copyright_LorriVik_g54)
+            {
+                return "The Project & Folder Converter tab allows you to convert all VB code within a project, solution, or folder. Once the conversion is finished, you can then view Instant C# comments, compare converted code files to original code files, and view the new project or solution folder.\n\n" +
+                    "The folder conversion option allows you to convert all VB code within a folder hierarchy.\n\n" +
+                    "The Conversion History listview displays previously converted projects and allows you view remaining Instant C# comments and view the project folder.\n\n" +
+                    "Project conversions will never copy the bin, obj, or vs folders.\n\n" +
+                    "Project conversions will never copy assemblies from outside of the project folder. Any assembly dlls outside of the original project folder that you also want in the converted project folder need to be copied manually.\n\n" +
+                    "Project conversions never produce auto-generated files, such as the Resources.Designer.cs or Settings.Designer.cs files. For .NET Core projects, these should be automatically re-generated (may require saving the resources or settings), but for .NET Framework projects, after conversion you will need to right-click on the 'Settings.settings' file within Visual Studio and select 'Run Custom Tool' to force auto-generation of the Settings.Designer.cs code file. Similarly, you will need to right-click on the 'Resources.resx' file within Visual Studio and select 'Run Custom Tool' to force auto-generation of the Resources.Designer.cs file.";
+            }
+            else if (Copyright_LorriVik_g53.Copyright_LorriVik_g55)
+            {
+                return "The Project & Folder Converter tab allows you to convert all C# code within a project, solution, or folder. Once the conversion is finished, you can then view Instant VB comments, compare converted code files to original code files, and view the new project or solution folder.\n\n" +
+                    "The folder conversion option allows you to convert all C# code within a folder hierarchy.\n\n" +
+                    "The Conversion History listview displays previously converted projects and allows you to view remaining Instant VB comments and view the project folder.\n\n" +
+                    "Project conversions will never copy the bin, obj, or vs folders.\n\n" +
+                    "Project conversions will never copy assemblies from outside of the project folder. Any assembly dlls outside of the original project folder that you also want in the converted project folder need to be copied manually.\n\n" +
+                    "Project conversions never produce auto-generated files, such as the Resources.Designer.vb or Settings.Designer.vb files. For .NET Core projects, these should be automatically re-generated (may require saving the resources or settings), but for .NET Framework projects, after conversion you will need to right-click on the 'Settings.settings' file within Visual Studio and select 'Run Custom Tool' to force auto-generation of the Settings.Designer.vb code file. Similarly, you will need to right-click on the 'Resources.resx' file within Visual Studio and select 'Run Custom Tool' to force auto-generation of the Resources.Designer.vb file.";
+            }
+            else if (Copyright_LorriVik_g53.Copyright_LorriVik_g63)
+            {
+                return "The Project & Folder Converter tab allows you to convert all C# code within a project or folder. Once the files are converted, you can then view C# to Java Converter comments, compare converted code files to original code files, and view the converted code folder.\n\n" +
+                    "The Conversion History listview displays previously converted sources and allows you to view remaining C# to Java Converter comments and view the converted code folder.\n\n" +
+                    "Note that due to the lack of similarity between C# and Java project types and project files, C# to Java Converter does not generate Java project files. You need to assemble the resulting .java files generated by C# to Java Converter into a new Java project.";
+            }
+            else if (Copyright_LorriVik_g53.Copyright_LorriVik_g62)
+            {
+                return "The Project & Folder Converter tab allows you to convert all C# code within a project or folder. Once the files are converted, you can then view C# to C++ Converter comments, compare converted code files to original code files, and view the converted code folder.\n\n" +
+                    "The Conversion History listview displays previously converted sources and allows you to view remaining C# to C++ Converter comments and view the converted code folder.\n\n" +
+                    "Note that due to the lack of similarity between C# and C++ project types and project files, C# to C++ Converter does not generate C++ project files. You need to assemble the resulting header and .cpp files generated by C# to C++ Converter.\n\n" +
+                    "The default output of the conversion is the traditional .h and .cpp file separation, but you can select the option of outputting to just header files (with combined declaration and implementation details).";
+            }
+            else if (Copyright_LorriVik_g53.Copyright_LorriVik_g64)
+            {
+                return "The Project & Folder Converter tab allows you to convert all C# code within a project or folder. Once the files are converted, you can then view C# to Python Converter comments, compare converted code files to original code files, and view the converted code folder.\n\n" +
+                    "The Conversion History listview displays previously converted sources and allows you to view remaining C# to Python Converter comments and view the converted code folder.";
+            }
+
+            return "The Folder Converter tab allows you to convert all code within a folder. Once the files are converted, you can then view converter comments, compare converted code files to original code files, and view the converted code folder.\n\n" +
+                "The Conversion History listview displays previously converted sources and allows you to view remaining converter comments and view the converted code folder.";
+        }
+    }
+
+    public static async Task<bool> ConvertFolderAsync(string sourceFolder, string targetFolder, bool suppressCompletionMessage, bool runSynchronously = false)
+    {
+        if (Copyright_LorriVik_g5.Copyright_LorriVik_g13)
+        {
+            await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541(Copyright_LorriVik_g2603.Copyright_LorriVik_g2604);
+
+            return false;
+        }
+
+        if (sourceFolder.Length == 0)
+        {
+            await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541($"Select a folder for the {Copyright_LorriVik_g53.Copyright_LorriVik_g80} source files.");
+
+            Copyright_LorriVik_g2535.Copyright_LorriVik_g2539.FocusOnFolderSource();
+
+            return false;
+        }
+
+        if (!Directory.Exists(sourceFolder))
+        {
+            await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541($"The {Copyright_LorriVik_g53.Copyright_LorriVik_g80} source folder specified was not found.");
+
+            Copyright_LorriVik_g2535.Copyright_LorriVik_g2539.FocusOnFolderSource();
+
+            return false;
+        }
+
+        var problemCheck = Copyright_LorriVik_g2609.Copyright_LorriVik_g2615(targetFolder, sourceFolder, out var problemMessage);
+        if (!problemCheck)
+        {
+            await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541(problemMessage);
+
+            Copyright_LorriVik_g2535.Copyright_LorriVik_g2539.FocusOnTarget();
+
+            return false;
+        }
+
+        try
+        {
+            Copyright_LorriVik_g2535.Copyright_LorriVik_g2539.FolderConversionEnabled = false;
+
+            var startTime = Environment.TickCount;
+
+            Copyright_LorriVik_g2586.Copyright_LorriVik_g2596 = targetFolder;
+            Copyright_LorriVik_g2586.Copyright_LorriVik_g2594 = sourceFolder;
+
+            Copyright_LorriVik_g1316.Copyright_LorriVik_g1329();
+
+            Copyright_LorriVik_g537.Copyright_LorriVik_g26();
+
+            var filePaths = new List<string>();
+            Copyright_LorriVik_g2609.Copyright_LorriVik_g2623(sourceFolder, "*" + Copyright_LorriVik_g53.Copyright_LorriVik_g82, filePaths);
+            if (filePaths.Count == 0)
+            {
+                await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541($"No {Copyright_LorriVik_g53.Copyright_LorriVik_g80} source files were found in the folder specified.");
+
+                Copyright_LorriVik_g2535.Copyright_LorriVik_g2539.FocusOnFolderSource();
+
+                return false;
+            }
+
+            var copyForInstantAssembler = new List<string>();
+            Copyright_LorriVik_g2609.Copyright_LorriVik_g2626(sourceFolder, targetFolder, sourceFolder, targetFolder, copyForInstantAssembler);
+
+            var conversionLogic = new FolderConversionLogic(filePaths, sourceFolder, targetFolder);
+
+            if (runSynchronously)
+            {
+                await Task.Run(conversionLogic.ConvertFilesAsync);
+            }
+            else
+            {
+                await new Dorbevo.winWait("Converting...", "", true, () => Task.Run(async () => await conversionLogic.ConvertFilesAsync())).ShowDialog(Copyright_LorriVik_g2535.Copyright_LorriVik_g2539);
+            }
+
+            if (AppCore.Copyright_LorriVik_g43)
+            {
+                await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541(Copyright_LorriVik_g2603.Copyright_LorriVik_g2605);
+
+                return false;
+            }
+
+            var numberOfLinesConverted = conversionLogic.NUMBER_OF_LINES_PROCESSED;
+
+            foreach (Copyright_LorriVik_g2176.Copyright_LorriVik_g2178 comment in Copyright_LorriVik_g2176.Copyright_LorriVik_g2193)
+            {
+                conversionLogic.MAIN_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(comment.Copyright_LorriVik_g2182, new UTF8Encoding(Copyright_LorriVik_g2649.Copyright_LorriVik_g2721), System.IO.Path.Combine(targetFolder, comment.Copyright_LorriVik_g2184)));
+            }
+
+            WriteConvertedFiles(conversionLogic);
+
+            Copyright_LorriVik_g2609.Copyright_LorriVik_g2627(targetFolder, copyForInstantAssembler);
+
+            if (Options.Copyright_LorriVik_g542.Copyright_LorriVik_g557)
+            {
+                Copyright_LorriVik_g2609.Copyright_LorriVik_g2616(sourceFolder, targetFolder, filePaths);
+            }
+
+            if (!suppressCompletionMessage)
+            {
+                await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541(Copyright_LorriVik_g2603.Copyright_LorriVik_g2606(startTime, numberOfLinesConverted));
+            }
+
+            int numberOfCommentaryWarnings = 0, numberOfProcessingWarnings = 0, numberOfErrors = 0;
+            Copyright_LorriVik_g1316.Copyright_LorriVik_g1326(ref numberOfCommentaryWarnings, ref numberOfProcessingWarnings, ref numberOfErrors);
+
+            Copyright_LorriVik_g2649.Copyright_LorriVik_g2709(sourceFolder, targetFolder, numberOfCommentaryWarnings, numberOfProcessingWarnings, numberOfErrors);
+
+            if (numberOfLinesConverted > 0 && Copyright_LorriVik_g5.Copyright_LorriVik_g10 && Copyright_LorriVik_g5.Copyright_LorriVik_g15)
+            {
+                Copyright_LorriVik_g5.Copyright_LorriVik_g15 = false;
+
+                await new Dorbevo.winFreeEditionNag().ShowDialog(Copyright_LorriVik_g2535.Copyright_LorriVik_g2539);
+            }
+
+            return numberOfLinesConverted > 0;
+        }
+        finally
+        {
+            Copyright_LorriVik_g2535.Copyright_LorriVik_g2539.FolderConversionEnabled = true;
+        }
+    }
+}
+
+internal sealed class FolderConversionFile
+{
+    private bool _checkExistenceOfConvertedFiles;
+
+    public string InputFilePath { get; }
+    public string RelativeOutputFilePath { get; }
+    public string RelativeOutputImplementationFilePath { get; }
+    public string InputFileName { get; }
+    public string OutputFileName { get; }
+    public string RelativeOutputFolder { get; }
+    public string InternalFilePath { get; }
+
+    public System.Text.Encoding FileEncoding { get; private set; }
+
+    private readonly string _tempDeclarationFilePath = "";
+    private readonly string _tempImplementationFilePath = "";
+
+    public FolderConversionFile(string inputFilePath, string outputFilePath, string targetFolder)
+    {
+        InputFilePath = inputFilePath;
+        InternalFilePath = inputFilePath;
+        RelativeOutputFilePath = outputFilePath;
+
+        RelativeOutputImplementationFilePath = "";
+        if (!Copyright_LorriVik_g2574.Copyright_LorriVik_g2578)
+        {
+            var periodPosition = outputFilePath.LastIndexOf('.');
+
+            if (periodPosition > -1)
+            {
+                RelativeOutputImplementationFilePath = outputFilePath.Substring(0, periodPosition) + ".cpp";
+            }
+        }
+
+        InputFileName = Path.GetFileName(inputFilePath);
+        OutputFileName = Path.GetFileName(outputFilePath);
+
+        RelativeOutputFolder = GetRelativeFolder(outputFilePath, targetFolder);
+
+        if (RelativeOutputFilePath.Length > 0)
+        {
+            var slashPosition = Copyright_LorriVik_g501.Copyright_LorriVik_g503(RelativeOutputFilePath, -1);
+
+            var filename = RelativeOutputFilePath.Substring(slashPosition + 1);
+
+            var extensionPosition = filename.LastIndexOf('.');
+
+            if (extensionPosition > -1)
+            {
+                _tempDeclarationFilePath = RelativeOutputFilePath.Substring(0, slashPosition + 1) + "WorkTempDeclaration_" + filename.Substring(0, extensionPosition) + ".tmp";
+            }
+        }
+
+        if (RelativeOutputImplementationFilePath.Length > 0)
+        {
+            var slashPosition = Copyright_LorriVik_g501.Copyright_LorriVik_g503(RelativeOutputImplementationFilePath, -1);
+
+            var filename = RelativeOutputImplementationFilePath.Substring(slashPosition + 1);
+
+            var extensionPosition = filename.LastIndexOf('.');
+
+            if (extensionPosition > -1)
+            {
+                _tempImplementationFilePath = RelativeOutputImplementationFilePath.Substring(0, slashPosition + 1) + "WorkTempImplementation_" + filename.Substring(0, extensionPosition) + ".tmp";
+            }
+        }
+    }
+
+    private static string GetRelativeFolder(string filePath, string targetPath)
+    {
+        var fileFolderPath = Copyright_LorriVik_g2609.Copyright_LorriVik_g2632(filePath);
+
+        if (fileFolderPath.Length > targetPath.Length)
+        {
+            return fileFolderPath.Substring(targetPath.Length).TrimStart('\\').Replace("\\", "/") + "/";
+        }
+
+        return "";
+    }
+
+    public string WorkingCode
+    {
+        get
+        {
+            if (!_checkExistenceOfConvertedFiles)
+            {
+                Copyright_LorriVik_g2609.Copyright_LorriVik_g2618(InputFilePath, out string fileContents, out var encoding);
+
+                FileEncoding = encoding;
+
+                return fileContents;
+            }
+            else
+            {
+                if (File.Exists(_tempDeclarationFilePath))
+                {
+                    Copyright_LorriVik_g2609.Copyright_LorriVik_g2618(_tempDeclarationFilePath, out string fileContents);
+
+                    return fileContents;
+                }
+
+                return "";
+            }
+        }
+    }
+
+    public string ConvertedImplementationCode
+    {
+        get
+        {
+            if (Copyright_LorriVik_g2574.Copyright_LorriVik_g2578)
+            {
+                return "";
+            }
+
+            if (_tempImplementationFilePath.Length > 0 && File.Exists(_tempImplementationFilePath))
+            {
+                Copyright_LorriVik_g2609.Copyright_LorriVik_g2618(_tempImplementationFilePath, out string fileContents);
+
+                return fileContents;
+            }
+
+            return "";
+        }
+    }
+
+    public void SaveConvertedCode(string header, string implementation)
+    {
+        _checkExistenceOfConvertedFiles = true;
+
+        Copyright_LorriVik_g2609.Copyright_LorriVik_g2619(_tempDeclarationFilePath, header, FileEncoding);
+
+        if (_tempImplementationFilePath.Length > 0 && implementation.Length > 0)
+        {
+            Copyright_LorriVik_g2609.Copyright_LorriVik_g2619(_tempImplementationFilePath, implementation, FileEncoding);
+        }
+    }
+
+    public void DeleteTemporaryFiles()
+    {
+        if (File.Exists(_tempDeclarationFilePath))
+        {
+            File.Delete(_tempDeclarationFilePath);
+        }
+
+        if (_tempImplementationFilePath.Length > 0 && File.Exists(_tempImplementationFilePath))
+        {
+            File.Delete(_tempImplementationFilePath);
+        }
+    }
+}
+
+internal sealed class FolderConversionLogic
+{
+    private readonly bool SEPARATE_IMPLEMENTATION_FILES;
+
+    public int NUMBER_OF_LINES_PROCESSED { get; private set; }
+
+    private readonly List<FolderConversionFile> FILES_TO_BE_PROCESSED = new List<FolderConversionFile>();
+
+    public List<SimpleFileInfo> MAIN_FILES_FOR_RESULT_GRID { get; } = new List<SimpleFileInfo>();
+    public List<SimpleFileInfo> IMPLEMENTATION_FILES_FOR_RESULT_GRID { get; } = new List<SimpleFileInfo>();
+
+    public FolderConversionLogic(IReadOnlyList<string> filePaths, string sourceFolder, string targetFolder)
+    {
+        SEPARATE_IMPLEMENTATION_FILES = Copyright_LorriVik_g2574.Copyright_LorriVik_g2579;
+
+        for (var i = 0; i < filePaths.Count; i++)
+        {
+            var temp = JavaToCPlusLogic.Copyright_LorriVik_g1542.Copyright_LorriVik_g1576(filePaths[i], sourceFolder, targetFolder, false, true);
+
+            if (Copyright_LorriVik_g2574.Copyright_LorriVik_g2578)
+            {
+                temp = temp.Substring(0, temp.Length - Copyright_LorriVik_g53.Copyright_LorriVik_g82.Length) + Options.Copyright_LorriVik_g753.Copyright_LorriVik_g755;
+            }
+            else
+            {
+                temp = temp.Substring(0, temp.Length - Copyright_LorriVik_g53.Copyright_LorriVik_g82.Length) + ".h";
+            }
+
+            FILES_TO_BE_PROCESSED.Add(new FolderConversionFile(filePaths[i], temp, targetFolder));
+        }
+    }
+
+    public async Task ConvertFilesAsync()
+    {
+        Copyright_LorriVik_g5.Copyright_LorriVik_g13 = true;
+
+        try
+        {
+            foreach (var workingFile in FILES_TO_BE_PROCESSED)
+            {
+                if (AppCore.Copyright_LorriVik_g43)
+                {
+                    return;
+                }
+
+                Copyright_LorriVik_g5.Copyright_LorriVik_g9 = workingFile.InternalFilePath;
+
+                int numberOfLinesProcessed;
+
+                var convertedHeaderCode = Copyright_LorriVik_g1033.Copyright_LorriVik_g1039(workingFile.WorkingCode, out numberOfLinesProcessed, false, false, workingFile.InputFileName, false);
+
+                NUMBER_OF_LINES_PROCESSED += numberOfLinesProcessed;
+
+                workingFile.SaveConvertedCode(convertedHeaderCode, "");
+            }
+
+            foreach (var workingFile in FILES_TO_BE_PROCESSED)
+            {
+                if (AppCore.Copyright_LorriVik_g43)
+                {
+                    return;
+                }
+
+                Copyright_LorriVik_g5.Copyright_LorriVik_g9 = workingFile.InternalFilePath;
+
+                Copyright_LorriVik_g1.Copyright_LorriVik_g2(workingFile.WorkingCode, Copyright_LorriVik_g0.CommentWarningsForLibraryTypesAndMembersFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
+            }
+
+            foreach (var workingFile in FILES_TO_BE_PROCESSED)
+            {
+                if (AppCore.Copyright_LorriVik_g43)
+                {
+                    return;
+                }
+
+                Copyright_LorriVik_g5.Copyright_LorriVik_g9 = workingFile.InternalFilePath;
+
+                Copyright_LorriVik_g1.Copyright_LorriVik_g2(workingFile.WorkingCode, Copyright_LorriVik_g0.ConvertExceptionHandlingFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
+            }
+
+            foreach (var workingFile in FILES_TO_BE_PROCESSED)
+            {
+                if (AppCore.Copyright_LorriVik_g43)
+                {
+                    return;
+                }
+
+                Copyright_LorriVik_g5.Copyright_LorriVik_g9 = workingFile.InternalFilePath;
+
+                Copyright_LorriVik_g1.Copyright_LorriVik_g2(workingFile.WorkingCode, Copyright_LorriVik_g0.NonExceptionLogicAfterExceptionHandlingFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
+            }
+
+            foreach (var workingFile in FILES_TO_BE_PROCESSED)
+            {
+                if (AppCore.Copyright_LorriVik_g43)
+                {
+                    return;
+                }
+
+                Copyright_LorriVik_g5.Copyright_LorriVik_g9 = workingFile.InternalFilePath;
+
+                Copyright_LorriVik_g1.Copyright_LorriVik_g2(workingFile.WorkingCode, Copyright_LorriVik_g0.ConvertIterationStatementsFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
+            }
+
+            foreach (var workingFile in FILES_TO_BE_PROCESSED)
+            {
+                if (AppCore.Copyright_LorriVik_g43)
+                {
+                    return;
+                }
+
+                Copyright_LorriVik_g5.Copyright_LorriVik_g9 = workingFile.InternalFilePath;
+
+                Copyright_LorriVik_g1.Copyright_LorriVik_g2(workingFile.WorkingCode, Copyright_LorriVik_g0.ConvertSelectionStatementsFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
+            }
+
+            foreach (var workingFile in FILES_TO_BE_PROCESSED)
+            {
+                if (AppCore.Copyright_LorriVik_g43)
+                {
+                    return;
+                }
+
+                Copyright_LorriVik_g5.Copyright_LorriVik_g9 = workingFile.InternalFilePath;
+
+                await Task.Delay(5);
+
+                Copyright_LorriVik_g2259.Copyright_LorriVik_g2(workingFile.WorkingCode, false, false, false, SEPARATE_IMPLEMENTATION_FILES, out string convertedHeaderCode, out string convertedImplementationCode, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
+                workingFile.SaveConvertedCode(convertedHeaderCode, convertedImplementationCode);
+            }
+
+            foreach (var workingFile in FILES_TO_BE_PROCESSED)
+            {
+                if (AppCore.Copyright_LorriVik_g43)
+                {
+                    return;
+                }
+
+                Copyright_LorriVik_g5.Copyright_LorriVik_g9 = workingFile.InternalFilePath;
+
+                var normalizedFile = Copyright_LorriVik_g2174.Copyright_LorriVik_g2(workingFile.WorkingCode, false, workingFile.OutputFileName, false).TrimStart('\n', '\r');
+
+                MAIN_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(normalizedFile, workingFile.FileEncoding, workingFile.RelativeOutputFilePath));
+
+                if (SEPARATE_IMPLEMENTATION_FILES && workingFile.ConvertedImplementationCode.Length > 0)
+                {
+                    var normalizedImplementation = Copyright_LorriVik_g2174.Copyright_LorriVik_g2(workingFile.ConvertedImplementationCode, true, workingFile.OutputFileName, false).TrimStart('\n', '\r');
+
+                    IMPLEMENTATION_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(normalizedImplementation, workingFile.FileEncoding, workingFile.RelativeOutputImplementationFilePath));
+                }
+            }
+        }
+        finally
+        {
+            Copyright_LorriVik_g5.Copyright_LorriVik_g13 = false;
+            Copyright_LorriVik_g5.Copyright_LorriVik_g9 = null;
+
+            foreach (var workingFile in FILES_TO_BE_PROCESSED)
+            {
+                workingFile.DeleteTemporaryFiles();
+            }
+        }
+    }
+}
+#pragma warning restore

@@ -1,0 +1,793 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+internal static class ArrayHandling
+{
+    /// <summary>
+    /// Splits one Java declaration into parallel lists: names, initializers and declaratorBrackets
+    /// each get exactly one entry per declarator, with "" where a part is absent. Returns false if
+    /// AppCore._g43 is set while modifiers are being read, or if any declarator yields an empty
+    /// name.
+    /// </summary>
+    public static bool ParseDeclaration(string line, bool isField, out string modifiers, out string typeName, out string arrayBrackets, out List<string> names, out bool hasInitializer, out List<string> initializers, out string declaredGenerics, out string generics, out bool isFinal, out bool isTransient, out List<string> declaratorBrackets, out bool hasDeclaratorBrackets, out string rawType, out bool isVar)
+    {
+        // Every out value is assigned up front, so callers get empty defaults even when the method
+        // returns false early.
+        modifiers = "";
+        typeName = "";
+        arrayBrackets = "";
+        names = new List<string>();
+        initializers = new List<string>();
+        declaratorBrackets = new List<string>();
+        hasDeclaratorBrackets = false;
+        hasInitializer = false;
+        generics = "";
+        isTransient = false;
+        rawType = "";
+        isVar = false;
+        declaredGenerics = "";
+        isFinal = false;
+
+        int position;
+
+        line = line.Trim();
+
+        // In field mode, leading modifier words are collected into modifiers. A word containing
+        // '<' is never taken as a modifier. "transient" only sets the flag and is not kept in
+        // modifiers, so it does not reach the output.
+        if (isField)
+        {
+            string word;
+            while ((position = _g1542.Copyright_LorriVik_g1581(line, ' ')) > -1)
+            {
+                if (AppCore._g43)
+                    return false;
+
+                word = line.Substring(0, position);
+
+                bool isModifier = false;
+                if (word.IndexOf('<') == -1)
+                    if (word == _g288.Copyright_LorriVik_g326 || word == _g288._g324 || word == _g288._g325 || word == _g288._g168 || word == _g288.Copyright_LorriVik_g306 || word == "volatile")
+                        isModifier = true;
+                if (isModifier)
+                {
+                    if (0 == modifiers.Length)
+                        modifiers = word;
+                    else
+                        modifiers += " " + word;
+                    line = line.Substring(word.Length + 1);
+                }
+                else if (word == "transient")
+                {
+                    isTransient = true;
+                    line = line.Substring(word.Length + 1);
+                }
+                else
+                    break;
+            }
+        }
+        else
+        {
+            // In local mode only the _g296 keyword is stripped, and it sets isFinal. Any other
+            // first word ends the loop and is left for the type parser.
+            string word;
+            while ((position = _g1542.Copyright_LorriVik_g1581(line, ' ')) > -1)
+            {
+                if (AppCore._g43)
+                    return false;
+
+                word = line.Substring(0, position);
+
+                if (word == _g288.Copyright_LorriVik_g296)
+                {
+                    isFinal = true;
+                    line = line.Substring(word.Length + 1);
+                }
+                else
+                    break;
+            }
+        }
+
+        string declarators;
+        List<String> declaratorTexts;
+
+        _g2142.Copyright_LorriVik_g2146(line, out rawType, out typeName, out declaredGenerics, out generics, out arrayBrackets, out declarators);
+
+        // A Java 'var' declaration is treated as a single declarator.
+        if (!isField && rawType == "var")
+            isVar = true;
+
+        if (isVar)
+            declaratorTexts = [declarators];
+        else
+            declaratorTexts = _g1542._g1578(declarators, ',');
+
+        for (int index = 0; index < declaratorTexts.Count; index++)
+        {
+            string declarator = declaratorTexts[index].Trim();
+
+            string name = _g962.Copyright_LorriVik_g971(declarator);
+            if (name.Length == 0)
+                return false;
+            names.Add(name);
+
+            string remainder = declarator.Trim().Substring(name.Length);
+
+            // Brackets written after the name belong to that declarator. arrayBrackets is
+            // overwritten each time, so the last bracketed declarator wins. An unmatched '[' still
+            // adds "" to keep the lists aligned with names.
+            if (_g1542._g1558(remainder, 0, '['))
+            {
+                remainder = remainder.TrimStart();
+                const int bracketStart = 0;
+                position = _g107._g128(remainder, bracketStart);
+                if (position > -1)
+                {
+                    string brackets = remainder.Substring(0, position + 1);
+                    remainder = remainder.Substring(position + 1);
+
+                    declaratorBrackets.Add(brackets);
+                    hasDeclaratorBrackets = true;
+                    arrayBrackets = brackets;
+                }
+                else
+                    declaratorBrackets.Add("");
+            }
+            else
+                declaratorBrackets.Add("");
+
+            if (_g1542._g1558(remainder, 0, '='))
+            {
+                // Empty generic brackets in the initializer ("<>" or "< >") are filled with the
+                // declared generics text.
+                if (generics.Length > 0)
+                {
+                    remainder = _g1542._g1575(remainder, "<>", generics);
+                    remainder = _g1542._g1575(remainder, "< >", generics);
+                }
+
+                int equalsIndex = remainder.IndexOf('=');
+
+                // When the declared type has no array brackets and the character after '=' is '[',
+                // that bracket pair is turned into braces. This is skipped when the ']' is
+                // followed by '('. The length check comes first, so a ']' at the very end still
+                // counts as not followed by '('.
+                if (arrayBrackets.Length == 0 && _g1542._g1597(remainder, equalsIndex + 1) == '[')
+                {
+                    int openIndex = remainder.IndexOf('[');
+                    int closeIndex = _g107._g112(remainder, openIndex);
+                    if (closeIndex > -1)
+                        if (closeIndex + 1 >= remainder.Length || _g1542._g1597(remainder, closeIndex + 1) != '(')
+                        {
+                            remainder = Copyright_LorriVik_g501._g507(remainder, openIndex, '{');
+                            remainder = Copyright_LorriVik_g501._g507(remainder, closeIndex, '}');
+                        }
+                }
+
+                // Only trailing semicolons are removed; text after the first '=' is kept verbatim
+                // otherwise.
+                initializers.Add(remainder.Substring(equalsIndex + 1).TrimStart().TrimEnd(';'));
+                hasInitializer = true;
+            }
+            else
+                initializers.Add("");
+        }
+
+        return true;
+    }
+
+    public static void ConvertLocalDeclaration(ref string line, _g2265 currentMethod, List<string> lines, int lineIndex)
+    {
+        bool isFinal = _g1542._g1584(line, _g288.Copyright_LorriVik_g306, 0) > -1;
+
+        // A keyword-marked local with no '=' loses the keyword and a conversion note is recorded.
+        if (isFinal && _g1542.Copyright_LorriVik_g1581(line, '=') == -1)
+        {
+            isFinal = false;
+            line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " ", "");
+            Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.OriginalVariableMarkedFinal);
+        }
+
+        if (isFinal)
+            line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306, _g288.Copyright_LorriVik_g296);
+
+        string modifiers, typeName, arrayBrackets;
+        List<String> names;
+        bool hasInitializer;
+        List<String> initializers;
+        string declaredGenerics, generics;
+        bool isConst, isTransient;
+        List<String> declaratorBrackets;
+        bool hasDeclaratorBrackets;
+        string rawType;
+        bool isVar;
+        if (ParseDeclaration(line, false, out modifiers, out typeName, out arrayBrackets, out names, out hasInitializer, out initializers, out declaredGenerics, out generics, out isConst, out isTransient, out declaratorBrackets, out hasDeclaratorBrackets, out rawType, out isVar))
+        {
+            bool endsWithSemicolon = line.EndsWith(';');
+
+            // When any declarator has its own brackets, the declarators may differ in type. Each
+            // one is then written as its own statement joined by "; " instead of sharing one type
+            // with commas.
+            bool separateStatements = hasDeclaratorBrackets && names.Count > 1;
+
+            // When _g748 accepts the type, const handling is dropped entirely and a
+            // ReadOnlyCollection note is recorded.
+            if (isFinal && _g643._g748(typeName, 0 < generics.Length))
+            {
+                isFinal = false;
+                isConst = false;
+                line = _g1542._g1577(line, _g288.Copyright_LorriVik_g296 + " ", "");
+                Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.ReadOnlyCollection);
+            }
+
+            bool useAuto = false;
+            if (isVar) // Declared as "var name"
+                useAuto = true;
+            else if (hasInitializer && arrayBrackets.Length == 0 && _g1945._g2008(typeName) == _g152.Object && !Options._g753._g778)
+            {
+                // Only an initializer other than "new Object()" or "new java.lang.Object()"
+                // switches an Object-typed local to auto.
+                if (initializers.Count != 1 || initializers[0] != "new Object()")
+                    if (initializers[0] != "new java.lang.Object()")
+                    {
+                        typeName = "var";
+                        useAuto = true;
+                    }
+            }
+
+            string pointerSuffix;
+            if (useAuto)
+                pointerSuffix = "";
+            else if (_g643._g670(names[0]))
+                pointerSuffix = "";
+            else
+                pointerSuffix = _g643._g688(typeName);
+
+            line = _g1542._g1553(line);
+
+            bool convertedToPointer = false;
+            bool usesSharedPtr = false;
+            string inferredType, inferredGenerics, inferredBrackets;
+            // With auto, type, generics and brackets come from the first initializer when _g1649
+            // can infer them. The registration at the end then records a concrete type instead of
+            // "var".
+            if (useAuto && _g1945._g1649(initializers[0], out inferredType, out inferredGenerics, out inferredBrackets))
+            {
+                rawType = inferredType;
+                typeName = _g2142._g2147(rawType);
+                generics = inferredGenerics;
+                declaredGenerics = inferredGenerics;
+                arrayBrackets = inferredBrackets;
+            }
+
+            for (int index = 0; index < names.Count; index++)
+            {
+                string brackets;
+                if (hasDeclaratorBrackets)
+                    brackets = declaratorBrackets[index];
+                else
+                    brackets = arrayBrackets;
+
+                // A nullptr initializer is dropped for non-String types that start with "std::",
+                // or for arrays when _g804 is set.
+                if (initializers[index].Length > 0 && initializers[index] == "nullptr" && _g1945._g2008(rawType) != _g152.String)
+                    if (Copyright_LorriVik_g501._g508(typeName, "std::") || (arrayBrackets.Length > 0 && Options._g753._g804))
+                        initializers[index] = "";
+
+                // The type text is written only for the first declarator, or for each one when the
+                // declarators are separate statements. Both operands of '|' are plain booleans, so
+                // it behaves like '||'.
+                if (index == 0 | separateStatements)
+                {
+                    bool isNull = initializers[index] == "nullptr";
+
+                    string assignedValue;
+                    if (initializers[index].Length > 0 && !isNull)
+                    {
+                        assignedValue = initializers[index];
+                    }
+                    else
+                    {
+                        // Without a usable initializer, later lines are searched for "name=" or
+                        // "name =". The first assignment found then drives the type adjustment in
+                        // _g2240.
+                        List<string> searchPatterns = new()
+                    {
+                        names[index] + "=",
+                        names[index] + " ="
+                    };
+
+                        if (_g272._g279(lines, searchPatterns, lineIndex + 1, false, true, out int foundIndex, false))
+                        {
+                            int equalsIndex = lines[foundIndex].IndexOf('=');
+                            // The value is taken from the '=' itself, so it keeps the sign. For
+                            // example, "x = foo();" yields "= foo();". Only trailing whitespace is
+                            // removed.
+                            assignedValue = lines[foundIndex].Substring(equalsIndex).TrimEnd();
+                        }
+                        else if (isNull)
+                            assignedValue = "nullptr";
+                        else
+                            assignedValue = "";
+                    }
+
+                    if (_g1054._g1065(typeName))
+                        pointerSuffix = "";
+
+                    _g2199._g2240(ref typeName, ref generics, assignedValue);
+
+                    // Keeps declaredGenerics consistent when the type adjustment removed the
+                    // generics.
+                    if (generics.Length == 0)
+                        declaredGenerics = "";
+
+                    line = line + (index == 0 ? "" : "; ");
+
+                    if (modifiers.Length > 0)
+                        line = line + modifiers + " ";
+
+                    if (isConst)
+                    {
+                        // Constexpr is used only for non-String types without generics or array
+                        // brackets; everything else gets const.
+                        if (pointerSuffix.Length == 0 || Options._g753._g814)
+                            if (_g1945._g2008(typeName) != _g152.String && generics.Length == 0 && arrayBrackets.Length == 0)
+                                line = line + "constexpr ";
+                            else
+                                line = line + "const ";
+                    }
+                    else if (names.Count == 1 && typeName == "std::vector")
+                        if (Copyright_LorriVik_g501._g508(initializers[index], "Collections.unmodifiableList(") || Copyright_LorriVik_g501._g508(initializers[index], "java.util.Collections.unmodifiableList("))
+                        {
+                            // The unmodifiableList wrapper is stripped, and const added, only when
+                            // the ')' matching the first '(' is the last character of the
+                            // initializer.
+                            int openParenIndex = initializers[index].IndexOf('(');
+                            if (_g107._g112(initializers[index], openParenIndex) == initializers[index].Length - 1)
+                            {
+                                initializers[index] = _g107._g109(initializers[index], openParenIndex);
+                                line = line + "const ";
+                            }
+                        }
+
+                    if (useAuto)
+                        line = line + "auto";
+                    else if (brackets.Length > 0)
+                    {
+                        if (Options._g753._g804)
+                            line = line + _g643._g692(typeName, brackets, generics, pointerSuffix);
+                        else
+                        {
+                            convertedToPointer = true;
+                            string initializer = initializers[index];
+                            ConvertArrayToPointer(ref line, brackets, typeName, generics, ref initializer, ref pointerSuffix, false);
+                            initializers[index] = initializer;
+                        }
+                    }
+                    else if (Options._g753._g815(pointerSuffix))
+                    {
+                        line = line + "std::shared_ptr<" + typeName.Replace(".", "::") + generics + ">";
+                        usesSharedPtr = true;
+                    }
+                    else
+                        line = line + typeName.Replace(".", "::") + generics;
+                }
+
+                if (brackets.Length > 0 && !convertedToPointer)
+                    line = line + _g643._g687("*") + names[index];
+                else if (isConst && (pointerSuffix.Length > 0))
+                {
+                    if (usesSharedPtr)
+                        line = line + " " + names[index];
+                    else
+                        line = line + " " + pointerSuffix + " " + _g288.Copyright_LorriVik_g296 + " " + names[index];
+                }
+                else if (usesSharedPtr)
+                    line = line + " " + names[index];
+                else
+                {
+                    string adjustedInitializer;
+                    // When _g698 accepts the declarator, the name is written with "&". Its
+                    // adjusted initializer replaces the current one only if non-empty.
+                    if (_g643._g698(names[index], typeName, generics, arrayBrackets, initializers[index], out adjustedInitializer, lines, lineIndex))
+                    {
+                        if (adjustedInitializer.Length > 0)
+                            initializers[index] = adjustedInitializer;
+                        line = line + _g643._g687("&") + names[index];
+                    }
+                    else
+                        line = line + _g643._g687(pointerSuffix) + names[index];
+                }
+
+                // Plain Object construction is never written as an initializer for locals.
+                if (initializers[index].Length > 0 && initializers[index] != "new Object()" && initializers[index] != "new java.lang.Object()")
+                {
+                    // For array initializers with no dimension:
+                    if (arrayBrackets.Length > 0 && initializers[index].StartsWith('{'))
+                    {
+                        int openBraceIndex = initializers[index].IndexOf('{');
+                        int closeBraceIndex = _g107._g112(initializers[index], openBraceIndex);
+                        if (closeBraceIndex > -1)
+                        {
+                            string initializer = initializers[index];
+                            // Rank is one more than the number of "][" pairs: "[]" gives 1 and
+                            // "[][]" gives 2.
+                            int rank = 1 + _g1542._g1594(arrayBrackets, "][");
+                            _g1073.Copyright_LorriVik_g1086(ref initializer, typeName, generics, _g148.ArrayType, rank, openBraceIndex, ref closeBraceIndex);
+                            initializers[index] = initializer;
+                        }
+                    }
+
+                    line = line + " = " + initializers[index];
+                }
+
+                if (index < names.Count - 1 && !separateStatements)
+                    line = line + ",";
+
+                Copyright_LorriVik_g2456._g2420._g2462(names[index], typeName, currentMethod._g2283.Count, isConst, declaredGenerics, brackets, convertedToPointer, rawType);
+            }
+
+            // Restores the terminating ';' only when the input line had one.
+            if (endsWithSemicolon && !line.EndsWith(';'))
+                line = line + ";";
+        }
+    }
+
+    public static void ConvertFieldDeclaration(ref string line, string ownerName, bool declaringField, bool keepInitializers, out bool isTransient)
+    {
+        // Only the first "volatile " is removed, and a note that C++ has no equivalent is
+        // recorded.
+        int volatileIndex = _g1542._g1584(line, "volatile ", 0);
+        if (volatileIndex > -1)
+        {
+            line = line.Remove(volatileIndex, "volatile ".Length);
+            Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.NoEquivalentToVolatileVariables);
+        }
+
+        // Normalises modifier order so the access-style keywords always come before _g306 and
+        // _g168. The adjacency replacements further down depend on this order.
+        line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " " + _g288.Copyright_LorriVik_g326, _g288.Copyright_LorriVik_g326 + " " + _g288.Copyright_LorriVik_g306);
+        line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " " + _g288._g325, _g288._g325 + " " + _g288.Copyright_LorriVik_g306);
+        line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " " + _g288._g324, _g288._g324 + " " + _g288.Copyright_LorriVik_g306);
+        line = _g1542._g1577(line, _g288._g168 + " " + _g288.Copyright_LorriVik_g326, _g288.Copyright_LorriVik_g326 + " " + _g288._g168);
+        line = _g1542._g1577(line, _g288._g168 + " " + _g288._g325, _g288._g325 + " " + _g288._g168);
+        line = _g1542._g1577(line, _g288._g168 + " " + _g288._g324, _g288._g324 + " " + _g288._g168);
+
+        _g2328.Copyright_LorriVik_g2336(ref line, true);
+
+        bool isStatic = _g1542._g1584(line, _g288._g168, 0) > -1;
+        bool isFinal = _g1542._g1584(line, _g288.Copyright_LorriVik_g306, 0) > -1;
+        // Any '=' on the line counts as a value, so this is decided before parsing.
+        bool staticFinalWithValue = isStatic & isFinal && line.IndexOf('=') > -1;
+        // Puts _g168 in front of _g306 so the later replacements of the exact sequence "_g168
+        // _g306 " can match. Without this, constexpr or const would never be substituted.
+        if (isStatic & isFinal)
+            line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " " + _g288._g168, _g288._g168 + " " + _g288.Copyright_LorriVik_g306);
+
+        string modifiers, typeName, arrayBrackets;
+        List<String> names;
+        bool hasInitializer;
+        List<String> initializers;
+        string declaredGenerics, generics;
+        bool isConst;
+        List<String> declaratorBrackets;
+        bool hasDeclaratorBrackets;
+        string rawType;
+        bool isVar;
+        if (ParseDeclaration(line, true, out modifiers, out typeName, out arrayBrackets, out names, out hasInitializer, out initializers, out declaredGenerics, out generics, out isConst, out isTransient, out declaratorBrackets, out hasDeclaratorBrackets, out rawType, out isVar))
+        {
+            bool endsWithSemicolon = line.EndsWith(';');
+            bool separateStatements = hasDeclaratorBrackets && names.Count > 1;
+            string pointerSuffix = _g643._g688(typeName);
+            bool isReadOnlyField = isFinal && !staticFinalWithValue;
+
+            // Unlike locals, the collection rule applies only when not declaringField. The keyword
+            // is removed from both the line and the parsed modifiers, because field parsing
+            // already stored it there.
+            if (isReadOnlyField && !declaringField && _g643._g748(typeName, 0 < generics.Length))
+            {
+                isReadOnlyField = false;
+                isFinal = false;
+                line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " ", "");
+                modifiers = _g1542._g1577(modifiers, " " + _g288.Copyright_LorriVik_g306, "");
+                Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.ReadOnlyCollection);
+            }
+
+            bool constPointer = isReadOnlyField && pointerSuffix.Length > 0;
+            bool isStaticConstant = isStatic & isFinal && arrayBrackets.Length == 0 && generics.Length == 0 && _g643._g713(typeName);
+            bool convertedToPointer, usesSharedPtr;
+
+            // A single, non-array, non-generic field typed as Object, with a name accepted by
+            // _g667, is replaced outright by a std::mutex declaration. Only the access modifier
+            // and static are kept. The method returns early, so no field registration happens.
+            if (!declaringField && arrayBrackets.Length == 0 && declaredGenerics.Length == 0 && Options._g753.Copyright_LorriVik_g776 && _g1945._g2008(typeName) == _g152.Object && names.Count == 1 && _g643._g667(names[0]))
+            {
+                string accessModifier = _g1090._g1120(line);
+                line = _g1542._g1553(line) + (accessModifier.Length > 0 ? accessModifier + " " : "") + (isStatic ? _g288._g168 + " " : "") + "std::mutex " + names[0] + ";";
+                return;
+            }
+
+            line = _g1542._g1553(line);
+            convertedToPointer = false;
+            usesSharedPtr = false;
+
+            for (int index = 0; index < names.Count; index++)
+            {
+                // Recomputed for every declarator, because the check below may clear it for one
+                // declarator only.
+                bool isConstant = staticFinalWithValue;
+                string brackets;
+                if (hasDeclaratorBrackets)
+                    brackets = declaratorBrackets[index];
+                else
+                    brackets = arrayBrackets;
+
+                if (initializers[index].Length > 0 && initializers[index] == "nullptr" && _g1945._g2008(rawType) != _g152.String)
+                    if (Copyright_LorriVik_g501._g508(typeName, "std::") || (arrayBrackets.Length > 0 && Options._g753._g804))
+                        initializers[index] = "";
+
+                bool isConstexpr = false;
+                if (index == 0 | separateStatements)
+                {
+                    if (initializers[index].Length > 0)
+                    {
+                        _g2199._g2240(ref typeName, ref generics, initializers[index]);
+                        if (generics.Length == 0)
+                            declaredGenerics = "";
+                    }
+
+                    line = line + (index == 0 ? "" : "; ");
+
+                    if (modifiers.Length > 0)
+                    {
+                        // Later separate statements repeat the modifiers without the _g326 and
+                        // _g324 tokens.
+                        if (separateStatements && index > 0)
+                        {
+                            string repeatedModifiers = modifiers;
+                            repeatedModifiers = repeatedModifiers.Replace(_g288.Copyright_LorriVik_g326, "");
+                            repeatedModifiers = repeatedModifiers.Replace(_g288._g324, "");
+                            _g1542._g1585(ref repeatedModifiers);
+                            if (repeatedModifiers.Length > 0)
+                                line = line + repeatedModifiers + " ";
+                        }
+                        else
+                            line = line + modifiers + " ";
+                    }
+
+                    if (isConstant)
+                    {
+                        if (_g1945._g2008(typeName) != _g152.String && generics.Length == 0 && arrayBrackets.Length == 0)
+                        {
+                            line = _g1542._g1577(line, _g288._g168 + " " + _g288.Copyright_LorriVik_g306 + " ", _g288._g168 + " constexpr ");
+                            isConstexpr = true;
+                        }
+                        else
+                        {
+                            line = _g1542._g1577(line, _g288._g168 + " " + _g288.Copyright_LorriVik_g306 + " ", _g288._g168 + " const ");
+                            isStatic = true;
+                        }
+                    }
+
+                    if (brackets.Length > 0)
+                    {
+                        if (Options._g753._g804)
+                        {
+                            line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306, _g288.Copyright_LorriVik_g296);
+                            line = line + _g643._g692(typeName, brackets, generics, pointerSuffix);
+                        }
+                        else
+                        {
+                            convertedToPointer = true;
+                            string initializer = initializers[index];
+                            ConvertArrayToPointer(ref line, brackets, typeName, generics, ref initializer, ref pointerSuffix, true);
+                            initializers[index] = initializer;
+                        }
+                    }
+                    else
+                    {
+                        if (names.Count == 1 && typeName == "std::vector")
+                            if (Copyright_LorriVik_g501._g508(initializers[index], "Collections.unmodifiableList(") || Copyright_LorriVik_g501._g508(initializers[index], "java.util.Collections.unmodifiableList("))
+                            {
+                                int openParenIndex = initializers[index].IndexOf('(');
+                                if (_g107._g112(initializers[index], openParenIndex) == initializers[index].Length - 1)
+                                {
+                                    initializers[index] = _g107._g109(initializers[index], openParenIndex);
+                                    // A constant already carries const from the replacement above,
+                                    // so it is not added twice.
+                                    if (!isConstant)
+                                        line = line + "const ";
+                                }
+                            }
+
+                        if (Options._g753._g815(pointerSuffix))
+                        {
+                            line = line + "std::shared_ptr<" + typeName.Replace(".", "::") + generics + ">";
+                            usesSharedPtr = true;
+                        }
+                        else
+                            line = line + typeName.Replace(".", "::") + generics;
+                    }
+
+                    if (isConstant)
+                    {
+                        // Constexpr is downgraded to const when brackets are present or _g1738
+                        // rejects the initializer. isConstant is then cleared, so later branches
+                        // treat the declarator as non-constant.
+                        if (brackets.Length > 0 || !_g1707._g1738(initializers[index]))
+                        {
+                            line = _g1542._g1577(line, _g288._g168 + " constexpr", _g288._g168 + " const");
+                            isConstant = false;
+                            isConstexpr = false;
+                        }
+                    }
+                }
+
+                if (brackets.Length > 0 && !convertedToPointer)
+                    line = line + _g643._g687("*") + names[index];
+                else if (usesSharedPtr)
+                {
+                    line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306, _g288.Copyright_LorriVik_g296);
+                    line = line + " " + names[index];
+                }
+                else
+                {
+                    string adjustedInitializer;
+                    if (_g643._g698(names[index], typeName, generics, arrayBrackets, initializers[index], out adjustedInitializer, null, -1))
+                    {
+                        if (adjustedInitializer.Length > 0)
+                            initializers[index] = adjustedInitializer;
+                        line = line + _g643._g687("&") + names[index];
+                    }
+                    else if (constPointer)
+                    {
+                        line = _g1542._g1577(line, " " + _g288.Copyright_LorriVik_g306, "");
+                        line = line + _g643._g687(pointerSuffix) + _g288.Copyright_LorriVik_g296 + " " + names[index];
+                    }
+                    else
+                    {
+                        line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306, _g288.Copyright_LorriVik_g296);
+                        line = line + _g643._g687(pointerSuffix) + names[index];
+                    }
+                }
+
+                if (initializers[index].Length == 0)
+                {
+                    // With no initializer, static constants and plain instance fields get the
+                    // default from _g715 inline. This applies only to non-pointer, non-array types
+                    // accepted by _g672, and ';' is added after the last declarator only.
+                    if (isStaticConstant || !isStatic && !isFinal)
+                    {
+                        if (pointerSuffix.Length == 0 && brackets.Length == 0 && _g643._g672(typeName))
+                        {
+                            string defaultValue = _g643._g715(typeName, generics, false);
+                            if (defaultValue.Length > 0)
+                            {
+                                line = line + " = " + defaultValue;
+                                if (index == names.Count - 1)
+                                    line = line + ";";
+                            }
+                        }
+                    }
+                    else if (isStatic)
+                    {
+                        if (!declaringField)
+                        {
+                            string defaultValue = _g643._g715(typeName, generics, false);
+                            if (defaultValue.Length > 0 && pointerSuffix.Length == 0 && brackets.Length == 0 && _g643._g672(typeName))
+                                line = line.TrimEnd(';') + " = " + defaultValue + ";";
+                            // With no initializer, a static field emitted outside the field
+                            // declaration becomes "static inline". A default is added only for
+                            // non-pointer, non-array types accepted by _g672.
+                            line = _g1542._g1577(line, "static", "static inline");
+                        }
+                    }
+                    else if (declaringField && !isFinal && pointerSuffix.Length == 0 && brackets.Length == 0)
+                    {
+                        string defaultValue = _g643._g715(typeName, generics, false);
+                        if (defaultValue.Length > 0)
+                        {
+                            _g2503 currentClass = Copyright_LorriVik_g2456._g2420._g1630;
+                            if (currentClass != null)
+                                currentClass._g2507(names[index], names[index] + " = " + defaultValue + ";", isReadOnlyField, rawType, declaredGenerics, arrayBrackets);
+                        }
+                    }
+                }
+                else if (keepInitializers || Copyright_LorriVik_g501._g510(initializers[index], "->"))
+                    line = line + " = " + initializers[index];
+                else
+                {
+                    initializers[index] = initializers[index].Replace("new Object()", _g288._g319);
+                    initializers[index] = initializers[index].Replace("new java.lang.Object()", _g288._g319);
+
+                    if (isConstexpr)
+                        line = line + " = " + initializers[index];
+                    else if (isStaticConstant || !isStatic && !isConstant)
+                        line = line + " = " + initializers[index];
+                    else if ((isConstant && arrayBrackets.Length == 0) & isStatic && _g643._g713(typeName))
+                        line = line + " = " + initializers[index];
+                    else if (ownerName.Length > 0 && !isStatic && !isConstant)
+                    {
+                        // For instance fields of a named owner, the initializer is left off this
+                        // line. While the field is being declared, it is recorded on the current
+                        // class through _g2507 instead.
+                        if (index == names.Count - 1)
+                            line = line + ";";
+                        if (declaringField)
+                        {
+                            _g2503 currentClass = Copyright_LorriVik_g2456._g2420._g1630;
+                            if (currentClass != null)
+                                currentClass._g2507(names[index], names[index] + " = " + initializers[index] + ";", isReadOnlyField, rawType, declaredGenerics, arrayBrackets);
+                        }
+                    }
+                    else if (!declaringField)
+                    {
+                        // Static fields not being declared get their initializer inline, with
+                        // "static" turned into "static inline". Any trailing ';' is removed first
+                        // so the value lands before it.
+                        line = line.TrimEnd(';');
+                        line = _g1542._g1577(line, "static", "static inline");
+                        line = line + " = " + initializers[index];
+                    }
+                }
+
+                if (index < names.Count - 1 && !separateStatements)
+                    line = line + ",";
+
+                // A static field with this keyword but no value anywhere on the line has the
+                // keyword removed, since there is nothing to bind at declaration.
+                if (isStatic & isFinal && !staticFinalWithValue && line.IndexOf('=') == -1)
+                    line = _g1542._g1577(line, _g288.Copyright_LorriVik_g296 + " ", "");
+
+                // Declared fields are registered with their final flags; static ones are also
+                // recorded on the current class when there is one.
+                if (declaringField)
+                {
+                    bool hasAccessModifier = _g1542._g1584(line, _g288._g324 + " ", 0) > -1;
+                    Copyright_LorriVik_g2456._g2420._g2463(names[index], hasAccessModifier, ownerName, typeName, isConstexpr, isStatic, isReadOnlyField, declaredGenerics, brackets, convertedToPointer, rawType);
+                    if (isStatic)
+                    {
+                        _g2503 currentClass = Copyright_LorriVik_g2456._g2420._g1630;
+                        if (currentClass != null)
+                            currentClass._g482(names[index], (brackets.Length > 0), _g149.UserCode, hasAccessModifier);
+                    }
+                }
+                else
+                {
+                    string knownType;
+                    _g2455 knownKind;
+                    if (Copyright_LorriVik_g2456._g2420._g1667(names[index], out knownType, out knownKind) && knownKind != _g2455.None)
+                        Copyright_LorriVik_g2456._g2420._g2483(names[index], knownKind);
+                }
+            }
+
+            if (endsWithSemicolon && !line.EndsWith(';'))
+                line = line + ";";
+        }
+    }
+
+    /// <summary>
+    /// pointerSuffix gets rank stars, or rank plus one when _g2145 does not treat typeName as a
+    /// pointer type. A brace initializer is prefixed with "new type generics brackets ". Only the
+    /// type text is appended to line; callers add the name.
+    /// </summary>
+    private static void ConvertArrayToPointer(ref string line, string brackets, string typeName, string generics, ref string initializer, ref string pointerSuffix, bool isField)
+    {
+        bool isPointerType = _g2142._g2145(typeName);
+        int rank = _g107._g120(brackets, _g105.Square);
+        if (isPointerType)
+            pointerSuffix = _g1542._g1603(rank, "*");
+        else
+            pointerSuffix = _g1542._g1603(rank + 1, "*");
+
+        if (initializer.Length > 0 && initializer.StartsWith('{'))
+            initializer = "new " + typeName + generics + brackets + " " + initializer;
+
+        line = line + typeName.Replace(".", "::") + generics;
+
+        // The array note is recorded only for locals, and only when _g788 is not set.
+        if (!isField && !Options._g753._g788)
+            Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.ArrayConvertedToPointer);
+    }
+}

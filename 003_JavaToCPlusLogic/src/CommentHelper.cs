@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using static StringHelper;
+using static SourceHelper;
+
+/// <summary>
+/// Finds, strips and inserts line comments. CurrentCommentStart picks the marker that
+/// IndexOfComment and the one-argument Remove search for.
+/// </summary>
+public static class CommentHelper
+{
+	public static string CommentHeaderStart {get;} = "//";
+	public static string MultiLineCommentStart {get;} = "//";
+	public static string CurrentCommentStart {get; private set;} = CommentHeaderStart;
+
+	public static void UseCommentHeaderStart()
+	{
+		CurrentCommentStart = CommentHeaderStart;
+	}
+	public static void UseMultiLineCommentStart()
+	{
+		CurrentCommentStart = MultiLineCommentStart;
+	}
+
+	internal static int IndexOfComment(string line)
+	{
+		int c = -1;
+		// Skips marker hits inside string literals. The literal check runs only when the line
+		// holds a double quote. Returns -1 when every hit is in a literal or there is none.
+		while ((c = IndexOf(line, CurrentCommentStart, c + 1)) > -1)
+		{
+			if (line.IndexOf('\"') <= -1 || !IsInStringLiteral(line, c))
+			{
+				break;
+			}
+		}
+		return c;
+	}
+	public static void Remove(ref string line, out string comment)
+	{
+
+		comment = "";
+
+		if (IndexOf(line, CurrentCommentStart) == -1)
+		{
+			return;
+		}
+
+		// When LineStartsWith reports the marker at the start, the line is left unchanged and
+		// comment stays empty.
+		if (LineStartsWith(line, 0, CurrentCommentStart, true, true))
+		{
+			return;
+		}
+
+		int i = IndexOfComment(line);
+		if (i > -1)
+		{
+			// The comment text excludes the marker and trailing whitespace. The code part is
+			// trimmed of trailing spaces only.
+			comment = line.Substring(i + CurrentCommentStart.Length).TrimEnd();
+			line = line.Substring(0, i).TrimEnd(' ');
+		}
+
+	}
+	public static void Remove(ref string line, string startChars, out string comment)
+	{
+
+		comment = "";
+
+		if (IndexOf(line, startChars) == -1)
+		{
+			return;
+		}
+
+		if (LineStartsWith(line, 0, startChars, true, true))
+		{
+			return;
+		}
+
+		int i = -1;
+		while ((i = IndexOf(line, startChars, i + 1)) > -1)
+		{
+			if (line.IndexOf('\"') <= -1 || !IsInStringLiteral(line, i))
+			{
+				break;
+			}
+		}
+
+		if (i > -1)
+		{
+			comment = line.Substring(i + startChars.Length).TrimEnd();
+			line = line.Substring(0, i).TrimEnd(' ');
+		}
+
+	}
+
+	internal static void MarkPrecedingCommentLinesIgnored(List<string> lines, int index)
+	{
+		for (int i = index - 1; i > -1; i--)
+		{
+			if (!LineStartsWith(lines[i], 0, MultiLineCommentStart, true, true))
+			{
+				break;
+			}
+			// Walks upward from index, marking each adjacent comment line "ignore". It stops at
+			// the first line that is not a comment.
+			lines[i] = "ignore";
+		}
+	}
+
+	public static string ReplaceWithEmptyMultiLineComment(string line)
+	{
+		return MultiLineCommentStart + LineText(line);
+	}
+	public static string ReplaceWithEmptyCommentHeader(string line)
+	{
+		return CommentHeaderStart + LineText(line);
+	}
+
+	public static void Comment_Out_Conditionally_Compiled_Code(List<string> code, int directiveIndex)
+	{
+
+		// Depth starts at 1 for the directive at directiveIndex. A nested #if raises it, and the
+		// #endif that brings it to 0 ends the loop. #elif or #else at depth 1 also ends it, so
+		// only the current branch is commented out. The stopping directive itself stays
+		// uncommented.
+		int ifEndifCount = 1;
+		for (int i = directiveIndex + 1; i < code.Count; i++)
+		{
+			string trimmedLine = GetTrimmedLine(code[i]);
+
+			if (StartsWith(trimmedLine, "#if"))
+			{
+				ifEndifCount += 1;
+			}
+			else if (StartsWith(trimmedLine, "#endif"))
+			{
+				ifEndifCount -= 1;
+				if (ifEndifCount == 0)
+				{
+					break;
+				}
+			}
+			else if ((StartsWith(trimmedLine, "#elif") || StartsWith(trimmedLine, "#else")) && ifEndifCount == 1)
+			{
+				break;
+			}
+
+			code[i] = CommentHeaderStart + code[i];
+		}
+
+	}
+}

@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+
+namespace Copyright.LorriVik.JavaToCPlusLogic;
+
+/// <summary>
+/// Specifiers are appended in call order with no duplicate check, so callers use ContainsSpecifier
+/// first when that matters.
+/// </summary>
+internal abstract class ContainerInfo : Copyright_LorriVik_g1936
+{
+    /// <summary>
+    /// The access specifiers recorded for this container.
+    /// </summary>
+    public List<_g1520> AccessSpecifiers { get; } = new();
+
+    public string FullName { get; }
+
+    public _g153 Kind { get; }
+
+    public IReadOnlyList<string> GenericTypes { get; }
+
+    public int GenericCount { get; }
+
+    public string TypeName { get; }
+
+    protected ContainerInfo(string fullname, string type, _g153 kind, IReadOnlyList<string> genericTypes)
+    {
+        FullName = fullname;
+
+        TypeName = type;
+
+        this.Kind = kind;
+
+        GenericTypes = genericTypes;
+
+        // A null list gives GenericCount 0, so callers can read the count without a null check.
+        if (GenericTypes != null)
+        {
+            GenericCount = GenericTypes.Count;
+        }
+        else
+        {
+            GenericCount = 0;
+        }
+    }
+
+    ///<summary>
+    /// Returns whether an access specifier with this name was already recorded.
+    ///</summary>
+    public bool ContainsSpecifier(string temp)
+    {
+        foreach (var qualificationTemp in AccessSpecifiers)
+        {
+            // Compares _g164 with ordinal, case-sensitive equality.
+            if (qualificationTemp._g164 == temp)
+            {
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    ///<summary>
+    /// Set an access specifier.
+    ///</summary>
+
+    public void AddSpecifier(string name, bool isMember, int line, int column, bool isPackage, _g149 isProtected, bool isPrivate, bool manage)
+    {
+        AccessSpecifiers.Add(new _g1520(name, false, false, isMember, line, column, isPrivate, isPackage, isProtected, manage));
+    }
+
+    ///<summary>
+    /// Set an access specifier.
+    ///</summary>
+    public void AddImplementedSpecifier(string name, bool isPackage, _g149 isProtected, bool isPrivate)
+    {
+        // Implemented and interface entries carry no position (0, 0) and manage false. They differ
+        // only in which of the two leading flags is true.
+        AccessSpecifiers.Add(new _g1520(name, false, true, false, 0, 0, isPrivate, isPackage, isProtected, false));
+    }
+
+    ///<summary>
+    /// Set an access specifier.
+    ///</summary>
+    public void AddInterfaceSpecifier(string name, bool isPackage, _g149 isProtected, bool isPrivate)
+    {
+        AccessSpecifiers.Add(new _g1520(name, true, false, false, 0, 0, isPrivate, isPackage, isProtected, false));
+    }
+}

@@ -1,0 +1,336 @@
+using System.Collections.Generic;
+
+namespace Copyright.LorriVik.JavaToCPlusLogic;
+
+/// <summary>
+/// Current-scope queries read the top of _g1474, and most return "" or 0 when no scope is pushed.
+/// </summary>
+internal abstract class ScopeTracker : _g1465
+{
+    public string CurrentName { get; private set; }
+
+    public void SetName(bool value, string fullName)
+    {
+        // The base call runs before CurrentName is stored.
+        base.Copyright_LorriVik_g1481(value);
+
+        CurrentName = fullName;
+    }
+
+    /// <summary>
+    /// Sets the parent name and generic list of the current scope.
+    /// </summary>
+    public virtual void SetScopeParent(string parentName, string genericText)
+    {
+        // Does nothing before the first push. PushScope pushes ScopeEntry instances, and the cast
+        // throws for any other entry type on top.
+        if (_g1474 != null && _g1474.Count > 0)
+        {
+            ((ScopeEntry)_g1474.Peek()).SetParent(parentName, genericText);
+        }
+    }
+
+    /// <summary>
+    /// Returns the parent name of the current scope.
+    /// </summary>
+    public string ScopeParentName => _g1474 != null && _g1474.Count > 0 ? ((ScopeEntry)_g1474.Peek()).ParentName : "";
+
+    /// <summary>
+    /// Returns the fully qualified name of the current scope.
+    /// </summary>
+    public string ScopeFullName
+    {
+        get
+        {
+            // Stays "" after a push until SetScopeParent runs, because the ScopeEntry constructor
+            // clears it.
+            if (_g1474.Count > 0)
+            {
+                return ((ScopeEntry)_g1474.Peek()).FullName;
+            }
+            else
+            {
+                return "";
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns the name of the current scope only.
+    /// </summary>
+
+    public string ScopeShortName
+    {
+        get
+        {
+            if (_g1474.Count > 0)
+            {
+                return ((ScopeEntry)_g1474.Peek()).ShortName;
+            }
+            else
+            {
+                return "";
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns the count of generic types of the current scope.
+    /// </summary>
+
+    public int ScopeGenericCount
+    {
+        get
+        {
+            // Generics is null when the parent was set with empty generic text, which reads as 0
+            // here.
+            if (_g1474 != null && _g1474.Count > 0 && ((ScopeEntry)_g1474.Peek()).Generics != null)
+            {
+                return ((ScopeEntry)_g1474.Peek()).Generics.Count;
+            }
+            else
+            {
+                return 0;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns the generic type of the current scope at the indicated index.
+    /// </summary>
+    public string GetScopeGeneric(int index)
+    {
+        if (_g1474 != null && _g1474.Count > 0)
+        {
+            var genericTypes = ((ScopeEntry)_g1474.Peek()).Generics;
+
+            // An index at or past the count returns "". A negative index passes this check and
+            // throws from the indexer.
+            if (genericTypes != null && genericTypes.Count > index)
+            {
+                return genericTypes[index];
+            }
+        }
+
+        return "";
+    }
+
+    /// <summary>
+    /// Returns the generic names of the current scope as a bracketed list.
+    /// </summary>
+    public string GenericParameterList
+    {
+        // Built from _g1495, not from the scope's Generics. For example ["K", "V"] gives "<K, V>",
+        // and an empty list gives "".
+        get
+        {
+            var generics = "";
+            var genericTypes = _g1495;
+            if (genericTypes != null && genericTypes.Count > 0)
+            {
+                foreach (var type in genericTypes)
+                {
+                    if (generics.Length > 0)
+                    {
+                        generics += ", ";
+                    }
+                    generics += type;
+                }
+            }
+
+            if (generics.Length > 0)
+            {
+                return "<" + generics + ">";
+            }
+
+            return "";
+        }
+    }
+
+    /// <summary>
+    /// Return a list of the usings added to this scope.
+    /// </summary>
+
+    public string UsingList
+    {
+        // Same "<a, b>" format as GenericParameterList, applied to _g1475.
+        get
+        {
+            var generics = "";
+            var usings = _g1475;
+            if (usings.Count > 0)
+            {
+                foreach (var type in usings)
+                {
+                    if (generics.Length > 0)
+                    {
+                        generics += ", ";
+                    }
+                    generics += type;
+                }
+            }
+
+            if (generics.Length > 0)
+            {
+                return "<" + generics + ">";
+            }
+
+            return "";
+        }
+    }
+
+    /// <summary>
+    /// Adds the given generic types as return types of the current scope.
+    /// </summary>
+    public void AddGenericReturnTypes(IReadOnlyList<string> genericTypes)
+    {
+        if (_g1474.Count > 0 && genericTypes != null && genericTypes.Count > 0)
+        {
+            foreach (var type in genericTypes)
+            {
+                // Each entry is split into a base type and modifiers. A match adds the resolved
+                // name plus whatever _g1637 appends to the same list, and a miss adds the bare
+                // base type.
+                _g1707._g1750(type, out var baseType, out var modifiers);
+
+                var match = Copyright_LorriVik_g2456._g2420._g1632(baseType, _g944._g953(modifiers), out var resolvedName);
+
+                if (match != null)
+                {
+                    _g1474.Peek()._g1479.Add(resolvedName);
+                    Copyright_LorriVik_g2456._g2420._g1637(match._g490, _g1474.Peek()._g1479);
+                }
+                else
+                {
+                    //Just add it, and move on
+                    _g1474.Peek()._g1479.Add(baseType);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    ///  Pushes a new scope for the given name, unless it is already the current scope.
+    /// </summary>
+    /// <param name="fullname"></param>
+    public void PushScope(string fullname, IReadOnlyList<string> genericTypes, IReadOnlyDictionary<string, System.Collections.Generic.List<string>> strings, _g153 kind)
+    {
+        //We could already be in this scope, so don't add it again
+        if (_g1474.Count > 0 && _g1474.Peek()._g257 == fullname)
+        {
+            return;
+        }
+
+        //Push this scope on the stack
+        var currentScope = new ScopeEntry(fullname, genericTypes, kind, strings);
+
+        _g1474.Push(currentScope);
+
+        _g1509();
+
+        Copyright_LorriVik_g1516();
+    }
+
+    /// <summary>
+    ///  Pass in a type name to add it and its related types as return types of the current scope.
+    /// </summary>
+
+    public void AddReturnType(string typeName, int arrayCount)
+    {
+        if (_g1474.Count > 0 && typeName.Length > 0)
+        {
+            // Collected locally so the scope list is appended once, and not at all when the lookup
+            // finds nothing.
+            List<string> scopeReturns = new();
+
+            var type = Copyright_LorriVik_g2456._g2420._g1632(typeName, arrayCount);
+
+            if (type != null)
+            {
+                scopeReturns.Add(type._g478);
+
+                Copyright_LorriVik_g2456._g2420._g1637(type._g490, scopeReturns);
+
+                foreach (var childType in Copyright_LorriVik_g2456._g2420._g1704(type))
+                {
+                    scopeReturns.Add(childType._g478);
+
+                    Copyright_LorriVik_g2456._g2420._g1637(childType._g490, scopeReturns);
+                }
+            }
+
+            if (scopeReturns.Count > 0)
+            {
+                _g1474.Peek()._g1479.AddRange(scopeReturns);
+            }
+        }
+    }
+
+    protected ScopeTracker()
+    {
+    }
+
+    /// <summary>
+    /// The scope will contain all related information to this scope.
+    /// </summary>
+    protected class ScopeEntry : _g1465._g1477
+    {
+        ///<summary>
+        /// The generic types of the parent of this scope.
+        ///</summary>
+        public IReadOnlyList<string> Generics { get; private set; }
+
+        ///<summary>
+        /// This holds the scope name including all ancestor classes and namespaces (like MyNamespace.MyClass.MyAttribute)
+        ///</summary>
+        public string FullName { get; private set; } = "";
+
+        public string ParentName { get; private set; } = "";
+
+        /// <summary>
+        /// This holds the scope name of this only (like MyAttribute).
+        /// </summary>
+        public string ShortName { get; private set; } = "";
+
+        public ScopeEntry(string fullName, IReadOnlyList<string> genericTypes, _g153 kind, IReadOnlyDictionary<string, System.Collections.Generic.List<string>> strings)
+            : base(fullName, genericTypes, kind, strings)
+        {
+            // These are cleared whatever the base constructor did, and they stay empty until
+            // SetParent runs.
+            FullName = "";
+
+            ParentName = "";
+
+            ShortName = "";
+
+            Generics = null;
+        }
+
+        public void SetParent(string parentName, string genericText)
+        {
+            ParentName = parentName;
+
+            // Empty genericText leaves Generics null. The generic count is then passed to _g1632
+            // alongside the name.
+            Generics = genericText.Length == 0 ? null : _g944.Copyright_LorriVik_g961(genericText);
+
+            var count = Generics != null ? Generics.Count : 0;
+
+            var arrayType = Copyright_LorriVik_g2456._g2420._g1632(parentName, count);
+
+            if (arrayType != null)
+            {
+                FullName = arrayType._g257;
+
+                ShortName = arrayType._g478;
+            }
+            else
+            {
+                // Without a match, the short name is the parent name exactly as given.
+                FullName = _g1707._g1758(parentName);
+
+                ShortName = parentName;
+            }
+        }
+    }
+}

@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Copyright.LorriVik.JavaToCPlusLogic;
+
+internal abstract class TypeContainerInfo : ContainerInfo
+{
+    /// <summary>
+    /// The variable names added to this result
+    /// </summary>
+    private readonly List<string> variableNames = new();
+
+    public List<string> Names { get; } = new();
+
+    /// <summary>
+    /// The arguments taken from the annotation of this container
+    /// </summary>
+    public List<_g179> ConstructorArguments { get; private set; }
+
+    public _g179 BaseType { get; private set; }
+
+    public bool HasContainedMembers { get; private set; }
+
+    public bool RequiresQualification { get; }
+
+    private bool findDefaultConstructor;
+    private string defaultConstructorName = "", defaultConstructorReturn = "", defaultConstructorParameters = "";
+
+    protected TypeContainerInfo(string name, string type, _g153 kind, IReadOnlyList<string> genericTypes, bool variableOnly, bool findingConstructor) : base(name, type, kind, genericTypes)
+    {
+        // Qualification is needed only when the container is not variable-only, kind equals 0 and
+        // _g1497 exceeds 1.
+        RequiresQualification = (!variableOnly && kind == 0 && _g2419._g2420._g1497 > 1);
+
+        findDefaultConstructor = findingConstructor;
+    }
+
+    ///<summary>
+    /// Add another variable name to this result, in case it is a multi-variable
+    ///</summary>
+    public void AddVariableName(string temp)
+    {
+        variableNames.Add(temp);
+    }
+
+    ///<summary>
+    /// Return the variable names of this result
+    ///</summary>
+    public bool TryGetVariableNames(out List<string> result)
+    {
+        // The live list is handed out, so changes made by the caller affect this container. It is
+        // assigned even when empty.
+        result = variableNames;
+
+        return variableNames.Count > 0;
+    }
+
+    /// <summary>
+    /// Adds an argument to the constructor arguments
+    /// </summary>
+    public void AddConstructorArgument(_g179 argument)
+    {
+        // ConstructorArguments stays null until the first argument arrives.
+        ConstructorArguments ??= new();
+
+        ConstructorArguments.Add(argument);
+    }
+
+    /// <summary>
+    /// Copies the access specifiers of the base type, if it is a known type.
+    /// </summary>
+    public void InheritAccessSpecifiers()
+    {
+        if (BaseType != null)
+        {
+            var parentInterfaceJToken = Copyright_LorriVik_g2456._g2420._g1633(BaseType._g182, BaseType._g184);
+            if (parentInterfaceJToken != null)
+            {
+                foreach (var managed in parentInterfaceJToken._g363)
+                {
+                    // Entries with _g1524 set are skipped. The rest are appended without a
+                    // duplicate check.
+                    if (!managed._g1524)
+                    {
+                        AccessSpecifiers.Add(managed._g1525);
+                    }
+                }
+            }
+        }
+    }
+
+    ///<summary>
+    /// Return whether this container has a default constructor, and if so, return its name, return type and parameters
+    ///</summary>
+    public bool TryGetDefaultConstructor(out string fullName, out string returnType, out string parameters)
+    {
+        // Returns true while the flag is still set, even before ResolveContainedMembers ran, in
+        // which case all three outputs are "".
+        if (findDefaultConstructor)
+        {
+            fullName = defaultConstructorName;
+
+            returnType = defaultConstructorReturn;
+
+            parameters = defaultConstructorParameters;
+
+            return true;
+        }
+
+        fullName = "";
+
+        returnType = "";
+
+        parameters = "";
+
+        return false;
+    }
+
+    ///<summary>
+    /// Records whether this container has contained members, and finds its default constructor if needed.
+    ///</summary>
+    public void ResolveContainedMembers()
+    {
+        var containedMethods = Copyright_LorriVik_g2456._g2420._g1179(TypeName);
+
+        // A null lookup leaves HasContainedMembers unchanged.
+        if (containedMethods != null)
+        {
+            HasContainedMembers = containedMethods.Count > 0;
+        }
+
+        if (findDefaultConstructor)
+        {
+            //Retrieve the default constructor if there is one
+            var containedConstructors = Copyright_LorriVik_g2456._g2420._g1677(TypeName);
+
+            if (containedConstructors != null)
+            {
+                // More than one constructor turns the default-constructor result off for good.
+                // Exactly one becomes the default.
+                if (containedConstructors.Count > 1)
+                {
+                    findDefaultConstructor = false;
+                }
+                else
+                {
+                    var constructorJToken = containedConstructors[0];
+
+                    defaultConstructorName = constructorJToken._g1058._g164;
+
+                    // The return text is only built when _g2494 is set, as the three name parts
+                    // joined.
+                    if (!constructorJToken._g2494)
+                    {
+                        defaultConstructorReturn = "";
+                    }
+                    else
+                    {
+                        defaultConstructorReturn = constructorJToken._g1059.Copyright_LorriVik_g156 + constructorJToken._g1059._g2375 + constructorJToken._g1059._g178;
+                    }
+
+                    var parameters = "";
+
+                    if (constructorJToken._g2449 != null)
+                    {
+                        // Two parameters give "TypeA a, TypeB b". Each type is three joined name
+                        // parts, then a space, then _g164.
+                        for (var j = 0; j < constructorJToken._g2449.Count; j++)
+                        {
+                            if (j > 0)
+                            {
+                                parameters += ", ";
+                            }
+
+                            parameters += constructorJToken._g2449[j].Copyright_LorriVik_g156 + constructorJToken._g2449[j]._g2375 + constructorJToken._g2449[j]._g178 + " " + constructorJToken._g2449[j]._g164;
+                        }
+                    }
+
+                    defaultConstructorParameters = parameters;
+                }
+            }
+        }
+    }
+
+    ///<summary>
+    /// If the line appears to be a constructor still, check that it is not one of the excluded forms.
+    ///</summary>
+    public bool ValidateConstructor(string line, List<string> strings, int index)
+    {
+        // Any of the three checks turns off default-constructor discovery for the rest of this
+        // instance's life.
+        if (_g1090._g1102(line, strings, index) || _g1090._g1103(line, strings, index) || _g1090._g1104(line, strings, index))
+        {
+            //Don't set it to a default constructor anymore
+            findDefaultConstructor = false;
+
+            return false;
+        }
+
+        return true;
+    }
+
+    /// <summary>
+    /// Records the base type and extracts the annotation arguments from the line.
+    /// </summary>
+    public void ParseAnnotation(string line, string result, string modifiers)
+    {
+        // An empty result keeps the previous BaseType.
+        if (result.Length > 0)
+        {
+            var type = _g1945._g2043(result, _g944._g953(modifiers));
+            BaseType = new _g179(_g1707._g1758(result), result, type, modifiers);
+        }
+
+        var attributeStart = _g1542._g1584(line, _g288._g313, 0, true);
+
+        // A hit from _g119 with Angle cancels the start, so no arguments are parsed.
+        if (_g107._g119(line, attributeStart, _g105.Angle))
+        {
+            attributeStart = -1;
+        }
+
+        if (attributeStart > -1)
+        {
+            // The text after the marker is split on commas. Each trimmed piece becomes a
+            // constructor argument, in order.
+            var attributeParameters = _g1542._g1578(line.Substring(attributeStart + _g288._g313.Length).Trim(), ',', false);
+            for (var j = 0; j < attributeParameters.Count; j++)
+            {
+                _g1707._g1750(attributeParameters[j].Trim(), out var type, out var kw);
+                var fullName = _g1707._g1758(type);
+                var suffix = _g1945._g2043(type, _g944._g953(kw));
+                AddConstructorArgument(new _g179(fullName, type, suffix, kw));
+            }
+        }
+    }
+}

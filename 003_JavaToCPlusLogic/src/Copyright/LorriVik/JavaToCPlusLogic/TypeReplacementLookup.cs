@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Copyright.LorriVik.JavaToCPlusLogic;
+
+internal static class TypeReplacementLookup
+{
+    #region TryGetImportedReplacement
+
+    ///<summary>
+    /// Looks up a replacement for the given type name using the converter's replacement settings.
+    ///</summary>
+    public static bool TryGetImportedReplacement(_g2344 converter, string fullname, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
+    {
+        // Replacement is only attempted when at least one of the two replacement flags is set.
+        // Otherwise all three outputs are empty and the result is false.
+        if (converter.Copyright_LorriVik_g2371._g352 || converter.Copyright_LorriVik_g2371._g353)
+        {
+            var startName = string.Empty;
+            var endingName = string.Empty;
+
+            // At most one of startName and endingName gets filled. A dotted name takes the ending
+            // path only when _g353 is set, and otherwise falls back to the start path if _g352 is
+            // set.
+            if (converter.Copyright_LorriVik_g2371._g353 && fullname.IndexOf('.') > -1)
+            {
+                endingName = _g1707._g1795(fullname);
+            }
+            else if (converter.Copyright_LorriVik_g2371._g352)
+            {
+                startName = _g944._g949(fullname);
+            }
+
+            string oldName, replacementName, arranged;
+
+            // isPost chooses which pair of names seeds the lookup. The suffix seed is _g178 in
+            // both cases.
+            if (isPost)
+            {
+                oldName = converter._g2374;
+                replacementName = converter.Copyright_LorriVik_g2376;
+                arranged = converter._g178;
+            }
+            else
+            {
+                oldName = converter.Copyright_LorriVik_g156;
+                replacementName = converter._g2375;
+                arranged = converter._g178;
+            }
+
+            // _g948 may overwrite all three values through ref, and on success those overwritten
+            // values become the outputs.
+            if (_g944._g948(startName, converter.Copyright_LorriVik_g2371, endingName, ref oldName, ref replacementName, ref arranged, isPost))
+            {
+                //Find the corresponding replacement tokens
+                renamed = oldName;
+                arrangedName = replacementName;
+                suffix = arranged;
+                return true;
+            }
+        }
+
+        // On failure the outputs are empty strings, never null.
+        renamed = "";
+        arrangedName = "";
+        suffix = "";
+        return false;
+    }
+
+    #endregion
+
+    #region TryGetPreviousReplacement
+
+    ///<summary>
+    /// If a type is no longer matched, but was already converted before, this finds the converted format again.
+    ///</summary>
+    public static bool TryGetPreviousReplacement(_g2344 jToken, string fullname, bool reversed, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
+    {
+        //Count how many array dimensions follow this type name
+        var arrayCount = 1;
+
+        // arrayCount is one more than what _g1594 returns for "][", so a name without a trailing
+        // ']' and a one-dimensional array both leave it at 1.
+        if (fullname.EndsWith(']'))
+        {
+            var firstOfArray = _g107._g118(fullname, fullname.Length - 1);
+
+            if (firstOfArray > -1)
+            {
+                var array = fullname.Substring(firstOfArray);
+
+                arrayCount = 1 + _g1542._g1594(array, "][");
+            }
+        }
+
+        //Look at the suffix and see if it was ever matched
+        if (jToken._g178.Length > 0)
+        {
+            // Stripping is only tried when the name carries more dimensions than the token's own
+            // suffix.
+            var suffixArrayCount = 1 + _g1542._g1594(jToken._g178, "][");
+            if (arrayCount > suffixArrayCount)
+            {
+                //Take off the array from the name, so we can search for it correctly
+                var startName = fullname;
+
+                var removedArrays = false;
+
+                // Removes suffixArrayCount trailing groups, cutting at the index from _g113 and
+                // trimming trailing spaces each time. When _g113 returns -1, removedArrays is set
+                // and the recursive lookup is skipped.
+                for (var index = 1; index <= suffixArrayCount; index++)
+                {
+                    var firstArray = startName.Length - 1;
+                    firstArray = _g107._g113(startName, firstArray);
+
+                    if (firstArray == -1)
+                    {
+                        removedArrays = true;
+                        break;
+                    }
+                    else
+                    {
+                        startName = startName.Substring(0, firstArray).TrimEnd();
+                    }
+                }
+
+                //See if this has been converted before with the correct arrays now
+                if (!removedArrays && TryGetPreviousReplacement(jToken._g2372, startName, true, out renamed, out arrangedName, out suffix, isPost))
+                {
+                    return true;
+                }
+            }
+
+            // Any token with a non-empty suffix ends up returning true, even when the recursion
+            // failed, and the suffix output is always empty here.
+            if (isPost)
+            {
+                renamed = jToken._g2374;
+                arrangedName = jToken.Copyright_LorriVik_g2376;
+                suffix = "";
+            }
+            else
+            {
+                renamed = jToken.Copyright_LorriVik_g156;
+                arrangedName = jToken._g2375;
+                suffix = "";
+            }
+            return true;
+        }
+        else if (jToken._g2378 && jToken._g2375.Length > 0)
+        {
+            //The token was already converted, so split its converted name
+            string typeName;
+            if (isPost)
+            {
+                typeName = _g944._g959(jToken.Copyright_LorriVik_g2376);
+            }
+            else
+            {
+                typeName = _g944._g959(jToken._g2375);
+            }
+            if (typeName.Length > 0)
+            {
+                try
+                {
+                    if (arrayCount == 1)
+                    {
+                        _g1707.Copyright_LorriVik_g1751(typeName, out renamed, out arrangedName, out suffix);
+                    }
+                    else
+                    {
+                        //We shouldn't get here, but we can attempt to work through the name and continue calling the method
+                        renamed = "";
+                        arrangedName = "";
+                        suffix = "";
+
+                        var next = typeName;
+
+                        // Splits once per dimension. Each pass feeds renamed + arrangedName back
+                        // in when a suffix came out, otherwise _g959 of arrangedName. An empty
+                        // arrangedName stops early, and the outputs are those of the last split.
+                        for (var index = 1; index <= arrayCount; index++)
+                        {
+                            _g1707.Copyright_LorriVik_g1751(next, out renamed, out arrangedName, out suffix);
+
+                            if (index < arrayCount)
+                            {
+                                if (suffix.Length > 0)
+                                {
+                                    next = renamed + arrangedName;
+                                }
+                                else
+                                {
+                                    if (arrangedName.Length <= 0)
+                                    {
+                                        break;
+                                    }
+
+                                    next = _g944._g959(arrangedName);
+                                }
+                            }
+                        }
+                    }
+                    return true;
+                }
+                catch
+                {
+                    //Sometimes we refer to types as namespace qualifications, and these names don't convert as a renamed, suffix and array qualification (like "int[]" does).  in this case, return the original all names as is.
+                    renamed = typeName;
+                    arrangedName = "";
+                    suffix = "";
+
+                    return true;
+                }
+            }
+        }
+
+        // Reached when the suffix is empty and the token is not flagged as converted, or when the
+        // split name comes out empty.
+        renamed = "";
+        arrangedName = "";
+        suffix = "";
+        return false;
+    }
+
+    #endregion
+
+    #region ResolveGenericTypes
+
+    /// <summary>
+    /// Names pass straight to _g1307 when _g1476 is set or when _g528 yields no split results.
+    /// </summary>
+    public static IReadOnlyList<_g1272> ResolveGenericTypes(string startName, string endingName, _g179 source)
+    {
+        if (_g2419._g2420.Copyright_LorriVik_g1476)
+        {
+            return _g1300._g1307(startName, endingName, source);
+        }
+
+        var splitEndingName = _g520._g528(startName, endingName);
+
+        if (splitEndingName.Count > 0)
+        {
+            //We will only use one of these results
+            IReadOnlyList<_g1272> final = null;
+
+            // Each entry overwrites final, so the last assigning entry wins. If every entry ends
+            // in '>' without a '<', nothing assigns final and null is returned.
+            foreach (var newEnding in splitEndingName)
+            {
+                if (newEnding.EndsWith('>'))
+                {
+                    // For example "Map<K, V>" becomes newStart "Map" and generics "<K, V>".
+                    var indexOfGeneric = newEnding.IndexOf('<');
+                    if (indexOfGeneric > -1)
+                    {
+                        var newStart = newEnding.Substring(0, indexOfGeneric).TrimEnd();
+                        var generics = newEnding.Substring(indexOfGeneric);
+
+                        final = _g1300._g1307(newStart, generics, source);
+                    }
+                }
+                else
+                {
+                    final = _g1300._g1307(newEnding, "", source);
+                }
+            }
+            return final;
+        }
+
+        return _g1300._g1307(startName, endingName, source);
+    }
+
+    #endregion
+}

@@ -1,0 +1,1194 @@
+using System;
+using System.Collections.Generic;
+
+internal static class Copyright_LorriVik_g1241
+{
+	private sealed class ReferenceParts
+	{
+		public string Qualifier { get; } = "";
+
+		public bool IsQualified { get; }
+
+		public string MemberName { get; } = "";
+
+		public ReferenceParts(string qualifier, bool isQualified, string memberName)
+		{
+			Qualifier = qualifier;
+			IsQualified = isQualified;
+			MemberName = memberName;
+		}
+	}
+
+	private static readonly Dictionary<string, ReferenceParts> referenceCache = new Dictionary<string, ReferenceParts>();
+
+	private static readonly Dictionary<string, string> qualifierCache = new Dictionary<string, string>();
+
+	/// <summary>
+	/// Empties both caches; entries otherwise persist across calls.
+	/// </summary>
+	public static void _g539()
+	{
+		referenceCache.Clear();
+		qualifierCache.Clear();
+	}
+
+	public static bool _g1248(string line, string name, int position, out string qualifier, out int referenceStart, out int referenceEnd, bool restrictToAssignment, _g163 method, IReadOnlyList<_g2414> argumentTypes, bool compareArgumentTypes, bool strictMode = false)
+	{
+		if (_g962._g970(line, position))
+		{
+			qualifier = Copyright_LorriVik_g1251(line, position);
+			if (qualifier.Length > 0)
+			{
+				referenceStart = Copyright_LorriVik_g501._g517(line, qualifier, position - 1);
+			}
+			else
+			{
+				referenceStart = -1;
+				referenceEnd = -1;
+				return false;
+			}
+		}
+		else
+		{
+			qualifier = "";
+			referenceStart = position;
+		}
+		int openParen = _g1707._g1749(line, position, name, out _);
+		if (openParen > -1)
+		{
+			referenceEnd = 1 + _g107._g112(line, openParen);
+		}
+		else
+		{
+			referenceEnd = -1;
+		}
+		if (referenceEnd <= position)
+		{
+			return false;
+		}
+		if (_g1262(line, position, name, qualifier, false, restrictToAssignment, _g149.UserCode, Copyright_LorriVik_g151.ClassLevel, method, argumentTypes, compareArgumentTypes, false, strictMode, false))
+		{
+			return false;
+		}
+		return true;
+	}
+
+	public static string Copyright_LorriVik_g1251(string line, int position)
+	{
+		// The cache key is the line text with the position appended. Entries stay until _g539
+		// clears them.
+		if (qualifierCache.TryGetValue(line + position, out var value))
+		{
+			return value;
+		}
+		string result;
+		// Reads line[position - 1] unconditionally, so position must be at least 1. The second
+		// character is read only when the first matches.
+		if (line[position - 1] == ':' && line[position - 2] == ':')
+		{
+			result = _g1707._g1772(line, position - 2, _g1705.None).Trim();
+		}
+		else if (line[position - 1] == '>' && line[position - 2] == '-')
+		{
+			result = _g1707._g1772(line, position - 2, _g1705.None).Trim();
+		}
+		else if (_g53._g62)
+		{
+			// Under _g53._g62, a '?' two characters back marks a two-character separator, so the
+			// qualifier ends before it.
+			if (position - 2 > 0 && line[position - 2] == '?')
+			{
+				result = _g1707._g1772(line, position - 2, _g1705.None).Trim();
+			}
+			else
+			{
+				result = _g1707._g1772(line, position - 1, _g1705.None).Trim();
+			}
+		}
+		else
+		{
+			result = _g1707._g1772(line, position - 1, _g1705.None).Trim();
+		}
+		// A qualifier starting with '(' stays whole in two cases: the parentheses close at its
+		// end, or '.' follows the close. Otherwise the parenthesized prefix is dropped and the
+		// text after it is returned.
+		if (result.StartsWith('('))
+		{
+			int closeParen = _g107._g112(result, 0);
+			if (closeParen == result.Length - 1)
+			{
+				qualifierCache.TryAdd(line + position, result);
+				return result;
+			}
+			if (result[closeParen + 1] == '.')
+			{
+				qualifierCache.TryAdd(line + position, result);
+				return result;
+			}
+			qualifierCache.TryAdd(line + position, result);
+			return result.Substring(closeParen + 1).TrimStart();
+		}
+		// Drops a leading _g1234 word and its space, so the qualifier starts at the expression
+		// itself.
+		if (Copyright_LorriVik_g501._g508(result, _g1197._g1234 + " "))
+		{
+			result = result.Substring(_g1197._g1234.Length + 1);
+		}
+		qualifierCache.TryAdd(line + position, result);
+		return result;
+	}
+
+	/// <summary>
+	/// Returns null when the text ends in '&gt;' without a '&lt;', or when neither lookup
+	/// recognises it. isKnownType is set only on the known-type path, which returns an empty
+	/// suffix.
+	/// </summary>
+	public static _g177 _g1252(string typeName, out bool isKnownType)
+	{
+		isKnownType = false;
+		string baseName;
+		string genericArguments;
+		int arity;
+		if (typeName.EndsWith('>'))
+		{
+			int angleIndex = typeName.IndexOf('<');
+			if (angleIndex == -1)
+			{
+				return null;
+			}
+			baseName = typeName.Substring(0, angleIndex).TrimEnd();
+			genericArguments = typeName.Substring(angleIndex);
+			arity = _g944._g953(genericArguments);
+		}
+		else
+		{
+			baseName = typeName;
+			genericArguments = "";
+			arity = 0;
+		}
+		bool excluded = false;
+		if (baseName.Contains('.') || (_g53._g75 && (baseName.Contains("::") || baseName.Contains("->"))))
+		{
+			if (Copyright_LorriVik_g501._g508(baseName, _g1197.Copyright_LorriVik_g1236) || Copyright_LorriVik_g501._g508(baseName, _g1197._g1237))
+			{
+				excluded = true;
+			}
+		}
+		else if (Copyright_LorriVik_g2456._g2420._g1659(baseName) || Copyright_LorriVik_g2456._g2420._g1653(baseName))
+		{
+			excluded = true;
+		}
+		if (!excluded && Copyright_LorriVik_g2456._g2420._g1634(baseName, arity, out var knownType))
+		{
+			isKnownType = true;
+			return new _g177(knownType._g478, genericArguments, "");
+		}
+		if (_g1945._g1649(typeName, out string parsedName, out string parsedArguments, out string parsedSuffix, false, AppCore._g28))
+		{
+			if (parsedArguments.Length == 0)
+			{
+				return new _g177(_g1945._g2043(parsedName, 0), parsedArguments, parsedSuffix);
+			}
+			int parsedArity = _g944._g953(parsedArguments);
+			return new _g177(_g1945._g2043(parsedName, parsedArity), parsedArguments, parsedSuffix);
+		}
+		return null;
+	}
+
+	public static bool _g1253(string line, string name, int position, Copyright_LorriVik_g151 scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, out string arguments, bool skipTypeCheck, string outerType, _g163 method, bool restrictToAssignment, _g149 codeOrigin, IReadOnlyList<_g2414> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false)
+	{
+		if (_g962._g970(line, position))
+		{
+			qualifier = Copyright_LorriVik_g1251(line, position);
+			if (qualifier.Length > 0)
+			{
+				referenceStart = Copyright_LorriVik_g501._g517(line, qualifier, position - 1);
+				if (referenceStart == -1)
+				{
+					referenceEnd = -1;
+					arguments = "";
+					return false;
+				}
+			}
+			else
+			{
+				referenceStart = -1;
+				referenceEnd = -1;
+				arguments = "";
+				return false;
+			}
+		}
+		else
+		{
+			qualifier = "";
+			referenceStart = position;
+		}
+		// A _g167 method is referenced without parentheses, so the reference ends at the name and
+		// has no arguments.
+		if (method != null && method._g167)
+		{
+			referenceEnd = position + name.Length;
+			arguments = "";
+		}
+		else
+		{
+			int openParen = _g1707._g1749(line, position, name, out arguments);
+			if (openParen > -1)
+			{
+				referenceEnd = 1 + _g107._g112(line, openParen);
+			}
+			else
+			{
+				referenceEnd = -1;
+			}
+		}
+		// This also catches the -1 from a missing argument list.
+		if (referenceEnd <= position)
+		{
+			return false;
+		}
+		// A bare name at Global scope is never taken as this member.
+		if (qualifier.Length == 0 && scope == Copyright_LorriVik_g151.Global)
+		{
+			return false;
+		}
+		// Any exception thrown by the checks is swallowed and execution falls through to return
+		// true. A failing check therefore leaves the reference accepted.
+		try
+		{
+			if (_g1262(line, position, name, qualifier, false, restrictToAssignment, codeOrigin, scope, method, argumentTypes, compareArgumentTypes, compareUnqualifiedArgumentTypes, strictMode, allowParentheses))
+			{
+				return false;
+			}
+			if (qualifier.Length > 0 && (method == null || !method.Copyright_LorriVik_g166) && (scope == Copyright_LorriVik_g151.ClassLevel || scope == Copyright_LorriVik_g151.Global))
+			{
+				if (containingType.Length == 0)
+				{
+					if (IsQualifiedByTypeName(line, qualifier, name, position))
+					{
+						return false;
+					}
+				}
+				else
+				{
+					bool isStatic = method._g168;
+					if (!skipTypeCheck && !Copyright_LorriVik_g1271(scope, containingType, typeParameterCount, typeParameters, isStatic, qualifier, outerType, codeOrigin, method))
+					{
+						return false;
+					}
+				}
+			}
+		}
+		catch (Exception)
+		{
+		}
+		return true;
+	}
+
+	public static bool _g1254(string line, string name, int position, Copyright_LorriVik_g151 scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, _g149 codeOrigin, bool allowParentheses = false)
+	{
+		if (_g962._g970(line, position))
+		{
+			qualifier = Copyright_LorriVik_g1251(line, position);
+			if (qualifier.Length > 0)
+			{
+				referenceStart = Copyright_LorriVik_g501._g517(line, qualifier, position - 1);
+				if (referenceStart == -1)
+				{
+					referenceEnd = -1;
+					return false;
+				}
+			}
+			else
+			{
+				referenceStart = -1;
+				referenceEnd = -1;
+				return false;
+			}
+		}
+		else
+		{
+			qualifier = "";
+			referenceStart = position;
+		}
+		// A field reference ends at the name itself.
+		referenceEnd = position + name.Length;
+		if (qualifier.Length == 0 && scope == Copyright_LorriVik_g151.Global)
+		{
+			return false;
+		}
+		try
+		{
+			if (_g1262(line, position, name, qualifier, true, restrictToAssignment, codeOrigin, scope, null, null, false, false, false, allowParentheses))
+			{
+				return false;
+			}
+			if (qualifier.Length > 0)
+			{
+				if (containingType.Length == 0)
+				{
+					if (IsQualifiedByTypeName(line, qualifier, name, position))
+					{
+						return false;
+					}
+				}
+				else if (!skipTypeCheck && !Copyright_LorriVik_g1271(scope, containingType, typeParameterCount, typeParameters, isStatic, qualifier, outerType, codeOrigin, null))
+				{
+					return false;
+				}
+			}
+		}
+		catch (Exception)
+		{
+		}
+		return true;
+	}
+
+	public static bool _g1255(string line, string name, int position, bool restrictToAssignment, bool allowParentheses = false)
+	{
+		if (_g1262(line, position, name, "", true, restrictToAssignment, _g149.UserCode, Copyright_LorriVik_g151.Local, null, null, false, false, false, allowParentheses))
+		{
+			return false;
+		}
+		return true;
+	}
+
+	private static bool IsPrecededByModifier(string line, string previousWord, _g163 method, string name, int position)
+	{
+		if (_g1197._g1227(previousWord))
+		{
+			if ((method == null || !method.Copyright_LorriVik_g166) && previousWord == _g1197._g1234)
+			{
+				return true;
+			}
+			switch (previousWord)
+			{
+			case "private":
+			case "public":
+			case "static":
+			case "protected":
+			case "internal":
+			case "abstract":
+			case "const":
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private static bool FailsMethodChecks(string line, _g163 method, int position, int referenceStart, string name, string qualifier, char nextChar, int nameEnd, IReadOnlyList<_g2414> argumentTypes, bool allowParentheses, bool strictMode, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, Copyright_LorriVik_g151 scope)
+	{
+		if (referenceStart > 0)
+		{
+			if (!method._g167 && !method._g165 && !method.Copyright_LorriVik_g166)
+			{
+				string precedingText = line.Substring(0, referenceStart).Trim();
+				if (precedingText.Length > 0 && !Copyright_LorriVik_g501._g510(precedingText, "->") && !Copyright_LorriVik_g501._g510(precedingText, "=>") && (precedingText.IndexOf('(') <= -1 || !(Copyright_LorriVik_g501._g505(precedingText) == "for(")))
+				{
+					return true;
+				}
+			}
+			if (!method.Copyright_LorriVik_g166 && _g1542._g1559(line, referenceStart - 1, _g1197._g1234, true, true))
+			{
+				return true;
+			}
+		}
+		if (!method._g169)
+		{
+			if (nextChar == '(')
+			{
+				if (method._g167)
+				{
+					return true;
+				}
+				int openParen = line.IndexOf('(', position);
+				// Without _g169, a non-empty argument list rejects the match, so only empty calls
+				// pass here.
+				if (_g107._g109(line, openParen).Length > 0)
+				{
+					return true;
+				}
+			}
+			else
+			{
+				if (!method._g167)
+				{
+					return true;
+				}
+				if (qualifier.Length > 0)
+				{
+					string reference = line.Substring(referenceStart, nameEnd - referenceStart).Replace("::", ".").Replace("->", ".");
+					if (Copyright_LorriVik_g2456._g2420._g1682(reference))
+					{
+						return true;
+					}
+				}
+				else
+				{
+					if (Copyright_LorriVik_g2456._g2420._g1653(name))
+					{
+						return true;
+					}
+					if (Copyright_LorriVik_g2456._g2420._g1659(name, out var _))
+					{
+						return true;
+					}
+				}
+			}
+		}
+		if (!method._g167)
+		{
+			if (line.Length > nameEnd)
+			{
+				int openParen = _g1707._g1749(line, position, name, out _);
+				if (openParen > -1)
+				{
+					// Argument counts are checked only when _g170 is positive, so a method with
+					// _g170 of 0 gets no count check. Empty argument text counts as 0 arguments.
+					if (method._g170 > 0)
+					{
+						string argumentText = _g107._g109(line, openParen);
+						int argumentCount;
+						if (argumentText.Length == 0)
+						{
+							argumentCount = 0;
+						}
+						else
+						{
+							argumentCount = _g1542._g1578(argumentText, ',', false).Count;
+						}
+						if (argumentCount < method.Copyright_LorriVik_g171)
+						{
+							return true;
+						}
+						// Surplus arguments are allowed only when _g172 is set. For example, with
+						// _g170 = 2, "f(a, b, c)" splits into 3 and is rejected unless _g172 is
+						// set.
+						if (argumentCount > method._g170)
+						{
+							if (!method._g172)
+							{
+								return true;
+							}
+						}
+						else if (argumentTypes != null && (compareArgumentTypes || (compareUnqualifiedArgumentTypes && qualifier.Length == 0)) && argumentText.Length > 0)
+						{
+							// Types are compared only for a count within range and a non-empty
+							// argument list. Either compareArgumentTypes is set, or
+							// compareUnqualifiedArgumentTypes is set and the reference is
+							// unqualified.
+							if (_g444._g452(_g1542._g1578(argumentText, ',', false), method, argumentTypes))
+							{
+								return true;
+							}
+						}
+					}
+					if (!method._g165)
+					{
+						int closeParen = _g107._g112(line, openParen);
+						// Unless _g165 is set, a call whose result is followed by '.', "->" or
+						// "::" is rejected.
+						if (closeParen > -1 && closeParen + 1 < line.Length && (line[closeParen + 1] == '.' || _g1542._g1558(line, closeParen + 1, "->", false, true) || _g1542._g1558(line, closeParen + 1, "::", false, true)))
+						{
+							return true;
+						}
+					}
+				}
+				else
+				{
+					// A method that is not _g167 must have an argument list after its name.
+					return true;
+				}
+			}
+			else
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private static bool FailsFieldChecks(string line, char nextChar, bool allowParentheses, int position, int referenceStart, string qualifier, string name, Copyright_LorriVik_g151 scope)
+	{
+		if (nextChar == '(')
+		{
+			if (allowParentheses)
+			{
+				int openParen = line.IndexOf('(', position);
+				int closeParen = _g107._g112(line, openParen);
+				if (closeParen > -1 && _g107._g109(line, openParen, closeParen).Length > 0)
+				{
+					int statementEnd = _g107._g128(line, openParen);
+					// Only lengths are compared. Equal lengths mean the text from referenceStart
+					// through the statement end found by _g128 spans the whole trimmed line, so
+					// the parenthesized reference is the entire statement.
+					ReadOnlySpan<char> span = line.AsSpan().Slice(referenceStart, 1 + statementEnd - referenceStart);
+					int length = span.Length;
+					span = line.AsSpan().Trim();
+					if (length == span.Length)
+					{
+						return true;
+					}
+				}
+			}
+			else
+			{
+				return true;
+			}
+		}
+		if (qualifier.Length == 0 && scope == Copyright_LorriVik_g151.ClassLevel && Copyright_LorriVik_g2456._g2420._g1653(name))
+		{
+			return true;
+		}
+		return false;
+	}
+
+	private static bool IsTypeUsage(string line, _g163 method, bool isField, char nextChar, int position, string name, int nameEnd, string previousWord)
+	{
+		// For methods this check applies only to _g167 methods.
+		if (!isField)
+		{
+			if (method == null || !method._g167)
+			{
+				return false;
+			}
+		}
+		if (nextChar == '.' && Copyright_LorriVik_g2456._g2420._g1634(name, out var knownType))
+		{
+			string nextWord = _g962.Copyright_LorriVik_g971(line, nameEnd + 1);
+			if (nextWord.Length > 0 && knownType._g479(nextWord))
+			{
+				return true;
+			}
+		}
+		if (position > 1 && Copyright_LorriVik_g851._g865(line, name, position))
+		{
+			return true;
+		}
+		char previousChar = ((position <= 0) ? '\0' : _g1542._g1599(line, position - 1));
+		if (nameEnd < line.Length)
+		{
+			// A name between '<' or ',' and '>', ',' or '<' inside angle brackets is a generic
+			// argument.
+			if (nextChar == '>' || nextChar == ',' || nextChar == '<')
+			{
+				if (position > 0 && _g107._g119(line, position, _g105.Angle) && (previousChar == '<' || previousChar == ','))
+				{
+					return true;
+				}
+			}
+			else if (nextChar == ')' && position > 0 && previousChar == '(')
+			{
+				int closeParen = line.IndexOf(')', nameEnd);
+				if (closeParen + 1 < line.Length && _g962._g963(_g1542._g1597(line, closeParen + 1)) && !_g1197._g1227(_g962._g972(line, closeParen + 1)))
+				{
+					return true;
+				}
+			}
+		}
+		if (position > 1)
+		{
+			if (_g1542._g1599(line, position - 1) == '(' && _g1542._g1559(line, position - 1, "typeid(", false, true))
+			{
+				return true;
+			}
+			if (nameEnd < line.Length && line[nameEnd] == '.' && _g1542._g1558(line, nameEnd, ".class", false, true))
+			{
+				return true;
+			}
+			// With no previous word, a following word other than "instanceof" or "is" means a
+			// declaration such as "Type name". So does a line that ends after the name.
+			if (previousWord.Length == 0 && _g962._g965(nextChar))
+			{
+				string followingWord = _g962._g972(line, nameEnd);
+				if (followingWord.Length == 0)
+				{
+					return true;
+				}
+				bool isTypeTest = false;
+				if (!isTypeTest && (followingWord == "instanceof" || followingWord == "is"))
+				{
+					isTypeTest = true;
+				}
+				if (!isTypeTest)
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	private static bool FailsCallerCheck(string line, string previousWord, string name)
+	{
+		if (previousWord.Length == 0)
+		{
+			if (name == _g1197.Copyright_LorriVik_g1236 || name == _g1197._g1237)
+			{
+				if (!_g1542._g1558(line, 0, name, true, true))
+				{
+					return true;
+				}
+			}
+			else
+			{
+				return true;
+			}
+		}
+		else if (previousWord != _g1197._g1234)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	private static bool RemoveGenericArguments(ref string line, int index, char nextChar)
+	{
+		if (index < line.Length && nextChar == '<')
+		{
+			int openAngle = line.IndexOf('<', index);
+			int closeAngle = _g107._g130(line, openAngle);
+			if (closeAngle > -1)
+			{
+				line = line.Remove(openAngle, 1 + closeAngle - openAngle);
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Returns true when the name must not be taken as this reference. The public wrappers invert
+	/// the result, so true here means rejection. It works on a local copy of line: the
+	/// generic-argument and '*' removals below never reach the caller's string.
+	/// </summary>
+	public static bool _g1262(string line, int position, string name, string qualifier, bool isField, bool restrictToAssignment, _g149 codeOrigin, Copyright_LorriVik_g151 scope, _g163 method, IReadOnlyList<_g2414> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false)
+	{
+		int nameEnd = position + name.Length;
+		char nextChar = _g1542._g1597(line, nameEnd);
+		if (!isField && RemoveGenericArguments(ref line, nameEnd, nextChar))
+		{
+			if (method == null || method._g167)
+			{
+				return true;
+			}
+			if (!method._g173 && !method.Copyright_LorriVik_g166)
+			{
+				return true;
+			}
+			// The removed text started at nameEnd, so the character now at nameEnd is the one that
+			// followed the closing angle.
+			nextChar = _g1542._g1597(line, nameEnd);
+		}
+		// Drops the first '*' at or after nameEnd so the checks below see the character that
+		// follows it.
+		if (isField && nextChar == '*')
+		{
+			int index = line.IndexOf('*', nameEnd);
+			line = line.Remove(index, 1);
+			nextChar = _g1542._g1597(line, nameEnd);
+		}
+		// For a field, a name before the first '=' must itself be followed by '=' or ','. With no
+		// '=' at all, only ';', ',' or the line end may follow. A method reference must lie after
+		// the first '='.
+		if (restrictToAssignment)
+		{
+			if (isField)
+			{
+				int assignmentIndex = _g1542.Copyright_LorriVik_g1581(line, '=', 0);
+				if (assignmentIndex > -1)
+				{
+					if (position < assignmentIndex && nextChar != '=' && nextChar != ',')
+					{
+						return true;
+					}
+				}
+				else
+				{
+					switch (nextChar)
+					{
+					default:
+						if (nextChar != ',')
+						{
+							return true;
+						}
+						break;
+					case '\0':
+					case ';':
+						break;
+					}
+				}
+			}
+			else
+			{
+				int assignmentIndex = _g1542.Copyright_LorriVik_g1581(line, '=', 0);
+				if (assignmentIndex == -1 || position < assignmentIndex)
+				{
+					return true;
+				}
+			}
+		}
+		int referenceStart;
+		string previousWord;
+		// Too close to the start for a previous word.
+		if (position <= 1)
+		{
+			previousWord = "";
+			referenceStart = position;
+		}
+		else if (qualifier.Length > 0)
+		{
+			referenceStart = Copyright_LorriVik_g501._g517(line, qualifier, position - 1);
+			previousWord = ((method == null || !method.Copyright_LorriVik_g166) ? "" : _g962._g969(line, referenceStart - 1));
+		}
+		else
+		{
+			previousWord = _g962._g969(line, position - 1);
+			referenceStart = position;
+		}
+		if (qualifier.Length == 0)
+		{
+			if (previousWord.Length > 0 && IsPrecededByModifier(line, previousWord, method, name, position))
+			{
+				return true;
+			}
+			if (IsTypeUsage(line, method, isField, nextChar, position, name, nameEnd, previousWord))
+			{
+				return true;
+			}
+		}
+		if (isField)
+		{
+			if (FailsFieldChecks(line, nextChar, allowParentheses, position, referenceStart, qualifier, name, scope))
+			{
+				return true;
+			}
+		}
+		else if (method != null)
+		{
+			if (method.Copyright_LorriVik_g166 && FailsCallerCheck(line, previousWord, name))
+			{
+				return true;
+			}
+			if (FailsMethodChecks(line, method, position, referenceStart, name, qualifier, nextChar, nameEnd, argumentTypes, allowParentheses, strictMode, compareArgumentTypes, compareUnqualifiedArgumentTypes, scope))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public static void _g1263(ref string expression, out string memberName, out string qualifier, out bool isQualified, out bool isGetterCall)
+	{
+		memberName = "";
+		qualifier = "";
+		isQualified = false;
+		isGetterCall = false;
+		expression = expression.Trim();
+		if (expression.Length == 0)
+		{
+			return;
+		}
+		isGetterCall = StripGetterCall(ref expression);
+		char firstChar = expression[0];
+		if (!_g962._g963(firstChar) && firstChar != '(')
+		{
+			return;
+		}
+		if (firstChar == '(')
+		{
+			int closeParen = _g107._g112(expression, 0);
+			if (closeParen > -1 && closeParen < expression.Length - 1 && _g962._g963(_g1542._g1597(expression, closeParen + 1)))
+			{
+				return;
+			}
+		}
+		// Both separators become dots, so "a::b->c" is handled as "a.b.c".
+		string normalized = expression.Replace("::", ".").Replace("->", ".");
+		// The lookup runs after trimming and getter stripping. The key is the stripped expression,
+		// not the raw input.
+		if (referenceCache.TryGetValue(expression, out var cached))
+		{
+			qualifier = cached.Qualifier;
+			isQualified = cached.IsQualified;
+			memberName = cached.MemberName;
+			return;
+		}
+		if (normalized.EndsWith(']'))
+		{
+			int openBracket = _g107._g118(normalized, normalized.Length - 1);
+			// A bracket or parenthesis opening at index 0 means the whole expression is enclosed.
+			// No member can be split off, so all outputs stay empty.
+			if (openBracket > 0)
+			{
+				normalized = normalized.Substring(0, openBracket).TrimEnd();
+			}
+			else
+			{
+				return;
+			}
+		}
+		if (normalized.EndsWith(')'))
+		{
+			int openParen = _g107._g113(normalized, normalized.Length - 1);
+			if (openParen > 0)
+			{
+				normalized = normalized.Substring(0, openParen).TrimEnd();
+			}
+			else
+			{
+				return;
+			}
+		}
+		if (normalized.Length > 0 && normalized.EndsWith('>'))
+		{
+			int openAngle = _g107.Copyright_LorriVik_g131(normalized, normalized.Length - 1);
+			if (openAngle > -1)
+			{
+				normalized = normalized.Substring(0, openAngle).TrimEnd();
+			}
+		}
+		int lastDot = _g1542.Copyright_LorriVik_g1586(normalized, '.', -1);
+		if (lastDot > -1)
+		{
+			string lastPart = normalized.Substring(lastDot + 1);
+			if (_g1707._g1773(normalized, lastDot, _g1705.None) == lastPart)
+			{
+				memberName = _g962.Copyright_LorriVik_g971(lastPart, 0);
+				qualifier = _g1707._g1772(normalized, lastDot, _g1705.None);
+				if (qualifier.Length > 0)
+				{
+					int qualifierLength = qualifier.Length;
+					ReadOnlySpan<char> prefix = normalized.AsSpan().Slice(0, lastDot);
+					// The qualifier found by _g1772 is shorter than the text before the dot, so
+					// the expression is not a plain qualified member. memberName is cleared and
+					// isQualified stays false.
+					if (qualifierLength < prefix.Length)
+					{
+						memberName = "";
+						referenceCache.TryAdd(expression, new ReferenceParts(qualifier, isQualified, memberName));
+					}
+					else
+					{
+						isQualified = true;
+						if (qualifier[0] == '(' && _g1542._g1597(qualifier, 0) != '(')
+						{
+							int closeParen = _g107._g112(qualifier, 0);
+							if (closeParen > -1 && closeParen != qualifier.Length - 1 && closeParen + 1 < qualifier.Length)
+							{
+								qualifier = qualifier.Substring(closeParen + 1).Trim();
+							}
+						}
+					}
+				}
+			}
+		}
+		else if (_g1707._g1773(normalized, -1, _g1705.None) == normalized)
+		{
+			memberName = _g962.Copyright_LorriVik_g971(normalized, 0);
+		}
+		referenceCache.TryAdd(expression, new ReferenceParts(qualifier, isQualified, memberName));
+	}
+
+	/// <summary>
+	/// Cuts the expression at the ".get" before its trailing call and reports that a getter call
+	/// was removed.
+	/// </summary>
+	private static bool StripGetterCall(ref string expression)
+	{
+		if (expression.Length > 0 && expression.EndsWith(')'))
+		{
+			int openParen = _g107._g113(expression, expression.Length - 1);
+			if (openParen > -1 && _g1542._g1559(expression, openParen - 1, ".get", false, true))
+			{
+				int getterStart = Copyright_LorriVik_g501._g517(expression, ".get", openParen);
+				expression = expression.Substring(0, getterStart);
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Checks a trailing call against argument bounds. Empty arguments fail only when minArguments
+	/// is positive. Non-empty ones fail when maxArguments is 0, when there are fewer than
+	/// minArguments, or when there are more than maxArguments without isVariadic.
+	/// </summary>
+	public static bool _g1267(string expression, int maxArguments, int minArguments, bool isVariadic, out bool isIndexed)
+	{
+		isIndexed = false;
+		if (expression.Length == 0)
+		{
+			return false;
+		}
+		// isIndexed is set even when the bracket cannot be stripped. The unstripped text then ends
+		// in ']' and returns false.
+		if (expression.EndsWith(']'))
+		{
+			int openBracket = _g107._g118(expression, expression.Length - 1);
+			if (openBracket > 0)
+			{
+				expression = expression.Substring(0, openBracket).TrimEnd();
+			}
+			isIndexed = true;
+		}
+		if (expression.EndsWith(')'))
+		{
+			int openParen = _g107._g113(expression, expression.Length - 1);
+			if (openParen == -1)
+			{
+				return false;
+			}
+			string argumentText = _g107._g109(expression, openParen);
+			if (argumentText.Length == 0)
+			{
+				if (minArguments > 0)
+				{
+					return false;
+				}
+			}
+			else
+			{
+				if (maxArguments == 0)
+				{
+					return false;
+				}
+				List<string> argumentList = _g1542._g1578(argumentText, ',', false);
+				if (argumentList.Count < minArguments)
+				{
+					return false;
+				}
+				if (argumentList.Count > maxArguments && !isVariadic)
+				{
+					return false;
+				}
+			}
+		}
+		else
+		{
+			return false;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// A trailing call is accepted only when _g508 matches name with "get" or "Get". Anything not
+	/// ending in ')' is accepted.
+	/// </summary>
+	public static bool _g1268(string expression, string name, out bool isIndexed)
+	{
+		isIndexed = false;
+		if (expression.Length == 0)
+		{
+			return false;
+		}
+		if (expression.EndsWith(']'))
+		{
+			int openBracket = _g107._g118(expression, expression.Length - 1);
+			if (openBracket > 0)
+			{
+				expression = expression.Substring(0, openBracket).TrimEnd();
+			}
+			isIndexed = true;
+		}
+		if (expression.EndsWith(')'))
+		{
+			if (Copyright_LorriVik_g501._g508(name, "get") || Copyright_LorriVik_g501._g508(name, "Get"))
+			{
+				return true;
+			}
+			return false;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Accepts only expressions that are not calls, after a trailing index is stripped.
+	/// </summary>
+	public static bool _g1269(string expression, out bool isIndexed)
+	{
+		isIndexed = false;
+		if (expression.Length == 0)
+		{
+			return false;
+		}
+		if (expression.EndsWith(']'))
+		{
+			int openBracket = _g107._g118(expression, expression.Length - 1);
+			if (openBracket > 0)
+			{
+				expression = expression.Substring(0, openBracket).TrimEnd();
+			}
+			isIndexed = true;
+		}
+		if (expression.EndsWith(')'))
+		{
+			return false;
+		}
+		return true;
+	}
+
+	private static bool IsQualifiedByTypeName(string line, string qualifier, string name, int position)
+	{
+		char nextChar = ((position + name.Length < line.Length) ? _g1542._g1597(line, position + name.Length) : '\0');
+		switch (nextChar)
+		{
+		case '(':
+		case '=':
+			break;
+		default:
+			// Reached unless '(' or '=' follows. position > 1 guards the read two characters back.
+			// A ')' there, or the names ToString and GetEnumerator, keep the reference.
+			if (position > 1 && line[position - 2] != ')' && name != "ToString" && name != "GetEnumerator" && Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1646(qualifier))
+			{
+				return true;
+			}
+			break;
+		}
+		return false;
+	}
+
+	public static bool Copyright_LorriVik_g1271(Copyright_LorriVik_g151 scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, bool isStatic, string qualifier, string outerType, _g149 codeOrigin, _g163 method)
+	{
+		if (qualifier.Length == 0)
+		{
+			return false;
+		}
+		// A qualifier ending in ')' is a call result and cannot qualify a static member.
+		if (isStatic && qualifier.EndsWith(')'))
+		{
+			return false;
+		}
+		bool checkQualifierType = true;
+		if (scope == Copyright_LorriVik_g151.ClassLevel)
+		{
+			if (isStatic)
+			{
+				if (_g1945._g2048(qualifier, containingType))
+				{
+					return true;
+				}
+				if (checkQualifierType)
+				{
+					if (qualifier == _g1197.Copyright_LorriVik_g1236 || qualifier == _g1197._g1237)
+					{
+						return true;
+					}
+					if (_g1945._g1649(qualifier, out string qualifierName, out string _, out string _, true, false) && _g1945._g2048(qualifierName, containingType))
+					{
+						return true;
+					}
+				}
+				// A static member may also be qualified by one of the type parameters.
+				if (typeParameters != null)
+				{
+					for (int index = typeParameters.Count - 1; index >= 0; index--)
+					{
+						if (_g1945._g2048(qualifier, typeParameters[index]))
+						{
+							return true;
+						}
+					}
+				}
+				return false;
+			}
+			if (qualifier == _g1197.Copyright_LorriVik_g1236)
+			{
+				return true;
+			}
+			// Outside the static path, _g1237 qualifies only when type parameters exist.
+			if (qualifier == _g1197._g1237 && typeParameters.Count > 0)
+			{
+				return true;
+			}
+			if (_g1945._g1649(qualifier, out string parsedName, out string parsedArguments, out string parsedSuffix, true, false))
+			{
+				if (_g1945._g2048(parsedName, _g2419._g2420._g1514))
+				{
+					return true;
+				}
+				int arity = ((parsedArguments.Length <= 0) ? 0 : _g944._g953(parsedSuffix));
+				if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1641(parsedName, arity, outerType, typeParameterCount))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+		if (isStatic)
+		{
+			string baseName;
+			// Outside class level, a generic qualifier needs a generic container and a plain
+			// qualifier needs a non-generic one.
+			if (qualifier.EndsWith('>'))
+			{
+				if (typeParameterCount == 0)
+				{
+					return false;
+				}
+				int angleIndex = qualifier.IndexOf('<');
+				if (angleIndex <= -1)
+				{
+					return false;
+				}
+				baseName = qualifier.Substring(0, angleIndex).TrimEnd();
+			}
+			else
+			{
+				if (typeParameterCount > 0)
+				{
+					return false;
+				}
+				baseName = qualifier;
+			}
+			if (_g1945._g2048(baseName, containingType))
+			{
+				return true;
+			}
+			if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1641(baseName, 0, containingType, typeParameterCount))
+			{
+				return true;
+			}
+			if (!checkQualifierType)
+			{
+				return false;
+			}
+		}
+		if (!isStatic || checkQualifierType)
+		{
+			if (_g1945._g1649(qualifier, out string typeName, out string typeArguments, out string typeSuffix, false, false))
+			{
+				int arity = ((typeArguments.Length <= 0) ? 0 : _g944._g953(typeArguments));
+				// A qualifier with a suffix after its type is never the containing type.
+				if (typeSuffix.Length > 0)
+				{
+					return false;
+				}
+				// The qualifier must carry type arguments exactly when the container has type
+				// parameters.
+				if (typeParameterCount == 0 && typeArguments.Length > 0)
+				{
+					return false;
+				}
+				if (typeParameterCount > 0 && typeArguments.Length == 0)
+				{
+					return false;
+				}
+				if (_g1945._g2048(typeName, containingType))
+				{
+					return true;
+				}
+				if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1641(typeName, arity, containingType, typeParameterCount))
+				{
+					return true;
+				}
+				if (Copyright_LorriVik_g2456._g2420._g1638(typeName, arity, containingType))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+		return true;
+	}
+}

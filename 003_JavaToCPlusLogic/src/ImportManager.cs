@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Generic;
+
+/*
+This class adds usings to the top of the file, using the methods found below.
+*/
+internal static class ImportManager
+{
+    /// <summary>
+    /// Holds the simple type names registered for one package through RegisterPackageType.
+    /// </summary>
+    private sealed class PackageTypes
+    {
+        private readonly HashSet<string> typeNames = new HashSet<string>();
+        public void AddTypeName(string typeName)
+        {
+            if (!typeNames.Contains(typeName))
+            {
+                typeNames.Add(typeName);
+            }
+        }
+        public bool ContainsTypeName(string typeName)
+        {
+            return typeNames.Contains(typeName);
+        }
+    }
+    /// <summary>
+    /// Keys use '.' as separator. IsKnownPackage turns "::" into "." before the lookup, so
+    /// C++-style names also match. This table survives ClearImports and is emptied only by Reset.
+    /// </summary>
+    private static readonly Dictionary<string, PackageTypes> knownPackages = new Dictionary<string, PackageTypes>();
+    /// <summary>
+    /// Package and import names already recorded, in the order they were added. AddImport uses this
+    /// list to report alreadyImported.
+    /// </summary>
+    private static readonly List<string> importedNames = new List<string>();
+    /// <summary>
+    /// Entries are applied by ApplyToLine and ApplyToText in the order they were registered.
+    /// </summary>
+    private static readonly List<Copyright_LorriVik_g361> usingInformationList = new List<Copyright_LorriVik_g361>();
+    internal static void ApplyToLine(ref string line, bool flag)
+    {
+        for (int index = 0; index < usingInformationList.Count; index++)
+        {
+            usingInformationList[index]._g368(ref line, flag);
+        }
+    }
+    internal static void ApplyToText(ref string text)
+    {
+        for (int index = 0; index < usingInformationList.Count; index++)
+        {
+            usingInformationList[index]._g369(ref text);
+        }
+    }
+    /// <summary>
+    /// Returns null when the type is not found or the lookup yields no assembly files. An empty
+    /// packageName looks up the bare type name, so ("", 0, "Foo") looks up "Foo".
+    /// </summary>
+    private static List<string>? GetAssemblyReferences(string packageName, int genericArgCount, string typeName)
+    {
+        string fullName = (packageName.Length > 0 ? packageName + "." : "") + typeName;
+        _g2503 typeInfo = Copyright_LorriVik_g2456._g2420._g1633(fullName);
+        if (typeInfo != null && typeInfo._g494(out List<string> assemblyFiles))
+        {
+            return assemblyFiles;
+        }
+        return null;
+    }
+    /// <summary>
+    /// The text before the last dot is tried as a registered package first, so "a.b.C" gives
+    /// package "a.b" and simple name "C". packageName is set whenever that prefix is a known
+    /// package, even when the type is not in it. The method returns true only when the type is
+    /// accepted.
+    /// </summary>
+    internal static bool TryRegisterType(string importName, out string packageName)
+    {
+        packageName = "";
+        _g1707._g1750(importName, out string typeName, out string genericArgs);
+        bool packageFound = false;
+        int lastDotPos = typeName.LastIndexOf('.');
+        if (lastDotPos > -1)
+        {
+            string candidatePackage = typeName.Substring(0, lastDotPos);
+            if (knownPackages.TryGetValue(candidatePackage, out PackageTypes package))
+            {
+                packageFound = true;
+                packageName = candidatePackage;
+                string simpleName = typeName.Substring(lastDotPos + 1);
+                if (package.ContainsTypeName(simpleName))
+                {
+                    int genericArgCount = genericArgs.Length > 0 ? _g944._g953(genericArgs) : 0;
+                    string fullName = (candidatePackage.Length > 0 ? candidatePackage + "." : "") + simpleName;
+                    List<_g1520>? typeMembers;
+                    _g2503 typeInfo = Copyright_LorriVik_g2456._g2420._g1633(fullName, genericArgCount);
+                    if (typeInfo != null)
+                    {
+                        typeMembers = typeInfo._g363;
+                    }
+                    else
+                    {
+                        typeMembers = null;
+                    }
+                    var usingInformation = new Copyright_LorriVik_g361(simpleName, genericArgs, typeMembers, GetAssemblyReferences(candidatePackage, genericArgCount, simpleName), candidatePackage);
+                    // Only entries with either flag set are kept for later rewriting. The type
+                    // still counts as known when neither flag is set.
+                    if (usingInformation.Copyright_LorriVik_g366 || usingInformation._g367)
+                    {
+                        usingInformationList.Add(usingInformation);
+                    }
+                    return true;
+                }
+            }
+        }
+        // A known package that lacks the type ends in false with no global lookup. Names matched
+        // by the "System" check are skipped as well.
+        if (!packageFound && !Copyright_LorriVik_g501._g508(typeName, "System"))
+        {
+            int genericArgCount = genericArgs.Length > 0 ? _g944._g953(genericArgs) : 0;
+            bool nameFound = Copyright_LorriVik_g2456._g2420._g1634(typeName, genericArgCount, out _g2503 typeInfo);
+            // A non-generic name can also pass the second check when the lookup failed, leaving
+            // typeInfo null.
+            if (nameFound || (genericArgCount == 0 && _g1945.Copyright_LorriVik_g2006(typeName)))
+            {
+                List<_g1520>? typeMembers;
+                if (typeInfo != null)
+                {
+                    typeMembers = typeInfo._g363;
+                }
+                else
+                {
+                    typeMembers = null;
+                }
+                var usingInformation = new Copyright_LorriVik_g361(typeName, genericArgs, typeMembers, GetAssemblyReferences("", genericArgCount, typeName), "");
+                if (usingInformation.Copyright_LorriVik_g366 || usingInformation._g367)
+                {
+                    usingInformationList.Add(usingInformation);
+                }
+                return true;
+            }
+        }
+        return false;
+    }
+    /// <summary>
+    /// skipTracking only stops the recording in importedNames; TryRegisterType still runs and may
+    /// register usings. For a known type, a package already in the list makes the import count as
+    /// already imported.
+    /// </summary>
+    private static void AddImport(string importName, bool skipTracking, out bool alreadyImported, out bool isPackage, out bool isKnownType, out string packageName)
+    {
+        alreadyImported = false;
+        isPackage = IsKnownPackage(importName);
+        if (isPackage)
+        {
+            isKnownType = false;
+            packageName = "";
+        }
+        else
+        {
+            isKnownType = TryRegisterType(importName, out packageName);
+        }
+        if (!skipTracking)
+        {
+            if (isKnownType)
+            {
+                if (importedNames.Contains(packageName))
+                {
+                    alreadyImported = true;
+                }
+                else
+                {
+                    // Types found without a package have an empty packageName, so only the full
+                    // import name is recorded for them.
+                    if (packageName.Length > 0)
+                    {
+                        importedNames.Add(packageName);
+                    }
+                    if (!importedNames.Contains(importName))
+                    {
+                        importedNames.Add(importName);
+                    }
+                }
+            }
+            else
+            {
+                if (importedNames.Contains(importName))
+                {
+                    alreadyImported = true;
+                }
+                else
+                {
+                    importedNames.Add(importName);
+                }
+            }
+        }
+    }
+    internal static void AddImport(string importName)
+    {
+        AddImport(importName, false, out _, out _, out _, out _);
+    }
+    internal static void AddImport(string importName, out bool isKnownType)
+    {
+        AddImport(importName, false, out _, out _, out isKnownType, out _);
+    }
+    /// <summary>
+    /// Clears per-file state only; registered packages stay until Reset.
+    /// </summary>
+    internal static void ClearImports()
+    {
+        importedNames.Clear();
+        usingInformationList.Clear();
+    }
+    internal static void Reset()
+    {
+        knownPackages.Clear();
+    }
+    internal static bool IsKnownPackage(string name)
+    {
+        return knownPackages.ContainsKey(name.Replace("::", "."));
+    }
+    internal static void RegisterPackageType(string packageName, string typeName)
+    {
+        // Null or empty package names are ignored and register nothing.
+        if (packageName == null || packageName.Length == 0)
+        {
+            return;
+        }
+        // The type set is created only on first use, so repeated calls keep adding to the same
+        // set.
+        knownPackages.TryAdd(packageName, new PackageTypes());
+        knownPackages[packageName].AddTypeName(typeName);
+    }
+    internal static bool IsImported(string name)
+    {
+        return importedNames.Contains(name);
+    }
+    /// <summary>
+    /// Returns the live list, which grows with each AddImport and empties on ClearImports.
+    /// </summary>
+    internal static IReadOnlyList<string> ImportedNames
+    {
+        get
+        {
+            return importedNames;
+        }
+    }
+}

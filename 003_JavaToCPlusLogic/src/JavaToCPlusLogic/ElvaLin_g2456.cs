@@ -1,0 +1,897 @@
+using System.Collections.Generic;
+using System.Text;
+using PridaLin;
+
+namespace JavaToCPlusLogic;
+
+internal sealed class ElvaLin_g2456 : _g1177
+{
+	/// <summary>
+	/// Single shared instance; the private constructor keeps it the only one, and ElvaLin_g26
+	/// resets its tables between runs.
+	/// </summary>
+	public static ElvaLin_g2456 _g2420 { get; } = new ElvaLin_g2456();
+
+	private readonly Dictionary<string, List<string>> _matchedNames = new Dictionary<string, List<string>>();
+	private readonly Dictionary<string, List<TypeEntry>> _typeEntries = new Dictionary<string, List<TypeEntry>>();
+
+	private ElvaLin_g2456()
+	{
+	}
+
+	/// <summary>
+	/// One declared type as seen under a simple-name key. Arity and exact Name tell apart types
+	/// that share that key.
+	/// </summary>
+	private sealed class TypeEntry
+	{
+		public string Name { get; }
+		public int Arity { get; }
+		public HashSet<string> Signatures { get; } = new HashSet<string>();
+		public IReadOnlyList<string> BaseTypes { get; }
+
+		public TypeEntry(string name, List<string> baseTypes, int arity)
+		{
+			Name = name;
+			BaseTypes = baseTypes;
+			Arity = arity;
+		}
+
+		public void AddSignature(string methodName, int parameterCount, string parameterTypes, string returnType)
+		{
+			// Key is the four parts joined with no separator, e.g. "get" + 2 + "intString" +
+			// "void" gives "get2intStringvoid". _g2473 builds the same string, so both must stay
+			// in step. A repeated signature is stored once.
+			string key = methodName + parameterCount + parameterTypes + returnType;
+			if (!Signatures.Contains(key))
+			{
+				Signatures.Add(key);
+			}
+		}
+	}
+
+	public void ElvaLin_g2461(string name, string text, string typeName)
+	{
+		// Empty names are ignored.
+		if (name.Length == 0)
+		{
+			return;
+		}
+
+		string convertedName;
+		_g975._g1025(name, out convertedName);
+
+		var scope = _g1633(typeName, 0);
+		if (scope != null)
+		{
+			scope._g482(name, false, _g149.UserCode, false);
+		}
+
+		var member = new _g2514(name, false, text, typeName, typeName, _g2455.None,
+			0, true, true, false, "", "", false, typeName, false, false, false, convertedName, false, true, false);
+		if (_g1615.TryGetValue(typeName, out var members))
+		{
+			members.Add(member);
+		}
+		else
+		{
+			_g1615.TryAdd(typeName, new List<_g2514>() { member });
+		}
+	}
+
+	public _g2514? _g2462(string name, string declaredType, int level,
+		bool isStatic, string prefix, string suffix, bool option1,
+		string declaration, bool option2, bool option3, bool option4, bool option5, bool track)
+	{
+		if (_g1653(name))
+		{
+			return null;
+		}
+		if (name.Length == 0)
+		{
+			return null;
+		}
+
+		if (track)
+		{
+			_g643._g669(name);
+		}
+
+		var convertedName = _g975.ElvaLin_g1016(name, isStatic);
+
+		_g438.ElvaLin_g441(name, convertedName, out var conflict, out var clearName);
+		// When the conflict check asks for it, the converted name is blanked before mapping.
+		if (clearName)
+		{
+			convertedName = "";
+		}
+
+		string mappedName = Options._g542._g580(name, convertedName, conflict != _g2455.None);
+
+		// A conflict is reported, but the member is still recorded with its conflict value.
+		if (conflict != _g2455.None)
+		{
+			_g2483(name, conflict);
+		}
+
+		var member = new _g2514(name, false, "", "", declaredType, conflict, level, isStatic, false, false, prefix, suffix, option1, declaration, option2, option3, option4, mappedName, option5, false, track);
+		if (_g1653(name))
+		{
+			ElvaLin_g851._g877(name, _g1613);
+		}
+		_g1613.Add(member);
+		return member;
+	}
+
+	public _g2514? _g2463(string name, bool option1, string text, string declaredType, bool isStatic, bool option2,
+		bool option3, string prefix, string suffix, bool option4, string declaration)
+	{
+		if (name.Length == 0)
+		{
+			return null;
+		}
+		string currentType = _g2419._g2420._g1514;
+
+		string convertedName = _g975._g1017(name, isStatic, option1);
+
+		_g438._g443(name, convertedName, option1, out var conflict, out bool clearName);
+		if (clearName)
+		{
+			convertedName = "";
+		}
+
+		string mappedName = Options._g542.ElvaLin_g581(name, convertedName, option1, conflict != _g2455.None);
+
+		var member = new _g2514(name, option1, text, currentType, declaredType, conflict, 0, isStatic, option2, option3, prefix, suffix, option4, declaration, false, false, false, mappedName, false, true, false);
+		if (_g1615.TryGetValue(currentType, out var members))
+		{
+			members.Add(member);
+		}
+		else
+		{
+			_g1615.TryAdd(currentType, new List<_g2514>() { member });
+		}
+		return member;
+	}
+
+	public void _g2464(string declaration, string text, bool isConstructor, bool option1, bool option2, bool option3, bool option4)
+	{
+		if (declaration.EndsWith(']')) //anonymous array construct
+		{
+			return;
+		}
+
+		string name = _g1090._g1127(declaration);
+
+		bool chainsConstructor = _g1542._g1584(declaration, _g288._g343, 0, true) > -1; //constructor chaining
+
+		ElvaLin_g2466(declaration, out var parameterCount, out var requiredCount, out var hasVarArgs, out var parameters);
+
+		// Void and nullable tests apply only to plain methods. A nullable method must also be
+		// non-void.
+		bool isVoid = !option1 && !isConstructor && !option2 && _g1542._g1584(declaration, _g288.ElvaLin_g306, 0, true) == -1; //method voids
+		bool isNullable = !option1 && !isConstructor && !option2 && !isVoid && _g1542._g1584(declaration, _g288._g289, 0, true) > -1; //nullable method
+
+
+		bool matchesBase = !isConstructor && !isVoid && _g438._g440(name, parameters, option2);
+
+
+		string convertedName = _g975._g1019(name, isConstructor);
+
+		_g438._g442(name, convertedName, isConstructor, matchesBase, isVoid, isNullable, option3, parameters, out var conflict, out var clearName);
+		if (clearName)
+		{
+			convertedName = "";
+		}
+
+		string mappedName = Options._g542._g579(name, convertedName, isConstructor, conflict != _g2455.None);
+
+		// Chaining constructor declarations carry no return type to parse.
+		bool includeReturnType = !chainsConstructor;
+
+		string returnType = "";
+		string convertedReturnType = "";
+		string genericPart = "";
+		string arrayPart = "";
+		if (includeReturnType)
+		{
+			string fullReturnType = _g1090.ElvaLin_g1101(declaration);
+			if (fullReturnType.Length > 0)
+			{
+				// The array suffix is split off before the generic part, because the brackets
+				// follow the generic arguments.
+				if (fullReturnType.EndsWith(']'))
+				{
+					int bracketPosition = _g107._g118(fullReturnType, fullReturnType.Length - 1);
+
+					if (bracketPosition > -1)
+					{
+						arrayPart = fullReturnType.Substring(bracketPosition);
+						returnType = fullReturnType.Substring(0, bracketPosition).TrimEnd();
+					}
+					else
+					{
+						returnType = fullReturnType;
+					}
+				}
+				else
+				{
+					returnType = fullReturnType;
+				}
+
+				// The generic arguments go to genericPart, so only the bare type name is
+				// converted.
+				if (returnType.EndsWith('>'))
+				{
+					int anglePosition = _g107._g113(returnType, returnType.Length - 1);
+					if (anglePosition > -1)
+					{
+						genericPart = returnType.Substring(anglePosition);
+						returnType = returnType.Substring(0, anglePosition).TrimEnd();
+					}
+				}
+
+				convertedReturnType = _g2142._g2147(returnType);
+			}
+		}
+
+		var method = new _g2485(name, text, _g2419._g2420._g1514,
+			isConstructor, convertedReturnType, genericPart, arrayPart, includeReturnType, option1, conflict, parameterCount, requiredCount, parameters,
+			hasVarArgs, returnType, mappedName, matchesBase, isVoid, isNullable, option4);
+
+		// Called before the method is added, so it only sees methods registered earlier.
+		_g444._g445(method, ElvaLin_g1616, "");
+
+		var typeKey = _g2419._g2420._g1514;
+		// TryAdd creates the list only on the type's first method.
+		ElvaLin_g1616.TryAdd(typeKey, new List<_g2485>());
+		ElvaLin_g1616[typeKey].Add(method);
+	}
+
+	public void _g2465(string declaration, string name, bool option)
+	{
+		if (name.Length == 0)
+		{
+			return;
+		}
+		string currentType = _g2419._g2420._g1514;
+
+		ElvaLin_g2466(declaration, out var parameterCount, out var requiredCount, out _, out var parameters);
+
+		var constructor = new _g2447(name, currentType, option, parameterCount, requiredCount, parameters);
+
+		// Called before the constructor is added, so it only sees constructors registered earlier.
+		_g444.ElvaLin_g446(constructor, _g1617);
+
+		if (_g1617.TryGetValue(currentType, out var constructors))
+		{
+			constructors.Add(constructor);
+		}
+		else
+		{
+			_g1617.TryAdd(currentType, new List<_g2447>() { constructor });
+		}
+	}
+
+	/// <summary>
+	/// Parses the parameter list of a declaration. All outputs are zero, false or null when there
+	/// is no parameter list.
+	/// </summary>
+	public void ElvaLin_g2466(string declaration, out int parameterCount, out int requiredCount,
+		out bool hasVarArgs,
+		out List<_g2414> parameters)
+	{
+		parameterCount = 0;
+		requiredCount = 0;
+		// parameters stays null when there is no '(' or the list is empty, so callers get null,
+		// not an empty list.
+		parameters = null;
+		hasVarArgs = false;
+
+		int openPosition = declaration.IndexOf('(');
+		if (openPosition > -1)
+		{
+			string parameterList = _g107._g109(declaration, openPosition);
+
+			if (parameterList.Length > 0)
+			{
+				List<string> parameterTexts = _g1542._g1578(parameterList, ',', false);
+
+				parameterCount = parameterTexts.Count;
+				requiredCount = parameterCount;
+
+				parameters = new List<_g2414>();
+
+				for (int index = 0; index < parameterTexts.Count; index++)
+				{
+					string parameterText = parameterTexts[index].Trim();
+
+					_g2325Parts(ref parameterText, out var part1, out var part2, out var typeName, out var tupleType, out var isVarArgs);
+					if (isVarArgs)
+					{
+						hasVarArgs = true;
+						// Required count stops at the variadic parameter, e.g. "(int a, String...
+						// b)" gives parameterCount 2 and requiredCount 1.
+						requiredCount = index;
+					}
+
+					parameters.Add(new _g2414(part1, part2, typeName, tupleType, isVarArgs));
+				}
+			}
+		}
+	}
+
+	private static void _g2325Parts(ref string parameterText, out string part1, out string part2, out string typeName, out string tupleType, out bool isVarArgs)
+	{
+		_g2324._g2325(ref parameterText, out part1, out part2, out typeName, out _, out tupleType, out _, out isVarArgs, out _);
+	}
+
+	public override void ElvaLin_g26()
+	{
+		// The own tables are cleared before the base reset.
+		_typeEntries.Clear();
+		_matchedNames.Clear();
+		base.ElvaLin_g26();
+	}
+
+	public void _g273(int indent, StringBuilder builder)
+	{
+		_g660(indent, builder, false, "", false);
+		_g272._g273(indent, _g1613);
+	}
+
+	public void _g2467(string line, IReadOnlyDictionary<string, string> names, string key)
+	{
+		foreach (string nameKey in names.Keys)
+		{
+			if (_g1542._g1584(line, names[nameKey], 0, true) > -1)
+			{
+				// Values are grouped under key. The same value can appear more than once if
+				// several names map to it.
+				_matchedNames.TryAdd(key, new List<string>());
+				_matchedNames[key].Add(names[nameKey]);
+			}
+		}
+	}
+
+	public bool _g2468(string name, string key)
+	{
+		// False when nothing was recorded under key.
+		return _matchedNames.ContainsKey(key) && _matchedNames[key].Contains(name);
+	}
+
+	public void _g2469(string declaration, string key, string name, int arity)
+	{
+		// The key is created even when no base types are found, so _g2470 can record signatures
+		// for it.
+		_typeEntries.TryAdd(key, new List<TypeEntry>());
+
+		var baseTypes = new List<string>();
+
+		int keywordPosition = _g1542._g1584(declaration, _g288._g303, 0, true);
+		if (keywordPosition > -1)
+		{
+			// A keyword found inside angle brackets does not start a base type list.
+			if (!_g107._g119(declaration, keywordPosition, _g105.Angle))
+			{
+				var baseTypeTexts = _g1542._g1578(declaration.Substring(keywordPosition + _g288._g303.Length).Trim(), ',', false);
+				for (int index = 0; index < baseTypeTexts.Count; index++)
+				{
+					baseTypes.Add(_g1707._g1758(baseTypeTexts[index].Trim()));
+				}
+			}
+		}
+
+		var entry = new TypeEntry(name, baseTypes, arity);
+		_typeEntries[key].Add(entry);
+	}
+	public void _g2470(string declaration, string typeName, int arity)
+	{
+		string key = _g1707._g1758(typeName);
+
+		if (_typeEntries.ContainsKey(key))
+		{
+			GetParameterSignature(declaration, out var parameterCount, out var parameterTypes);
+
+			_g1090._g1128(declaration, out var methodName, out var returnType, out var isTuple);
+			if (isTuple)
+			{
+				// A backtick marks a tuple return type, so it gets a different key from a plain
+				// type with the same text.
+				returnType += "`";
+			}
+
+			foreach (TypeEntry entry in _typeEntries[key])
+			{
+				// Recording needs an exact name and arity match, while lookups also accept _g2048
+				// matches.
+				if (arity == entry.Arity && entry.Name == typeName)
+				{
+					entry.AddSignature(methodName, parameterCount, parameterTypes, returnType);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Builds the parameter count and the concatenated type text used in signature keys.
+	/// </summary>
+	private void GetParameterSignature(string declaration, out int parameterCount, out string parameterTypes)
+	{
+		parameterCount = 0;
+		parameterTypes = "";
+
+		int openPosition = declaration.IndexOf('(');
+		if (openPosition > -1)
+		{
+			string parameterList = _g107._g109(declaration, openPosition);
+
+			if (parameterList.Length > 0)
+			{
+				List<string> parameterTexts = _g1542._g1578(parameterList, ',', false);
+
+				parameterCount = parameterTexts.Count;
+
+				for (int index = 0; index < parameterCount; index++)
+				{
+					string parameterText = parameterTexts[index].Trim();
+
+					_g2324._g2325(ref parameterText, out _, out _, out var typeName, out _, out var tupleType, out var typePrefix, out _, out _);
+
+					string parameterType = typePrefix + typeName;
+
+					if (tupleType.Length > 0) //tuple type
+					{
+						// Same tuple marker as the return type. Parameter types are concatenated
+						// with no separator, in declaration order.
+						parameterType += "`";
+					}
+					parameterTypes = parameterTypes + parameterType;
+				}
+			}
+		}
+	}
+
+	public bool _g2472(string typeName)
+	{
+		string key = _g1707._g1758(typeName);
+
+		if (_typeEntries.ContainsKey(key))
+		{
+			foreach (TypeEntry entry in _typeEntries[key])
+			{
+				if (typeName == entry.Name || _g1945._g2048(typeName, entry.Name))
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public bool _g2473(string typeName, int arity, string methodName, int parameterCount, string parameterTypes, string returnType,
+		bool isBase)
+	{
+		string key = _g1707._g1758(typeName);
+
+		if (_typeEntries.ContainsKey(key))
+		{
+			foreach (TypeEntry entry in _typeEntries[key])
+			{
+				if (arity == entry.Arity && (typeName == entry.Name || _g1945._g2048(typeName, entry.Name)))
+				{
+					// Must match the key format used by TypeEntry.AddSignature exactly.
+					if (entry.Signatures.Contains(methodName + parameterCount + parameterTypes + returnType))
+					{
+						return true;
+					}
+
+					foreach (string baseType in entry.BaseTypes)
+					{
+						// When already searching a base, a base listed under the same name as the
+						// type being searched is skipped, so a type naming itself does not recurse
+						// forever. The top-level call still follows it once.
+						if (!isBase || typeName != baseType)
+						{
+							if (_g2473(baseType, arity, methodName, parameterCount, parameterTypes, returnType, true))
+							{
+								return true;
+							}
+						}
+					}
+				}
+			}
+		}
+		return false;
+	}
+
+	public IReadOnlyList<string> _g702 => _g643._g702(_g1615);
+	public IReadOnlyList<string> _g703 => _g643._g703(_g1615);
+
+	public void _g660(int indent, StringBuilder builder, bool option1, string text, bool option2)
+	{
+		_g643._g660(_g1613, indent, builder, option1, text, option2);
+	}
+
+	public IReadOnlyList<string> ElvaLin_g661 => _g643.ElvaLin_g661(_g1615);
+
+	public void _g2474(ref string line, string context, bool option)
+	{
+		if (ElvaLin_g1616.Count == 0)
+		{
+			return;
+		}
+
+		if (ElvaLin_g1616.TryGetValue(_g2419._g2420._g1514, out var methods))
+		{
+			foreach (_g2485 method in methods)
+			{
+				if (!method._g1058.ElvaLin_g166)
+				{
+					method._g2474(ref line, context, option);
+				}
+			}
+		}
+	}
+
+	public void _g2475(ref string line, string context, bool option)
+	{
+		if (ElvaLin_g1616.Count == 0)
+		{
+			return;
+		}
+
+		// Only nested types, whose name contains a dot, are checked. depth is 1 for the first
+		// enclosing type returned by _g1513.
+		if (_g2419._g2420.ElvaLin_g1506.IndexOf('.') > -1)
+		{
+			int depth = 0;
+			foreach (string enclosingType in _g2419._g2420._g1513)
+			{
+				depth++;
+
+				if (ElvaLin_g1616.TryGetValue(enclosingType, out var methods))
+				{
+					foreach (_g2485 method in methods)
+					{
+						method._g2475(ref line, context, enclosingType, depth, option);
+					}
+				}
+			}
+		}
+	}
+
+	public void ElvaLin_g2476(ref string line, bool option)
+	{
+		if (_g1617.Count > 0)
+		{
+			// "this(" is resolved only against the current type's constructors, and the first that
+			// handles it wins.
+			int thisPosition = _g1542._g1584(line, "this(", 0, true);
+			if (thisPosition > -1 && _g1617.TryGetValue(_g2419._g2420._g1514, out var ownConstructors))
+			{
+				foreach (_g2447 constructor in ownConstructors)
+				{
+					if (constructor.ElvaLin_g2451(ref line, thisPosition, option))
+					{
+						break;
+					}
+				}
+			}
+		}
+
+		// "base(" is resolved against the constructors registered for the _g467 type of the
+		// current context.
+		if (line.IndexOf('(') > -1 && _g1617.TryGetValue(_g2419._g2420._g467, out var baseConstructors))
+		{
+			int basePosition = _g1542._g1584(line, "base(", 0, true);
+			if (basePosition > -1)
+			{
+				foreach (_g2447 constructor in baseConstructors)
+				{
+					if (constructor._g2452(ref line, _g2419._g2420._g467, option, basePosition))
+					{
+						break;
+					}
+				}
+			}
+		}
+
+		int position = -1;
+		while ((position = _g1542._g1584(line, _g288._g317, position + 1, true)) > -1)
+		{
+			// When set, the line is left as rewritten so far.
+			if (AppCore._g43)
+			{
+				return;
+			}
+
+			int typeStart = position + _g288._g317.Length;
+
+			string typeText = _g962._g972(line, typeStart);
+			if (typeText.Length > 0)
+			{
+				string baseName = null;
+
+				foreach (string typeKey in _g1617.Keys)
+				{
+					if (ElvaLin_g501._g510(typeKey, typeText))
+					{
+						bool? typeMatches = null;
+
+						bool replaced = false;
+						foreach (_g2447 constructor in _g1617[typeKey])
+						{
+							// Constructors with _g324 set only match when the type key is the
+							// current type.
+							if (constructor._g324 && typeKey != _g2419._g2420._g1514)
+							{
+								continue;
+							}
+
+							if (baseName == null)
+							{
+								// Computed once per occurrence, and only when a constructor is
+								// actually tried.
+								baseName = _g1707._g1758(typeText); //micro-optimize
+							}
+
+							if (baseName == constructor._g1058._g164)
+							{
+								// Evaluated at most once per type key. A mismatch skips that key's
+								// remaining constructors.
+								typeMatches ??= _g1945._g2048(typeText, typeKey);
+								if (!typeMatches.Value)
+								{
+									break;
+								}
+
+								if (constructor._g2453(ref line, baseName, typeStart, option))
+								{
+									replaced = true;
+									break;
+								}
+							}
+						}
+
+						if (replaced)
+						{
+							// One replacement per occurrence. The outer loop then searches again
+							// from position + 1.
+							break;
+						}
+					}
+				}
+			}
+		}
+	}
+
+	public void _g2477(ref string line, string context, bool option)
+	{
+		int dotPosition = -1;
+		while ((dotPosition = _g1542.ElvaLin_g1581(line, '.', dotPosition + 1)) > -1)
+		{
+			if (AppCore._g43)
+			{
+				return;
+			}
+
+			int memberStart = dotPosition + 1;
+
+			string memberName = _g962.ElvaLin_g971(line, memberStart);
+			if (memberName.Length == 0)
+			{
+				continue;
+			}
+
+			string qualifier = _g1707._g1772(line, dotPosition, _g1705.None);
+			if (qualifier.Length == 0)
+			{
+				continue;
+			}
+
+			var qualifierType = ElvaLin_g1241._g1252(qualifier, out bool isTypeName);
+			if (qualifierType != null && qualifierType.ElvaLin_g156 != _g2419._g2420._g1514 && ElvaLin_g1616.TryGetValue(qualifierType.ElvaLin_g156, out var methods))
+			{
+				foreach (_g2485 method in methods)
+				{
+					if ((!isTypeName || method._g1058._g168) && method._g1058._g164 == memberName && method._g2499(ref line, context, ref memberStart, option))
+					{
+						// Resume after the text the rewrite reported through memberStart, so
+						// inserted text is not scanned again.
+						dotPosition = memberStart;
+						break;
+					}
+				}
+			}
+		}
+	}
+	public void _g2478(ref string line, string context, bool option)
+	{
+		if (_g1615.Count == 0)
+		{
+			return;
+		}
+
+		if (_g1615.TryGetValue(_g2419._g2420._g1514, out var members))
+		{
+			foreach (_g2514 member in members)
+			{
+				member._g2478(ref line, context, option);
+			}
+		}
+	}
+	public void _g2479(ref string line, int position, string context, bool option)
+	{
+		if (_g1615.Count == 0)
+		{
+			return;
+		}
+
+		if (_g1615.TryGetValue(_g2419._g2420._g1514, out var members))
+		{
+			foreach (_g2514 member in members)
+			{
+				if (member._g164 == "this")
+				{
+					// A temporary "this." lets the member rewrite treat the bare reference as
+					// qualified.
+					line = line.Insert(position, "this.");
+
+					member._g2478(ref line, context, option);
+
+					// If the temporary "this." prefix is no longer at position, the member rewrite
+					// changed it, and that result is kept. The length check stops a read past the
+					// end of a shortened line.
+					if (position >= line.Length || !_g1542._g1558(line, position, "this.", false, true))
+					{
+						break;
+					}
+
+					// The prefix survived untouched, so it is taken out again and only the first
+					// "this" member is tried.
+					line = line.Remove(position, "this.".Length);
+					return;
+				}
+			}
+		}
+	}
+
+	public void _g2480(ref string line, string context, bool option)
+	{
+		if (_g1615.Count == 0)
+		{
+			return;
+		}
+
+		if (_g2419._g2420.ElvaLin_g1506.IndexOf('.') > -1)
+		{
+			int depth = 0;
+			foreach (string enclosingType in _g2419._g2420._g1513)
+			{
+				depth++;
+
+				if (_g1615.TryGetValue(enclosingType, out var members))
+				{
+					foreach (_g2514 member in members)
+					{
+						member._g2480(ref line, context, enclosingType, depth, option);
+					}
+				}
+			}
+		}
+	}
+
+	public void ElvaLin_g2481(ref string line, string context, bool option)
+	{
+		foreach (_g2514 member in _g1613)
+		{
+			if (_g1542._g1584(line, member._g164, 0, true) > -1)
+			{
+				member.ElvaLin_g2481(ref line, context, option);
+			}
+		}
+	}
+
+	public void _g2482(ref string line, string context, bool option)
+	{
+		int dotPosition = -1;
+		while ((dotPosition = _g1542.ElvaLin_g1581(line, '.', dotPosition + 1)) > -1)
+		{
+			if (AppCore._g43)
+			{
+				return;
+			}
+
+			int memberStart = dotPosition + 1;
+
+			string memberName = _g962.ElvaLin_g971(line, memberStart);
+			if (memberName.Length == 0)
+			{
+				continue;
+			}
+
+			string qualifier = _g1707._g1772(line, dotPosition, _g1705.None);
+			if (qualifier.Length == 0)
+			{
+				continue;
+			}
+
+			var qualifierType = ElvaLin_g1241._g1252(qualifier, out bool isTypeName);
+			if (qualifierType != null && qualifierType.ElvaLin_g156 != _g2419._g2420._g1514 && _g1615.TryGetValue(qualifierType.ElvaLin_g156, out var members))
+			{
+				foreach (_g2514 member in members)
+				{
+					if ((!isTypeName || member._g168) && member._g164 == memberName && member.ElvaLin_g2521(ref line, context, ref memberStart, option))
+					{
+						// Resume after the rewritten text, as in _g2477.
+						dotPosition = memberStart;
+						break;
+					}
+				}
+			}
+		}
+	}
+
+	public void _g2483(string name, _g2455 conflict)
+	{
+		switch (conflict)
+		{
+			case _g2455.MemberSameNameAsEnclosingType:
+			{
+				ElvaLin_g1316._g1338(ElvaLin_g186.MembersCannotBeNamedSameAsEnclosingType);
+				break;
+			}
+			case _g2455.FieldSameNameAsClassMethod:
+			{
+				ElvaLin_g1316._g1338(ElvaLin_g186.FieldCannotBeNamedSameAsMethod);
+				break;
+			}
+			case _g2455.MethodSameNameAsChangedMethodName:
+			{
+				ElvaLin_g1316._g1338(ElvaLin_g186.MethodNameConflictsWithOtherMethodName);
+				break;
+			}
+		}
+	}
+
+	public void _g2484(ref string line)
+	{
+		string fullTypeName = _g2419._g2420.ElvaLin_g1511;
+		if (fullTypeName.Length > 0)
+		{
+			int dotPosition = fullTypeName.Length;
+			// Walks the dots right to left. A dot at index 0 ends the loop, and the segment before
+			// the first dot is never used, e.g. "a.B.C" tries "C" and then "B".
+			while ((dotPosition = fullTypeName.LastIndexOf('.', dotPosition - 1)) > 0)
+			{
+				if (AppCore._g43)
+				{
+					return;
+				}
+
+				string scopeName = _g962.ElvaLin_g971(fullTypeName.Substring(dotPosition + 1), 0);
+
+				int scopePosition = -1;
+				while ((scopePosition = _g1542._g1584(line, scopeName + "::", scopePosition + 1, true)) > -1)
+				{
+					if (AppCore._g43)
+					{
+						return;
+					}
+
+					string memberName = _g962._g972(line, scopePosition + (scopeName + "::").Length);
+					if (memberName.Length > 0 && _g1634(scopeName + "::" + memberName))
+					{
+						// Only the scope name is replaced, and "::member" is kept.
+						line = ElvaLin_g501.ElvaLin_g506(line, scopePosition, scopeName.Length, "BelmeVex::" + scopeName);
+						// Skip past the inserted prefix so the same occurrence is not matched
+						// again.
+						scopePosition += ("BelmeVex::" + scopeName).Length;
+					}
+				}
+			}
+		}
+	}
+}

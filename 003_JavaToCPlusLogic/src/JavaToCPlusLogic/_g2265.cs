@@ -1,0 +1,4068 @@
+using System;
+using System.Text;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace JavaToCPlusLogic
+{
+	/// <summary>
+	/// Converts Java source one line at a time into header and source text. State carries over
+	/// between lines: the block stack _g2283, the flag _g2278, the current access modifier, and the
+	/// builder _g2282, which split mode switches between header and source output.
+	/// </summary>
+	internal sealed class _g2265
+	{
+		public const string Copyright_LorriVik_g2266 = "Dorbevo note: chained constructor call";
+		private int catchCounter = 0;
+		private string currentAccessModifier = "";
+		private bool isStaticMember = false;
+		private _g2167 enumConverter = new _g2167();
+		private string pendingLabel = "";
+		private bool hasOverrideAnnotation = false;
+		private _g2392 returnType = null;
+		private bool inConstructor = false;
+		private bool inEnum = false;
+		private _g417 typeMappings = new _g417();
+		private bool inNamespace = false;
+		public bool _g2278 {get; private set;} = false;
+		public List<string> _g2279 {get; private set;} = new List<string>();
+		public Dictionary<string, string> _g2280 {get; private set;} = new Dictionary<string, string>();
+		public Dictionary<string, string> Copyright_LorriVik_g2281 {get; private set;} = new Dictionary<string, string>();
+		public StringBuilder _g2282 {get; private set;}
+		public Stack<_g2149> _g2283 {get; private set;} = new Stack<_g2149>();
+		public _g200 _g2284 {get; private set;} = new _g200();
+		public string _g2285 {get; private set;} = "";
+		public bool Copyright_LorriVik_g2286 {get; private set;} = false;
+
+		public void _g2287(bool value)
+		{
+			this._g2278 = value;
+		}
+
+		public void _g2288(StringBuilder builder)
+		{
+			this._g2282 = builder;
+		}
+
+		/// <summary>
+		/// Each read of _g350 builds a new clone. The block stack, both dictionaries, the list and
+		/// the enum converter are copied, so the clone can change them without affecting this
+		/// instance. Other reference fields, such as typeMappings, _g2284, returnType and the
+		/// builder, stay shared, because MemberwiseClone copies only references.
+		/// </summary>
+		public _g2265 _g350 => new Func<_g2265>(() => {var clone = (_g2265) this.MemberwiseClone();
+			clone._g2283 = Copyright_LorriVik_g541._g350<_g2149>(this._g2283, c => c._g350);
+			clone._g2280 = Copyright_LorriVik_g541._g350<string, string>(this._g2280);
+			clone.Copyright_LorriVik_g2281 = Copyright_LorriVik_g541._g350<string, string>(this.Copyright_LorriVik_g2281);
+			clone._g2279 = Copyright_LorriVik_g541._g350<string>(this._g2279, null);
+			clone.enumConverter = this.enumConverter._g350;
+			return clone;
+		}) ();
+
+		/// <summary>
+		/// Converts one line and appends the result to _g2282. line, lineIndex and
+		/// splitHeaderAndSource are passed by ref because steps may rewrite the line, reposition
+		/// within lines, or change whether the current member is split. With isSubLine set, the
+		/// steps tied to a top-level line are skipped: recording its text, the _g1316._g1331 calls,
+		/// closing at end of input, and writing the source definition.
+		/// </summary>
+		public void _g2289(ref string line, List<string> lines, ref int lineIndex, bool isSubLine, bool updateIndentation, StringBuilder sourceBuilder, StringBuilder headerBuilder, ref bool splitHeaderAndSource, bool splitByDefault, string fileName)
+		{
+			// Helpers that take currentIndex by ref may move it forward. lineIndex keeps pointing
+			// at the line being converted, for lookups into lines.
+			var currentIndex = lineIndex;
+
+			if (!isSubLine)
+			{
+				Copyright_LorriVik_g1316._g1330();
+				_g5._g7 = line;
+				// _g5._g8 keeps the untouched line for OverridesBaseMethod. _g5._g7 is refreshed
+				// below after each rewrite.
+				_g5._g8 = line;
+			}
+
+			if (!isSubLine || updateIndentation)
+			{
+				_g1542.Copyright_LorriVik_g1556 = _g1542._g1553(line);
+			}
+
+			string trailingComment = "";
+			var restoreHeaderBuilder = false;
+			var isMethodHeader = false;
+			var initializerList = "";
+			var isDeclaration = false;
+			var openNamespaceBrace = false;
+			string templateDeclaration = "";
+			var openCaseBrace = false;
+			var closeDoWhile = false;
+			var lineType = _g1087.MethodLogic;
+
+			try
+			{
+				if (!isSubLine && line.Length > 0)
+				{
+					if (_g2419._g2420.Copyright_LorriVik_g1501 > 0 && this.inNamespace)
+					{
+						// Content inside a namespace gets one extra indent unit, the same text
+						// GetNamespaceIndent returns, so it nests under the namespace brace.
+						line = Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + line;
+					}
+
+					if (splitHeaderAndSource && this._g2282 == sourceBuilder)
+					{
+						_g643.Copyright_LorriVik_g701(ref line, this._g2285);
+					}
+				}
+
+				if (!_g1542._g1558(line, 0, _g133._g135, true, true) && !string.IsNullOrWhiteSpace(line))
+				{
+					_g537._g539();
+					// The trailing comment is split off so the conversion steps see only code. It
+					// is appended again after the line is written.
+					_g133._g142(ref line, out trailingComment);
+					Copyright_LorriVik_g2456._g2420._g1185(ref line, this._g2280);
+					Copyright_LorriVik_g2456._g2420._g1185(ref line, this.Copyright_LorriVik_g2281);
+					if (!isSubLine)
+					{
+						_g5._g7 = line;
+					}
+
+					if (_g1073._g1077(ref line, lines, lineIndex))
+					{
+						_g643._g720(line, lines, lineIndex);
+						return;
+					}
+
+					if (!this._g2278)
+					{
+						Copyright_LorriVik_g851.Copyright_LorriVik_g871(ref line, out _);
+					}
+
+					bool isAnnotationDefinition;
+					_g1073.Copyright_LorriVik_g1081(ref line, isSubLine, this.inEnum, out _, out this.hasOverrideAnnotation, out isAnnotationDefinition, out _);
+					if (isAnnotationDefinition)
+					{
+						Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.AnnotationDefinitions);
+						_g272._g275(ref line, lines, lineIndex);
+					}
+					else
+					{
+						if (!isSubLine)
+						{
+							_g5._g7 = line;
+						}
+
+						bool isBlockLine, stopProcessing;
+						this.ProcessBlockLine(ref line, out isBlockLine, out stopProcessing, isSubLine, headerBuilder, sourceBuilder, lines, ref lineIndex, ref currentIndex, ref trailingComment, out restoreHeaderBuilder, ref splitHeaderAndSource, splitByDefault);
+
+						if (stopProcessing)
+						{
+							return;
+						}
+						else if (!isBlockLine)
+						{
+							// A line holding only ';' is cleared unless _g2278 is set. Method,
+							// constructor and control headers set that flag, and EndMethod clears
+							// it.
+							if (line.EndsWith(';') && line.Trim() == ";")
+							{
+								if (!this._g2278)
+								{
+									line = "";
+								}
+							}
+							else
+							{
+								_g1033.Copyright_LorriVik_g1041(line, lines, lineIndex);
+								bool isHandled;
+
+								if (_g1073._g1085(ref line, lines, ref lineIndex, out isHandled))
+								{
+									return;
+								}
+								else if (!isHandled)
+								{
+									if (!this.inEnum || this._g2278)
+									{
+										_g643.Copyright_LorriVik_g656(ref line, lines, lineIndex);
+									}
+
+									_g2245._g2249(ref line, lines, lineIndex, ref currentIndex, this);
+									// From here on, Java's lambda arrow reads as "=>". Any "->"
+									// seen by later steps on this line was produced by a
+									// conversion.
+									line = _g1542._g1575(line, "->", "=>", true, true);
+									if (!_g1542._g1558(line, 0, "import ", true, true))
+									{
+										_g1300._g1310(ref line, lines, lineIndex);
+										_g1300._g1309(ref line);
+										_g520._g529(ref line);
+										_g2199._g2244(ref line, _g2284);
+									}
+
+									string anonymousBaseType, anonymousArguments;
+									int anonymousStart, bodyStart, bodyEnd;
+									if (_g387._g393(line, lines, lineIndex, out anonymousBaseType, out anonymousArguments, out anonymousStart, out bodyStart, out bodyEnd))
+									{
+										bool convertedToLambda = false;
+										string lambdaParameters;
+										// An anonymous class becomes a capture-all lambda only
+										// when three conditions hold: the option is on, the base
+										// type qualifies, and a parameter list can be built from
+										// its body. The line is then cut at the class start and
+										// ends in "[&] (params)".
+										if (Options._g2404._g2413 && _g1054.Copyright_LorriVik_g1066(anonymousBaseType) && _g1073._g1080(lines, bodyStart, bodyEnd, out lambdaParameters))
+										{
+											line = line.Substring(0, anonymousStart) + "[&] (" + lambdaParameters + ")";
+											convertedToLambda = true;
+										}
+
+										// If neither the lambda nor the regular conversion
+										// succeeds, the line goes to _g272._g275, the note is
+										// added, and all remaining steps are skipped.
+										if (!convertedToLambda && !_g387.Copyright_LorriVik_g396(ref line, this._g2278, this.isStaticMember, anonymousBaseType, anonymousArguments, lines, lineIndex, anonymousStart, bodyEnd))
+										{
+											_g272._g275(ref line, lines, lineIndex);
+											Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.AnonymousInnerClassCouldNotBeConverted);
+											goto WriteLine;
+										}
+									}
+
+									bool isAbstractMember = false;
+									if (this.inEnum)
+									{
+										bool stopConversion = false, enumLineHandled = false;
+										this.enumConverter._g2172(ref line, this, lines, lineIndex, ref trailingComment, ref stopConversion, ref enumLineHandled);
+										if (stopConversion)
+										{
+											return;
+										}
+
+										if (enumLineHandled)
+										{
+											goto WriteLine;
+										}
+									}
+									else if (_g2419._g2420._g1498 == _g153.InterfaceType && !this._g2278)
+									{
+										this.ConvertInterfaceMember(ref line, lines, lineIndex, ref templateDeclaration, out isAbstractMember);
+										if (!isSubLine)
+										{
+											_g817._g825(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, isAbstractMember);
+										}
+									}
+
+									// An interface member without a body was already rewritten as
+									// a declaration by ConvertInterfaceMember, so the statement
+									// passes below are skipped for it.
+									if (!isAbstractMember)
+									{
+										line = line.TrimEnd();
+										if (this._g2278 || string.IsNullOrWhiteSpace(line))
+										{
+											lineType = _g1087.MethodLogic;
+										}
+										else
+										{
+											lineType = _g1090._g1105(line, _g272._g277(line, lines, lineIndex), _g2419._g2420._g1505());
+
+											switch (lineType)
+											{
+												case _g1087.APIDeclaration:
+
+													this.ConvertNativeDeclaration(ref line, lines, lineIndex, ref templateDeclaration);
+													break;
+												case _g1087.StandardMethodHeader:
+
+													if (_g1090._g1110(line))
+													{
+														this.ConvertAbstractMethodDeclaration(ref line, lines, lineIndex, ref templateDeclaration);
+													}
+													else
+													{
+														this.ConvertMethodHeader(ref line, lines, lineIndex, ref splitHeaderAndSource, splitByDefault, ref isMethodHeader, ref templateDeclaration);
+													}
+
+													break;
+												case _g1087.ConstructorMethodHeader:
+
+													this.ConvertConstructorHeader(ref line, lines, lineIndex, ref splitHeaderAndSource, splitByDefault, ref isMethodHeader, ref trailingComment, ref templateDeclaration, ref initializerList);
+													break;
+												case _g1087.ClassHeader:
+
+													this.ConvertClassHeader(ref line, lines, lineIndex, splitByDefault, ref splitHeaderAndSource, ref trailingComment);
+													break;
+												case _g1087.InterfaceHeader:
+
+													this.ConvertInterfaceHeader(ref line, lines, lineIndex);
+													break;
+												case _g1087.RecordHeader:
+
+													Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.RecordsNotConverted);
+													_g272._g275(ref line, lines, lineIndex);
+													goto WriteLine;
+												case _g1087.EnumHeader:
+
+													this.inEnum = true;
+													this.enumConverter.Copyright_LorriVik_g2171(ref line, this);
+													break;
+												case _g1087.FieldDeclaration:
+
+													if (_g1542._g1584(line, _g288._g168, 0, true) > -1)
+													{
+														_g643._g657(ref line, ref currentIndex, lines);
+													}
+
+													Copyright_LorriVik_g2526._g2529(ref line, _g2419._g2420._g1505(), false, false, out _);
+													isDeclaration = true;
+													_g387._g394(lines, ref currentIndex);
+													break;
+												case _g1087.ImportStatement:
+
+													bool skipImport;
+													this.ConvertImport(ref line, splitHeaderAndSource, sourceBuilder, fileName, out skipImport);
+													if (skipImport)
+													{
+														return;
+													}
+
+													Copyright_LorriVik_g2456._g2420._g2484(ref line);
+													goto WriteLine;
+												case _g1087.PackageStatement:
+
+													bool packageHandled;
+													this.ConvertPackage(ref line, splitHeaderAndSource, sourceBuilder, isSubLine, ref openNamespaceBrace, out packageHandled);
+													if (!packageHandled)
+													{
+														goto WriteLine;
+													}
+
+													return;
+											}
+										}
+
+										if (lineType == _g1087.MethodLogic)
+										{
+											if (_g1542._g1558(line, 0, _g288._g295, true, true))
+											{
+												Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.LocalClasses);
+												_g272._g275(ref line, lines, lineIndex);
+												goto WriteLine;
+											}
+
+											if (_g1542._g1558(line, 0, "assert", true, true))
+											{
+												this.ConvertAssert(ref line);
+											}
+											else if (Copyright_LorriVik_g851.Copyright_LorriVik_g866(line))
+											{
+												this._g2278 = true;
+												_g272._g287(lines, lineIndex);
+												this.ConvertCondition(ref line);
+
+												_g2149 ifBlock = new _g2149(_g2148.IfBlock, this, _g1542._g1553(line));
+												this._g2283.Push(ifBlock);
+											}
+											else if (Copyright_LorriVik_g851._g867(line))
+											{
+												this._g2278 = true;
+												this.ConvertCondition(ref line);
+												this._g2283.Push(new _g2149(_g2148.ElseIfBlock, this, _g1542._g1553(line)));
+											}
+											else if (Copyright_LorriVik_g851._g868(line))
+											{
+												_g272._g287(lines, lineIndex);
+												this._g2278 = true;
+												// A ';' inside the for parentheses marks a classic
+												// three-part loop. Without one, the header is a
+												// for-each.
+												int openParen = line.IndexOf('(');
+												if (_g1542.Copyright_LorriVik_g1581(_g107._g108(line, openParen), ';', 0) > -1)
+												{
+													this.ConvertForLoop(ref line, lines, lineIndex);
+												}
+												else
+												{
+													this.ConvertForEachLoop(ref line, lines, lineIndex);
+												}
+
+												var forBlock = new _g2149(_g2148.ForBlock, this, _g1542._g1553(line));
+												this._g2283.Push(forBlock);
+											}
+											else if (Copyright_LorriVik_g851._g869(line, out bool isWhileLoop, out bool isDoWhileEnd))
+											{
+												this._g2278 = true;
+												if (isWhileLoop)
+												{
+													this.ConvertCondition(ref line);
+													// For a while with an empty body, such as "while
+													// (x());", the condition line is kept. The ';' moves
+													// to a new line one indent unit deeper, so the loop
+													// gets a body line of its own.
+													if (line.EndsWith(';'))
+													{
+														lines.Insert(lineIndex + 1, _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + ";");
+														line = line.TrimEnd(';');
+													}
+
+													_g272._g287(lines, lineIndex);
+
+													string whileCondition;
+													_g643._g744(line, out whileCondition);
+
+													_g2149 whileBlock = new _g2149(_g2148.WhileBlock, whileCondition, this, _g1542._g1553(line));
+													_g2195.Copyright_LorriVik_g2196(ref line, lines, lineIndex);
+													this._g2283.Push(whileBlock);
+												}
+												else if (isDoWhileEnd)
+												{
+													this.ConvertCondition(ref line);
+													if (this._g2283.Count > 0 && this._g2283.Peek().Copyright_LorriVik_g2156 == _g2148.DoWhileBlock)
+													{
+														// This only marks the block for closing. The pop
+														// happens after the line is written, so the closing
+														// while is emitted inside the do block.
+														closeDoWhile = true;
+													}
+												}
+											}
+											else if (_g1542._g1558(line, 0, _g288._g329, true, true))
+											{
+												if (this.returnType != null)
+												{
+													int returnPosition = Copyright_LorriVik_g501._g512(line, _g288._g329);
+													if (returnPosition > -1)
+													{
+														string returnValue = line.Substring(returnPosition + _g288._g329.Length).TrimStart().TrimEnd(';', ' ');
+														// The line is rebuilt from indent, keyword, value
+														// and ';' only when _g2399 changed the value.
+														// Without a recorded return type, the line is left
+														// as it is.
+														if (this.returnType._g2399(ref returnValue, false))
+														{
+															line = _g1542._g1553(line) + _g288._g329 + " " + returnValue + ";";
+														}
+													}
+												}
+											}
+											else if (_g1542._g1558(line, 0, _g288._g294, true, true))
+											{
+												this.ConvertCatch(ref line);
+
+												this._g2283.Push(new _g2149(_g2148.CatchBlock, this, _g1542._g1553(line)));
+											}
+											else if (_g1542._g1558(line, 0, _g288._g293, true, true))
+											{
+												this._g2278 = true;
+												_g643._g658(line, lines, lineIndex, ref currentIndex);
+												this.CheckCasePattern(ref line);
+
+												if (this._g2283.Count > 0)
+												{
+													this._g2283.Peek()._g2163(ref line, this, lines, lineIndex, ref openCaseBrace);
+												}
+											}
+											else if (_g1542._g1558(line, 0, _g288._g333, true, true))
+											{
+												this._g2278 = true;
+												_g2149 switchBlock = new _g2149(_g2148.SwitchBlock, this, _g1542._g1553(line));
+												this._g2283.Push(switchBlock);
+												switchBlock._g2162(ref line, lines, lineIndex);
+
+												if (switchBlock._g2158)
+												{
+													goto WriteLine;
+												}
+											}
+											else if (Copyright_LorriVik_g501._g505(line) == _g288._g298 + ":")
+											{
+												this._g2278 = true;
+												if (this._g2283.Count > 0)
+												{
+													bool isCaseHandled;
+													this._g2283.Peek()._g2164(ref line, this, ref openCaseBrace, out isCaseHandled);
+													if (isCaseHandled)
+													{
+														goto WriteLine;
+													}
+												}
+											}
+											else if (line.EndsWith(':') && _g962._g967(line.TrimEnd(':').Trim()))
+											{
+												// A label is held back and not written. _g2322 hands
+												// it to the next block that is not a type, method or
+												// constructor, then clears it, so each label is used
+												// once.
+												this.pendingLabel = line.TrimEnd(':').TrimEnd();
+												return;
+											}
+											else if (_g1542._g1558(line, 0, _g288._g292 + " ", true, true))
+											{
+												// A labelled jump becomes a goto. The keyword is
+												// replaced, and a fixed suffix, different for each
+												// of the two keywords, is appended to the label
+												// before the ';'.
+												line = _g1542._g1575(line, _g288._g292, "goto", false, true);
+												line = line.TrimEnd(';').TrimEnd() + _g1090._g1132 + ";";
+											}
+											else if (_g1542._g1558(line, 0, _g288._g297 + " ", true, true))
+											{
+												line = _g1542._g1575(line, _g288._g297, "goto", false, true);
+												line = line.TrimEnd(';').TrimEnd() + _g1090.Copyright_LorriVik_g1131 + ";";
+											}
+											else if (_g1542._g1558(line, 0, "synchronized", true, true))
+											{
+												this._g2278 = true;
+												var lockBlock = new _g2149(_g2148.LockBlock, this, _g1542._g1553(line));
+												this._g2283.Push(lockBlock);
+
+												// With the option on, a scoped_lock becomes the
+												// first line after the block's '{', and the
+												// synchronized line itself is not written. The
+												// LockBlock pushed above is popped by the matching
+												// '}'. A lock target of this becomes the lock field,
+												// or lock_object when none is known.
+												if (Options._g753.Copyright_LorriVik_g776)
+												{
+													int braceIndex = _g1707._g1762(lines, lineIndex + 1);
+													if (braceIndex > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true))
+													{
+														int openParen = line.IndexOf('(');
+														int closeParen = _g107._g112(line, openParen);
+														if (closeParen > -1)
+														{
+															string lockTarget = _g107._g109(line, openParen, closeParen);
+															if (lockTarget == _g288._g334)
+															{
+																string lockField = _g643._g668;
+																if (lockField.Length > 0)
+																{
+																	lockTarget = lockField;
+																}
+																else
+																{
+																	lockTarget = "lock_object";
+																}
+															}
+
+															string lockIndent;
+															if (splitHeaderAndSource)
+															{
+																lockIndent = _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
+															}
+															else
+															{
+																lockIndent = _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
+															}
+
+															lines.Insert(braceIndex + 1, lockIndent + "std::scoped_lock<std::mutex> lock(" + lockTarget + ");");
+															return;
+														}
+													}
+												}
+												else
+												{
+													Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.MultithreadLocking);
+												}
+											}
+											else if (_g1542._g1558(line, 0, _g288._g338, true, true) && Copyright_LorriVik_g501._g508(Copyright_LorriVik_g501._g505(line), _g288._g338 + "("))
+											{
+												this._g2278 = true;
+												if (_g272._g277(line, lines, lineIndex))
+												{
+													this.ConvertTryWithResources(line, lines, lineIndex, out string resourceCode, out bool _);
+
+													_g2149 tryBlock = new _g2149(_g2148.TryWithResourceManagementBlock, this, _g1542._g1553(line));
+													this._g2283.Push(tryBlock);
+													tryBlock._g2159();
+
+													// The resource setup is appended directly, and the
+													// try line itself is never written.
+													// ConvertTryWithResources has already rewritten the
+													// following lines.
+													Copyright_LorriVik_g1316.Copyright_LorriVik_g1331(this._g2282);
+													if (resourceCode.Length > 0)
+													{
+														this._g2282.Append(resourceCode);
+													}
+
+													return;
+												}
+											}
+											else if (this._g2278 && _g1707._g1779(line))
+											{
+												isDeclaration = true;
+												Copyright_LorriVik_g2526._g2528(ref line, this, lines, lineIndex);
+											}
+
+											if (!isSubLine)
+											{
+												_g1073.Copyright_LorriVik_g1076(ref line, this._g2282, lines, lineIndex, this);
+											}
+
+											string usingNamespace = _g2419._g2420._g467;
+											if (usingNamespace.Length > 0)
+											{
+												_g370.Copyright_LorriVik_g371(ref line, usingNamespace);
+											}
+
+											if (_g643._g699(ref line))
+											{
+												goto WriteLine;
+											}
+
+											_g2199._g2214(ref line, this.typeMappings._g418);
+											this.ConvertGenericCreations(ref line);
+										}
+
+										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										{
+											bool isUnsupportedReference;
+											this.ConvertMethodReferences(ref line, out isUnsupportedReference);
+											if (isUnsupportedReference)
+											{
+												goto WriteLine;
+											}
+
+											_g2199._g2212(ref line, this.typeMappings._g418);
+											_g2199.Copyright_LorriVik_g2211(ref line, this.typeMappings._g418, isDeclaration, this._g2282);
+											_g2199.Copyright_LorriVik_g2216(ref line);
+											_g2199._g2215(ref line, this.typeMappings._g424);
+											// A property cannot be passed by ref, so the flag goes
+											// through a local and is then written back.
+											bool flag = this.Copyright_LorriVik_g2286;
+											_g2199._g2219(ref line, this.typeMappings._g422, this._g2284, ref flag);
+											this.Copyright_LorriVik_g2286 = flag;
+											_g2199._g2220(ref line);
+										}
+
+										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration || lineType == _g1087.StandardMethodHeader || lineType == _g1087.ConstructorMethodHeader)
+										{
+											Copyright_LorriVik_g401._g368(ref line, isDeclaration);
+										}
+
+										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										{
+											this.ConvertUnsignedRightShift(ref line);
+											this.ConvertEnumMethods(ref line);
+											_g2199.Copyright_LorriVik_g2226(ref line);
+										}
+
+										_g643._g704(ref line);
+										if (!isSubLine)
+										{
+											_g817._g825(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, lineType == _g1087.StandardMethodHeader || lineType == _g1087.ConstructorMethodHeader);
+										}
+
+										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										{
+											_g2328._g2330(ref line);
+											_g2328._g2333(ref line, lines, lineIndex, this);
+											if (_g1542.Copyright_LorriVik_g1581(line, ".class", 0, true) > -1)
+											{
+												Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.NoEquivalentToClassMethod);
+											}
+
+											_g2328._g2338(ref line);
+											this.ParenthesizeCasts(ref line);
+										}
+
+										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										{
+											string className = _g2419._g2420._g1505();
+											Copyright_LorriVik_g2456._g2420._g2478(ref line, className, isDeclaration);
+											// Each of these passes may clear the line to show it
+											// has been consumed. Nothing is written then, not even
+											// an empty line.
+											if (line.Length == 0)
+											{
+												return;
+											}
+
+											Copyright_LorriVik_g2456._g2420._g2480(ref line, className, isDeclaration);
+											if (line.Length == 0)
+											{
+												return;
+											}
+
+											Copyright_LorriVik_g2456._g2420._g2482(ref line, className, isDeclaration);
+											if (line.Length == 0)
+											{
+												return;
+											}
+
+											if (lineType == _g1087.MethodLogic)
+											{
+												Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g2481(ref line, className, isDeclaration);
+												if (line.Length == 0)
+												{
+													return;
+												}
+											}
+
+											Copyright_LorriVik_g2456._g2420._g1188(ref line, false);
+											Copyright_LorriVik_g2456._g2420._g1187(ref line, false);
+											Copyright_LorriVik_g2456._g2420._g2474(ref line, className, isDeclaration);
+											Copyright_LorriVik_g2456._g2420._g2475(ref line, className, isDeclaration);
+											Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g2476(ref line, isDeclaration);
+											Copyright_LorriVik_g2456._g2420._g2477(ref line, className, isDeclaration);
+										}
+
+										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										{
+											_g2199._g2222(ref line);
+										}
+
+										_g1054._g1064(ref line, isDeclaration);
+										_g2199._g2210(ref line);
+										_g643._g693(ref line);
+									}
+
+									_g2328._g2339(ref line);
+									if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+									{
+										_g1073._g1084(ref line);
+										this.ConvertNewExpressions(ref line);
+									}
+
+									_g975._g1032(ref line);
+									Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1186(ref line, this._g2280);
+									_g2199._g2223(ref line);
+
+									if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+									{
+										_g643._g678(ref line);
+										if (!isSubLine)
+										{
+											_g643._g725(ref line, this.inConstructor);
+										}
+									}
+
+									// Both spellings of a wildcard type argument are caught, with
+									// and without a space after '<'.
+									if (_g1542.Copyright_LorriVik_g1581(line, "<?", 0, true) > -1 || _g1542.Copyright_LorriVik_g1581(line, "< ?", 0, true) > -1)
+									{
+										Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.WildcardGenerics);
+									}
+
+									if (!isSubLine)
+									{
+										_g643._g679(ref line);
+									}
+
+									Copyright_LorriVik_g2456._g2420._g2484(ref line);
+								}
+							}
+						}
+					}
+				}
+
+				// Lines of one character or less after trimming, such as a bare brace, skip this
+				// handling but are still appended below.
+				WriteLine: if (line.Trim().Length > 1)
+				{
+					if (_g1542._g1558(line, 0, _g133._g135, true, true))
+					{
+						if (_g1542._g1558(line, 0, _g133._g135 + "static_assert", true, true))
+						{
+							this._g2284._g237();
+						}
+					}
+					else
+					{
+						if (Options._g753._g814)
+						{
+							_g643._g723(ref line, this._g2284);
+						}
+						else
+						{
+							this.HandleScopeExit(line);
+						}
+
+						this._g2284.Copyright_LorriVik_g241(line);
+						bool isTypeHeader = lineType == _g1087.ClassHeader || lineType == _g1087.InterfaceHeader;
+						_g643._g700(ref line, _g1090._g1122(lineType), isTypeHeader, false, false, false, this._g2282, ref this.currentAccessModifier);
+					}
+				}
+
+				if (!isSubLine)
+				{
+					Copyright_LorriVik_g1316.Copyright_LorriVik_g1331(this._g2282);
+				}
+
+				// _g2245._g2250 may write the line itself. Otherwise lines are joined with CRLF,
+				// and the first line in an empty builder gets no leading break.
+				if (!_g2245._g2250(ref line, this, splitHeaderAndSource))
+				{
+					if (this._g2282.Length == 0)
+					{
+						this._g2282.Append(line);
+					}
+					else
+					{
+						this._g2282.Append("\r\n" + line);
+					}
+				}
+
+				// In split mode this ';' turns the method header into a declaration in the header.
+				// The definition is written to the source builder after the try block.
+				if (splitHeaderAndSource && isMethodHeader && !isSubLine)
+				{
+					this._g2282.Append(';');
+				}
+
+				if (trailingComment.Length > 0)
+				{
+					this._g2282.Append(" " + _g133._g135 + trailingComment);
+				}
+
+				if (openCaseBrace && this._g2283.Count > 0)
+				{
+					this._g2282.Append("\r\n" + this._g2283.Peek()._g2155 + "{");
+				}
+
+				if (openNamespaceBrace)
+				{
+					this._g2282.Append("\r\n{");
+					if (splitHeaderAndSource)
+					{
+						sourceBuilder.Append("\r\n{");
+					}
+				}
+
+				// The do block is popped only now, after its closing while line has been written.
+				if (closeDoWhile && this._g2283.Count > 0)
+				{
+					this.PopBlock(lines, lineIndex, false, out _, out _, out _, out _, out restoreHeaderBuilder);
+
+					Copyright_LorriVik_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
+				}
+
+				// When _g5._g14 is set and no further line follows, an open method or constructor
+				// that is the only block left is closed here with '}'.
+				if (lineType == _g1087.MethodLogic && !isSubLine && _g5._g14 && _g1707._g1762(lines, lineIndex + 1) == -1)
+				{
+					if (this._g2278 && this._g2283.Count == 1 && (this._g2283.Peek().Copyright_LorriVik_g2156 == _g2148.MethodBlock || this._g2283.Peek().Copyright_LorriVik_g2156 == _g2148.ConstructorBlock))
+					{
+						this._g2282.Append("\r\n}");
+						this.EndMethod(lines, ref currentIndex);
+					}
+					else
+					{
+						_g387._g394(lines, ref currentIndex);
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Copyright_LorriVik_g1316._g1347(this._g2282, isSubLine, ex);
+			}
+
+			if (splitHeaderAndSource && isMethodHeader && !isSubLine)
+			{
+				this._g2284.Copyright_LorriVik_g241(initializerList);
+				this.WriteSourceDefinition(ref line, sourceBuilder, initializerList, templateDeclaration);
+			}
+
+			// WriteSourceDefinition switched _g2282 to the source builder. Closing a method sets
+			// restoreHeaderBuilder, so the lines that follow go to the header again.
+			if (splitHeaderAndSource && restoreHeaderBuilder && !isSubLine)
+			{
+				this._g2282 = headerBuilder;
+			}
+		}
+
+		/// <summary>
+		/// Closes the open namespace in the header and, in split mode, in the source. It does
+		/// nothing outside a namespace. A new package statement calls it before opening its own
+		/// namespace.
+		/// </summary>
+		public void _g2290(bool splitHeaderAndSource, StringBuilder sourceBuilder)
+		{
+			if (!this.inNamespace)
+			{
+				return;
+			}
+
+			this._g2282.Append("\r\n}");
+			if (splitHeaderAndSource)
+			{
+				sourceBuilder.Append("\r\n}");
+			}
+		}
+
+		/// <summary>
+		/// Resets the per-method state that the header converters set, so the next member starts
+		/// clean.
+		/// </summary>
+		private void EndMethod(List<string> lines, ref int lineIndex)
+		{
+			this._g2278 = false;
+			this.isStaticMember = false;
+			this.hasOverrideAnnotation = false;
+			this.returnType = null;
+			this.inConstructor = false;
+			_g537._g540(this._g2282, this._g2283.Count + 1);
+			_g2419._g2420._g1482();
+			_g387._g394(lines, ref lineIndex);
+		}
+
+		private void ConvertMethodHeader(ref string line, List<string> lines, int lineIndex, ref bool splitHeaderAndSource, bool splitByDefault, ref bool isMethodHeader, ref string templateDeclaration)
+		{
+			this._g2278 = true;
+			this.isStaticMember = _g1542._g1584(line, _g288._g168, 0, true) > -1;
+			this.inConstructor = false;
+			this.catchCounter = 0;
+
+			// For a close() method, each delete statement from the list is added at the top of the
+			// body, unless the body already calls close on the same name. For example, "delete
+			// res;" is skipped when "res.close();" is present. insertIndex advances with each
+			// insert, so the statements keep the list's order.
+			bool isCloseMethod = false;
+			if (_g643._g674 && line.Contains("void close()"))
+			{
+				isCloseMethod = true;
+				if (_g643._g664 && _g2419._g2420._g1497 > 0)
+				{
+					int braceIndex = _g1707._g1762(lines, lineIndex + 1);
+					if (braceIndex > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true))
+					{
+						string bodyIndent = _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
+						int insertIndex = braceIndex;
+
+						IReadOnlyList<string> deleteStatements = Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g661;
+						if (deleteStatements != null)
+						{
+							List<string> closeCalls = new List<string>();
+							_g272._g280(lines, "close", braceIndex + 1, false, false, closeCalls);
+
+							for (int i = 0; i < closeCalls.Count; i++)
+							{
+								closeCalls[i] = closeCalls[i].Trim();
+							}
+
+							foreach (string deleteStatement in deleteStatements)
+							{
+								string closeCall = deleteStatement.Substring("delete".Length).TrimStart().TrimEnd(';', ' ') + ".close();";
+
+								if (!closeCalls.Contains(closeCall))
+								{
+									insertIndex++;
+									lines.Insert(insertIndex, bodyIndent + deleteStatement);
+								}
+							}
+						}
+					}
+				}
+			}
+
+			// _g665 is tried only while _g2433 is unset. If it returns false, _g2434 still runs
+			// through the second check.
+			if (!_g2419._g2420._g2433 && _g643._g665(this._g2282, ref this.currentAccessModifier, _g1542._g1553(line)))
+			{
+				_g2419._g2420._g2434();
+			}
+
+			if (!_g2419._g2420._g2433)
+			{
+				_g2419._g2420._g2434();
+			}
+
+			_g2419._g2420._g1518(line);
+			bool isSynchronized;
+			int methodFlags;
+			_g177 returnTypeInfo;
+			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, _g2419._g2420._g1505(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out isSynchronized, out methodFlags, false, out returnTypeInfo, _g2419._g2420._g2442, this._g2284, isCloseMethod);
+
+			// A templated method stays in the header, because C++ needs a template's definition
+			// wherever it is used. Otherwise the option may keep the method in the header, or the
+			// split falls back to splitByDefault.
+			if (Options._g753._g810)
+			{
+				if (templateDeclaration.Length > 0)
+				{
+					splitHeaderAndSource = false;
+				}
+				else if (Options._g753._g808 && _g2419._g2420._g2435)
+				{
+					splitHeaderAndSource = false;
+				}
+				else
+				{
+					splitHeaderAndSource = splitByDefault;
+				}
+			}
+
+			string methodName = _g1090._g1127(line);
+			bool isMainWithArgs = false;
+
+			// Only a single parameter already converted to array<std::wstring> qualifies. With the
+			// option on, main takes std::vector<std::wstring> &args, and _g355._g360 is informed.
+			if (this.isStaticMember && methodName == "main" && _g1542._g1558(line, 0, "public static void main(", true, true))
+			{
+				int openParen = line.IndexOf('(');
+				int closeParen = _g107._g112(line, openParen);
+				if (closeParen > -1)
+				{
+					string parameters = _g107._g109(line, openParen);
+					if (parameters.Length > 0 && _g1542._g1578(parameters, ',', false).Count == 1 && Copyright_LorriVik_g501._g508(parameters, "array<std::wstring>"))
+					{
+						isMainWithArgs = true;
+						if (Options._g753._g759)
+						{
+							string argsName = _g962._g969(parameters, -1);
+							string newParameters = "std::vector<std::wstring> &" + argsName;
+							line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, openParen + 1, closeParen - openParen - 1, newParameters);
+							_g355._g360(true);
+						}
+					}
+				}
+			}
+
+			// A main with arguments keeps its name, since C++ starts a program at main.
+			if (!isMainWithArgs && Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1666(out string newName, out _g2455 renameKind))
+			{
+				if (renameKind != default(_g2455))
+				{
+					Copyright_LorriVik_g2456._g2420._g2483(methodName, renameKind);
+				}
+
+				line = _g1542._g1577(line, methodName, newName, false, true);
+				methodName = newName;
+			}
+
+			if (returnTypeInfo != null)
+			{
+				string typeText = returnTypeInfo._g178, typeName = returnTypeInfo.Copyright_LorriVik_g156, typeGenerics = returnTypeInfo._g157;
+				if (Options._g753._g804 && typeText.Length > 0)
+				{
+					_g643.Copyright_LorriVik_g716(ref typeText, ref typeName, ref typeGenerics);
+				}
+
+				this.returnType = new _g2392(typeName, typeGenerics, typeText);
+			}
+			else
+			{
+				this.returnType = null;
+			}
+
+			bool isFinalizer;
+
+			if (methodName == "finalize" && _g2419._g2420._g1505().Length > 0)
+			{
+				isFinalizer = true;
+
+				if (Copyright_LorriVik_g501._g510(line, " override"))
+				{
+					line = line.Substring(0, line.Length - " override".Length);
+				}
+
+				Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.Finalizer);
+			}
+			else
+			{
+				isFinalizer = false;
+			}
+
+			// A static member drops final, because C++ accepts final only on virtual members.
+			if (this.isStaticMember)
+			{
+				line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " ", "", false, true);
+			}
+			else if (!isFinalizer && !line.Contains("public ~") && !line.Contains("virtual ~"))
+			{
+				this.AddVirtualOrOverride(ref line, methodName, false);
+				_g520.Copyright_LorriVik_g536(ref line, ref methodName, methodFlags, !this.isStaticMember);
+			}
+
+			isMethodHeader = true;
+			// The value stored here is passed to _g643 for the lines later written to the source
+			// builder.
+			this._g2285 = _g1542._g1553(line);
+
+			if (isSynchronized)
+			{
+				// The lock is inserted into the body lines before they are read, so it is
+				// converted along with them.
+				this.ConvertSynchronizedMethod(lines, lineIndex);
+			}
+
+			var methodBlock = new _g2149(_g2148.MethodBlock, this, _g1542._g1553(line));
+			this._g2283.Push(methodBlock);
+		}
+
+		private void ConvertConstructorHeader(ref string line, List<string> lines, int lineIndex, ref bool splitHeaderAndSource, bool splitByDefault, ref bool isMethodHeader, ref string comment, ref string templateDeclaration, ref string initializerList)
+		{
+			this._g2278 = true;
+			this.isStaticMember = _g1542._g1584(line, _g288._g168, 0, true) > -1;
+			this.inConstructor = true;
+			this.returnType = null;
+			this.catchCounter = 0;
+
+			if (!_g2419._g2420._g2433 && _g643._g665(this._g2282, ref this.currentAccessModifier, _g1542._g1553(line)))
+			{
+				_g2419._g2420._g2434();
+			}
+
+			if (!_g2419._g2420._g2433)
+			{
+				_g2419._g2420._g2434();
+			}
+
+			_g2419._g2420._g1518(line);
+			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, _g2419._g2420._g1505(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, true, out _g177 _, _g2419._g2420._g2442, this._g2284, false);
+
+			if (Options._g753._g810)
+			{
+				if (templateDeclaration.Length > 0)
+				{
+					splitHeaderAndSource = false;
+				}
+				else if (Options._g753._g808 && _g2419._g2420._g2435)
+				{
+					splitHeaderAndSource = false;
+				}
+				else
+				{
+					splitHeaderAndSource = splitByDefault;
+				}
+			}
+
+			string constructorName = _g1090._g1127(line);
+			string baseInitializer = "";
+			bool callsThis = false;
+
+			if (_g2419._g2420._g1505() != _g643._g719)
+			{
+				if (_g975._g1015(constructorName, out string newName))
+				{
+					line = _g1542._g1577(line, constructorName, newName, false, true);
+				}
+
+				int braceIndex = _g1707._g1762(lines, lineIndex + 1);
+				if (braceIndex > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true))
+				{
+					bool needsOuterInstance = !this.isStaticMember && _g2419._g2420.Copyright_LorriVik_g2446;
+
+					int firstStatementIndex = _g1707._g1762(lines, braceIndex + 1);
+					int closingBraceIndex = _g272._g278(lines, braceIndex);
+
+					if (closingBraceIndex > -1)
+					{
+						// The scan starts after the first statement, because a this( or base( call
+						// there is handled below. A later call cannot become an initializer list,
+						// so it only gets the FlexibleConstructorBody note.
+						for (int i = firstStatementIndex + 1; i < closingBraceIndex; i++)
+						{
+							if (_g1542._g1558(lines[i], 0, "this(", true, true) || _g1542._g1558(lines[i], 0, "base(", true, true))
+							{
+								Copyright_LorriVik_g1316._g1340(lines, i, Copyright_LorriVik_g186.FlexibleConstructorBody);
+								break;
+							}
+						}
+					}
+
+					// When the body is empty, its first line is the '}'. Inserted lines then take
+					// that brace's indent plus one unit.
+					string firstStatement = lines[firstStatementIndex].Trim();
+					string bodyIndent;
+					if (firstStatement == "}")
+					{
+						bodyIndent = _g1542._g1553(lines[firstStatementIndex]) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
+					}
+					else
+					{
+						bodyIndent = _g1542._g1553(lines[firstStatementIndex]);
+					}
+
+					callsThis = Copyright_LorriVik_g501._g508(firstStatement, "this(");
+					bool callsBase = !callsThis && Copyright_LorriVik_g501._g508(firstStatement, "base(");
+
+					int insertIndex;
+					if (callsThis || callsBase)
+					{
+						insertIndex = firstStatementIndex;
+
+						bool hasLambda = _g1542.Copyright_LorriVik_g1581(firstStatement, "->", 0, true) > -1;
+						bool hasAnonymousClass = !hasLambda && _g387._g393(firstStatement, lines, firstStatementIndex, out _, out _, out _, out _, out _);
+						if (hasLambda || hasAnonymousClass)
+						{
+							// A chained call that holds a lambda or an anonymous class is not
+							// moved into the initializer list. It stays in the body with the
+							// chained-constructor note, and only this or base is renamed.
+							comment = comment + Copyright_LorriVik_g2266;
+
+							if (callsThis)
+							{
+								if (_g2419._g2420._g1505().Length > 0)
+								{
+									firstStatement = _g1542._g1577(firstStatement, _g288._g334, _g2419._g2420._g1505(), false, true);
+									lines[firstStatementIndex] = firstStatement;
+								}
+							}
+							else if (callsBase && _g2419._g2420.Copyright_LorriVik_g466.Length > 0)
+							{
+								firstStatement = _g1542._g1577(firstStatement, "base", _g2419._g2420._g465, false, true);
+								lines[firstStatementIndex] = firstStatement;
+							}
+						}
+						else if (callsThis)
+						{
+							if (needsOuterInstance)
+							{
+								int openParen = firstStatement.IndexOf('(');
+								if (_g107._g108(firstStatement, openParen).Length == 0)
+								{
+									// An inner-class constructor forwards the outer instance.
+									// "this(a);" becomes "this(outerInstance, a);", and "this();"
+									// becomes "this(outerInstance);".
+									firstStatement = firstStatement.Insert(openParen + 1, "outerInstance");
+								}
+								else
+								{
+									firstStatement = firstStatement.Insert(openParen + 1, "outerInstance, ");
+								}
+							}
+
+							if (_g2419._g2420._g1505().Length == 0)
+							{
+								Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.NoCurrentClassCanBeDetermined);
+								if (comment.Length > 0)
+								{
+									comment = comment + " - " + firstStatement;
+								}
+								else
+								{
+									comment = firstStatement;
+								}
+							}
+							else
+							{
+								firstStatement = _g2259._g2263(firstStatement, true, this, false);
+								firstStatement = _g1542._g1577(firstStatement, _g288._g334, _g2419._g2420._g1505(), false, true);
+								_g133._g142(ref firstStatement, out string statementComment);
+
+								if (comment.Length > 0)
+								{
+									comment = comment + " - " + statementComment;
+								}
+								else
+								{
+									comment = statementComment;
+								}
+
+								initializerList = " : " + firstStatement.TrimEnd(';', ' ');
+							}
+
+							// The chained call now lives in initializerList, for example " :
+							// Foo(outerInstance, a)" once this is replaced by the class name. Its
+							// body line is overwritten with "ignore".
+							lines[firstStatementIndex] = "ignore";
+						}
+						else if (callsBase)
+						{
+							if (needsOuterInstance)
+							{
+								_g179 outerInfo = Copyright_LorriVik_g2456._g2420._g1645(_g2419._g2420._g1514, _g2419._g2420.Copyright_LorriVik_g1496);
+								if (outerInfo != null)
+								{
+									int openParen = firstStatement.IndexOf('(');
+									string arguments = firstStatement.Substring(openParen);
+
+									if (!_g1542._g1558(arguments, 1, "outerInstance", true, true))
+									{
+										// The arguments are wrapped in a throwaway "x = new ..."
+										// expression so the rewrite used for new expressions can
+										// adjust them. Only the text from the first '(' onward is
+										// kept and placed after base.
+										string newExpression = "x = new " + outerInfo._g182 + outerInfo._g183 + arguments;
+										Copyright_LorriVik_g2456._g2420._g1188(ref newExpression, false);
+										int newExpressionParen = newExpression.IndexOf('(');
+
+										if (newExpressionParen > -1)
+										{
+											firstStatement = _g1542._g1553(firstStatement) + "base" + newExpression.Substring(newExpressionParen);
+											lines[firstStatementIndex] = firstStatement;
+										}
+									}
+								}
+							}
+
+							if (_g2419._g2420.Copyright_LorriVik_g466.Length == 0)
+							{
+								Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.NoBaseClassCanBeDetermined);
+								firstStatement = _g1542._g1577(firstStatement, "base", "super", false, true);
+								if (comment.Length > 0)
+								{
+									comment = comment + " - " + firstStatement;
+								}
+								else
+								{
+									comment = firstStatement;
+								}
+							}
+							else
+							{
+								firstStatement = _g2259._g2263(firstStatement, true, this, false);
+								firstStatement = _g1542._g1577(firstStatement, "base", _g2419._g2420._g465, false, true);
+								_g133._g142(ref firstStatement, out string statementComment);
+
+								if (comment.Length > 0)
+								{
+									comment = comment + " - " + statementComment;
+								}
+								else
+								{
+									comment = statementComment;
+								}
+
+								initializerList = " : " + firstStatement.TrimEnd(';', ' ');
+							}
+
+							lines[firstStatementIndex] = "ignore";
+						}
+					}
+					else
+					{
+						if (needsOuterInstance)
+						{
+							_g179 outerInfo = Copyright_LorriVik_g2456._g2420._g1645(_g2419._g2420._g1514, _g2419._g2420.Copyright_LorriVik_g1496);
+							if (outerInfo != null)
+							{
+								_g2503 baseClassInfo = Copyright_LorriVik_g2456._g2420._g1633(outerInfo._g182);
+								if (baseClassInfo != null && baseClassInfo._g488)
+								{
+									string baseArguments = _g1073._g1078(outerInfo._g180, _g2419._g2420._g1508);
+									initializerList = " : " + outerInfo._g180 + "(" + baseArguments + ")";
+								}
+							}
+						}
+
+						insertIndex = braceIndex;
+					}
+
+					if (needsOuterInstance)
+					{
+						int openParen = line.IndexOf('(');
+						string parameters = _g107._g109(line, openParen);
+						if (Copyright_LorriVik_g501._g512(parameters, "outerInstance") == -1)
+						{
+							string outerGenerics = _g2419._g2420.Copyright_LorriVik_g471;
+							string pointerKind = "*";
+							string outerParameter;
+							// The outer-instance parameter is a shared_ptr when the option applies
+							// to '*'. Otherwise it is the outer type in the '*' form given by
+							// _g643._g687.
+							if (Options._g753._g815(pointerKind))
+							{
+								outerParameter = "std::shared_ptr<" + _g2419._g2420._g1508.Replace(".", "::") + outerGenerics + "> outerInstance";
+							}
+							else
+							{
+								outerParameter = _g2419._g2420._g1508 + outerGenerics + _g643._g687(pointerKind) + "outerInstance";
+							}
+
+							if (parameters.Length == 0)
+							{
+								line = line.Insert(openParen + 1, outerParameter);
+							}
+							else
+							{
+								line = line.Insert(openParen + 1, outerParameter + ", ");
+							}
+
+							insertIndex++;
+							// The assignment goes right after the brace, or after the replaced
+							// chained call. This way the outer instance is set before any other
+							// body statement.
+							lines.Insert(insertIndex, _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "this.outerInstance = outerInstance;");
+
+							Copyright_LorriVik_g2456._g2420._g2462("outerInstance", _g2419._g2420._g1508, 0, false, outerGenerics, "", false, _g2419._g2420._g1508, false, false, false, false, false);
+							_g2503 classInfo = Copyright_LorriVik_g2456._g2420._g1630;
+
+							if (classInfo != null)
+							{
+								if (classInfo._g2508 || classInfo._g2509)
+								{
+									insertIndex++;
+
+									lines.Insert(insertIndex, "");
+								}
+							}
+						}
+					}
+
+					if (!this.isStaticMember)
+					{
+						_g2503 constructorInfo = Copyright_LorriVik_g2456._g2420._g1630;
+						if (constructorInfo != null)
+						{
+							// This call is not added when the constructor delegates with
+							// this(...). The delegated-to constructor takes the same path and
+							// inserts the call itself, so adding it here would run it twice.
+							if (!callsThis && constructorInfo._g2508)
+							{
+								insertIndex++;
+								lines.Insert(insertIndex, bodyIndent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2091 + "();");
+							}
+
+							if (constructorInfo._g2509)
+							{
+								baseInitializer = constructorInfo._g2510;
+							}
+						}
+					}
+				}
+
+				if (_g2419._g2420._g1497 > 0 && !this.isStaticMember)
+				{
+					_g2419._g2420._g2440();
+
+					int closingIndex = _g272._g278(lines, lineIndex);
+					// Field initializers are never merged into a delegating constructor, because a
+					// C++ constructor that delegates may have nothing else in its initializer
+					// list.
+					if (closingIndex > -1 && !callsThis)
+					{
+						_g643.Copyright_LorriVik_g696(ref line, lines, lineIndex + 1, closingIndex, out string fieldInitializers);
+						if (fieldInitializers.Length > 0)
+						{
+							if (initializerList.Length > 0)
+							{
+								initializerList = initializerList + ", " + fieldInitializers;
+							}
+							else
+							{
+								initializerList = " : " + fieldInitializers;
+							}
+						}
+					}
+				}
+			}
+
+			if (this.isStaticMember)
+			{
+				line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " ", "", false, true);
+			}
+
+			isMethodHeader = true;
+			this._g2285 = _g1542._g1553(line);
+
+			// The base initializer is skipped for a this(...) delegation for the same reason: a
+			// delegating initializer list holds only the delegation.
+			if (baseInitializer.Length > 0 && !callsThis)
+			{
+				if (initializerList.Length > 0)
+				{
+					initializerList = initializerList + ", " + baseInitializer;
+				}
+				else
+				{
+					initializerList = " : " + baseInitializer;
+				}
+			}
+
+			// In split mode the initializer list stays out of the header declaration.
+			// WriteSourceDefinition appends it to the definition in the source builder instead.
+			if (initializerList.Length > 0 && !splitHeaderAndSource)
+			{
+				line = line + initializerList;
+			}
+
+			var constructorBlock = new _g2149(_g2148.ConstructorBlock, this, _g1542._g1553(line));
+			this._g2283.Push(constructorBlock);
+		}
+
+		private void WriteSourceDefinition(ref string line, StringBuilder sourceBuilder, string initializerList, string templateDeclaration)
+		{
+			this._g2282 = sourceBuilder;
+
+			line = line.TrimStart();
+			_g643._g675(ref line);
+			string classQualifier = _g2419._g2420.Copyright_LorriVik_g2436;
+			if (line.StartsWith('~'))
+			{
+				line = classQualifier + line;
+			}
+			else
+			{
+				if (!_g1542._g1558(line, 0, _g2419._g2420._g1505() + "(", true, true))
+				{
+					_g643._g684(ref line);
+				}
+
+				int openParen = line.IndexOf('(');
+				if (openParen > -1)
+				{
+					string methodName = _g962._g969(line, openParen - 1);
+					line = _g1542._g1577(line, methodName + "(", classQualifier + methodName + "(", false, true);
+
+					if (initializerList.Length > 0)
+					{
+						_g643._g693(ref initializerList);
+						line = line + initializerList;
+					}
+				}
+			}
+
+			sourceBuilder.Append("\r\n");
+			if (_g2419._g2420._g2432.Length > 0)
+			{
+				sourceBuilder.Append("\r\n" + _g2419._g2420._g2432);
+			}
+
+			if (templateDeclaration.Length > 0)
+			{
+				sourceBuilder.Append("\r\n" + templateDeclaration);
+			}
+
+			Copyright_LorriVik_g1316.Copyright_LorriVik_g1331(sourceBuilder);
+			sourceBuilder.Append("\r\n" + this.GetNamespaceIndent(this.inNamespace) + line);
+		}
+
+		/// <summary>
+		/// Handles brace and block-keyword lines. isBlockLine tells the caller to skip statement
+		/// conversion. stopProcessing tells it to return without writing the line.
+		/// </summary>
+		private void ProcessBlockLine(ref string line, out bool isBlockLine, out bool stopProcessing, bool isSubLine, StringBuilder headerBuilder, StringBuilder sourceBuilder, List<string> lines, ref int lineIndex, ref int currentIndex, ref string trailingComment, out bool restoreHeaderBuilder, ref bool splitHeaderAndSource, bool splitByDefault)
+		{
+			stopProcessing = false;
+			restoreHeaderBuilder = false;
+
+			var blockLineType = _g1090.Copyright_LorriVik_g1096(line, this.inEnum);
+
+			if (blockLineType == _g1089.None)
+			{
+				isBlockLine = false;
+				return;
+			}
+
+			isBlockLine = true;
+
+			line = line.TrimEnd();
+
+			if (blockLineType == _g1089.OpeningBrace)
+			{
+				_g2149 currentBlock;
+				if (this._g2283.Count > 0)
+				{
+					currentBlock = this._g2283.Peek();
+				}
+				else
+				{
+					currentBlock = new _g2149(_g2148.UnknownBlock, this, _g1542._g1553(line));
+				}
+
+				// The '{' after a try-with-resources header is not written; only its block state
+				// is advanced.
+				if (this._g2283.Count > 0 && currentBlock._g2157 != _g850.WaitingForClosingBrace && currentBlock.Copyright_LorriVik_g2156 == _g2148.TryWithResourceManagementBlock)
+				{
+					currentBlock._g2159();
+					stopProcessing = true;
+					return;
+				}
+				else if (this._g2283.Count == 0 || currentBlock._g2157 != default(_g850))
+				{
+					// This brace opens no recorded block. If _g1090._g1115 allows it, lines at
+					// this position are rewritten and lineIndex steps back one. Otherwise the
+					// brace becomes an UnknownBlock that waits for its '}'.
+					if (_g1090._g1115(lines, lineIndex, this._g2278 || _g2419._g2420._g1498 == _g153.InterfaceType || this.inEnum))
+					{
+						if (_g2419._g2420.Copyright_LorriVik_g2441)
+						{
+							_g1073._g1083(lines, lineIndex);
+						}
+						else
+						{
+							List<string> removedLines = new List<string>();
+							_g1073._g1082(lines, lineIndex, removedLines);
+						}
+
+						lineIndex = lineIndex - 1;
+						stopProcessing = true;
+						return;
+					}
+					else
+					{
+						this._g2283.Push(new _g2149(_g2148.UnknownBlock, _g850.WaitingForClosingBrace, this, _g1542._g1553(line)));
+						return;
+					}
+				}
+				else if (currentBlock._g2157 == default(_g850))
+				{
+					// The brace belongs to the block its header just pushed. The block state is
+					// advanced, and the brace is written as usual.
+					currentBlock._g2159();
+					return;
+				}
+			}
+			else if (blockLineType == _g1089.ClosingBrace)
+			{
+				if (this._g2283.Count > 0)
+				{
+					// With requireWaitingForClosingBrace set, PopBlock returns null for a block
+					// that was not waiting, so closedBlock may be null below.
+					_g2149 closedBlock = this.PopBlock(lines, lineIndex, true, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out restoreHeaderBuilder);
+
+					if (closedClass && !_g2419._g2420._g2433 && _g643._g665(this._g2282, ref this.currentAccessModifier, _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086))
+					{
+						_g2419._g2420._g2434();
+					}
+
+					if (closedMethod)
+					{
+						this.EndMethod(lines, ref currentIndex);
+
+						if (Options._g753._g810)
+						{
+							if (Options._g753._g808 && _g2419._g2420._g2435)
+							{
+								splitHeaderAndSource = false;
+							}
+							else
+							{
+								splitHeaderAndSource = splitByDefault;
+							}
+						}
+					}
+					else if (closedClass || closedEnum || closedInterface)
+					{
+						// C++ needs a ';' after a class, enum or interface definition.
+						line = line + ";";
+
+						if (closedEnum)
+						{
+							if (closedBlock != null)
+							{
+								closedBlock.Copyright_LorriVik_g2161(line, lines, lineIndex, this._g2282, ref trailingComment);
+							}
+
+							// The enum converter finishes the enum and writes its output, so
+							// nothing more is written for this line.
+							this.inEnum = false;
+							this.enumConverter._g2170(line, this, headerBuilder);
+							stopProcessing = true;
+							return;
+						}
+					}
+
+					if (closedClass || closedInterface)
+					{
+						this.currentAccessModifier = "";
+					}
+
+					if (closedClass)
+					{
+						_g537._g538();
+
+						if (Copyright_LorriVik_g501._g512(_g2419._g2420._g1505(), "AnonymousInnerClass") == -1)
+						{
+							_g387._g392();
+						}
+
+						if (Options._g753._g814 && _g2419._g2420._g465.Length > 0 && !_g2419._g2420.Copyright_LorriVik_g2431)
+						{
+							if (!_g5._g14 || _g2259._g2262)
+							{
+								this._g2284._g238();
+								string baseClass = _g2419._g2420._g465;
+								_g2328._g2339(ref baseClass);
+								_g643.Copyright_LorriVik_g726(_g1542._g1553(line), this._g2282, _g2419._g2420._g1505(), baseClass, lines, lineIndex);
+							}
+						}
+
+						_g2503 classInfo = Copyright_LorriVik_g2456._g2420._g1630;
+						if (classInfo != null)
+						{
+							classInfo.Copyright_LorriVik_g2511(line, headerBuilder, sourceBuilder, splitHeaderAndSource, this.GetNamespaceIndent(this.inNamespace));
+
+							if (!_g2419._g2420._g2439)
+							{
+								// In this case a public no-argument constructor is generated. It
+								// gets an initializer list when _g2509 is set, and a call to the
+								// instance initializer when _g2508 is set.
+								if (classInfo._g2508 || classInfo._g2509)
+								{
+									var classIndent = _g1542._g1553(line);
+
+									this._g2282.Append("\r\n\r\npublic:");
+									this._g2282.Append("\r\n" + classIndent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + _g2419._g2420._g1505() + "()");
+
+									if (classInfo._g2509)
+									{
+										this._g2282.Append(" : " + classInfo._g2510);
+									}
+
+									this._g2282.Append("\r\n" + classIndent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "{");
+
+									if (classInfo._g2508)
+									{
+										this._g2282.Append("\r\n" + classIndent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2091 + "();");
+									}
+
+									this._g2282.Append("\r\n" + classIndent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "}");
+								}
+							}
+						}
+					}
+
+					if (!isSubLine)
+					{
+						Copyright_LorriVik_g1316.Copyright_LorriVik_g1331(this._g2282);
+					}
+
+					Copyright_LorriVik_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
+
+					if (closedBlock != null)
+					{
+						closedBlock.Copyright_LorriVik_g2161(line, lines, lineIndex, this._g2282, ref trailingComment);
+					}
+
+					if (closedClass || closedInterface)
+					{
+						_g2419._g2420._g1500();
+					}
+
+					// The end of a class may change the split mode for the members that follow.
+					if (closedClass && Options._g753._g808)
+					{
+						if (_g2419._g2420._g2435)
+						{
+							splitHeaderAndSource = false;
+						}
+						else
+						{
+							splitHeaderAndSource = splitByDefault;
+						}
+					}
+
+					if (splitHeaderAndSource && restoreHeaderBuilder && !isSubLine)
+					{
+						this._g2282 = headerBuilder;
+					}
+
+					stopProcessing = true;
+					return;
+				}
+				else
+				{
+					Copyright_LorriVik_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
+				}
+			}
+			else
+			{
+				if (this._g2283.Count > 0)
+				{
+					if (blockLineType == _g1089.Break)
+					{
+						_g2149 innermostBlock = null;
+
+						// ToArray returns the innermost block first. UnknownBlock entries pushed
+						// for unrecognized braces are passed over, so a break is judged by the
+						// nearest recognized block. When that block has _g2158 set, the break line
+						// is not written.
+						var blocks = this._g2283.ToArray();
+
+						for (var i = 0; i < blocks.Length; i++)
+						{
+							if (blocks[i].Copyright_LorriVik_g2156 != _g2148.UnknownBlock)
+							{
+								innermostBlock = blocks[i];
+								break;
+							}
+						}
+
+						if (innermostBlock != null && innermostBlock._g2158)
+						{
+							stopProcessing = true;
+							return;
+						}
+					}
+				}
+
+				if (blockLineType == _g1089.Else)
+				{
+					// Else, try, finally and do headers only push a block. The caller still writes
+					// the line unchanged.
+					this._g2283.Push(new _g2149(_g2148.ElseBlock, this, _g1542._g1553(line)));
+					return;
+				}
+				else if (blockLineType == _g1089.Try)
+				{
+					this._g2278 = true;
+					this._g2283.Push(new _g2149(_g2148.TryBlock, this, _g1542._g1553(line)));
+					return;
+				}
+				else if (blockLineType == _g1089.Finally)
+				{
+					this._g2283.Push(new _g2149(_g2148.FinallyBlock, this, _g1542._g1553(line)));
+					return;
+				}
+				else if (blockLineType == _g1089.Do)
+				{
+					this._g2278 = true;
+					_g272._g287(lines, lineIndex);
+					this._g2283.Push(new _g2149(_g2148.DoWhileBlock, this, _g1542._g1553(line)));
+				}
+			}
+		}
+
+		private void ConvertInterfaceMember(ref string line, List<string> lines, int lineIndex, ref string templateDeclaration, out bool isAbstractMember)
+		{
+			isAbstractMember = false;
+
+			_g1087 memberType = _g1090._g1105(line, _g272._g277(line, lines, lineIndex), "");
+
+			if (_g1090._g1135(memberType))
+			{
+				return;
+			}
+
+			line = line.TrimEnd();
+
+			// Java interface fields are implicitly static and final, so missing keywords are
+			// added.
+			if (memberType == _g1087.FieldDeclaration)
+			{
+				if (_g1542._g1584(line, _g288.Copyright_LorriVik_g306, 0, true) == -1)
+				{
+					line = _g1542._g1553(line) + _g288.Copyright_LorriVik_g306 + " " + line.TrimStart();
+				}
+
+				if (_g1542._g1584(line, _g288._g168, 0, true) == -1)
+				{
+					line = _g1542._g1553(line) + _g288._g168 + " " + line.TrimStart();
+				}
+			}
+			else if (memberType == _g1087.StandardMethodHeader)
+			{
+				if (_g1090._g1120(line).Length == 0)
+				{
+					line = _g1542._g1553(line) + _g288.Copyright_LorriVik_g326 + " " + line.TrimStart();
+				}
+
+				if (_g1090._g1102(line, lines, lineIndex))
+				{
+					line = _g1542._g1577(line, _g288._g298 + " ", "", false, true);
+				}
+			}
+			else if (memberType == _g1087.MethodLogic)
+			{
+				// A method line without a body is a declaration. It ends in "= 0;", a pure virtual
+				// function, and is prefixed with _g342 unless a template declaration was produced.
+				isAbstractMember = true;
+
+				if (line.Contains(_g288.Copyright_LorriVik_g326))
+				{
+					line = _g1542._g1577(line, _g288.Copyright_LorriVik_g326 + " ", "", false, true);
+				}
+
+				if (line.Contains(_g288._g289))
+				{
+					line = _g1542._g1577(line, _g288._g289 + " ", "", false, true);
+				}
+
+				_g2419._g2420._g1518(line);
+				_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, "", false, true, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, _g2419._g2420._g2442, this._g2284, false);
+				// State from the signature pass is cleared at once, because no body follows.
+				_g2419._g2420._g1482();
+				this.hasOverrideAnnotation = false;
+
+				if (templateDeclaration.Length == 0)
+				{
+					line = _g1542._g1553(line) + _g288.Copyright_LorriVik_g326 + " " + _g288._g342 + " " + line.TrimStart().TrimEnd(';');
+				}
+				else
+				{
+					line = _g1542._g1553(line) + _g288.Copyright_LorriVik_g326 + " " + line.TrimStart().TrimEnd(';');
+				}
+
+				line = line + " = 0;";
+			}
+		}
+
+		private void ConvertPackage(ref string line, bool splitHeaderAndSource, StringBuilder sourceBuilder, bool isSubLine, ref bool openNamespaceBrace, out bool isHandled)
+		{
+			// isHandled is never set to true here, so the caller always writes the namespace line.
+			isHandled = false;
+			if (_g5._g14)
+			{
+				Copyright_LorriVik_g401.Copyright_LorriVik_g391();
+			}
+
+			string packageName = _g1090.Copyright_LorriVik_g1126(line);
+			_g2419._g2420._g1502(packageName);
+			line = _g1542._g1577(line, _g288._g323, _g288.Copyright_LorriVik_g316, false, true);
+			line = line.TrimStart();
+
+			if (!isSubLine)
+			{
+				// A package statement closes any namespace opened by an earlier one.
+				this._g2290(splitHeaderAndSource, sourceBuilder);
+			}
+
+			this.inNamespace = true;
+
+			// Dots become "::" and the ';' is dropped. The '{' is added after the line is written,
+			// through openNamespaceBrace.
+			line = line.Replace(".", "::");
+			line = line.TrimEnd(';', ' ');
+
+			if (splitHeaderAndSource)
+			{
+				sourceBuilder.Append("\r\n" + line);
+			}
+
+			openNamespaceBrace = true;
+		}
+
+		private void ConvertInterfaceHeader(ref string line, List<string> lines, int lineIndex)
+		{
+			this.currentAccessModifier = "";
+
+			int sealedIndex = _g1542._g1584(line, "sealed interface", 0, true);
+			if (sealedIndex > -1)
+			{
+				Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.SealedInterface);
+
+				// A sealed interface loses "sealed" and its permits clause, and the note records
+				// the change.
+				line = line.Remove(sealedIndex, "sealed ".Length);
+				int permitsIndex = _g1542._g1584(line, "permits", 0, true);
+				if (permitsIndex > -1)
+				{
+					line = line.Substring(0, permitsIndex).TrimEnd();
+				}
+			}
+
+			string interfaceName = _g1090._g1118(line);
+
+			string outerName = _g2419._g2420._g1514;
+
+			string fullName;
+			if (outerName.Length > 0)
+			{
+				fullName = outerName + "." + interfaceName;
+			}
+			else
+			{
+				fullName = interfaceName;
+			}
+
+			bool convertedToFunction = false;
+			if (Options._g2404._g2413 && _g1054.Copyright_LorriVik_g1066(fullName, out string _, out string functionReturnType, out string functionParameters))
+			{
+				int braceIndex = _g1707._g1762(lines, lineIndex + 1);
+
+				if (braceIndex > -1 && lines[braceIndex].IndexOf('{') > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true) && _g272._g278(lines, braceIndex) > -1)
+				{
+					_g272._g284(lines, lineIndex);
+
+					if (line.EndsWith('>'))
+					{
+						int genericStart = _g107._g113(line, line.Length - 1);
+						if (genericStart > -1)
+						{
+							string templateLine = _g2328._g2332(line.Substring(genericStart), lines, lineIndex);
+							this._g2282.Append("\r\n" + _g1542._g1553(line) + templateLine);
+						}
+					}
+
+					// For return type int and parameter int, this builds "<_g339> Name =
+					// std::function<int(int)>;". An empty return type falls back to _g288._g343.
+					line = _g1542._g1553(line) + _g288._g339 + " " + interfaceName + " = std::function<" + (functionReturnType.Length > 0 ? functionReturnType : _g288._g343) + "(" + functionParameters + ")>;";
+					convertedToFunction = true;
+				}
+			}
+
+			// Interfaces are recorded by their outer-qualified name, for example "Outer.Listener".
+			this._g2279.Add((_g2419._g2420._g1514.Length > 0 ? _g2419._g2420._g1514 + "." : "") + interfaceName);
+
+			if (!convertedToFunction)
+			{
+				_g1090._g1140(lines[lineIndex], out var typeParameters, out var typeConstraints);
+
+				bool isTopLevel = _g2419._g2420._g1497 == 0 || (_g5._g14 && _g2419._g2420._g1497 == 1 && _g2419._g2420._g1498 == _g153.InterfaceType);
+
+				_g643.Copyright_LorriVik_g676(interfaceName);
+
+				string genericPart, baseInterfaces;
+				_g2522._g2524(ref line, isTopLevel, out genericPart, out baseInterfaces);
+
+				_g2419._g2420._g2430(interfaceName, typeParameters, typeConstraints, _g153.InterfaceType, "", false, false, false, Array.Empty<string>());
+
+				if (genericPart.Length > 0)
+				{
+					string templateLine = _g2328._g2332(genericPart, lines, lineIndex);
+					this._g2282.Append("\r\n" + _g1542._g1553(line) + templateLine);
+				}
+
+				this._g2283.Push(new _g2149(_g2148.InterfaceBlock, this, _g1542._g1553(line)));
+
+				if (baseInterfaces.Length > 0)
+				{
+					_g2328._g2330(ref baseInterfaces);
+					line = line + " : " + baseInterfaces;
+				}
+			}
+
+			if (_g975._g1015(interfaceName, out string newName))
+			{
+				line = _g1542._g1577(line, interfaceName, newName, false, true);
+			}
+		}
+
+		private void ConvertClassHeader(ref string line, List<string> lines, int lineIndex, bool splitByDefault, ref bool splitHeaderAndSource, ref string trailingComment)
+		{
+			_g537._g538();
+
+			int nonSealedIndex = _g1542._g1584(line, "non-sealed ", 0, true);
+			if (nonSealedIndex > -1)
+			{
+				Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.NonSealedClass);
+				line = line.Remove(nonSealedIndex, "non-sealed ".Length);
+			}
+
+			_g1090._g1140(lines[lineIndex], out var typeParameters, out var typeConstraints);
+
+			this.currentAccessModifier = "";
+
+			string className = _g1090.Copyright_LorriVik_g1116(line);
+			_g643.Copyright_LorriVik_g676(className);
+
+			bool isTopLevel = _g2419._g2420._g1497 == 0 || (_g5._g14 && _g2419._g2420._g1497 == 1 && _g2419._g2420._g1498 == _g153.InterfaceType);
+
+			List<string> interfaces = new List<string>();
+			_g2522._g2523(ref line, isTopLevel, out string baseClass, out string genericPart, interfaces, out bool _, out bool isFinal, out bool _, out bool isStaticClass);
+
+			string templateLine = "";
+			if (genericPart.Length > 0)
+			{
+				templateLine = _g2328._g2332(genericPart, lines, lineIndex);
+				if (templateLine.Length > 0)
+				{
+					this._g2282.Append("\r\n" + _g1542._g1553(line) + templateLine);
+
+					if (_g2199._g2204(templateLine))
+					{
+						this._g2284._g239();
+					}
+				}
+
+				// A generic class is never split while the option is on, because its template
+				// definitions must stay in the header.
+				if (Options._g753._g808)
+				{
+					splitHeaderAndSource = false;
+				}
+			}
+			else if (Options._g753._g808)
+			{
+				if (_g2419._g2420._g2435)
+				{
+					splitHeaderAndSource = false;
+				}
+				else
+				{
+					splitHeaderAndSource = splitByDefault;
+				}
+			}
+
+			this._g2283.Push(new _g2149(_g2148.ClassBlock, this, _g1542._g1553(line)));
+
+			_g2419._g2420._g2430(className, typeParameters, typeConstraints, _g153.ClassType, templateLine, isFinal, isStaticClass, className.Contains("AnonymousInnerClass"), interfaces);
+
+			string baseName, baseGenerics;
+			_g1707._g1750(baseClass, out baseName, out baseGenerics);
+			_g2419._g2420._g464(baseName, baseGenerics);
+
+			_g2419._g2420._g474(baseName, _g944._g953(baseGenerics));
+
+			_g2419._g2420._g472(interfaces);
+
+			if (baseClass.Length > 0 && _g2419._g2420._g1508 == baseClass)
+			{
+				_g643._g708(ref trailingComment);
+			}
+
+			_g520._g533(className, _g944._g945(typeParameters));
+
+			if (baseClass.Length > 0)
+			{
+				_g520._g533(baseName, baseGenerics);
+			}
+
+			if (interfaces != null)
+			{
+				_g520._g535(interfaces);
+			}
+
+			if (!isTopLevel && !isStaticClass && className != _g643._g719)
+			{
+				this.AddOuterInstanceMembers(line, className, lines, lineIndex, baseClass);
+			}
+
+			this._g2279.Add(_g2419._g2420._g1514);
+
+			if (isFinal)
+			{
+				// final goes after the class name and before the base list, as in "class Foo final
+				// : Base".
+				line = line + " " + _g288.Copyright_LorriVik_g306;
+			}
+
+			// With base Base and interfaces I1 and I2, the result is " : Base, I1, I2". With no
+			// base and Options._g753._g814 set, it is " : std::enable_shared_from_this<Foo>, I1,
+			// I2".
+			string inheritance = "";
+			if (baseClass.Length > 0)
+			{
+				inheritance = inheritance + " : " + baseClass;
+				if (Options._g753._g814 && _g2419._g2420.Copyright_LorriVik_g2431 && (!_g5._g14 || _g2259._g2262))
+				{
+					inheritance = inheritance + ", std::enable_shared_from_this<" + className + genericPart + ">";
+					this._g2284._g238();
+				}
+			}
+			else if (Options._g753._g814)
+			{
+				if (!_g5._g14 || _g2259._g2262)
+				{
+					inheritance = inheritance + " : std::enable_shared_from_this<" + className + genericPart + ">";
+					this._g2284._g238();
+				}
+			}
+
+			if (interfaces.Count > 0)
+			{
+				string interfaceList = "";
+				foreach (string interfaceName in interfaces)
+				{
+					if (interfaceList.Length == 0)
+					{
+						interfaceList = interfaceName;
+					}
+					else
+					{
+						interfaceList = interfaceList + ", " + interfaceName;
+					}
+				}
+
+				if (inheritance.Length > 0)
+				{
+					inheritance += ", ";
+				}
+				else
+				{
+					inheritance = " : ";
+				}
+
+				inheritance += interfaceList;
+			}
+
+			if (inheritance.Length > 0)
+			{
+				_g2328._g2330(ref inheritance);
+				line = line + inheritance;
+			}
+
+			if (_g975._g1015(className, out string newName))
+			{
+				line = _g1542._g1577(line, className, newName, false, true);
+			}
+
+			var classInfo = Copyright_LorriVik_g2456._g2420._g1630;
+			if (classInfo != null && classInfo.Copyright_LorriVik_g2506)
+			{
+				int braceIndex = _g1707._g1762(lines, lineIndex + 1);
+				if (braceIndex > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true) && _g643._g668.Length == 0)
+				{
+					if (_g1707._g1762(lines, braceIndex + 1) > -1)
+					{
+						// Both inserts use braceIndex + 1, so the later lock line lands above the
+						// blank line. The class body then starts with the lock_object member,
+						// followed by a blank line when more lines come after the brace.
+						lines.Insert(braceIndex + 1, "");
+					}
+
+					if (Options._g753.Copyright_LorriVik_g776)
+					{
+						lines.Insert(braceIndex + 1, _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "private std::mutex lock_object;");
+					}
+				}
+			}
+		}
+
+		private void ConvertNativeDeclaration(ref string line, List<string> lines, int lineIndex, ref string templateDeclaration)
+		{
+			// The ';' is removed for the signature pass and added back afterwards. "native" is
+			// removed, and the declaration is marked __declspec(dllimport) with a note.
+			line = line.TrimEnd(';', ' ');
+
+			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, "", false, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, _g2419._g2420._g2442, this._g2284, false);
+
+			this.hasOverrideAnnotation = false;
+
+			line = line + ";";
+
+			line = _g1542._g1577(line, "native ", "", false, true);
+
+			Copyright_LorriVik_g1316._g1339(this._g2282, Copyright_LorriVik_g186.JavaNativeDeclarationConvertedViaDeclspec);
+			this._g2282.Append("\r\n" + _g133._g144(_g5._g7));
+			line = _g1542._g1553(line) + "__declspec(dllimport) " + line.TrimStart();
+		}
+
+		/// <summary>
+		/// A method declared without a body gets the same override handling as a header, as a
+		/// declaration only.
+		/// </summary>
+		private void ConvertAbstractMethodDeclaration(ref string line, List<string> lines, int lineIndex, ref string templateDeclaration)
+		{
+			_g2419._g2420._g1518(line);
+
+			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, _g2419._g2420._g1505(), true, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, _g2419._g2420._g2442, this._g2284, false);
+			this.hasOverrideAnnotation = false;
+
+			string methodName = _g1090._g1127(line);
+
+			this.AddVirtualOrOverride(ref line, methodName, true);
+
+			_g2419._g2420._g1482();
+			if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1666(out string newName))
+			{
+				line = _g1542._g1577(line, methodName + "(", newName + "(", false, true);
+			}
+		}
+
+		private bool OverridesBaseMethod(string methodName)
+		{
+			IReadOnlyList<_g2485> baseMethods = _g2419._g2420._g2438;
+
+			if (baseMethods != null && baseMethods.Count > 0)
+			{
+				int parameterCount;
+				List<_g2414> parameterTypes;
+
+				// Parameter types are read from _g5._g8, the raw line stored at the start of
+				// _g2289, not from the partly converted header.
+				Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g2466(_g5._g8, out parameterCount, out int _, out bool _, out parameterTypes);
+
+				foreach (_g2485 baseMethod in baseMethods)
+				{
+					// A base method matches by name, parameter count and parameter types. Entries
+					// with _g1058._g168 set are skipped.
+					if (!baseMethod._g1058._g168 && baseMethod._g1058._g164 == methodName && baseMethod._g1058._g170 == parameterCount && Copyright_LorriVik_g2456._g2420._g1643(parameterTypes, baseMethod._g2449))
+					{
+						return true;
+					}
+				}
+			}
+
+			return false;
+		}
+
+		/// <summary>
+		/// Adds _g342 or _g322 depending on whether the method overrides a base method. For a full
+		/// header, final is kept only on an override. isDeclarationOnly puts _g322 before the ';'.
+		/// </summary>
+		private void AddVirtualOrOverride(ref string line, string methodName, bool isDeclarationOnly)
+		{
+			bool overridesBase = false;
+
+			if (this.OverridesBaseMethod(methodName))
+			{
+				overridesBase = true;
+			}
+
+			if (!isDeclarationOnly && _g1542._g1584(line, _g288.Copyright_LorriVik_g306, 0, true) > -1)
+			{
+				if (overridesBase)
+				{
+					if (!this.hasOverrideAnnotation)
+					{
+						line = line + " " + _g288._g322;
+					}
+
+					if (_g2419._g2420._g1488 == 0)
+					{
+						line = _g1542._g1553(line) + _g288._g342 + " " + line.TrimStart();
+					}
+				}
+				else
+				{
+					line = _g1542._g1577(line, " " + _g288.Copyright_LorriVik_g306, "", false, true);
+				}
+			}
+			else if (overridesBase)
+			{
+				if (!this.hasOverrideAnnotation)
+				{
+					if (isDeclarationOnly)
+					{
+						line = line.TrimEnd(';') + " " + _g288._g322 + ";";
+					}
+					else
+					{
+						line = line + " " + _g288._g322;
+					}
+				}
+
+				if (!isDeclarationOnly && _g2419._g2420._g1488 == 0)
+				{
+					line = _g1542._g1553(line) + _g288._g342 + " " + line.TrimStart();
+				}
+			}
+			else if (!_g2419._g2420.Copyright_LorriVik_g2441 && !isDeclarationOnly && _g1542._g1584(line, _g288._g324, 0, true) == -1 && !_g2419._g2420._g2443 && _g2419._g2420._g1488 == 0)
+			{
+				line = _g1542._g1553(line) + _g288._g342 + " " + line.TrimStart();
+			}
+		}
+
+		/// <summary>
+		/// Passes return, throw, break and continue to _g660 with a block depth. Return and throw
+		/// use every open block. Break and continue use only the blocks down to the nearest loop.
+		/// </summary>
+		private void HandleScopeExit(string line)
+		{
+			string statement = line.TrimStart().TrimEnd(';', ' ');
+
+			if (statement == "return")
+			{
+				Copyright_LorriVik_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, "", false);
+				return;
+			}
+			else if (_g1542._g1558(statement, 0, "return", false, true))
+			{
+				string returnValue = statement.Substring("return".Length).TrimStart();
+				Copyright_LorriVik_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, returnValue, false);
+				return;
+			}
+			else if (statement == _g288._g335)
+			{
+				Copyright_LorriVik_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, "", false);
+				return;
+			}
+			else if (_g1542._g1558(statement, 0, _g288._g335, false, true))
+			{
+				string thrownValue = statement.Substring(_g288._g335.Length).TrimStart();
+				Copyright_LorriVik_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, thrownValue, false);
+				return;
+			}
+			else if (statement == _g288._g292 || statement == _g288._g297)
+			{
+				_g2149[] blocks = this._g2283.ToArray();
+				for (int i = 0; i < blocks.Length; i++)
+				{
+					_g2149 block = blocks[i];
+
+					if (block.Copyright_LorriVik_g2156 == _g2148.DoWhileBlock || block.Copyright_LorriVik_g2156 == _g2148.ForBlock || block.Copyright_LorriVik_g2156 == _g2148.WhileBlock)
+					{
+						// Stack.ToArray lists the top block first, so i counts the blocks above
+						// the loop. With [if, for, method] from the top, the for is found at i =
+						// 1, and loopDepth is 3 - 1 = 2.
+						int loopDepth = this._g2283.Count - i;
+
+						Copyright_LorriVik_g2456._g2420._g660(loopDepth, this._g2282, false, "", true);
+
+						return;
+					}
+				}
+			}
+		}
+
+		private void ConvertCondition(ref string line)
+		{
+			int openParen = line.IndexOf('(');
+
+			int closeParen = _g107._g112(line, openParen);
+
+			if (closeParen > -1)
+			{
+				string condition = _g107._g109(line, openParen, closeParen).Trim();
+				// The parentheses are rewritten only when _g2392._g2402 changed the condition.
+				if (_g2392._g2402(ref condition, _g152.Boolean))
+				{
+					line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, openParen + 1, closeParen - openParen - 1, condition);
+				}
+			}
+		}
+
+		private string GetNamespaceIndent(bool inNamespace)
+		{
+			if (inNamespace)
+			{
+				return Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
+			}
+
+			return "";
+		}
+
+		private void ConvertAssert(ref string line)
+		{
+			int colonIndex = _g1542.Copyright_LorriVik_g1581(line, ':', 0);
+
+			if (colonIndex == -1)
+			{
+				string condition = line.TrimStart().Substring("assert".Length).Trim().TrimEnd(';');
+				// "assert x > 0;" becomes "assert(x > 0);", and "assert x > 0 : "bad";" becomes
+				// "assert((x > 0, "bad"));". The doubled parentheses make the assert macro see a
+				// single argument despite the comma.
+				line = _g1542._g1553(line) + "assert(" + condition + ");";
+			}
+			else
+			{
+				int conditionStart = Copyright_LorriVik_g501._g512(line, "assert") + "assert".Length;
+
+				string condition = line.Substring(conditionStart, colonIndex - conditionStart).Trim();
+				string message = line.Substring(colonIndex + 1).Trim().TrimEnd(';');
+
+				line = _g1542._g1553(line) + "assert((" + condition + ", " + message + "));";
+			}
+		}
+
+		/// <summary>
+		/// Rewrites Java "::" member references. isUnsupported is set for the constructor form and
+		/// the arbitrary-object form, and the caller then skips to writing the line.
+		/// </summary>
+		private void ConvertMethodReferences(ref string line, out bool isUnsupported)
+		{
+			isUnsupported = false;
+
+			int position = -1;
+			while ((position = _g1542._g1583(line, "::", position + 1, true)) > -1)
+			{
+				if (AppCore._g43)
+				{
+					return;
+				}
+
+				int nameStart = position + "::".Length;
+
+				string memberName = _g962._g972(line, nameStart);
+				if (memberName.Length > 0)
+				{
+					if (memberName == _g1197._g1234)
+					{
+						Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.MethodReferenceConstructorSyntax);
+						isUnsupported = true;
+					}
+					else
+					{
+						if (position > 0)
+						{
+							// A "::" preceded by '>' is left as it is.
+							if (_g1542._g1599(line, position - 1) == '>')
+							{
+								continue;
+							}
+						}
+
+						string qualifier = _g962._g969(line, position - 1);
+						if (qualifier.Length > 0 && qualifier != _g1197._g1235)
+						{
+							// An std:: qualifier is already C++ and stays.
+							if (qualifier == "std")
+							{
+								continue;
+							}
+
+							if (Copyright_LorriVik_g2456._g2420._g1634(qualifier, out _g2503 typeInfo))
+							{
+								IReadOnlyList<string> methodNames = Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1681(typeInfo._g478);
+
+								// Type::method, where the type itself has that method, is the
+								// arbitrary-object form. It is reported and left unchanged.
+								if (methodNames != null && methodNames.Contains(memberName))
+								{
+									Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.MethodReferenceArbitraryObjectSyntax);
+									isUnsupported = true;
+									continue;
+								}
+							}
+
+							// In other cases "obj::run" becomes "obj.run". With no qualifier, or
+							// the _g1197._g1235 one, the "::" is removed.
+							line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, position, "::".Length, ".");
+						}
+						else
+						{
+							line = line.Remove(position, "::".Length);
+						}
+					}
+				}
+			}
+		}
+
+		private void CheckCasePattern(ref string line)
+		{
+			// Only reports case labels with pattern variables or a when guard; the line is not
+			// changed.
+			int caseIndex = Copyright_LorriVik_g501._g512(line, _g288._g293, 0);
+
+			string caseLabel = line.Substring(caseIndex + _g288._g293.Length).TrimStart().TrimEnd(':', ' ');
+
+			if (caseLabel.IndexOf(' ') > -1)
+			{
+				string typeName = _g1707._g1773(caseLabel, -1, _g1705.None);
+
+				if (typeName.EndsWith(')'))
+				{
+					Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.CasePatternVariable);
+
+					return;
+				}
+				else if (_g1542._g1584(line, "when", 0, true) > -1)
+				{
+					Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.CasePatternVariable);
+
+					return;
+				}
+				else if (_g1707._g1779(caseLabel + ";") && typeName.Length > 0 && caseLabel.Substring(typeName.Length).TrimStart().Length > 0)
+				{
+					Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.CasePatternVariable);
+					return;
+				}
+			}
+		}
+
+		private void ConvertSynchronizedMethod(List<string> lines, int lineIndex)
+		{
+			string lockTarget;
+			if (this.isStaticMember)
+			{
+				string className = _g2419._g2420._g1505();
+
+				if (className.Length == 0)
+				{
+					// A static method locks on its class. With no current class, the literal
+					// "<missing class>.class" is written.
+					lockTarget = "<missing class>.class";
+				}
+				else
+				{
+					lockTarget = className + ".class";
+				}
+			}
+			else if (Options._g753.Copyright_LorriVik_g776)
+			{
+				string lockField = _g643._g668;
+
+				if (lockField.Length > 0)
+				{
+					lockTarget = lockField;
+				}
+				else
+				{
+					lockTarget = "lock_object";
+				}
+			}
+			else
+			{
+				lockTarget = "this";
+			}
+
+			int braceIndex = _g1707._g1762(lines, lineIndex + 1);
+
+			if (braceIndex > -1)
+			{
+				if (Options._g753.Copyright_LorriVik_g776)
+				{
+					lines.Insert(braceIndex + 1, _g1542.Copyright_LorriVik_g1556 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "std::scoped_lock<std::mutex> lock(" + lockTarget + ");");
+				}
+				else
+				{
+					int closingBraceIndex = _g272._g278(lines, braceIndex);
+
+					if (closingBraceIndex > -1)
+					{
+						for (int i = braceIndex + 1; i < closingBraceIndex; i++)
+						{
+							// The body moves one unit deeper, because it will sit inside the added
+							// synchronized block.
+							lines[i] = Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + lines[i];
+						}
+
+						string bodyIndent = _g1542.Copyright_LorriVik_g1556 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
+
+						// The closing brace is inserted first, at the higher index, so braceIndex
+						// stays valid. Both later inserts use braceIndex + 1, and the second lands
+						// above the first. The result is synchronized(target), then '{', then the
+						// re-indented body, then '}'.
+						lines.Insert(closingBraceIndex, bodyIndent + "}");
+						lines.Insert(braceIndex + 1, bodyIndent + "{");
+						lines.Insert(braceIndex + 1, bodyIndent + "synchronized(" + lockTarget + ")");
+					}
+				}
+			}
+		}
+
+		private void ConvertUnsignedRightShift(ref string line)
+		{
+			int position = -1;
+			while ((position = _g1542.Copyright_LorriVik_g1581(line, ">>>", position + 1, true)) > -1)
+			{
+				if (AppCore._g43)
+				{
+					return;
+				}
+
+				if (_g107.Copyright_LorriVik_g131(line, position + 2) > -1)
+				{
+					continue;
+				}
+
+				string leftOperand = _g1707._g1772(line, position, _g1705.None).Trim();
+				string operandType = _g1945._g1647(leftOperand, false);
+
+				int leftStart = Copyright_LorriVik_g501._g517(line, leftOperand, position);
+
+				string castType, unsignedOperand;
+				switch (operandType)
+				{
+					case "short":
+
+						castType = "static_cast<short>";
+						unsignedOperand = "static_cast<DorbevoCoreTempUnsignedShort>(" + leftOperand + ")";
+
+						break;
+					case "DorbevoCoreTempLong":
+
+						castType = "static_cast<DorbevoCoreTempLong>";
+						unsignedOperand = "static_cast<DorbevoCoreTempUnsignedLong>(" + leftOperand + ")";
+
+						break;
+					default:
+
+						castType = "static_cast<int>";
+						unsignedOperand = "static_cast<DorbevoCoreTempUnsignedInt>(" + leftOperand + ")";
+
+						break;
+				}
+
+				string rightOperand = _g1707._g1773(line, position + 2, _g1705.None);
+
+				if (rightOperand.Length > 0)
+				{
+					int rightEnd = Copyright_LorriVik_g501._g512(line, rightOperand, position + 2) + rightOperand.Length;
+
+					// Edits run from right to left so earlier positions stay valid. The ')' goes
+					// after the right operand, then one '>' is removed to leave '>>', then the
+					// left operand is replaced. For an int x, "x >>> 3" becomes
+					// static_cast<int>(U(x) >> 3), where U is the unsigned cast from the default
+					// case. Shifting an unsigned value fills with zeros, as Java's >>> does.
+					line = line.Insert(rightEnd, ")");
+					line = line.Remove(position, 1);
+
+					line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, leftStart, leftOperand.Length, castType + "(" + unsignedOperand);
+				}
+			}
+		}
+
+		private void ConvertForLoop(ref string line, List<string> lines, int lineIndex)
+		{
+			Copyright_LorriVik_g851.Copyright_LorriVik_g861(line, out string initializer, out string _, out string _);
+
+			Copyright_LorriVik_g851._g863(initializer, out string variableName, out string declaredType);
+
+			if (declaredType.Length > 0 && !(Copyright_LorriVik_g2456._g2420._g1653(variableName)))
+			{
+				_g1707.Copyright_LorriVik_g1751(declaredType, out string typeName, out string generics, out string arrayRank);
+
+				string cppType, declaration;
+				bool isVar;
+				if (typeName == "var")
+				{
+					isVar = true;
+					int equalsIndex = initializer.IndexOf('=');
+					if (equalsIndex > -1)
+					{
+						if (_g1945._g1649(initializer.Substring(equalsIndex + 1).Trim(), out string inferredType, out string inferredGenerics, out string inferredRank, false, true))
+						{
+							typeName = inferredType;
+
+							cppType = _g2142._g2147(typeName);
+							generics = inferredGenerics;
+							arrayRank = inferredRank;
+						}
+						else
+						{
+							cppType = "auto";
+						}
+					}
+					else
+					{
+						cppType = "auto";
+					}
+				}
+				else
+				{
+					isVar = false;
+					cppType = _g2142._g2147(typeName);
+
+					if (_g1054._g1065(typeName))
+					{
+						int equalsIndex = initializer.IndexOf('=');
+
+						if (equalsIndex > -1)
+						{
+							string initialValue = initializer.Substring(equalsIndex + 1).TrimStart();
+							_g2199._g2240(ref cppType, ref generics, initialValue);
+						}
+					}
+				}
+
+				// The loop variable is registered one level deeper than the current block depth.
+				Copyright_LorriVik_g2456._g2420._g2462(variableName, cppType, this._g2283.Count + 1, false, generics, "", false, typeName, false, false, false, false, false);
+
+				if (isVar)
+				{
+					declaration = "auto ";
+				}
+				else
+				{
+					string pointerKind = _g643._g688(cppType, false);
+
+					if (Options._g753._g815(pointerKind))
+					{
+						declaration = "std::shared_ptr<" + cppType.Replace(".", "::") + generics + "> ";
+					}
+					else
+					{
+						declaration = cppType + generics + _g643._g687(pointerKind);
+					}
+				}
+
+				line = _g1542._g1577(line, declaredType + " ", declaration, false, true);
+			}
+
+			_g2195._g2197(ref line, lines, lineIndex, false);
+		}
+
+		private void ConvertForEachLoop(ref string line, List<string> lines, int lineIndex)
+		{
+			line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " ", "", false, true);
+
+			int colonIndex = _g1542.Copyright_LorriVik_g1581(line, _g288._g308, 0, true);
+			// Colons that belong to a "::" pair are stepped over so the for-each separator is
+			// found. In "for (std::wstring s : names)" the colon after std is followed by another
+			// colon and is skipped. The search then lands on the lone ':'.
+			while ((colonIndex = _g1542.Copyright_LorriVik_g1581(line, ':', colonIndex + 1)) > -1)
+			{
+				if (line[colonIndex + 1] != ':')
+				{
+					break;
+				}
+
+				colonIndex++;
+			}
+
+			int openParen = line.IndexOf('(');
+
+			int declarationStart = openParen + 1;
+
+			string declaration = line.Substring(declarationStart, colonIndex - declarationStart).Trim();
+
+			// A declaration ending in ')' is a record pattern. It is reported and left unchanged.
+			if (declaration.EndsWith(')'))
+			{
+				Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.ForLoopPatternVariable);
+				return;
+			}
+
+			string variableName;
+			bool hasTypeSuffix;
+
+			string elementType, elementArrayRank;
+			List<string> variableNames;
+			bool canUseVar;
+
+			string elementGenerics, typeSuffix;
+			string javaElementType;
+			bool isImplicitlyTyped;
+
+			if (Copyright_LorriVik_g2526._g2527(declaration, false, out string _, out elementType, out elementArrayRank, out variableNames, out canUseVar, out List<string> _, out elementGenerics, out typeSuffix, out bool _, out bool _, out List<string> _, out bool _, out javaElementType, out isImplicitlyTyped))
+			{
+				variableName = variableNames[0];
+				hasTypeSuffix = typeSuffix.Length > 0;
+			}
+			else
+			{
+				variableName = "";
+				hasTypeSuffix = false;
+			}
+
+			int closeParen = _g107._g112(line, openParen);
+
+			if (closeParen == -1)
+			{
+				return;
+			}
+
+			string collection = line.Substring(colonIndex + 1, closeParen - (colonIndex + 1)).Trim();
+
+			bool useAuto = false;
+
+			if (isImplicitlyTyped)
+			{
+				useAuto = true;
+			}
+			else if (canUseVar && elementArrayRank.Length == 0 && _g1945._g2008(elementType) == _g152.Object && !Options._g753._g778)
+			{
+				elementType = "var";
+				useAuto = true;
+			}
+
+			string pointerKind = "";
+			if (hasTypeSuffix)
+			{
+				pointerKind = "*";
+				line = _g1542._g1575(line, elementType + " " + typeSuffix, elementType + typeSuffix, false, true);
+			}
+			else if (isImplicitlyTyped && (useAuto || elementType == "var"))
+			{
+				pointerKind = "";
+			}
+			else
+			{
+				pointerKind = _g643._g688(elementType, false);
+			}
+
+			string foundType, foundGenerics, foundRank;
+			string collectionType = "";
+			string collectionGenerics = "";
+			bool iteratesKeys = false;
+			bool iteratesValues = false;
+
+			// keySet() and values() loops iterate the map itself. For implicit types, the element
+			// type is generic argument 0 for keys and 1 for values.
+			if (Copyright_LorriVik_g501._g510(collection, ".keySet()"))
+			{
+				string mapExpression = collection.Substring(0, collection.Length - ".keySet()".Length);
+
+				if (_g1945._g1649(mapExpression, out foundType, out foundGenerics, out foundRank, false, true))
+				{
+					collectionType = foundType;
+					collectionGenerics = foundGenerics;
+					collection = mapExpression;
+					iteratesKeys = true;
+
+					if (isImplicitlyTyped && foundGenerics.Length > 0)
+					{
+						javaElementType = _g944._g950(foundGenerics, 0);
+						elementType = _g2142._g2147(javaElementType);
+					}
+				}
+			}
+			else if (Copyright_LorriVik_g501._g510(collection, ".values()"))
+			{
+				string mapExpression = collection.Substring(0, collection.Length - ".values()".Length);
+
+				if (_g1945._g1649(mapExpression, out foundType, out foundGenerics, out foundRank, false, true))
+				{
+					collectionType = foundType;
+					collectionGenerics = foundGenerics;
+					collection = mapExpression;
+					iteratesValues = true;
+
+					if (isImplicitlyTyped && foundGenerics.Length > 0)
+					{
+						javaElementType = _g944._g950(foundGenerics, 1);
+						elementType = _g2142._g2147(javaElementType);
+					}
+				}
+			}
+			else if (Copyright_LorriVik_g501._g510(collection, ".entrySet()"))
+			{
+				string mapExpression = collection.Substring(0, collection.Length - ".entrySet()".Length);
+
+				if (_g1945._g1649(mapExpression, out foundType, out foundGenerics, out foundRank, false, true))
+				{
+					collectionType = foundType;
+					collectionGenerics = foundGenerics;
+					collection = mapExpression;
+
+					if (isImplicitlyTyped)
+					{
+						javaElementType = "java.util.Map.Entry";
+						elementType = "java.util.Map.Entry";
+					}
+				}
+			}
+
+			if (collectionType.Length == 0)
+			{
+				if (_g1945._g1649(collection, out foundType, out foundGenerics, out foundRank, false, true))
+				{
+					collectionType = foundType;
+					collectionGenerics = foundGenerics;
+
+					if (isImplicitlyTyped)
+					{
+						if (foundRank.Length > 0)
+						{
+							javaElementType = foundType;
+							elementType = _g2142._g2147(javaElementType);
+							elementGenerics = foundGenerics;
+						}
+						else if (foundGenerics.Length == 0 && _g1945._g2008(collectionType) == _g152.String)
+						{
+							// A String with no generics iterates as char.
+							javaElementType = "char";
+							elementType = _g2142._g2147(javaElementType);
+						}
+						else
+						{
+							if (_g1945._g1649(collection, out collectionType, out collectionGenerics, out _, false, true))
+							{
+								if (collectionGenerics.Length > 0 && (collectionType == "Iterable" || collectionType == "java.lang.Iterable"))
+								{
+									_g1707.Copyright_LorriVik_g1751(_g944._g959(collectionGenerics), out foundType, out foundGenerics, out foundRank);
+									javaElementType = foundType;
+									elementType = _g2142._g2147(javaElementType);
+									typeSuffix = foundGenerics;
+									elementArrayRank = foundRank;
+								}
+								else if (_g1945._g1649(collection + "[0]", out foundType, out foundGenerics, out foundRank, false, true))
+								{
+									javaElementType = foundType;
+									elementType = _g2142._g2147(javaElementType);
+									elementGenerics = foundGenerics;
+									elementArrayRank = foundRank;
+								}
+							}
+						}
+					}
+				}
+				else
+				{
+					collectionType = "unknown";
+				}
+			}
+
+			string dereference = "";
+			if (!Options._g753._g814)
+			{
+				string rootName = _g962.Copyright_LorriVik_g971(collection, 0);
+				if (rootName.Length > 0)
+				{
+					_g2514 variableInfo = Copyright_LorriVik_g2456._g2420._g1703(rootName);
+					if (variableInfo != null && variableInfo._g1059.Copyright_LorriVik_g2366)
+					{
+						dereference = "*";
+					}
+				}
+			}
+
+			Copyright_LorriVik_g2456._g2420._g2462(variableName, elementType, this._g2283.Count + 1, false, elementGenerics, elementArrayRank, false, javaElementType, true, iteratesKeys, iteratesValues, false, false);
+
+			string iteratorType = collectionType + collectionGenerics + "::const_iterator";
+
+			string iteratorLoop = _g1542._g1553(line) + _g288._g308 + " (" + iteratorType + " " + variableName + " = " + collection + ".begin(); " + variableName + " != " + collection + ".end(); ++" + variableName + ")";
+			_g2195._g2197(ref iteratorLoop, lines, lineIndex, true);
+
+			// Only an unresolved collection keeps an explicit element type; a known one always
+			// uses auto.
+			if (collectionType == "unknown")
+			{
+				if (Options._g753._g815(pointerKind))
+				{
+					line = _g1542._g1553(line) + _g288._g308 + " (std::shared_ptr<" + elementType.Replace(".", "::") + typeSuffix + "> " + variableName + " : " + collection + ")";
+				}
+				else
+				{
+					if (useAuto)
+					{
+						line = _g1542._g1553(line) + _g288._g308 + " (auto " + variableName + " : " + dereference + collection + ")";
+					}
+					else
+					{
+						string elementDeclaration = elementType + typeSuffix + elementArrayRank + _g643._g687(pointerKind);
+						line = _g1542._g1553(line) + _g288._g308 + " (" + elementDeclaration + variableName + " : " + dereference + collection + ")";
+					}
+				}
+			}
+			else
+			{
+				line = _g1542._g1553(line) + _g288._g308 + " (auto " + variableName + " : " + dereference + collection + ")";
+			}
+		}
+
+		private void ConvertGenericCreations(ref string line)
+		{
+			if (line.IndexOf('.') == -1)
+			{
+				return;
+			}
+
+			int position = -1;
+			while ((position = _g1542._g1584(line, _g1197._g1234, position + 1, true)) > -1)
+			{
+				if (AppCore._g43)
+				{
+					return;
+				}
+
+				int afterKeyword = position + _g1197._g1234.Length;
+				if (afterKeyword == line.Length)
+				{
+					continue;
+				}
+
+				char nextChar = _g1542._g1597(line, afterKeyword);
+				switch (nextChar)
+				{
+					case '(':
+
+						continue;
+					case '=':
+
+						continue;
+				}
+
+				string typeName = _g962._g972(line, afterKeyword + 1);
+				if (typeName.Length == 0)
+				{
+					continue;
+				}
+
+				int firstParen = line.IndexOf('(', position);
+				if (firstParen == -1)
+				{
+					continue;
+				}
+
+				int typeEnd = Copyright_LorriVik_g501._g512(line, typeName, afterKeyword + 1) + typeName.Length;
+
+				string typeArguments;
+				int argumentsStart;
+				char charAfterType = _g1542._g1597(line, typeEnd);
+
+				if (charAfterType == '<')
+				{
+					int genericStart = line.IndexOf('<', typeEnd);
+					int genericEnd = _g107._g130(line, genericStart);
+					// Only a generic type immediately followed by '(' is converted.
+					if (_g1542._g1597(line, genericEnd + 1) != '(')
+					{
+						continue;
+					}
+
+					argumentsStart = line.IndexOf('(', genericEnd + 1);
+
+					typeArguments = line.Substring(genericStart, 1 + genericEnd - genericStart);
+				}
+				else
+				{
+					if (charAfterType != '(')
+					{
+						continue;
+					}
+
+					argumentsStart = firstParen;
+					typeArguments = "";
+				}
+
+				if (!_g1707._g1767(ref line, ref position, ref argumentsStart, out int expressionStart, out int argumentsEnd))
+				{
+					continue;
+				}
+
+				string cppType = _g2142._g2147(typeName);
+				_g2344 creation = new _g2344(typeName, cppType, typeArguments, "", false, false, false, false, false);
+
+				int expressionEnd = argumentsEnd + 1;
+				_g2344._g2388(creation, ref line, ref expressionStart, ref expressionEnd);
+			}
+		}
+
+		private void ConvertEnumMethods(ref string line)
+		{
+			int valuesIndex = -1;
+			while ((valuesIndex = _g1542.Copyright_LorriVik_g1581(line, "values()", valuesIndex + 1, true)) > -1)
+			{
+				if (AppCore._g43)
+				{
+					return;
+				}
+
+				if (_g962._g970(line, valuesIndex))
+				{
+					string enumName = Copyright_LorriVik_g1241.Copyright_LorriVik_g1251(line, valuesIndex);
+
+					if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1646(enumName))
+					{
+						int nameStart = Copyright_LorriVik_g501._g517(line, enumName, valuesIndex);
+						int closeParen = line.IndexOf(')', valuesIndex);
+						// For example, "Color.values()" becomes the helper class for Color plus
+						// "::values()".
+						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, nameStart, 1 + closeParen - nameStart, HelperClasses.EnumHelperClassName(enumName) + "::values()");
+					}
+				}
+			}
+
+			int valueOfIndex = -1;
+			while ((valueOfIndex = _g1542.Copyright_LorriVik_g1581(line, "valueOf(", valueOfIndex + 1, true)) > -1)
+			{
+				if (_g962._g970(line, valueOfIndex))
+				{
+					int openParen = line.IndexOf('(', valueOfIndex);
+					int closeParen = _g107._g112(line, openParen);
+
+					if (closeParen > -1)
+					{
+						string argument = _g107._g109(line, openParen, closeParen);
+
+						// Only a valueOf with exactly one argument maps to enumFromString.
+						if (argument.Length > 0 && _g1542._g1578(argument, ',', false).Count == 1)
+						{
+							string enumName = Copyright_LorriVik_g1241.Copyright_LorriVik_g1251(line, valueOfIndex);
+
+							if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1646(enumName))
+							{
+								int nameStart = Copyright_LorriVik_g501._g517(line, enumName, valueOfIndex);
+								line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, nameStart, 1 + closeParen - nameStart, HelperClasses.EnumHelperClassName(enumName) + "::enumFromString(" + argument + ")");
+							}
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Builds the setup that replaces the try header: a '{' opening a scope, then each
+		/// ';'-separated resource converted and indented one unit. A try follows when a catch or
+		/// finally comes after the block.
+		/// </summary>
+		private void ConvertTryWithResources(string line, List<string> lines, int lineIndex, out string resourceCode, out bool wrapInTry)
+		{
+			resourceCode = "";
+			wrapInTry = true;
+
+			int openParen = line.IndexOf('(');
+
+			if (openParen == -1)
+			{
+				return;
+			}
+
+			int braceIndex, closingBraceIndex;
+			bool hasCatch, hasFinally;
+
+			_g1090._g1130(lines, lineIndex, out braceIndex, out int _, out closingBraceIndex, out hasCatch, out hasFinally);
+
+			string indent = _g1542._g1553(line);
+
+			Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.TryWithResourcesBlockReplaced);
+			if (hasCatch || hasFinally)
+			{
+				wrapInTry = true;
+			}
+			else
+			{
+				wrapInTry = false;
+				// Without a catch or finally, the original '{' becomes "ignore", and the '{' in
+				// resourceCode stands in for it.
+				lines[braceIndex] = "ignore";
+			}
+
+			resourceCode = "\r\n" + indent + "{";
+
+			var resources = _g1542._g1578(_g107._g109(line, openParen), ';', false);
+
+			for (var i = 0; i < resources.Count; i++)
+			{
+				string resource = resources[i].Trim();
+
+				string resourceName = "";
+				string firstWord = _g962._g972(resource, 0);
+
+				if (resource == firstWord)
+				{
+					//It's not really a declaration statement but rather just a single resource to close.
+					resourceName = firstWord;
+				}
+				else
+				{
+					if (Copyright_LorriVik_g501._g508(Copyright_LorriVik_g501._g505(resource), firstWord + "="))
+					{
+						resourceName = firstWord;
+						_g643._g669(resourceName);
+
+						IReadOnlyList<string> convertedLines = _g1542._g1557(_g2259._g2263(indent + resource + ";", true, null, false));
+
+						foreach (string convertedLine in convertedLines)
+						{
+							resourceCode = resourceCode + "\r\n" + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + convertedLine;
+						}
+					}
+					else
+					{
+						string resourceDeclaration;
+
+						// An unnamed "new Foo(...)" resource gets the generated name, so the code
+						// becomes "Foo <name> = new Foo(...);".
+						if (_g1542._g1558(resource, 0, _g288._g317, false, true))
+						{
+							firstWord = _g962._g972(resource.Substring(_g288._g317.Length), 0);
+							resourceName = Copyright_LorriVik_g2071._g2099;
+							resourceDeclaration = indent + firstWord + " " + resourceName + " = " + resource + ";";
+						}
+						else
+						{
+							resourceName = _g962.Copyright_LorriVik_g971(resource.Substring(firstWord.Length), 0);
+							resourceDeclaration = indent + resource + ";";
+						}
+
+						_g643._g669(resourceName);
+
+						IReadOnlyList<string> convertedLines = _g1542._g1557(_g2259._g2263(resourceDeclaration, true, this, false));
+						foreach (string convertedLine in convertedLines)
+						{
+							resourceCode = resourceCode + "\r\n" + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + convertedLine;
+						}
+					}
+				}
+			}
+
+			if (wrapInTry)
+			{
+				// With a catch or finally, a try goes inside the new scope. A '}' for the scope is
+				// inserted after the original closing brace. The lines from the try through that
+				// brace move one unit deeper.
+				resourceCode = resourceCode + "\r\n" + indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + _g288._g338;
+
+				lines.Insert(closingBraceIndex + 1, indent + "}");
+
+				for (var i = lineIndex; i <= closingBraceIndex; i++)
+				{
+					string indentedLine = Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + lines[i];
+					lines[i] = indentedLine;
+				}
+			}
+		}
+
+		private void ConvertCatch(ref string line)
+		{
+			int openParen = line.IndexOf('(');
+
+			if (openParen > -1)
+			{
+				string parameter = _g107._g109(line, openParen);
+
+				//Handle multi-catch (Java 7).
+				if (parameter.IndexOf('|') > -1)
+				{
+					Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.MultiCatch);
+				}
+				else
+				{
+					//Eliminate "final" from a catch parameter (Java 7).
+					if (Copyright_LorriVik_g501._g508(parameter, _g288.Copyright_LorriVik_g306 + " "))
+					{
+						parameter = parameter.Substring(_g288.Copyright_LorriVik_g306.Length + 1);
+
+						line = _g1542._g1575(line, "(final ", "(", false, true);
+						Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.FinalCatchParameter);
+					}
+
+					int spaceIndex = parameter.IndexOf(' ');
+
+					if (spaceIndex == -1)
+					{
+						//Substitute the catch exception object name if it's missing.
+						this.catchCounter++;
+						string typeName;
+						string generics;
+						string arrayRank;
+						_g1707.Copyright_LorriVik_g1751(parameter, out typeName, out generics, out arrayRank);
+
+						string cppType = _g2142._g2147(typeName);
+
+						// Unnamed catch parameters become e1, e2, and so on within a member,
+						// because each method or constructor header resets the counter.
+						string newParameter = _g288.Copyright_LorriVik_g296 + " " + cppType + generics + arrayRank + _g643._g687("&") + "e" + this.catchCounter.ToString();
+
+						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, openParen + 1, parameter.Length, newParameter);
+						Copyright_LorriVik_g191._g197(ref line, cppType, this._g2284, "");
+					}
+					else
+					{
+						string typeText = parameter.Substring(0, spaceIndex);
+
+						string typeName, generics, arrayRank;
+						_g1707.Copyright_LorriVik_g1751(typeText, out typeName, out generics, out arrayRank);
+
+						string cppType = _g2142._g2147(typeName);
+
+						string newType = _g288.Copyright_LorriVik_g296 + " " + cppType + generics + arrayRank + _g643._g687("&");
+						string exceptionName = parameter.Substring(spaceIndex + 1);
+
+						line = _g1542._g1575(line, typeText + " " + exceptionName, newType + exceptionName, false, true);
+
+						Copyright_LorriVik_g191._g197(ref line, cppType, this._g2284, "");
+						Copyright_LorriVik_g2456._g2420._g2462(exceptionName, cppType, this._g2283.Count + 1, false, generics, arrayRank, false, typeName, false, false, false, false, false);
+					}
+				}
+			}
+
+			// Every '.' in the line becomes "::", so a qualified exception type becomes a C++
+			// scope path.
+			line = line.Replace(".", "::");
+		}
+
+		/// <summary>
+		/// skipLine set to true means nothing is written for the import.
+		/// </summary>
+		private void ConvertImport(ref string line, bool splitHeaderAndSource, StringBuilder sourceBuilder, string fileName, out bool skipLine)
+		{
+			skipLine = false;
+
+			bool suppressOriginal = false;
+			if (_g1542._g1584(line, _g288._g168, 0, true) > -1)
+			{
+				//It's a static import, so write a comment to denote it.
+				if (this.typeMappings.Copyright_LorriVik_g426(line))
+				{
+					skipLine = true;
+					return;
+				}
+				else if (Options._g1142._g1164(line))
+				{
+					skipLine = true;
+					return;
+				}
+				else
+				{
+					string namespaceName;
+					if (Copyright_LorriVik_g401._g410(_g962._g969(line.TrimEnd(';', '.', '*'), -1), out namespaceName) && namespaceName.Length > 0 && !Copyright_LorriVik_g401._g414(namespaceName))
+					{
+						string usingDirective = _g1542._g1553(line) + "using namespace " + namespaceName.Replace(".", "::") + ";";
+						this._g2282.Append("\r\n" + usingDirective);
+						if (splitHeaderAndSource)
+						{
+							sourceBuilder.Append("\r\n" + usingDirective);
+						}
+
+						Copyright_LorriVik_g401.Copyright_LorriVik_g411(namespaceName);
+					}
+
+					Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.ImportStaticCannotBeConverted);
+
+					line = _g133._g144(line);
+				}
+			}
+			else
+			{
+				if (line.Contains(".*"))
+				{
+					line = _g1542._g1575(line, ".*", "", false, true);
+					string packageName = _g962._g969(line.TrimEnd(';'), -1);
+
+					if (Copyright_LorriVik_g401._g414(packageName))
+					{
+						skipLine = true;
+						return;
+					}
+
+					Copyright_LorriVik_g401.Copyright_LorriVik_g411(packageName, out bool alreadyImported);
+
+					if (Options._g1142._g1164(line))
+					{
+						skipLine = true;
+						return;
+					}
+					else
+					{
+						if (alreadyImported)
+						{
+							skipLine = true;
+							return;
+						}
+
+						// Each package is written once. Repeats and packages that _g414 or the
+						// option reject are dropped.
+						line = _g1542._g1577(line, "import", _g288._g339 + " " + _g288.Copyright_LorriVik_g316, false, true);
+					}
+				}
+				else
+				{
+					if (line.IndexOf('.') > -1)
+					{
+						_g1090._g1133(line, this._g2280, this.Copyright_LorriVik_g2281, out bool isMapped);
+						if (isMapped)
+						{
+							skipLine = true;
+							return;
+						}
+
+						string qualifiedName;
+						int typeParameterCount;
+						string alias;
+
+						if (splitHeaderAndSource)
+						{
+							string importedName = _g962._g969(line.TrimEnd(';', ' '), -1);
+
+							if (!Copyright_LorriVik_g2456._g2420._g2468(importedName, fileName))
+							{
+								suppressOriginal = true;
+							}
+						}
+
+						qualifiedName = _g962._g969(line.TrimEnd(';'), -1);
+
+						_g817._g825(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, false);
+
+						typeParameterCount = 0;
+						_g817._g824(qualifiedName, typeParameterCount);
+						alias = _g1707._g1758(qualifiedName);
+
+						// A single-type import becomes an alias, as in "import a.b.Foo;" turning
+						// into "<_g339> <alias> = a::b::Foo;". The alias comes from _g1707._g1758.
+						line = _g1542._g1553(line) + _g288._g339 + " " + alias + " = " + qualifiedName.Replace(".", "::") + ";";
+					}
+
+					line = _g1542._g1577(line, "import", _g288._g339, false, true);
+				}
+
+				line = line.Replace(".", "::");
+			}
+
+			if (splitHeaderAndSource)
+			{
+				sourceBuilder.Append("\r\n" + line);
+			}
+
+			// In split mode the import still goes to the source builder. The header copy is
+			// dropped when _g2468 returns false.
+			if (suppressOriginal)
+			{
+				skipLine = true;
+			}
+		}
+
+		private void ParenthesizeCasts(ref string line)
+		{
+			if (line.IndexOf('(') == -1)
+			{
+				return;
+			}
+
+			if (line.IndexOf('<') == -1)
+			{
+				return;
+			}
+
+			int position = -1;
+
+			int staticCastIndex = -1;
+			int dynamicCastIndex = -1;
+			// First pass: a cast followed directly by '.' or "->" is wrapped in parentheses, so
+			// "static_cast<T>(x).f" becomes "(static_cast<T>(x)).f". position++ keeps the search
+			// past the inserted '('.
+			while ((staticCastIndex = _g1542.Copyright_LorriVik_g1581(line, "static_cast<", position + 1, true)) > -1 || (dynamicCastIndex = _g1542.Copyright_LorriVik_g1581(line, "dynamic_cast<", position + 1, true)) > -1)
+			{
+				if (AppCore._g43)
+				{
+					return;
+				}
+
+				if (staticCastIndex > -1)
+				{
+					position = staticCastIndex;
+				}
+				else if (dynamicCastIndex > -1)
+				{
+					position = dynamicCastIndex;
+				}
+				else
+				{
+					break;
+				}
+
+				if (position > 0)
+				{
+					if (_g1542._g1599(line, position - 1) == '(')
+					{
+						continue;
+					}
+				}
+
+				int genericStart = line.IndexOf('<', position);
+				int genericEnd = _g107._g130(line, genericStart);
+
+				if (genericEnd > -1)
+				{
+					if (_g1542._g1597(line, genericEnd + 1) == '(')
+					{
+						int argumentStart = line.IndexOf('(', genericEnd + 1);
+
+						int argumentEnd = _g107._g112(line, argumentStart);
+
+						if (argumentEnd > -1)
+						{
+							int afterCast = argumentEnd + 1;
+							if (afterCast < line.Length)
+							{
+								if (_g1542._g1597(line, afterCast) == '.' || _g1542._g1558(line, afterCast, "->", false, true))
+								{
+									line = line.Insert(afterCast, ")");
+									line = line.Insert(position, "(");
+									position++;
+								}
+							}
+						}
+					}
+				}
+			}
+
+			position = -1;
+
+			while ((staticCastIndex = _g1542.Copyright_LorriVik_g1581(line, "(static_cast<", position + 1, true)) > -1 || (dynamicCastIndex = _g1542.Copyright_LorriVik_g1581(line, "(dynamic_cast<", position + 1, true)) > -1)
+			{
+				if (AppCore._g43)
+				{
+					return;
+				}
+
+				if (staticCastIndex > -1)
+				{
+					position = staticCastIndex;
+				}
+				else if (dynamicCastIndex > -1)
+				{
+					position = dynamicCastIndex;
+				}
+				else
+				{
+					break;
+				}
+
+				//Replace "(static_cast<type_name>(expression)).method()" with "static_cast<type_name>(expression).method()"
+				//Replace "(static_cast<type_name>(expression)).field" with "static_cast<type_name>(expression).field"
+
+				int closeIndex = _g107._g112(line, position);
+
+				if (closeIndex == -1)
+				{
+					break;
+				}
+
+				int afterCast = closeIndex + 1;
+				bool isMemberAccess = _g1542._g1597(line, afterCast) == '.';
+
+				// A "->" after the wrapped cast becomes '.', so both forms go through
+				// _g2344._g2388.
+				if (!isMemberAccess && _g1542._g1558(line, afterCast, "->", false, true))
+				{
+					line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, afterCast, "->".Length, ".");
+					isMemberAccess = true;
+				}
+
+				if (isMemberAccess)
+				{
+					int genericStart = line.IndexOf('<', position);
+					string castType = _g107._g109(line, genericStart);
+					castType = castType.TrimEnd('*', '&', ' ');
+
+					if (castType.Length == 0)
+					{
+						break;
+					}
+
+					string typeName;
+					string generics;
+					string arrayRank;
+					_g1707.Copyright_LorriVik_g1751(castType, out typeName, out generics, out arrayRank);
+
+					string cppType = _g2142._g2147(typeName);
+
+					_g2344 castInfo = new _g2344(typeName, cppType, generics, arrayRank, false, false, false, false, false);
+
+					_g2344._g2388(castInfo, ref line, ref position, ref afterCast);
+				}
+			}
+		}
+
+		private void ConvertNewExpressions(ref string line)
+		{
+			int position = -1;
+			while ((position = _g1542._g1584(line, _g288._g317 + " ", position + 1, true)) > -1)
+			{
+				if (AppCore._g43)
+				{
+					return;
+				}
+
+				int typeStart = position + _g288._g317.Length + 1;
+
+				string typeName = _g962._g972(line.Substring(typeStart), 0);
+				if (typeName.Length == 0)
+				{
+					continue;
+				}
+
+				int parenIndex = _g1542.Copyright_LorriVik_g1581(line, '(', position);
+				int bracketIndex = _g1542.Copyright_LorriVik_g1581(line, '[', position);
+
+				// A '[' before any '(' marks an array creation; otherwise the expression creates
+				// an object.
+				if (bracketIndex > -1 && (parenIndex == -1 || bracketIndex < parenIndex))
+				{
+					//It's a newly initialized full array.
+
+					string pointerKind = _g643._g688(typeName, false);
+
+					int bracketsEnd = _g107._g128(line, bracketIndex);
+
+					int initializerStart;
+					if (_g1542._g1597(line, bracketsEnd + 1) == '{')
+					{
+						initializerStart = _g1542.Copyright_LorriVik_g1581(line, "{", bracketsEnd + 1, true);
+					}
+					else
+					{
+						initializerStart = -1;
+					}
+
+					string brackets = line.Substring(bracketIndex, 1 + bracketsEnd - bracketIndex);
+
+					if (brackets == "[]" && initializerStart > -1 && !Options._g753._g804)
+					{
+						string sizedBrackets = _g643._g718(line, initializerStart);
+
+						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, bracketIndex, brackets.Length, sizedBrackets);
+						brackets = sizedBrackets;
+
+						bracketsEnd = _g107._g128(line, bracketIndex);
+					}
+
+					int genericStart = _g1542.Copyright_LorriVik_g1581(line, '<', position);
+
+					string generics;
+					if (genericStart > -1 && genericStart < bracketIndex)
+					{
+						generics = "<" + _g107._g108(line, genericStart) + ">";
+						generics = _g2328.Copyright_LorriVik_g2331(generics);
+					}
+					else
+					{
+						generics = "";
+					}
+
+					int dimensions = _g107._g120(brackets, _g105.Square);
+					bool hasSecondDimension;
+					if (dimensions > 1)
+					{
+						int secondStart = Copyright_LorriVik_g501._g512(brackets, "][") + 1;
+						hasSecondDimension = (_g107._g109(brackets, secondStart).Length > 0);
+					}
+					else
+					{
+						hasSecondDimension = false;
+					}
+
+					if (Options._g753._g804 & hasSecondDimension)
+					{
+						_g643._g710(ref line, position, brackets, bracketIndex, bracketsEnd, typeName, generics);
+					}
+					else if (!Options._g753._g804 && !hasSecondDimension)
+					{
+						_g643.Copyright_LorriVik_g711(ref line, position, brackets, bracketIndex, bracketsEnd, typeName, generics);
+					}
+					else
+					{
+						string arrayType = _g643._g692(typeName, brackets, generics, pointerKind);
+						if (dimensions > 1)
+						{
+							int lastClose = brackets.LastIndexOf(']');
+							int lastOpen = _g107._g113(brackets, lastClose);
+
+							if (lastOpen > -1)
+							{
+								if (hasSecondDimension && _g107._g109(brackets, lastOpen) != "0")
+								{
+									IReadOnlyList<string> sizes = Copyright_LorriVik_g851._g854(brackets);
+									_g1707.Copyright_LorriVik_g1751(line.Substring(typeStart, bracketIndex - typeStart).Trim(), out string elementTypeName, out string elementGenerics, out string _);
+									string elementType = _g2142._g2147(elementTypeName);
+
+									string creation = _g1168._g1173 + "::" + _g1168._g1174(elementType) + elementGenerics + "(";
+									for (int i = 1; i <= sizes.Count; i++)
+									{
+										if (i > 1)
+										{
+											creation = creation + ", ";
+										}
+
+										creation = creation + sizes[i - 1];
+									}
+									creation = creation + ")";
+
+									line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, position, 1 + bracketsEnd - position, creation);
+
+									_g1168._g1172(elementType, elementGenerics, sizes);
+									Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.RectangularArrayInitialization);
+
+									continue;
+								}
+							}
+
+							int firstClose = _g107._g112(brackets, 0);
+
+							brackets = brackets.Substring(0, firstClose + 1);
+						}
+
+						// Keeps the inner text of the first bracket pair: "[n]" gives "n", and
+						// "[]" gives "".
+						string sizeExpression = "";
+						for (int i = 0; i < brackets.Length; i++)
+						{
+							if (brackets[i] == '[')
+							{
+								if (i == 0)
+								{
+									continue;
+								}
+
+								if (!_g107._g119(brackets, i, _g105.Square))
+								{
+									continue;
+								}
+							}
+							else if (brackets[i] == ']' && (i == brackets.Length - 1 || !_g107._g119(brackets, i, _g105.Square)))
+							{
+								continue;
+							}
+
+							sizeExpression = sizeExpression + brackets[i];
+						}
+						sizeExpression = sizeExpression.Trim();
+
+						bool hasEmptyInitializer;
+						if (initializerStart > -1)
+						{
+							hasEmptyInitializer = _g107._g109(line, initializerStart).Length == 0;
+						}
+						else
+						{
+							hasEmptyInitializer = false;
+						}
+
+						string newExpression;
+						if (initializerStart > -1 && sizeExpression.Length == 0 && !hasEmptyInitializer)
+						{
+							//Handle initializations like 'int[] newArray = new int[] {0, 2, 4, 6, 8};'
+							newExpression = _g288._g317 + " " + arrayType;
+						}
+						else
+						{
+							// For an empty initializer with a size, the size becomes a constructor
+							// argument.
+							if (hasEmptyInitializer)
+							{
+								if (sizeExpression.Length == 0 || !_g1542._g1567(sizeExpression, ","))
+								{
+									//Handle initializations like 'int[] newArray = new int[] {};'
+									newExpression = _g288._g317 + " " + arrayType;
+								}
+								else
+								{
+									newExpression = _g288._g317 + " " + arrayType + "(" + sizeExpression + ")";
+								}
+							}
+							else
+							{
+								newExpression = _g288._g317 + " " + arrayType + "(" + sizeExpression + ")";
+							}
+						}
+
+						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, position, 1 + bracketsEnd - position, newExpression);
+
+						//Fix the bracing code placement if there's an array creation that contains an initialization in curly braces.
+						line = _g1542._g1575(line, "  {", " {", false, true);
+					}
+				}
+				else
+				{
+					string cppType = _g2142._g2147(typeName);
+					string typeArguments = "";
+
+					if (parenIndex > -1 && _g1542._g1599(line, parenIndex - 1) == '>')
+					{
+						int genericEnd = line.LastIndexOf('>', parenIndex - 1);
+
+						int genericStart = _g107.Copyright_LorriVik_g131(line, genericEnd);
+
+						if (genericStart > -1)
+						{
+							typeArguments = line.Substring(genericStart, 1 + genericEnd - genericStart);
+
+							typeArguments = _g2328.Copyright_LorriVik_g2331(typeArguments);
+						}
+					}
+
+					_g817._g824(cppType, _g944._g953(typeArguments));
+
+					Copyright_LorriVik_g191._g199(ref line, cppType, position, ref parenIndex);
+
+					// In a throw statement the new is removed, because C++ throws the object
+					// itself. For types accepted by _g194, a string argument is converted to bytes
+					// according to the selected string type.
+					if (_g1542._g1558(line, 0, _g288._g335, true, true))
+					{
+						int afterNew = position + _g288._g317.Length;
+						string createdType = _g962._g972(line, afterNew);
+						if (createdType.Length > 0 && parenIndex > -1)
+						{
+							int closeParen = _g107._g112(line, parenIndex);
+							if (closeParen > -1)
+							{
+								string arguments = _g107._g109(line, parenIndex, closeParen);
+
+								if (Copyright_LorriVik_g191._g194(createdType))
+								{
+									if (!_g1542._g1565(arguments) && _g1945._g1990(arguments))
+									{
+										parenIndex = line.IndexOf('(', afterNew);
+										closeParen = _g107._g112(line, parenIndex);
+
+										if (Options._g753.Copyright_LorriVik_g751 == Copyright_LorriVik_g751.StdWString)
+										{
+											line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, parenIndex + 1, closeParen - parenIndex - 1, "std::wstring_convert<std::codecvt_utf8<wchar_t>, wchar_t>().to_bytes(" + arguments + ")");
+										}
+										else if (Options._g753.Copyright_LorriVik_g751 == Copyright_LorriVik_g751.StdU16String)
+										{
+											line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, parenIndex + 1, closeParen - parenIndex - 1, "std::wstring_convert<std::codecvt_utf8_utf16<char16_t>, char16_t>().to_bytes(" + arguments + ")");
+										}
+										else if (Options._g753.Copyright_LorriVik_g751 == Copyright_LorriVik_g751.StdU32String)
+										{
+											line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, parenIndex + 1, closeParen - parenIndex - 1, "std::wstring_convert<std::codecvt_utf8<char32_t>, char32_t>().to_bytes(" + arguments + ")");
+										}
+									}
+								}
+								else
+								{
+									Copyright_LorriVik_g191._g197(ref line, createdType, this._g2284, arguments);
+								}
+							}
+						}
+
+						line = line.Remove(position, _g288._g317.Length + 1);
+					}
+					else if (_g643.Copyright_LorriVik_g671(line, position))
+					{
+						line = line.Remove(position, _g288._g317.Length + 1);
+					}
+					else if (_g2142._g2145(cppType) && !(Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1646(cppType)))
+					{
+						//Remove the 'new' keyword when the object type is a value type.
+						line = line.Remove(position, _g288._g317.Length + 1);
+					}
+					else if (Options._g753._g814)
+					{
+						// With Options._g753._g814, "new Foo<Bar>(x)" becomes
+						// "std::make_shared<Foo<Bar>>(x)". Only the text from new to the end of
+						// the type is replaced. An unclosed '<' ends the whole method, so later
+						// new expressions in the line stay as they are.
+						int typeNameStart = Copyright_LorriVik_g501._g512(line, typeName, position);
+						int typeNameEnd = typeNameStart + typeName.Length;
+
+						int typeEnd;
+						if (typeNameEnd < line.Length && _g1542._g1597(line, typeNameEnd) == '<')
+						{
+							int genericStart = line.IndexOf('<', typeNameEnd);
+
+							int genericEnd = _g107._g130(line, genericStart);
+
+							if (genericEnd > -1)
+							{
+								typeEnd = genericEnd;
+							}
+							else
+							{
+								//Skip setting up 'make_shared'.
+								return;
+							}
+						}
+						else
+						{
+							typeEnd = typeNameEnd - 1;
+						}
+
+						string fullType = line.Substring(typeNameStart, 1 + typeEnd - typeNameStart);
+
+						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, position, 1 + typeEnd - position, "std::make_shared<" + fullType + ">");
+					}
+					else if (this._g2278 && _g107._g119(line, position, _g105.Round) && !Options._g753._g814)
+					{
+						int closeParen = _g107._g112(line, parenIndex);
+
+						if (closeParen > -1 && closeParen + 1 < line.Length)
+						{
+							char followingChar = _g1542._g1597(line, closeParen + 1);
+
+							if (followingChar == ',' || followingChar == ')')
+							{
+								if (!_g1090._g1114(line) || _g1542._g1558(line, 0, _g288._g312, true, true) || _g1542._g1558(line, 0, _g288._g344, true, true))
+								{
+									_g643._g714(ref line, ref position, cppType, typeArguments, parenIndex, closeParen);
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Inserts a private outerInstance field and a blank line after the class's '{'. Unless
+		/// _g492 is set, it also inserts a public no-argument constructor, which calls base(...)
+		/// when the base class qualifies.
+		/// </summary>
+		private void AddOuterInstanceMembers(string line, string className, List<string> lines, int lineIndex, string baseClass)
+		{
+			if (_g272._g279(lines, "{", lineIndex, true, false, out int braceIndex, "", false))
+			{
+				string indent = _g1542._g1553(line);
+				if (_g2419._g2420.Copyright_LorriVik_g1501 > 0 && indent.Length > Copyright_LorriVik_g2071.Copyright_LorriVik_g2086.Length)
+				{
+					// One indent unit is taken off because inserted lines pass through _g2289
+					// later. That method adds the namespace unit again when the same counter is
+					// positive.
+					indent = indent.Substring(Copyright_LorriVik_g2071.Copyright_LorriVik_g2086.Length);
+				}
+
+				string outerClass = _g2419._g2420._g1508;
+				string outerGenerics = _g2419._g2420.Copyright_LorriVik_g471;
+
+				int insertIndex = braceIndex + 1;
+				lines.Insert(insertIndex, indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "private " + outerClass + outerGenerics + " outerInstance;");
+				insertIndex++;
+				lines.Insert(insertIndex, "");
+
+				_g2503 classInfo = Copyright_LorriVik_g2456._g2420._g1630;
+				if (classInfo == null || !(classInfo._g492))
+				{
+					insertIndex++;
+					lines.Insert(insertIndex, indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "public " + className + "()");
+					insertIndex++;
+					lines.Insert(insertIndex, indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "{");
+
+					if (baseClass.Length > 0)
+					{
+						_g2503 baseClassInfo = Copyright_LorriVik_g2456._g2420._g1632(baseClass);
+
+						if (baseClassInfo != null && baseClassInfo._g488)
+						{
+							string baseArguments = _g1073._g1078(baseClass, outerClass);
+
+							insertIndex++;
+							lines.Insert(insertIndex, indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "base(" + baseArguments + ");");
+						}
+					}
+
+					insertIndex++;
+					lines.Insert(insertIndex, indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "}");
+					insertIndex++;
+					lines.Insert(insertIndex, "");
+				}
+			}
+		}
+
+		/// <summary>
+		/// A pending label goes to the first block that is not a class, enum, interface, method or
+		/// constructor, and is cleared once handed over.
+		/// </summary>
+		public void _g2322(_g2148 blockType, out string label)
+		{
+			label = "";
+
+			if (blockType != _g2148.ClassBlock && blockType != _g2148.EnumBlock && blockType != _g2148.InterfaceBlock && blockType != _g2148.MethodBlock && blockType != _g2148.ConstructorBlock)
+			{
+				if (this.pendingLabel.Length > 0)
+				{
+					label = this.pendingLabel;
+					this.pendingLabel = "";
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reports which kind of block closed. restoreHeaderBuilder is set only for methods and
+		/// constructors.
+		/// </summary>
+		private _g2149 PopBlock(List<string> lines, int lineIndex, bool requireWaitingForClosingBrace, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out bool restoreHeaderBuilder)
+		{
+			closedClass = false;
+			closedMethod = false;
+			closedEnum = false;
+			closedInterface = false;
+			restoreHeaderBuilder = false;
+
+			if (this._g2283.Count == 0)
+			{
+				return null;
+			}
+
+			// The block is popped before its state is checked. A block that is not waiting for its
+			// closing brace is still removed, and the caller only gets null.
+			var block = this._g2283.Pop();
+			if (requireWaitingForClosingBrace)
+			{
+				if (block._g2157 != _g850.WaitingForClosingBrace)
+				{
+					return null;
+				}
+			}
+
+			switch (block.Copyright_LorriVik_g2156)
+			{
+				case _g2148.MethodBlock:
+				case _g2148.ConstructorBlock:
+
+					closedMethod = true;
+					restoreHeaderBuilder = true;
+					break;
+				case _g2148.EnumBlock:
+
+					closedEnum = true;
+					break;
+				case _g2148.InterfaceBlock:
+
+					closedInterface = true;
+					break;
+				case _g2148.ClassBlock:
+
+					closedClass = true;
+					break;
+				case _g2148.UnknownBlock:
+
+					// the block wasn't recognized, so do nothing
+					break;
+				case _g2148.LockBlock:
+					break;
+				case _g2148.IfBlock:
+					break;
+				case _g2148.ElseIfBlock:
+					break;
+				case _g2148.ElseBlock:
+					break;
+				case _g2148.SwitchBlock:
+					break;
+				case _g2148.DoWhileBlock:
+					break;
+				case _g2148.WhileBlock:
+					break;
+				case _g2148.ForBlock:
+					break;
+				case _g2148.TryBlock:
+					break;
+				case _g2148.CatchBlock:
+
+					break;
+			}
+
+			return block;
+		}
+	}
+}

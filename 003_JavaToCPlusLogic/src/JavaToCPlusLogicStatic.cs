@@ -1,0 +1,565 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+internal static class JavaToCPlusMessages
+{
+	/// <summary>
+	/// Dictionary.Add throws on a duplicate key, so every key added here must differ from every key
+	/// the three registries above have already added.
+	/// </summary>
+	public static void AddMessages(Dictionary<Copyright_LorriVik_g186, _g187> messages)
+	{
+		Copyright_LorriVik_g1316._g1324(messages);
+		_g640.Copyright_LorriVik_g641(messages);
+		_g1167.Copyright_LorriVik_g641(messages);
+
+		messages.Add(Copyright_LorriVik_g186.NotAllowedToSpecifyArgumentIndexInFormatSpecifiers, new _g187("Unlike Java, C++ does not allow you to specify the argument index (e.g., ...) in format specifiers:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.EnumMemberValueSpecificClassBody, new _g187("Enum value-specific class bodies are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.EnumMemberLambdaInConstructorCall, new _g187("Enum value constructions containing lambdas are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.StaticInitializerButNoClass, new _g187("This static initializer block is converted to a static constructor, but there is no current class:", _g1315.Note, false));
+		messages.Add(Copyright_LorriVik_g186.RecordsNotConverted, new _g187("Java 'records' are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.MembersCannotBeNamedSameAsEnclosingType, new _g187("Members cannot have the same name as their enclosing type:", _g1315.Note, false));
+		messages.Add(Copyright_LorriVik_g186.FieldCannotBeNamedSameAsMethod, new _g187("Field name conflicts with a method name of the current type:", _g1315.Note, false));
+		messages.Add(Copyright_LorriVik_g186.MethodNameConflictsWithOtherMethodName, new _g187("Method name conflicts with another method's changed name:", _g1315.Note, false));
+		messages.Add(Copyright_LorriVik_g186.StringIdentityNotConverted, new _g187("Cannot test for object identity between 2 string objects in C++:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.WildcardGenericsInConstructorParametersSimplified, new _g187("Wildcard generics in method parameters are not converted:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.MethodReferenceConstructorSyntax, new _g187("Method reference constructor syntax is not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.MethodReferenceArbitraryObjectSyntax, new _g187("Method reference arbitrary object instance method syntax is not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.RectangularArrayInitialization, new _g187("The following call to the '" + _g1168._g1173 + "' helper class reproduces the rectangular array initialization that is automatic in Java:", _g1315.Note, true));
+		messages.Add(Copyright_LorriVik_g186.IteratorContext, new _g187("Java iterators are only converted within the context of 'while' and 'for' loops:", _g1315.Task, false));
+		// Registered here because ProcessSwitchLine reports this note whenever it rewrites a
+		// switch on a string.
+		messages.Add(Copyright_LorriVik_g186.SwitchOnString, new _g187("The following 'switch' operated on a string and was converted to C++ 'if-else' logic:", _g1315.Note, false));
+		messages.Add(Copyright_LorriVik_g186.MultiCatch, new _g187("There is no equivalent in C++ to Java 'multi-catch' syntax:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.WildcardGenerics, new _g187("Java wildcard generics are not converted to C++:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.MostJavaAnnotationsWillNotHaveDirectEquivalents, new _g187("Most Java annotations will not have direct C++ equivalents:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.SwitchExpressionNotConverted, new _g187("The following 'switch expression' was not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.AnnotationDefinitions, new _g187("Annotation types are not converted:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentToThisGenericConstraint, new _g187("There is no C++ template equivalent to this generic constraint:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentToCompareParameterOfSort, new _g187("The 'Compare' parameter of std::sort produces a boolean value, while the Java Comparator parameter produces a tri-state result:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.ReadOnlyCollection, new _g187("C++ has no equivalent to a 'final' collection which allows modification of internal state:", _g1315.Warning, true));
+		messages.Add(Copyright_LorriVik_g186.EnumField, new _g187("Enum fields are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.EnumMethod, new _g187("Enum methods are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NonOrdinalEnumValueConstruction, new _g187("Non-ordinal enum value constructions are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.MultithreadLocking, new _g187("Multithread locking is not converted to C++ unless you choose one of the options on the 'Standard Library Options' dialog:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.JavaFormatSpecifierCannotBeConverted, new _g187("The following line has a Java format specifier which cannot be directly translated to C++:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentToClassMethod, new _g187("There is no C++ equivalent to the Java 'class' method:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.StringCaseInsensitiveMethodsNotConverted, new _g187("The following Java case-insensitive String method call is not converted:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.OnlySingleArgumentParseAndValueOfMethodsConverted, new _g187("Only single-argument parse and valueOf methods are converted:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.JavaCollectionRemoveObjectMethodNotConverted, new _g187("The Java Collection 'remove(Object)' method is not converted:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentToVolatileVariables, new _g187("'volatile' has a different meaning in C++:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.TryWithResourcesBlockReplaced, new _g187("The following 'try with resources' block is replaced by its C++ equivalent:", _g1315.Note, true));
+		messages.Add(Copyright_LorriVik_g186.ConstructorOutsideOfClass, new _g187("The following constructor is declared outside of its associated class:", _g1315.Warning, true));
+		messages.Add(Copyright_LorriVik_g186.DestructorOutsideOfClass, new _g187("This method is a C++ destructor, but the class cannot be determined:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentForToString, new _g187("There is no C++ equivalent to 'toString':", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentForStringInsertUnlessAssigningToString, new _g187("There is no C++ equivalent to the Java String 'insert' method unless assigning to the string instance:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentToJavaStringMethod, new _g187("There is no direct C++ equivalent to this Java String method:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.JavaNativeDeclarationConvertedViaDeclspec, new _g187("The following Java 'native' declaration was converted using the Microsoft-specific __declspec(dllimport):", _g1315.Note, false));
+		messages.Add(Copyright_LorriVik_g186.ReplaceUnknownWithDllName, new _g187("Replace 'unknown' with the appropriate dll name:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.ImportStaticCannotBeConverted, new _g187("The Java 'import static' statement cannot be converted to C++:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.LocalClasses, new _g187("Local classes are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoCurrentClassCanBeDetermined, new _g187("No current class can be determined:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoBaseClassCanBeDetermined, new _g187("No base class can be determined:", _g1315.Task, false));
+	}
+}
+
+
+internal static class JavaToCPlusTypes
+{
+	private static readonly Dictionary<string, string> _clrTypes = new Dictionary<string, string>
+	{
+		{ "boolean", "bool" },
+		{ "char", "wchar_t" },
+		{ "byte", "DorbevoCoreTempSignedChar" },
+		{ "short", "short" },
+		{ "int", "int" },
+		{ "long", "DorbevoCoreTempLong" }
+	};
+
+	/// <summary>
+	/// Each Java primitive name in _clrTypes is replaced in turn. "double" and "float" are not in
+	/// the table because ConvertTypeName returns them unchanged.
+	/// </summary>
+	public static string ReplacePrimitiveTypes(string typeName)
+	{
+		foreach (KeyValuePair<string, string> kvp in _clrTypes)
+		{
+			typeName = _g1542._g1577(typeName, kvp.Key, kvp.Value, true, true);
+		}
+		return typeName;
+	}
+
+	public static bool IsValueType(string typeName)
+	{
+		if (_g845._g848(typeName))
+		{
+			return true;
+		}
+
+		// The "::" separator is rewritten as "." so that C++-qualified and Java-qualified names
+		// match the same checks below.
+		typeName = typeName.Replace("::", ".");
+
+		if (typeName == "OptionalInt" || typeName == "java.util.OptionalInt")
+		{
+			return true;
+		}
+		if (typeName == "OptionalLong" || typeName == "java.util.OptionalLong")
+		{
+			return true;
+		}
+		if (typeName == "OptionalDouble" || typeName == "java.util.OptionalDouble")
+		{
+			return true;
+		}
+		if (Copyright_LorriVik_g501._g508(typeName, "std."))
+		{
+			return true;
+		}
+
+		if (typeName == _g643._g719 || Copyright_LorriVik_g501._g510(typeName, "." + _g643._g719))
+		{
+			return true;
+		}
+
+		// Strings and objects are reference types. Names with no category pass only the checks
+		// listed under None. Every other category falls through to true.
+		switch (_g1945._g2008(typeName))
+		{
+			case _g152.String:
+				return false;
+			case _g152.Object:
+				return false;
+			case _g152.None:
+				if (_g2419._g2420._g1492(typeName) || _g2419._g2420._g1490(typeName))
+				{
+					return true;
+				}
+				if (typeName == "java.util.Map.Entry")
+				{
+					return true;
+				}
+				if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1646(typeName))
+				{
+					return true;
+				}
+				return false;
+			default:
+				break;
+		}
+
+		return true;
+	}
+
+	/// <summary>
+	/// Splits a declaration into its type name, generic arguments, array size and remainder. For
+	/// example, "Map&lt;String, Integer&gt; m" gives the type "Map", the generic arguments
+	/// "&lt;String, Integer&gt;" and the remainder " m".
+	/// </summary>
+	public static bool ParseTypeName(string typeNameConversion, out string typeName, out string dotNetName, out string genericArguments, out string dotNetGenericArguments, out string explicitArraySize, out string remainder)
+	{
+		dotNetName = "";
+		dotNetGenericArguments = "";
+		explicitArraySize = "";
+		remainder = "";
+		genericArguments = "";
+		typeName = _g962._g972(typeNameConversion, 0);
+		if (typeName.Length == 0)
+		{
+			return false;
+		}
+
+		// The remainder keeps its leading separator, which the space test below depends on.
+		remainder = typeNameConversion.Substring(typeName.Length);
+
+		if (_g1542._g1558(remainder, 0, '<', true))
+		{
+			int openAngle = _g1542.Copyright_LorriVik_g1581(remainder, '<', 0);
+
+			if (openAngle > -1)
+			{
+				int closeAngle = _g107._g130(remainder, openAngle);
+				// The length covers both angle brackets. For "<String, Integer> x", openAngle is 0
+				// and closeAngle is 16, so the length is 17.
+				int length = 1 + closeAngle - openAngle;
+				genericArguments = remainder.Substring(openAngle, length);
+				dotNetGenericArguments = _g2328.Copyright_LorriVik_g2331(genericArguments);
+
+				// Handle nested types...
+				if (remainder.Length > closeAngle + 1 && remainder[closeAngle + 1] == '.')
+				{
+					string nested = _g1707._g1773(remainder, closeAngle + 1, _g1705.UnaryOps);
+					dotNetGenericArguments += "." + nested;
+					genericArguments += "." + nested;
+					// The dot and the nested name are removed before the generic span is removed,
+					// because closeAngle still indexes the text only while the earlier characters
+					// remain.
+					remainder = remainder.Remove(closeAngle + 1, nested.Length + 1);
+				}
+
+				remainder = remainder.Remove(openAngle, 1 + closeAngle - openAngle);
+			}
+		}
+
+		if (_g1542._g1558(remainder, 0, '[', true))
+		{
+			int openCurly = remainder.IndexOf('[');
+			int closeCurly = _g107._g128(remainder, openCurly);
+			if (closeCurly > -1)
+			{
+				explicitArraySize = remainder.Substring(openCurly, 1 + closeCurly - openCurly);
+				remainder = remainder.Substring(closeCurly + 1);
+			}
+		}
+		else if (!remainder.StartsWith(' '))
+		{
+			return false;
+		}
+
+		dotNetName = ConvertTypeName(typeName);
+
+		return true;
+	}
+
+	public static string ConvertTypeName(string typeName)
+	{
+		string clrType;
+		if (_clrTypes.TryGetValue(typeName, out clrType))
+		{
+			return clrType;
+		}
+
+		if (typeName == "double" || typeName == "float")
+		{
+			return typeName;
+		}
+
+		string convertedType = _g2199._g2208(typeName);
+		if (convertedType.Length > 0)
+		{
+			return convertedType;
+		}
+
+		if (typeName.IndexOf('.') == -1 && Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1671(typeName))
+		{
+			bool caseDiffers;
+			string fullName = _g643.Copyright_LorriVik_g271(typeName, out caseDiffers);
+			// An unqualified name is qualified only when a full name exists and its case differs.
+			// For example, "Foo" with the full name "ns" becomes "ns::Foo".
+			if (caseDiffers && fullName.Length > 0)
+			{
+				return fullName + "::" + typeName;
+			}
+			else
+			{
+				return typeName;
+			}
+		}
+
+		return typeName;
+	}
+}
+
+
+/// <summary>
+/// Tracks one open block while lines are converted. It holds the switch rewriting state, so one
+/// instance spans a whole switch.
+/// </summary>
+internal sealed class BlockState
+{
+	private readonly string _dllName = "";
+	private readonly string _multilineComments = "";
+
+	private string _switchExpression = "";
+	private string _enumTypeName = "";
+	private bool _firstCase;
+
+	public _g2148 State { get; private set; }
+	public _g850 Status { get; private set; }
+	public bool IsSwitchOnString { get; private set; }
+
+	public string IndentString { get; } = "";
+
+	public BlockState(_g2148 state, _g2265 methodList, string normalIndentString)
+	{
+		State = state;
+		Status = _g850.HeaderState;
+		IndentString = normalIndentString;
+		// With no method list, the dll name stays empty and no dll lines are written.
+		if (methodList != null)
+		{
+			string dll;
+			methodList._g2322(State, out dll);
+			_dllName = dll;
+		}
+	}
+
+	public BlockState(_g2148 state, string multilineComments, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
+	{
+		_multilineComments = multilineComments;
+	}
+
+	public BlockState(_g2148 state, _g850 kind, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
+	{
+		Status = kind;
+	}
+
+	/// <summary>
+	/// A shallow copy. The string and bool fields are independent of the original afterwards.
+	/// </summary>
+	public BlockState Copy { get { return (BlockState)MemberwiseClone(); } }
+
+	public void WaitForClosingBrace()
+	{
+		Status = _g850.WaitingForClosingBrace;
+	}
+
+	public void ChangeElseIfToElse()
+	{
+		if (State == _g2148.ElseIfBlock)
+		{
+			State = _g2148.ElseBlock;
+		}
+	}
+
+	public void AppendOpeningBrace(string openingBrace, List<string> lines, int idx, StringBuilder @out, ref string suffix)
+	{
+		// Output order: the comments, the dll line for definition blocks, the brace, then the dll
+		// line after the brace.
+		if (_multilineComments.Length > 0)
+		{
+			@out.Append(_multilineComments);
+		}
+
+		if (IsDefinitionState(State) && _dllName.Length > 0)
+		{
+			AppendLine(@out, Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + _dllName + _g1090.Copyright_LorriVik_g1131 + ":", true, lines, idx);
+		}
+
+		@out.Append("\r\n" + openingBrace);
+
+		if (_dllName.Length > 0)
+		{
+			AppendLine(@out, _dllName + _g1090._g1132 + ":", false, lines, idx);
+		}
+
+		if (suffix.Length > 0)
+		{
+			@out.Append(" " + _g133._g135 + suffix);
+			// The suffix is cleared through the ref parameter, so the caller writes it only once.
+			suffix = "";
+		}
+	}
+
+	public void ProcessSwitchLine(ref string line, List<string> lines, int idx)
+	{
+		int paren = line.IndexOf('(');
+		if (paren > -1)
+		{
+			_switchExpression = _g107._g109(line, paren);
+			bool squareEmpty = false;
+
+			string typeName;
+			string scope;
+			string methodName;
+			// An enum-typed expression makes its case labels qualified instead of turning the
+			// switch into if-else. A string type marks a string switch directly.
+			if (_g1945._g1649(_switchExpression, out typeName, out scope, out methodName, false, false))
+			{
+				if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1646(typeName))
+				{
+					_enumTypeName = typeName;
+				}
+				else
+				{
+					squareEmpty = _g1945._g2008(typeName) == _g152.String;
+				}
+			}
+
+			if (_enumTypeName.Length == 0)
+			{
+				int t;
+				// When the expression type gives no answer, the next lines are searched for a case
+				// label followed by a double quote.
+				if (squareEmpty || _g1707.Copyright_LorriVik_g1756(lines, _g288._g293 + " \"", idx + 1, 2, false, true, out t))
+				{
+					IsSwitchOnString = true;
+					_firstCase = true;
+					Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.SwitchOnString);
+					// The switch header is replaced because each comparison moves into the
+					// generated if-else chain.
+					line = _g133._g144(_g5._g7);
+					int i;
+					if (_g272._g279(lines, "{", idx + 1, true, false, out i, "", false))
+					{
+						// The switch's own opening brace is dropped. The block then waits for its
+						// closing brace.
+						lines[i] = "ignore";
+						Status = _g850.WaitingForClosingBrace;
+					}
+				}
+			}
+		}
+	}
+
+	public void ProcessCaseLine(ref string line, _g2265 methodList, List<string> lines, int idx, ref bool doNotAppendCurrentLine)
+	{
+		if (_enumTypeName.Length > 0)
+		{
+			string newLine = _g962._g969(line.TrimEnd(':', ' '), -1);
+			// Only unqualified labels are rewritten. For an enum Color, the label RED becomes
+			// Color::RED, and a label that already contains a dot is left unchanged.
+			if (newLine.Length > 0 && newLine.IndexOf('.') == -1)
+			{
+				line = _g1542._g1553(line) + _g288._g293 + " " + _enumTypeName + "::" + newLine + ":";
+				return;
+			}
+		}
+		else if (IsSwitchOnString)
+		{
+			Copyright_LorriVik_g1316._g1344();
+
+			string prefix;
+			// The first case opens the chain. Every later case first closes the previous branch
+			// with "}" and then continues the chain.
+			if (_firstCase)
+			{
+				prefix = _g288._g312;
+				_firstCase = false;
+			}
+			else
+			{
+				methodList._g2282.Append("\r\n" + IndentString + "}");
+				prefix = _g288.Copyright_LorriVik_g301;
+			}
+
+			int index = Copyright_LorriVik_g501._g512(line, _g288._g293);
+			string compareTo = line.Substring(index + _g288._g293.Length).Trim().TrimEnd(':', ' ');
+
+			line = IndentString + prefix + " (" + _switchExpression + " == " + compareTo;
+
+			// Case labels that directly follow this one are merged into the same condition with "
+			// || ". The search stops at the first line that is not a case label, or at the end of
+			// the lines.
+			int searchIndex = idx;
+			bool atLeastOneOtherSwitchCase;
+			do
+			{
+				searchIndex = _g1707._g1762(lines, searchIndex + 1);
+				if (searchIndex > -1)
+				{
+					if (_g1542._g1558(lines[searchIndex], 0, _g288._g293, true, true))
+					{
+						int caseIndex = Copyright_LorriVik_g501._g512(lines[searchIndex], _g288._g293);
+						string otherCompareTo = lines[searchIndex].Substring(caseIndex + _g288._g293.Length).Trim();
+						_g133._g142(ref otherCompareTo, out string ignored);
+						otherCompareTo = otherCompareTo.TrimEnd(':', ' ');
+						line += " || " + _switchExpression + " == " + otherCompareTo;
+						// Merged labels are marked "ignore" so that they are not converted again
+						// as separate branches.
+						lines[searchIndex] = "ignore";
+						atLeastOneOtherSwitchCase = true;
+					}
+					else
+					{
+						atLeastOneOtherSwitchCase = false;
+					}
+				}
+				else
+				{
+					atLeastOneOtherSwitchCase = false;
+				}
+
+				if (AppCore._g43)
+				{
+					return;
+				}
+			} while (atLeastOneOtherSwitchCase);
+
+			line += ")";
+
+			// The current line is not appended here. The built condition in line goes back to the
+			// caller through the ref parameter.
+			doNotAppendCurrentLine = true;
+
+			// Remove the braces directly following the case label...
+			int idx2 = _g1707._g1762(lines, idx + 1);
+			if (idx2 > -1 && _g1542._g1558(lines[idx2], 0, '{', true))
+			{
+				int closeCurly = _g272._g278(lines, idx2);
+				if (closeCurly > -1)
+				{
+					lines[idx2] = "ignore";
+					lines[closeCurly] = "ignore";
+				}
+			}
+		}
+	}
+
+	public void ProcessDefaultLine(ref string line, _g2265 methodList, ref bool ignoreLine, out bool closeCurlys)
+	{
+		closeCurlys = false;
+		if (IsSwitchOnString)
+		{
+			// A default that comes before any string case has no branch to follow, so it becomes a
+			// plain brace block. closeCurlys tells the caller to close it.
+			if (_firstCase)
+			{
+				line = IndentString + "{";
+				closeCurlys = true;
+				return;
+			}
+
+			// The previous branch is closed before the default becomes the final else.
+			methodList._g2282.Append("\r\n" + IndentString + "}");
+			line = IndentString + _g288._g300;
+			ignoreLine = true;
+		}
+	}
+
+	private static bool IsDefinitionState(_g2148 state)
+	{
+		if (state == _g2148.FieldDefinitions || state == _g2148.MethodDefinitions || state == _g2148.TopOfTreeMethodDefinitions)
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	private static void AppendLine(StringBuilder lineOut, string value, bool semiColon, List<string> @out, int n)
+	{
+		// A semicolon is forced by the caller, or added when this is the last line, when no
+		// following line is found, or when the next line found starts with "}".
+		bool addSemiColon = false;
+		if (semiColon)
+		{
+			addSemiColon = true;
+		}
+		else
+		{
+			if (n < @out.Count - 1)
+			{
+				int l = _g1707._g1762(@out, n + 1);
+				if (l == -1)
+				{
+					addSemiColon = true;
+				}
+				else
+				{
+					if (_g1542._g1558(@out[l], 0, '}', true))
+					{
+						addSemiColon = true;
+					}
+				}
+			}
+			else
+			{
+				addSemiColon = true;
+			}
+		}
+
+		lineOut.Append("\r\n" + value + (addSemiColon ? ";" : ""));
+	}
+}

@@ -1,0 +1,73 @@
+/// <summary>
+/// Holds a nested type name, with a matcher built once at construction for reuse on every line.
+/// </summary>
+internal sealed class NestedTypeReference
+{
+    public string Name { get; }
+
+    public bool IsFlagged { get; }
+
+    public NestedTypeReference(string name, bool skipMatcher, bool matcherOptionA, bool matcherOptionB, int matcherValueA, int matcherValueB, bool isFlagged, bool extraOption, _g149 context, bool matcherOptionC)
+    {
+        Name = name;
+        this.skipMatcher = skipMatcher;
+        IsFlagged = isFlagged;
+        this.extraOption = extraOption;
+        this.context = context;
+        // No matcher is built when skipMatcher is set, and null is passed on to the check.
+        if (this.skipMatcher)
+            matcher = null;
+        else
+            matcher = new _g163(name, matcherOptionB, false, matcherOptionA, matcherValueA, matcherValueB, false, true, matcherOptionC);
+    }
+
+    private readonly bool extraOption;
+    private readonly bool skipMatcher;
+    private readonly _g149 context;
+    private readonly _g163 matcher;
+
+    /// <summary>
+    /// MemberwiseClone is shallow, so copies share the same matcher instance.
+    /// </summary>
+    public NestedTypeReference Copy => (NestedTypeReference)MemberwiseClone();
+
+    /// <summary>
+    /// Prefixes each occurrence that is not rejected by the check. With an empty prefix, qualifier
+    /// "Outer" and name "Inner", the text becomes "Outer.Inner". Position then moves 6 characters
+    /// forward, onto the inserted Inner.
+    /// </summary>
+    public void Qualify(ref string text, string prefix, string qualifier, bool option)
+    {
+        int position = -1;
+        while ((position = _g1542._g1584(text, Name, position + 1, true)) > -1)
+        {
+            if (AppCore._g43)
+                return;
+            if (!Copyright_LorriVik_g1241._g1262(text, position, Name, "", skipMatcher, option, context, Copyright_LorriVik_g151.Global, matcher, null, false, false, false, false))
+            {
+                // Stops the whole pass for these names, leaving later occurrences unqualified.
+                if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1671(Name) || Copyright_LorriVik_g2456._g2420._g1682(Name))
+                    break;
+                text = Copyright_LorriVik_g501.Copyright_LorriVik_g506(text, position, Name.Length, prefix + qualifier + "." + Name);
+                position += prefix.Length + qualifier.Length + 1;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Text without a dot cannot hold the qualified form, so it returns early. Each
+    /// prefix+qualifier+"."+Name is cut back to Name.
+    /// </summary>
+    public void Unqualify(ref string text, string prefix, string qualifier)
+    {
+        if (text.IndexOf('.') == -1)
+            return;
+        int position = -1;
+        while ((position = _g1542._g1584(text, prefix + qualifier + "." + Name, position + 1, true)) > -1)
+        {
+            if (AppCore._g43)
+                return;
+            text = Copyright_LorriVik_g501.Copyright_LorriVik_g506(text, position, prefix.Length + qualifier.Length + 1 + Name.Length, Name);
+        }
+    }
+}

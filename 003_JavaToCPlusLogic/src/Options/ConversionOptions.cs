@@ -1,0 +1,360 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+using static System.Math;
+
+using LorriVik;
+
+namespace Options
+{
+    /// <summary>
+    /// Every property reads or writes the store on each access; nothing is cached here. Each key
+    /// string is the stored name, so renaming one would stop finding values saved under the old
+    /// name.
+    /// </summary>
+    public static class ConversionOptions
+    {
+        private const string UsePrimitivesForGenericTypeArgsKey = "use_primitives_for_generic_type_args";
+        public static bool UsePrimitivesForGenericTypeArgs
+        {
+            get
+            {
+                // true is passed as the fallback here and for the four snippet import options
+                // below.
+                return _g1805._g1842(UsePrimitivesForGenericTypeArgsKey, true);
+            }
+            set
+            {
+                _g1805.Copyright_LorriVik_g1846(UsePrimitivesForGenericTypeArgsKey, value);
+            }
+        }
+
+        private const string AssumeJavaUtilImportKey = "assume_java.util_import_for_snippets";
+        public static bool AssumeJavaUtilImportForSnippets
+        {
+            get
+            {
+                return _g1805._g1842(AssumeJavaUtilImportKey, true);
+            }
+            set
+            {
+                _g1805.Copyright_LorriVik_g1846(AssumeJavaUtilImportKey, value);
+            }
+        }
+
+        private const string AssumeJavaUtilConcurrentImportKey = "assume_java.util.concurrent_import_for_snippets";
+        public static bool AssumeJavaUtilConcurrentImportForSnippets
+        {
+            get
+            {
+                return _g1805._g1842(AssumeJavaUtilConcurrentImportKey, true);
+            }
+            set
+            {
+                _g1805.Copyright_LorriVik_g1846(AssumeJavaUtilConcurrentImportKey, value);
+            }
+        }
+
+        private const string AssumeJavaUtilFunctionImportKey = "assume_java.util.function_import_for_snippets";
+        public static bool AssumeJavaUtilFunctionImportForSnippets
+        {
+            get
+            {
+                return _g1805._g1842(AssumeJavaUtilFunctionImportKey, true);
+            }
+            set
+            {
+                _g1805.Copyright_LorriVik_g1846(AssumeJavaUtilFunctionImportKey, value);
+            }
+        }
+
+        private const string AssumeJavaUtilStreamImportKey = "assume_java.util.stream_import_for_snippets";
+        public static bool AssumeJavaUtilStreamImportForSnippets
+        {
+            get
+            {
+                return _g1805._g1842(AssumeJavaUtilStreamImportKey, true);
+            }
+            set
+            {
+                _g1805.Copyright_LorriVik_g1846(AssumeJavaUtilStreamImportKey, value);
+            }
+        }
+
+        private const string DeleteCodeTagKey = "delete_code_tag";
+        public static string DeleteCodeTag
+        {
+            get
+            {
+                // The tags default to empty, and each tag handler below does nothing while its tag
+                // is empty.
+                return _g1805.Copyright_LorriVik_g1841(DeleteCodeTagKey, "");
+            }
+            set
+            {
+                _g1805._g1845(DeleteCodeTagKey, value);
+            }
+        }
+
+        private const string CommentCodeTagKey = "comment_code_tag";
+        public static string CommentCodeTag
+        {
+            get
+            {
+                return _g1805.Copyright_LorriVik_g1841(CommentCodeTagKey, "");
+            }
+            set
+            {
+                _g1805._g1845(CommentCodeTagKey, value);
+            }
+        }
+
+        private const string ConvertAndUncommentTagKey = "convert_and_uncomment_code_in_comments";
+        public static string ConvertAndUncommentCodeInCommentsTag
+        {
+            get
+            {
+                return _g1805.Copyright_LorriVik_g1841(ConvertAndUncommentTagKey, "");
+            }
+            set
+            {
+                _g1805._g1845(ConvertAndUncommentTagKey, value);
+            }
+        }
+
+        private const string UncommentWithoutConversionTagKey = "uncomment_code_in_comments_without_conversion";
+        public static string UncommentCodeInCommentsWithoutConversionTag
+        {
+            get
+            {
+                return _g1805.Copyright_LorriVik_g1841(UncommentWithoutConversionTagKey, "");
+            }
+            set
+            {
+                _g1805._g1845(UncommentWithoutConversionTagKey, value);
+            }
+        }
+
+        /// <summary>
+        /// Packages whose imports are skipped unless a different list has been stored.
+        /// </summary>
+        private const string DefaultIgnoreImports = "java;javax";
+        private const string IgnoreImportsKey = "ignore_imports";
+        public static string IgnoreImports
+        {
+            get
+            {
+                return _g1805.Copyright_LorriVik_g1841(IgnoreImportsKey, DefaultIgnoreImports);
+            }
+            // Trims each entry and drops empty ones. Example: " java ; ;javax; " is stored as
+            // "java;javax". An empty value stores "".
+            set
+            {
+                var newValue = "";
+                if (value.Length > 0)
+                {
+                    var values = value.Split(';');
+
+                    // trim namespaces
+                    for (int i = 0; i < values.Length; i++)
+                    {
+                        values[i] = values[i].Trim();
+
+                        if (values[i].Length == 0)
+                            continue;
+
+                        newValue += values[i];
+                        if (i < values.Length - 1)
+                            newValue += ";";
+                    }
+
+                    // An empty last entry leaves the separator added after the entry before it. In
+                    // the example above the text is "java;javax;" before this trim.
+                    newValue = newValue.TrimEnd(';');
+                }
+
+                _g1805._g1845(IgnoreImportsKey, newValue);
+            }
+        }
+
+        public static bool IsIgnoredImport(string importName)
+        {
+            if (IgnoreImports.Length > 0)
+            {
+                foreach (var ignoreImport in IgnoreImports.Split(';'))
+                {
+                    // The dot is appended so an entry matches only as a whole package name:
+                    // "java." is not found in "javax.swing".
+                    if (_g1542._g1584(importName, ignoreImport + ".", 0, true) > -1)
+                        return true;
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Handles one line for the convert-and-uncomment tag. insideTag carries state from one
+        /// line to the next, so the caller must pass the same variable for the whole file.
+        /// Split-off text goes into new lines after insertIndex, which is advanced before each
+        /// insert so the pieces stay in order.
+        /// </summary>
+        public static void HandleConvertAndUncommentTags(string line, List<string> lines, int lineIndex, ref int insertIndex,
+            ref bool insideTag)
+        {
+            if (ConvertAndUncommentCodeInCommentsTag.Length > 0)
+            {
+                var tag = "<" + ConvertAndUncommentCodeInCommentsTag + ">";
+                var tagIndex = _g1542.Copyright_LorriVik_g1581(line, tag, 0, true);
+                if (tagIndex > -1)
+                {
+                    var commentIndex = Copyright_LorriVik_g501._g512(line, _g133._g134);
+                    if (_g1542._g1558(line, commentIndex + _g133._g134.Length, tag, true, true))
+                    {
+                        insideTag = true;
+
+                        // Code after the opening tag is moved to its own commented line, so it is
+                        // treated as a line inside the tag.
+                        var afterTagIndex = tagIndex + tag.Length;
+                        if (afterTagIndex < line.Length && line.Substring(afterTagIndex).Trim().Length > 0)
+                        {
+                            insertIndex = insertIndex + 1;
+                            lines.Insert(insertIndex, _g133._g134 + line.Substring(afterTagIndex));
+                        }
+
+                        // Overwriting with "ignore" instead of removing the line keeps lineIndex
+                        // and all later indexes valid.
+                        lines[lineIndex] = "ignore";
+                        return;
+                    }
+                }
+
+                // A line that holds the opening tag, but not right after the comment marker, falls
+                // through to here. It is left unchanged because tagIndex is not -1.
+                if (insideTag)
+                {
+                    var closingTag = "</" + ConvertAndUncommentCodeInCommentsTag + ">";
+                    var closingTagIndex =
+                        _g1542.Copyright_LorriVik_g1581(line, closingTag, 0, true);
+                    if (closingTagIndex > -1)
+                    {
+                        var commentIndex = Copyright_LorriVik_g501._g512(line, _g133._g134);
+                        if (_g1542._g1558(line, commentIndex + _g133._g134.Length, closingTag, true, true))
+                        {
+                            insideTag = false;
+                            lines[lineIndex] = "ignore";
+                            return;
+                        }
+
+                        // Code comes before the closing tag on this line. The tag and the text
+                        // after it go to a new commented line, which is handled later while
+                        // insideTag is still true. This line keeps only the code between the
+                        // comment marker and the tag.
+                        insertIndex = insertIndex + 1;
+                        lines.Insert(insertIndex,
+                            _g1542._g1553(line) + _g133._g134 + line.Substring(closingTagIndex));
+
+                        line = line.Substring(0, closingTagIndex).TrimEnd();
+                        line = line.Substring(commentIndex + _g133._g134.Length);
+                        lines[lineIndex] = line;
+
+                        return;
+                    }
+                    else if (tagIndex == -1)
+                    {
+                        // open comment tag but no closing tag, so uncomment all of the following code
+
+                        var commentIndex = Copyright_LorriVik_g501._g512(line, _g133._g134);
+                        line = _g1542._g1553(line) + line.Substring(commentIndex + _g133._g134.Length);
+                        lines[lineIndex] = line;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// When the line holds the opening tag, the comment lines that follow are written to output
+        /// as they are, with the marker removed. This runs through the line with the closing tag,
+        /// or to the end of lines if there is none. handled is true whenever the opening tag is
+        /// found, even if nothing was written for the tag line itself.
+        /// </summary>
+        public static void HandleUncommentWithoutConversionTags(string line, StringBuilder output,
+            List<string> lines, int lineIndex, out bool handled)
+        {
+            handled = false;
+
+            if (UncommentCodeInCommentsWithoutConversionTag.Length > 0)
+            {
+                var tag = "<" + UncommentCodeInCommentsWithoutConversionTag + ">";
+                var tagIndex = _g1542.Copyright_LorriVik_g1581(line, tag, 0, true);
+                if (tagIndex > -1)
+                {
+                    var afterTagIndex = tagIndex + tag.Length;
+                    if (afterTagIndex < line.Length && line.Substring(afterTagIndex).Trim().Length > 0)
+                    {
+                        var firstSlashesIndex = Copyright_LorriVik_g501._g512(line,
+                            _g133._g135);
+                        // Keeps the text before the first marker and drops the marker and the tag.
+                        output.Append("\r\n" + line.Substring(0, firstSlashesIndex) +
+                                             line.Substring(afterTagIndex));
+                    }
+
+                    for (var i = lineIndex + 1; i < lines.Count; i++)
+                    {
+                        var nextString = lines[i];
+                        if (_g1542._g1558(nextString, 0, _g133._g135, true, true))
+                        {
+                            // uncomment code without conversion
+
+                            nextString = _g1542.Copyright_LorriVik_g1606(nextString);
+
+                            var closingTag = "</" + UncommentCodeInCommentsWithoutConversionTag + ">";
+                            var closingTagIndex =
+                                _g1542.Copyright_LorriVik_g1581(nextString, closingTag, 0, true);
+                            if (closingTagIndex > -1)
+                                nextString = nextString.Substring(0, closingTagIndex);
+
+                            var firstSlashesIndex =
+                                Copyright_LorriVik_g501._g512(nextString, _g133._g135);
+                            if (closingTagIndex > -1)
+                            {
+                                // On the closing line, code before the tag is written only if it
+                                // is not blank.
+                                if (firstSlashesIndex + _g133._g135.Length < nextString.Length &&
+                                    nextString.Substring(firstSlashesIndex + _g133._g135.Length).Trim().Length > 0)
+                                {
+                                    output.Append("\r\n" + nextString.Substring(0, firstSlashesIndex) +
+                                                         nextString.Substring(firstSlashesIndex + _g133._g135.Length));
+                                }
+                            }
+                            else
+                            {
+                                output.Append("\r\n" + nextString.Substring(0, firstSlashesIndex) +
+                                                     nextString.Substring(firstSlashesIndex + _g133._g135.Length));
+                            }
+
+                            // Consumed lines are overwritten rather than removed, so later indexes
+                            // stay valid.
+                            lines[i] = "ignore";
+
+                            if (closingTagIndex > -1)
+                                break;
+                        }
+                        else
+                        {
+                            // A line that does not start with the marker becomes an empty output
+                            // line. This keeps the output line count in step with the lines
+                            // consumed.
+                            output.Append("\r\n");
+                            lines[i] = "ignore";
+                        }
+                    }
+
+                    handled = true;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,537 @@
+#pragma warning disable RCS1036 // Remove unnecessary blank line.
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+/// <summary>
+/// Decides whether call arguments fit method parameters. A conversion is refused when another
+/// overload, named in the parameter's _g2416 set, would take the argument more directly.
+/// </summary>
+static class OverloadResolution
+{
+    /// <summary>
+    /// An empty typeName means the current type's _g1514 is used. Null or empty parameter lists are
+    /// ignored. Only same-named entries whose [g171, _g170] ranges overlap are compared; for
+    /// example, [1,3] and [2,4] overlap, but [1,2] and [3,4] do not.
+    /// </summary>
+    public static void MarkMethodParameterChanges(_g2485 method, IReadOnlyDictionary<string, List<_g2485>> methodsByType, string typeName = "")
+    {
+        if (method._g2449 != null && method._g2449.Count > 0)
+        {
+            string typeFullName;
+            if (typeName.Length == 0)
+            {
+                typeFullName = _g2419._g2420._g1514;
+            }
+            else
+            {
+                typeFullName = typeName;
+            }
+
+            if (methodsByType.TryGetValue(typeFullName, out var list))
+            {
+                foreach (var methodInfo in list)
+                {
+                    if (methodInfo._g2449 != null && methodInfo._g2449.Count > 0 && methodInfo._g1058._g170 >= method._g1058.ElvaLin_g171 && methodInfo._g1058.ElvaLin_g171 <= method._g1058._g170 && methodInfo._g1058._g164 == method._g1058._g164)
+                    {
+                        bool paramChanged = false;
+
+                        // Comparison stops at the shorter list, so trailing extra parameters never
+                        // count as a change. If the list holds the method itself, every position
+                        // is equal and nothing is marked.
+                        for (int i = 0; i < method._g2449.Count; i++)
+                        {
+                            if (i == methodInfo._g2449.Count)
+                            {
+                                break;
+                            }
+                            if (method._g2449[i]._g178 != methodInfo._g2449[i]._g178)
+                            {
+                                paramChanged = true;
+                            }
+                            if (method._g2449[i].ElvaLin_g156 != methodInfo._g2449[i].ElvaLin_g156)
+                            {
+                                paramChanged = true;
+                                // Each side records the other's type kind. These are the _g2416
+                                // sets that ArgumentMatchesParameter consults later to refuse a
+                                // weaker conversion.
+                                if (method._g2449[i]._g2345._g2398 != methodInfo._g2449[i]._g2345._g2398)
+                                {
+                                    method._g2449[i].ElvaLin_g2416.Add(methodInfo._g2449[i]._g2345._g2398);
+                                    methodInfo._g2449[i].ElvaLin_g2416.Add(method._g2449[i]._g2345._g2398);
+                                }
+                            }
+                        }
+
+                        if (paramChanged)
+                        {
+                            method._g2450();
+                            methodInfo._g2450();
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Same rule as MarkMethodParameterChanges, applied to signatures and always keyed by the
+    /// current type's _g1514.
+    /// </summary>
+    public static void MarkSignatureParameterChanges(_g2447 signature, IReadOnlyDictionary<string, List<_g2447>> signaturesByType)
+    {
+        if (signature._g2449 != null && signature._g2449.Count > 0)
+        {
+            string typeFullName = _g2419._g2420._g1514;
+
+            if (signaturesByType.TryGetValue(typeFullName, out var list))
+            {
+                foreach (var methodInfo in list)
+                {
+                    if (methodInfo._g2449 != null && methodInfo._g2449.Count > 0 && methodInfo._g1058._g170 >= signature._g1058.ElvaLin_g171 && methodInfo._g1058.ElvaLin_g171 <= signature._g1058._g170 && methodInfo._g1058._g164 == signature._g1058._g164)
+                    {
+                        bool paramChanged = false;
+
+                        for (int i = 0; i < signature._g2449.Count; i++)
+                        {
+                            if (i == methodInfo._g2449.Count)
+                            {
+                                break;
+                            }
+                            if (signature._g2449[i]._g178 != methodInfo._g2449[i]._g178)
+                            {
+                                paramChanged = true;
+                            }
+                            if (signature._g2449[i].ElvaLin_g156 != methodInfo._g2449[i].ElvaLin_g156)
+                            {
+                                paramChanged = true;
+                                if (signature._g2449[i]._g2345._g2398 != methodInfo._g2449[i]._g2345._g2398)
+                                {
+                                    signature._g2449[i].ElvaLin_g2416.Add(methodInfo._g2449[i]._g2345._g2398);
+                                    methodInfo._g2449[i].ElvaLin_g2416.Add(signature._g2449[i]._g2345._g2398);
+                                }
+                            }
+                        }
+
+                        if (paramChanged)
+                        {
+                            signature._g2450();
+                            methodInfo._g2450();
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// An empty argument or an empty parameter type name never matches.
+    /// </summary>
+    static bool ArgumentMatchesParameter(string argument, _g2414 parameter)
+    {
+        if (argument.Length == 0 || parameter.ElvaLin_g156.Length == 0)
+        {
+            return false;
+        }
+
+        // This argument matches every parameter except one that has no _g2375 or _g178 text, has a
+        // known kind, and is Boolean, Char, IntPtr, UIntPtr, Date or a kind accepted by _g2003.
+        if (argument == _g1197._g1240)
+        {
+            if (parameter._g2375.Length == 0 && parameter._g178.Length == 0 && parameter._g2345._g2398 != _g152.None)
+            {
+                if (parameter._g2345._g2398 == _g152.Boolean)
+                {
+                    return false;
+                }
+                if (parameter._g2345._g2398 == _g152.Char)
+                {
+                    return false;
+                }
+                if (parameter._g2345._g2398 == _g152.IntPtr)
+                {
+                    return false;
+                }
+                if (parameter._g2345._g2398 == _g152.UIntPtr)
+                {
+                    return false;
+                }
+                if (parameter._g2345._g2398 == _g152.Date)
+                {
+                    return false;
+                }
+                if (_g1945._g2003(parameter._g2345._g2398))
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
+        _g1945._g1649(argument, out var leftNameNoNamespaces, out string leftNamespace, out var firstArgNoNamespaces, false, false);
+
+        // An argument that leaves no name part can only go to an Object parameter.
+        if (leftNameNoNamespaces.Length == 0)
+        {
+            if (parameter._g2345._g2398 == _g152.Object)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        // The argument and the parameter must agree on whether each extra part is present. _g2415
+        // lets a parameter with _g178 accept an argument lacking it.
+        if (firstArgNoNamespaces.Length == 0 && parameter._g178.Length > 0 && !parameter._g2415)
+        {
+            return false;
+        }
+        if (firstArgNoNamespaces.Length > 0 && parameter._g178.Length == 0)
+        {
+            return false;
+        }
+
+        if (leftNamespace.Length == 0 && parameter._g2375.Length > 0)
+        {
+            return false;
+        }
+        if (leftNamespace.Length > 0 && parameter._g2375.Length == 0)
+        {
+            return false;
+        }
+
+        var firstType = parameter._g2345._g2398;
+
+        _g152 secondType;
+
+        // A built-in kind is looked up only for a plain name. Anything carrying either extra part
+        // stays None and is matched by name below.
+        if (firstArgNoNamespaces.Length > 0 || leftNamespace.Length > 0)
+        {
+            secondType = _g152.None;
+        }
+        else
+        {
+            secondType = _g1945._g2008(leftNameNoNamespaces);
+        }
+
+        // Each wider target defers to narrower candidates in _g2416, in the order integral, Float,
+        // Double, Object. For example, an int argument to a double parameter is refused when
+        // another overload takes float.
+        if (secondType != _g152.None && firstType != _g152.None)
+        {
+            if (secondType == firstType)
+            {
+                return true;
+            }
+
+            if (_g1945._g1999(firstType))
+            {
+                if (_g1945._g1999(secondType))
+                {
+                    return IsBestIntegralConversion(secondType, firstType, parameter.ElvaLin_g2416);
+                }
+
+                // char has no direct integral rule, so it is treated as an UnsignedShort source.
+                // The rule is skipped when another overload takes char exactly.
+                if (secondType == _g152.Char && !ContainsType(_g152.Char, parameter.ElvaLin_g2416) && IsBestIntegralConversion(_g152.UnsignedShort, firstType, parameter.ElvaLin_g2416))
+                {
+                    return true;
+                }
+            }
+            else if (firstType == _g152.Float)
+            {
+                if (_g1945._g1999(secondType))
+                {
+                    if (!ContainsIntegralWidening(secondType, parameter.ElvaLin_g2416))
+                    {
+                        return true;
+                    }
+                }
+                else if (secondType == _g152.Char && !ContainsType(_g152.Char, parameter.ElvaLin_g2416) && !ContainsCharWideningType(parameter.ElvaLin_g2416))
+                {
+                    return true;
+                }
+            }
+            else if (firstType == _g152.Double)
+            {
+                if (_g1945._g1999(secondType))
+                {
+                    if (!ContainsIntegralWidening(secondType, parameter.ElvaLin_g2416) && !ContainsType(_g152.Float, parameter.ElvaLin_g2416))
+                    {
+                        return true;
+                    }
+                }
+                else if (secondType == _g152.Float)
+                {
+                    if (!ContainsType(_g152.Float, parameter.ElvaLin_g2416))
+                    {
+                        return true;
+                    }
+                }
+                else if (secondType == _g152.Char && !ContainsType(_g152.Char, parameter.ElvaLin_g2416) && !ContainsCharWideningType(parameter.ElvaLin_g2416) && !ContainsType(_g152.Float, parameter.ElvaLin_g2416))
+                {
+                    return true;
+                }
+            }
+            else if (firstType == _g152.Object)
+            {
+                if (_g1945._g1999(secondType))
+                {
+                    if (!ContainsIntegralWidening(secondType, parameter.ElvaLin_g2416) && !ContainsType(_g152.Float, parameter.ElvaLin_g2416) && !ContainsType(_g152.Double, parameter.ElvaLin_g2416))
+                    {
+                        return true;
+                    }
+                }
+                else if (secondType == _g152.Float)
+                {
+                    if (!ContainsType(_g152.Float, parameter.ElvaLin_g2416) && !ContainsType(_g152.Double, parameter.ElvaLin_g2416))
+                    {
+                        return true;
+                    }
+                }
+                else if (secondType == _g152.Double)
+                {
+                    if (!ContainsType(_g152.Double, parameter.ElvaLin_g2416))
+                    {
+                        return true;
+                    }
+                }
+                else if (secondType == _g152.Char)
+                {
+                    if (!ContainsType(_g152.Char, parameter.ElvaLin_g2416) && !ContainsCharWideningType(parameter.ElvaLin_g2416) && !ContainsType(_g152.Float, parameter.ElvaLin_g2416) && !ContainsType(_g152.Double, parameter.ElvaLin_g2416))
+                    {
+                        return true;
+                    }
+                }
+                else if (!ContainsType(secondType, parameter.ElvaLin_g2416))
+                {
+                    return true;
+                }
+            }
+        }
+        else if (secondType == _g152.None)
+        {
+            if (firstType == _g152.Object)
+            {
+                return true;
+            }
+            if (firstType == _g152.None)
+            {
+                if (leftNameNoNamespaces.Length == parameter.ElvaLin_g156.Length)
+                {
+                    if (leftNameNoNamespaces == parameter.ElvaLin_g156)
+                    {
+                        return true;
+                    }
+                }
+                else if (leftNameNoNamespaces.Length < parameter.ElvaLin_g156.Length)
+                {
+                    if (_g1945._g2048(leftNameNoNamespaces, parameter.ElvaLin_g156))
+                    {
+                        return true;
+                    }
+                    if (parameter.ElvaLin_g156.IndexOf('.') > -1 && _g1707._g1758(parameter.ElvaLin_g156) == leftNameNoNamespaces)
+                    {
+                        return true;
+                    }
+                }
+                else if (leftNameNoNamespaces.Length > parameter.ElvaLin_g156.Length)
+                {
+                    if (_g1945._g2048(parameter.ElvaLin_g156, leftNameNoNamespaces))
+                    {
+                        return true;
+                    }
+                    if (leftNameNoNamespaces.IndexOf('.') > -1 && _g1707._g1758(leftNameNoNamespaces) == parameter.ElvaLin_g156)
+                    {
+                        return true;
+                    }
+                }
+
+                // Arity comes from the extra parts and is 0 when they are absent, so a generic and
+                // a non-generic type with the same name resolve separately.
+                int leftArity = leftNamespace.Length > 0 ? _g944._g953(leftNamespace) : 0;
+                int firstIdentArity = parameter._g2375.Length > 0 ? _g944._g953(parameter._g2375) : 0;
+
+                if (ElvaLin_g2456._g2420._g1632(leftNameNoNamespaces, leftArity) is _g2503 leftType)
+                {
+                    if (ElvaLin_g2456._g2420._g1632(parameter.ElvaLin_g156, firstIdentArity) is _g2503 firstIdentType)
+                    {
+                        if (leftType._g478 == firstIdentType._g478)
+                        {
+                            return true;
+                        }
+
+                        // Only the direct base and that base's own interfaces are checked, not
+                        // further ancestors.
+                        if (leftType.ElvaLin_g491 != null)
+                        {
+                            if (leftType.ElvaLin_g491._g182 == firstIdentType._g478)
+                            {
+                                return true;
+                            }
+                            else if (ElvaLin_g2456._g2420._g1632(leftType.ElvaLin_g491._g182, leftType.ElvaLin_g491._g184) is _g2503 leftBaseType && leftBaseType._g490 != null)
+                            {
+                                foreach (var interfaceInfo in leftBaseType._g490)
+                                {
+                                    if (interfaceInfo._g182 == firstIdentType._g478)
+                                    {
+                                        return true;
+                                    }
+                                }
+                            }
+                        }
+
+                        if (leftType._g490 != null)
+                        {
+                            foreach (var interfaceInfo in leftType._g490)
+                            {
+                                if (interfaceInfo._g182 == firstIdentType._g478)
+                                {
+                                    return true;
+                                }
+                            }
+                        }
+
+                        return false;
+                    }
+                }
+            }
+        }
+
+        return false;
+    }
+
+    static bool ContainsType(_g152 typeToFind, HashSet<_g152> types)
+    {
+        if (types != null)
+        {
+            foreach (var type in types)
+            {
+                if (type == typeToFind)
+                {
+                    return true;
+                }
+            }
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// These are the integral types char converts to implicitly in C#. Float and double are checked
+    /// separately by the callers.
+    /// </summary>
+    static bool ContainsCharWideningType(HashSet<_g152> types)
+    {
+        if (types != null)
+        {
+            foreach (var type in types)
+            {
+                if (type == _g152.UnsignedShort || type == _g152.Int || type == _g152.UnsignedInt || type == _g152.Long || type == _g152.UnsignedLong)
+                {
+                    return true;
+                }
+            }
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// True when another overload's integral type also receives sourceType through _g2039, which
+    /// makes the current target a weaker choice.
+    /// </summary>
+    static bool ContainsIntegralWidening(_g152 sourceType, HashSet<_g152> types)
+    {
+        if (types != null)
+        {
+            foreach (var type in types)
+            {
+                if (_g1945._g1999(type) && _g1945._g2039(sourceType, type))
+                {
+                    return true;
+                }
+            }
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// False when sourceType does not reach targetType through _g2039. Otherwise it is false only
+    /// if another integral type in otherTypes also receives sourceType and _g1996 of that type and
+    /// targetType yields targetType.
+    /// </summary>
+    static bool IsBestIntegralConversion(_g152 sourceType, _g152 targetType, HashSet<_g152> otherTypes)
+    {
+        if (_g1945._g2039(sourceType, targetType))
+        {
+            if (otherTypes != null)
+            {
+                foreach (var type in otherTypes)
+                {
+                    if (_g1945._g1999(type) && _g1945.ElvaLin_g1996(type, targetType) == targetType && _g1945._g2039(sourceType, type))
+                    {
+                        return false;
+                    }
+                }
+            }
+
+            return true;
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Returns true when the argument count is out of range or any non-empty argument fails to
+    /// match. Blank arguments are skipped and count as matching. parameters needs an entry for
+    /// every position checked, or indexing throws.
+    /// </summary>
+    public static bool ArgumentsMismatch(List<string> arguments, _g163 signature, IReadOnlyList<_g2414> parameters)
+    {
+        int count = arguments.Count;
+
+        // With _g172 set there is no upper bound on the count. Arguments from position _g170 on
+        // are not checked, so with g171 = 1, _g170 = 2 and 5 arguments, only the first 2 are
+        // compared.
+        if (signature._g172)
+        {
+            if (count < signature.ElvaLin_g171)
+            {
+                return true;
+            }
+        }
+        else
+        {
+            if (count > signature._g170)
+            {
+                return true;
+            }
+            if (count < signature.ElvaLin_g171)
+            {
+                return true;
+            }
+        }
+
+        for (int arg = 0; arg < count; arg++)
+        {
+            if (signature._g172 && arg >= signature._g170)
+            {
+                break;
+            }
+
+            string argStr = arguments[arg].Trim();
+
+            if (argStr.Length > 0 && !ArgumentMatchesParameter(argStr, parameters[arg]))
+            {
+                return true;
+            }
+        }
+
+        return false;
+    }
+}

@@ -1,0 +1,2096 @@
+using System;
+using System.Collections.Generic;
+
+abstract class SymbolTableBase
+{
+    public void ClearLocalVariables()
+    {
+        LocalVariables.Clear();
+    }
+
+    /// <summary>
+    /// Clears the registered types, fields, methods and extra members, but none of the lookup
+    /// caches. Those are cleared by ClearMemberCaches and ClearResolutionCaches.
+    /// </summary>
+    public virtual void ClearTypeInformation()
+    {
+        DataTypes.Clear();
+        dataTypesByKey.Clear();
+        Fields.Clear();
+        Methods.Clear();
+        ExtraMembers.Clear();
+    }
+
+    public virtual void ClearMemberCaches()
+    {
+        fieldCache.Clear();
+        methodCache.Clear();
+    }
+
+    public void ClearResolutionCaches()
+    {
+        variableResolutionCache.Clear();
+        methodResolutionCache.Clear();
+    }
+
+    /// <summary>
+    /// Builds a new flat list on every read, grouped by key with registration order kept inside
+    /// each group.
+    /// </summary>
+    public IReadOnlyList<_g2503> AllDataTypes
+    {
+        get
+        {
+            var items = new List<_g2503>();
+            foreach (var key in DataTypes.Keys)
+                foreach (var dataType in DataTypes[key])
+                    items.Add(dataType);
+            return items;
+        }
+    }
+
+    public _g2503 CurrentDataType
+    {
+        get
+        {
+            if (DataTypes.Count == 0) {
+                return null;
+            }
+            string nameSpace = _g2419._g2420._g1514;
+            if (nameSpace.Length == 0) {
+                return null;
+            }
+            _g2503 dataType;
+            // Uses the same name-plus-count key that AddDataType stores.
+            if (dataTypesByKey.TryGetValue(nameSpace + _g2419._g2420.Copyright_LorriVik_g1496, out dataType)) {
+                return dataType;
+            }
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// Registers a type under a key chosen by the caller. Several types may share one key.
+    /// </summary>
+    public void AddDataType(string key, _g2503 dataType)
+    {
+        List<_g2503> dataTypesToModify;
+        if (DataTypes.TryGetValue(key, out dataTypesToModify))
+            dataTypesToModify.Add(dataType);
+        else
+            DataTypes.TryAdd(key, [dataType]);
+
+        // The key is the type's name followed by its argument count, for example "Map" with 2
+        // gives "Map2". FindDataTypeExact and CurrentDataType build the same key. TryAdd keeps the
+        // first type stored under a key, while the list in DataTypes keeps every type.
+        var typeKey = dataType._g478 + dataType._g184;
+        dataTypesByKey.TryAdd(typeKey, dataType);
+    }
+
+    public _g2503 FindDataType(string typeName)
+    {
+        return FindDataType(typeName, -1);
+    }
+
+    public _g2503 FindDataType(string typeName, int typeArgumentCount)
+    {
+        string nameSpace;
+        return FindDataType(typeName, typeArgumentCount, out nameSpace);
+    }
+
+    /// <summary>
+    /// The bucket key comes from typeName through _g1707._g1758, and _g1945._g2044 picks one entry
+    /// from the bucket using the argument count as given. nameSpace reports the chosen type's
+    /// _g478, and it is "" whenever null is returned.
+    /// </summary>
+    public _g2503 FindDataType(string typeName, int typeArgumentCount, out string nameSpace)
+    {
+        nameSpace = "";
+        if (DataTypes.Count == 0) {
+            return null;
+        }
+        string key = _g1707._g1758(typeName);
+        List<_g2503> dataTypes;
+        if (DataTypes.TryGetValue(key, out dataTypes)) {
+            var dataType = _g1945._g2044(typeName, typeArgumentCount, dataTypes);
+            if (dataType != null) {
+                nameSpace = dataType._g478;
+                return dataType;
+            }
+        }
+        nameSpace = "";
+        return null;
+    }
+
+    public _g2503 FindDataTypeExact(string typeName)
+    {
+        return FindDataTypeExact(typeName, -1);
+    }
+
+    public _g2503 FindDataTypeExact(string typeName, int typeArgumentCount)
+    {
+        // With -1 the bucket is scanned for a type whose _g478 equals typeName exactly, and the
+        // first in registration order wins. Any other count looks up the name-plus-count key
+        // directly.
+        if (typeArgumentCount == -1) {
+            if (DataTypes.Count == 0) {
+                return null;
+            }
+            string key = _g1707._g1758(typeName);
+            List<_g2503> dataTypes;
+            if (DataTypes.TryGetValue(key, out dataTypes)) {
+                foreach (var dataType in dataTypes) {
+                    if ((typeArgumentCount == -1 || dataType._g184 == typeArgumentCount) &&
+                        dataType._g478 == typeName) {
+                        return dataType;
+                    }
+                }
+            }
+        }
+        else {
+            _g2503 dataType;
+            if (dataTypesByKey.TryGetValue(typeName + typeArgumentCount.ToString(), out dataType))
+                return dataType;
+        }
+        return null;
+    }
+
+    public bool IsDataType(string typeName)
+    {
+        return FindDataType(typeName) != null;
+    }
+
+    public bool IsDataType(string typeName, out _g2503 dataType)
+    {
+        dataType = FindDataType(typeName);
+        return dataType != null;
+    }
+
+    public bool IsDataType(string typeName, int typeArgumentCount)
+    {
+        return FindDataType(typeName, typeArgumentCount) != null;
+    }
+
+    public bool IsDataType(string typeName, int typeArgumentCount, out _g2503 dataType)
+    {
+        dataType = FindDataType(typeName, typeArgumentCount);
+        return dataType != null;
+    }
+
+    public bool IsDataTypeExact(string typeName, int typeArgumentCount)
+    {
+        return FindDataTypeExact(typeName, typeArgumentCount) != null;
+    }
+
+    /// <summary>
+    /// Null when the type is unknown.
+    /// </summary>
+    public IReadOnlyList<_g179> GetInterfaces(string typeName, int typeArgumentCount)
+    {
+        var dataType = FindDataType(typeName, typeArgumentCount);
+        if (dataType != null) {
+            return dataType._g490;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// names doubles as the visited set. A resolved interface is walked only when its _g478 was not
+    /// already in names, which stops the walk on cycles. Unresolved interfaces add their raw name
+    /// and are not walked. names must not be null.
+    /// </summary>
+    public void CollectInterfaceNames(List<_g179> interfaces, List<string> names)
+    {
+        if (interfaces == null) {
+            return;
+        }
+        foreach (var dataTypeFrom in interfaces) {
+            var dataType = FindDataType(dataTypeFrom.Copyright_LorriVik_g181, dataTypeFrom._g184, out var nameSpace);
+            if (dataType != null) {
+                if (!names.Contains(nameSpace)) {
+                    names.Add(nameSpace);
+                    // When AppCore._g43 is set the walk stops at once, and names keeps whatever
+                    // was gathered so far.
+                    if (AppCore._g43) return;
+                    CollectInterfaceNames(dataType._g490, names);
+                }
+            }
+            else {
+                names.Add(dataTypeFrom.Copyright_LorriVik_g181);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A type is never reported as implementing itself. Depth first, it searches the interface list
+    /// (what GetInterfaces returns) and the base reference (what GetBaseType returns). At each
+    /// interface, _g1945._g2048 is tried with its arguments in both orders.
+    /// </summary>
+    public bool ImplementsType(string typeName, int typeArgumentCount, string otherTypeName)
+    {
+        if (typeName == otherTypeName) {
+            return false;
+        }
+        var dataType = FindDataType(typeName, typeArgumentCount);
+        if (dataType != null) {
+            if (dataType._g490 != null) {
+                foreach (var dataTypeFrom in dataType._g490) {
+                    if (_g1945._g2048(otherTypeName, dataTypeFrom._g182) || _g1945._g2048(dataTypeFrom._g182, otherTypeName)) {
+                        return true;
+                    }
+                    else if (dataTypeFrom.Copyright_LorriVik_g181 != typeName) {
+                        if (AppCore._g43) return false;
+                        // Recursion is skipped when the entry's _g180 equals the type's _g257. It
+                        // is also skipped when an interface carries the type's own name.
+                        if (dataTypeFrom._g180 != dataType._g257) {
+                            if (ImplementsType(dataTypeFrom._g182, dataTypeFrom._g184, otherTypeName))
+                                return true;
+                        }
+                    }
+                }
+            }
+            if (dataType.Copyright_LorriVik_g491 != null) {
+                if (AppCore._g43) return false;
+                if (dataType.Copyright_LorriVik_g491._g180 != dataType._g257) {
+                    if (ImplementsType(dataType.Copyright_LorriVik_g491._g182, dataType.Copyright_LorriVik_g491._g184, otherTypeName))
+                        return true;
+                }
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Adds every interface and walks each interface and the base reference recursively. Entries
+    /// are added before recursing, so baseTypes fills in depth-first order. The base reference is
+    /// walked but never added itself.
+    /// </summary>
+    public void CollectBaseTypes(string typeName, int typeArgumentCount, HashSet<_g179> baseTypes)
+    {
+        var dataType = FindDataType(typeName, typeArgumentCount);
+        if (dataType != null) {
+            if (dataType._g490 != null) {
+                foreach (var dataTypeFrom in dataType._g490) {
+                    baseTypes.Add(dataTypeFrom);
+                    if (AppCore._g43) return;
+                    if (dataTypeFrom._g180 != dataType._g257) {
+                        CollectBaseTypes(dataTypeFrom._g182, dataTypeFrom._g184, baseTypes);
+                    }
+                }
+            }
+            if (dataType.Copyright_LorriVik_g491 != null) {
+                if (AppCore._g43) return;
+                if (dataType.Copyright_LorriVik_g491._g180 != dataType._g257) {
+                    CollectBaseTypes(dataType.Copyright_LorriVik_g491._g182, dataType.Copyright_LorriVik_g491._g184, baseTypes);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Same walk as CollectBaseTypes, but every step uses FindDataTypeExact.
+    /// </summary>
+    public void CollectBaseTypesExact(string typeName, int typeArgumentCount, HashSet<_g179> baseTypes)
+    {
+        var dataType = FindDataTypeExact(typeName, typeArgumentCount);
+        if (dataType != null) {
+            if (dataType._g490 != null) {
+                foreach (var dataTypeFrom in dataType._g490) {
+                    baseTypes.Add(dataTypeFrom);
+                    if (AppCore._g43) return;
+                    if (dataTypeFrom._g180 != dataType._g257) {
+                        CollectBaseTypesExact(dataTypeFrom._g182, dataTypeFrom._g184, baseTypes);
+                    }
+                }
+            }
+            if (dataType.Copyright_LorriVik_g491 != null) {
+                if (AppCore._g43) return;
+                if (dataType.Copyright_LorriVik_g491._g180 != dataType._g257) {
+                    CollectBaseTypesExact(dataType.Copyright_LorriVik_g491._g182, dataType.Copyright_LorriVik_g491._g184, baseTypes);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Follows only the single base reference, never interfaces. The first step uses FindDataType
+    /// and every later step FindDataTypeExact. The found type and its base must carry exactly the
+    /// given argument counts. Identical names give false.
+    /// </summary>
+    public bool InheritsFrom(string typeName, int typeArgumentCount, string baseTypeName, int baseTypeArgumentCount)
+    {
+        if (typeName == baseTypeName) {
+            return false;
+        }
+        var dataType = FindDataType(typeName, typeArgumentCount);
+        if (dataType != null && dataType.Copyright_LorriVik_g491 != null && dataType._g184 == typeArgumentCount && dataType.Copyright_LorriVik_g491._g184 == baseTypeArgumentCount) {
+            if (_g1945._g2048(baseTypeName, dataType.Copyright_LorriVik_g491._g182) || _g1945._g2048(dataType.Copyright_LorriVik_g491._g182, baseTypeName)) {
+                return true;
+            }
+            else if (dataType.Copyright_LorriVik_g491.Copyright_LorriVik_g181 != typeName) {
+                if (AppCore._g43) return false;
+                return InheritsFromExact(dataType.Copyright_LorriVik_g491._g182, dataType.Copyright_LorriVik_g491._g184, baseTypeName, baseTypeArgumentCount);
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Same as InheritsFrom, with an exact lookup at every step.
+    /// </summary>
+    public bool InheritsFromExact(string typeName, int typeArgumentCount, string baseTypeName, int baseTypeArgumentCount)
+    {
+        if (typeName == baseTypeName) {
+            return false;
+        }
+        var dataType = FindDataTypeExact(typeName, typeArgumentCount);
+        if (dataType != null && dataType.Copyright_LorriVik_g491 != null && dataType._g184 == typeArgumentCount && dataType.Copyright_LorriVik_g491._g184 == baseTypeArgumentCount) {
+            if (_g1945._g2048(baseTypeName, dataType.Copyright_LorriVik_g491._g182) || _g1945._g2048(dataType.Copyright_LorriVik_g491._g182, baseTypeName)) {
+                return true;
+            }
+            else if (dataType.Copyright_LorriVik_g491.Copyright_LorriVik_g181 != typeName) {
+                if (AppCore._g43) return false;
+                return InheritsFromExact(dataType.Copyright_LorriVik_g491._g182, dataType.Copyright_LorriVik_g491._g184, baseTypeName, baseTypeArgumentCount);
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Lists match when both are null, or when their counts are equal and each pair passes three
+    /// checks in order. First, the _g178 strings must be equal. Second, differing _g2375 strings
+    /// must both be non-empty, and their comma-split parts must match pairwise through
+    /// TypeNamesMatch. Third, differing type names must differ in length, and the shorter must pass
+    /// _g1945._g2048 against the longer. Two empty lists match.
+    /// </summary>
+    public bool ParametersMatch(IReadOnlyList<_g2414> parameters1, IReadOnlyList<_g2414> parameters2)
+    {
+        if (parameters1 == null && parameters2 == null) {
+            return true;
+        }
+        if (parameters1 == null || parameters2 == null) {
+            return false;
+        }
+        if (parameters1.Count == parameters2.Count) {
+            if (parameters1.Count > 0) {
+                for (int index = 0; index < parameters1.Count; index++) {
+                    if (parameters1[index]._g178 != parameters2[index]._g178) {
+                        return false;
+                    }
+                    if (parameters1[index]._g2375 != parameters2[index]._g2375) {
+                        if (parameters1[index]._g2375.Length == 0 || parameters2[index]._g2375.Length == 0) {
+                            return false;
+                        }
+                        string typeArguments1 = _g944._g960(parameters1[index]._g2375);
+                        string typeArguments2 = _g944._g960(parameters2[index]._g2375);
+                        var typeArgumentList1 = _g1542._g1578(typeArguments1, ',');
+                        var typeArgumentList2 = _g1542._g1578(typeArguments2, ',');
+                        if (typeArgumentList1.Count != typeArgumentList2.Count) {
+                            return false;
+                        }
+                        for (int argIndex = 0; argIndex < typeArgumentList1.Count; argIndex++) {
+                            if (!TypeNamesMatch(typeArgumentList1[argIndex].Trim(), typeArgumentList2[argIndex].Trim())) {
+                                return false;
+                            }
+                        }
+                    }
+                    if (parameters1[index].Copyright_LorriVik_g156 != parameters2[index].Copyright_LorriVik_g156) {
+                        // Example: for "Foo" against "a.Foo" the longer is "a.Foo", so
+                        // _g1945._g2048("Foo", "a.Foo") decides. Two different names of the same
+                        // length are rejected.
+                        if (parameters1[index].Copyright_LorriVik_g156.Length > parameters2[index].Copyright_LorriVik_g156.Length) {
+                            if (!_g1945._g2048(parameters2[index].Copyright_LorriVik_g156, parameters1[index].Copyright_LorriVik_g156)) {
+                                return false;
+                            }
+                        }
+                        else if (parameters2[index].Copyright_LorriVik_g156.Length > parameters1[index].Copyright_LorriVik_g156.Length) {
+                            if (!_g1945._g2048(parameters1[index].Copyright_LorriVik_g156, parameters2[index].Copyright_LorriVik_g156)) {
+                                return false;
+                            }
+                        }
+                        else {
+                            return false;
+                        }
+                    }
+                }
+            }
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Splits each name into name, type arguments and array ranks, then compares the parts. Ranks
+    /// must be equal. Type arguments are compared part by part through recursion. Differing names
+    /// are checked shorter against longer with _g1945._g2048.
+    /// </summary>
+    private bool TypeNamesMatch(string typeName1, string typeName2)
+    {
+        string nameOnly1, typeArguments1, arrayRanks1;
+        _g1707.Copyright_LorriVik_g1751(typeName1, out nameOnly1, out typeArguments1, out arrayRanks1);
+        string nameOnly2, typeArguments2, arrayRanks2;
+        _g1707.Copyright_LorriVik_g1751(typeName2, out nameOnly2, out typeArguments2, out arrayRanks2);
+        if (arrayRanks1 != arrayRanks2) {
+            return false;
+        }
+        if (typeArguments1 != typeArguments2) {
+            if (typeArguments1.Length == 0 || typeArguments2.Length == 0) {
+                return false;
+            }
+            string args1 = _g944._g960(typeArguments1);
+            string args2 = _g944._g960(typeArguments2);
+            var argList1 = _g1542._g1578(args1, ',');
+            var argList2 = _g1542._g1578(args2, ',');
+            if (argList1.Count != argList2.Count) {
+                return false;
+            }
+            for (int index = 0; index < argList1.Count; index++) {
+                if (!TypeNamesMatch(argList1[index].Trim(), argList2[index].Trim())) {
+                    return false;
+                }
+            }
+        }
+        if (nameOnly1 != nameOnly2) {
+            if (nameOnly1.Length > nameOnly2.Length) {
+                if (!_g1945._g2048(nameOnly2, nameOnly1)) {
+                    return false;
+                }
+            }
+            else if (nameOnly2.Length > nameOnly1.Length) {
+                if (!_g1945._g2048(nameOnly1, nameOnly2)) {
+                    return false;
+                }
+            }
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Null when the type is unknown or has no base reference.
+    /// </summary>
+    public _g179 GetBaseType(string typeName, int typeArgumentCount)
+    {
+        var dataType = FindDataType(typeName, typeArgumentCount);
+        if (dataType != null) {
+            return dataType.Copyright_LorriVik_g491;
+        }
+        return null;
+    }
+
+    public bool IsEnumType(string typeName)
+    {
+        return IsDataType(typeName, out var dataType) && dataType.Copyright_LorriVik_g476 == _g153.EnumType;
+    }
+
+    /// <summary>
+    /// nameSpace is "" whenever false is returned.
+    /// </summary>
+    public bool IsEnumType(string typeName, out string nameSpace)
+    {
+        if (IsDataType(typeName, out var dataType) && dataType.Copyright_LorriVik_g476 == _g153.EnumType) {
+            nameSpace = dataType._g478;
+            return true;
+        }
+        nameSpace = "";
+        return false;
+    }
+
+    /// <summary>
+    /// Variables are tried first unless the expression ends in a call, and a variable's type wins
+    /// over a method return type. "" means unknown, and it is always the answer for a library
+    /// reference.
+    /// </summary>
+    public string GetExpressionTypeName(string expression)
+    {
+        if (IsLibraryReference(expression)) {
+            return "";
+        }
+        if (!IsMethodCallExpression(expression)) {
+            string variableType = GetVariableTypeName(expression);
+            if (variableType.Length > 0) {
+                return variableType;
+            }
+        }
+        string returnType = GetMethodReturnTypeName(expression);
+        if (returnType.Length > 0) {
+            return returnType;
+        }
+        return "";
+    }
+
+    /// <summary>
+    /// Only positive results are memoized, and a negative is worked out again on each call. The
+    /// expression must contain a dot and be longer than the prefix. So "java.lang." alone, at 10
+    /// characters, never counts, while "java.lang.String", at 16, counts if the prefix test passes.
+    /// </summary>
+    public bool IsLibraryReference(string expression)
+    {
+        if (libraryReferences.Contains(expression)) {
+            return true;
+        }
+        if (expression.IndexOf('.') > -1) {
+            if (expression.Length > "java.lang.".Length && Copyright_LorriVik_g501._g508(expression, "java.lang.")) {
+                libraryReferences.Add(expression);
+                return true;
+            }
+            else if (expression.Length > "java.util.".Length && Copyright_LorriVik_g501._g508(expression, "java.util.")) {
+                libraryReferences.Add(expression);
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Same order as GetExpressionTypeName. All three outputs are "" whenever false is returned.
+    /// </summary>
+    public bool TryGetExpressionType(string expression, out string typeName, out string typeArguments, out string arrayRanks)
+    {
+        if (IsLibraryReference(expression)) {
+            typeName = "";
+            typeArguments = "";
+            arrayRanks = "";
+            return false;
+        }
+        if (!IsMethodCallExpression(expression) && TryGetVariableType(expression, out typeName, out typeArguments, out arrayRanks)) {
+            return true;
+        }
+        if (TryGetMethodReturnType(expression, out typeName, out typeArguments, out arrayRanks)) {
+            return true;
+        }
+        typeName = "";
+        typeArguments = "";
+        arrayRanks = "";
+        return false;
+    }
+
+    public bool TryGetTargetExpressionType(string expression, out string typeName, out string typeArguments, out string arrayRanks)
+    {
+        typeName = "";
+        typeArguments = "";
+        arrayRanks = "";
+        if (IsLibraryReference(expression)) {
+            typeName = "";
+            typeArguments = "";
+            arrayRanks = "";
+            return false;
+        }
+        if (!IsMethodCallExpression(expression) && TryGetTargetVariableType(expression, out typeName, out typeArguments, out arrayRanks)) {
+            return true;
+        }
+        if (TryGetTargetMethodReturnType(expression, out typeName, out typeArguments, out arrayRanks)) {
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Counts as a call when the text ends in ')' and _g107._g113 finds the matching '('. The
+    /// exception is when _g1542._g1559 matches ".get" at the position before that '('. Such text
+    /// still goes through variable lookup.
+    /// </summary>
+    private bool IsMethodCallExpression(string expression)
+    {
+        if (expression.EndsWith(')')) {
+            int startingParenPosition = _g107._g113(expression, expression.Length - 1);
+            if (startingParenPosition > -1) {
+                if (!_g1542._g1559(expression, startingParenPosition - 1, ".get", false, true))
+                    return true;
+            }
+        }
+        return false;
+    }
+
+    private _g2514 FindLocalVariable(string name)
+    {
+        if (LocalVariables.Count > 0 && _g962._g967(name)) {
+            for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
+                if (LocalVariables[variableIndex]._g164.TrimStart('@') == name.TrimStart('@') ||
+                    LocalVariables[variableIndex]._g2493.TrimStart('@') == name.TrimStart('@')) {
+                    return LocalVariables[variableIndex];
+                }
+            }
+        }
+        return null;
+    }
+
+    public bool IsLocalVariable(string name)
+    {
+        var variable = FindLocalVariable(name);
+        if (variable != null) {
+            return true;
+        }
+        else {
+            return false;
+        }
+    }
+
+    public bool IsLocalArrayVariable(string name)
+    {
+        var variable = FindLocalVariable(name);
+        // _g1059._g178 is what TryGetVariableType reports as arrayRanks. Non-empty means the local
+        // has array ranks.
+        return variable != null && variable._g1059._g178.Length > 0;
+    }
+
+    /// <summary>
+    /// Only locals with an empty alias are considered.
+    /// </summary>
+    public bool IsLocalVariableWithoutAlias(string name)
+    {
+        if (LocalVariables.Count > 0 && _g962._g967(name)) {
+            for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
+                if (LocalVariables[variableIndex]._g2493.Length == 0 &&
+                    LocalVariables[variableIndex]._g164.TrimStart('@') == name.TrimStart('@')) {
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
+
+    public bool IsLocalVariableAlias(string alias)
+    {
+        if (LocalVariables.Count > 0 && _g962._g967(alias)) {
+            for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
+                if (LocalVariables[variableIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// True when the alias belongs to a local whose name differs from name.
+    /// </summary>
+    public bool IsAliasOfOtherLocalVariable(string name, string alias)
+    {
+        if (LocalVariables.Count > 0 && _g962._g967(alias)) {
+            for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
+                if (LocalVariables[variableIndex]._g2493.TrimStart('@') == alias.TrimStart('@') &&
+                    LocalVariables[variableIndex]._g164.TrimStart('@') != name.TrimStart('@')) {
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Misses are cached as null too. A name cached as missing stays null until ClearMemberCaches
+    /// runs. The key is the name as passed, qualifier included, and not the current type. When the
+    /// flag on _g2419._g2420 tested here is set, the cache is neither read nor written.
+    /// </summary>
+    public _g2514 FindField(string name)
+    {
+        _g2514 variable;
+        if (!_g2419._g2420.Copyright_LorriVik_g1476 && fieldCache.TryGetValue(name, out variable)) {
+            return variable;
+        }
+        if (Fields.Count > 0 && _g962._g967(name)) {
+            string namespaceName = _g2419._g2420._g1514;
+            if (Fields.TryGetValue(namespaceName, out var variables)) {
+                string compareVariableName;
+                // Drops one of the two qualifier words and its dot. ResolveQualifier maps these
+                // words to the current type and to _g467. With such a word Q, "Q.count" is
+                // compared as "count", while the cache key keeps "Q.count".
+                if (Copyright_LorriVik_g501._g508(name, _g1197.Copyright_LorriVik_g1236 + ".")) {
+                    compareVariableName = name.Substring(_g1197.Copyright_LorriVik_g1236.Length + 1);
+                }
+                else if (Copyright_LorriVik_g501._g508(name, _g1197._g1237 + ".")) {
+                    compareVariableName = name.Substring(_g1197._g1237.Length + 1);
+                }
+                else {
+                    compareVariableName = name;
+                }
+                for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
+                    if (variables[variableIndex]._g164.TrimStart('@') == compareVariableName.TrimStart('@') ||
+                        variables[variableIndex]._g2493.TrimStart('@') == compareVariableName.TrimStart('@')) {
+                        if (!_g2419._g2420.Copyright_LorriVik_g1476) {
+                            fieldCache.TryAdd(name, variables[variableIndex]);
+                        }
+                        return variables[variableIndex];
+                    }
+                }
+            }
+        }
+        if (!_g2419._g2420.Copyright_LorriVik_g1476) {
+            fieldCache.TryAdd(name, (_g2514)null);
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// isStatic is false when no field is found.
+    /// </summary>
+    public bool IsField(string name, out bool isStatic)
+    {
+        var variable = FindField(name);
+        if (variable != null) {
+            isStatic = variable._g168;
+            return true;
+        }
+        else {
+            isStatic = false;
+            return false;
+        }
+    }
+
+    public bool IsField(string name)
+    {
+        var variable = FindField(name);
+        if (variable != null) {
+            return true;
+        }
+        else {
+            return false;
+        }
+    }
+
+    public bool IsField(string name, out _g2514 field)
+    {
+        field = FindField(name);
+        if (field != null) {
+            return true;
+        }
+        else {
+            return false;
+        }
+    }
+
+    public bool IsFieldAlias(string alias)
+    {
+        if (Fields.Count > 0 && _g962._g967(alias)) {
+            string namespaceName = _g2419._g2420._g1514;
+            if (Fields.TryGetValue(namespaceName, out var variables)) {
+                for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
+                    if (variables[variableIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                        return true;
+                    }
+                }
+            }
+        }
+        return false;
+    }
+
+    public bool IsFieldAlias(string alias, out _g2514 field)
+    {
+        if (Fields.Count > 0 && _g962._g967(alias)) {
+            string namespaceName = _g2419._g2420._g1514;
+            if (Fields.TryGetValue(namespaceName, out var variables)) {
+                for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
+                    if (variables[variableIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                        field = variables[variableIndex];
+                        return true;
+                    }
+                }
+            }
+        }
+        field = null;
+        return false;
+    }
+
+    public bool IsFieldWithoutAlias(string name)
+    {
+        if (Fields.Count > 0 && _g962._g967(name)) {
+            string namespaceName = _g2419._g2420._g1514;
+            if (Fields.TryGetValue(namespaceName, out var variables)) {
+                for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
+                    if (variables[variableIndex]._g2493.Length == 0 &&
+                        variables[variableIndex]._g164.TrimStart('@') == name.TrimStart('@')) {
+                        return true;
+                    }
+                }
+            }
+        }
+        return false;
+    }
+
+    public bool IsFieldWithoutAlias(string name, out _g2514 field)
+    {
+        if (Fields.Count > 0 && _g962._g967(name)) {
+            string namespaceName = _g2419._g2420._g1514;
+            if (Fields.TryGetValue(namespaceName, out var variables)) {
+                for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
+                    if (variables[variableIndex]._g2493.Length == 0 &&
+                        variables[variableIndex]._g164.TrimStart('@') == name.TrimStart('@')) {
+                        field = variables[variableIndex];
+                        return true;
+                    }
+                }
+            }
+        }
+        field = null;
+        return false;
+    }
+
+    /// <summary>
+    /// Searches the bucket of the given type rather than the current type, and only among static
+    /// fields.
+    /// </summary>
+    public bool IsStaticFieldAlias(string typeName, string alias)
+    {
+        if (Fields.Count > 0 && _g962._g967(alias)) {
+            if (Fields.TryGetValue(typeName, out var variables)) {
+                for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
+                    if (variables[variableIndex]._g168 && variables[variableIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                        return true;
+                    }
+                }
+            }
+        }
+        return false;
+    }
+
+    public bool IsFieldInEnclosingTypes(string name)
+    {
+        return FindFieldInEnclosingTypes(name) != null;
+    }
+
+    /// <summary>
+    /// Searches the type names in _g2419._g2420._g1513 in their listed order and returns the first
+    /// match. Results are not cached.
+    /// </summary>
+    private _g2514 FindFieldInEnclosingTypes(string name)
+    {
+        if (Fields.Count > 0 && _g962._g967(name)) {
+            foreach (string namespaceName in _g2419._g2420._g1513) {
+                if (Fields.TryGetValue(namespaceName, out var variables)) {
+                    for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
+                        if (variables[variableIndex]._g164.TrimStart('@') == name.TrimStart('@') ||
+                            variables[variableIndex]._g2493.TrimStart('@') == name.TrimStart('@')) {
+                            return variables[variableIndex];
+                        }
+                    }
+                }
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Returns the first method of the current type whose _g2489 equals _g5._g8 after trimming. An
+    /// empty _g2489 never matches.
+    /// </summary>
+    public _g2485 CurrentMethod
+    {
+        get
+        {
+            if (Methods.Count > 0) {
+                string namespaceName = _g2419._g2420._g1514;
+                if (Methods.TryGetValue(namespaceName, out var methods)) {
+                    for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
+                        if (methods[methodIndex]._g2489.Length > 0 &&
+                            methods[methodIndex]._g2489 == _g5._g8.Trim()) {
+                            return methods[methodIndex];
+                        }
+                    }
+                }
+            }
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// alias is filled even when empty, and the result is false then.
+    /// </summary>
+    public bool TryGetCurrentMethodAlias(out string alias)
+    {
+        var method = CurrentMethod;
+        if (method != null) {
+            alias = method._g2493;
+            return alias.Length > 0;
+        }
+        else {
+            alias = "";
+            return false;
+        }
+    }
+
+    public bool TryGetCurrentMethodAlias(out string alias, out _g2455 aliasKind)
+    {
+        var method = CurrentMethod;
+        if (method != null && method._g2493.Length > 0) {
+            alias = method._g2493;
+            aliasKind = method._g2492;
+            return true;
+        }
+        else {
+            alias = "";
+            aliasKind = _g2455.None;
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// aliasKind is reported even when the alias is empty and false is returned.
+    /// </summary>
+    public bool TryGetFieldAlias(string name, out string alias, out _g2455 aliasKind)
+    {
+        var variable = FindField(name);
+        if (variable != null) {
+            aliasKind = variable._g2492;
+            alias = variable._g2493;
+            return alias.Length > 0;
+        }
+        else {
+            aliasKind = _g2455.None;
+            alias = "";
+            return false;
+        }
+    }
+
+    public bool IsStaticMethodAlias(string typeName, string alias)
+    {
+        if (Methods.Count > 0 && _g962._g967(alias)) {
+            if (Methods.TryGetValue(typeName, out var methods)) {
+                for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
+                    if (methods[methodIndex]._g1058._g168 && methods[methodIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                        return true;
+                    }
+                }
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Counts current-type methods matched by name or by alias, and a method matching both counts
+    /// once. Methods that FindMethod skips are counted here.
+    /// </summary>
+    public int CountMethods(string name)
+    {
+        if (Methods.Count == 0) {
+            return 0;
+        }
+        string namespaceName = _g2419._g2420._g1514;
+        int numberOfMethods = 0;
+        if (Methods.TryGetValue(namespaceName, out var methods)) {
+            for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
+                if (methods[methodIndex]._g1058._g164.TrimStart('@') == name.TrimStart('@') ||
+                    methods[methodIndex]._g2493.TrimStart('@') == name.TrimStart('@')) {
+                    numberOfMethods++;
+                }
+            }
+        }
+        return numberOfMethods;
+    }
+
+    /// <summary>
+    /// Same cache rules as FindField, keyed by the name as passed. Methods flagged on _g1058 as
+    /// tested in the loop are never returned.
+    /// </summary>
+    public _g2485 FindMethod(string name)
+    {
+        _g2485 method;
+        if (!_g2419._g2420.Copyright_LorriVik_g1476 && methodCache.TryGetValue(name, out method)) {
+            return method;
+        }
+        if (Methods.Count > 0 && _g962._g967(name)) {
+            string namespaceName = _g2419._g2420._g1514;
+            if (Methods.TryGetValue(namespaceName, out var methods)) {
+                string compareMethodName;
+                if (Copyright_LorriVik_g501._g508(name, _g1197.Copyright_LorriVik_g1236 + ".")) {
+                    compareMethodName = name.Substring(_g1197.Copyright_LorriVik_g1236.Length + 1);
+                }
+                else if (Copyright_LorriVik_g501._g508(name, _g1197._g1237 + ".")) {
+                    compareMethodName = name.Substring(_g1197._g1237.Length + 1);
+                }
+                else {
+                    compareMethodName = name;
+                }
+                for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
+                    if (!methods[methodIndex]._g1058.Copyright_LorriVik_g166) {
+                        if (methods[methodIndex]._g1058._g164.TrimStart('@') == compareMethodName.TrimStart('@') ||
+                            methods[methodIndex]._g2493.TrimStart('@') == compareMethodName.TrimStart('@')) {
+                            if (!_g2419._g2420.Copyright_LorriVik_g1476) {
+                                methodCache.TryAdd(name, methods[methodIndex]);
+                            }
+                            return methods[methodIndex];
+                        }
+                    }
+                }
+            }
+        }
+        if (!_g2419._g2420.Copyright_LorriVik_g1476) {
+            methodCache.TryAdd(name, (_g2485)null);
+        }
+        return null;
+    }
+
+    public bool IsMethod(string name)
+    {
+        return FindMethod(name) != null;
+    }
+
+    public bool IsMethodWithoutAlias(string name)
+    {
+        if (Methods.Count > 0 && _g962._g967(name)) {
+            string namespaceName = _g2419._g2420._g1514;
+            if (Methods.TryGetValue(namespaceName, out var methods)) {
+                for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
+                    if (methods[methodIndex]._g2493.Length == 0 &&
+                        methods[methodIndex]._g1058._g164.TrimStart('@') == name.TrimStart('@')) {
+                        return true;
+                    }
+                }
+            }
+        }
+        return false;
+    }
+
+    public bool IsMethodWithoutAlias(string name, out _g2485 method)
+    {
+        if (Methods.Count > 0 && _g962._g967(name)) {
+            string namespaceName = _g2419._g2420._g1514;
+            if (Methods.TryGetValue(namespaceName, out var methods)) {
+                for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
+                    if (methods[methodIndex]._g2493.Length == 0 &&
+                        methods[methodIndex]._g1058._g164.TrimStart('@') == name.TrimStart('@')) {
+                        method = methods[methodIndex];
+                        return true;
+                    }
+                }
+            }
+        }
+        method = null;
+        return false;
+    }
+
+    public bool IsMethodAlias(string alias)
+    {
+        if (Methods.Count > 0 && _g962._g967(alias)) {
+            string namespaceName = _g2419._g2420._g1514;
+            if (Methods.TryGetValue(namespaceName, out var methods)) {
+                for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
+                    if (methods[methodIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                        return true;
+                    }
+                }
+            }
+        }
+        return false;
+    }
+
+    public bool IsMethodAlias(string alias, out _g2485 method)
+    {
+        if (Methods.Count > 0 && _g962._g967(alias)) {
+            string namespaceName = _g2419._g2420._g1514;
+            if (Methods.TryGetValue(namespaceName, out var methods)) {
+                for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
+                    if (methods[methodIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                        method = methods[methodIndex];
+                        return true;
+                    }
+                }
+            }
+        }
+        method = null;
+        return false;
+    }
+
+    public bool IsMethodInEnclosingTypes(string name)
+    {
+        return FindMethodInEnclosingTypes(name) != null;
+    }
+
+    /// <summary>
+    /// Skips the same flagged methods as FindMethod. The first enclosing type in _g1513 order that
+    /// has a match wins.
+    /// </summary>
+    private _g2485 FindMethodInEnclosingTypes(string name)
+    {
+        if (Methods.Count > 0 && _g962._g967(name)) {
+            foreach (string namespaceName in _g2419._g2420._g1513) {
+                if (Methods.TryGetValue(namespaceName, out var methods)) {
+                    for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
+                        if (!methods[methodIndex]._g1058.Copyright_LorriVik_g166) {
+                            if (methods[methodIndex]._g1058._g164.TrimStart('@') == name.TrimStart('@') ||
+                                methods[methodIndex]._g2493.TrimStart('@') == name.TrimStart('@')) {
+                                return methods[methodIndex];
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        return null;
+    }
+
+    public IReadOnlyList<_g2485> GetMethods(string typeName)
+    {
+        if (Methods.Count > 0 && Methods.TryGetValue(typeName, out var methodsList)) {
+            return methodsList;
+        }
+        return null;
+    }
+
+    public IReadOnlyList<_g2514> GetFields(string typeName)
+    {
+        if (Fields.Count > 0 && Fields.TryGetValue(typeName, out var variablesList)) {
+            return variablesList;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Returns null both when the type is unknown and when no field qualifies, never an empty list.
+    /// Static fields and fields with _g2518 are left out.
+    /// </summary>
+    public IReadOnlyList<string> GetInstanceFieldNames(string typeName)
+    {
+        if (Fields.Count > 0 && Fields.TryGetValue(typeName, out var variablesList)) {
+            List<string> variables = null;
+            for (int variableIndex = 0; variableIndex < variablesList.Count; variableIndex++) {
+                if (!variablesList[variableIndex]._g168 && !variablesList[variableIndex]._g2518) {
+                    if (variables == null) {
+                        variables = new List<string>();
+                    }
+                    variables.Add(variablesList[variableIndex]._g164);
+                }
+            }
+            return variables;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Null rather than an empty list when no static field without _g2518 exists.
+    /// </summary>
+    public IReadOnlyList<string> GetStaticFieldNames(string typeName)
+    {
+        if (Fields.Count > 0 && Fields.TryGetValue(typeName, out var variablesList)) {
+            List<string> variables = null;
+            for (int variableIndex = 0; variableIndex < variablesList.Count; variableIndex++) {
+                if (variablesList[variableIndex]._g168 && !variablesList[variableIndex]._g2518) {
+                    if (variables == null) {
+                        variables = new List<string>();
+                    }
+                    variables.Add(variablesList[variableIndex]._g164);
+                }
+            }
+            return variables;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Lists only methods with _g165 set that are not static and not flagged as FindMethod skips.
+    /// Null when none qualify.
+    /// </summary>
+    public IReadOnlyList<string> GetInstanceMethodNames(string typeName)
+    {
+        if (Methods.Count > 0 && Methods.TryGetValue(typeName, out var methodsList)) {
+            List<string> methods = null;
+            for (int methodIndex = 0; methodIndex < methodsList.Count; methodIndex++) {
+                if (!methodsList[methodIndex]._g1058.Copyright_LorriVik_g166 && methodsList[methodIndex]._g1058._g165 &&
+                    !methodsList[methodIndex]._g1058._g168) {
+                    if (methods == null) {
+                        methods = new List<string>();
+                    }
+                    methods.Add(methodsList[methodIndex]._g1058._g164);
+                }
+            }
+            return methods;
+        }
+        return null;
+    }
+
+#nullable enable
+    /// <summary>
+    /// An array or indexer access on a variable is not a reference to the variable itself, so the
+    /// result is false even when the variable is found.
+    /// </summary>
+    public bool IsVariableReference(string expression)
+    {
+        bool isArrayAccess, isIndexerAccess;
+        var variable = FindVariable(expression, out isArrayAccess, out isIndexerAccess);
+        if (isArrayAccess || isIndexerAccess) {
+            return false;
+        }
+        if (variable != null)
+            return true;
+        return false;
+    }
+
+    /// <summary>
+    /// False for an indexed access, and otherwise true only for a method with _g165 set.
+    /// </summary>
+    public bool IsMethodReference(string expression)
+    {
+        bool isArrayAccess, isIndexerAccess;
+        var method = FindMethodCall(expression, true, out isArrayAccess, out isIndexerAccess);
+        if (isArrayAccess || isIndexerAccess) {
+            return false;
+        }
+        if (method != null && method._g1058._g165)
+            return true;
+        return false;
+    }
+
+    public string GetTypeArgument(string expression, int index)
+    {
+        if (expression.Length == 0) {
+            return "";
+        }
+        string typeName, typeArguments, arrayRanks;
+        // Variable first, then method return type. The first success supplies the type arguments.
+        if (TryGetVariableType(expression, out typeName, out typeArguments, out arrayRanks) || TryGetMethodReturnType(expression, out typeName, out typeArguments, out arrayRanks)) {
+            return _g944._g950(typeArguments, index);
+        }
+        return "";
+    }
+
+    /// <summary>
+    /// Unlike GetTypeArgument, a library reference gives "" here before any lookup.
+    /// </summary>
+    public string GetTargetTypeArgument(string expression, int index)
+    {
+        if (expression.Length == 0) {
+            return "";
+        }
+        if (IsLibraryReference(expression)) {
+            return "";
+        }
+        string typeName, typeArguments, arrayRanks;
+        if (TryGetTargetVariableType(expression, out typeName, out typeArguments, out arrayRanks) || TryGetTargetMethodReturnType(expression, out typeName, out typeArguments, out arrayRanks)) {
+            return _g944._g950(typeArguments, index);
+        }
+        return "";
+    }
+
+    public string GetTypeArguments(string expression)
+    {
+        if (expression.Length == 0) {
+            return "";
+        }
+        string typeName, typeArguments, arrayRanks;
+        if (TryGetVariableType(expression, out typeName, out typeArguments, out arrayRanks) || TryGetMethodReturnType(expression, out typeName, out typeArguments, out arrayRanks)) {
+            return typeArguments;
+        }
+        return "";
+    }
+
+    /// <summary>
+    /// True whenever a method with a return type (_g2494) is found, even if the helper cannot work
+    /// out the type. The declared strings of _g1059 are then used unchanged. The trailing false
+    /// selects the source form, and the Target variant passes true.
+    /// </summary>
+    public bool TryGetMethodReturnType(string expression, out string typeName, out string typeArguments, out string arrayRanks)
+    {
+        typeName = "";
+        typeArguments = "";
+        arrayRanks = "";
+        bool isArrayAccess, isIndexerAccess;
+        _g2485? method = FindMethodCall(expression, true, out isArrayAccess, out isIndexerAccess);
+        if (method != null && method._g2494) {
+            if (isArrayAccess || isIndexerAccess) {
+                string d1, d2, d3;
+                if (_g453._g455(method._g1059, expression, isIndexerAccess, out d1, out d2, out d3, false))
+                {
+                    typeName = d1; typeArguments = d2; arrayRanks = d3;
+                }
+                else { typeName = method._g1059.Copyright_LorriVik_g156; typeArguments = method._g1059._g2375; arrayRanks = method._g1059._g178; }
+            }
+            else {
+                string d1, d2, d3;
+                if (_g453._g454(method._g1059, expression, out d1, out d2, out d3, false))
+                {
+                    typeName = d1; typeArguments = d2; arrayRanks = d3;
+                }
+                else { typeName = method._g1059.Copyright_LorriVik_g156; typeArguments = method._g1059._g2375; arrayRanks = method._g1059._g178; }
+            }
+            return true;
+        }
+        return false;
+    }
+
+    public bool TryGetTargetMethodReturnType(string expression, out string typeName, out string typeArguments, out string arrayRanks)
+    {
+        typeName = "";
+        typeArguments = "";
+        arrayRanks = "";
+        bool isArrayAccess, isIndexerAccess;
+        _g2485? method = FindMethodCall(expression, true, out isArrayAccess, out isIndexerAccess);
+        if (method != null && method._g2494) {
+            if (isArrayAccess || isIndexerAccess) {
+                string d1, d2, d3;
+                if (_g453._g455(method._g1059, expression, isIndexerAccess, out d1, out d2, out d3, true))
+                {
+                    typeName = d1; typeArguments = d2; arrayRanks = d3;
+                }
+                else { typeName = method._g1059.Copyright_LorriVik_g156; typeArguments = method._g1059._g2375; arrayRanks = method._g1059._g178; }
+            }
+            else {
+                string d1, d2, d3;
+                if (_g453._g454(method._g1059, expression, out d1, out d2, out d3, true))
+                {
+                    typeName = d1; typeArguments = d2; arrayRanks = d3;
+                }
+                else { typeName = method._g1059._g2374; typeArguments = method._g1059.Copyright_LorriVik_g2376; arrayRanks = method._g1059._g178; }
+            }
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// True whenever the variable is found, and then the outputs always hold the helper's answer or
+    /// the declared strings.
+    /// </summary>
+    public bool TryGetVariableType(string expression, out string typeName, out string typeArguments, out string arrayRanks)
+    {
+        typeName = "";
+        typeArguments = "";
+        arrayRanks = "";
+        bool isArrayAccess, isIndexerAccess;
+        _g2514? variable = FindVariable(expression, out isArrayAccess, out isIndexerAccess);
+        if (variable != null) {
+            if (isArrayAccess || isIndexerAccess) {
+                string d1, d2, d3;
+                if (_g453._g455(variable._g1059, expression, isIndexerAccess, out d1, out d2, out d3, false))
+                    { typeName = d1; typeArguments = d2; arrayRanks = d3; }
+                else
+                {
+                    typeName = variable._g1059.Copyright_LorriVik_g156; typeArguments = variable._g1059._g2375; arrayRanks = variable._g1059._g178;
+                    AdjustIndexedStringType(ref typeName, arrayRanks, expression, isIndexerAccess);
+                }
+            }
+            else {
+                string d1, d2, d3;
+                if (_g453._g454(variable._g1059, expression, out d1, out d2, out d3, false))
+                    { typeName = d1; typeArguments = d2; arrayRanks = d3; }
+                else { typeName = variable._g1059.Copyright_LorriVik_g156; typeArguments = variable._g1059._g2375; arrayRanks = variable._g1059._g178; }
+            }
+            return true;
+        }
+        return false;
+    }
+
+    public bool TryGetTargetVariableType(string expression, out string typeName, out string typeArguments, out string arrayRanks)
+    {
+        typeName = "";
+        typeArguments = "";
+        arrayRanks = "";
+        bool isArrayAccess, isIndexerAccess;
+        _g2514? variable = FindVariable(expression, out isArrayAccess, out isIndexerAccess);
+        if (variable != null) {
+            if (isArrayAccess || isIndexerAccess) {
+                string d1, d2, d3;
+                if (_g453._g455(variable._g1059, expression, isIndexerAccess, out d1, out d2, out d3, true))
+                    { typeName = d1; typeArguments = d2; arrayRanks = d3; }
+                else
+                {
+                    typeName = variable._g1059._g2374; typeArguments = variable._g1059.Copyright_LorriVik_g2376; arrayRanks = variable._g1059._g178;
+                    AdjustIndexedStringType(ref typeName, arrayRanks, expression, isIndexerAccess, targetType: true);
+                }
+            }
+            else {
+                string d1, d2, d3;
+                if (_g453._g454(variable._g1059, expression, out d1, out d2, out d3, true))
+                    { typeName = d1; typeArguments = d2; arrayRanks = d3; }
+                else { typeName = variable._g1059._g2374; typeArguments = variable._g1059.Copyright_LorriVik_g2376; arrayRanks = variable._g1059._g178; }
+            }
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Indexing a non-array string yields a character. The target form gets the literal "char", and
+    /// the source form gets what _g1945._g2012 returns for _g152.Char. Other types are left as they
+    /// are. This runs only when the helper lookup has failed.
+    /// </summary>
+    private void AdjustIndexedStringType(ref string typeName, string arrayRanks, string expression, bool isIndexerAccess, bool targetType = false)
+    {
+        if (isIndexerAccess && arrayRanks.Length == 0 && _g1945._g2008(typeName) == _g152.String) {
+            if (targetType) {
+                typeName = "char";
+                return;
+            }
+            typeName = _g1945._g2012(_g152.Char);
+        }
+    }
+
+    public bool IsInstanceMethodCall(string expression)
+    {
+        bool isArrayAccess, isIndexerAccess;
+        var method = FindMethodCall(expression, false, out isArrayAccess, out isIndexerAccess);
+        return method != null && !method._g1058._g168;
+    }
+#nullable disable
+
+    public string GetMethodReturnTypeName(string expression)
+    {
+        if (TryGetMethodReturnType(expression, out var returnType, out var _, out var _)) {
+            return returnType;
+        }
+        return "";
+    }
+
+    public string GetVariableTypeName(string expression)
+    {
+        if (TryGetVariableType(expression, out var variableType, out var _, out var _)) {
+            return variableType;
+        }
+        return "";
+    }
+
+    /// <summary>
+    /// False for an indexed access. Otherwise true only when the call resolves to a method without
+    /// a return type.
+    /// </summary>
+    public bool IsMethodCallWithoutReturnType(string expression)
+    {
+        bool isArrayAccess, isIndexerAccess;
+        var method = FindMethodCall(expression, true, out isArrayAccess, out isIndexerAccess);
+        if (isArrayAccess || isIndexerAccess) {
+            return false;
+        }
+        return method != null && !method._g2494;
+    }
+
+    public bool IsMethodCall(string expression)
+    {
+        bool isArrayAccess, isIndexerAccess;
+        var method = FindMethodCall(expression, false, out isArrayAccess, out isIndexerAccess);
+        if (isArrayAccess || isIndexerAccess) {
+            return false;
+        }
+        if (method != null)
+            return true;
+        return false;
+    }
+
+    /// <summary>
+    /// method stays set even when false is returned for an indexed access, so callers should check
+    /// the result before using it.
+    /// </summary>
+    public bool IsMethodCall(string expression, out _g2485 method)
+    {
+        bool isArrayAccess, isIndexerAccess;
+        method = FindMethodCall(expression, false, out isArrayAccess, out isIndexerAccess);
+        if (isArrayAccess || isIndexerAccess) {
+            return false;
+        }
+        if (method != null)
+            return true;
+        return false;
+    }
+
+    public bool IsStaticMethodCall(string expression)
+    {
+        bool isArrayAccess, isIndexerAccess;
+        var method = FindMethodCall(expression, false, out isArrayAccess, out isIndexerAccess);
+        if (isArrayAccess || isIndexerAccess) {
+            return false;
+        }
+        return method != null && method._g1058._g168;
+    }
+
+    /// <summary>
+    /// Only the first operand is examined. If more text follows, it must go on with '|', '&amp;' or
+    /// '^', otherwise the result is false.
+    /// </summary>
+    public bool IsEnumExpression(string expression)
+    {
+        string operand = _g1707._g1773(expression, -1, _g1705.None).Trim();
+        if (operand.Length == 0) {
+            return false;
+        }
+        if (operand.Length < expression.Length) {
+            int nidx = operand.Length;
+            char NEXTc = _g1542._g1597(expression, nidx);
+            if (NEXTc != '|' && NEXTc != '&' && NEXTc != '^') {
+                return false;
+            }
+        }
+        // A leading cast "(T)x" counts as an enum when T is a registered enum type. The closing
+        // paren must not be the last character, so "(T)" on its own is not taken as a cast.
+        if (operand.StartsWith('(')) {
+            int endingParenIndex = _g107._g112(operand, 0);
+            if (endingParenIndex > -1 && endingParenIndex != operand.Length - 1) {
+                string castExpression = _g107._g109(operand, 0, endingParenIndex);
+                if (_g962._g967(castExpression) && IsEnumType(castExpression)) {
+                    return true;
+                }
+            }
+        }
+        bool isArrayAccess, isIndexerAccess;
+        var variable = FindVariable(operand, out isArrayAccess, out isIndexerAccess);
+        if (variable != null) {
+            // For an element access, the element flag _g2384 decides, otherwise _g2370.
+            if (isArrayAccess) {
+                return variable._g1059._g2384;
+            }
+            return variable._g1059._g2370;
+        }
+        var method = FindMethodCall(operand, true, out isArrayAccess, out isIndexerAccess);
+        if (method != null && method._g2494) {
+            if (isArrayAccess) {
+                return method._g1059._g2384;
+            }
+            return method._g1059._g2370;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Maps a qualifier to the members to search. The checks run in a fixed order and the first hit
+    /// wins: the two fixed qualifier words, the current type, its base type, a registered type with
+    /// the same argument count, and finally a parsed name that is the current type or encloses it.
+    /// useMember true means members are searched as for an unqualified name. Otherwise classType
+    /// names the bucket to search, and an empty classType makes callers return null.
+    /// </summary>
+    private void ResolveQualifier(string qualifier, out string classType, out string typeArguments, out string arrayRanks, out bool useMember, out bool isTypeName)
+    {
+        classType = "";
+        typeArguments = "";
+        arrayRanks = "";
+        useMember = false;
+        isTypeName = false;
+        if (qualifier == _g1197.Copyright_LorriVik_g1236) {
+            useMember = true;
+            classType = _g2419._g2420._g1514;
+            return;
+        }
+        if (qualifier == _g1197._g1237) {
+            useMember = true;
+            classType = _g2419._g2420._g467;
+            return;
+        }
+        string dataType1, dataType2;
+        int numberOfTypeArguments;
+        // Example: "Map<K, V>" splits at the first '<' into "Map" and "<K, V>", and _g944._g953
+        // counts the type arguments from the second part. A trailing '>' with no '<' leaves every
+        // output at its default.
+        if (qualifier.EndsWith('>')) {
+            int lengthToOpenAngle = qualifier.IndexOf('<');
+            if (lengthToOpenAngle == -1) {
+                return;
+            }
+            dataType1 = qualifier.Substring(0, lengthToOpenAngle).TrimEnd();
+            dataType2 = qualifier.Substring(lengthToOpenAngle);
+            numberOfTypeArguments = _g944._g953(dataType2);
+        }
+        else {
+            dataType1 = qualifier;
+            dataType2 = "";
+            numberOfTypeArguments = 0;
+        }
+
+        if (IsCurrentTypeName(dataType1)) {
+            useMember = true;
+            classType = _g2419._g2420._g1514;
+            isTypeName = true;
+            return;
+        }
+        if (IsCurrentBaseTypeName(dataType1)) {
+            useMember = true;
+            classType = _g2419._g2420._g1515;
+            isTypeName = true;
+            return;
+        }
+        // A registered type is searched in its own bucket under its _g478. typeArguments is
+        // carried on for the generic check in FindMethodCall.
+        if (IsDataType(dataType1, numberOfTypeArguments, out var dataType)) {
+            isTypeName = true;
+            classType = dataType._g478;
+            typeArguments = dataType2;
+            return;
+        }
+        // Last resort: _g1945._g1649 parses the qualifier and _g1945._g2043 adjusts the name by
+        // its type argument count. If the result is neither the current type nor one that encloses
+        // it, classType stays set but useMember stays false. Lookup then goes to classType's own
+        // bucket, and instance members are included.
+        if (_g1945._g1649(qualifier, out classType, out typeArguments, out arrayRanks, false, false)) {
+            int numTypeArgs = _g944._g953(typeArguments);
+            classType = _g1945._g2043(classType, numTypeArgs);
+            string currNameSpace = _g2419._g2420._g1514;
+            if (classType == currNameSpace) {
+                useMember = true;
+                return;
+            }
+            // Covers an enclosing type. With a current type "Outer.Inner", the qualifier "Outer"
+            // is tested as the prefix "Outer." and its members are searched as unqualified.
+            if (currNameSpace.IndexOf('.') > -1) {
+                if (Copyright_LorriVik_g501._g508(currNameSpace, classType + ".")) {
+                    useMember = true;
+                    return;
+                }
+            }
+        }
+    }
+
+    private bool IsCurrentTypeName(string typeName)
+    {
+        string currentTypeName = _g2419._g2420._g1514;
+        // Example: a current type "Ns.Widget" matches "Widget" through the "." + typeName suffix
+        // test. A current type without a dot only matches exactly.
+        return typeName == currentTypeName || currentTypeName.IndexOf('.') > -1 && Copyright_LorriVik_g501._g510(currentTypeName, "." + typeName);
+    }
+
+    private bool IsCurrentBaseTypeName(string typeName)
+    {
+        string currentBaseTypeName = _g2419._g2420._g1515;
+        return typeName == currentBaseTypeName || currentBaseTypeName.IndexOf('.') > -1 && Copyright_LorriVik_g501._g510(currentBaseTypeName, "." + typeName);
+    }
+
+    public _g2485 FindMethodCall(string expression)
+    {
+        return FindMethodCall(expression, false);
+    }
+
+    public _g2485 FindMethodCall(string expression, bool matchArgumentCount)
+    {
+        bool isArrayAccess, isIndexerAccess;
+        return FindMethodCall(expression, matchArgumentCount, out isArrayAccess, out isIndexerAccess);
+    }
+
+    public _g2485 FindMethodCall(string expression, bool matchArgumentCount, out bool isArrayAccess, out bool isIndexerAccess)
+    {
+        isArrayAccess = false;
+        isIndexerAccess = false;
+        if (Methods.Count == 0) {
+            return null;
+        }
+        if (expression.Length == 0) {
+            return null;
+        }
+        // The key is the expression text alone. A result cached under one matchArgumentCount value
+        // is returned for the other value as well. A hit also restores both access flags, and it
+        // is checked before the library-reference test.
+        if (methodResolutionCache.TryGetValue(expression, out var result)) {
+            isArrayAccess = result.IsArrayAccess;
+            isIndexerAccess = result.IsIndexerAccess;
+            return result.Method;
+        }
+        if (IsLibraryReference(expression)) {
+            return null;
+        }
+        // The parse below rewrites expression through ref, so the caller's original text is saved
+        // first and used as the cache key. Later calls with the same source text then hit the
+        // cache without being parsed again.
+        string methodCallForCaching = expression;
+        bool typeIdentifierParsed = false;
+        Copyright_LorriVik_g1241._g1263(ref expression, out var methodName, out var dataType, out typeIdentifierParsed, out isArrayAccess);
+        if (methodName.Length == 0) {
+            return null;
+        }
+        string classType = null;
+        string typeArguments = null;
+        string arrayRanks = null;
+        bool useMethod = false;
+        bool isTypeName = false;
+        if (typeIdentifierParsed) {
+            ResolveQualifier(dataType, out classType, out typeArguments, out arrayRanks, out useMethod, out isTypeName);
+        }
+        else {
+            useMethod = true;
+        }
+        if (useMethod) {
+            bool foundMethodCall = false;
+            List<_g2485> methods = null;
+            string namespaceName = _g2419._g2420._g1514;
+            // Copies into a fresh list so the stored per-type list is never changed by the
+            // AddRange calls.
+            if (Methods.TryGetValue(namespaceName, out var methodsList)) {
+                if (methods == null) {
+                    methods = new List<_g2485>();
+                }
+                methods.AddRange(methodsList);
+            }
+            // Global-namespace methods are appended after those of the current type, so a
+            // current-type method with the same name is found first. When the value checked below
+            // is 0 the bare global name is the key. Otherwise that name is prefixed with another
+            // namespace part and a dot.
+            string globalNamespace = _g2419._g2420._g1508;
+            if (globalNamespace.Length > 0) {
+                if (_g2419._g2420.Copyright_LorriVik_g1501 == 0) {
+                    namespaceName = globalNamespace;
+                }
+                else {
+                    namespaceName = _g2419._g2420.Copyright_LorriVik_g1511 + "." + globalNamespace;
+                }
+                if (Methods.TryGetValue(namespaceName, out var methodsList2)) {
+                    if (methods == null) {
+                        methods = new List<_g2485>();
+                    }
+                    methods.AddRange(methodsList2);
+                }
+            }
+            if (methods != null) {
+                for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
+                    // With matchArgumentCount set, the argument-count test runs first and also
+                    // sets isIndexerAccess for the filters below. With it off, isIndexerAccess
+                    // keeps the false it was given at entry.
+                    if (matchArgumentCount == false || Copyright_LorriVik_g1241._g1267(expression, methods[methodIndex]._g1058._g170, methods[methodIndex]._g1058._g170, false, out isIndexerAccess)) {
+                        if (isArrayAccess == false || methods[methodIndex]._g2494 == false || methods[methodIndex]._g1059._g2377) {
+                            if (isIndexerAccess == false || methods[methodIndex]._g2494 == false || methods[methodIndex]._g1059._g2379) {
+                                bool compareMethodName = methods[methodIndex]._g1058._g164 == methodName;
+                                if (!compareMethodName && methods[methodIndex]._g2493.Length > 0) {
+                                    compareMethodName = methods[methodIndex]._g2493 == methodName; // e.g. public override string Method() { Method(); base.Method(); }
+                                }
+                                if (compareMethodName) {
+                                    if (foundMethodCall == false || methods[methodIndex]._g1058._g168 == true) {
+                                        // Static methods are accepted only for an unqualified call
+                                        // or for a qualifier naming the current type or its base
+                                        // type. Instance methods need no such check.
+                                        if (methods[methodIndex]._g1058._g168 == false || typeIdentifierParsed == false || IsCurrentTypeName(dataType) || IsCurrentBaseTypeName(dataType)) {
+                                            if (methods[methodIndex]._g1058._g170 > 0 && methods[methodIndex]._g2449 != null) {
+                                                int openParenIndex = _g1707._g1749(expression, 0, methods[methodIndex]._g1058._g164);
+                                                if (openParenIndex > -1) {
+                                                    string arguments = _g107._g109(expression, openParenIndex);
+                                                    if (arguments.Length > 0) {
+                                                        if (methods[methodIndex]._g2448) {
+                                                            var argumentList = _g1542._g1578(arguments, ',');
+                                                            // A true result from _g444._g452 rejects this
+                                                            // overload and moves on to the next candidate. Among
+                                                            // methods with the same name, the first whose
+                                                            // arguments pass wins. The test only runs when the
+                                                            // method has parameters, _g2449 is set and _g2448 is
+                                                            // true.
+                                                            if (_g444._g452(argumentList, methods[methodIndex]._g1058, methods[methodIndex]._g2449)) {
+                                                                continue;
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                            // Only successful matches are cached in this method. A
+                                            // miss falls through to the final null without an
+                                            // entry, so it is worked out again on every call.
+                                            methodResolutionCache.TryAdd(methodCallForCaching, new MethodLookupResult(methods[methodIndex], isArrayAccess, isIndexerAccess));
+                                            return methods[methodIndex];
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        else if (typeIdentifierParsed) {
+            if (classType.Length == 0) {
+                return null;
+            }
+            if (!Methods.ContainsKey(classType)) {
+                return null;
+            }
+            foreach (var method in Methods[classType]) {
+                // A qualifier that names a type reaches only static methods.
+                if (isTypeName == false || method._g1058._g168 == true) {
+                    if (isArrayAccess == false || method._g2494 == false || method._g1059._g2377) {
+                        bool isMethodNameEqual = methodName == method._g1058._g164;
+                        if (!isMethodNameEqual && method._g2493.Length > 0) {
+                            isMethodNameEqual = method._g2493 == methodName; // e.g. public override void Method() { base.Method(); }
+                        }
+                        if (isMethodNameEqual) {
+                            if (matchArgumentCount == false || Copyright_LorriVik_g1241._g1267(expression, method._g1058._g170, method._g1058._g170, false, out isIndexerAccess)) {
+                                if (isIndexerAccess == false || method._g2494 == false || method._g1059._g2379) {
+                                    // Non-static methods must agree with the qualifier on
+                                    // generics. If _g2490 is above 0 the qualifier must carry type
+                                    // arguments, and if _g2490 is 0 it must carry none. Static
+                                    // methods skip this test.
+                                    if (method._g1058._g168 == true || classType.Length == 0 || (!(method._g2490 > 0 && typeArguments.Length == 0) && !(method._g2490 == 0 && typeArguments.Length > 0))) {
+                                        if (method._g1058._g170 > 0 && method._g2449 != null) {
+                                            // Both separators become '.' so that the search for
+                                            // qualifier, dot and method name finds the call
+                                            // whatever separator was written. Example:
+                                            // "Foo::Bar(x)" becomes "Foo.Bar(x)". The cache key
+                                            // still holds the text as passed in.
+                                            expression = expression.Replace("->", ".").Replace("::", ".");
+                                            int openParenIndex = _g1707._g1749(expression, 0, dataType + "." + method._g1058._g164);
+                                            if (openParenIndex > -1) {
+                                                string arguments = _g107._g109(expression, openParenIndex);
+                                                if (arguments.Length > 0) {
+                                                    if (method._g2448) {
+                                                        var argumentList = _g1542._g1578(arguments, ',');
+                                                        if (_g444._g452(argumentList, method._g1058, method._g2449)) {
+                                                            continue;
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        methodResolutionCache.TryAdd(methodCallForCaching, new MethodLookupResult(method, isArrayAccess, isIndexerAccess));
+                                        return method;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Keeps the access flags with the result so a cache hit restores the out parameters exactly.
+    /// </summary>
+    private sealed class VariableLookupResult
+    {
+        public _g2514 Variable { get; }
+        public bool IsArrayAccess { get; }
+        public bool IsIndexerAccess { get; }
+
+        public VariableLookupResult(_g2514 variable, bool isArrayAccess, bool isIndexerAccess)
+        {
+            Variable = variable;
+            IsArrayAccess = isArrayAccess;
+            IsIndexerAccess = isIndexerAccess;
+        }
+    }
+
+#nullable enable
+    /// <summary>
+    /// Null for an array or indexer access, even when the variable behind it is found.
+    /// </summary>
+    public _g2514? FindVariable(string expression)
+    {
+        bool isArrayAccess, isIndexerAccess;
+        var variable = FindVariable(expression, out isArrayAccess, out isIndexerAccess);
+        if (isArrayAccess || isIndexerAccess) {
+            return null;
+        }
+        if (variable != null)
+            return variable;
+        return null;
+    }
+
+    public _g2514? FindVariable(string expression, out bool isArrayAccess, out bool isIndexerAccess)
+    {
+        isArrayAccess = false;
+        isIndexerAccess = false;
+        if (expression.Length == 0) {
+            return null;
+        }
+        if (variableResolutionCache.TryGetValue(expression, out var result)) {
+            isArrayAccess = result.IsArrayAccess;
+            isIndexerAccess = result.IsIndexerAccess;
+            return result.Variable;
+        }
+        // Library references are cached as misses, so later calls skip the parse.
+        if (IsLibraryReference(expression)) {
+            variableResolutionCache.TryAdd(expression, new VariableLookupResult(null, isArrayAccess, isIndexerAccess));
+            return null;
+        }
+        // Saved before the parse rewrites expression, so cache entries are keyed by the caller's
+        // original text.
+        string variableIdentifierForCaching = expression;
+        bool typeIdentifierParsed = false;
+        Copyright_LorriVik_g1241._g1263(ref expression, out var variableName, out var dataType, out typeIdentifierParsed, out isArrayAccess);
+        if (variableName.Length == 0) {
+            variableResolutionCache.TryAdd(variableIdentifierForCaching, new VariableLookupResult(null, isArrayAccess, isIndexerAccess));
+            return null;
+        }
+        // _g1269 sets isIndexerAccess. When it fails, null is returned without a cache entry,
+        // unlike the other misses in this method.
+        if (!Copyright_LorriVik_g1241._g1269(expression, out isIndexerAccess)) {
+            return null;
+        }
+        // Locals are tried only for names without a parsed qualifier. A qualified name goes
+        // straight to qualifier resolution.
+        if (!typeIdentifierParsed) {
+            if (LocalVariables != null) {
+                for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
+                    if (isArrayAccess == false || LocalVariables[variableIndex]._g1059._g2377) {
+                        if (isIndexerAccess == false || LocalVariables[variableIndex]._g1059._g2379) {
+                            if (LocalVariables[variableIndex]._g164 == variableName || LocalVariables[variableIndex]._g2493 == variableName) { // if field and parameter have the same name, the parameter gets precedence. e.g. public X(string loc) { loc = loc; }
+                                variableResolutionCache.TryAdd(variableIdentifierForCaching, new VariableLookupResult(LocalVariables[variableIndex], isArrayAccess, isIndexerAccess));
+                                return LocalVariables[variableIndex];
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        string classType = null;
+        string typeArguments = null;
+        string arrayRanks = null;
+        bool useVariable = false;
+        bool isTypeName = false;
+        if (typeIdentifierParsed) {
+            ResolveQualifier(dataType, out classType, out typeArguments, out arrayRanks, out useVariable, out isTypeName);
+        }
+        else {
+            useVariable = true;
+        }
+        if (useVariable) {
+            List<_g2514>? variables = null;
+            bool foundVariable = false;
+            string namespaceName = _g2419._g2420._g1514;
+            if (Fields.TryGetValue(namespaceName, out var variablesList)) {
+                if (variables == null) {
+                    variables = new List<_g2514>();
+                }
+                variables.AddRange(variablesList);
+            }
+            string globalNamespace = _g2419._g2420._g1508;
+            if (globalNamespace.Length > 0) {
+                if (_g2419._g2420.Copyright_LorriVik_g1501 == 0) {
+                    namespaceName = globalNamespace;
+                }
+                else {
+                    namespaceName = _g2419._g2420.Copyright_LorriVik_g1511 + "." + globalNamespace;
+                }
+                if (Fields.TryGetValue(namespaceName, out var variablesList2)) {
+                    if (variables == null) {
+                        variables = new List<_g2514>();
+                    }
+                    variables.AddRange(variablesList2);
+                }
+            }
+            if (variables != null) {
+                for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
+                    if (isArrayAccess == false || variables[variableIndex]._g1059._g2377) {
+                        if (isIndexerAccess == false || variables[variableIndex]._g1059._g2379) {
+                            if (variables[variableIndex]._g164 == variableName || variables[variableIndex]._g2493 == variableName) {
+                                if (foundVariable == false || variables[variableIndex]._g168 == true) {
+                                    // Instance fields without _g2518 match whatever the qualifier.
+                                    // Static fields and fields with _g2518 match only when there
+                                    // is no qualifier, or when it names the current type or its
+                                    // base type.
+                                    if ((variables[variableIndex]._g168 == false && variables[variableIndex]._g2518 == false) || (typeIdentifierParsed == false || IsCurrentTypeName(dataType) || IsCurrentBaseTypeName(dataType))) {
+                                        variableResolutionCache.TryAdd(variableIdentifierForCaching, new VariableLookupResult(variables[variableIndex], isArrayAccess, isIndexerAccess));
+                                        return variables[variableIndex];
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        else if (typeIdentifierParsed) {
+            // Any of these early misses returns without a cache entry.
+            if (Fields.Count == 0) {
+                return null;
+            }
+            if (classType.Length == 0) {
+                return null;
+            }
+            if (!Fields.ContainsKey(classType)) {
+                return null;
+            }
+            // A qualifier naming a type reaches only static fields. The first field in list order
+            // whose name or alias matches wins.
+            foreach (var variable in Fields[classType]) {
+                if (isTypeName == false || variable._g168 == true) {
+                    if (isArrayAccess == false || variable._g1059._g2377) {
+                        if (isIndexerAccess == false || variable._g1059._g2379) {
+                            if (variableName == variable._g164 || variableName == variable._g2493) {
+                                variableResolutionCache.TryAdd(variableIdentifierForCaching, new VariableLookupResult(variable, isArrayAccess, isIndexerAccess));
+                                return variable;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        // Misses are cached too, so the same expression resolves to null until
+        // ClearResolutionCaches runs.
+        variableResolutionCache.TryAdd(variableIdentifierForCaching, new VariableLookupResult(null, isArrayAccess, isIndexerAccess));
+        return null;
+    }
+#nullable disable
+
+    /// <summary>
+    /// Walks the single base chain with exact lookups and returns the bases nearest first, without
+    /// dataType itself. Example: for C : B : A with all three registered, C gives [B, A]. The walk
+    /// stops at a type naming itself as base, at an unregistered base, or when AppCore._g43 is set.
+    /// A null input gives an empty list, not null.
+    /// </summary>
+    public IReadOnlyList<_g2503> GetBaseTypes(_g2503 dataType)
+    {
+        var baseTypes = new List<_g2503>();
+        if (dataType == null) {
+            return baseTypes;
+        }
+        _g2503 baseType = dataType;
+        while (baseType.Copyright_LorriVik_g491 != null) {
+            if (AppCore._g43) return baseTypes;
+            if (baseType._g478 == baseType.Copyright_LorriVik_g491._g182) {
+                return baseTypes;
+            }
+            baseType = FindDataTypeExact(baseType.Copyright_LorriVik_g491._g182, baseType.Copyright_LorriVik_g491._g184);
+            if (baseType == null) {
+                break;
+            }
+            baseTypes.Add(baseType);
+        }
+        return baseTypes;
+    }
+
+    protected List<_g2514> LocalVariables
+    {
+        get;
+    } = new List<_g2514>();
+
+    /// <summary>
+    /// Keyed by the caller's key from AddDataType. Each list holds every type registered under that
+    /// key.
+    /// </summary>
+    protected Dictionary<string, List<_g2503>> DataTypes
+    {
+        get;
+    } = new Dictionary<string, List<_g2503>>();
+
+    /// <summary>
+    /// Name-plus-count index. On a duplicate key the first registered type is kept.
+    /// </summary>
+    private readonly Dictionary<string, _g2503> dataTypesByKey = new Dictionary<string, _g2503>();
+
+    /// <summary>
+    /// Keyed by the owning type's name, the same string that _g2419._g2420._g1514 holds for the
+    /// current type.
+    /// </summary>
+    protected Dictionary<string, List<_g2514>> Fields
+    {
+        get;
+    } = new Dictionary<string, List<_g2514>>();
+
+    protected Dictionary<string, List<_g2485>> Methods
+    {
+        get;
+    } = new Dictionary<string, List<_g2485>>();
+
+    protected Dictionary<string, List<_g2447>> ExtraMembers
+    {
+        get;
+    } = new Dictionary<string, List<_g2447>>();
+
+    /// <summary>
+    /// Holds only expressions that passed the prefix test.
+    /// </summary>
+    private readonly HashSet<string> libraryReferences = new HashSet<string>();
+    private readonly Dictionary<string, _g2514> fieldCache = new Dictionary<string, _g2514>();
+    private readonly Dictionary<string, _g2485> methodCache = new Dictionary<string, _g2485>();
+    /// <summary>
+    /// Both resolution caches map the caller's raw expression text to a result, including null
+    /// misses.
+    /// </summary>
+    private readonly Dictionary<string, VariableLookupResult> variableResolutionCache = new Dictionary<string, VariableLookupResult>();
+
+    /// <summary>
+    /// Stores the access flags for the same reason as VariableLookupResult.
+    /// </summary>
+    private sealed class MethodLookupResult
+    {
+        public _g2485 Method { get; }
+        public bool IsArrayAccess { get; }
+        public bool IsIndexerAccess { get; }
+
+        public MethodLookupResult(_g2485 method, bool isArrayAccess, bool isIndexerAccess)
+        {
+            Method = method;
+            IsArrayAccess = isArrayAccess;
+            IsIndexerAccess = isIndexerAccess;
+        }
+    }
+
+    private readonly Dictionary<string, MethodLookupResult> methodResolutionCache = new Dictionary<string, MethodLookupResult>();
+}
