@@ -1,3 +1,5 @@
+using Copyright.LorriVik.JavaToCPlusLogic;
+
 /*
 This class contains information about using Java and .NET things.
 */
@@ -22,42 +24,42 @@ internal sealed class StaticImportInfo
     /// </summary>
     public bool ProcessStaticImport(string importName)
     {
-        if (Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), "java.lang.System.*") || Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), " System.*"))
+        if (StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), "java.lang.System.*") || StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), " System.*"))
         {
             ImportsSystemAll = true;
             return true;
         }
-        else if (Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), "java.lang.System.in") || Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), " System.in"))
+        else if (StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), "java.lang.System.in") || StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), " System.in"))
         {
             ImportsSystemIn = true;
             return true;
         }
-        else if (Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), "java.lang.System.out") || Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), " System.out"))
+        else if (StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), "java.lang.System.out") || StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), " System.out"))
         {
             ImportsSystemOut = true;
             return true;
         }
-        else if (Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), "java.lang.System.err") || Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), " System.err"))
+        else if (StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), "java.lang.System.err") || StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), " System.err"))
         {
             ImportsSystemErr = true;
             return true;
         }
-        else if (Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), "java.lang.Math.*") || Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), " Math.*"))
+        else if (StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), "java.lang.Math.*") || StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), " Math.*"))
         {
             ImportsMathAll = true;
             return true;
         }
-        else if (Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), "java.lang.Math.random") || Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), " Math.random"))
+        else if (StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), "java.lang.Math.random") || StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), " Math.random"))
         {
             ImportsMathRandom = true;
             return true;
         }
-        else if (Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), "java.lang.Character.*") || Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), " Character.*"))
+        else if (StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), "java.lang.Character.*") || StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), " Character.*"))
         {
             ImportsCharacterAll = true;
             return true;
         }
-        else if (Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), "java.lang.Thread.*") || Copyright_LorriVik_g501._g510(importName.TrimEnd(';'), " Thread.*"))
+        else if (StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), "java.lang.Thread.*") || StringExtensions.EndsWithOrdinal(importName.TrimEnd(';'), " Thread.*"))
         {
             ImportsThreadAll = true;
             return true;
