@@ -72,7 +72,7 @@ public static bool IsAnonymousClassStart(string sourceLine, List<string> lines, 
 
             // This finds the '(' that pairs with the trailing ')', so it marks the start of the
             // constructor arguments.
-            int newKeywordIndex = BracketHelper.FindMatchingOpening(sourceLine, sourceLine.Length - 1);
+            int newKeywordIndex = BracketHelper.FindOpeningBracket(sourceLine, sourceLine.Length - 1);
 
             if (newKeywordIndex > -1)
             {
@@ -83,7 +83,7 @@ public static bool IsAnonymousClassStart(string sourceLine, List<string> lines, 
                 // genericArguments "<String>".
                 if (noBrackets.EndsWith('>'))
                 {
-                    var genericStart = BracketHelper.FindMatchingOpening(noBrackets, noBrackets.Length - 1);
+                    var genericStart = BracketHelper.FindOpeningBracket(noBrackets, noBrackets.Length - 1);
 
                     // A '>' with no matching '<' is not a generic list, so the line is rejected.
                     if (genericStart == -1)
@@ -266,7 +266,7 @@ public static bool RegisterAnonymousClass(string sourceLine, bool isInstanceCont
                                 if (MethodHelper.GetMethodName(line).Length > 0)
                                 {
                                     MethodHelper.ParseParameters(line, out List<string> modifierList, out Dictionary<string, List<string>> _);
-                                    bool constructor = StringHelper.StartsWithAt(line, 0, ModifierKeywords.Public, true, true);
+                                    bool constructor = StringHelper.StartsWithAt(line, 0, Keywords.Public, true, true);
                                     bool hasParameter = modifierList != null;
 
                                     TypeRegistry.Instance.AddMethod(line, qualifiedBaseType, constructor, false, hasBody, false,
@@ -333,7 +333,7 @@ public static bool ConvertAnonymousClass(ref string sourceLine, bool isInstanceC
     string anonymousConstructor;
 
     if (openParen > -1)
-        anonymousConstructor = BracketHelper.GetParenContents(sourceLine, openParen);
+        anonymousConstructor = BracketHelper.GetBracketContents(sourceLine, openParen);
     else
         anonymousConstructor = "";
 
@@ -350,7 +350,7 @@ public static bool ConvertAnonymousClass(ref string sourceLine, bool isInstanceC
         {
             int previousOpening = StringHelper.IndexOfWord(noComments, Keywords.NewKeyword, 0, true);
             int origOpenParen = noComments.IndexOf('(', previousOpening);
-            string newConstructor = BracketHelper.GetParenContents(noComments, origOpenParen);
+            string newConstructor = BracketHelper.GetBracketContents(noComments, origOpenParen);
 
             // If qualification introduced "this", the super call needs the outer instance passed
             // along.
@@ -409,13 +409,13 @@ public static bool ConvertAnonymousClass(ref string sourceLine, bool isInstanceC
                 // remove a trailing index or call
                 if (beforeEquals.EndsWith(']'))
                 {
-                    int square = BracketHelper.FindMatchingOpenSquare(beforeEquals, beforeEquals.Length - 1);
+                    int square = BracketHelper.FindOpeningSquareBracket(beforeEquals, beforeEquals.Length - 1);
                     beforeEquals = beforeEquals.Substring(0, square).TrimEnd();
                 }
 
                 if (beforeEquals.EndsWith(')'))
                 {
-                    int paren = BracketHelper.FindMatchingOpening(beforeEquals, beforeEquals.Length - 1);
+                    int paren = BracketHelper.FindOpeningBracket(beforeEquals, beforeEquals.Length - 1);
                     beforeEquals = beforeEquals.Substring(0, paren).TrimEnd();
                 }
 
@@ -881,7 +881,7 @@ private static int FindStatementEnd(string codeLine, Stack<BracketType> openBrac
         if (AppCore.CancellationRequested)
             return -1;
 
-        if (codeLine[semicolonIndex] == ')' && openBrackets.Peek() == BracketType.Paren)
+        if (codeLine[semicolonIndex] == ')' && openBrackets.Peek() == BracketType.Round)
         {
             openBrackets.Pop();
 
@@ -928,14 +928,14 @@ private static int FindStatementEnd(string codeLine, Stack<BracketType> openBrac
         {
             // Groups opened on this line are skipped whole, so their closing brackets never pop
             // the outer stack.
-            semicolonIndex = BracketHelper.FindMatchingClosing(codeLine, semicolonIndex);
+            semicolonIndex = BracketHelper.FindClosingBracket(codeLine, semicolonIndex);
 
             if (semicolonIndex == -1)
                 break;
         }
         else if (codeLine[semicolonIndex] == '[')
         {
-            semicolonIndex = BracketHelper.FindMatchingCloseSquare(codeLine, semicolonIndex);
+            semicolonIndex = BracketHelper.FindClosingSquareBracket(codeLine, semicolonIndex);
 
             if (semicolonIndex == -1)
                 break;

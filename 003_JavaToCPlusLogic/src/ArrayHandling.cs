@@ -1,6 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Copyright.LorriVik.JavaToCPlusLogic;
+using LorriVik;
+using JavaToCPlusTranslator;
+using JavaToCPlusLogic;
+using JavaToCPlusLogic.ConvertMainlyMethodBodyMisc;
+using JavaToCSharpConverter;
 
 internal static class ArrayHandling
 {
@@ -48,7 +54,7 @@ internal static class ArrayHandling
 
                 bool isModifier = false;
                 if (word.IndexOf('<') == -1)
-                    if (word == _g288.Copyright_LorriVik_g326 || word == _g288._g324 || word == _g288._g325 || word == _g288._g168 || word == _g288.Copyright_LorriVik_g306 || word == "volatile")
+                    if (word == Keywords.Public || word == Keywords.Private || word == Keywords.Protected || word == Keywords.Static || word == Keywords.Final || word == "volatile")
                         isModifier = true;
                 if (isModifier)
                 {
@@ -79,7 +85,7 @@ internal static class ArrayHandling
 
                 word = line.Substring(0, position);
 
-                if (word == _g288.Copyright_LorriVik_g296)
+                if (word == Keywords.Const)
                 {
                     isFinal = true;
                     line = line.Substring(word.Length + 1);
@@ -92,7 +98,7 @@ internal static class ArrayHandling
         string declarators;
         List<String> declaratorTexts;
 
-        _g2142.Copyright_LorriVik_g2146(line, out rawType, out typeName, out declaredGenerics, out generics, out arrayBrackets, out declarators);
+        JavaToCPlusTypes.ParseTypeName(line, out rawType, out typeName, out declaredGenerics, out generics, out arrayBrackets, out declarators);
 
         // A Java 'var' declaration is treated as a single declarator.
         if (!isField && rawType == "var")
@@ -107,7 +113,7 @@ internal static class ArrayHandling
         {
             string declarator = declaratorTexts[index].Trim();
 
-            string name = _g962.Copyright_LorriVik_g971(declarator);
+            string name = IdentifierHelper.GetIdentifierForwards(declarator);
             if (name.Length == 0)
                 return false;
             names.Add(name);
@@ -121,7 +127,7 @@ internal static class ArrayHandling
             {
                 remainder = remainder.TrimStart();
                 const int bracketStart = 0;
-                position = _g107._g128(remainder, bracketStart);
+                position = BracketHelper.FindClosingSquareBracket(remainder, bracketStart);
                 if (position > -1)
                 {
                     string brackets = remainder.Substring(0, position + 1);
@@ -156,12 +162,12 @@ internal static class ArrayHandling
                 if (arrayBrackets.Length == 0 && _g1542._g1597(remainder, equalsIndex + 1) == '[')
                 {
                     int openIndex = remainder.IndexOf('[');
-                    int closeIndex = _g107._g112(remainder, openIndex);
+                    int closeIndex = BracketHelper.FindClosingBracket(remainder, openIndex);
                     if (closeIndex > -1)
                         if (closeIndex + 1 >= remainder.Length || _g1542._g1597(remainder, closeIndex + 1) != '(')
                         {
-                            remainder = Copyright_LorriVik_g501._g507(remainder, openIndex, '{');
-                            remainder = Copyright_LorriVik_g501._g507(remainder, closeIndex, '}');
+                            remainder = StringExtensions.ReplaceCharAt(remainder, openIndex, '{');
+                            remainder = StringExtensions.ReplaceCharAt(remainder, closeIndex, '}');
                         }
                 }
 
@@ -179,18 +185,18 @@ internal static class ArrayHandling
 
     public static void ConvertLocalDeclaration(ref string line, _g2265 currentMethod, List<string> lines, int lineIndex)
     {
-        bool isFinal = _g1542._g1584(line, _g288.Copyright_LorriVik_g306, 0) > -1;
+        bool isFinal = _g1542._g1584(line, Keywords.Final, 0) > -1;
 
         // A keyword-marked local with no '=' loses the keyword and a conversion note is recorded.
         if (isFinal && _g1542.Copyright_LorriVik_g1581(line, '=') == -1)
         {
             isFinal = false;
-            line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " ", "");
-            Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.OriginalVariableMarkedFinal);
+            line = _g1542._g1577(line, Keywords.Final + " ", "");
+            Copyright_LorriVik_g1316._g1338(ConversionIssue.OriginalVariableMarkedFinal);
         }
 
         if (isFinal)
-            line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306, _g288.Copyright_LorriVik_g296);
+            line = _g1542._g1577(line, Keywords.Final, Keywords.Const);
 
         string modifiers, typeName, arrayBrackets;
         List<String> names;
@@ -211,20 +217,20 @@ internal static class ArrayHandling
             // with commas.
             bool separateStatements = hasDeclaratorBrackets && names.Count > 1;
 
-            // When _g748 accepts the type, const handling is dropped entirely and a
+            // When IsStdGenericType accepts the type, const handling is dropped entirely and a
             // ReadOnlyCollection note is recorded.
-            if (isFinal && _g643._g748(typeName, 0 < generics.Length))
+            if (isFinal && JavaConversion.IsStdGenericType(typeName, 0 < generics.Length))
             {
                 isFinal = false;
                 isConst = false;
-                line = _g1542._g1577(line, _g288.Copyright_LorriVik_g296 + " ", "");
-                Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.ReadOnlyCollection);
+                line = _g1542._g1577(line, Keywords.Const + " ", "");
+                Copyright_LorriVik_g1316._g1338(ConversionIssue.ReadOnlyCollection);
             }
 
             bool useAuto = false;
             if (isVar) // Declared as "var name"
                 useAuto = true;
-            else if (hasInitializer && arrayBrackets.Length == 0 && _g1945._g2008(typeName) == _g152.Object && !Options._g753._g778)
+            else if (hasInitializer && arrayBrackets.Length == 0 && _g1945._g2008(typeName) == PrimitiveType.Object && !Options._g753._g778)
             {
                 // Only an initializer other than "new Object()" or "new java.lang.Object()"
                 // switches an Object-typed local to auto.
@@ -239,10 +245,10 @@ internal static class ArrayHandling
             string pointerSuffix;
             if (useAuto)
                 pointerSuffix = "";
-            else if (_g643._g670(names[0]))
+            else if (JavaConversion.IsUsingAlias(names[0]))
                 pointerSuffix = "";
             else
-                pointerSuffix = _g643._g688(typeName);
+                pointerSuffix = JavaConversion.PointerSuffix(typeName, false);
 
             line = _g1542._g1553(line);
 
@@ -255,7 +261,7 @@ internal static class ArrayHandling
             if (useAuto && _g1945._g1649(initializers[0], out inferredType, out inferredGenerics, out inferredBrackets))
             {
                 rawType = inferredType;
-                typeName = _g2142._g2147(rawType);
+                typeName = JavaToCPlusTypes.ConvertTypeName(rawType);
                 generics = inferredGenerics;
                 declaredGenerics = inferredGenerics;
                 arrayBrackets = inferredBrackets;
@@ -271,8 +277,8 @@ internal static class ArrayHandling
 
                 // A nullptr initializer is dropped for non-String types that start with "std::",
                 // or for arrays when _g804 is set.
-                if (initializers[index].Length > 0 && initializers[index] == "nullptr" && _g1945._g2008(rawType) != _g152.String)
-                    if (Copyright_LorriVik_g501._g508(typeName, "std::") || (arrayBrackets.Length > 0 && Options._g753._g804))
+                if (initializers[index].Length > 0 && initializers[index] == "nullptr" && _g1945._g2008(rawType) != PrimitiveType.String)
+                    if (StringExtensions.StartsWithOrdinal(typeName, "std::") || (arrayBrackets.Length > 0 && Options._g753._g804))
                         initializers[index] = "";
 
                 // The type text is written only for the first declarator, or for each one when the
@@ -291,14 +297,14 @@ internal static class ArrayHandling
                     {
                         // Without a usable initializer, later lines are searched for "name=" or
                         // "name =". The first assignment found then drives the type adjustment in
-                        // _g2240.
+                        // ConvertIteratorDeclarationType.
                         List<string> searchPatterns = new()
                     {
                         names[index] + "=",
                         names[index] + " ="
                     };
 
-                        if (_g272._g279(lines, searchPatterns, lineIndex + 1, false, true, out int foundIndex, false))
+                        if (CodeBlockHelper.FindInBlock(lines, searchPatterns, lineIndex + 1, false, true, out int foundIndex, false))
                         {
                             int equalsIndex = lines[foundIndex].IndexOf('=');
                             // The value is taken from the '=' itself, so it keeps the sign. For
@@ -312,10 +318,10 @@ internal static class ArrayHandling
                             assignedValue = "";
                     }
 
-                    if (_g1054._g1065(typeName))
+                    if (JavaTypeInfo.IsIterator(typeName))
                         pointerSuffix = "";
 
-                    _g2199._g2240(ref typeName, ref generics, assignedValue);
+                    HardCodedSolutions.ConvertIteratorDeclarationType(ref typeName, ref generics, assignedValue);
 
                     // Keeps declaredGenerics consistent when the type adjustment removed the
                     // generics.
@@ -332,21 +338,21 @@ internal static class ArrayHandling
                         // Constexpr is used only for non-String types without generics or array
                         // brackets; everything else gets const.
                         if (pointerSuffix.Length == 0 || Options._g753._g814)
-                            if (_g1945._g2008(typeName) != _g152.String && generics.Length == 0 && arrayBrackets.Length == 0)
+                            if (_g1945._g2008(typeName) != PrimitiveType.String && generics.Length == 0 && arrayBrackets.Length == 0)
                                 line = line + "constexpr ";
                             else
                                 line = line + "const ";
                     }
                     else if (names.Count == 1 && typeName == "std::vector")
-                        if (Copyright_LorriVik_g501._g508(initializers[index], "Collections.unmodifiableList(") || Copyright_LorriVik_g501._g508(initializers[index], "java.util.Collections.unmodifiableList("))
+                        if (StringExtensions.StartsWithOrdinal(initializers[index], "Collections.unmodifiableList(") || StringExtensions.StartsWithOrdinal(initializers[index], "java.util.Collections.unmodifiableList("))
                         {
                             // The unmodifiableList wrapper is stripped, and const added, only when
                             // the ')' matching the first '(' is the last character of the
                             // initializer.
                             int openParenIndex = initializers[index].IndexOf('(');
-                            if (_g107._g112(initializers[index], openParenIndex) == initializers[index].Length - 1)
+                            if (BracketHelper.FindClosingBracket(initializers[index], openParenIndex) == initializers[index].Length - 1)
                             {
-                                initializers[index] = _g107._g109(initializers[index], openParenIndex);
+                                initializers[index] = BracketHelper.GetBracketContents(initializers[index], openParenIndex);
                                 line = line + "const ";
                             }
                         }
@@ -356,7 +362,7 @@ internal static class ArrayHandling
                     else if (brackets.Length > 0)
                     {
                         if (Options._g753._g804)
-                            line = line + _g643._g692(typeName, brackets, generics, pointerSuffix);
+                            line = line + JavaConversion.ArrayTypeName(typeName, brackets, generics, pointerSuffix);
                         else
                         {
                             convertedToPointer = true;
@@ -375,29 +381,29 @@ internal static class ArrayHandling
                 }
 
                 if (brackets.Length > 0 && !convertedToPointer)
-                    line = line + _g643._g687("*") + names[index];
+                    line = line + JavaConversion.PointerSpacing("*") + names[index];
                 else if (isConst && (pointerSuffix.Length > 0))
                 {
                     if (usesSharedPtr)
                         line = line + " " + names[index];
                     else
-                        line = line + " " + pointerSuffix + " " + _g288.Copyright_LorriVik_g296 + " " + names[index];
+                        line = line + " " + pointerSuffix + " " + Keywords.Const + " " + names[index];
                 }
                 else if (usesSharedPtr)
                     line = line + " " + names[index];
                 else
                 {
                     string adjustedInitializer;
-                    // When _g698 accepts the declarator, the name is written with "&". Its
+                    // When IsCopyInitialization accepts the declarator, the name is written with "&". Its
                     // adjusted initializer replaces the current one only if non-empty.
-                    if (_g643._g698(names[index], typeName, generics, arrayBrackets, initializers[index], out adjustedInitializer, lines, lineIndex))
+                    if (JavaConversion.IsCopyInitialization(names[index], typeName, generics, arrayBrackets, initializers[index], out adjustedInitializer, lines, lineIndex))
                     {
                         if (adjustedInitializer.Length > 0)
                             initializers[index] = adjustedInitializer;
-                        line = line + _g643._g687("&") + names[index];
+                        line = line + JavaConversion.PointerSpacing("&") + names[index];
                     }
                     else
-                        line = line + _g643._g687(pointerSuffix) + names[index];
+                        line = line + JavaConversion.PointerSpacing(pointerSuffix) + names[index];
                 }
 
                 // Plain Object construction is never written as an initializer for locals.
@@ -407,14 +413,14 @@ internal static class ArrayHandling
                     if (arrayBrackets.Length > 0 && initializers[index].StartsWith('{'))
                     {
                         int openBraceIndex = initializers[index].IndexOf('{');
-                        int closeBraceIndex = _g107._g112(initializers[index], openBraceIndex);
+                        int closeBraceIndex = BracketHelper.FindClosingBracket(initializers[index], openBraceIndex);
                         if (closeBraceIndex > -1)
                         {
                             string initializer = initializers[index];
                             // Rank is one more than the number of "][" pairs: "[]" gives 1 and
                             // "[][]" gives 2.
                             int rank = 1 + _g1542._g1594(arrayBrackets, "][");
-                            _g1073.Copyright_LorriVik_g1086(ref initializer, typeName, generics, _g148.ArrayType, rank, openBraceIndex, ref closeBraceIndex);
+                            _g1073.Copyright_LorriVik_g1086(ref initializer, typeName, generics, CollectionKind.ArrayType, rank, openBraceIndex, ref closeBraceIndex);
                             initializers[index] = initializer;
                         }
                     }
@@ -425,7 +431,7 @@ internal static class ArrayHandling
                 if (index < names.Count - 1 && !separateStatements)
                     line = line + ",";
 
-                Copyright_LorriVik_g2456._g2420._g2462(names[index], typeName, currentMethod._g2283.Count, isConst, declaredGenerics, brackets, convertedToPointer, rawType);
+                ElvaLin_g2456._g2420._g2462(names[index], typeName, currentMethod._g2283.Count, isConst, declaredGenerics, brackets, convertedToPointer, rawType);
             }
 
             // Restores the terminating ';' only when the input line had one.
@@ -442,28 +448,28 @@ internal static class ArrayHandling
         if (volatileIndex > -1)
         {
             line = line.Remove(volatileIndex, "volatile ".Length);
-            Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.NoEquivalentToVolatileVariables);
+            Copyright_LorriVik_g1316._g1338(ConversionIssue.NoEquivalentToVolatileVariables);
         }
 
         // Normalises modifier order so the access-style keywords always come before _g306 and
         // _g168. The adjacency replacements further down depend on this order.
-        line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " " + _g288.Copyright_LorriVik_g326, _g288.Copyright_LorriVik_g326 + " " + _g288.Copyright_LorriVik_g306);
-        line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " " + _g288._g325, _g288._g325 + " " + _g288.Copyright_LorriVik_g306);
-        line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " " + _g288._g324, _g288._g324 + " " + _g288.Copyright_LorriVik_g306);
-        line = _g1542._g1577(line, _g288._g168 + " " + _g288.Copyright_LorriVik_g326, _g288.Copyright_LorriVik_g326 + " " + _g288._g168);
-        line = _g1542._g1577(line, _g288._g168 + " " + _g288._g325, _g288._g325 + " " + _g288._g168);
-        line = _g1542._g1577(line, _g288._g168 + " " + _g288._g324, _g288._g324 + " " + _g288._g168);
+        line = _g1542._g1577(line, Keywords.Final + " " + Keywords.Public, Keywords.Public + " " + Keywords.Final);
+        line = _g1542._g1577(line, Keywords.Final + " " + Keywords.Protected, Keywords.Protected + " " + Keywords.Final);
+        line = _g1542._g1577(line, Keywords.Final + " " + Keywords.Private, Keywords.Private + " " + Keywords.Final);
+        line = _g1542._g1577(line, Keywords.Static + " " + Keywords.Public, Keywords.Public + " " + Keywords.Static);
+        line = _g1542._g1577(line, Keywords.Static + " " + Keywords.Protected, Keywords.Protected + " " + Keywords.Static);
+        line = _g1542._g1577(line, Keywords.Static + " " + Keywords.Private, Keywords.Private + " " + Keywords.Static);
 
-        _g2328.Copyright_LorriVik_g2336(ref line, true);
+        OtherReplacements.AddDefaultAccessSpecifier(ref line, true);
 
-        bool isStatic = _g1542._g1584(line, _g288._g168, 0) > -1;
-        bool isFinal = _g1542._g1584(line, _g288.Copyright_LorriVik_g306, 0) > -1;
+        bool isStatic = _g1542._g1584(line, Keywords.Static, 0) > -1;
+        bool isFinal = _g1542._g1584(line, Keywords.Final, 0) > -1;
         // Any '=' on the line counts as a value, so this is decided before parsing.
         bool staticFinalWithValue = isStatic & isFinal && line.IndexOf('=') > -1;
         // Puts _g168 in front of _g306 so the later replacements of the exact sequence "_g168
         // _g306 " can match. Without this, constexpr or const would never be substituted.
         if (isStatic & isFinal)
-            line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " " + _g288._g168, _g288._g168 + " " + _g288.Copyright_LorriVik_g306);
+            line = _g1542._g1577(line, Keywords.Final + " " + Keywords.Static, Keywords.Static + " " + Keywords.Final);
 
         string modifiers, typeName, arrayBrackets;
         List<String> names;
@@ -479,32 +485,32 @@ internal static class ArrayHandling
         {
             bool endsWithSemicolon = line.EndsWith(';');
             bool separateStatements = hasDeclaratorBrackets && names.Count > 1;
-            string pointerSuffix = _g643._g688(typeName);
+            string pointerSuffix = JavaConversion.PointerSuffix(typeName, false);
             bool isReadOnlyField = isFinal && !staticFinalWithValue;
 
             // Unlike locals, the collection rule applies only when not declaringField. The keyword
             // is removed from both the line and the parsed modifiers, because field parsing
             // already stored it there.
-            if (isReadOnlyField && !declaringField && _g643._g748(typeName, 0 < generics.Length))
+            if (isReadOnlyField && !declaringField && JavaConversion.IsStdGenericType(typeName, 0 < generics.Length))
             {
                 isReadOnlyField = false;
                 isFinal = false;
-                line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " ", "");
-                modifiers = _g1542._g1577(modifiers, " " + _g288.Copyright_LorriVik_g306, "");
-                Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.ReadOnlyCollection);
+                line = _g1542._g1577(line, Keywords.Final + " ", "");
+                modifiers = _g1542._g1577(modifiers, " " + Keywords.Final, "");
+                Copyright_LorriVik_g1316._g1338(ConversionIssue.ReadOnlyCollection);
             }
 
             bool constPointer = isReadOnlyField && pointerSuffix.Length > 0;
-            bool isStaticConstant = isStatic & isFinal && arrayBrackets.Length == 0 && generics.Length == 0 && _g643._g713(typeName);
+            bool isStaticConstant = isStatic & isFinal && arrayBrackets.Length == 0 && generics.Length == 0 && JavaConversion.IsPassByValueType(typeName);
             bool convertedToPointer, usesSharedPtr;
 
             // A single, non-array, non-generic field typed as Object, with a name accepted by
-            // _g667, is replaced outright by a std::mutex declaration. Only the access modifier
+            // IsClassGenericParameter, is replaced outright by a std::mutex declaration. Only the access modifier
             // and static are kept. The method returns early, so no field registration happens.
-            if (!declaringField && arrayBrackets.Length == 0 && declaredGenerics.Length == 0 && Options._g753.Copyright_LorriVik_g776 && _g1945._g2008(typeName) == _g152.Object && names.Count == 1 && _g643._g667(names[0]))
+            if (!declaringField && arrayBrackets.Length == 0 && declaredGenerics.Length == 0 && Options._g753.Copyright_LorriVik_g776 && _g1945._g2008(typeName) == PrimitiveType.Object && names.Count == 1 && JavaConversion.IsClassGenericParameter(names[0]))
             {
                 string accessModifier = _g1090._g1120(line);
-                line = _g1542._g1553(line) + (accessModifier.Length > 0 ? accessModifier + " " : "") + (isStatic ? _g288._g168 + " " : "") + "std::mutex " + names[0] + ";";
+                line = _g1542._g1553(line) + (accessModifier.Length > 0 ? accessModifier + " " : "") + (isStatic ? Keywords.Static + " " : "") + "std::mutex " + names[0] + ";";
                 return;
             }
 
@@ -523,8 +529,8 @@ internal static class ArrayHandling
                 else
                     brackets = arrayBrackets;
 
-                if (initializers[index].Length > 0 && initializers[index] == "nullptr" && _g1945._g2008(rawType) != _g152.String)
-                    if (Copyright_LorriVik_g501._g508(typeName, "std::") || (arrayBrackets.Length > 0 && Options._g753._g804))
+                if (initializers[index].Length > 0 && initializers[index] == "nullptr" && _g1945._g2008(rawType) != PrimitiveType.String)
+                    if (StringExtensions.StartsWithOrdinal(typeName, "std::") || (arrayBrackets.Length > 0 && Options._g753._g804))
                         initializers[index] = "";
 
                 bool isConstexpr = false;
@@ -532,7 +538,7 @@ internal static class ArrayHandling
                 {
                     if (initializers[index].Length > 0)
                     {
-                        _g2199._g2240(ref typeName, ref generics, initializers[index]);
+                        HardCodedSolutions.ConvertIteratorDeclarationType(ref typeName, ref generics, initializers[index]);
                         if (generics.Length == 0)
                             declaredGenerics = "";
                     }
@@ -546,8 +552,8 @@ internal static class ArrayHandling
                         if (separateStatements && index > 0)
                         {
                             string repeatedModifiers = modifiers;
-                            repeatedModifiers = repeatedModifiers.Replace(_g288.Copyright_LorriVik_g326, "");
-                            repeatedModifiers = repeatedModifiers.Replace(_g288._g324, "");
+                            repeatedModifiers = repeatedModifiers.Replace(Keywords.Public, "");
+                            repeatedModifiers = repeatedModifiers.Replace(Keywords.Private, "");
                             _g1542._g1585(ref repeatedModifiers);
                             if (repeatedModifiers.Length > 0)
                                 line = line + repeatedModifiers + " ";
@@ -558,14 +564,14 @@ internal static class ArrayHandling
 
                     if (isConstant)
                     {
-                        if (_g1945._g2008(typeName) != _g152.String && generics.Length == 0 && arrayBrackets.Length == 0)
+                        if (_g1945._g2008(typeName) != PrimitiveType.String && generics.Length == 0 && arrayBrackets.Length == 0)
                         {
-                            line = _g1542._g1577(line, _g288._g168 + " " + _g288.Copyright_LorriVik_g306 + " ", _g288._g168 + " constexpr ");
+                            line = _g1542._g1577(line, Keywords.Static + " " + Keywords.Final + " ", Keywords.Static + " constexpr ");
                             isConstexpr = true;
                         }
                         else
                         {
-                            line = _g1542._g1577(line, _g288._g168 + " " + _g288.Copyright_LorriVik_g306 + " ", _g288._g168 + " const ");
+                            line = _g1542._g1577(line, Keywords.Static + " " + Keywords.Final + " ", Keywords.Static + " const ");
                             isStatic = true;
                         }
                     }
@@ -574,8 +580,8 @@ internal static class ArrayHandling
                     {
                         if (Options._g753._g804)
                         {
-                            line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306, _g288.Copyright_LorriVik_g296);
-                            line = line + _g643._g692(typeName, brackets, generics, pointerSuffix);
+                            line = _g1542._g1577(line, Keywords.Final, Keywords.Const);
+                            line = line + JavaConversion.ArrayTypeName(typeName, brackets, generics, pointerSuffix);
                         }
                         else
                         {
@@ -588,12 +594,12 @@ internal static class ArrayHandling
                     else
                     {
                         if (names.Count == 1 && typeName == "std::vector")
-                            if (Copyright_LorriVik_g501._g508(initializers[index], "Collections.unmodifiableList(") || Copyright_LorriVik_g501._g508(initializers[index], "java.util.Collections.unmodifiableList("))
+                            if (StringExtensions.StartsWithOrdinal(initializers[index], "Collections.unmodifiableList(") || StringExtensions.StartsWithOrdinal(initializers[index], "java.util.Collections.unmodifiableList("))
                             {
                                 int openParenIndex = initializers[index].IndexOf('(');
-                                if (_g107._g112(initializers[index], openParenIndex) == initializers[index].Length - 1)
+                                if (BracketHelper.FindClosingBracket(initializers[index], openParenIndex) == initializers[index].Length - 1)
                                 {
-                                    initializers[index] = _g107._g109(initializers[index], openParenIndex);
+                                    initializers[index] = BracketHelper.GetBracketContents(initializers[index], openParenIndex);
                                     // A constant already carries const from the replacement above,
                                     // so it is not added twice.
                                     if (!isConstant)
@@ -612,12 +618,12 @@ internal static class ArrayHandling
 
                     if (isConstant)
                     {
-                        // Constexpr is downgraded to const when brackets are present or _g1738
+                        // Constexpr is downgraded to const when brackets are present or IsConstantExpression
                         // rejects the initializer. isConstant is then cleared, so later branches
                         // treat the declarator as non-constant.
-                        if (brackets.Length > 0 || !_g1707._g1738(initializers[index]))
+                        if (brackets.Length > 0 || !ExpressionHelper.IsConstantExpression(initializers[index]))
                         {
-                            line = _g1542._g1577(line, _g288._g168 + " constexpr", _g288._g168 + " const");
+                            line = _g1542._g1577(line, Keywords.Static + " constexpr", Keywords.Static + " const");
                             isConstant = false;
                             isConstexpr = false;
                         }
@@ -625,43 +631,43 @@ internal static class ArrayHandling
                 }
 
                 if (brackets.Length > 0 && !convertedToPointer)
-                    line = line + _g643._g687("*") + names[index];
+                    line = line + JavaConversion.PointerSpacing("*") + names[index];
                 else if (usesSharedPtr)
                 {
-                    line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306, _g288.Copyright_LorriVik_g296);
+                    line = _g1542._g1577(line, Keywords.Final, Keywords.Const);
                     line = line + " " + names[index];
                 }
                 else
                 {
                     string adjustedInitializer;
-                    if (_g643._g698(names[index], typeName, generics, arrayBrackets, initializers[index], out adjustedInitializer, null, -1))
+                    if (JavaConversion.IsCopyInitialization(names[index], typeName, generics, arrayBrackets, initializers[index], out adjustedInitializer, null, -1))
                     {
                         if (adjustedInitializer.Length > 0)
                             initializers[index] = adjustedInitializer;
-                        line = line + _g643._g687("&") + names[index];
+                        line = line + JavaConversion.PointerSpacing("&") + names[index];
                     }
                     else if (constPointer)
                     {
-                        line = _g1542._g1577(line, " " + _g288.Copyright_LorriVik_g306, "");
-                        line = line + _g643._g687(pointerSuffix) + _g288.Copyright_LorriVik_g296 + " " + names[index];
+                        line = _g1542._g1577(line, " " + Keywords.Final, "");
+                        line = line + JavaConversion.PointerSpacing(pointerSuffix) + Keywords.Const + " " + names[index];
                     }
                     else
                     {
-                        line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306, _g288.Copyright_LorriVik_g296);
-                        line = line + _g643._g687(pointerSuffix) + names[index];
+                        line = _g1542._g1577(line, Keywords.Final, Keywords.Const);
+                        line = line + JavaConversion.PointerSpacing(pointerSuffix) + names[index];
                     }
                 }
 
                 if (initializers[index].Length == 0)
                 {
                     // With no initializer, static constants and plain instance fields get the
-                    // default from _g715 inline. This applies only to non-pointer, non-array types
-                    // accepted by _g672, and ';' is added after the last declarator only.
+                    // default from GetDefaultValue inline. This applies only to non-pointer, non-array types
+                    // accepted by IsSimpleValueType, and ';' is added after the last declarator only.
                     if (isStaticConstant || !isStatic && !isFinal)
                     {
-                        if (pointerSuffix.Length == 0 && brackets.Length == 0 && _g643._g672(typeName))
+                        if (pointerSuffix.Length == 0 && brackets.Length == 0 && JavaConversion.IsSimpleValueType(typeName))
                         {
-                            string defaultValue = _g643._g715(typeName, generics, false);
+                            string defaultValue = JavaConversion.GetDefaultValue(typeName, generics, false);
                             if (defaultValue.Length > 0)
                             {
                                 line = line + " = " + defaultValue;
@@ -674,38 +680,38 @@ internal static class ArrayHandling
                     {
                         if (!declaringField)
                         {
-                            string defaultValue = _g643._g715(typeName, generics, false);
-                            if (defaultValue.Length > 0 && pointerSuffix.Length == 0 && brackets.Length == 0 && _g643._g672(typeName))
+                            string defaultValue = JavaConversion.GetDefaultValue(typeName, generics, false);
+                            if (defaultValue.Length > 0 && pointerSuffix.Length == 0 && brackets.Length == 0 && JavaConversion.IsSimpleValueType(typeName))
                                 line = line.TrimEnd(';') + " = " + defaultValue + ";";
                             // With no initializer, a static field emitted outside the field
                             // declaration becomes "static inline". A default is added only for
-                            // non-pointer, non-array types accepted by _g672.
+                            // non-pointer, non-array types accepted by IsSimpleValueType.
                             line = _g1542._g1577(line, "static", "static inline");
                         }
                     }
                     else if (declaringField && !isFinal && pointerSuffix.Length == 0 && brackets.Length == 0)
                     {
-                        string defaultValue = _g643._g715(typeName, generics, false);
+                        string defaultValue = JavaConversion.GetDefaultValue(typeName, generics, false);
                         if (defaultValue.Length > 0)
                         {
-                            _g2503 currentClass = Copyright_LorriVik_g2456._g2420._g1630;
+                            MiscellaneousStatements currentClass = ElvaLin_g2456._g2420.CurrentDataType;
                             if (currentClass != null)
                                 currentClass._g2507(names[index], names[index] + " = " + defaultValue + ";", isReadOnlyField, rawType, declaredGenerics, arrayBrackets);
                         }
                     }
                 }
-                else if (keepInitializers || Copyright_LorriVik_g501._g510(initializers[index], "->"))
+                else if (keepInitializers || StringExtensions.EndsWithOrdinal(initializers[index], "->"))
                     line = line + " = " + initializers[index];
                 else
                 {
-                    initializers[index] = initializers[index].Replace("new Object()", _g288._g319);
-                    initializers[index] = initializers[index].Replace("new java.lang.Object()", _g288._g319);
+                    initializers[index] = initializers[index].Replace("new Object()", Keywords.NullPointer);
+                    initializers[index] = initializers[index].Replace("new java.lang.Object()", Keywords.NullPointer);
 
                     if (isConstexpr)
                         line = line + " = " + initializers[index];
                     else if (isStaticConstant || !isStatic && !isConstant)
                         line = line + " = " + initializers[index];
-                    else if ((isConstant && arrayBrackets.Length == 0) & isStatic && _g643._g713(typeName))
+                    else if ((isConstant && arrayBrackets.Length == 0) & isStatic && JavaConversion.IsPassByValueType(typeName))
                         line = line + " = " + initializers[index];
                     else if (ownerName.Length > 0 && !isStatic && !isConstant)
                     {
@@ -716,7 +722,7 @@ internal static class ArrayHandling
                             line = line + ";";
                         if (declaringField)
                         {
-                            _g2503 currentClass = Copyright_LorriVik_g2456._g2420._g1630;
+                            MiscellaneousStatements currentClass = ElvaLin_g2456._g2420.CurrentDataType;
                             if (currentClass != null)
                                 currentClass._g2507(names[index], names[index] + " = " + initializers[index] + ";", isReadOnlyField, rawType, declaredGenerics, arrayBrackets);
                         }
@@ -738,27 +744,27 @@ internal static class ArrayHandling
                 // A static field with this keyword but no value anywhere on the line has the
                 // keyword removed, since there is nothing to bind at declaration.
                 if (isStatic & isFinal && !staticFinalWithValue && line.IndexOf('=') == -1)
-                    line = _g1542._g1577(line, _g288.Copyright_LorriVik_g296 + " ", "");
+                    line = _g1542._g1577(line, Keywords.Const + " ", "");
 
                 // Declared fields are registered with their final flags; static ones are also
                 // recorded on the current class when there is one.
                 if (declaringField)
                 {
-                    bool hasAccessModifier = _g1542._g1584(line, _g288._g324 + " ", 0) > -1;
-                    Copyright_LorriVik_g2456._g2420._g2463(names[index], hasAccessModifier, ownerName, typeName, isConstexpr, isStatic, isReadOnlyField, declaredGenerics, brackets, convertedToPointer, rawType);
+                    bool hasAccessModifier = _g1542._g1584(line, Keywords.Private + " ", 0) > -1;
+                    ElvaLin_g2456._g2420._g2463(names[index], hasAccessModifier, ownerName, typeName, isConstexpr, isStatic, isReadOnlyField, declaredGenerics, brackets, convertedToPointer, rawType);
                     if (isStatic)
                     {
-                        _g2503 currentClass = Copyright_LorriVik_g2456._g2420._g1630;
+                        MiscellaneousStatements currentClass = ElvaLin_g2456._g2420.CurrentDataType;
                         if (currentClass != null)
-                            currentClass._g482(names[index], (brackets.Length > 0), _g149.UserCode, hasAccessModifier);
+                            currentClass._g482(names[index], (brackets.Length > 0), CodeOrigin.UserCode, hasAccessModifier);
                     }
                 }
                 else
                 {
                     string knownType;
-                    _g2455 knownKind;
-                    if (Copyright_LorriVik_g2456._g2420._g1667(names[index], out knownType, out knownKind) && knownKind != _g2455.None)
-                        Copyright_LorriVik_g2456._g2420._g2483(names[index], knownKind);
+                    NameConflictKind knownKind;
+                    if (ElvaLin_g2456._g2420.TryGetFieldAlias(names[index], out knownType, out knownKind) && knownKind != NameConflictKind.None)
+                        ElvaLin_g2456._g2420._g2483(names[index], knownKind);
                 }
             }
 
@@ -768,14 +774,14 @@ internal static class ArrayHandling
     }
 
     /// <summary>
-    /// pointerSuffix gets rank stars, or rank plus one when _g2145 does not treat typeName as a
+    /// pointerSuffix gets rank stars, or rank plus one when IsValueType does not treat typeName as a
     /// pointer type. A brace initializer is prefixed with "new type generics brackets ". Only the
     /// type text is appended to line; callers add the name.
     /// </summary>
     private static void ConvertArrayToPointer(ref string line, string brackets, string typeName, string generics, ref string initializer, ref string pointerSuffix, bool isField)
     {
-        bool isPointerType = _g2142._g2145(typeName);
-        int rank = _g107._g120(brackets, _g105.Square);
+        bool isPointerType = JavaToCPlusTypes.IsValueType(typeName);
+        int rank = BracketHelper.BracketGroupCount(brackets, BracketType.Square);
         if (isPointerType)
             pointerSuffix = _g1542._g1603(rank, "*");
         else
@@ -788,6 +794,6 @@ internal static class ArrayHandling
 
         // The array note is recorded only for locals, and only when _g788 is not set.
         if (!isField && !Options._g753._g788)
-            Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.ArrayConvertedToPointer);
+            Copyright_LorriVik_g1316._g1338(ConversionIssue.ArrayConvertedToPointer);
     }
 }

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Copyright.LorriVik.JavaToCPlusLogic;
+using LorriVik;
+using JavaToCPlusLogic;
 
 /*
 Converts Collection and Map related declarations to new collections.
@@ -18,32 +21,32 @@ internal static class CollectionInitializerConverter
         initializer = _g1542._g1577(initializer, "java.util.List.of", "List.of", true, true);
         initializer = _g1542._g1577(initializer, "java.util.Arrays.asList", "Arrays.asList", true, true);
 
-        if (_g1707._g1782(initializer))
+        if (ExpressionHelper.IsFullyParenthesized(initializer))
         {
-            initializer = _g1707._g1783(initializer);
+            initializer = ExpressionHelper.RemoveOuterParentheses(initializer);
         }
 
         string factoryCall = "";
-        if (Copyright_LorriVik_g501._g508(initializer, "Arrays.asList(") || Copyright_LorriVik_g501._g508(initializer, "asList("))
+        if (StringExtensions.StartsWithOrdinal(initializer, "Arrays.asList(") || StringExtensions.StartsWithOrdinal(initializer, "asList("))
         {
             factoryCall = initializer;
         }
-        else if (Copyright_LorriVik_g501._g508(initializer, "List.of(") || Copyright_LorriVik_g501._g508(initializer, "of("))
+        else if (StringExtensions.StartsWithOrdinal(initializer, "List.of(") || StringExtensions.StartsWithOrdinal(initializer, "of("))
         {
             factoryCall = initializer;
         }
-        else if (Copyright_LorriVik_g501._g508(initializer, _g1197._g1234 + " ") && initializer.EndsWith(')'))
+        else if (StringExtensions.StartsWithOrdinal(initializer, Keywords.NewKeyword + " ") && initializer.EndsWith(')'))
         {
-            int variableEqualSignPos = _g107._g113(initializer, initializer.Length - 1);
+            int variableEqualSignPos = BracketHelper.FindOpeningBracket(initializer, initializer.Length - 1);
             if (variableEqualSignPos > -1)
             {
                 if (_g1542._g1558(initializer, variableEqualSignPos + 1, "Arrays.asList(", true, true) || _g1542._g1558(initializer, variableEqualSignPos + 1, "asList(", true, true))
                 {
-                    factoryCall = _g107._g109(initializer, variableEqualSignPos, initializer.Length - 1);
+                    factoryCall = BracketHelper.GetBracketContents(initializer, variableEqualSignPos, initializer.Length - 1);
                 }
                 else if (_g1542._g1558(initializer, variableEqualSignPos + 1, "List.of(", true, true) || _g1542._g1558(initializer, variableEqualSignPos + 1, "of(", true, true))
                 {
-                    factoryCall = _g107._g109(initializer, variableEqualSignPos, initializer.Length - 1);
+                    factoryCall = BracketHelper.GetBracketContents(initializer, variableEqualSignPos, initializer.Length - 1);
                 }
             }
         }
@@ -52,74 +55,74 @@ internal static class CollectionInitializerConverter
             // The arguments are the text between the first '(' and its matching position. If no
             // match is found, nothing is converted.
             int paramPos = factoryCall.IndexOf('(');
-            int closingParen = _g107._g112(factoryCall, paramPos);
+            int closingParen = BracketHelper.FindClosingBracket(factoryCall, paramPos);
             if (closingParen > -1)
             {
-                string arguments = _g107._g109(factoryCall, paramPos, closingParen);
+                string arguments = BracketHelper.GetBracketContents(factoryCall, paramPos, closingParen);
 
-                _g1707.Copyright_LorriVik_g1751(_g944._g960(typeArguments), out string baseType, out string typeGenericArgs, out string typeSuffix);
+                ExpressionHelper.SplitTypeName(_g944._g960(typeArguments), out string baseType, out string typeGenericArgs, out string typeSuffix);
 
                 // createPos stays -1 unless the arguments begin with one of the creation forms
                 // below. It then marks where a '[' must follow.
                 int createPos = -1;
 
                 string elementTypeName;
-                // With this option set, the base type goes through _g2142._g2147 first, so the
+                // With this option set, the base type goes through JavaToCPlusTypes.ConvertTypeName first, so the
                 // creation text must match that form.
-                if (Options._g1142._g1144)
+                if (Options.ConversionOptions.UsePrimitivesForGenericTypeArgs)
                 {
-                    elementTypeName = _g2142._g2147(baseType) + typeGenericArgs + typeSuffix;
+                    elementTypeName = JavaToCPlusTypes.ConvertTypeName(baseType) + typeGenericArgs + typeSuffix;
                 }
                 else
                 {
                     elementTypeName = baseType + typeGenericArgs + typeSuffix;
                 }
 
-                if (Copyright_LorriVik_g501._g508(arguments, _g1197._g1234 + " " + elementTypeName))
+                if (StringExtensions.StartsWithOrdinal(arguments, Keywords.NewKeyword + " " + elementTypeName))
                 {
-                    createPos = (_g1197._g1234 + " " + elementTypeName).Length;
+                    createPos = (Keywords.NewKeyword + " " + elementTypeName).Length;
                 }
-                else if (Copyright_LorriVik_g501._g508(arguments, _g1197._g1234 + " ArrayList" + typeGenericArgs + typeSuffix))
+                else if (StringExtensions.StartsWithOrdinal(arguments, Keywords.NewKeyword + " ArrayList" + typeGenericArgs + typeSuffix))
                 {
-                    createPos = (_g1197._g1234 + " ArrayList" + typeGenericArgs + typeSuffix).Length;
+                    createPos = (Keywords.NewKeyword + " ArrayList" + typeGenericArgs + typeSuffix).Length;
                 }
-                else if (Copyright_LorriVik_g501._g508(arguments, _g1197._g1234 + " java.util.ArrayList" + typeGenericArgs + typeSuffix))
+                else if (StringExtensions.StartsWithOrdinal(arguments, Keywords.NewKeyword + " java.util.ArrayList" + typeGenericArgs + typeSuffix))
                 {
-                    createPos = (_g1197._g1234 + " java.util.ArrayList" + typeGenericArgs + typeSuffix).Length;
+                    createPos = (Keywords.NewKeyword + " java.util.ArrayList" + typeGenericArgs + typeSuffix).Length;
                 }
-                else if (_g53.Copyright_LorriVik_g56)
+                else if (LanguageSettings.TargetIsCSharp)
                 {
-                    if (Copyright_LorriVik_g501._g508(arguments, _g1197._g1234 + " System.Nullable<" + elementTypeName + ">"))
+                    if (StringExtensions.StartsWithOrdinal(arguments, Keywords.NewKeyword + " System.Nullable<" + elementTypeName + ">"))
                     {
-                        createPos = (_g1197._g1234 + " System.Nullable<" + elementTypeName + ">").Length;
+                        createPos = (Keywords.NewKeyword + " System.Nullable<" + elementTypeName + ">").Length;
                     }
-                    else if (Copyright_LorriVik_g501._g508(arguments, _g1197._g1234 + " System.Nullable<ArrayList" + typeGenericArgs + typeSuffix + ">"))
+                    else if (StringExtensions.StartsWithOrdinal(arguments, Keywords.NewKeyword + " System.Nullable<ArrayList" + typeGenericArgs + typeSuffix + ">"))
                     {
-                        createPos = (_g1197._g1234 + " System.Nullable<ArrayList" + typeGenericArgs + typeSuffix + ">").Length;
+                        createPos = (Keywords.NewKeyword + " System.Nullable<ArrayList" + typeGenericArgs + typeSuffix + ">").Length;
                     }
-                    else if (Copyright_LorriVik_g501._g508(arguments, _g1197._g1234 + " System.Nullable<java.util.ArrayList" + typeGenericArgs + typeSuffix + ">"))
+                    else if (StringExtensions.StartsWithOrdinal(arguments, Keywords.NewKeyword + " System.Nullable<java.util.ArrayList" + typeGenericArgs + typeSuffix + ">"))
                     {
-                        createPos = (_g1197._g1234 + " System.Nullable<java.util.ArrayList" + typeGenericArgs + typeSuffix + ">").Length;
+                        createPos = (Keywords.NewKeyword + " System.Nullable<java.util.ArrayList" + typeGenericArgs + typeSuffix + ">").Length;
                     }
                 }
-                else if (_g53._g57)
+                else if (LanguageSettings.TargetIsCPlusPlus)
                 {
-                    if (Copyright_LorriVik_g501._g508(arguments, "new std::optional<" + elementTypeName + ">"))
+                    if (StringExtensions.StartsWithOrdinal(arguments, "new std::optional<" + elementTypeName + ">"))
                     {
-                        createPos = (_g1197._g1234 + " std::optional<" + elementTypeName + ">").Length;
+                        createPos = (Keywords.NewKeyword + " std::optional<" + elementTypeName + ">").Length;
                     }
-                    else if (Copyright_LorriVik_g501._g508(arguments, "new std::optional<ArrayList" + typeGenericArgs + typeSuffix + ">"))
+                    else if (StringExtensions.StartsWithOrdinal(arguments, "new std::optional<ArrayList" + typeGenericArgs + typeSuffix + ">"))
                     {
-                        createPos = (_g1197._g1234 + " std::optional<ArrayList" + typeGenericArgs + typeSuffix + ">").Length;
+                        createPos = (Keywords.NewKeyword + " std::optional<ArrayList" + typeGenericArgs + typeSuffix + ">").Length;
                     }
-                    else if (Copyright_LorriVik_g501._g508(arguments, "new std::optional<java.util.ArrayList" + typeGenericArgs + typeSuffix + ">"))
+                    else if (StringExtensions.StartsWithOrdinal(arguments, "new std::optional<java.util.ArrayList" + typeGenericArgs + typeSuffix + ">"))
                     {
-                        createPos = (_g1197._g1234 + " std::optional<java.util.ArrayList" + typeGenericArgs + typeSuffix + ">").Length;
+                        createPos = (Keywords.NewKeyword + " std::optional<java.util.ArrayList" + typeGenericArgs + typeSuffix + ">").Length;
                     }
                 }
 
                 // An interface type cannot be constructed, so IList becomes List for this target.
-                if (_g53.Copyright_LorriVik_g56 && collectionType == "System.Collections.Generic.IList")
+                if (LanguageSettings.TargetIsCSharp && collectionType == "System.Collections.Generic.IList")
                 {
                     collectionType = "System.Collections.Generic.List";
                 }
@@ -129,26 +132,26 @@ internal static class CollectionInitializerConverter
                 if (createPos > -1 && createPos < arguments.Length && _g1542._g1597(arguments, createPos) == '[')
                 {
                     int createParamBrackOpenPos = arguments.IndexOf('[', createPos);
-                    int createParamBrackClosePos = _g107._g128(arguments, createParamBrackOpenPos);
+                    int createParamBrackClosePos = BracketHelper.FindClosingSquareBracket(arguments, createParamBrackOpenPos);
                     if (createParamBrackClosePos > -1)
                     {
                         // Nothing follows the closing bracket, so the creation gives only a size
                         // and no values.
                         if (createParamBrackClosePos + 1 == arguments.Length)
                         {
-                            if (_g53.Copyright_LorriVik_g56)
+                            if (LanguageSettings.TargetIsCSharp)
                             {
                                 // This target passes the whole array expression to the collection
                                 // constructor. The other targets use only the text inside the
                                 // brackets.
-                                initializer = _g1197._g1234 + " " + collectionType + typeArguments + "(" + arguments + ")";
+                                initializer = Keywords.NewKeyword + " " + collectionType + typeArguments + "(" + arguments + ")";
                             }
-                            else if (_g53._g57)
+                            else if (LanguageSettings.TargetIsCPlusPlus)
                             {
                                 string variableArrayParams = arguments.Substring(createParamBrackOpenPos + 1, createParamBrackClosePos - createParamBrackOpenPos - 1);
-                                initializer = _g1197._g1234 + " " + collectionType + typeArguments + "(" + variableArrayParams + ")";
+                                initializer = Keywords.NewKeyword + " " + collectionType + typeArguments + "(" + variableArrayParams + ")";
                             }
-                            else if (_g53._g58)
+                            else if (LanguageSettings.TargetIsJava)
                             {
                                 // Python fills the list with a default chosen by element kind:
                                 // numeric kinds give 0, Boolean gives False, Char gives '\0', and
@@ -162,11 +165,11 @@ internal static class CollectionInitializerConverter
                                 {
                                     variableDefaultValue = "0";
                                 }
-                                else if (elementKind == _g152.Boolean)
+                                else if (elementKind == PrimitiveType.Boolean)
                                 {
                                     variableDefaultValue = "False";
                                 }
-                                else if (elementKind == _g152.Char)
+                                else if (elementKind == PrimitiveType.Char)
                                 {
                                     variableDefaultValue = "'\\0'";
                                 }
@@ -181,24 +184,24 @@ internal static class CollectionInitializerConverter
                         else if (createParamBrackClosePos + 1 < arguments.Length && _g1542._g1597(arguments, createParamBrackClosePos + 1) == '{')
                         {
                             int createInitialValueBrackOpenPos = arguments.IndexOf('{', createParamBrackClosePos + 1);
-                            int varParamClosingParen = _g107._g112(arguments, createInitialValueBrackOpenPos);
+                            int varParamClosingParen = BracketHelper.FindClosingBracket(arguments, createInitialValueBrackOpenPos);
                             if (varParamClosingParen == arguments.Length - 1)
                             {
-                                string initialValues = _g107._g109(arguments, createInitialValueBrackOpenPos, arguments.Length - 1);
+                                string initialValues = BracketHelper.GetBracketContents(arguments, createInitialValueBrackOpenPos, arguments.Length - 1);
                                 string val = "{" + initialValues + "}";
                                 int val2 = val.Length - 1;
-                                _g1073.Copyright_LorriVik_g1086(ref val, _g944._g959(typeArguments), "", _g148.ListType, 1, 0, ref val2);
+                                _g1073.Copyright_LorriVik_g1086(ref val, _g944._g959(typeArguments), "", CollectionKind.ListType, 1, 0, ref val2);
                                 initialValues = val.Substring(1, val.Length - 2);
 
-                                if (_g53.Copyright_LorriVik_g56)
+                                if (LanguageSettings.TargetIsCSharp)
                                 {
-                                    initializer = _g1197._g1234 + " " + collectionType + typeArguments + " {" + initialValues + "}";
+                                    initializer = Keywords.NewKeyword + " " + collectionType + typeArguments + " {" + initialValues + "}";
                                 }
-                                else if (_g53._g57)
+                                else if (LanguageSettings.TargetIsCPlusPlus)
                                 {
-                                    initializer = _g1197._g1234 + " " + collectionType + typeArguments + " {" + initialValues + "}";
+                                    initializer = Keywords.NewKeyword + " " + collectionType + typeArguments + " {" + initialValues + "}";
                                 }
-                                else if (_g53._g58)
+                                else if (LanguageSettings.TargetIsJava)
                                 {
                                     // For Python the brace list becomes a bracket list.
                                     initializer = "[" + val.Substring(1, val.Length - 2) + "]";
@@ -217,12 +220,12 @@ internal static class CollectionInitializerConverter
                     // match is kept as it is.
                     if (typeArguments.StartsWith('<'))
                     {
-                        string genericArgs = _g107._g109(typeArguments, 0);
-                        if (_g53.Copyright_LorriVik_g56 && Copyright_LorriVik_g501._g508(genericArgs, "System.Collections.Generic.List<") ||
-                            _g53._g57 && Copyright_LorriVik_g501._g508(genericArgs, "std::vector<") ||
-                            _g53._g58 && (Copyright_LorriVik_g501._g508(genericArgs, "ArrayList<") || Copyright_LorriVik_g501._g508(genericArgs, "java.util.ArrayList<")))
+                        string genericArgs = BracketHelper.GetBracketContents(typeArguments, 0);
+                        if (LanguageSettings.TargetIsCSharp && StringExtensions.StartsWithOrdinal(genericArgs, "System.Collections.Generic.List<") ||
+                            LanguageSettings.TargetIsCPlusPlus && StringExtensions.StartsWithOrdinal(genericArgs, "std::vector<") ||
+                            LanguageSettings.TargetIsJava && (StringExtensions.StartsWithOrdinal(genericArgs, "ArrayList<") || StringExtensions.StartsWithOrdinal(genericArgs, "java.util.ArrayList<")))
                         {
-                            _g1707.Copyright_LorriVik_g1751(genericArgs, out string elementArgsType, out string vectorStyleInit, out string vectorStyleFini);
+                            ExpressionHelper.SplitTypeName(genericArgs, out string elementArgsType, out string vectorStyleInit, out string vectorStyleFini);
                             IList<string> elementsList = _g1542._g1578(arguments, ',', false);
                             string updatedElements = "";
                             for (int i = 0; i < elementsList.Count; i++)
@@ -242,17 +245,17 @@ internal static class CollectionInitializerConverter
                     // This uses the same brace wrapping and stripping as the array branch.
                     string val3 = "{" + arguments + "}";
                     int val4 = val3.Length - 1;
-                    _g1073.Copyright_LorriVik_g1086(ref val3, _g944._g959(typeArguments), "", _g148.ListType, 1, 0, ref val4);
+                    _g1073.Copyright_LorriVik_g1086(ref val3, _g944._g959(typeArguments), "", CollectionKind.ListType, 1, 0, ref val4);
                     arguments = val3.Substring(1, val3.Length - 2);
-                    if (_g53.Copyright_LorriVik_g56)
+                    if (LanguageSettings.TargetIsCSharp)
                     {
-                        initializer = _g1197._g1234 + " " + collectionType + typeArguments + " {" + arguments + "}";
+                        initializer = Keywords.NewKeyword + " " + collectionType + typeArguments + " {" + arguments + "}";
                     }
-                    else if (_g53._g57)
+                    else if (LanguageSettings.TargetIsCPlusPlus)
                     {
-                        initializer = _g1197._g1234 + " " + collectionType + typeArguments + " {" + arguments + "}";
+                        initializer = Keywords.NewKeyword + " " + collectionType + typeArguments + " {" + arguments + "}";
                     }
-                    else if (_g53._g58)
+                    else if (LanguageSettings.TargetIsJava)
                     {
                         initializer = "[" + arguments + "]";
                     }
@@ -275,51 +278,51 @@ internal static class CollectionInitializerConverter
         initializer = _g1542._g1577(initializer, "java.util.Map.entry", "Map.entry", true, true);
 
         string factoryCall = "";
-        if (Copyright_LorriVik_g501._g508(initializer, "Map.ofEntries(") || Copyright_LorriVik_g501._g508(initializer, "ofEntries("))
+        if (StringExtensions.StartsWithOrdinal(initializer, "Map.ofEntries(") || StringExtensions.StartsWithOrdinal(initializer, "ofEntries("))
         {
             factoryCall = initializer;
         }
-        else if (Copyright_LorriVik_g501._g508(initializer, _g1197._g1234 + " ") && initializer.EndsWith(')'))
+        else if (StringExtensions.StartsWithOrdinal(initializer, Keywords.NewKeyword + " ") && initializer.EndsWith(')'))
         {
-            int variableEqualSignPos = _g107._g113(initializer, initializer.Length - 1);
+            int variableEqualSignPos = BracketHelper.FindOpeningBracket(initializer, initializer.Length - 1);
             if (variableEqualSignPos > -1)
             {
                 if (_g1542._g1558(initializer, variableEqualSignPos + 1, "Map.ofEntries(", true, true) || _g1542._g1558(initializer, variableEqualSignPos + 1, "ofEntries(", true, true))
                 {
-                    factoryCall = _g107._g109(initializer, variableEqualSignPos, initializer.Length - 1);
+                    factoryCall = BracketHelper.GetBracketContents(initializer, variableEqualSignPos, initializer.Length - 1);
                 }
             }
         }
         if (factoryCall.Length > 0)
         {
             int paramPos = factoryCall.IndexOf('(');
-            int closingParen = _g107._g112(factoryCall, paramPos);
+            int closingParen = BracketHelper.FindClosingBracket(factoryCall, paramPos);
             if (closingParen > -1)
             {
-                string arguments = _g107._g109(factoryCall, paramPos, closingParen);
+                string arguments = BracketHelper.GetBracketContents(factoryCall, paramPos, closingParen);
                 // An empty argument list skips this path and falls to the Map.of attempt, which
                 // also needs arguments, so an empty call returns false.
                 if (arguments.Length > 0)
                 {
                     // typeArguments must yield at least two entries, because index 1 is taken as
                     // the value type.
-                    _g2392 valueConverter = new _g2392(_g944._g952(typeArguments)[1], "", "");
+                    IdentifierType valueConverter = new IdentifierType(_g944._g952(typeArguments)[1], "", "");
                     IList<string> entries = _g1542._g1578(arguments, ',', false);
                     string convertedEntries = "";
                     for (int entryIndex = 0; entryIndex < entries.Count; entryIndex++)
                     {
                         string entry = entries[entryIndex].Trim();
-                        if (Copyright_LorriVik_g501._g508(entry, "Map.entry(") || Copyright_LorriVik_g501._g508(entry, "entry("))
+                        if (StringExtensions.StartsWithOrdinal(entry, "Map.entry(") || StringExtensions.StartsWithOrdinal(entry, "entry("))
                         {
                             int entryParenPos = entry.IndexOf('(');
-                            int entryCloseParen = _g107._g112(entry, entryParenPos);
+                            int entryCloseParen = BracketHelper.FindClosingBracket(entry, entryParenPos);
                             // Any malformed entry aborts the whole conversion with false, and no
                             // partial initializer is written.
                             if (entryCloseParen == -1)
                             {
                                 return false;
                             }
-                            string variableArgs = _g107._g109(entry, entryParenPos, entryCloseParen);
+                            string variableArgs = BracketHelper.GetBracketContents(entry, entryParenPos, entryCloseParen);
                             IList<string> entryArgs = _g1542._g1578(variableArgs, ',', false);
                             // Each Map.entry must hold exactly one key and one value.
                             if (variableArgs.Length == 0 || entryArgs.Count != 2)
@@ -333,7 +336,7 @@ internal static class CollectionInitializerConverter
                                 convertedEntries += ", ";
                             }
                             string element = entryArgs[1].Trim();
-                            valueConverter._g2399(ref element, false);
+                            valueConverter.ConvertValue(ref element, false);
                             convertedEntries = convertedEntries + "{" + entryArgs[0].Trim() + ", " + element + "}";
                         }
                         else
@@ -343,20 +346,20 @@ internal static class CollectionInitializerConverter
                     }
                     // An interface type cannot be constructed, so IDictionary becomes Dictionary
                     // for this target.
-                    if (_g53.Copyright_LorriVik_g56 && collectionType == "System.Collections.Generic.IDictionary")
+                    if (LanguageSettings.TargetIsCSharp && collectionType == "System.Collections.Generic.IDictionary")
                     {
                         collectionType = "System.Collections.Generic.Dictionary";
                     }
 
-                    if (_g53.Copyright_LorriVik_g56)
+                    if (LanguageSettings.TargetIsCSharp)
                     {
-                        initializer = _g1197._g1234 + " " + collectionType + typeArguments + " { " + convertedEntries + " }";
+                        initializer = Keywords.NewKeyword + " " + collectionType + typeArguments + " { " + convertedEntries + " }";
                     }
-                    else if (_g53._g57)
+                    else if (LanguageSettings.TargetIsCPlusPlus)
                     {
-                        initializer = _g1197._g1234 + " " + collectionType + typeArguments + " { " + convertedEntries + " }";
+                        initializer = Keywords.NewKeyword + " " + collectionType + typeArguments + " { " + convertedEntries + " }";
                     }
-                    else if (_g53._g58)
+                    else if (LanguageSettings.TargetIsJava)
                     {
                         initializer = "{ " + convertedEntries + " }";
                     }
@@ -368,28 +371,28 @@ internal static class CollectionInitializerConverter
         // Map.of is shortened only here, after the ofEntries attempt has failed.
         initializer = _g1542._g1577(initializer, "java.util.Map.of", "Map.of", true, true);
         factoryCall = "";
-        if (Copyright_LorriVik_g501._g508(initializer, "Map.of(") || Copyright_LorriVik_g501._g508(initializer, "of("))
+        if (StringExtensions.StartsWithOrdinal(initializer, "Map.of(") || StringExtensions.StartsWithOrdinal(initializer, "of("))
         {
             factoryCall = initializer;
         }
-        else if (Copyright_LorriVik_g501._g508(initializer, _g1197._g1234 + " ") && initializer.EndsWith(')'))
+        else if (StringExtensions.StartsWithOrdinal(initializer, Keywords.NewKeyword + " ") && initializer.EndsWith(')'))
         {
-            int variableEqualSignPos = _g107._g113(initializer, initializer.Length - 1);
+            int variableEqualSignPos = BracketHelper.FindOpeningBracket(initializer, initializer.Length - 1);
             if (variableEqualSignPos > -1)
             {
                 if (_g1542._g1558(initializer, variableEqualSignPos + 1, "Map.of(", true, true) || _g1542._g1558(initializer, variableEqualSignPos + 1, "of(", true, true))
                 {
-                    factoryCall = _g107._g109(initializer, variableEqualSignPos, initializer.Length - 1);
+                    factoryCall = BracketHelper.GetBracketContents(initializer, variableEqualSignPos, initializer.Length - 1);
                 }
             }
         }
         if (factoryCall.Length > 0)
         {
             int paramPos = factoryCall.IndexOf('(');
-            int closingParen = _g107._g112(factoryCall, paramPos);
+            int closingParen = BracketHelper.FindClosingBracket(factoryCall, paramPos);
             if (closingParen > -1)
             {
-                string arguments = _g107._g109(factoryCall, paramPos, closingParen);
+                string arguments = BracketHelper.GetBracketContents(factoryCall, paramPos, closingParen);
                 if (arguments.Length > 0)
                 {
                     IList<string> mapArgs = _g1542._g1578(arguments, ',', false);
@@ -399,7 +402,7 @@ internal static class CollectionInitializerConverter
                     {
                         return false;
                     }
-                    _g2392 valueConverter = new _g2392(_g944._g952(typeArguments)[1], "", "");
+                    IdentifierType valueConverter = new IdentifierType(_g944._g952(typeArguments)[1], "", "");
                     string convertedEntries = "";
                     for (int argIndex = 0; argIndex < mapArgs.Count; argIndex += 2)
                     {
@@ -409,19 +412,19 @@ internal static class CollectionInitializerConverter
                         {
                             convertedEntries += ", ";
                         }
-                        valueConverter._g2399(ref value, false);
+                        valueConverter.ConvertValue(ref value, false);
                         convertedEntries = convertedEntries + "{" + key + ", " + value + "}";
                     }
 
-                    if (_g53.Copyright_LorriVik_g56)
+                    if (LanguageSettings.TargetIsCSharp)
                     {
-                        initializer = _g1197._g1234 + " " + collectionType + typeArguments + " { " + convertedEntries + " }";
+                        initializer = Keywords.NewKeyword + " " + collectionType + typeArguments + " { " + convertedEntries + " }";
                     }
-                    else if (_g53._g57)
+                    else if (LanguageSettings.TargetIsCPlusPlus)
                     {
-                        initializer = _g1197._g1234 + " " + collectionType + typeArguments + " { " + convertedEntries + " }";
+                        initializer = Keywords.NewKeyword + " " + collectionType + typeArguments + " { " + convertedEntries + " }";
                     }
-                    else if (_g53._g58)
+                    else if (LanguageSettings.TargetIsJava)
                     {
                         initializer = "{ " + convertedEntries + " }";
                     }

@@ -1,3 +1,5 @@
+using MessageType = LorriVik.ConversionCommentKind;
+
 public sealed class ConvertComment
 {
 public string _text {get;}

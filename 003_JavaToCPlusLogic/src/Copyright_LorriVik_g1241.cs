@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Copyright.LorriVik.JavaToCPlusLogic;
+using LorriVik;
+using JavaToCSharpConverter;
 
 internal static class Copyright_LorriVik_g1241
 {
@@ -32,14 +35,14 @@ internal static class Copyright_LorriVik_g1241
 		qualifierCache.Clear();
 	}
 
-	public static bool _g1248(string line, string name, int position, out string qualifier, out int referenceStart, out int referenceEnd, bool restrictToAssignment, _g163 method, IReadOnlyList<_g2414> argumentTypes, bool compareArgumentTypes, bool strictMode = false)
+	public static bool _g1248(string line, string name, int position, out string qualifier, out int referenceStart, out int referenceEnd, bool restrictToAssignment, FindEntry method, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool strictMode = false)
 	{
-		if (_g962._g970(line, position))
+		if (IdentifierHelper.IsPrecededByScopeResolution(line, position))
 		{
 			qualifier = Copyright_LorriVik_g1251(line, position);
 			if (qualifier.Length > 0)
 			{
-				referenceStart = Copyright_LorriVik_g501._g517(line, qualifier, position - 1);
+				referenceStart = StringExtensions.LastIndexOfOrdinal(line, qualifier, position - 1);
 			}
 			else
 			{
@@ -53,10 +56,10 @@ internal static class Copyright_LorriVik_g1241
 			qualifier = "";
 			referenceStart = position;
 		}
-		int openParen = _g1707._g1749(line, position, name, out _);
+		int openParen = ExpressionHelper.FindCallParenthesis(line, position, name, out _);
 		if (openParen > -1)
 		{
-			referenceEnd = 1 + _g107._g112(line, openParen);
+			referenceEnd = 1 + BracketHelper.FindClosingBracket(line, openParen);
 		}
 		else
 		{
@@ -66,7 +69,7 @@ internal static class Copyright_LorriVik_g1241
 		{
 			return false;
 		}
-		if (_g1262(line, position, name, qualifier, false, restrictToAssignment, _g149.UserCode, Copyright_LorriVik_g151.ClassLevel, method, argumentTypes, compareArgumentTypes, false, strictMode, false))
+		if (_g1262(line, position, name, qualifier, false, restrictToAssignment, CodeOrigin.UserCode, VariableScope.ClassLevel, method, argumentTypes, compareArgumentTypes, false, strictMode, false))
 		{
 			return false;
 		}
@@ -86,35 +89,35 @@ internal static class Copyright_LorriVik_g1241
 		// character is read only when the first matches.
 		if (line[position - 1] == ':' && line[position - 2] == ':')
 		{
-			result = _g1707._g1772(line, position - 2, _g1705.None).Trim();
+			result = ExpressionHelper.GetLeftOperand(line, position - 2, OperatorPrecedence.None).Trim();
 		}
 		else if (line[position - 1] == '>' && line[position - 2] == '-')
 		{
-			result = _g1707._g1772(line, position - 2, _g1705.None).Trim();
+			result = ExpressionHelper.GetLeftOperand(line, position - 2, OperatorPrecedence.None).Trim();
 		}
-		else if (_g53._g62)
+		else if (LanguageSettings.IsCSharpToCPlusPlus)
 		{
-			// Under _g53._g62, a '?' two characters back marks a two-character separator, so the
+			// Under LanguageSettings.IsCSharpToCPlusPlus, a '?' two characters back marks a two-character separator, so the
 			// qualifier ends before it.
 			if (position - 2 > 0 && line[position - 2] == '?')
 			{
-				result = _g1707._g1772(line, position - 2, _g1705.None).Trim();
+				result = ExpressionHelper.GetLeftOperand(line, position - 2, OperatorPrecedence.None).Trim();
 			}
 			else
 			{
-				result = _g1707._g1772(line, position - 1, _g1705.None).Trim();
+				result = ExpressionHelper.GetLeftOperand(line, position - 1, OperatorPrecedence.None).Trim();
 			}
 		}
 		else
 		{
-			result = _g1707._g1772(line, position - 1, _g1705.None).Trim();
+			result = ExpressionHelper.GetLeftOperand(line, position - 1, OperatorPrecedence.None).Trim();
 		}
 		// A qualifier starting with '(' stays whole in two cases: the parentheses close at its
 		// end, or '.' follows the close. Otherwise the parenthesized prefix is dropped and the
 		// text after it is returned.
 		if (result.StartsWith('('))
 		{
-			int closeParen = _g107._g112(result, 0);
+			int closeParen = BracketHelper.FindClosingBracket(result, 0);
 			if (closeParen == result.Length - 1)
 			{
 				qualifierCache.TryAdd(line + position, result);
@@ -130,9 +133,9 @@ internal static class Copyright_LorriVik_g1241
 		}
 		// Drops a leading _g1234 word and its space, so the qualifier starts at the expression
 		// itself.
-		if (Copyright_LorriVik_g501._g508(result, _g1197._g1234 + " "))
+		if (StringExtensions.StartsWithOrdinal(result, Keywords.NewKeyword + " "))
 		{
-			result = result.Substring(_g1197._g1234.Length + 1);
+			result = result.Substring(Keywords.NewKeyword.Length + 1);
 		}
 		qualifierCache.TryAdd(line + position, result);
 		return result;
@@ -167,18 +170,18 @@ internal static class Copyright_LorriVik_g1241
 			arity = 0;
 		}
 		bool excluded = false;
-		if (baseName.Contains('.') || (_g53._g75 && (baseName.Contains("::") || baseName.Contains("->"))))
+		if (baseName.Contains('.') || (LanguageSettings.IsCpp && (baseName.Contains("::") || baseName.Contains("->"))))
 		{
-			if (Copyright_LorriVik_g501._g508(baseName, _g1197.Copyright_LorriVik_g1236) || Copyright_LorriVik_g501._g508(baseName, _g1197._g1237))
+			if (StringExtensions.StartsWithOrdinal(baseName, Keywords.ThisKeyword) || StringExtensions.StartsWithOrdinal(baseName, Keywords.BaseName))
 			{
 				excluded = true;
 			}
 		}
-		else if (Copyright_LorriVik_g2456._g2420._g1659(baseName) || Copyright_LorriVik_g2456._g2420._g1653(baseName))
+		else if (ElvaLin_g2456._g2420.IsField(baseName) || ElvaLin_g2456._g2420.IsLocalVariable(baseName))
 		{
 			excluded = true;
 		}
-		if (!excluded && Copyright_LorriVik_g2456._g2420._g1634(baseName, arity, out var knownType))
+		if (!excluded && ElvaLin_g2456._g2420.IsDataType(baseName, arity, out var knownType))
 		{
 			isKnownType = true;
 			return new _g177(knownType._g478, genericArguments, "");
@@ -195,14 +198,14 @@ internal static class Copyright_LorriVik_g1241
 		return null;
 	}
 
-	public static bool _g1253(string line, string name, int position, Copyright_LorriVik_g151 scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, out string arguments, bool skipTypeCheck, string outerType, _g163 method, bool restrictToAssignment, _g149 codeOrigin, IReadOnlyList<_g2414> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false)
+	public static bool _g1253(string line, string name, int position, VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, out string arguments, bool skipTypeCheck, string outerType, FindEntry method, bool restrictToAssignment, CodeOrigin codeOrigin, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false)
 	{
-		if (_g962._g970(line, position))
+		if (IdentifierHelper.IsPrecededByScopeResolution(line, position))
 		{
 			qualifier = Copyright_LorriVik_g1251(line, position);
 			if (qualifier.Length > 0)
 			{
-				referenceStart = Copyright_LorriVik_g501._g517(line, qualifier, position - 1);
+				referenceStart = StringExtensions.LastIndexOfOrdinal(line, qualifier, position - 1);
 				if (referenceStart == -1)
 				{
 					referenceEnd = -1;
@@ -223,19 +226,19 @@ internal static class Copyright_LorriVik_g1241
 			qualifier = "";
 			referenceStart = position;
 		}
-		// A _g167 method is referenced without parentheses, so the reference ends at the name and
+		// A MatchInComments method is referenced without parentheses, so the reference ends at the name and
 		// has no arguments.
-		if (method != null && method._g167)
+		if (method != null && method.MatchInComments)
 		{
 			referenceEnd = position + name.Length;
 			arguments = "";
 		}
 		else
 		{
-			int openParen = _g1707._g1749(line, position, name, out arguments);
+			int openParen = ExpressionHelper.FindCallParenthesis(line, position, name, out arguments);
 			if (openParen > -1)
 			{
-				referenceEnd = 1 + _g107._g112(line, openParen);
+				referenceEnd = 1 + BracketHelper.FindClosingBracket(line, openParen);
 			}
 			else
 			{
@@ -248,7 +251,7 @@ internal static class Copyright_LorriVik_g1241
 			return false;
 		}
 		// A bare name at Global scope is never taken as this member.
-		if (qualifier.Length == 0 && scope == Copyright_LorriVik_g151.Global)
+		if (qualifier.Length == 0 && scope == VariableScope.Global)
 		{
 			return false;
 		}
@@ -260,7 +263,7 @@ internal static class Copyright_LorriVik_g1241
 			{
 				return false;
 			}
-			if (qualifier.Length > 0 && (method == null || !method.Copyright_LorriVik_g166) && (scope == Copyright_LorriVik_g151.ClassLevel || scope == Copyright_LorriVik_g151.Global))
+			if (qualifier.Length > 0 && (method == null || !method.MatchWholeWord) && (scope == VariableScope.ClassLevel || scope == VariableScope.Global))
 			{
 				if (containingType.Length == 0)
 				{
@@ -271,7 +274,7 @@ internal static class Copyright_LorriVik_g1241
 				}
 				else
 				{
-					bool isStatic = method._g168;
+					bool isStatic = method.PostConversion;
 					if (!skipTypeCheck && !Copyright_LorriVik_g1271(scope, containingType, typeParameterCount, typeParameters, isStatic, qualifier, outerType, codeOrigin, method))
 					{
 						return false;
@@ -285,14 +288,14 @@ internal static class Copyright_LorriVik_g1241
 		return true;
 	}
 
-	public static bool _g1254(string line, string name, int position, Copyright_LorriVik_g151 scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, _g149 codeOrigin, bool allowParentheses = false)
+	public static bool _g1254(string line, string name, int position, VariableScope scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, CodeOrigin codeOrigin, bool allowParentheses = false)
 	{
-		if (_g962._g970(line, position))
+		if (IdentifierHelper.IsPrecededByScopeResolution(line, position))
 		{
 			qualifier = Copyright_LorriVik_g1251(line, position);
 			if (qualifier.Length > 0)
 			{
-				referenceStart = Copyright_LorriVik_g501._g517(line, qualifier, position - 1);
+				referenceStart = StringExtensions.LastIndexOfOrdinal(line, qualifier, position - 1);
 				if (referenceStart == -1)
 				{
 					referenceEnd = -1;
@@ -313,7 +316,7 @@ internal static class Copyright_LorriVik_g1241
 		}
 		// A field reference ends at the name itself.
 		referenceEnd = position + name.Length;
-		if (qualifier.Length == 0 && scope == Copyright_LorriVik_g151.Global)
+		if (qualifier.Length == 0 && scope == VariableScope.Global)
 		{
 			return false;
 		}
@@ -346,18 +349,18 @@ internal static class Copyright_LorriVik_g1241
 
 	public static bool _g1255(string line, string name, int position, bool restrictToAssignment, bool allowParentheses = false)
 	{
-		if (_g1262(line, position, name, "", true, restrictToAssignment, _g149.UserCode, Copyright_LorriVik_g151.Local, null, null, false, false, false, allowParentheses))
+		if (_g1262(line, position, name, "", true, restrictToAssignment, CodeOrigin.UserCode, VariableScope.Local, null, null, false, false, false, allowParentheses))
 		{
 			return false;
 		}
 		return true;
 	}
 
-	private static bool IsPrecededByModifier(string line, string previousWord, _g163 method, string name, int position)
+	private static bool IsPrecededByModifier(string line, string previousWord, FindEntry method, string name, int position)
 	{
-		if (_g1197._g1227(previousWord))
+		if (Keywords.IsKeyword(previousWord))
 		{
-			if ((method == null || !method.Copyright_LorriVik_g166) && previousWord == _g1197._g1234)
+			if ((method == null || !method.MatchWholeWord) && previousWord == Keywords.NewKeyword)
 			{
 				return true;
 			}
@@ -376,78 +379,78 @@ internal static class Copyright_LorriVik_g1241
 		return false;
 	}
 
-	private static bool FailsMethodChecks(string line, _g163 method, int position, int referenceStart, string name, string qualifier, char nextChar, int nameEnd, IReadOnlyList<_g2414> argumentTypes, bool allowParentheses, bool strictMode, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, Copyright_LorriVik_g151 scope)
+	private static bool FailsMethodChecks(string line, FindEntry method, int position, int referenceStart, string name, string qualifier, char nextChar, int nameEnd, IReadOnlyList<Identifier> argumentTypes, bool allowParentheses, bool strictMode, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, VariableScope scope)
 	{
 		if (referenceStart > 0)
 		{
-			if (!method._g167 && !method._g165 && !method.Copyright_LorriVik_g166)
+			if (!method.MatchInComments && !method.MatchCase && !method.MatchWholeWord)
 			{
 				string precedingText = line.Substring(0, referenceStart).Trim();
-				if (precedingText.Length > 0 && !Copyright_LorriVik_g501._g510(precedingText, "->") && !Copyright_LorriVik_g501._g510(precedingText, "=>") && (precedingText.IndexOf('(') <= -1 || !(Copyright_LorriVik_g501._g505(precedingText) == "for(")))
+				if (precedingText.Length > 0 && !StringExtensions.EndsWithOrdinal(precedingText, "->") && !StringExtensions.EndsWithOrdinal(precedingText, "=>") && (precedingText.IndexOf('(') <= -1 || !(StringExtensions.RemoveSpaces(precedingText) == "for(")))
 				{
 					return true;
 				}
 			}
-			if (!method.Copyright_LorriVik_g166 && _g1542._g1559(line, referenceStart - 1, _g1197._g1234, true, true))
+			if (!method.MatchWholeWord && _g1542._g1559(line, referenceStart - 1, Keywords.NewKeyword, true, true))
 			{
 				return true;
 			}
 		}
-		if (!method._g169)
+		if (!method.HasReplacement)
 		{
 			if (nextChar == '(')
 			{
-				if (method._g167)
+				if (method.MatchInComments)
 				{
 					return true;
 				}
 				int openParen = line.IndexOf('(', position);
-				// Without _g169, a non-empty argument list rejects the match, so only empty calls
+				// Without HasReplacement, a non-empty argument list rejects the match, so only empty calls
 				// pass here.
-				if (_g107._g109(line, openParen).Length > 0)
+				if (BracketHelper.GetBracketContents(line, openParen).Length > 0)
 				{
 					return true;
 				}
 			}
 			else
 			{
-				if (!method._g167)
+				if (!method.MatchInComments)
 				{
 					return true;
 				}
 				if (qualifier.Length > 0)
 				{
 					string reference = line.Substring(referenceStart, nameEnd - referenceStart).Replace("::", ".").Replace("->", ".");
-					if (Copyright_LorriVik_g2456._g2420._g1682(reference))
+					if (ElvaLin_g2456._g2420.IsVariableReference(reference))
 					{
 						return true;
 					}
 				}
 				else
 				{
-					if (Copyright_LorriVik_g2456._g2420._g1653(name))
+					if (ElvaLin_g2456._g2420.IsLocalVariable(name))
 					{
 						return true;
 					}
-					if (Copyright_LorriVik_g2456._g2420._g1659(name, out var _))
+					if (ElvaLin_g2456._g2420.IsField(name, out var _))
 					{
 						return true;
 					}
 				}
 			}
 		}
-		if (!method._g167)
+		if (!method.MatchInComments)
 		{
 			if (line.Length > nameEnd)
 			{
-				int openParen = _g1707._g1749(line, position, name, out _);
+				int openParen = ExpressionHelper.FindCallParenthesis(line, position, name, out _);
 				if (openParen > -1)
 				{
-					// Argument counts are checked only when _g170 is positive, so a method with
-					// _g170 of 0 gets no count check. Empty argument text counts as 0 arguments.
-					if (method._g170 > 0)
+					// Argument counts are checked only when ReplacementIndexInSource is positive, so a method with
+					// ReplacementIndexInSource of 0 gets no count check. Empty argument text counts as 0 arguments.
+					if (method.ReplacementIndexInSource > 0)
 					{
-						string argumentText = _g107._g109(line, openParen);
+						string argumentText = BracketHelper.GetBracketContents(line, openParen);
 						int argumentCount;
 						if (argumentText.Length == 0)
 						{
@@ -457,16 +460,16 @@ internal static class Copyright_LorriVik_g1241
 						{
 							argumentCount = _g1542._g1578(argumentText, ',', false).Count;
 						}
-						if (argumentCount < method.Copyright_LorriVik_g171)
+						if (argumentCount < method.FindLength)
 						{
 							return true;
 						}
-						// Surplus arguments are allowed only when _g172 is set. For example, with
-						// _g170 = 2, "f(a, b, c)" splits into 3 and is rejected unless _g172 is
+						// Surplus arguments are allowed only when MatchInStringLiterals is set. For example, with
+						// ReplacementIndexInSource = 2, "f(a, b, c)" splits into 3 and is rejected unless MatchInStringLiterals is
 						// set.
-						if (argumentCount > method._g170)
+						if (argumentCount > method.ReplacementIndexInSource)
 						{
-							if (!method._g172)
+							if (!method.MatchInStringLiterals)
 							{
 								return true;
 							}
@@ -477,16 +480,16 @@ internal static class Copyright_LorriVik_g1241
 							// argument list. Either compareArgumentTypes is set, or
 							// compareUnqualifiedArgumentTypes is set and the reference is
 							// unqualified.
-							if (_g444._g452(_g1542._g1578(argumentText, ',', false), method, argumentTypes))
+							if (OverloadResolution.ArgumentsMismatch(_g1542._g1578(argumentText, ',', false), method, argumentTypes))
 							{
 								return true;
 							}
 						}
 					}
-					if (!method._g165)
+					if (!method.MatchCase)
 					{
-						int closeParen = _g107._g112(line, openParen);
-						// Unless _g165 is set, a call whose result is followed by '.', "->" or
+						int closeParen = BracketHelper.FindClosingBracket(line, openParen);
+						// Unless MatchCase is set, a call whose result is followed by '.', "->" or
 						// "::" is rejected.
 						if (closeParen > -1 && closeParen + 1 < line.Length && (line[closeParen + 1] == '.' || _g1542._g1558(line, closeParen + 1, "->", false, true) || _g1542._g1558(line, closeParen + 1, "::", false, true)))
 						{
@@ -496,7 +499,7 @@ internal static class Copyright_LorriVik_g1241
 				}
 				else
 				{
-					// A method that is not _g167 must have an argument list after its name.
+					// A method that is not MatchInComments must have an argument list after its name.
 					return true;
 				}
 			}
@@ -508,17 +511,17 @@ internal static class Copyright_LorriVik_g1241
 		return false;
 	}
 
-	private static bool FailsFieldChecks(string line, char nextChar, bool allowParentheses, int position, int referenceStart, string qualifier, string name, Copyright_LorriVik_g151 scope)
+	private static bool FailsFieldChecks(string line, char nextChar, bool allowParentheses, int position, int referenceStart, string qualifier, string name, VariableScope scope)
 	{
 		if (nextChar == '(')
 		{
 			if (allowParentheses)
 			{
 				int openParen = line.IndexOf('(', position);
-				int closeParen = _g107._g112(line, openParen);
-				if (closeParen > -1 && _g107._g109(line, openParen, closeParen).Length > 0)
+				int closeParen = BracketHelper.FindClosingBracket(line, openParen);
+				if (closeParen > -1 && BracketHelper.GetBracketContents(line, openParen, closeParen).Length > 0)
 				{
-					int statementEnd = _g107._g128(line, openParen);
+					int statementEnd = BracketHelper.FindClosingSquareBracket(line, openParen);
 					// Only lengths are compared. Equal lengths mean the text from referenceStart
 					// through the statement end found by _g128 spans the whole trimmed line, so
 					// the parenthesized reference is the entire statement.
@@ -536,26 +539,26 @@ internal static class Copyright_LorriVik_g1241
 				return true;
 			}
 		}
-		if (qualifier.Length == 0 && scope == Copyright_LorriVik_g151.ClassLevel && Copyright_LorriVik_g2456._g2420._g1653(name))
+		if (qualifier.Length == 0 && scope == VariableScope.ClassLevel && ElvaLin_g2456._g2420.IsLocalVariable(name))
 		{
 			return true;
 		}
 		return false;
 	}
 
-	private static bool IsTypeUsage(string line, _g163 method, bool isField, char nextChar, int position, string name, int nameEnd, string previousWord)
+	private static bool IsTypeUsage(string line, FindEntry method, bool isField, char nextChar, int position, string name, int nameEnd, string previousWord)
 	{
-		// For methods this check applies only to _g167 methods.
+		// For methods this check applies only to MatchInComments methods.
 		if (!isField)
 		{
-			if (method == null || !method._g167)
+			if (method == null || !method.MatchInComments)
 			{
 				return false;
 			}
 		}
-		if (nextChar == '.' && Copyright_LorriVik_g2456._g2420._g1634(name, out var knownType))
+		if (nextChar == '.' && ElvaLin_g2456._g2420.IsDataType(name, out var knownType))
 		{
-			string nextWord = _g962.Copyright_LorriVik_g971(line, nameEnd + 1);
+			string nextWord = IdentifierHelper.GetIdentifierForwards(line, nameEnd + 1);
 			if (nextWord.Length > 0 && knownType._g479(nextWord))
 			{
 				return true;
@@ -572,7 +575,7 @@ internal static class Copyright_LorriVik_g1241
 			// argument.
 			if (nextChar == '>' || nextChar == ',' || nextChar == '<')
 			{
-				if (position > 0 && _g107._g119(line, position, _g105.Angle) && (previousChar == '<' || previousChar == ','))
+				if (position > 0 && BracketHelper.IsInsideBrackets(line, position, BracketType.Angle) && (previousChar == '<' || previousChar == ','))
 				{
 					return true;
 				}
@@ -580,7 +583,7 @@ internal static class Copyright_LorriVik_g1241
 			else if (nextChar == ')' && position > 0 && previousChar == '(')
 			{
 				int closeParen = line.IndexOf(')', nameEnd);
-				if (closeParen + 1 < line.Length && _g962._g963(_g1542._g1597(line, closeParen + 1)) && !_g1197._g1227(_g962._g972(line, closeParen + 1)))
+				if (closeParen + 1 < line.Length && IdentifierHelper.IsIdentifierStartChar(_g1542._g1597(line, closeParen + 1)) && !Keywords.IsKeyword(IdentifierHelper.GetQualifiedIdentifierForwards(line, closeParen + 1)))
 				{
 					return true;
 				}
@@ -598,9 +601,9 @@ internal static class Copyright_LorriVik_g1241
 			}
 			// With no previous word, a following word other than "instanceof" or "is" means a
 			// declaration such as "Type name". So does a line that ends after the name.
-			if (previousWord.Length == 0 && _g962._g965(nextChar))
+			if (previousWord.Length == 0 && IdentifierHelper.IsIdentifierLetter(nextChar))
 			{
-				string followingWord = _g962._g972(line, nameEnd);
+				string followingWord = IdentifierHelper.GetQualifiedIdentifierForwards(line, nameEnd);
 				if (followingWord.Length == 0)
 				{
 					return true;
@@ -623,7 +626,7 @@ internal static class Copyright_LorriVik_g1241
 	{
 		if (previousWord.Length == 0)
 		{
-			if (name == _g1197.Copyright_LorriVik_g1236 || name == _g1197._g1237)
+			if (name == Keywords.ThisKeyword || name == Keywords.BaseName)
 			{
 				if (!_g1542._g1558(line, 0, name, true, true))
 				{
@@ -635,7 +638,7 @@ internal static class Copyright_LorriVik_g1241
 				return true;
 			}
 		}
-		else if (previousWord != _g1197._g1234)
+		else if (previousWord != Keywords.NewKeyword)
 		{
 			return true;
 		}
@@ -647,7 +650,7 @@ internal static class Copyright_LorriVik_g1241
 		if (index < line.Length && nextChar == '<')
 		{
 			int openAngle = line.IndexOf('<', index);
-			int closeAngle = _g107._g130(line, openAngle);
+			int closeAngle = BracketHelper.FindClosingAngleBracket(line, openAngle);
 			if (closeAngle > -1)
 			{
 				line = line.Remove(openAngle, 1 + closeAngle - openAngle);
@@ -662,17 +665,17 @@ internal static class Copyright_LorriVik_g1241
 	/// the result, so true here means rejection. It works on a local copy of line: the
 	/// generic-argument and '*' removals below never reach the caller's string.
 	/// </summary>
-	public static bool _g1262(string line, int position, string name, string qualifier, bool isField, bool restrictToAssignment, _g149 codeOrigin, Copyright_LorriVik_g151 scope, _g163 method, IReadOnlyList<_g2414> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false)
+	public static bool _g1262(string line, int position, string name, string qualifier, bool isField, bool restrictToAssignment, CodeOrigin codeOrigin, VariableScope scope, FindEntry method, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false)
 	{
 		int nameEnd = position + name.Length;
 		char nextChar = _g1542._g1597(line, nameEnd);
 		if (!isField && RemoveGenericArguments(ref line, nameEnd, nextChar))
 		{
-			if (method == null || method._g167)
+			if (method == null || method.MatchInComments)
 			{
 				return true;
 			}
-			if (!method._g173 && !method.Copyright_LorriVik_g166)
+			if (!method.Regex && !method.MatchWholeWord)
 			{
 				return true;
 			}
@@ -738,12 +741,12 @@ internal static class Copyright_LorriVik_g1241
 		}
 		else if (qualifier.Length > 0)
 		{
-			referenceStart = Copyright_LorriVik_g501._g517(line, qualifier, position - 1);
-			previousWord = ((method == null || !method.Copyright_LorriVik_g166) ? "" : _g962._g969(line, referenceStart - 1));
+			referenceStart = StringExtensions.LastIndexOfOrdinal(line, qualifier, position - 1);
+			previousWord = ((method == null || !method.MatchWholeWord) ? "" : IdentifierHelper.GetQualifiedIdentifierBackwards(line, referenceStart - 1));
 		}
 		else
 		{
-			previousWord = _g962._g969(line, position - 1);
+			previousWord = IdentifierHelper.GetQualifiedIdentifierBackwards(line, position - 1);
 			referenceStart = position;
 		}
 		if (qualifier.Length == 0)
@@ -766,7 +769,7 @@ internal static class Copyright_LorriVik_g1241
 		}
 		else if (method != null)
 		{
-			if (method.Copyright_LorriVik_g166 && FailsCallerCheck(line, previousWord, name))
+			if (method.MatchWholeWord && FailsCallerCheck(line, previousWord, name))
 			{
 				return true;
 			}
@@ -791,14 +794,14 @@ internal static class Copyright_LorriVik_g1241
 		}
 		isGetterCall = StripGetterCall(ref expression);
 		char firstChar = expression[0];
-		if (!_g962._g963(firstChar) && firstChar != '(')
+		if (!IdentifierHelper.IsIdentifierStartChar(firstChar) && firstChar != '(')
 		{
 			return;
 		}
 		if (firstChar == '(')
 		{
-			int closeParen = _g107._g112(expression, 0);
-			if (closeParen > -1 && closeParen < expression.Length - 1 && _g962._g963(_g1542._g1597(expression, closeParen + 1)))
+			int closeParen = BracketHelper.FindClosingBracket(expression, 0);
+			if (closeParen > -1 && closeParen < expression.Length - 1 && IdentifierHelper.IsIdentifierStartChar(_g1542._g1597(expression, closeParen + 1)))
 			{
 				return;
 			}
@@ -816,7 +819,7 @@ internal static class Copyright_LorriVik_g1241
 		}
 		if (normalized.EndsWith(']'))
 		{
-			int openBracket = _g107._g118(normalized, normalized.Length - 1);
+			int openBracket = BracketHelper.FindOpeningSquareBracket(normalized, normalized.Length - 1);
 			// A bracket or parenthesis opening at index 0 means the whole expression is enclosed.
 			// No member can be split off, so all outputs stay empty.
 			if (openBracket > 0)
@@ -830,7 +833,7 @@ internal static class Copyright_LorriVik_g1241
 		}
 		if (normalized.EndsWith(')'))
 		{
-			int openParen = _g107._g113(normalized, normalized.Length - 1);
+			int openParen = BracketHelper.FindOpeningBracket(normalized, normalized.Length - 1);
 			if (openParen > 0)
 			{
 				normalized = normalized.Substring(0, openParen).TrimEnd();
@@ -842,7 +845,7 @@ internal static class Copyright_LorriVik_g1241
 		}
 		if (normalized.Length > 0 && normalized.EndsWith('>'))
 		{
-			int openAngle = _g107.Copyright_LorriVik_g131(normalized, normalized.Length - 1);
+			int openAngle = BracketHelper.FindOpeningAngleBracket(normalized, normalized.Length - 1);
 			if (openAngle > -1)
 			{
 				normalized = normalized.Substring(0, openAngle).TrimEnd();
@@ -852,15 +855,15 @@ internal static class Copyright_LorriVik_g1241
 		if (lastDot > -1)
 		{
 			string lastPart = normalized.Substring(lastDot + 1);
-			if (_g1707._g1773(normalized, lastDot, _g1705.None) == lastPart)
+			if (ExpressionHelper.GetRightOperand(normalized, lastDot, OperatorPrecedence.None) == lastPart)
 			{
-				memberName = _g962.Copyright_LorriVik_g971(lastPart, 0);
-				qualifier = _g1707._g1772(normalized, lastDot, _g1705.None);
+				memberName = IdentifierHelper.GetIdentifierForwards(lastPart, 0);
+				qualifier = ExpressionHelper.GetLeftOperand(normalized, lastDot, OperatorPrecedence.None);
 				if (qualifier.Length > 0)
 				{
 					int qualifierLength = qualifier.Length;
 					ReadOnlySpan<char> prefix = normalized.AsSpan().Slice(0, lastDot);
-					// The qualifier found by _g1772 is shorter than the text before the dot, so
+					// The qualifier found by GetLeftOperand is shorter than the text before the dot, so
 					// the expression is not a plain qualified member. memberName is cleared and
 					// isQualified stays false.
 					if (qualifierLength < prefix.Length)
@@ -873,7 +876,7 @@ internal static class Copyright_LorriVik_g1241
 						isQualified = true;
 						if (qualifier[0] == '(' && _g1542._g1597(qualifier, 0) != '(')
 						{
-							int closeParen = _g107._g112(qualifier, 0);
+							int closeParen = BracketHelper.FindClosingBracket(qualifier, 0);
 							if (closeParen > -1 && closeParen != qualifier.Length - 1 && closeParen + 1 < qualifier.Length)
 							{
 								qualifier = qualifier.Substring(closeParen + 1).Trim();
@@ -883,9 +886,9 @@ internal static class Copyright_LorriVik_g1241
 				}
 			}
 		}
-		else if (_g1707._g1773(normalized, -1, _g1705.None) == normalized)
+		else if (ExpressionHelper.GetRightOperand(normalized, -1, OperatorPrecedence.None) == normalized)
 		{
-			memberName = _g962.Copyright_LorriVik_g971(normalized, 0);
+			memberName = IdentifierHelper.GetIdentifierForwards(normalized, 0);
 		}
 		referenceCache.TryAdd(expression, new ReferenceParts(qualifier, isQualified, memberName));
 	}
@@ -898,10 +901,10 @@ internal static class Copyright_LorriVik_g1241
 	{
 		if (expression.Length > 0 && expression.EndsWith(')'))
 		{
-			int openParen = _g107._g113(expression, expression.Length - 1);
+			int openParen = BracketHelper.FindOpeningBracket(expression, expression.Length - 1);
 			if (openParen > -1 && _g1542._g1559(expression, openParen - 1, ".get", false, true))
 			{
-				int getterStart = Copyright_LorriVik_g501._g517(expression, ".get", openParen);
+				int getterStart = StringExtensions.LastIndexOfOrdinal(expression, ".get", openParen);
 				expression = expression.Substring(0, getterStart);
 				return true;
 			}
@@ -925,7 +928,7 @@ internal static class Copyright_LorriVik_g1241
 		// in ']' and returns false.
 		if (expression.EndsWith(']'))
 		{
-			int openBracket = _g107._g118(expression, expression.Length - 1);
+			int openBracket = BracketHelper.FindOpeningSquareBracket(expression, expression.Length - 1);
 			if (openBracket > 0)
 			{
 				expression = expression.Substring(0, openBracket).TrimEnd();
@@ -934,12 +937,12 @@ internal static class Copyright_LorriVik_g1241
 		}
 		if (expression.EndsWith(')'))
 		{
-			int openParen = _g107._g113(expression, expression.Length - 1);
+			int openParen = BracketHelper.FindOpeningBracket(expression, expression.Length - 1);
 			if (openParen == -1)
 			{
 				return false;
 			}
-			string argumentText = _g107._g109(expression, openParen);
+			string argumentText = BracketHelper.GetBracketContents(expression, openParen);
 			if (argumentText.Length == 0)
 			{
 				if (minArguments > 0)
@@ -972,7 +975,7 @@ internal static class Copyright_LorriVik_g1241
 	}
 
 	/// <summary>
-	/// A trailing call is accepted only when _g508 matches name with "get" or "Get". Anything not
+	/// A trailing call is accepted only when StartsWithOrdinal matches name with "get" or "Get". Anything not
 	/// ending in ')' is accepted.
 	/// </summary>
 	public static bool _g1268(string expression, string name, out bool isIndexed)
@@ -984,7 +987,7 @@ internal static class Copyright_LorriVik_g1241
 		}
 		if (expression.EndsWith(']'))
 		{
-			int openBracket = _g107._g118(expression, expression.Length - 1);
+			int openBracket = BracketHelper.FindOpeningSquareBracket(expression, expression.Length - 1);
 			if (openBracket > 0)
 			{
 				expression = expression.Substring(0, openBracket).TrimEnd();
@@ -993,7 +996,7 @@ internal static class Copyright_LorriVik_g1241
 		}
 		if (expression.EndsWith(')'))
 		{
-			if (Copyright_LorriVik_g501._g508(name, "get") || Copyright_LorriVik_g501._g508(name, "Get"))
+			if (StringExtensions.StartsWithOrdinal(name, "get") || StringExtensions.StartsWithOrdinal(name, "Get"))
 			{
 				return true;
 			}
@@ -1014,7 +1017,7 @@ internal static class Copyright_LorriVik_g1241
 		}
 		if (expression.EndsWith(']'))
 		{
-			int openBracket = _g107._g118(expression, expression.Length - 1);
+			int openBracket = BracketHelper.FindOpeningSquareBracket(expression, expression.Length - 1);
 			if (openBracket > 0)
 			{
 				expression = expression.Substring(0, openBracket).TrimEnd();
@@ -1039,7 +1042,7 @@ internal static class Copyright_LorriVik_g1241
 		default:
 			// Reached unless '(' or '=' follows. position > 1 guards the read two characters back.
 			// A ')' there, or the names ToString and GetEnumerator, keep the reference.
-			if (position > 1 && line[position - 2] != ')' && name != "ToString" && name != "GetEnumerator" && Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1646(qualifier))
+			if (position > 1 && line[position - 2] != ')' && name != "ToString" && name != "GetEnumerator" && ElvaLin_g2456._g2420.IsEnumType(qualifier))
 			{
 				return true;
 			}
@@ -1048,7 +1051,7 @@ internal static class Copyright_LorriVik_g1241
 		return false;
 	}
 
-	public static bool Copyright_LorriVik_g1271(Copyright_LorriVik_g151 scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, bool isStatic, string qualifier, string outerType, _g149 codeOrigin, _g163 method)
+	public static bool Copyright_LorriVik_g1271(VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, bool isStatic, string qualifier, string outerType, CodeOrigin codeOrigin, FindEntry method)
 	{
 		if (qualifier.Length == 0)
 		{
@@ -1060,7 +1063,7 @@ internal static class Copyright_LorriVik_g1241
 			return false;
 		}
 		bool checkQualifierType = true;
-		if (scope == Copyright_LorriVik_g151.ClassLevel)
+		if (scope == VariableScope.ClassLevel)
 		{
 			if (isStatic)
 			{
@@ -1070,7 +1073,7 @@ internal static class Copyright_LorriVik_g1241
 				}
 				if (checkQualifierType)
 				{
-					if (qualifier == _g1197.Copyright_LorriVik_g1236 || qualifier == _g1197._g1237)
+					if (qualifier == Keywords.ThisKeyword || qualifier == Keywords.BaseName)
 					{
 						return true;
 					}
@@ -1092,23 +1095,23 @@ internal static class Copyright_LorriVik_g1241
 				}
 				return false;
 			}
-			if (qualifier == _g1197.Copyright_LorriVik_g1236)
+			if (qualifier == Keywords.ThisKeyword)
 			{
 				return true;
 			}
 			// Outside the static path, _g1237 qualifies only when type parameters exist.
-			if (qualifier == _g1197._g1237 && typeParameters.Count > 0)
+			if (qualifier == Keywords.BaseName && typeParameters.Count > 0)
 			{
 				return true;
 			}
 			if (_g1945._g1649(qualifier, out string parsedName, out string parsedArguments, out string parsedSuffix, true, false))
 			{
-				if (_g1945._g2048(parsedName, _g2419._g2420._g1514))
+				if (_g1945._g2048(parsedName, EnclosingTypes.Instance.QualifiedClassName))
 				{
 					return true;
 				}
 				int arity = ((parsedArguments.Length <= 0) ? 0 : _g944._g953(parsedSuffix));
-				if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1641(parsedName, arity, outerType, typeParameterCount))
+				if (ElvaLin_g2456._g2420.InheritsFrom(parsedName, arity, outerType, typeParameterCount))
 				{
 					return true;
 				}
@@ -1145,7 +1148,7 @@ internal static class Copyright_LorriVik_g1241
 			{
 				return true;
 			}
-			if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1641(baseName, 0, containingType, typeParameterCount))
+			if (ElvaLin_g2456._g2420.InheritsFrom(baseName, 0, containingType, typeParameterCount))
 			{
 				return true;
 			}
@@ -1178,11 +1181,11 @@ internal static class Copyright_LorriVik_g1241
 				{
 					return true;
 				}
-				if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1641(typeName, arity, containingType, typeParameterCount))
+				if (ElvaLin_g2456._g2420.InheritsFrom(typeName, arity, containingType, typeParameterCount))
 				{
 					return true;
 				}
-				if (Copyright_LorriVik_g2456._g2420._g1638(typeName, arity, containingType))
+				if (ElvaLin_g2456._g2420.ImplementsType(typeName, arity, containingType))
 				{
 					return true;
 				}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Copyright.LorriVik.JavaToCPlusLogic;
 
 /// <summary>
 /// Applies the user's find-and-replace rules in list order, so each rule sees the text already
@@ -16,15 +17,15 @@ public static class CustomReplacements
     internal static bool ApplyPreConversionToLine(ref string line)
     {
         string original = line;
-        for (int index = 0; index < _g1805._g1529.Count; index++)
+        for (int index = 0; index < DorbevoOptions.StringReplacements.Count; index++)
         {
-            _g159 rule = _g1805._g1529[index];
-            if (rule._active && rule._find.Length > 0 && !rule._g160 && Copyright_LorriVik_g501._g512(rule._find, "\\n") == -1 && rule._find.IndexOf('\n') == -1)
+            FindReplaceOption rule = DorbevoOptions.StringReplacements[index];
+            if (rule._active && rule._find.Length > 0 && !rule.PostConversion && StringExtensions.IndexOfOrdinal(rule._find, "\\n") == -1 && rule._find.IndexOf('\n') == -1)
             {
                 string replacement = Unescape(rule._replace);
                 // Where the _g1558 check holds for the line, only rules with _matchInComments set
                 // are applied.
-                if (!_g1542._g1558(line, 0, _g133.Copyright_LorriVik_g136, true, true) || rule._matchInComments)
+                if (!_g1542._g1558(line, 0, CommentHelper.CurrentCommentStart, true, true) || rule._matchInComments)
                 {
                     if (rule._regex)
                     {
@@ -97,13 +98,13 @@ public static class CustomReplacements
     /// </summary>
     public static void ApplyPreConversionMultiLine(ref string code)
     {
-        if (_g1805._g1529.Count == 0)
+        if (DorbevoOptions.StringReplacements.Count == 0)
             return;
         code = code.Replace("\r\n", "\n");
-        for (int index = 0; index < _g1805._g1529.Count; index++)
+        for (int index = 0; index < DorbevoOptions.StringReplacements.Count; index++)
         {
-            _g159 rule = _g1805._g1529[index];
-            if (rule._active && rule._find.Length > 0 && !rule._g160)
+            FindReplaceOption rule = DorbevoOptions.StringReplacements[index];
+            if (rule._active && rule._find.Length > 0 && !rule.PostConversion)
             {
                 string find = Unescape(rule._find);
                 string replacement = Unescape(rule._replace);
@@ -135,7 +136,7 @@ public static class CustomReplacements
     /// </summary>
     internal static void ApplyPostConversion(ref string code)
     {
-        if (_g1805._g1529.Count == 0)
+        if (DorbevoOptions.StringReplacements.Count == 0)
             return;
         ApplyPostConversionMultiLine(ref code);
         ApplyPostConversionPerLine(ref code);
@@ -172,13 +173,13 @@ public static class CustomReplacements
     private static bool ApplyPostConversionToLine(ref string line, ref string comment)
     {
         string original = line;
-        for (int index = 0; index < _g1805._g1529.Count; index++)
+        for (int index = 0; index < DorbevoOptions.StringReplacements.Count; index++)
         {
-            _g159 rule = _g1805._g1529[index];
-            if (rule._active && rule._find.Length > 0 && rule._g160 && Copyright_LorriVik_g501._g512(rule._find, "\\n") == -1 && rule._find.IndexOf('\n') == -1)
+            FindReplaceOption rule = DorbevoOptions.StringReplacements[index];
+            if (rule._active && rule._find.Length > 0 && rule.PostConversion && StringExtensions.IndexOfOrdinal(rule._find, "\\n") == -1 && rule._find.IndexOf('\n') == -1)
             {
                 string replacement = Unescape(rule._replace);
-                if (!_g1542._g1558(line, 0, _g133.Copyright_LorriVik_g136, true, true) || rule._matchInComments)
+                if (!_g1542._g1558(line, 0, CommentHelper.CurrentCommentStart, true, true) || rule._matchInComments)
                 {
                     if (rule._regex)
                     {
@@ -222,10 +223,10 @@ public static class CustomReplacements
     /// </summary>
     private static void ApplyPostConversionMultiLine(ref string code)
     {
-        for (int index = 0; index < _g1805._g1529.Count; index++)
+        for (int index = 0; index < DorbevoOptions.StringReplacements.Count; index++)
         {
-            _g159 rule = _g1805._g1529[index];
-            if (rule._active && rule._find.Length > 0 && rule._g160)
+            FindReplaceOption rule = DorbevoOptions.StringReplacements[index];
+            if (rule._active && rule._find.Length > 0 && rule.PostConversion)
             {
                 string find = Unescape(rule._find);
                 string replacement = Unescape(rule._replace);

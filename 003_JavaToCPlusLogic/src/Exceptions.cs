@@ -50,7 +50,7 @@ internal static class Exceptions
             return false;
         }
 
-        public static void AddIfSystemOrCustomException(ref string source, string name, ConvertIfStatement ex, string initializingValue = "")
+        public static void AddIfSystemOrCustomException(ref string source, string name, IncludeTracker ex, string initializingValue = "")
         {
             // A disabled option, a listed standard exception, a SystemCustomSet entry or a
             // SuperClass type each leave source untouched and register nothing.
@@ -80,7 +80,7 @@ internal static class Exceptions
             // class, flag ex, replace name with className as a whole word, and record className.
             if (initializingValue.Length == 0)
             {
-                HelperClasses.Require(HelperClassType.ExceptionHelper);
+                HelperClassManager.AddHelperClass(HelperClassType.ExceptionHelper);
                 if (ex != null)
                 {
                     ex.IsExceptionType();
@@ -93,7 +93,7 @@ internal static class Exceptions
                 }
             else if (Split(initializingValue, ',', false).Count == 1 && LiteralHelper.IsCharacters(initializingValue))
             {
-                HelperClasses.Require(HelperClassType.ExceptionHelper);
+                HelperClassManager.AddHelperClass(HelperClassType.ExceptionHelper);
                 if (ex != null)
                 {
                     ex.IsExceptionType();
@@ -199,10 +199,10 @@ internal static class Exceptions
                 int nextIsoIndex = IndexOf(source, statement, isoIndex) + statement.Length;
                 if (GetCharAtIndex(source, nextIsoIndex) == '(')
                 {
-                int endCtorArgListIndex = ConvertMethodHelper.IndexOfEndArgList(source, beginCtorArgListIndex);
+                int endCtorArgListIndex = BracketHelper.FindClosingBracket(source, beginCtorArgListIndex);
                 if (endCtorArgListIndex > -1)
                 {
-                    string ctorArgList = ConvertMethodHelper.GetSourceCodeBetween(source, beginCtorArgListIndex, endCtorArgListIndex);
+                    string ctorArgList = BracketHelper.GetBracketContents(source, beginCtorArgListIndex, endCtorArgListIndex);
                     if (ctorArgList.Length > 0)
                     {
                         var leftRightSplitter = Split(ctorArgList, ',', false);

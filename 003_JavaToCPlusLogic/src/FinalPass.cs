@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using JavaToCPlusLogic;
+using JavaToCPlusTranslator;
 
 public static class FinalPass
 {
@@ -79,13 +81,13 @@ public static class FinalPass
                         // Duplicate commented-out statements are dropped. A commented
                         // static_assert is converted as code: "//static_assert(x);" becomes
                         // "static_assert(x);". Any other comment is treated as a comment line.
-                        if (conversionIsComplete == false && TextUtility.StartsWithCode(conditionalStatement, 0, CommentHandling.CommentPrefix, true, true))
+                        if (conversionIsComplete == false && TextUtility.StartsWithCode(conditionalStatement, 0, CommentHelper.CommentHeaderStart, true, true))
                         {
                             if (SpecialMiddlePassCaseHandling.IsDuplicateCommentedStatement(blockStatements, conditionalStatement, i))
                             {
                                 continue;
                             }
-                            if (TextUtility.StartsWithCode(conditionalStatement, 0, CommentHandling.CommentPrefix + "static_assert", true, true))
+                            if (TextUtility.StartsWithCode(conditionalStatement, 0, CommentHelper.CommentHeaderStart + "static_assert", true, true))
                             {
                                 conditionalStatement = TextUtility.GetLeadingWhiteSpace(conditionalStatement) + conditionalStatement.TrimStart().TrimStart('/');
                             }
@@ -131,7 +133,7 @@ public static class FinalPass
                             // The trailing comment is taken off before conversion so it is not
                             // rewritten. It is written back after the statement as the conversion
                             // indicator.
-                            CommentHandling.ExtractTrailingComment(ref conditionalStatement, out conversionIndicator);
+                            CommentHelper.Remove(ref conditionalStatement, out conversionIndicator);
                             ConversionSettings.CurrentStatement = conditionalStatement;
                             if (conversionIndicator.Length > 0)
                             {
@@ -140,7 +142,7 @@ public static class FinalPass
 
                             // A namespace line that holds its brace is written without conversion
                             // or formatting.
-                            if (OrdinalText.StartsWith(conditionalStatement, LanguageConstant.NamespaceKeyword + " ") && conditionalStatement.IndexOf('{') > -1)
+                            if (OrdinalText.StartsWith(conditionalStatement, Keywords.NamespaceKeyword + " ") && conditionalStatement.IndexOf('{') > -1)
                             {
                                 isBlockOpeningLine = true;
                                 conversionIsComplete = true;
@@ -159,15 +161,15 @@ public static class FinalPass
                                 if (conversionIndicator.Contains("Dorbevo note: chained constructor call")) // deal with constructor chain calls
                                 {
                                     conversionIndicator = conversionIndicator.Replace("Dorbevo note: chained constructor call", ""); // we don't want this to appear in comment
-                                    int nextNonBlankLine = BlockStatementHelpers.NextNonBlankStatementIndex(blockStatements, i + 1);
+                                    int nextNonBlankLine = ExpressionHelper.NextNonBlankLine(blockStatements, i + 1);
                                     if (nextNonBlankLine > -1 && TextUtility.StartsWithCode(blockStatements[nextNonBlankLine], 0, '{', true))
                                     {
-                                        int nextNextNonBlankLine = BlockStatementHelpers.NextNonBlankStatementIndex(blockStatements, nextNonBlankLine + 1);
+                                        int nextNextNonBlankLine = ExpressionHelper.NextNonBlankLine(blockStatements, nextNonBlankLine + 1);
                                         if (nextNextNonBlankLine > -1)
                                         {
                                             string follower = blockStatements[nextNextNonBlankLine].Trim();
                                             string followerComment;
-                                            CommentHandling.ExtractTrailingComment(ref follower, out followerComment);
+                                            CommentHelper.Remove(ref follower, out followerComment);
                                             if (followerComment.Length > 0)
                                             {
                                                 if (string.IsNullOrWhiteSpace(conversionIndicator))
@@ -183,17 +185,17 @@ public static class FinalPass
                                             if (follower.EndsWith(';') == false && TextUtility.IndexOfCode(follower, "[&]", 0, true) > -1)
                                             {
                                                 int leftParenthesisIndex = follower.IndexOf('(');
-                                                int rightParenthesisIndex = ParenthesisMatcher.FindMatchingRightParenthesis(follower, leftParenthesisIndex);
+                                                int rightParenthesisIndex = BracketHelper.FindClosingBracket(follower, leftParenthesisIndex);
                                                 if (rightParenthesisIndex == -1) // then get all to the right parentheses
                                                 {
                                                     for (int expressionContinuationLineNumber = nextNextNonBlankLine + 1; expressionContinuationLineNumber < blockStatements.Count; expressionContinuationLineNumber++)
                                                     {
                                                         string expressionContinuationTrimmedLine = blockStatements[expressionContinuationLineNumber].Trim();
                                                         string expressionContinuationComment;
-                                                        CommentHandling.ExtractTrailingComment(ref expressionContinuationTrimmedLine, out expressionContinuationComment);
+                                                        CommentHelper.Remove(ref expressionContinuationTrimmedLine, out expressionContinuationComment);
                                                         follower += expressionContinuationTrimmedLine;
                                                         blockStatements[expressionContinuationLineNumber] = "ignore";
-                                                        rightParenthesisIndex = ParenthesisMatcher.FindMatchingRightParenthesis(follower, leftParenthesisIndex);
+                                                        rightParenthesisIndex = BracketHelper.FindClosingBracket(follower, leftParenthesisIndex);
                                                         if (rightParenthesisIndex > -1)
                                                         {
                                                             if (rightParenthesisIndex + 1 < follower.Length)
@@ -260,10 +262,10 @@ public static class FinalPass
                                 {
                                     ConversionHelpers.ConvertAccessModifiers(ref conditionalStatement);
                                 }
-                                CastConversion.ConvertCasts(ref conditionalStatement);
+                                OtherReplacements.ConvertCasts(ref conditionalStatement);
                                 // Java digit separators become C++ ones: 1_000_000 becomes
                                 // 1'000'000.
-                                BlockStatementHelpers.ReplaceNumericSeparators(ref conditionalStatement, '_', '\'');
+                                ExpressionHelper.ReplaceDigitSeparators(ref conditionalStatement, '_', '\'');
                                 StatisticsCollector.StatisticsCollector.CollectStatementResults(result);
                             }
                         }
@@ -349,7 +351,7 @@ public static class FinalPass
                 // there is no indicator, and it is cleared once written.
                 if (conversionIndicator.Length > 0)
                 {
-                    result.Append(" " + Options.Formatting.FormatComment(CommentHandling.CommentPrefix + conversionIndicator));
+                    result.Append(" " + Options.Formatting.FormatComment(CommentHelper.CommentHeaderStart + conversionIndicator));
                 }
                 else if (convertedLine.Length > 0)
                 {
@@ -426,7 +428,7 @@ public static class FinalPass
             }
             else
             {
-                convertedUnit = ConversionHelpers.AddIncludeGuards(convertedUnit, className);
+                convertedUnit = JavaConversion.AddHeaderGuard(convertedUnit, className);
             }
         }
 

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Copyright.LorriVik.JavaToCPlusLogic;
+using LorriVik;
 
 /// <summary>
 /// This class rewrites calls in a single converted line. Each method takes the line by ref and
@@ -15,7 +17,7 @@ internal static class FunctionReplacement
 		{
 			// position + 1 skips the '.' that the match pattern includes, so only the method name
 			// is replaced.
-			line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, position + 1, methodName.Length, replacement);
+			line = StringExtensions.ReplaceAt(line, position + 1, methodName.Length, replacement);
 			return true;
 		}
 
@@ -27,7 +29,7 @@ internal static class FunctionReplacement
 		if (line.IndexOf('(') > -1 && position < line.Length && _g1542._g1558(line, position, '.' + methodName + '(', false, true))
 		{
 			int beginParenPos = line.IndexOf('(', position);
-			string arguments = _g107._g109(line, beginParenPos);
+			string arguments = BracketHelper.GetBracketContents(line, beginParenPos);
 			if (arguments.Length == 0 && argumentCount > 0)
 				return false;
 
@@ -38,7 +40,7 @@ internal static class FunctionReplacement
 			// count of 0, which the two early returns above enforce.
 			if (arguments.Length == 0 && argumentCount == 0 || (arguments.Length > 0 && _g1542._g1578(arguments, ',', false).Count == argumentCount))
 			{
-				line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, position + 1, methodName.Length, replacement);
+				line = StringExtensions.ReplaceAt(line, position + 1, methodName.Length, replacement);
 				return true;
 			}
 		}
@@ -59,29 +61,29 @@ internal static class FunctionReplacement
 			if (AppCore._g43)
 				return;
 
-			int posOfType = _g1707._g1749(line, searchBeginPos, functionName, out string variableName);
+			int posOfType = ExpressionHelper.FindCallParenthesis(line, searchBeginPos, functionName, out string variableName);
 
 			if (posOfType > -1)
 			{
 				// Find the end of the method arguments.
-				int endParen = _g107._g112(line, posOfType);
+				int endParen = BracketHelper.FindClosingBracket(line, posOfType);
 				if (endParen > -1)
 				{
 					// Get the arguments.
-					string arguments = _g107._g109(line, posOfType, endParen);
+					string arguments = BracketHelper.GetBracketContents(line, posOfType, endParen);
 
 					if (arguments.Length > 0)
 					{
 						List<string> parameters = _g1542._g1578(arguments, ',', false);
 						if (parameters.Count == 1)
 						{
-							// Arguments that pass _g962._g967 are used as they are. Any other
+							// Arguments that pass IdentifierHelper.IsIdentifier are used as they are. Any other
 							// argument is parenthesised so the '.' applies to the whole
 							// expression, e.g. f(a + b) becomes (a + b).m().
-							if (_g962._g967(arguments))
-								line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + methodName + "()");
+							if (IdentifierHelper.IsIdentifier(arguments))
+								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + methodName + "()");
 							else
-								line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, 1 + endParen - searchBeginPos, '(' + arguments + ")." + methodName + "()");
+								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, '(' + arguments + ")." + methodName + "()");
 						}
 					}
 				}
@@ -89,7 +91,7 @@ internal static class FunctionReplacement
 		}
 	}
 
-	public static void ReplaceFunctionWithMethod(ref string line, string functionName, string methodName, _g152 argumentType, string wrapper)
+	public static void ReplaceFunctionWithMethod(ref string line, string functionName, string methodName, PrimitiveType argumentType, string wrapper)
 	{
 		int searchBeginPos = -1;
 
@@ -98,33 +100,33 @@ internal static class FunctionReplacement
 			if (AppCore._g43)
 				return;
 
-			int posOfType = _g1707._g1749(line, searchBeginPos, functionName, out string variableName);
+			int posOfType = ExpressionHelper.FindCallParenthesis(line, searchBeginPos, functionName, out string variableName);
 
 			if (posOfType > -1)
 			{
 				// Find the end of the method arguments.
-				int endParen = _g107._g112(line, posOfType);
+				int endParen = BracketHelper.FindClosingBracket(line, posOfType);
 				if (endParen > -1)
 				{
 					// Get the arguments.
-					string arguments = _g107._g109(line, posOfType, endParen);
+					string arguments = BracketHelper.GetBracketContents(line, posOfType, endParen);
 
 					if (arguments.Length > 0)
 					{
 						List<string> parameters = _g1542._g1578(arguments, ',', false);
 						if (parameters.Count == 1)
 						{
-							// Checks are made in order: the _g967 test, then a matching argument
+							// Checks are made in order: the IsIdentifier test, then a matching argument
 							// type, then the wrapper if one is given, and only then plain
 							// parentheses.
-							if (_g962._g967(arguments))
-								line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + methodName + "()");
+							if (IdentifierHelper.IsIdentifier(arguments))
+								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + methodName + "()");
 							else if (_g1945.Copyright_LorriVik_g2016(arguments) == argumentType)
-								line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + methodName + "()");
+								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + methodName + "()");
 							else if (wrapper.Length > 0)
-								line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, 1 + endParen - searchBeginPos, wrapper + '(' + arguments + ")." + methodName + "()");
+								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, wrapper + '(' + arguments + ")." + methodName + "()");
 							else
-								line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, 1 + endParen - searchBeginPos, '(' + arguments + ")." + methodName + "()");
+								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, '(' + arguments + ")." + methodName + "()");
 						}
 					}
 				}
@@ -132,7 +134,7 @@ internal static class FunctionReplacement
 		}
 	}
 
-	public static void ReplaceFunctionWithMember(ref string line, string functionName, string memberName, _g152 argumentType, string wrapper)
+	public static void ReplaceFunctionWithMember(ref string line, string functionName, string memberName, PrimitiveType argumentType, string wrapper)
 	{
 		int searchBeginPos = -1;
 
@@ -141,30 +143,30 @@ internal static class FunctionReplacement
 			if (AppCore._g43)
 				return;
 
-			int posOfType = _g1707._g1749(line, searchBeginPos, functionName, out string variableName);
+			int posOfType = ExpressionHelper.FindCallParenthesis(line, searchBeginPos, functionName, out string variableName);
 
 			if (posOfType > -1)
 			{
 				// Find the end of the method arguments.
-				int endParen = _g107._g112(line, posOfType);
+				int endParen = BracketHelper.FindClosingBracket(line, posOfType);
 				if (endParen > -1)
 				{
 					// Get the arguments.
-					string arguments = _g107._g109(line, posOfType, endParen);
+					string arguments = BracketHelper.GetBracketContents(line, posOfType, endParen);
 
 					if (arguments.Length > 0)
 					{
 						List<string> parameters = _g1542._g1578(arguments, ',', false);
 						if (parameters.Count == 1)
 						{
-							if (_g962._g967(arguments))
-								line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + memberName);
+							if (IdentifierHelper.IsIdentifier(arguments))
+								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + memberName);
 							else if (_g1945.Copyright_LorriVik_g2016(arguments) == argumentType)
-								line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + memberName);
+								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + memberName);
 							else if (wrapper.Length > 0)
-								line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, 1 + endParen - searchBeginPos, wrapper + '(' + arguments + ")." + memberName);
+								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, wrapper + '(' + arguments + ")." + memberName);
 							else
-								line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, 1 + endParen - searchBeginPos, '(' + arguments + ")." + memberName);
+								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, '(' + arguments + ")." + memberName);
 						}
 					}
 				}
@@ -184,11 +186,11 @@ internal static class FunctionReplacement
 			if (AppCore._g43)
 				return false;
 
-			int posOfType = _g1707._g1749(line, searchBeginPos, functionName, out string variableName);
+			int posOfType = ExpressionHelper.FindCallParenthesis(line, searchBeginPos, functionName, out string variableName);
 
 			if (posOfType > -1)
 			{
-				string arguments = _g107._g109(line, posOfType);
+				string arguments = BracketHelper.GetBracketContents(line, posOfType);
 				if (arguments.Length == 0 && argumentCount > 0)
 					continue;
 
@@ -199,10 +201,10 @@ internal static class FunctionReplacement
 				{
 					// This returns false as soon as the name fails this check. Any replacements
 					// already made earlier in this call stay in the line.
-					if (functionName.IndexOf('.') == -1 && (!_g53.Copyright_LorriVik_g66 || functionName.IndexOf(':') <= -1) && Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1671(functionName))
+					if (functionName.IndexOf('.') == -1 && (!LanguageSettings.IsCpp || functionName.IndexOf(':') <= -1) && ElvaLin_g2456._g2420.IsMethod(functionName))
 						return false;
 
-					line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, functionName.Length, replacement);
+					line = StringExtensions.ReplaceAt(line, searchBeginPos, functionName.Length, replacement);
 					foundFunction = true;
 				}
 			}
@@ -225,16 +227,16 @@ internal static class FunctionReplacement
 			if (AppCore._g43)
 				return false;
 
-			string qualifier = _g1707._g1772(line, searchBeginPos, _g1705.None).Trim();
+			string qualifier = ExpressionHelper.GetLeftOperand(line, searchBeginPos, OperatorPrecedence.None).Trim();
 			// A call with no qualifier has nothing to move into the argument list, so it is
 			// skipped.
 			if (qualifier.Length > 0)
 			{
-				int beginExpressionPos = Copyright_LorriVik_g501._g517(line, qualifier, searchBeginPos);
+				int beginExpressionPos = StringExtensions.LastIndexOfOrdinal(line, qualifier, searchBeginPos);
 				// Adding 1 moves the end from the '(' of "()" to its ')', so the whole call is
 				// replaced.
-				int endExpressionPos = Copyright_LorriVik_g501._g512(line, "()", searchBeginPos) + 1;
-				line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, beginExpressionPos, 1 + endExpressionPos - beginExpressionPos, functionName + '(' + qualifier.Trim() + ')');
+				int endExpressionPos = StringExtensions.IndexOfOrdinal(line, "()", searchBeginPos) + 1;
+				line = StringExtensions.ReplaceAt(line, beginExpressionPos, 1 + endExpressionPos - beginExpressionPos, functionName + '(' + qualifier.Trim() + ')');
 				foundFunction = true;
 			}
 		}
@@ -246,12 +248,12 @@ internal static class FunctionReplacement
 			if (AppCore._g43)
 				return false;
 
-			string qualifier = _g1707._g1772(line, searchBeginPos, _g1705.None).Trim();
+			string qualifier = ExpressionHelper.GetLeftOperand(line, searchBeginPos, OperatorPrecedence.None).Trim();
 			if (qualifier.Length > 0)
 			{
-				int beginExpressionPos = Copyright_LorriVik_g501._g517(line, qualifier, searchBeginPos);
-				int endExpressionPos = Copyright_LorriVik_g501._g512(line, "()", searchBeginPos) + 1;
-				line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, beginExpressionPos, 1 + endExpressionPos - beginExpressionPos, functionName + '(' + qualifier.Trim() + ')');
+				int beginExpressionPos = StringExtensions.LastIndexOfOrdinal(line, qualifier, searchBeginPos);
+				int endExpressionPos = StringExtensions.IndexOfOrdinal(line, "()", searchBeginPos) + 1;
+				line = StringExtensions.ReplaceAt(line, beginExpressionPos, 1 + endExpressionPos - beginExpressionPos, functionName + '(' + qualifier.Trim() + ')');
 				foundFunction = true;
 			}
 		}
@@ -269,23 +271,23 @@ internal static class FunctionReplacement
 			if (AppCore._g43)
 				return false;
 
-			int posOfType = _g1707._g1749(line, searchBeginPos, functionName, out string variableName);
+			int posOfType = ExpressionHelper.FindCallParenthesis(line, searchBeginPos, functionName, out string variableName);
 
 			if (posOfType > -1)
 			{
 				// Find the end of the method arguments.
-				int endParen = _g107._g112(line, posOfType);
+				int endParen = BracketHelper.FindClosingBracket(line, posOfType);
 
 				if (endParen > -1)
 				{
-					string arguments = _g107._g109(line, posOfType, endParen);
+					string arguments = BracketHelper.GetBracketContents(line, posOfType, endParen);
 					if (arguments.Length == 0)
 					{
 						// The "()" is removed before the name is replaced. It lies after
 						// searchBeginPos, so removing it leaves that index valid, whereas a
 						// replacement of a different length would shift posOfType.
 						line = line.Remove(posOfType, 1 + endParen - posOfType);
-						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, functionName.Length, replacement);
+						line = StringExtensions.ReplaceAt(line, searchBeginPos, functionName.Length, replacement);
 						foundFunction = true;
 					}
 				}
@@ -302,16 +304,16 @@ internal static class FunctionReplacement
 			int beginParenPos = line.IndexOf('(', position + variableName.Length + 1 + methodName.Length);
 
 			// Find the end of the method arguments.
-			int endParen = _g107._g112(line, beginParenPos);
+			int endParen = BracketHelper.FindClosingBracket(line, beginParenPos);
 			if (endParen > -1)
 			{
 				// Get the arguments.
-				string arguments = _g107._g109(line, beginParenPos, endParen);
+				string arguments = BracketHelper.GetBracketContents(line, beginParenPos, endParen);
 				if (arguments.Length > 0)
 				{
 					List<string> args = _g1542._g1578(arguments, ',', false);
 					if (args.Count == 1)
-						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, position, 1 + endParen - position, variableName + '[' + args[0].Trim() + ']');
+						line = StringExtensions.ReplaceAt(line, position, 1 + endParen - position, variableName + '[' + args[0].Trim() + ']');
 				}
 			}
 
@@ -347,7 +349,7 @@ internal static class FunctionReplacement
 			}
 			else
 			{
-				string qualifier = _g1707._g1772(line, methodPos, _g1705.None);
+				string qualifier = ExpressionHelper.GetLeftOperand(line, methodPos, OperatorPrecedence.None);
 				if (qualifier.Length > 0 && !_g1542._g1558(line, 0, qualifier + '.' + methodName + '(', true, false))
 					return false;
 			}
@@ -364,11 +366,11 @@ internal static class FunctionReplacement
 			else
 				beginParenPos = line.IndexOf('(', methodPos + methodName.Length);
 			// Find the end of the method arguments.
-			int endParen = _g107._g112(line, beginParenPos);
+			int endParen = BracketHelper.FindClosingBracket(line, beginParenPos);
 			if (endParen > -1)
 			{
 				// Get the arguments.
-				string arguments = _g107._g109(line, beginParenPos, endParen);
+				string arguments = BracketHelper.GetBracketContents(line, beginParenPos, endParen);
 				if (arguments.Length > 0 && _g1542._g1578(arguments, ',', false).Count == 1)
 				{
 					bool getMethod = false;
@@ -381,9 +383,9 @@ internal static class FunctionReplacement
 					if (getMethod)
 					{
 						if (hasQualifier)
-							line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, methodPos, 1 + endParen - methodPos, qualifierName + '.' + propertyName + " = " + arguments);
+							line = StringExtensions.ReplaceAt(line, methodPos, 1 + endParen - methodPos, qualifierName + '.' + propertyName + " = " + arguments);
 						else
-							line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, methodPos, 1 + endParen - methodPos, propertyName + " = " + arguments);
+							line = StringExtensions.ReplaceAt(line, methodPos, 1 + endParen - methodPos, propertyName + " = " + arguments);
 						return true;
 					}
 				}
@@ -403,11 +405,11 @@ internal static class FunctionReplacement
 		{
 			int beginParenPos = line.IndexOf('(', methodPos + variableName.Length + 1 + methodName.Length);
 			// Find the end of the method arguments.
-			int endParen = _g107._g112(line, beginParenPos);
+			int endParen = BracketHelper.FindClosingBracket(line, beginParenPos);
 			if (endParen > -1)
 			{
 				// Get the arguments.
-				string arguments = _g107._g109(line, beginParenPos, endParen);
+				string arguments = BracketHelper.GetBracketContents(line, beginParenPos, endParen);
 				if (arguments.Length > 0)
 				{
 					List<string> args = _g1542._g1578(arguments, ',', false);
@@ -420,7 +422,7 @@ internal static class FunctionReplacement
 							setMethod = true;
 
 						if (setMethod)
-							line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, methodPos, 1 + endParen - methodPos, variableName + '[' + args[0].Trim() + "] = " + args[1].Trim());
+							line = StringExtensions.ReplaceAt(line, methodPos, 1 + endParen - methodPos, variableName + '[' + args[0].Trim() + "] = " + args[1].Trim());
 					}
 				}
 			}
@@ -450,13 +452,13 @@ internal static class FunctionReplacement
 				{
 					int posOfType = line.IndexOf('(', searchBeginPos);
 					// Find the end of the method arguments.
-					int endParen = _g107._g112(line, posOfType);
+					int endParen = BracketHelper.FindClosingBracket(line, posOfType);
 					if (endParen > -1)
 					{
 						// Get the arguments.
-						string arguments = _g107._g109(line, posOfType, endParen);
+						string arguments = BracketHelper.GetBracketContents(line, posOfType, endParen);
 						if (arguments.Length == 0 && argumentCount == 0 || (arguments.Length > 0 && _g1542._g1578(arguments, ',', false).Count == argumentCount))
-							line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments);
+							line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments);
 					}
 				}
 			}
@@ -479,7 +481,7 @@ internal static class FunctionReplacement
 				{
 					int posOfType = line.IndexOf('(', searchBeginPos);
 					// Find the end of the method arguments.
-					int endParen = _g107._g112(line, posOfType);
+					int endParen = BracketHelper.FindClosingBracket(line, posOfType);
 					// When the call is directly followed by '.', the whole call is wrapped in
 					// parentheses so the member access applies to the cast result, e.g. f(x).m
 					// becomes (static_cast<T>(x)).m.
@@ -494,7 +496,7 @@ internal static class FunctionReplacement
 						searchBeginPos++;
 					}
 
-					line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, functionName.Length, "static_cast<" + typeName + ">");
+					line = StringExtensions.ReplaceAt(line, searchBeginPos, functionName.Length, "static_cast<" + typeName + ">");
 				}
 			}
 		}
@@ -514,14 +516,14 @@ internal static class FunctionReplacement
 				{
 					int posOfType = line.IndexOf('(', searchBeginPos);
 					// Find the end of the method arguments.
-					int endParen = _g107._g112(line, posOfType);
+					int endParen = BracketHelper.FindClosingBracket(line, posOfType);
 					if (endParen != -1)
 					{
-						string arguments = _g107._g109(line, posOfType, endParen);
+						string arguments = BracketHelper.GetBracketContents(line, posOfType, endParen);
 						// A count of 0 or less accepts an empty argument list. f(a) becomes (new
 						// T(a)).m.
 						if (arguments.Length == 0 && argumentCount <= 0 || (arguments.Length > 0 && _g1542._g1578(arguments, ',', false).Count == argumentCount))
-							line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, searchBeginPos, 1 + endParen - searchBeginPos, "(new " + typeName + '(' + arguments + "))." + methodName);
+							line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, "(new " + typeName + '(' + arguments + "))." + methodName);
 					}
 				}
 			}
@@ -533,14 +535,14 @@ internal static class FunctionReplacement
 		if (line.IndexOf('(') > -1)
 		{
 			int searchBeginPos = -1;
-			while ((searchBeginPos = _g1542._g1584(line, _g1197._g1234 + " " + typeName + '(', searchBeginPos + 1, !_g53._g65)) > -1)
+			while ((searchBeginPos = _g1542._g1584(line, Keywords.NewKeyword + " " + typeName + '(', searchBeginPos + 1, !LanguageSettings.IsCaseInsensitive)) > -1)
 			{
 				if (AppCore._g43)
 					return;
 
 				int posOfType = line.IndexOf('(', searchBeginPos);
 				// Find the end of the method arguments.
-				int endParen = _g107._g112(line, posOfType);
+				int endParen = BracketHelper.FindClosingBracket(line, posOfType);
 				if (endParen != -1 && endParen + 1 < line.Length)
 				{
 					int startPos;
@@ -556,11 +558,11 @@ internal static class FunctionReplacement
 
 					// This is the end index of the method name after the constructor's argument
 					// list. Everything from startPos up to it becomes function(args).
-					int posAfterLastQualifier = Copyright_LorriVik_g501._g512(line, methodName, endParen) + methodName.Length;
+					int posAfterLastQualifier = StringExtensions.IndexOfOrdinal(line, methodName, endParen) + methodName.Length;
 
-					string arguments = _g107._g109(line, posOfType, endParen);
+					string arguments = BracketHelper.GetBracketContents(line, posOfType, endParen);
 					if (arguments.Length == 0 && argumentCount <= 0 || (arguments.Length > 0 && _g1542._g1578(arguments, ',', false).Count == argumentCount))
-						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, startPos, posAfterLastQualifier - startPos, functionName + '(' + arguments + ')');
+						line = StringExtensions.ReplaceAt(line, startPos, posAfterLastQualifier - startPos, functionName + '(' + arguments + ')');
 				}
 			}
 		}

@@ -1,3 +1,5 @@
+using JavaToCPlusTranslator;
+
 /// <summary>
 /// All state is static and shared by every conversion in the process. A request stays until it is
 /// written or cleared.
@@ -104,10 +106,10 @@ public static class HelperClassManager
             {
                 // Assigning rather than appending discards any text left from an earlier write or
                 // from AddedHelperClasses.
-                HelperClassTypes[e].OutputText = "\r\n\r\n" + CommentSyntax.LineCommentPrefix + " Helper class added by " + AppCore.CurrentProductName + ":";
+                HelperClassTypes[e].OutputText = "\r\n\r\n" + CommentHelper.CommentHeaderStart + " Helper class added by " + AppCore.CurrentProductName + ":";
 
                 if (e == HelperClassEnum.ExceptionHelper)
-                    HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + ExceptionHelper.ExceptionHelperClassText;
+                    HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + Exceptions.NewCPlusExceptionClass;
 
                 else if (e == HelperClassEnum.StringHelper)
                 {
@@ -217,7 +219,7 @@ public static class HelperClassManager
                     // Unlike WriteAddedHelperClasses, no "Helper class added by" comment line is
                     // put in front, since each text becomes its own file.
                     if (i == HelperClassEnum.ExceptionHelper)
-                        HelperClassTypes[i].OutputText = ExceptionHelper.ExceptionHelperClassText;
+                        HelperClassTypes[i].OutputText = Exceptions.NewCPlusExceptionClass;
 
                     else if (i == HelperClassEnum.StringHelper)
                     {
@@ -297,7 +299,7 @@ public static class HelperClassManager
                     else if (Options.Current.UsePragmaOnce)
                         HelperClassTypes[i].OutputText = "#pragma once\r\n\r\n" + HelperClassTypes[i].OutputText;
                     else
-                        HelperClassTypes[i].OutputText = IncludeGuards.AddIncludeGuards(HelperClassTypes[i].OutputText, HelperClassTypes[i].HelperClassFileName);//Add ifndef statements
+                        HelperClassTypes[i].OutputText = JavaConversion.AddHeaderGuard(HelperClassTypes[i].OutputText, HelperClassTypes[i].HelperClassFileName);//Add ifndef statements
 
                     // In order to output newly added helper classes the HelperClassTypes[i].HelperClassAdded is cleared at
                     // the end of WriteAddedHelperClasses().  This allows them to be found and written after the

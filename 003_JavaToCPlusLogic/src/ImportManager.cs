@@ -59,7 +59,7 @@ internal static class ImportManager
     private static List<string>? GetAssemblyReferences(string packageName, int genericArgCount, string typeName)
     {
         string fullName = (packageName.Length > 0 ? packageName + "." : "") + typeName;
-        _g2503 typeInfo = Copyright_LorriVik_g2456._g2420._g1633(fullName);
+        MiscellaneousStatements typeInfo = ElvaLin_g2456._g2420.FindDataTypeExact(fullName);
         if (typeInfo != null && typeInfo._g494(out List<string> assemblyFiles))
         {
             return assemblyFiles;
@@ -75,7 +75,7 @@ internal static class ImportManager
     internal static bool TryRegisterType(string importName, out string packageName)
     {
         packageName = "";
-        _g1707._g1750(importName, out string typeName, out string genericArgs);
+        ExpressionHelper.SplitGenericType(importName, out string typeName, out string genericArgs);
         bool packageFound = false;
         int lastDotPos = typeName.LastIndexOf('.');
         if (lastDotPos > -1)
@@ -90,8 +90,8 @@ internal static class ImportManager
                 {
                     int genericArgCount = genericArgs.Length > 0 ? _g944._g953(genericArgs) : 0;
                     string fullName = (candidatePackage.Length > 0 ? candidatePackage + "." : "") + simpleName;
-                    List<_g1520>? typeMembers;
-                    _g2503 typeInfo = Copyright_LorriVik_g2456._g2420._g1633(fullName, genericArgCount);
+                    List<NestedTypeReference>? typeMembers;
+                    MiscellaneousStatements typeInfo = ElvaLin_g2456._g2420.FindDataTypeExact(fullName, genericArgCount);
                     if (typeInfo != null)
                     {
                         typeMembers = typeInfo._g363;
@@ -116,12 +116,12 @@ internal static class ImportManager
         if (!packageFound && !Copyright_LorriVik_g501._g508(typeName, "System"))
         {
             int genericArgCount = genericArgs.Length > 0 ? _g944._g953(genericArgs) : 0;
-            bool nameFound = Copyright_LorriVik_g2456._g2420._g1634(typeName, genericArgCount, out _g2503 typeInfo);
+            bool nameFound = ElvaLin_g2456._g2420.IsDataType(typeName, genericArgCount, out MiscellaneousStatements typeInfo);
             // A non-generic name can also pass the second check when the lookup failed, leaving
             // typeInfo null.
             if (nameFound || (genericArgCount == 0 && _g1945.Copyright_LorriVik_g2006(typeName)))
             {
-                List<_g1520>? typeMembers;
+                List<NestedTypeReference>? typeMembers;
                 if (typeInfo != null)
                 {
                     typeMembers = typeInfo._g363;

@@ -17,7 +17,7 @@ internal sealed class InvocationReplacement
 		// null name throws here.
 		if (originalMethodName.Length > 0)
 		{
-			ReplacementIndexInOriginalInvocation = MethodNameHelper.GetReplacementIndex(originalMethodName);
+			ReplacementIndexInOriginalInvocation = MethodNameHelper.GetReplacementIndex(originalInvocation, originalMethodName);
 		}
 	}
 

@@ -8,59 +8,59 @@ internal static class JavaToCPlusMessages
 	/// Dictionary.Add throws on a duplicate key, so every key added here must differ from every key
 	/// the three registries above have already added.
 	/// </summary>
-	public static void AddMessages(Dictionary<Copyright_LorriVik_g186, _g187> messages)
+	public static void AddMessages(Dictionary<ConversionIssue, ConvertComment> messages)
 	{
 		Copyright_LorriVik_g1316._g1324(messages);
 		_g640.Copyright_LorriVik_g641(messages);
 		_g1167.Copyright_LorriVik_g641(messages);
 
-		messages.Add(Copyright_LorriVik_g186.NotAllowedToSpecifyArgumentIndexInFormatSpecifiers, new _g187("Unlike Java, C++ does not allow you to specify the argument index (e.g., ...) in format specifiers:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.EnumMemberValueSpecificClassBody, new _g187("Enum value-specific class bodies are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.EnumMemberLambdaInConstructorCall, new _g187("Enum value constructions containing lambdas are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.StaticInitializerButNoClass, new _g187("This static initializer block is converted to a static constructor, but there is no current class:", _g1315.Note, false));
-		messages.Add(Copyright_LorriVik_g186.RecordsNotConverted, new _g187("Java 'records' are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.MembersCannotBeNamedSameAsEnclosingType, new _g187("Members cannot have the same name as their enclosing type:", _g1315.Note, false));
-		messages.Add(Copyright_LorriVik_g186.FieldCannotBeNamedSameAsMethod, new _g187("Field name conflicts with a method name of the current type:", _g1315.Note, false));
-		messages.Add(Copyright_LorriVik_g186.MethodNameConflictsWithOtherMethodName, new _g187("Method name conflicts with another method's changed name:", _g1315.Note, false));
-		messages.Add(Copyright_LorriVik_g186.StringIdentityNotConverted, new _g187("Cannot test for object identity between 2 string objects in C++:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.WildcardGenericsInConstructorParametersSimplified, new _g187("Wildcard generics in method parameters are not converted:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.MethodReferenceConstructorSyntax, new _g187("Method reference constructor syntax is not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.MethodReferenceArbitraryObjectSyntax, new _g187("Method reference arbitrary object instance method syntax is not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.RectangularArrayInitialization, new _g187("The following call to the '" + _g1168._g1173 + "' helper class reproduces the rectangular array initialization that is automatic in Java:", _g1315.Note, true));
-		messages.Add(Copyright_LorriVik_g186.IteratorContext, new _g187("Java iterators are only converted within the context of 'while' and 'for' loops:", _g1315.Task, false));
+		messages.Add(ConversionIssue.NotAllowedToSpecifyArgumentIndexInFormatSpecifiers, new ConvertComment("Unlike Java, C++ does not allow you to specify the argument index (e.g., ...) in format specifiers:", _g1315.Task, false));
+		messages.Add(ConversionIssue.EnumMemberValueSpecificClassBody, new ConvertComment("Enum value-specific class bodies are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(ConversionIssue.EnumMemberLambdaInConstructorCall, new ConvertComment("Enum value constructions containing lambdas are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(ConversionIssue.StaticInitializerButNoClass, new ConvertComment("This static initializer block is converted to a static constructor, but there is no current class:", _g1315.Note, false));
+		messages.Add(ConversionIssue.RecordsNotConverted, new ConvertComment("Java 'records' are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(ConversionIssue.MembersCannotBeNamedSameAsEnclosingType, new ConvertComment("Members cannot have the same name as their enclosing type:", _g1315.Note, false));
+		messages.Add(ConversionIssue.FieldCannotBeNamedSameAsMethod, new ConvertComment("Field name conflicts with a method name of the current type:", _g1315.Note, false));
+		messages.Add(ConversionIssue.MethodNameConflictsWithOtherMethodName, new ConvertComment("Method name conflicts with another method's changed name:", _g1315.Note, false));
+		messages.Add(ConversionIssue.StringIdentityNotConverted, new ConvertComment("Cannot test for object identity between 2 string objects in C++:", _g1315.Task, false));
+		messages.Add(ConversionIssue.WildcardGenericsInConstructorParametersSimplified, new ConvertComment("Wildcard generics in method parameters are not converted:", _g1315.Task, true));
+		messages.Add(ConversionIssue.MethodReferenceConstructorSyntax, new ConvertComment("Method reference constructor syntax is not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(ConversionIssue.MethodReferenceArbitraryObjectSyntax, new ConvertComment("Method reference arbitrary object instance method syntax is not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(ConversionIssue.RectangularArrayInitialization, new ConvertComment("The following call to the '" + _g1168._g1173 + "' helper class reproduces the rectangular array initialization that is automatic in Java:", _g1315.Note, true));
+		messages.Add(ConversionIssue.IteratorContext, new ConvertComment("Java iterators are only converted within the context of 'while' and 'for' loops:", _g1315.Task, false));
 		// Registered here because ProcessSwitchLine reports this note whenever it rewrites a
 		// switch on a string.
-		messages.Add(Copyright_LorriVik_g186.SwitchOnString, new _g187("The following 'switch' operated on a string and was converted to C++ 'if-else' logic:", _g1315.Note, false));
-		messages.Add(Copyright_LorriVik_g186.MultiCatch, new _g187("There is no equivalent in C++ to Java 'multi-catch' syntax:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.WildcardGenerics, new _g187("Java wildcard generics are not converted to C++:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.MostJavaAnnotationsWillNotHaveDirectEquivalents, new _g187("Most Java annotations will not have direct C++ equivalents:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.SwitchExpressionNotConverted, new _g187("The following 'switch expression' was not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.AnnotationDefinitions, new _g187("Annotation types are not converted:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentToThisGenericConstraint, new _g187("There is no C++ template equivalent to this generic constraint:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentToCompareParameterOfSort, new _g187("The 'Compare' parameter of std::sort produces a boolean value, while the Java Comparator parameter produces a tri-state result:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.ReadOnlyCollection, new _g187("C++ has no equivalent to a 'final' collection which allows modification of internal state:", _g1315.Warning, true));
-		messages.Add(Copyright_LorriVik_g186.EnumField, new _g187("Enum fields are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.EnumMethod, new _g187("Enum methods are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NonOrdinalEnumValueConstruction, new _g187("Non-ordinal enum value constructions are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.MultithreadLocking, new _g187("Multithread locking is not converted to C++ unless you choose one of the options on the 'Standard Library Options' dialog:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.JavaFormatSpecifierCannotBeConverted, new _g187("The following line has a Java format specifier which cannot be directly translated to C++:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentToClassMethod, new _g187("There is no C++ equivalent to the Java 'class' method:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.StringCaseInsensitiveMethodsNotConverted, new _g187("The following Java case-insensitive String method call is not converted:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.OnlySingleArgumentParseAndValueOfMethodsConverted, new _g187("Only single-argument parse and valueOf methods are converted:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.JavaCollectionRemoveObjectMethodNotConverted, new _g187("The Java Collection 'remove(Object)' method is not converted:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentToVolatileVariables, new _g187("'volatile' has a different meaning in C++:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.TryWithResourcesBlockReplaced, new _g187("The following 'try with resources' block is replaced by its C++ equivalent:", _g1315.Note, true));
-		messages.Add(Copyright_LorriVik_g186.ConstructorOutsideOfClass, new _g187("The following constructor is declared outside of its associated class:", _g1315.Warning, true));
-		messages.Add(Copyright_LorriVik_g186.DestructorOutsideOfClass, new _g187("This method is a C++ destructor, but the class cannot be determined:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentForToString, new _g187("There is no C++ equivalent to 'toString':", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentForStringInsertUnlessAssigningToString, new _g187("There is no C++ equivalent to the Java String 'insert' method unless assigning to the string instance:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentToJavaStringMethod, new _g187("There is no direct C++ equivalent to this Java String method:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.JavaNativeDeclarationConvertedViaDeclspec, new _g187("The following Java 'native' declaration was converted using the Microsoft-specific __declspec(dllimport):", _g1315.Note, false));
-		messages.Add(Copyright_LorriVik_g186.ReplaceUnknownWithDllName, new _g187("Replace 'unknown' with the appropriate dll name:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.ImportStaticCannotBeConverted, new _g187("The Java 'import static' statement cannot be converted to C++:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.LocalClasses, new _g187("Local classes are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoCurrentClassCanBeDetermined, new _g187("No current class can be determined:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoBaseClassCanBeDetermined, new _g187("No base class can be determined:", _g1315.Task, false));
+		messages.Add(ConversionIssue.SwitchOnString, new ConvertComment("The following 'switch' operated on a string and was converted to C++ 'if-else' logic:", _g1315.Note, false));
+		messages.Add(ConversionIssue.MultiCatch, new ConvertComment("There is no equivalent in C++ to Java 'multi-catch' syntax:", _g1315.Task, false));
+		messages.Add(ConversionIssue.WildcardGenerics, new ConvertComment("Java wildcard generics are not converted to C++:", _g1315.Task, true));
+		messages.Add(ConversionIssue.MostJavaAnnotationsWillNotHaveDirectEquivalents, new ConvertComment("Most Java annotations will not have direct C++ equivalents:", _g1315.Task, true));
+		messages.Add(ConversionIssue.SwitchExpressionNotConverted, new ConvertComment("The following 'switch expression' was not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(ConversionIssue.AnnotationDefinitions, new ConvertComment("Annotation types are not converted:", _g1315.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentToThisGenericConstraint, new ConvertComment("There is no C++ template equivalent to this generic constraint:", _g1315.Task, true));
+		messages.Add(ConversionIssue.NoEquivalentToCompareParameterOfSort, new ConvertComment("The 'Compare' parameter of std::sort produces a boolean value, while the Java Comparator parameter produces a tri-state result:", _g1315.Task, true));
+		messages.Add(ConversionIssue.ReadOnlyCollection, new ConvertComment("C++ has no equivalent to a 'final' collection which allows modification of internal state:", _g1315.Warning, true));
+		messages.Add(ConversionIssue.EnumField, new ConvertComment("Enum fields are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(ConversionIssue.EnumMethod, new ConvertComment("Enum methods are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(ConversionIssue.NonOrdinalEnumValueConstruction, new ConvertComment("Non-ordinal enum value constructions are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(ConversionIssue.MultithreadLocking, new ConvertComment("Multithread locking is not converted to C++ unless you choose one of the options on the 'Standard Library Options' dialog:", _g1315.Task, false));
+		messages.Add(ConversionIssue.JavaFormatSpecifierCannotBeConverted, new ConvertComment("The following line has a Java format specifier which cannot be directly translated to C++:", _g1315.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentToClassMethod, new ConvertComment("There is no C++ equivalent to the Java 'class' method:", _g1315.Task, false));
+		messages.Add(ConversionIssue.StringCaseInsensitiveMethodsNotConverted, new ConvertComment("The following Java case-insensitive String method call is not converted:", _g1315.Task, false));
+		messages.Add(ConversionIssue.OnlySingleArgumentParseAndValueOfMethodsConverted, new ConvertComment("Only single-argument parse and valueOf methods are converted:", _g1315.Task, true));
+		messages.Add(ConversionIssue.JavaCollectionRemoveObjectMethodNotConverted, new ConvertComment("The Java Collection 'remove(Object)' method is not converted:", _g1315.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentToVolatileVariables, new ConvertComment("'volatile' has a different meaning in C++:", _g1315.Task, true));
+		messages.Add(ConversionIssue.TryWithResourcesBlockReplaced, new ConvertComment("The following 'try with resources' block is replaced by its C++ equivalent:", _g1315.Note, true));
+		messages.Add(ConversionIssue.ConstructorOutsideOfClass, new ConvertComment("The following constructor is declared outside of its associated class:", _g1315.Warning, true));
+		messages.Add(ConversionIssue.DestructorOutsideOfClass, new ConvertComment("This method is a C++ destructor, but the class cannot be determined:", _g1315.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentForToString, new ConvertComment("There is no C++ equivalent to 'toString':", _g1315.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentForStringInsertUnlessAssigningToString, new ConvertComment("There is no C++ equivalent to the Java String 'insert' method unless assigning to the string instance:", _g1315.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentToJavaStringMethod, new ConvertComment("There is no direct C++ equivalent to this Java String method:", _g1315.Task, false));
+		messages.Add(ConversionIssue.JavaNativeDeclarationConvertedViaDeclspec, new ConvertComment("The following Java 'native' declaration was converted using the Microsoft-specific __declspec(dllimport):", _g1315.Note, false));
+		messages.Add(ConversionIssue.ReplaceUnknownWithDllName, new ConvertComment("Replace 'unknown' with the appropriate dll name:", _g1315.Task, false));
+		messages.Add(ConversionIssue.ImportStaticCannotBeConverted, new ConvertComment("The Java 'import static' statement cannot be converted to C++:", _g1315.Task, false));
+		messages.Add(ConversionIssue.LocalClasses, new ConvertComment("Local classes are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(ConversionIssue.NoCurrentClassCanBeDetermined, new ConvertComment("No current class can be determined:", _g1315.Task, false));
+		messages.Add(ConversionIssue.NoBaseClassCanBeDetermined, new ConvertComment("No base class can be determined:", _g1315.Task, false));
 	}
 }
 
@@ -127,12 +127,12 @@ internal static class JavaToCPlusTypes
 		// listed under None. Every other category falls through to true.
 		switch (_g1945._g2008(typeName))
 		{
-			case _g152.String:
+			case PrimitiveType.String:
 				return false;
-			case _g152.Object:
+			case PrimitiveType.Object:
 				return false;
-			case _g152.None:
-				if (_g2419._g2420._g1492(typeName) || _g2419._g2420._g1490(typeName))
+			case PrimitiveType.None:
+				if (EnclosingTypes.Instance.IsAnyClassTypeParameter(typeName) || EnclosingTypes.Instance.IsMethodTypeParameter(typeName))
 				{
 					return true;
 				}
@@ -140,7 +140,7 @@ internal static class JavaToCPlusTypes
 				{
 					return true;
 				}
-				if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1646(typeName))
+				if (ElvaLin_g2456._g2420.IsEnumType(typeName))
 				{
 					return true;
 				}
@@ -179,17 +179,17 @@ internal static class JavaToCPlusTypes
 
 			if (openAngle > -1)
 			{
-				int closeAngle = _g107._g130(remainder, openAngle);
+				int closeAngle = BracketHelper.FindClosingAngleBracket(remainder, openAngle);
 				// The length covers both angle brackets. For "<String, Integer> x", openAngle is 0
 				// and closeAngle is 16, so the length is 17.
 				int length = 1 + closeAngle - openAngle;
 				genericArguments = remainder.Substring(openAngle, length);
-				dotNetGenericArguments = _g2328.Copyright_LorriVik_g2331(genericArguments);
+				dotNetGenericArguments = OtherReplacements.FormatGenericArguments(genericArguments);
 
 				// Handle nested types...
 				if (remainder.Length > closeAngle + 1 && remainder[closeAngle + 1] == '.')
 				{
-					string nested = _g1707._g1773(remainder, closeAngle + 1, _g1705.UnaryOps);
+					string nested = ExpressionHelper.GetRightOperand(remainder, closeAngle + 1, _g1705.UnaryOps);
 					dotNetGenericArguments += "." + nested;
 					genericArguments += "." + nested;
 					// The dot and the nested name are removed before the generic span is removed,
@@ -205,7 +205,7 @@ internal static class JavaToCPlusTypes
 		if (_g1542._g1558(remainder, 0, '[', true))
 		{
 			int openCurly = remainder.IndexOf('[');
-			int closeCurly = _g107._g128(remainder, openCurly);
+			int closeCurly = BracketHelper.FindClosingSquareBracket(remainder, openCurly);
 			if (closeCurly > -1)
 			{
 				explicitArraySize = remainder.Substring(openCurly, 1 + closeCurly - openCurly);
@@ -235,13 +235,13 @@ internal static class JavaToCPlusTypes
 			return typeName;
 		}
 
-		string convertedType = _g2199._g2208(typeName);
+		string convertedType = HardCodedSolutions.GetConvertedTypeName(typeName);
 		if (convertedType.Length > 0)
 		{
 			return convertedType;
 		}
 
-		if (typeName.IndexOf('.') == -1 && Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1671(typeName))
+		if (typeName.IndexOf('.') == -1 && ElvaLin_g2456._g2420.IsMethod(typeName))
 		{
 			bool caseDiffers;
 			string fullName = _g643.Copyright_LorriVik_g271(typeName, out caseDiffers);
@@ -275,16 +275,16 @@ internal sealed class BlockState
 	private string _enumTypeName = "";
 	private bool _firstCase;
 
-	public _g2148 State { get; private set; }
-	public _g850 Status { get; private set; }
+	public BlockType State { get; private set; }
+	public TypeParseState Status { get; private set; }
 	public bool IsSwitchOnString { get; private set; }
 
 	public string IndentString { get; } = "";
 
-	public BlockState(_g2148 state, _g2265 methodList, string normalIndentString)
+	public BlockState(BlockType state, _g2265 methodList, string normalIndentString)
 	{
 		State = state;
-		Status = _g850.HeaderState;
+		Status = TypeParseState.HeaderState;
 		IndentString = normalIndentString;
 		// With no method list, the dll name stays empty and no dll lines are written.
 		if (methodList != null)
@@ -295,12 +295,12 @@ internal sealed class BlockState
 		}
 	}
 
-	public BlockState(_g2148 state, string multilineComments, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
+	public BlockState(BlockType state, string multilineComments, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
 	{
 		_multilineComments = multilineComments;
 	}
 
-	public BlockState(_g2148 state, _g850 kind, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
+	public BlockState(BlockType state, TypeParseState kind, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
 	{
 		Status = kind;
 	}
@@ -312,14 +312,14 @@ internal sealed class BlockState
 
 	public void WaitForClosingBrace()
 	{
-		Status = _g850.WaitingForClosingBrace;
+		Status = TypeParseState.WaitingForClosingBrace;
 	}
 
 	public void ChangeElseIfToElse()
 	{
-		if (State == _g2148.ElseIfBlock)
+		if (State == BlockType.ElseIfBlock)
 		{
-			State = _g2148.ElseBlock;
+			State = BlockType.ElseBlock;
 		}
 	}
 
@@ -346,7 +346,7 @@ internal sealed class BlockState
 
 		if (suffix.Length > 0)
 		{
-			@out.Append(" " + _g133._g135 + suffix);
+			@out.Append(" " + CommentHelper.MultiLineCommentStart + suffix);
 			// The suffix is cleared through the ref parameter, so the caller writes it only once.
 			suffix = "";
 		}
@@ -357,7 +357,7 @@ internal sealed class BlockState
 		int paren = line.IndexOf('(');
 		if (paren > -1)
 		{
-			_switchExpression = _g107._g109(line, paren);
+			_switchExpression = BracketHelper.GetBracketContents(line, paren);
 			bool squareEmpty = false;
 
 			string typeName;
@@ -367,13 +367,13 @@ internal sealed class BlockState
 			// switch into if-else. A string type marks a string switch directly.
 			if (_g1945._g1649(_switchExpression, out typeName, out scope, out methodName, false, false))
 			{
-				if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1646(typeName))
+				if (ElvaLin_g2456._g2420.IsEnumType(typeName))
 				{
 					_enumTypeName = typeName;
 				}
 				else
 				{
-					squareEmpty = _g1945._g2008(typeName) == _g152.String;
+					squareEmpty = _g1945._g2008(typeName) == PrimitiveType.String;
 				}
 			}
 
@@ -382,21 +382,21 @@ internal sealed class BlockState
 				int t;
 				// When the expression type gives no answer, the next lines are searched for a case
 				// label followed by a double quote.
-				if (squareEmpty || _g1707.Copyright_LorriVik_g1756(lines, _g288._g293 + " \"", idx + 1, 2, false, true, out t))
+				if (squareEmpty || ExpressionHelper.FindLineWithin(lines, Keywords.Case + " \"", idx + 1, 2, false, true, out t))
 				{
 					IsSwitchOnString = true;
 					_firstCase = true;
-					Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.SwitchOnString);
+					Copyright_LorriVik_g1316._g1338(ConversionIssue.SwitchOnString);
 					// The switch header is replaced because each comparison moves into the
 					// generated if-else chain.
-					line = _g133._g144(_g5._g7);
+					line = CommentHelper.ReplaceWithEmptyMultiLineComment(_g5._g7);
 					int i;
-					if (_g272._g279(lines, "{", idx + 1, true, false, out i, "", false))
+					if (CodeBlockHelper.FindInBlock(lines, "{", idx + 1, true, false, out i, "", false))
 					{
 						// The switch's own opening brace is dropped. The block then waits for its
 						// closing brace.
 						lines[i] = "ignore";
-						Status = _g850.WaitingForClosingBrace;
+						Status = TypeParseState.WaitingForClosingBrace;
 					}
 				}
 			}
@@ -412,7 +412,7 @@ internal sealed class BlockState
 			// Color::RED, and a label that already contains a dot is left unchanged.
 			if (newLine.Length > 0 && newLine.IndexOf('.') == -1)
 			{
-				line = _g1542._g1553(line) + _g288._g293 + " " + _enumTypeName + "::" + newLine + ":";
+				line = _g1542._g1553(line) + Keywords.Case + " " + _enumTypeName + "::" + newLine + ":";
 				return;
 			}
 		}
@@ -425,17 +425,17 @@ internal sealed class BlockState
 			// with "}" and then continues the chain.
 			if (_firstCase)
 			{
-				prefix = _g288._g312;
+				prefix = Keywords.If;
 				_firstCase = false;
 			}
 			else
 			{
 				methodList._g2282.Append("\r\n" + IndentString + "}");
-				prefix = _g288.Copyright_LorriVik_g301;
+				prefix = Keywords.ElseIf;
 			}
 
-			int index = Copyright_LorriVik_g501._g512(line, _g288._g293);
-			string compareTo = line.Substring(index + _g288._g293.Length).Trim().TrimEnd(':', ' ');
+			int index = Copyright_LorriVik_g501._g512(line, Keywords.Case);
+			string compareTo = line.Substring(index + Keywords.Case.Length).Trim().TrimEnd(':', ' ');
 
 			line = IndentString + prefix + " (" + _switchExpression + " == " + compareTo;
 
@@ -446,14 +446,14 @@ internal sealed class BlockState
 			bool atLeastOneOtherSwitchCase;
 			do
 			{
-				searchIndex = _g1707._g1762(lines, searchIndex + 1);
+				searchIndex = ExpressionHelper.NextNonCommentLine(lines, searchIndex + 1);
 				if (searchIndex > -1)
 				{
-					if (_g1542._g1558(lines[searchIndex], 0, _g288._g293, true, true))
+					if (_g1542._g1558(lines[searchIndex], 0, Keywords.Case, true, true))
 					{
-						int caseIndex = Copyright_LorriVik_g501._g512(lines[searchIndex], _g288._g293);
-						string otherCompareTo = lines[searchIndex].Substring(caseIndex + _g288._g293.Length).Trim();
-						_g133._g142(ref otherCompareTo, out string ignored);
+						int caseIndex = Copyright_LorriVik_g501._g512(lines[searchIndex], Keywords.Case);
+						string otherCompareTo = lines[searchIndex].Substring(caseIndex + Keywords.Case.Length).Trim();
+						CommentHelper.Remove(ref otherCompareTo, out string ignored);
 						otherCompareTo = otherCompareTo.TrimEnd(':', ' ');
 						line += " || " + _switchExpression + " == " + otherCompareTo;
 						// Merged labels are marked "ignore" so that they are not converted again
@@ -484,10 +484,10 @@ internal sealed class BlockState
 			doNotAppendCurrentLine = true;
 
 			// Remove the braces directly following the case label...
-			int idx2 = _g1707._g1762(lines, idx + 1);
+			int idx2 = ExpressionHelper.NextNonCommentLine(lines, idx + 1);
 			if (idx2 > -1 && _g1542._g1558(lines[idx2], 0, '{', true))
 			{
-				int closeCurly = _g272._g278(lines, idx2);
+				int closeCurly = CodeBlockHelper.FindBlockEnd(lines, idx2);
 				if (closeCurly > -1)
 				{
 					lines[idx2] = "ignore";
@@ -513,14 +513,14 @@ internal sealed class BlockState
 
 			// The previous branch is closed before the default becomes the final else.
 			methodList._g2282.Append("\r\n" + IndentString + "}");
-			line = IndentString + _g288._g300;
+			line = IndentString + Keywords.Else;
 			ignoreLine = true;
 		}
 	}
 
-	private static bool IsDefinitionState(_g2148 state)
+	private static bool IsDefinitionState(BlockType state)
 	{
-		if (state == _g2148.FieldDefinitions || state == _g2148.MethodDefinitions || state == _g2148.TopOfTreeMethodDefinitions)
+		if (state == BlockType.FieldDefinitions || state == BlockType.MethodDefinitions || state == BlockType.TopOfTreeMethodDefinitions)
 		{
 			return true;
 		}
@@ -541,7 +541,7 @@ internal sealed class BlockState
 		{
 			if (n < @out.Count - 1)
 			{
-				int l = _g1707._g1762(@out, n + 1);
+				int l = ExpressionHelper.NextNonCommentLine(@out, n + 1);
 				if (l == -1)
 				{
 					addSemiColon = true;

@@ -17,7 +17,7 @@ public static class JavaTypeInfo
 		private readonly string declaringType;
 		private readonly string returnType;
 		private readonly _g163 methodSignature;
-		private readonly _g2344 typeReplacement;
+		private readonly Copyright_LorriVik.Type typeReplacement;
 		/// <summary>
 		/// The argument count is used as both the minimum and the maximum, so only calls with
 		/// exactly that many arguments are matched.
@@ -28,7 +28,7 @@ public static class JavaTypeInfo
 			this.returnType = returnType;
 			methodSignature = new _g163(methodName, true, false, false, parameterCount, parameterCount, false, isStatic, false);
 			string returnTypeText = _g2142._g2147(this.returnType);
-			typeReplacement = new _g2344(this.returnType, returnTypeText, "", "", false, false, false, false, false);
+			typeReplacement = new Copyright_LorriVik.Type(this.returnType, returnTypeText, "", "", false, false, false, false, false);
 			// Static methods with a declaring type also get a second entry under the name with
 			// "DorbevoNameManglePostfix" appended. An empty declaring type never gets this extra
 			// entry.
@@ -70,8 +70,8 @@ public static class JavaTypeInfo
 				int start;
 				int end;
 				string extra;
-				if (Copyright_LorriVik_g1241._g1253(code, methodSignature._g164, position, Copyright_LorriVik_g151.Global, declaringType, 0, null, out match, out start, out end, out extra, false, scope, methodSignature, option, _g149.UserCode, null, false, false, false, false))
-					_g2344._g2388(typeReplacement, ref code, ref start, ref end);
+				if (Copyright_LorriVik_g1241._g1253(code, methodSignature._g164, position, VariableScope.Global, declaringType, 0, null, out match, out start, out end, out extra, false, scope, methodSignature, option, _g149.UserCode, null, false, false, false, false))
+					Copyright_LorriVik.Type.ConvertUsage(typeReplacement, ref code, ref start, ref end);
 			}
 		}
 	}
@@ -110,7 +110,7 @@ public static class JavaTypeInfo
 		knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType("substring", "", false, 1, "java.lang.String"));
 		knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType("substring", "", false, 2, "java.lang.String"));
 		// These entries exist only while this flag is set, which is why Reset rebuilds the list.
-		if (_g53.Copyright_LorriVik_g56)
+		if (LanguageSettings.TargetIsCSharp)
 		{
 			string classType = "java.lang.Class";
 			knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType("getSuperclass", classType, false, 0, classType));
@@ -139,16 +139,16 @@ public static class JavaTypeInfo
 	/// </summary>
 	public static void ApplyKnownReturnTypes(ref string code, bool option)
 	{
-		string scope = _g2419._g2420._g1505();
+		string scope = EnclosingTypes.Instance.CurrentClassName();
 		foreach (JavaTypeInfo.KnownMethodReturnType method in knownMethods)
 			method.Apply(ref code, scope, option);
 		// Each of the four patterns contains a '.', so code without one can skip these scans.
-		if (_g53.Copyright_LorriVik_g56 && code.IndexOf('.') > -1)
+		if (LanguageSettings.TargetIsCSharp && code.IndexOf('.') > -1)
 		{
-			code = _g1542._g1577(code, _g1197._g1234 + " java.sql.Timestamp(Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
-			code = _g1542._g1577(code, _g1197._g1234 + " java.sql.Timestamp(java.util.Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
-			code = _g1542._g1577(code, _g1197._g1234 + " Timestamp(Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
-			code = _g1542._g1577(code, _g1197._g1234 + " Timestamp(java.util.Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
+			code = _g1542._g1577(code, Keywords.NewKeyword + " java.sql.Timestamp(Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
+			code = _g1542._g1577(code, Keywords.NewKeyword + " java.sql.Timestamp(java.util.Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
+			code = _g1542._g1577(code, Keywords.NewKeyword + " Timestamp(Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
+			code = _g1542._g1577(code, Keywords.NewKeyword + " Timestamp(java.util.Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
 		}
 	}
 	private static readonly List<JavaTypeInfo.KnownMethodReturnType> knownMethods;
@@ -177,14 +177,14 @@ public static class JavaTypeInfo
 		methodName = "";
 		returnType = "";
 		parameters = "";
-		if (_g53._g57)
+		if (LanguageSettings.TargetIsCPlusPlus)
 		{
 			// With _g57 set, std::function counts as functional without naming a method. Other
 			// names still go through the shared cases below.
 			if (typeName == "std::function")
 				return true;
 		}
-		else if (_g53.Copyright_LorriVik_g56)
+		else if (LanguageSettings.TargetIsCSharp)
 		{
 			switch (typeName)
 			{
@@ -212,8 +212,8 @@ public static class JavaTypeInfo
 				returnType = "int";
 				return true;
 			default:
-				// Any other type is looked up through _g1632. An unknown type gives false.
-				_g2503 interfaceInfo = Copyright_LorriVik_g2456._g2420._g1632(typeName);
+				// Any other type is looked up through FindDataType. An unknown type gives false.
+				MiscellaneousStatements interfaceInfo = ElvaLin_g2456._g2420.FindDataType(typeName);
 				if (!(interfaceInfo is null))
 					return interfaceInfo._g497(out methodName, out returnType, out parameters);
 				break;
@@ -225,9 +225,9 @@ public static class JavaTypeInfo
 	private static readonly HashSet<string> closeableTypes;
 	public static bool IsCloseable(string typeName)
 	{
-		// The name is passed through _g1758 before the lookup. Matching is exact and
+		// The name is passed through GetSimpleTypeName before the lookup. Matching is exact and
 		// case-sensitive.
-		return closeableTypes.Contains(_g1707._g1758(typeName));
+		return closeableTypes.Contains(ExpressionHelper.GetSimpleTypeName(typeName));
 	}
 	public static bool IsWrapperType(string typeName)
 	{

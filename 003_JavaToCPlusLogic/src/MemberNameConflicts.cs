@@ -12,13 +12,13 @@ static class MemberNameConflicts
 {
     static bool IsEnclosingTypeName(string name)
     {
-        string clsFullName = _g2419._g2420._g1505();
+        string clsFullName = EnclosingTypes.Instance.CurrentClassName();
         if (clsFullName.Length == 0)
         {
             return false;
         }
 
-        _g975._g1015(clsFullName, out string nmspace);
+        IdiomaticNaming._g1015(clsFullName, out string nmspace);
 
         // When the value split off into nmspace is non-empty, only that value is compared; the
         // whole full name is used only when it is empty.
@@ -26,11 +26,11 @@ static class MemberNameConflicts
         if (nmspace.Length == 0 && name.TrimStart('@') == clsFullName.TrimStart('@')) { return true; }
 
         // Each outer enclosing name is tested with the same two rules, and the first match wins.
-        if (ElvaLin_g2456._g2420._g1630 is _g2503 outerEncType && outerEncType._g494(out var outerEncFullNamesList))
+        if (ElvaLin_g2456._g2420.CurrentDataType is MiscellaneousStatements outerEncType && outerEncType._g494(out var outerEncFullNamesList))
         {
             foreach (string outerEncFullName in outerEncFullNamesList)
             {
-                _g975._g1015(outerEncFullName, out string outerEncNmspace);
+                IdiomaticNaming._g1015(outerEncFullName, out string outerEncNmspace);
                 if (outerEncNmspace.Length > 0 && name.TrimStart('@') == outerEncNmspace.TrimStart('@')) { return true; }
                 if (outerEncNmspace.Length == 0 && name.TrimStart('@') == outerEncFullName.TrimStart('@')) { return true; }
             }
@@ -41,27 +41,27 @@ static class MemberNameConflicts
 
     /// <summary>
     /// Returns true at once when alreadyMatched is set. Otherwise it searches the methods of the
-    /// type found by _g465, then those of every interface gathered below. A method counts only if
-    /// its name is equal and _g1643 accepts the parameter lists.
+    /// type found by ScopeParentName, then those of every interface gathered below. A method counts only if
+    /// its name is equal and ParametersMatch accepts the parameter lists.
     /// </summary>
-    public static bool HasMatchingInheritedMethod(string methodName, IReadOnlyList<_g2414> parameters, bool alreadyMatched)
+    public static bool HasMatchingInheritedMethod(string methodName, IReadOnlyList<Identifier> parameters, bool alreadyMatched)
     {
         if (alreadyMatched)
         {
             return true;
         }
 
-        // With an empty _g465 the type lookup is skipped and only the interface methods are
+        // With an empty ScopeParentName the type lookup is skipped and only the interface methods are
         // searched.
-        if (_g2419._g2420._g465.Length > 0)
+        if (EnclosingTypes.Instance.ScopeParentName.Length > 0)
         {
-            if (ElvaLin_g2456._g2420._g1632(_g2419._g2420._g465) is _g2503 enclosingOrThisType)
+            if (ElvaLin_g2456._g2420.FindDataType(EnclosingTypes.Instance.ScopeParentName) is MiscellaneousStatements enclosingOrThisType)
             {
-                if (ElvaLin_g2456._g2420._g1677(enclosingOrThisType._g478) is IReadOnlyList<_g2485> list)
+                if (ElvaLin_g2456._g2420.GetMethods(enclosingOrThisType._g478) is IReadOnlyList<ClassesInterfacesAnd_Enums> list)
                 {
                     foreach (var methodInfo in list)
                     {
-                        if (methodInfo._g1058._g164 == methodName && ElvaLin_g2456._g2420._g1643(parameters, methodInfo._g2449))
+                        if (methodInfo._g1058._g164 == methodName && ElvaLin_g2456._g2420.ParametersMatch(parameters, methodInfo._g2449))
                         {
                             return true;
                         }
@@ -70,17 +70,17 @@ static class MemberNameConflicts
             }
         }
 
-        // Filled by _g1640; the set means each interface is searched at most once.
+        // Filled by CollectBaseTypesExact; the set means each interface is searched at most once.
         HashSet<_g179> prevInterfaceFullNames = new();
-        ElvaLin_g2456._g2420._g1640(_g2419._g2420._g1514, _g2419._g2420.ElvaLin_g1496, prevInterfaceFullNames);
+        ElvaLin_g2456._g2420.CollectBaseTypesExact(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount, prevInterfaceFullNames);
 
         foreach (var interfaceFullName in prevInterfaceFullNames)
         {
-            if (ElvaLin_g2456._g2420._g1194(interfaceFullName._g182) is IReadOnlyList<_g2485> list)
+            if (ElvaLin_g2456._g2420.GetInterfaceMethodSignatures(interfaceFullName._g182) is IReadOnlyList<ClassesInterfacesAnd_Enums> list)
             {
                 foreach (var methodInfo in list)
                 {
-                    if (methodInfo._g1058._g164 == methodName && ElvaLin_g2456._g2420._g1643(parameters, methodInfo._g2449))
+                    if (methodInfo._g1058._g164 == methodName && ElvaLin_g2456._g2420.ParametersMatch(parameters, methodInfo._g2449))
                     {
                         return true;
                     }
@@ -95,26 +95,26 @@ static class MemberNameConflicts
     /// conflictKind is always None here, and an empty newName never conflicts. Every branch sets
     /// the same flag, so the order of the checks changes only which lookups run.
     /// </summary>
-    public static void CheckRenameConflict(string memberName, string newName, out _g2455 conflictKind, out bool hasConflict)
+    public static void CheckRenameConflict(string memberName, string newName, out NameConflictKind conflictKind, out bool hasConflict)
     {
         hasConflict = false;
-        conflictKind = _g2455.None;
+        conflictKind = NameConflictKind.None;
 
         if (newName.Length > 0)
         {
-            if (ElvaLin_g2456._g2420._g1655(newName))
+            if (ElvaLin_g2456._g2420.IsLocalVariableWithoutAlias(newName))
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420._g1657(memberName, newName))
+            else if (ElvaLin_g2456._g2420.IsAliasOfOtherLocalVariable(memberName, newName))
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420.ElvaLin_g1661(newName))
+            else if (ElvaLin_g2456._g2420.IsFieldWithoutAlias(newName))
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420._g1660(newName))
+            else if (ElvaLin_g2456._g2420.IsFieldAlias(newName))
             {
                 hasConflict = true;
             }
@@ -127,9 +127,9 @@ static class MemberNameConflicts
     /// and only conflictKind or a mark on the other member records the clash.
     /// </summary>
     public static void CheckMethodRenameConflict(string memberName, string newName, bool isStatic, bool isOverride, bool isVirtual, bool isAbstract, bool skip,
-        IReadOnlyList<_g2414> parameters, out _g2455 conflictKind, out bool hasConflict)
+        IReadOnlyList<Identifier> parameters, out NameConflictKind conflictKind, out bool hasConflict)
     {
-        conflictKind = _g2455.None;
+        conflictKind = NameConflictKind.None;
         hasConflict = false;
 
         if (skip)
@@ -143,9 +143,9 @@ static class MemberNameConflicts
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420._g1673(newName, out _g2485 method))
+            else if (ElvaLin_g2456._g2420.IsMethodWithoutAlias(newName, out ClassesInterfacesAnd_Enums method))
             {
-                if (ElvaLin_g2456._g2420._g1643(parameters, method._g2449))
+                if (ElvaLin_g2456._g2420.ParametersMatch(parameters, method._g2449))
                 {
                     // A static rename always conflicts. An override, virtual or abstract rename
                     // marks the other method instead, unless that method has any of its three
@@ -158,7 +158,7 @@ static class MemberNameConflicts
                     {
                         if (!method.ElvaLin_g2486 && !method._g2487 && !method._g2488)
                         {
-                            method._g2497(_g2455.MethodSameNameAsChangedMethodName, isStatic);
+                            method._g2497(NameConflictKind.MethodSameNameAsChangedMethodName, isStatic);
                         }
                     }
                     else
@@ -167,7 +167,7 @@ static class MemberNameConflicts
                     }
                 }
             }
-            else if (ElvaLin_g2456._g2420.ElvaLin_g1661(newName, out _g2514 field))
+            else if (ElvaLin_g2456._g2420.IsFieldWithoutAlias(newName, out Local_ field))
             {
                 if (isStatic)
                 {
@@ -175,14 +175,14 @@ static class MemberNameConflicts
                 }
                 else if (isOverride || isVirtual || isAbstract)
                 {
-                    field._g2497(_g2455.FieldSameNameAsClassMethod, isStatic);
+                    field._g2497(NameConflictKind.FieldSameNameAsClassMethod, isStatic);
                 }
                 else
                 {
                     hasConflict = true;
                 }
             }
-            else if (ElvaLin_g2456._g2420._g1660(newName, out field))
+            else if (ElvaLin_g2456._g2420.IsFieldAlias(newName, out field))
             {
                 // A static rename conflicts with this field unless the field's _g324 is set; every
                 // other case marks the field instead.
@@ -195,7 +195,7 @@ static class MemberNameConflicts
                     field.ElvaLin_g2496();
                 }
             }
-            else if (ElvaLin_g2456._g2420._g1674(newName, out method) && memberName != method._g1058._g164 && ElvaLin_g2456._g2420._g1643(parameters, method._g2449))
+            else if (ElvaLin_g2456._g2420.IsMethodAlias(newName, out method) && memberName != method._g1058._g164 && ElvaLin_g2456._g2420.ParametersMatch(parameters, method._g2449))
             {
                 if (isStatic)
                 {
@@ -220,17 +220,17 @@ static class MemberNameConflicts
             // hasConflict stays false.
             if (IsEnclosingTypeName(memberName))
             {
-                conflictKind = _g2455.MemberSameNameAsEnclosingType;
+                conflictKind = NameConflictKind.MemberSameNameAsEnclosingType;
             }
-            else if (ElvaLin_g2456._g2420.ElvaLin_g1661(memberName, out _g2514 field))
+            else if (ElvaLin_g2456._g2420.IsFieldWithoutAlias(memberName, out Local_ field))
             {
-                field._g2497(_g2455.FieldSameNameAsClassMethod, isStatic);
+                field._g2497(NameConflictKind.FieldSameNameAsClassMethod, isStatic);
             }
-            else if (ElvaLin_g2456._g2420._g1660(memberName, out field))
+            else if (ElvaLin_g2456._g2420.IsFieldAlias(memberName, out field))
             {
                 field.ElvaLin_g2496();
             }
-            else if (ElvaLin_g2456._g2420._g1674(memberName, out _g2485 method) && ElvaLin_g2456._g2420._g1643(parameters, method._g2449))
+            else if (ElvaLin_g2456._g2420.IsMethodAlias(memberName, out ClassesInterfacesAnd_Enums method) && ElvaLin_g2456._g2420.ParametersMatch(parameters, method._g2449))
             {
                 if (method._g324)
                 {
@@ -245,7 +245,7 @@ static class MemberNameConflicts
                 }
                 else if (method.ElvaLin_g2486 || method._g2487 || method._g2488)
                 {
-                    conflictKind = _g2455.MethodSameNameAsChangedMethodName;
+                    conflictKind = NameConflictKind.MethodSameNameAsChangedMethodName;
                 }
                 else
                 {
@@ -255,9 +255,9 @@ static class MemberNameConflicts
         }
     }
 
-    public static void CheckFieldRenameConflict(string memberName, string newName, bool isStatic, out _g2455 conflictKind, out bool hasConflict)
+    public static void CheckFieldRenameConflict(string memberName, string newName, bool isStatic, out NameConflictKind conflictKind, out bool hasConflict)
     {
-        conflictKind = _g2455.None;
+        conflictKind = NameConflictKind.None;
         hasConflict = false;
 
         if (newName.Length > 0)
@@ -266,15 +266,15 @@ static class MemberNameConflicts
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420.ElvaLin_g1661(newName))
+            else if (ElvaLin_g2456._g2420.IsFieldWithoutAlias(newName))
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420._g1673(newName))
+            else if (ElvaLin_g2456._g2420.IsMethodWithoutAlias(newName))
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420._g1660(newName, out _g2514 field))
+            else if (ElvaLin_g2456._g2420.IsFieldAlias(newName, out Local_ field))
             {
                 // The only tolerated clash with this kind of field is a non-static rename against
                 // a field whose _g324 is set. All other combinations conflict.
@@ -287,7 +287,7 @@ static class MemberNameConflicts
                     hasConflict = true;
                 }
             }
-            else if (ElvaLin_g2456._g2420._g1674(newName))
+            else if (ElvaLin_g2456._g2420.IsMethodAlias(newName))
             {
                 hasConflict = true;
             }
@@ -296,23 +296,23 @@ static class MemberNameConflicts
         {
             if (IsEnclosingTypeName(memberName))
             {
-                conflictKind = _g2455.MemberSameNameAsEnclosingType;
+                conflictKind = NameConflictKind.MemberSameNameAsEnclosingType;
             }
-            else if (ElvaLin_g2456._g2420._g1673(memberName))
+            else if (ElvaLin_g2456._g2420.IsMethodWithoutAlias(memberName))
             {
-                conflictKind = _g2455.FieldSameNameAsClassMethod;
+                conflictKind = NameConflictKind.FieldSameNameAsClassMethod;
             }
-            else if (ElvaLin_g2456._g2420._g1660(memberName, out _g2514 field))
+            else if (ElvaLin_g2456._g2420.IsFieldAlias(memberName, out Local_ field))
             {
                 field.ElvaLin_g2496();
             }
-            else if (ElvaLin_g2456._g2420._g1674(memberName, out _g2485 method))
+            else if (ElvaLin_g2456._g2420.IsMethodAlias(memberName, out ClassesInterfacesAnd_Enums method))
             {
                 // A method with any of the three flags cannot be marked, so the clash is reported
                 // back through conflictKind.
                 if (method.ElvaLin_g2486 || method._g2487 || method._g2488)
                 {
-                    conflictKind = _g2455.FieldSameNameAsClassMethod;
+                    conflictKind = NameConflictKind.FieldSameNameAsClassMethod;
                 }
                 else
                 {

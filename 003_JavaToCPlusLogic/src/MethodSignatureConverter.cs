@@ -48,7 +48,7 @@ internal static class MethodSignatureConverter
             string typeWithoutArrays = "";
             if (typePart.EndsWith(']'))
             {
-                int arrayStart = Brackets.FindOpening(typePart, typePart.Length - 1);
+                int arrayStart = BracketHelper.FindOpeningBracket(typePart, typePart.Length - 1);
                 string arrays = typePart.Substring(arrayStart);
                 typeWithoutArrays = typePart.Substring(0, arrayStart).TrimEnd();
                 // Varargs adds one array level to any declared ones, so "int[]... xs" gets "[][]".
@@ -65,7 +65,7 @@ internal static class MethodSignatureConverter
                 // For generic varargs, the raw type is the text before '<', and the type arguments
                 // are the bracketed list.
                 rawType = typePart.Substring(0, angleIndex).TrimEnd();
-                int closingIndex = Brackets.FindClosingAngle(typePart, angleIndex);
+                int closingIndex = BracketHelper.FindClosingAngleBracket(typePart, angleIndex);
                 if (closingIndex > -1)
                 {
                     typeArguments = typePart.Substring(angleIndex, 1 + closingIndex - angleIndex);
@@ -91,7 +91,7 @@ internal static class MethodSignatureConverter
         if (StringSearch.NextNonSpaceIs(afterName, 0, '[', true))
         {
             afterName = afterName.TrimStart();
-            int closingIndex = Brackets.FindClosing(afterName, 0);
+            int closingIndex = BracketHelper.FindClosingBracket(afterName, 0);
             if (closingIndex > -1)
             {
                 arraySuffix = afterName.Substring(0, closingIndex + 1);
@@ -175,7 +175,7 @@ internal static class MethodSignatureConverter
         // step below finds them there. This happens only when nothing but modifiers precedes '<'.
         if (angleIndex > -1 && angleIndex < parenIndex)
         {
-            int closingIndex = Brackets.FindClosingAngle(line, angleIndex);
+            int closingIndex = BracketHelper.FindClosingAngleBracket(line, angleIndex);
             if (closingIndex > -1 && Modifiers.AreAllModifiers(line.Substring(0, angleIndex).Trim()))
             {
                 // When '<' opens the line or follows a non-space, drop the space after '>' so the
@@ -218,7 +218,7 @@ internal static class MethodSignatureConverter
         {
             // Step outwards while this '<' sits inside another angle pair, so the outermost list
             // is taken. For example, "foo<A<B>>(" yields "<A<B>>" rather than "<B>".
-            while (Brackets.IsInside(line, typeParameterIndex, BracketKind.Angle))
+            while (BracketHelper.IsInsideBrackets(line, typeParameterIndex, BracketKind.Angle))
             {
                 if (AppCore.CancelRequested)
                 {
@@ -234,7 +234,7 @@ internal static class MethodSignatureConverter
         }
         if (typeParameterIndex > -1)
         {
-            int closingIndex = Brackets.FindClosingAngle(line, typeParameterIndex);
+            int closingIndex = BracketHelper.FindClosingAngleBracket(line, typeParameterIndex);
             if (closingIndex > -1)
             {
                 // The list counts as method type parameters only when it ends a line without '('
@@ -262,7 +262,7 @@ internal static class MethodSignatureConverter
         if (line.IndexOf('<') > 0)
         {
             int firstAngle = line.IndexOf('<');
-            int firstClosing = Brackets.FindClosingAngle(line, firstAngle);
+            int firstClosing = BracketHelper.FindClosingAngleBracket(line, firstAngle);
             // Separate a generic return type from the name, so "List<T>foo(" becomes "List<T>
             // foo(". A following '.' is left alone so that names like "Outer<T>.Inner" stay
             // joined.
@@ -353,7 +353,7 @@ internal static class MethodSignatureConverter
             {
                 modifiers = Keywords.Public;
             }
-            string parameterText = Brackets.GetParenthesizedContents(line, openParen);
+            string parameterText = BracketHelper.GetBracketContents(line, openParen);
             string convertedParameters = "";
             if (parameterText.Length > 0)
             {
@@ -602,7 +602,7 @@ internal static class MethodSignatureConverter
                     }
                     if (Options.Settings.VarargsAsVector)
                     {
-                        int depth = Brackets.Count(arraySuffix, BracketKind.Square);
+                        int depth = BracketHelper.BracketGroupCount(arraySuffix, BracketKind.Square);
                         // Each square-bracket pair adds one vector level, and the vector is passed
                         // by reference. For example, "int... xs" gives "std::vector<int> &xs".
                         result = result + StringSearch.Repeat(depth, "std::vector<") + type + convertedTypeArguments + StringSearch.Repeat(depth, ">") + " &" + name;
@@ -647,7 +647,7 @@ internal static class MethodSignatureConverter
                             else
                             {
                                 int templateAngle = templateDeclaration.IndexOf('<');
-                                int templateClosing = Brackets.FindClosingAngle(templateDeclaration, templateAngle);
+                                int templateClosing = BracketHelper.FindClosingAngleBracket(templateDeclaration, templateAngle);
                                 // Extend the existing template list just before its closing '>'.
                                 // Any where clause of the wildcard's own template is appended
                                 // after it.

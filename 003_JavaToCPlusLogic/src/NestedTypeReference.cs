@@ -43,10 +43,10 @@ internal sealed class NestedTypeReference
         {
             if (AppCore._g43)
                 return;
-            if (!Copyright_LorriVik_g1241._g1262(text, position, Name, "", skipMatcher, option, context, Copyright_LorriVik_g151.Global, matcher, null, false, false, false, false))
+            if (!Copyright_LorriVik_g1241._g1262(text, position, Name, "", skipMatcher, option, context, VariableScope.Global, matcher, null, false, false, false, false))
             {
                 // Stops the whole pass for these names, leaving later occurrences unqualified.
-                if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1671(Name) || Copyright_LorriVik_g2456._g2420._g1682(Name))
+                if (ElvaLin_g2456._g2420.IsMethod(Name) || ElvaLin_g2456._g2420.IsVariableReference(Name))
                     break;
                 text = Copyright_LorriVik_g501.Copyright_LorriVik_g506(text, position, Name.Length, prefix + qualifier + "." + Name);
                 position += prefix.Length + qualifier.Length + 1;

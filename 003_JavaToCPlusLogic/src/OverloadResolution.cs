@@ -11,18 +11,18 @@ using System.Linq;
 static class OverloadResolution
 {
     /// <summary>
-    /// An empty typeName means the current type's _g1514 is used. Null or empty parameter lists are
+    /// An empty typeName means the current type's QualifiedClassName is used. Null or empty parameter lists are
     /// ignored. Only same-named entries whose [g171, _g170] ranges overlap are compared; for
     /// example, [1,3] and [2,4] overlap, but [1,2] and [3,4] do not.
     /// </summary>
-    public static void MarkMethodParameterChanges(_g2485 method, IReadOnlyDictionary<string, List<_g2485>> methodsByType, string typeName = "")
+    public static void MarkMethodParameterChanges(ClassesInterfacesAnd_Enums method, IReadOnlyDictionary<string, List<ClassesInterfacesAnd_Enums>> methodsByType, string typeName = "")
     {
         if (method._g2449 != null && method._g2449.Count > 0)
         {
             string typeFullName;
             if (typeName.Length == 0)
             {
-                typeFullName = _g2419._g2420._g1514;
+                typeFullName = EnclosingTypes.Instance.QualifiedClassName;
             }
             else
             {
@@ -77,13 +77,13 @@ static class OverloadResolution
 
     /// <summary>
     /// Same rule as MarkMethodParameterChanges, applied to signatures and always keyed by the
-    /// current type's _g1514.
+    /// current type's QualifiedClassName.
     /// </summary>
-    public static void MarkSignatureParameterChanges(_g2447 signature, IReadOnlyDictionary<string, List<_g2447>> signaturesByType)
+    public static void MarkSignatureParameterChanges(MethodCallContext signature, IReadOnlyDictionary<string, List<MethodCallContext>> signaturesByType)
     {
         if (signature._g2449 != null && signature._g2449.Count > 0)
         {
-            string typeFullName = _g2419._g2420._g1514;
+            string typeFullName = EnclosingTypes.Instance.QualifiedClassName;
 
             if (signaturesByType.TryGetValue(typeFullName, out var list))
             {
@@ -128,7 +128,7 @@ static class OverloadResolution
     /// <summary>
     /// An empty argument or an empty parameter type name never matches.
     /// </summary>
-    static bool ArgumentMatchesParameter(string argument, _g2414 parameter)
+    static bool ArgumentMatchesParameter(string argument, Identifier parameter)
     {
         if (argument.Length == 0 || parameter.ElvaLin_g156.Length == 0)
         {
@@ -137,27 +137,27 @@ static class OverloadResolution
 
         // This argument matches every parameter except one that has no _g2375 or _g178 text, has a
         // known kind, and is Boolean, Char, IntPtr, UIntPtr, Date or a kind accepted by _g2003.
-        if (argument == _g1197._g1240)
+        if (argument == Keywords.Null)
         {
-            if (parameter._g2375.Length == 0 && parameter._g178.Length == 0 && parameter._g2345._g2398 != _g152.None)
+            if (parameter._g2375.Length == 0 && parameter._g178.Length == 0 && parameter._g2345._g2398 != PrimitiveType.None)
             {
-                if (parameter._g2345._g2398 == _g152.Boolean)
+                if (parameter._g2345._g2398 == PrimitiveType.Boolean)
                 {
                     return false;
                 }
-                if (parameter._g2345._g2398 == _g152.Char)
+                if (parameter._g2345._g2398 == PrimitiveType.Char)
                 {
                     return false;
                 }
-                if (parameter._g2345._g2398 == _g152.IntPtr)
+                if (parameter._g2345._g2398 == PrimitiveType.IntPtr)
                 {
                     return false;
                 }
-                if (parameter._g2345._g2398 == _g152.UIntPtr)
+                if (parameter._g2345._g2398 == PrimitiveType.UIntPtr)
                 {
                     return false;
                 }
-                if (parameter._g2345._g2398 == _g152.Date)
+                if (parameter._g2345._g2398 == PrimitiveType.Date)
                 {
                     return false;
                 }
@@ -175,7 +175,7 @@ static class OverloadResolution
         // An argument that leaves no name part can only go to an Object parameter.
         if (leftNameNoNamespaces.Length == 0)
         {
-            if (parameter._g2345._g2398 == _g152.Object)
+            if (parameter._g2345._g2398 == PrimitiveType.Object)
             {
                 return true;
             }
@@ -204,13 +204,13 @@ static class OverloadResolution
 
         var firstType = parameter._g2345._g2398;
 
-        _g152 secondType;
+        PrimitiveType secondType;
 
         // A built-in kind is looked up only for a plain name. Anything carrying either extra part
         // stays None and is matched by name below.
         if (firstArgNoNamespaces.Length > 0 || leftNamespace.Length > 0)
         {
-            secondType = _g152.None;
+            secondType = PrimitiveType.None;
         }
         else
         {
@@ -220,7 +220,7 @@ static class OverloadResolution
         // Each wider target defers to narrower candidates in _g2416, in the order integral, Float,
         // Double, Object. For example, an int argument to a double parameter is refused when
         // another overload takes float.
-        if (secondType != _g152.None && firstType != _g152.None)
+        if (secondType != PrimitiveType.None && firstType != PrimitiveType.None)
         {
             if (secondType == firstType)
             {
@@ -236,12 +236,12 @@ static class OverloadResolution
 
                 // char has no direct integral rule, so it is treated as an UnsignedShort source.
                 // The rule is skipped when another overload takes char exactly.
-                if (secondType == _g152.Char && !ContainsType(_g152.Char, parameter.ElvaLin_g2416) && IsBestIntegralConversion(_g152.UnsignedShort, firstType, parameter.ElvaLin_g2416))
+                if (secondType == PrimitiveType.Char && !ContainsType(PrimitiveType.Char, parameter.ElvaLin_g2416) && IsBestIntegralConversion(PrimitiveType.UnsignedShort, firstType, parameter.ElvaLin_g2416))
                 {
                     return true;
                 }
             }
-            else if (firstType == _g152.Float)
+            else if (firstType == PrimitiveType.Float)
             {
                 if (_g1945._g1999(secondType))
                 {
@@ -250,58 +250,58 @@ static class OverloadResolution
                         return true;
                     }
                 }
-                else if (secondType == _g152.Char && !ContainsType(_g152.Char, parameter.ElvaLin_g2416) && !ContainsCharWideningType(parameter.ElvaLin_g2416))
+                else if (secondType == PrimitiveType.Char && !ContainsType(PrimitiveType.Char, parameter.ElvaLin_g2416) && !ContainsCharWideningType(parameter.ElvaLin_g2416))
                 {
                     return true;
                 }
             }
-            else if (firstType == _g152.Double)
+            else if (firstType == PrimitiveType.Double)
             {
                 if (_g1945._g1999(secondType))
                 {
-                    if (!ContainsIntegralWidening(secondType, parameter.ElvaLin_g2416) && !ContainsType(_g152.Float, parameter.ElvaLin_g2416))
+                    if (!ContainsIntegralWidening(secondType, parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Float, parameter.ElvaLin_g2416))
                     {
                         return true;
                     }
                 }
-                else if (secondType == _g152.Float)
+                else if (secondType == PrimitiveType.Float)
                 {
-                    if (!ContainsType(_g152.Float, parameter.ElvaLin_g2416))
+                    if (!ContainsType(PrimitiveType.Float, parameter.ElvaLin_g2416))
                     {
                         return true;
                     }
                 }
-                else if (secondType == _g152.Char && !ContainsType(_g152.Char, parameter.ElvaLin_g2416) && !ContainsCharWideningType(parameter.ElvaLin_g2416) && !ContainsType(_g152.Float, parameter.ElvaLin_g2416))
+                else if (secondType == PrimitiveType.Char && !ContainsType(PrimitiveType.Char, parameter.ElvaLin_g2416) && !ContainsCharWideningType(parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Float, parameter.ElvaLin_g2416))
                 {
                     return true;
                 }
             }
-            else if (firstType == _g152.Object)
+            else if (firstType == PrimitiveType.Object)
             {
                 if (_g1945._g1999(secondType))
                 {
-                    if (!ContainsIntegralWidening(secondType, parameter.ElvaLin_g2416) && !ContainsType(_g152.Float, parameter.ElvaLin_g2416) && !ContainsType(_g152.Double, parameter.ElvaLin_g2416))
+                    if (!ContainsIntegralWidening(secondType, parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Float, parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Double, parameter.ElvaLin_g2416))
                     {
                         return true;
                     }
                 }
-                else if (secondType == _g152.Float)
+                else if (secondType == PrimitiveType.Float)
                 {
-                    if (!ContainsType(_g152.Float, parameter.ElvaLin_g2416) && !ContainsType(_g152.Double, parameter.ElvaLin_g2416))
+                    if (!ContainsType(PrimitiveType.Float, parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Double, parameter.ElvaLin_g2416))
                     {
                         return true;
                     }
                 }
-                else if (secondType == _g152.Double)
+                else if (secondType == PrimitiveType.Double)
                 {
-                    if (!ContainsType(_g152.Double, parameter.ElvaLin_g2416))
+                    if (!ContainsType(PrimitiveType.Double, parameter.ElvaLin_g2416))
                     {
                         return true;
                     }
                 }
-                else if (secondType == _g152.Char)
+                else if (secondType == PrimitiveType.Char)
                 {
-                    if (!ContainsType(_g152.Char, parameter.ElvaLin_g2416) && !ContainsCharWideningType(parameter.ElvaLin_g2416) && !ContainsType(_g152.Float, parameter.ElvaLin_g2416) && !ContainsType(_g152.Double, parameter.ElvaLin_g2416))
+                    if (!ContainsType(PrimitiveType.Char, parameter.ElvaLin_g2416) && !ContainsCharWideningType(parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Float, parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Double, parameter.ElvaLin_g2416))
                     {
                         return true;
                     }
@@ -312,13 +312,13 @@ static class OverloadResolution
                 }
             }
         }
-        else if (secondType == _g152.None)
+        else if (secondType == PrimitiveType.None)
         {
-            if (firstType == _g152.Object)
+            if (firstType == PrimitiveType.Object)
             {
                 return true;
             }
-            if (firstType == _g152.None)
+            if (firstType == PrimitiveType.None)
             {
                 if (leftNameNoNamespaces.Length == parameter.ElvaLin_g156.Length)
                 {
@@ -333,7 +333,7 @@ static class OverloadResolution
                     {
                         return true;
                     }
-                    if (parameter.ElvaLin_g156.IndexOf('.') > -1 && _g1707._g1758(parameter.ElvaLin_g156) == leftNameNoNamespaces)
+                    if (parameter.ElvaLin_g156.IndexOf('.') > -1 && ExpressionHelper.GetSimpleTypeName(parameter.ElvaLin_g156) == leftNameNoNamespaces)
                     {
                         return true;
                     }
@@ -344,7 +344,7 @@ static class OverloadResolution
                     {
                         return true;
                     }
-                    if (leftNameNoNamespaces.IndexOf('.') > -1 && _g1707._g1758(leftNameNoNamespaces) == parameter.ElvaLin_g156)
+                    if (leftNameNoNamespaces.IndexOf('.') > -1 && ExpressionHelper.GetSimpleTypeName(leftNameNoNamespaces) == parameter.ElvaLin_g156)
                     {
                         return true;
                     }
@@ -355,9 +355,9 @@ static class OverloadResolution
                 int leftArity = leftNamespace.Length > 0 ? _g944._g953(leftNamespace) : 0;
                 int firstIdentArity = parameter._g2375.Length > 0 ? _g944._g953(parameter._g2375) : 0;
 
-                if (ElvaLin_g2456._g2420._g1632(leftNameNoNamespaces, leftArity) is _g2503 leftType)
+                if (ElvaLin_g2456._g2420.FindDataType(leftNameNoNamespaces, leftArity) is MiscellaneousStatements leftType)
                 {
-                    if (ElvaLin_g2456._g2420._g1632(parameter.ElvaLin_g156, firstIdentArity) is _g2503 firstIdentType)
+                    if (ElvaLin_g2456._g2420.FindDataType(parameter.ElvaLin_g156, firstIdentArity) is MiscellaneousStatements firstIdentType)
                     {
                         if (leftType._g478 == firstIdentType._g478)
                         {
@@ -372,7 +372,7 @@ static class OverloadResolution
                             {
                                 return true;
                             }
-                            else if (ElvaLin_g2456._g2420._g1632(leftType.ElvaLin_g491._g182, leftType.ElvaLin_g491._g184) is _g2503 leftBaseType && leftBaseType._g490 != null)
+                            else if (ElvaLin_g2456._g2420.FindDataType(leftType.ElvaLin_g491._g182, leftType.ElvaLin_g491._g184) is MiscellaneousStatements leftBaseType && leftBaseType._g490 != null)
                             {
                                 foreach (var interfaceInfo in leftBaseType._g490)
                                 {
@@ -404,7 +404,7 @@ static class OverloadResolution
         return false;
     }
 
-    static bool ContainsType(_g152 typeToFind, HashSet<_g152> types)
+    static bool ContainsType(PrimitiveType typeToFind, HashSet<PrimitiveType> types)
     {
         if (types != null)
         {
@@ -424,13 +424,13 @@ static class OverloadResolution
     /// These are the integral types char converts to implicitly in C#. Float and double are checked
     /// separately by the callers.
     /// </summary>
-    static bool ContainsCharWideningType(HashSet<_g152> types)
+    static bool ContainsCharWideningType(HashSet<PrimitiveType> types)
     {
         if (types != null)
         {
             foreach (var type in types)
             {
-                if (type == _g152.UnsignedShort || type == _g152.Int || type == _g152.UnsignedInt || type == _g152.Long || type == _g152.UnsignedLong)
+                if (type == PrimitiveType.UnsignedShort || type == PrimitiveType.Int || type == PrimitiveType.UnsignedInt || type == PrimitiveType.Long || type == PrimitiveType.UnsignedLong)
                 {
                     return true;
                 }
@@ -444,7 +444,7 @@ static class OverloadResolution
     /// True when another overload's integral type also receives sourceType through _g2039, which
     /// makes the current target a weaker choice.
     /// </summary>
-    static bool ContainsIntegralWidening(_g152 sourceType, HashSet<_g152> types)
+    static bool ContainsIntegralWidening(PrimitiveType sourceType, HashSet<PrimitiveType> types)
     {
         if (types != null)
         {
@@ -465,7 +465,7 @@ static class OverloadResolution
     /// if another integral type in otherTypes also receives sourceType and _g1996 of that type and
     /// targetType yields targetType.
     /// </summary>
-    static bool IsBestIntegralConversion(_g152 sourceType, _g152 targetType, HashSet<_g152> otherTypes)
+    static bool IsBestIntegralConversion(PrimitiveType sourceType, PrimitiveType targetType, HashSet<PrimitiveType> otherTypes)
     {
         if (_g1945._g2039(sourceType, targetType))
         {
@@ -491,7 +491,7 @@ static class OverloadResolution
     /// match. Blank arguments are skipped and count as matching. parameters needs an entry for
     /// every position checked, or indexing throws.
     /// </summary>
-    public static bool ArgumentsMismatch(List<string> arguments, _g163 signature, IReadOnlyList<_g2414> parameters)
+    public static bool ArgumentsMismatch(List<string> arguments, _g163 signature, IReadOnlyList<Identifier> parameters)
     {
         int count = arguments.Count;
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// names, renames and reverts type names in a line, and rewrites inner-class creation and
 /// outer-instance references. The rewriting methods edit the line passed by ref in place.
 /// </summary>
-internal abstract class ProjectSignatureCache : TypeSignatureCache
+internal abstract class ProjectSignatureCache : SymbolTableBase
 {
     private readonly HashSet<string> registeredTypeNames = new HashSet<string>();
 
@@ -385,7 +385,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
                 if (nextChar == '<')
                 {
                     int leftAngle = line.IndexOf('<', afterTypeIndex);
-                    int rightAngle = Brackets.FindClosingAngle(line, leftAngle);
+                    int rightAngle = BracketHelper.FindClosingAngleBracket(line, leftAngle);
                     if (rightAngle > -1 && TextSearch.NextNonBlank(line, rightAngle + 1) == '(')
                         openIndex = line.IndexOf('(', rightAngle + 1);
                 }
@@ -396,7 +396,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
 
                 if (openIndex > -1)
                 {
-                    int closeIndex = Brackets.FindClosingParenthesis(line, openIndex);
+                    int closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
                     if (closeIndex > -1)
                     {
                         // The outer object becomes the first constructor argument, and an empty
@@ -404,7 +404,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
                         // prefix is added, so typeStartIndex is still valid below. Example: "o.new
                         // Inner(x)" with o declared as Outer becomes "new Outer.Inner(o, x)", or
                         // "new Outer::Inner(o, x)" for scope-resolution targets.
-                        if (Brackets.GetContents(line, openIndex, closeIndex).Length == 0)
+                        if (BracketHelper.GetBracketContents(line, openIndex, closeIndex).Length == 0)
                             line = line.Insert(openIndex + 1, objectName);
                         else
                             line = line.Insert(openIndex + 1, objectName + ", ");
@@ -451,7 +451,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
                     if (nextChar == '<')
                     {
                         int leftAngle = line.IndexOf('<', afterTypeIndex);
-                        int rightAngle = Brackets.FindClosingAngle(line, leftAngle);
+                        int rightAngle = BracketHelper.FindClosingAngleBracket(line, leftAngle);
                         // An unclosed type-argument list, or one that ends the line, also stops
                         // the search for this inner type.
                         if (rightAngle == -1 || rightAngle == line.Length - 1)
@@ -489,7 +489,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
                                     newFirstArgument = TextSearch.Repeat(nestingLevel - 1, "outerInstance.").TrimEnd('.');
                             }
 
-                            if (Brackets.GetContents(line, openIndex).Length == 0)
+                            if (BracketHelper.GetBracketContents(line, openIndex).Length == 0)
                                 line = line.Insert(openIndex + 1, newFirstArgument);
                             else
                                 line = line.Insert(openIndex + 1, newFirstArgument + ", ");
@@ -531,7 +531,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
                     if (nextChar == '<')
                     {
                         int leftAngle = line.IndexOf('<', afterTypeIndex);
-                        int rightAngle = Brackets.FindClosingAngle(line, leftAngle);
+                        int rightAngle = BracketHelper.FindClosingAngleBracket(line, leftAngle);
                         if (rightAngle == -1 || rightAngle == line.Length - 1)
                             break;
 
@@ -570,7 +570,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
                 if (nextChar == '<')
                 {
                     int leftAngle = line.IndexOf('<', afterTypeIndex);
-                    int rightAngle = Brackets.FindClosingAngle(line, leftAngle);
+                    int rightAngle = BracketHelper.FindClosingAngleBracket(line, leftAngle);
                     if (rightAngle > -1 && TextSearch.NextNonBlank(line, rightAngle + 1) == '(')
                         openIndex = line.IndexOf('(', rightAngle + 1);
                 }
@@ -579,7 +579,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
                     openIndex = line.IndexOf('(', afterTypeIndex);
                 }
 
-                if (openIndex > -1 && Brackets.FindClosingParenthesis(line, openIndex) > -1)
+                if (openIndex > -1 && BracketHelper.FindClosingBracket(line, openIndex) > -1)
                     return true;
             }
         }
@@ -632,7 +632,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
                             // its matching '<'. Requiring rightAngle > 0 leaves at least one
                             // character before the '<' to read a word from.
                             int leftAngle = s.LastIndexOf('>', index - 1);
-                            int rightAngle = Brackets.FindOpeningAngle(s, leftAngle);
+                            int rightAngle = BracketHelper.FindOpeningAngleBracket(s, leftAngle);
                             if (rightAngle > 0)
                             {
                                 string previousWord = NameReader.ReadWord(s.Substring(0, rightAngle), -1);
@@ -678,7 +678,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
         // A ParameterStart token inside angle brackets is ignored. The rest of the line is split
         // on commas outside brackets, and each piece becomes a local of the current type with a
         // default value derived from its mapped type.
-        if (index > -1 && !Brackets.IsWithin(line, index, BracketType.Angle))
+        if (index > -1 && !BracketHelper.IsInsideBrackets(line, index, BracketType.Angle))
         {
             // We match param declarations such as "int x" but also class declarations such as "Inner inner".
             foreach (var parameterDeclaration in TextSearch.SplitOutsideBrackets(line.Substring((index + DeclarationTokens.ParameterStart.Length)).Trim(), ',', false))

@@ -194,13 +194,13 @@ internal abstract class ScopeTracker
 
     public int ClassDepth => ClassStack.Count;
 
-    public _g153 CurrentClassKind
+    public TypeKind CurrentClassKind
     {
         get
         {
             if (ClassStack != null && ClassStack.Count > 0)
                 return ClassStack.Peek().Kind;
-            return _g153.None;
+            return TypeKind.None;
         }
     }
 
@@ -372,7 +372,7 @@ internal abstract class ScopeTracker
         if (namespaceStack == null || namespaceStack.Count == 0)
             currentNamespace = "";
         else
-            currentNamespace = _g1707._g1794(namespaceStack);
+            currentNamespace = ExpressionHelper.JoinNames(namespaceStack);
     }
 
     /// <summary>
@@ -479,7 +479,7 @@ internal abstract class ScopeTracker
     {
         public string Name { get; }
 
-        public _g153 Kind { get; }
+        public TypeKind Kind { get; }
 
         public List<string> CollectedNames { get; private set; } = new List<string>();
 
@@ -487,7 +487,7 @@ internal abstract class ScopeTracker
 
         public IReadOnlyDictionary<string, List<string>> TypeParameterBounds { get; private set; }
 
-        public ClassScope(string name, IReadOnlyList<string> typeParameters, _g153 kind, IReadOnlyDictionary<string, List<string>> typeParameterBounds)
+        public ClassScope(string name, IReadOnlyList<string> typeParameters, TypeKind kind, IReadOnlyDictionary<string, List<string>> typeParameterBounds)
         {
             Name = name;
             TypeParameters = typeParameters;

@@ -34,14 +34,26 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
+    /// Empties every table and cache, so a new run starts with no types, members or lookups.
+    /// </summary>
+    public virtual void Reset()
+    {
+        ClearLocalVariables();
+        ClearTypeInformation();
+        ClearMemberCaches();
+        ClearResolutionCaches();
+        libraryReferences.Clear();
+    }
+
+    /// <summary>
     /// Builds a new flat list on every read, grouped by key with registration order kept inside
     /// each group.
     /// </summary>
-    public IReadOnlyList<_g2503> AllDataTypes
+    public IReadOnlyList<MiscellaneousStatements> AllDataTypes
     {
         get
         {
-            var items = new List<_g2503>();
+            var items = new List<MiscellaneousStatements>();
             foreach (var key in DataTypes.Keys)
                 foreach (var dataType in DataTypes[key])
                     items.Add(dataType);
@@ -49,20 +61,20 @@ abstract class SymbolTableBase
         }
     }
 
-    public _g2503 CurrentDataType
+    public MiscellaneousStatements CurrentDataType
     {
         get
         {
             if (DataTypes.Count == 0) {
                 return null;
             }
-            string nameSpace = _g2419._g2420._g1514;
+            string nameSpace = EnclosingTypes.Instance.QualifiedClassName;
             if (nameSpace.Length == 0) {
                 return null;
             }
-            _g2503 dataType;
+            MiscellaneousStatements dataType;
             // Uses the same name-plus-count key that AddDataType stores.
-            if (dataTypesByKey.TryGetValue(nameSpace + _g2419._g2420.Copyright_LorriVik_g1496, out dataType)) {
+            if (dataTypesByKey.TryGetValue(nameSpace + EnclosingTypes.Instance.ClassTypeParameterCount, out dataType)) {
                 return dataType;
             }
             return null;
@@ -72,9 +84,9 @@ abstract class SymbolTableBase
     /// <summary>
     /// Registers a type under a key chosen by the caller. Several types may share one key.
     /// </summary>
-    public void AddDataType(string key, _g2503 dataType)
+    public void AddDataType(string key, MiscellaneousStatements dataType)
     {
-        List<_g2503> dataTypesToModify;
+        List<MiscellaneousStatements> dataTypesToModify;
         if (DataTypes.TryGetValue(key, out dataTypesToModify))
             dataTypesToModify.Add(dataType);
         else
@@ -87,30 +99,30 @@ abstract class SymbolTableBase
         dataTypesByKey.TryAdd(typeKey, dataType);
     }
 
-    public _g2503 FindDataType(string typeName)
+    public MiscellaneousStatements FindDataType(string typeName)
     {
         return FindDataType(typeName, -1);
     }
 
-    public _g2503 FindDataType(string typeName, int typeArgumentCount)
+    public MiscellaneousStatements FindDataType(string typeName, int typeArgumentCount)
     {
         string nameSpace;
         return FindDataType(typeName, typeArgumentCount, out nameSpace);
     }
 
     /// <summary>
-    /// The bucket key comes from typeName through _g1707._g1758, and _g1945._g2044 picks one entry
+    /// The bucket key comes from typeName through ExpressionHelper.GetSimpleTypeName, and _g1945._g2044 picks one entry
     /// from the bucket using the argument count as given. nameSpace reports the chosen type's
     /// _g478, and it is "" whenever null is returned.
     /// </summary>
-    public _g2503 FindDataType(string typeName, int typeArgumentCount, out string nameSpace)
+    public MiscellaneousStatements FindDataType(string typeName, int typeArgumentCount, out string nameSpace)
     {
         nameSpace = "";
         if (DataTypes.Count == 0) {
             return null;
         }
-        string key = _g1707._g1758(typeName);
-        List<_g2503> dataTypes;
+        string key = ExpressionHelper.GetSimpleTypeName(typeName);
+        List<MiscellaneousStatements> dataTypes;
         if (DataTypes.TryGetValue(key, out dataTypes)) {
             var dataType = _g1945._g2044(typeName, typeArgumentCount, dataTypes);
             if (dataType != null) {
@@ -122,12 +134,12 @@ abstract class SymbolTableBase
         return null;
     }
 
-    public _g2503 FindDataTypeExact(string typeName)
+    public MiscellaneousStatements FindDataTypeExact(string typeName)
     {
         return FindDataTypeExact(typeName, -1);
     }
 
-    public _g2503 FindDataTypeExact(string typeName, int typeArgumentCount)
+    public MiscellaneousStatements FindDataTypeExact(string typeName, int typeArgumentCount)
     {
         // With -1 the bucket is scanned for a type whose _g478 equals typeName exactly, and the
         // first in registration order wins. Any other count looks up the name-plus-count key
@@ -136,8 +148,8 @@ abstract class SymbolTableBase
             if (DataTypes.Count == 0) {
                 return null;
             }
-            string key = _g1707._g1758(typeName);
-            List<_g2503> dataTypes;
+            string key = ExpressionHelper.GetSimpleTypeName(typeName);
+            List<MiscellaneousStatements> dataTypes;
             if (DataTypes.TryGetValue(key, out dataTypes)) {
                 foreach (var dataType in dataTypes) {
                     if ((typeArgumentCount == -1 || dataType._g184 == typeArgumentCount) &&
@@ -148,7 +160,7 @@ abstract class SymbolTableBase
             }
         }
         else {
-            _g2503 dataType;
+            MiscellaneousStatements dataType;
             if (dataTypesByKey.TryGetValue(typeName + typeArgumentCount.ToString(), out dataType))
                 return dataType;
         }
@@ -160,7 +172,7 @@ abstract class SymbolTableBase
         return FindDataType(typeName) != null;
     }
 
-    public bool IsDataType(string typeName, out _g2503 dataType)
+    public bool IsDataType(string typeName, out MiscellaneousStatements dataType)
     {
         dataType = FindDataType(typeName);
         return dataType != null;
@@ -171,7 +183,7 @@ abstract class SymbolTableBase
         return FindDataType(typeName, typeArgumentCount) != null;
     }
 
-    public bool IsDataType(string typeName, int typeArgumentCount, out _g2503 dataType)
+    public bool IsDataType(string typeName, int typeArgumentCount, out MiscellaneousStatements dataType)
     {
         dataType = FindDataType(typeName, typeArgumentCount);
         return dataType != null;
@@ -363,7 +375,7 @@ abstract class SymbolTableBase
     /// TypeNamesMatch. Third, differing type names must differ in length, and the shorter must pass
     /// _g1945._g2048 against the longer. Two empty lists match.
     /// </summary>
-    public bool ParametersMatch(IReadOnlyList<_g2414> parameters1, IReadOnlyList<_g2414> parameters2)
+    public bool ParametersMatch(IReadOnlyList<Identifier> parameters1, IReadOnlyList<Identifier> parameters2)
     {
         if (parameters1 == null && parameters2 == null) {
             return true;
@@ -427,9 +439,9 @@ abstract class SymbolTableBase
     private bool TypeNamesMatch(string typeName1, string typeName2)
     {
         string nameOnly1, typeArguments1, arrayRanks1;
-        _g1707.Copyright_LorriVik_g1751(typeName1, out nameOnly1, out typeArguments1, out arrayRanks1);
+        ExpressionHelper.SplitTypeName(typeName1, out nameOnly1, out typeArguments1, out arrayRanks1);
         string nameOnly2, typeArguments2, arrayRanks2;
-        _g1707.Copyright_LorriVik_g1751(typeName2, out nameOnly2, out typeArguments2, out arrayRanks2);
+        ExpressionHelper.SplitTypeName(typeName2, out nameOnly2, out typeArguments2, out arrayRanks2);
         if (arrayRanks1 != arrayRanks2) {
             return false;
         }
@@ -479,7 +491,7 @@ abstract class SymbolTableBase
 
     public bool IsEnumType(string typeName)
     {
-        return IsDataType(typeName, out var dataType) && dataType.Copyright_LorriVik_g476 == _g153.EnumType;
+        return IsDataType(typeName, out var dataType) && dataType.Copyright_LorriVik_g476 == TypeKind.EnumType;
     }
 
     /// <summary>
@@ -487,7 +499,7 @@ abstract class SymbolTableBase
     /// </summary>
     public bool IsEnumType(string typeName, out string nameSpace)
     {
-        if (IsDataType(typeName, out var dataType) && dataType.Copyright_LorriVik_g476 == _g153.EnumType) {
+        if (IsDataType(typeName, out var dataType) && dataType.Copyright_LorriVik_g476 == TypeKind.EnumType) {
             nameSpace = dataType._g478;
             return true;
         }
@@ -585,14 +597,14 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
-    /// Counts as a call when the text ends in ')' and _g107._g113 finds the matching '('. The
+    /// Counts as a call when the text ends in ')' and BracketHelper.FindOpeningBracket finds the matching '('. The
     /// exception is when _g1542._g1559 matches ".get" at the position before that '('. Such text
     /// still goes through variable lookup.
     /// </summary>
     private bool IsMethodCallExpression(string expression)
     {
         if (expression.EndsWith(')')) {
-            int startingParenPosition = _g107._g113(expression, expression.Length - 1);
+            int startingParenPosition = BracketHelper.FindOpeningBracket(expression, expression.Length - 1);
             if (startingParenPosition > -1) {
                 if (!_g1542._g1559(expression, startingParenPosition - 1, ".get", false, true))
                     return true;
@@ -601,7 +613,7 @@ abstract class SymbolTableBase
         return false;
     }
 
-    private _g2514 FindLocalVariable(string name)
+    private Local_ FindLocalVariable(string name)
     {
         if (LocalVariables.Count > 0 && _g962._g967(name)) {
             for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
@@ -680,26 +692,26 @@ abstract class SymbolTableBase
     /// <summary>
     /// Misses are cached as null too. A name cached as missing stays null until ClearMemberCaches
     /// runs. The key is the name as passed, qualifier included, and not the current type. When the
-    /// flag on _g2419._g2420 tested here is set, the cache is neither read nor written.
+    /// flag on EnclosingTypes.Instance tested here is set, the cache is neither read nor written.
     /// </summary>
-    public _g2514 FindField(string name)
+    public Local_ FindField(string name)
     {
-        _g2514 variable;
-        if (!_g2419._g2420.Copyright_LorriVik_g1476 && fieldCache.TryGetValue(name, out variable)) {
+        Local_ variable;
+        if (!EnclosingTypes.Instance.Flag && fieldCache.TryGetValue(name, out variable)) {
             return variable;
         }
         if (Fields.Count > 0 && _g962._g967(name)) {
-            string namespaceName = _g2419._g2420._g1514;
+            string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 string compareVariableName;
                 // Drops one of the two qualifier words and its dot. ResolveQualifier maps these
-                // words to the current type and to _g467. With such a word Q, "Q.count" is
+                // words to the current type and to ScopeShortName. With such a word Q, "Q.count" is
                 // compared as "count", while the cache key keeps "Q.count".
-                if (Copyright_LorriVik_g501._g508(name, _g1197.Copyright_LorriVik_g1236 + ".")) {
-                    compareVariableName = name.Substring(_g1197.Copyright_LorriVik_g1236.Length + 1);
+                if (Copyright_LorriVik_g501._g508(name, Keywords.ThisKeyword + ".")) {
+                    compareVariableName = name.Substring(Keywords.ThisKeyword.Length + 1);
                 }
-                else if (Copyright_LorriVik_g501._g508(name, _g1197._g1237 + ".")) {
-                    compareVariableName = name.Substring(_g1197._g1237.Length + 1);
+                else if (Copyright_LorriVik_g501._g508(name, Keywords.BaseName + ".")) {
+                    compareVariableName = name.Substring(Keywords.BaseName.Length + 1);
                 }
                 else {
                     compareVariableName = name;
@@ -707,7 +719,7 @@ abstract class SymbolTableBase
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
                     if (variables[variableIndex]._g164.TrimStart('@') == compareVariableName.TrimStart('@') ||
                         variables[variableIndex]._g2493.TrimStart('@') == compareVariableName.TrimStart('@')) {
-                        if (!_g2419._g2420.Copyright_LorriVik_g1476) {
+                        if (!EnclosingTypes.Instance.Flag) {
                             fieldCache.TryAdd(name, variables[variableIndex]);
                         }
                         return variables[variableIndex];
@@ -715,8 +727,8 @@ abstract class SymbolTableBase
                 }
             }
         }
-        if (!_g2419._g2420.Copyright_LorriVik_g1476) {
-            fieldCache.TryAdd(name, (_g2514)null);
+        if (!EnclosingTypes.Instance.Flag) {
+            fieldCache.TryAdd(name, (Local_)null);
         }
         return null;
     }
@@ -748,7 +760,7 @@ abstract class SymbolTableBase
         }
     }
 
-    public bool IsField(string name, out _g2514 field)
+    public bool IsField(string name, out Local_ field)
     {
         field = FindField(name);
         if (field != null) {
@@ -762,7 +774,7 @@ abstract class SymbolTableBase
     public bool IsFieldAlias(string alias)
     {
         if (Fields.Count > 0 && _g962._g967(alias)) {
-            string namespaceName = _g2419._g2420._g1514;
+            string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
                     if (variables[variableIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
@@ -774,10 +786,10 @@ abstract class SymbolTableBase
         return false;
     }
 
-    public bool IsFieldAlias(string alias, out _g2514 field)
+    public bool IsFieldAlias(string alias, out Local_ field)
     {
         if (Fields.Count > 0 && _g962._g967(alias)) {
-            string namespaceName = _g2419._g2420._g1514;
+            string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
                     if (variables[variableIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
@@ -794,7 +806,7 @@ abstract class SymbolTableBase
     public bool IsFieldWithoutAlias(string name)
     {
         if (Fields.Count > 0 && _g962._g967(name)) {
-            string namespaceName = _g2419._g2420._g1514;
+            string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
                     if (variables[variableIndex]._g2493.Length == 0 &&
@@ -807,10 +819,10 @@ abstract class SymbolTableBase
         return false;
     }
 
-    public bool IsFieldWithoutAlias(string name, out _g2514 field)
+    public bool IsFieldWithoutAlias(string name, out Local_ field)
     {
         if (Fields.Count > 0 && _g962._g967(name)) {
-            string namespaceName = _g2419._g2420._g1514;
+            string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
                     if (variables[variableIndex]._g2493.Length == 0 &&
@@ -849,13 +861,13 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
-    /// Searches the type names in _g2419._g2420._g1513 in their listed order and returns the first
+    /// Searches the type names in EnclosingTypes.Instance.OuterClassCandidates in their listed order and returns the first
     /// match. Results are not cached.
     /// </summary>
-    private _g2514 FindFieldInEnclosingTypes(string name)
+    private Local_ FindFieldInEnclosingTypes(string name)
     {
         if (Fields.Count > 0 && _g962._g967(name)) {
-            foreach (string namespaceName in _g2419._g2420._g1513) {
+            foreach (string namespaceName in EnclosingTypes.Instance.OuterClassCandidates) {
                 if (Fields.TryGetValue(namespaceName, out var variables)) {
                     for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
                         if (variables[variableIndex]._g164.TrimStart('@') == name.TrimStart('@') ||
@@ -873,12 +885,12 @@ abstract class SymbolTableBase
     /// Returns the first method of the current type whose _g2489 equals _g5._g8 after trimming. An
     /// empty _g2489 never matches.
     /// </summary>
-    public _g2485 CurrentMethod
+    public ClassesInterfacesAnd_Enums CurrentMethod
     {
         get
         {
             if (Methods.Count > 0) {
-                string namespaceName = _g2419._g2420._g1514;
+                string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
                 if (Methods.TryGetValue(namespaceName, out var methods)) {
                     for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
                         if (methods[methodIndex]._g2489.Length > 0 &&
@@ -908,7 +920,7 @@ abstract class SymbolTableBase
         }
     }
 
-    public bool TryGetCurrentMethodAlias(out string alias, out _g2455 aliasKind)
+    public bool TryGetCurrentMethodAlias(out string alias, out NameConflictKind aliasKind)
     {
         var method = CurrentMethod;
         if (method != null && method._g2493.Length > 0) {
@@ -918,7 +930,7 @@ abstract class SymbolTableBase
         }
         else {
             alias = "";
-            aliasKind = _g2455.None;
+            aliasKind = NameConflictKind.None;
             return false;
         }
     }
@@ -926,7 +938,7 @@ abstract class SymbolTableBase
     /// <summary>
     /// aliasKind is reported even when the alias is empty and false is returned.
     /// </summary>
-    public bool TryGetFieldAlias(string name, out string alias, out _g2455 aliasKind)
+    public bool TryGetFieldAlias(string name, out string alias, out NameConflictKind aliasKind)
     {
         var variable = FindField(name);
         if (variable != null) {
@@ -935,7 +947,7 @@ abstract class SymbolTableBase
             return alias.Length > 0;
         }
         else {
-            aliasKind = _g2455.None;
+            aliasKind = NameConflictKind.None;
             alias = "";
             return false;
         }
@@ -964,7 +976,7 @@ abstract class SymbolTableBase
         if (Methods.Count == 0) {
             return 0;
         }
-        string namespaceName = _g2419._g2420._g1514;
+        string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
         int numberOfMethods = 0;
         if (Methods.TryGetValue(namespaceName, out var methods)) {
             for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
@@ -981,21 +993,21 @@ abstract class SymbolTableBase
     /// Same cache rules as FindField, keyed by the name as passed. Methods flagged on _g1058 as
     /// tested in the loop are never returned.
     /// </summary>
-    public _g2485 FindMethod(string name)
+    public ClassesInterfacesAnd_Enums FindMethod(string name)
     {
-        _g2485 method;
-        if (!_g2419._g2420.Copyright_LorriVik_g1476 && methodCache.TryGetValue(name, out method)) {
+        ClassesInterfacesAnd_Enums method;
+        if (!EnclosingTypes.Instance.Flag && methodCache.TryGetValue(name, out method)) {
             return method;
         }
         if (Methods.Count > 0 && _g962._g967(name)) {
-            string namespaceName = _g2419._g2420._g1514;
+            string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 string compareMethodName;
-                if (Copyright_LorriVik_g501._g508(name, _g1197.Copyright_LorriVik_g1236 + ".")) {
-                    compareMethodName = name.Substring(_g1197.Copyright_LorriVik_g1236.Length + 1);
+                if (Copyright_LorriVik_g501._g508(name, Keywords.ThisKeyword + ".")) {
+                    compareMethodName = name.Substring(Keywords.ThisKeyword.Length + 1);
                 }
-                else if (Copyright_LorriVik_g501._g508(name, _g1197._g1237 + ".")) {
-                    compareMethodName = name.Substring(_g1197._g1237.Length + 1);
+                else if (Copyright_LorriVik_g501._g508(name, Keywords.BaseName + ".")) {
+                    compareMethodName = name.Substring(Keywords.BaseName.Length + 1);
                 }
                 else {
                     compareMethodName = name;
@@ -1004,7 +1016,7 @@ abstract class SymbolTableBase
                     if (!methods[methodIndex]._g1058.Copyright_LorriVik_g166) {
                         if (methods[methodIndex]._g1058._g164.TrimStart('@') == compareMethodName.TrimStart('@') ||
                             methods[methodIndex]._g2493.TrimStart('@') == compareMethodName.TrimStart('@')) {
-                            if (!_g2419._g2420.Copyright_LorriVik_g1476) {
+                            if (!EnclosingTypes.Instance.Flag) {
                                 methodCache.TryAdd(name, methods[methodIndex]);
                             }
                             return methods[methodIndex];
@@ -1013,8 +1025,8 @@ abstract class SymbolTableBase
                 }
             }
         }
-        if (!_g2419._g2420.Copyright_LorriVik_g1476) {
-            methodCache.TryAdd(name, (_g2485)null);
+        if (!EnclosingTypes.Instance.Flag) {
+            methodCache.TryAdd(name, (ClassesInterfacesAnd_Enums)null);
         }
         return null;
     }
@@ -1027,7 +1039,7 @@ abstract class SymbolTableBase
     public bool IsMethodWithoutAlias(string name)
     {
         if (Methods.Count > 0 && _g962._g967(name)) {
-            string namespaceName = _g2419._g2420._g1514;
+            string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
                     if (methods[methodIndex]._g2493.Length == 0 &&
@@ -1040,10 +1052,10 @@ abstract class SymbolTableBase
         return false;
     }
 
-    public bool IsMethodWithoutAlias(string name, out _g2485 method)
+    public bool IsMethodWithoutAlias(string name, out ClassesInterfacesAnd_Enums method)
     {
         if (Methods.Count > 0 && _g962._g967(name)) {
-            string namespaceName = _g2419._g2420._g1514;
+            string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
                     if (methods[methodIndex]._g2493.Length == 0 &&
@@ -1061,7 +1073,7 @@ abstract class SymbolTableBase
     public bool IsMethodAlias(string alias)
     {
         if (Methods.Count > 0 && _g962._g967(alias)) {
-            string namespaceName = _g2419._g2420._g1514;
+            string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
                     if (methods[methodIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
@@ -1073,10 +1085,10 @@ abstract class SymbolTableBase
         return false;
     }
 
-    public bool IsMethodAlias(string alias, out _g2485 method)
+    public bool IsMethodAlias(string alias, out ClassesInterfacesAnd_Enums method)
     {
         if (Methods.Count > 0 && _g962._g967(alias)) {
-            string namespaceName = _g2419._g2420._g1514;
+            string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
                     if (methods[methodIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
@@ -1096,13 +1108,13 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
-    /// Skips the same flagged methods as FindMethod. The first enclosing type in _g1513 order that
+    /// Skips the same flagged methods as FindMethod. The first enclosing type in OuterClassCandidates order that
     /// has a match wins.
     /// </summary>
-    private _g2485 FindMethodInEnclosingTypes(string name)
+    private ClassesInterfacesAnd_Enums FindMethodInEnclosingTypes(string name)
     {
         if (Methods.Count > 0 && _g962._g967(name)) {
-            foreach (string namespaceName in _g2419._g2420._g1513) {
+            foreach (string namespaceName in EnclosingTypes.Instance.OuterClassCandidates) {
                 if (Methods.TryGetValue(namespaceName, out var methods)) {
                     for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
                         if (!methods[methodIndex]._g1058.Copyright_LorriVik_g166) {
@@ -1118,7 +1130,7 @@ abstract class SymbolTableBase
         return null;
     }
 
-    public IReadOnlyList<_g2485> GetMethods(string typeName)
+    public IReadOnlyList<ClassesInterfacesAnd_Enums> GetMethods(string typeName)
     {
         if (Methods.Count > 0 && Methods.TryGetValue(typeName, out var methodsList)) {
             return methodsList;
@@ -1126,7 +1138,7 @@ abstract class SymbolTableBase
         return null;
     }
 
-    public IReadOnlyList<_g2514> GetFields(string typeName)
+    public IReadOnlyList<Local_> GetFields(string typeName)
     {
         if (Fields.Count > 0 && Fields.TryGetValue(typeName, out var variablesList)) {
             return variablesList;
@@ -1283,11 +1295,11 @@ abstract class SymbolTableBase
         typeArguments = "";
         arrayRanks = "";
         bool isArrayAccess, isIndexerAccess;
-        _g2485? method = FindMethodCall(expression, true, out isArrayAccess, out isIndexerAccess);
+        ClassesInterfacesAnd_Enums? method = FindMethodCall(expression, true, out isArrayAccess, out isIndexerAccess);
         if (method != null && method._g2494) {
             if (isArrayAccess || isIndexerAccess) {
                 string d1, d2, d3;
-                if (_g453._g455(method._g1059, expression, isIndexerAccess, out d1, out d2, out d3, false))
+                if (TypeReplacementLookup._g455(method._g1059, expression, isIndexerAccess, out d1, out d2, out d3, false))
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
@@ -1295,7 +1307,7 @@ abstract class SymbolTableBase
             }
             else {
                 string d1, d2, d3;
-                if (_g453._g454(method._g1059, expression, out d1, out d2, out d3, false))
+                if (TypeReplacementLookup._g454(method._g1059, expression, out d1, out d2, out d3, false))
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
@@ -1312,11 +1324,11 @@ abstract class SymbolTableBase
         typeArguments = "";
         arrayRanks = "";
         bool isArrayAccess, isIndexerAccess;
-        _g2485? method = FindMethodCall(expression, true, out isArrayAccess, out isIndexerAccess);
+        ClassesInterfacesAnd_Enums? method = FindMethodCall(expression, true, out isArrayAccess, out isIndexerAccess);
         if (method != null && method._g2494) {
             if (isArrayAccess || isIndexerAccess) {
                 string d1, d2, d3;
-                if (_g453._g455(method._g1059, expression, isIndexerAccess, out d1, out d2, out d3, true))
+                if (TypeReplacementLookup._g455(method._g1059, expression, isIndexerAccess, out d1, out d2, out d3, true))
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
@@ -1324,7 +1336,7 @@ abstract class SymbolTableBase
             }
             else {
                 string d1, d2, d3;
-                if (_g453._g454(method._g1059, expression, out d1, out d2, out d3, true))
+                if (TypeReplacementLookup._g454(method._g1059, expression, out d1, out d2, out d3, true))
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
@@ -1345,11 +1357,11 @@ abstract class SymbolTableBase
         typeArguments = "";
         arrayRanks = "";
         bool isArrayAccess, isIndexerAccess;
-        _g2514? variable = FindVariable(expression, out isArrayAccess, out isIndexerAccess);
+        Local_? variable = FindVariable(expression, out isArrayAccess, out isIndexerAccess);
         if (variable != null) {
             if (isArrayAccess || isIndexerAccess) {
                 string d1, d2, d3;
-                if (_g453._g455(variable._g1059, expression, isIndexerAccess, out d1, out d2, out d3, false))
+                if (TypeReplacementLookup._g455(variable._g1059, expression, isIndexerAccess, out d1, out d2, out d3, false))
                     { typeName = d1; typeArguments = d2; arrayRanks = d3; }
                 else
                 {
@@ -1359,7 +1371,7 @@ abstract class SymbolTableBase
             }
             else {
                 string d1, d2, d3;
-                if (_g453._g454(variable._g1059, expression, out d1, out d2, out d3, false))
+                if (TypeReplacementLookup._g454(variable._g1059, expression, out d1, out d2, out d3, false))
                     { typeName = d1; typeArguments = d2; arrayRanks = d3; }
                 else { typeName = variable._g1059.Copyright_LorriVik_g156; typeArguments = variable._g1059._g2375; arrayRanks = variable._g1059._g178; }
             }
@@ -1374,11 +1386,11 @@ abstract class SymbolTableBase
         typeArguments = "";
         arrayRanks = "";
         bool isArrayAccess, isIndexerAccess;
-        _g2514? variable = FindVariable(expression, out isArrayAccess, out isIndexerAccess);
+        Local_? variable = FindVariable(expression, out isArrayAccess, out isIndexerAccess);
         if (variable != null) {
             if (isArrayAccess || isIndexerAccess) {
                 string d1, d2, d3;
-                if (_g453._g455(variable._g1059, expression, isIndexerAccess, out d1, out d2, out d3, true))
+                if (TypeReplacementLookup._g455(variable._g1059, expression, isIndexerAccess, out d1, out d2, out d3, true))
                     { typeName = d1; typeArguments = d2; arrayRanks = d3; }
                 else
                 {
@@ -1388,7 +1400,7 @@ abstract class SymbolTableBase
             }
             else {
                 string d1, d2, d3;
-                if (_g453._g454(variable._g1059, expression, out d1, out d2, out d3, true))
+                if (TypeReplacementLookup._g454(variable._g1059, expression, out d1, out d2, out d3, true))
                     { typeName = d1; typeArguments = d2; arrayRanks = d3; }
                 else { typeName = variable._g1059._g2374; typeArguments = variable._g1059.Copyright_LorriVik_g2376; arrayRanks = variable._g1059._g178; }
             }
@@ -1399,17 +1411,17 @@ abstract class SymbolTableBase
 
     /// <summary>
     /// Indexing a non-array string yields a character. The target form gets the literal "char", and
-    /// the source form gets what _g1945._g2012 returns for _g152.Char. Other types are left as they
+    /// the source form gets what _g1945._g2012 returns for PrimitiveType.Char. Other types are left as they
     /// are. This runs only when the helper lookup has failed.
     /// </summary>
     private void AdjustIndexedStringType(ref string typeName, string arrayRanks, string expression, bool isIndexerAccess, bool targetType = false)
     {
-        if (isIndexerAccess && arrayRanks.Length == 0 && _g1945._g2008(typeName) == _g152.String) {
+        if (isIndexerAccess && arrayRanks.Length == 0 && _g1945._g2008(typeName) == PrimitiveType.String) {
             if (targetType) {
                 typeName = "char";
                 return;
             }
-            typeName = _g1945._g2012(_g152.Char);
+            typeName = _g1945._g2012(PrimitiveType.Char);
         }
     }
 
@@ -1467,7 +1479,7 @@ abstract class SymbolTableBase
     /// method stays set even when false is returned for an indexed access, so callers should check
     /// the result before using it.
     /// </summary>
-    public bool IsMethodCall(string expression, out _g2485 method)
+    public bool IsMethodCall(string expression, out ClassesInterfacesAnd_Enums method)
     {
         bool isArrayAccess, isIndexerAccess;
         method = FindMethodCall(expression, false, out isArrayAccess, out isIndexerAccess);
@@ -1495,7 +1507,7 @@ abstract class SymbolTableBase
     /// </summary>
     public bool IsEnumExpression(string expression)
     {
-        string operand = _g1707._g1773(expression, -1, _g1705.None).Trim();
+        string operand = ExpressionHelper.GetRightOperand(expression, -1, _g1705.None).Trim();
         if (operand.Length == 0) {
             return false;
         }
@@ -1509,9 +1521,9 @@ abstract class SymbolTableBase
         // A leading cast "(T)x" counts as an enum when T is a registered enum type. The closing
         // paren must not be the last character, so "(T)" on its own is not taken as a cast.
         if (operand.StartsWith('(')) {
-            int endingParenIndex = _g107._g112(operand, 0);
+            int endingParenIndex = BracketHelper.FindClosingBracket(operand, 0);
             if (endingParenIndex > -1 && endingParenIndex != operand.Length - 1) {
-                string castExpression = _g107._g109(operand, 0, endingParenIndex);
+                string castExpression = BracketHelper.GetBracketContents(operand, 0, endingParenIndex);
                 if (_g962._g967(castExpression) && IsEnumType(castExpression)) {
                     return true;
                 }
@@ -1550,14 +1562,14 @@ abstract class SymbolTableBase
         arrayRanks = "";
         useMember = false;
         isTypeName = false;
-        if (qualifier == _g1197.Copyright_LorriVik_g1236) {
+        if (qualifier == Keywords.ThisKeyword) {
             useMember = true;
-            classType = _g2419._g2420._g1514;
+            classType = EnclosingTypes.Instance.QualifiedClassName;
             return;
         }
-        if (qualifier == _g1197._g1237) {
+        if (qualifier == Keywords.BaseName) {
             useMember = true;
-            classType = _g2419._g2420._g467;
+            classType = EnclosingTypes.Instance.ScopeShortName;
             return;
         }
         string dataType1, dataType2;
@@ -1582,13 +1594,13 @@ abstract class SymbolTableBase
 
         if (IsCurrentTypeName(dataType1)) {
             useMember = true;
-            classType = _g2419._g2420._g1514;
+            classType = EnclosingTypes.Instance.QualifiedClassName;
             isTypeName = true;
             return;
         }
         if (IsCurrentBaseTypeName(dataType1)) {
             useMember = true;
-            classType = _g2419._g2420._g1515;
+            classType = EnclosingTypes.Instance.QualifiedOuterClassName;
             isTypeName = true;
             return;
         }
@@ -1607,7 +1619,7 @@ abstract class SymbolTableBase
         if (_g1945._g1649(qualifier, out classType, out typeArguments, out arrayRanks, false, false)) {
             int numTypeArgs = _g944._g953(typeArguments);
             classType = _g1945._g2043(classType, numTypeArgs);
-            string currNameSpace = _g2419._g2420._g1514;
+            string currNameSpace = EnclosingTypes.Instance.QualifiedClassName;
             if (classType == currNameSpace) {
                 useMember = true;
                 return;
@@ -1625,7 +1637,7 @@ abstract class SymbolTableBase
 
     private bool IsCurrentTypeName(string typeName)
     {
-        string currentTypeName = _g2419._g2420._g1514;
+        string currentTypeName = EnclosingTypes.Instance.QualifiedClassName;
         // Example: a current type "Ns.Widget" matches "Widget" through the "." + typeName suffix
         // test. A current type without a dot only matches exactly.
         return typeName == currentTypeName || currentTypeName.IndexOf('.') > -1 && Copyright_LorriVik_g501._g510(currentTypeName, "." + typeName);
@@ -1633,22 +1645,22 @@ abstract class SymbolTableBase
 
     private bool IsCurrentBaseTypeName(string typeName)
     {
-        string currentBaseTypeName = _g2419._g2420._g1515;
+        string currentBaseTypeName = EnclosingTypes.Instance.QualifiedOuterClassName;
         return typeName == currentBaseTypeName || currentBaseTypeName.IndexOf('.') > -1 && Copyright_LorriVik_g501._g510(currentBaseTypeName, "." + typeName);
     }
 
-    public _g2485 FindMethodCall(string expression)
+    public ClassesInterfacesAnd_Enums FindMethodCall(string expression)
     {
         return FindMethodCall(expression, false);
     }
 
-    public _g2485 FindMethodCall(string expression, bool matchArgumentCount)
+    public ClassesInterfacesAnd_Enums FindMethodCall(string expression, bool matchArgumentCount)
     {
         bool isArrayAccess, isIndexerAccess;
         return FindMethodCall(expression, matchArgumentCount, out isArrayAccess, out isIndexerAccess);
     }
 
-    public _g2485 FindMethodCall(string expression, bool matchArgumentCount, out bool isArrayAccess, out bool isIndexerAccess)
+    public ClassesInterfacesAnd_Enums FindMethodCall(string expression, bool matchArgumentCount, out bool isArrayAccess, out bool isIndexerAccess)
     {
         isArrayAccess = false;
         isIndexerAccess = false;
@@ -1691,13 +1703,13 @@ abstract class SymbolTableBase
         }
         if (useMethod) {
             bool foundMethodCall = false;
-            List<_g2485> methods = null;
-            string namespaceName = _g2419._g2420._g1514;
+            List<ClassesInterfacesAnd_Enums> methods = null;
+            string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             // Copies into a fresh list so the stored per-type list is never changed by the
             // AddRange calls.
             if (Methods.TryGetValue(namespaceName, out var methodsList)) {
                 if (methods == null) {
-                    methods = new List<_g2485>();
+                    methods = new List<ClassesInterfacesAnd_Enums>();
                 }
                 methods.AddRange(methodsList);
             }
@@ -1705,17 +1717,17 @@ abstract class SymbolTableBase
             // current-type method with the same name is found first. When the value checked below
             // is 0 the bare global name is the key. Otherwise that name is prefixed with another
             // namespace part and a dot.
-            string globalNamespace = _g2419._g2420._g1508;
+            string globalNamespace = EnclosingTypes.Instance.OuterClassPath;
             if (globalNamespace.Length > 0) {
-                if (_g2419._g2420.Copyright_LorriVik_g1501 == 0) {
+                if (EnclosingTypes.Instance.NamespaceDepth == 0) {
                     namespaceName = globalNamespace;
                 }
                 else {
-                    namespaceName = _g2419._g2420.Copyright_LorriVik_g1511 + "." + globalNamespace;
+                    namespaceName = EnclosingTypes.Instance.Namespace + "." + globalNamespace;
                 }
                 if (Methods.TryGetValue(namespaceName, out var methodsList2)) {
                     if (methods == null) {
-                        methods = new List<_g2485>();
+                        methods = new List<ClassesInterfacesAnd_Enums>();
                     }
                     methods.AddRange(methodsList2);
                 }
@@ -1739,19 +1751,19 @@ abstract class SymbolTableBase
                                         // type. Instance methods need no such check.
                                         if (methods[methodIndex]._g1058._g168 == false || typeIdentifierParsed == false || IsCurrentTypeName(dataType) || IsCurrentBaseTypeName(dataType)) {
                                             if (methods[methodIndex]._g1058._g170 > 0 && methods[methodIndex]._g2449 != null) {
-                                                int openParenIndex = _g1707._g1749(expression, 0, methods[methodIndex]._g1058._g164);
+                                                int openParenIndex = ExpressionHelper.FindCallParenthesis(expression, 0, methods[methodIndex]._g1058._g164);
                                                 if (openParenIndex > -1) {
-                                                    string arguments = _g107._g109(expression, openParenIndex);
+                                                    string arguments = BracketHelper.GetBracketContents(expression, openParenIndex);
                                                     if (arguments.Length > 0) {
                                                         if (methods[methodIndex]._g2448) {
                                                             var argumentList = _g1542._g1578(arguments, ',');
-                                                            // A true result from _g444._g452 rejects this
+                                                            // A true result from OverloadResolution._g452 rejects this
                                                             // overload and moves on to the next candidate. Among
                                                             // methods with the same name, the first whose
                                                             // arguments pass wins. The test only runs when the
                                                             // method has parameters, _g2449 is set and _g2448 is
                                                             // true.
-                                                            if (_g444._g452(argumentList, methods[methodIndex]._g1058, methods[methodIndex]._g2449)) {
+                                                            if (OverloadResolution._g452(argumentList, methods[methodIndex]._g1058, methods[methodIndex]._g2449)) {
                                                                 continue;
                                                             }
                                                         }
@@ -1802,13 +1814,13 @@ abstract class SymbolTableBase
                                             // "Foo::Bar(x)" becomes "Foo.Bar(x)". The cache key
                                             // still holds the text as passed in.
                                             expression = expression.Replace("->", ".").Replace("::", ".");
-                                            int openParenIndex = _g1707._g1749(expression, 0, dataType + "." + method._g1058._g164);
+                                            int openParenIndex = ExpressionHelper.FindCallParenthesis(expression, 0, dataType + "." + method._g1058._g164);
                                             if (openParenIndex > -1) {
-                                                string arguments = _g107._g109(expression, openParenIndex);
+                                                string arguments = BracketHelper.GetBracketContents(expression, openParenIndex);
                                                 if (arguments.Length > 0) {
                                                     if (method._g2448) {
                                                         var argumentList = _g1542._g1578(arguments, ',');
-                                                        if (_g444._g452(argumentList, method._g1058, method._g2449)) {
+                                                        if (OverloadResolution._g452(argumentList, method._g1058, method._g2449)) {
                                                             continue;
                                                         }
                                                     }
@@ -1833,11 +1845,11 @@ abstract class SymbolTableBase
     /// </summary>
     private sealed class VariableLookupResult
     {
-        public _g2514 Variable { get; }
+        public Local_ Variable { get; }
         public bool IsArrayAccess { get; }
         public bool IsIndexerAccess { get; }
 
-        public VariableLookupResult(_g2514 variable, bool isArrayAccess, bool isIndexerAccess)
+        public VariableLookupResult(Local_ variable, bool isArrayAccess, bool isIndexerAccess)
         {
             Variable = variable;
             IsArrayAccess = isArrayAccess;
@@ -1849,7 +1861,7 @@ abstract class SymbolTableBase
     /// <summary>
     /// Null for an array or indexer access, even when the variable behind it is found.
     /// </summary>
-    public _g2514? FindVariable(string expression)
+    public Local_? FindVariable(string expression)
     {
         bool isArrayAccess, isIndexerAccess;
         var variable = FindVariable(expression, out isArrayAccess, out isIndexerAccess);
@@ -1861,7 +1873,7 @@ abstract class SymbolTableBase
         return null;
     }
 
-    public _g2514? FindVariable(string expression, out bool isArrayAccess, out bool isIndexerAccess)
+    public Local_? FindVariable(string expression, out bool isArrayAccess, out bool isIndexerAccess)
     {
         isArrayAccess = false;
         isIndexerAccess = false;
@@ -1920,26 +1932,26 @@ abstract class SymbolTableBase
             useVariable = true;
         }
         if (useVariable) {
-            List<_g2514>? variables = null;
+            List<Local_>? variables = null;
             bool foundVariable = false;
-            string namespaceName = _g2419._g2420._g1514;
+            string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variablesList)) {
                 if (variables == null) {
-                    variables = new List<_g2514>();
+                    variables = new List<Local_>();
                 }
                 variables.AddRange(variablesList);
             }
-            string globalNamespace = _g2419._g2420._g1508;
+            string globalNamespace = EnclosingTypes.Instance.OuterClassPath;
             if (globalNamespace.Length > 0) {
-                if (_g2419._g2420.Copyright_LorriVik_g1501 == 0) {
+                if (EnclosingTypes.Instance.NamespaceDepth == 0) {
                     namespaceName = globalNamespace;
                 }
                 else {
-                    namespaceName = _g2419._g2420.Copyright_LorriVik_g1511 + "." + globalNamespace;
+                    namespaceName = EnclosingTypes.Instance.Namespace + "." + globalNamespace;
                 }
                 if (Fields.TryGetValue(namespaceName, out var variablesList2)) {
                     if (variables == null) {
-                        variables = new List<_g2514>();
+                        variables = new List<Local_>();
                     }
                     variables.AddRange(variablesList2);
                 }
@@ -2004,13 +2016,13 @@ abstract class SymbolTableBase
     /// stops at a type naming itself as base, at an unregistered base, or when AppCore._g43 is set.
     /// A null input gives an empty list, not null.
     /// </summary>
-    public IReadOnlyList<_g2503> GetBaseTypes(_g2503 dataType)
+    public IReadOnlyList<MiscellaneousStatements> GetBaseTypes(MiscellaneousStatements dataType)
     {
-        var baseTypes = new List<_g2503>();
+        var baseTypes = new List<MiscellaneousStatements>();
         if (dataType == null) {
             return baseTypes;
         }
-        _g2503 baseType = dataType;
+        MiscellaneousStatements baseType = dataType;
         while (baseType.Copyright_LorriVik_g491 != null) {
             if (AppCore._g43) return baseTypes;
             if (baseType._g478 == baseType.Copyright_LorriVik_g491._g182) {
@@ -2025,50 +2037,50 @@ abstract class SymbolTableBase
         return baseTypes;
     }
 
-    protected List<_g2514> LocalVariables
+    protected List<Local_> LocalVariables
     {
         get;
-    } = new List<_g2514>();
+    } = new List<Local_>();
 
     /// <summary>
     /// Keyed by the caller's key from AddDataType. Each list holds every type registered under that
     /// key.
     /// </summary>
-    protected Dictionary<string, List<_g2503>> DataTypes
+    protected Dictionary<string, List<MiscellaneousStatements>> DataTypes
     {
         get;
-    } = new Dictionary<string, List<_g2503>>();
+    } = new Dictionary<string, List<MiscellaneousStatements>>();
 
     /// <summary>
     /// Name-plus-count index. On a duplicate key the first registered type is kept.
     /// </summary>
-    private readonly Dictionary<string, _g2503> dataTypesByKey = new Dictionary<string, _g2503>();
+    private readonly Dictionary<string, MiscellaneousStatements> dataTypesByKey = new Dictionary<string, MiscellaneousStatements>();
 
     /// <summary>
-    /// Keyed by the owning type's name, the same string that _g2419._g2420._g1514 holds for the
+    /// Keyed by the owning type's name, the same string that EnclosingTypes.Instance.QualifiedClassName holds for the
     /// current type.
     /// </summary>
-    protected Dictionary<string, List<_g2514>> Fields
+    protected Dictionary<string, List<Local_>> Fields
     {
         get;
-    } = new Dictionary<string, List<_g2514>>();
+    } = new Dictionary<string, List<Local_>>();
 
-    protected Dictionary<string, List<_g2485>> Methods
+    protected Dictionary<string, List<ClassesInterfacesAnd_Enums>> Methods
     {
         get;
-    } = new Dictionary<string, List<_g2485>>();
+    } = new Dictionary<string, List<ClassesInterfacesAnd_Enums>>();
 
-    protected Dictionary<string, List<_g2447>> ExtraMembers
+    protected Dictionary<string, List<MethodCallContext>> ExtraMembers
     {
         get;
-    } = new Dictionary<string, List<_g2447>>();
+    } = new Dictionary<string, List<MethodCallContext>>();
 
     /// <summary>
     /// Holds only expressions that passed the prefix test.
     /// </summary>
     private readonly HashSet<string> libraryReferences = new HashSet<string>();
-    private readonly Dictionary<string, _g2514> fieldCache = new Dictionary<string, _g2514>();
-    private readonly Dictionary<string, _g2485> methodCache = new Dictionary<string, _g2485>();
+    private readonly Dictionary<string, Local_> fieldCache = new Dictionary<string, Local_>();
+    private readonly Dictionary<string, ClassesInterfacesAnd_Enums> methodCache = new Dictionary<string, ClassesInterfacesAnd_Enums>();
     /// <summary>
     /// Both resolution caches map the caller's raw expression text to a result, including null
     /// misses.
@@ -2080,11 +2092,11 @@ abstract class SymbolTableBase
     /// </summary>
     private sealed class MethodLookupResult
     {
-        public _g2485 Method { get; }
+        public ClassesInterfacesAnd_Enums Method { get; }
         public bool IsArrayAccess { get; }
         public bool IsIndexerAccess { get; }
 
-        public MethodLookupResult(_g2485 method, bool isArrayAccess, bool isIndexerAccess)
+        public MethodLookupResult(ClassesInterfacesAnd_Enums method, bool isArrayAccess, bool isIndexerAccess)
         {
             Method = method;
             IsArrayAccess = isArrayAccess;

@@ -7,35 +7,35 @@ internal static class TypeHeaderConverter
 	{
 		baseClass = "";
 		isPartial = false;
-		isStatic = _g1542._g1584(header, _g288._g168, 0, true) > -1;
+		isStatic = _g1542._g1584(header, Keywords.Static, 0, true) > -1;
 		// strictfp has no C++ counterpart and is dropped without setting a flag.
 		header = _g1542._g1577(header, "strictfp ", "", false, true);
 		if (isStatic)
 		{
-			header = _g1542._g1577(header, _g288._g168 + " ", "", false, true);
+			header = _g1542._g1577(header, Keywords.Static + " ", "", false, true);
 		}
-		if (_g1542._g1584(header, _g288.Copyright_LorriVik_g306, 0, true) > -1)
+		if (_g1542._g1584(header, Keywords.Final, 0, true) > -1)
 		{
 			isFinal = true;
-			header = _g1542._g1577(header, _g288.Copyright_LorriVik_g306 + " ", "", false, true);
+			header = _g1542._g1577(header, Keywords.Final + " ", "", false, true);
 		}
 		else
 		{
 			isFinal = false;
 		}
 
-		int implementsIndex = _g1542._g1584(header, _g288._g313, 0, true);
+		int implementsIndex = _g1542._g1584(header, Keywords.Implements, 0, true);
 		int extendsIndex;
 		bool suppressExport;
 		if (implementsIndex > -1)
 		{
-			if (_g107._g119(header, implementsIndex, _g105.Angle))
+			if (BracketHelper.IsInsideBrackets(header, implementsIndex, BracketType.Angle))
 			{ // the keyword is in a generic type parameter or bound
 				implementsIndex = -1;
 			}
 			else
 			{
-				List<string> interfaceNames = _g1542._g1578(header.Substring(implementsIndex + _g288._g313.Length).Trim(), ',', false);
+				List<string> interfaceNames = _g1542._g1578(header.Substring(implementsIndex + Keywords.Implements.Length).Trim(), ',', false);
 
 				for (int index = 0; index < interfaceNames.Count; index++)
 				{
@@ -52,12 +52,12 @@ internal static class TypeHeaderConverter
 						}
 						interfaceName = "Closeable";
 
-						Copyright_LorriVik_g2176._g2189(_g2175.CloseableInterface);
+						HelperClassManager.AddHelperClass(_g2175.CloseableInterface);
 					}
 					implementedInterfaces.Add(interfaceName);
 
 					string typeName, namespaceName;
-					_g1707._g1750(interfaceName, out typeName, out namespaceName);
+					ExpressionHelper.SplitGenericType(interfaceName, out typeName, out namespaceName);
 					_g817._g824(typeName, _g944._g953(namespaceName));
 
 				}
@@ -68,23 +68,23 @@ internal static class TypeHeaderConverter
 
 		// The implements clause was cut off above, so the base class text taken here runs only to
 		// the end of the extends clause and never includes interface names.
-		extendsIndex = _g1542._g1584(header, _g288._g303, 0, true);
+		extendsIndex = _g1542._g1584(header, Keywords.Extends, 0, true);
 
 		if (extendsIndex > -1)
 		{
-			if (_g107._g119(header, extendsIndex, _g105.Angle))
+			if (BracketHelper.IsInsideBrackets(header, extendsIndex, BracketType.Angle))
 			{ // the keyword is in a generic type parameter or bound
 				int closingIndex = header.IndexOf('>', extendsIndex);
-				extendsIndex = _g1542._g1584(header, _g288._g303, closingIndex, true);
+				extendsIndex = _g1542._g1584(header, Keywords.Extends, closingIndex, true);
 			}
 			if (extendsIndex > -1)
 			{
-				string baseClassText = header.Substring(extendsIndex + _g288._g303.Length).Trim();
-				baseClass = _g1707._g1773(baseClassText, -1, _g1705.None);
+				string baseClassText = header.Substring(extendsIndex + Keywords.Extends.Length).Trim();
+				baseClass = ExpressionHelper.GetRightOperand(baseClassText, -1, _g1705.None);
 				header = header.Substring(0, extendsIndex).TrimEnd();
 
 				string baseTypeName, baseNamespaceName;
-				_g1707._g1750(baseClass, out baseTypeName, out baseNamespaceName);
+				ExpressionHelper.SplitGenericType(baseClass, out baseTypeName, out baseNamespaceName);
 				_g817._g824(baseTypeName, _g944._g953(baseNamespaceName));
 
 			}
@@ -94,12 +94,12 @@ internal static class TypeHeaderConverter
 		// parameters, not to a base type's arguments.
 		SplitGenericParameters(ref header, out genericParameters);
 
-		_g2328._g2337(ref header, isPublicType, out suppressExport);
+		OtherReplacements.ConvertToAccessSpecifierFormatting(ref header, isPublicType, out suppressExport);
 
-		isAbstract = _g1542._g1584(header, _g288._g289, 0, true) > -1;
+		isAbstract = _g1542._g1584(header, Keywords.Abstract, 0, true) > -1;
 		if (isAbstract)
 		{
-			header = _g1542._g1577(header, _g288._g289 + " ", "", false, true);
+			header = _g1542._g1577(header, Keywords.Abstract + " ", "", false, true);
 		}
 
 		// Runs after the generic parameters are split off, so those keep their dots.
@@ -115,32 +115,32 @@ internal static class TypeHeaderConverter
 	{
 		baseInterfaces = "";
 
-		header = _g1542._g1577(header, _g288.Copyright_LorriVik_g306 + " ", "", false, true);
-		header = _g1542._g1577(header, _g288._g168 + " ", "", false, true);
+		header = _g1542._g1577(header, Keywords.Final + " ", "", false, true);
+		header = _g1542._g1577(header, Keywords.Static + " ", "", false, true);
 
-		int extendsIndex = _g1542._g1584(header, _g288._g303, 0, true);
+		int extendsIndex = _g1542._g1584(header, Keywords.Extends, 0, true);
 		bool suppressExport;
 
 		if (extendsIndex > -1)
 		{
-			if (_g107._g119(header, extendsIndex, _g105.Angle))
+			if (BracketHelper.IsInsideBrackets(header, extendsIndex, BracketType.Angle))
 			{ // the keyword is in a generic type parameter or bound
 				int closingIndex = header.IndexOf('>', extendsIndex);
-				extendsIndex = _g1542._g1584(header, _g288._g303, closingIndex, true);
+				extendsIndex = _g1542._g1584(header, Keywords.Extends, closingIndex, true);
 			}
 
 			if (extendsIndex > -1)
 			{
-				baseInterfaces = header.Substring(extendsIndex + _g288._g303.Length).Trim();
+				baseInterfaces = header.Substring(extendsIndex + Keywords.Extends.Length).Trim();
 				header = header.Substring(0, extendsIndex).TrimEnd();
 			}
 		}
 
 		SplitGenericParameters(ref header, out genericParameters);
 
-		_g2328._g2337(ref header, isPublicType, out suppressExport);
+		OtherReplacements.ConvertToAccessSpecifierFormatting(ref header, isPublicType, out suppressExport);
 
-		header = _g1542._g1575(header, _g288._g314, _g288._g295, false, true);
+		header = _g1542._g1575(header, Keywords.Interface, Keywords.ClassKeyword, false, true);
 
 		header = header.Replace(".", "::");
 

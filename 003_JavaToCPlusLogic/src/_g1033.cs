@@ -8,9 +8,9 @@ public static class _g1033
 {
     static _g1033()
     {
-        // EscapableKeywords holds each entry of _g1197._g1224 that is not in _g1197._g1225; the
+        // EscapableKeywords holds each entry of Keywords.CppReservedWords that is not in Keywords.JavaReservedWords; the
         // set drops duplicates.
-        foreach (string keyword in _g1197._g1224) { if (!_g1197._g1225.Contains(keyword)) { EscapableKeywords.Add(keyword); } }
+        foreach (string keyword in Keywords.CppReservedWords) { if (!Keywords.JavaReservedWords.Contains(keyword)) { EscapableKeywords.Add(keyword); } }
 
         // The values lack the std:: prefix, which is added where they are used, so Integer ends up
         // as std::optional<int>.
@@ -42,9 +42,9 @@ public static class _g1033
     /// </summary>
     private static readonly Dictionary<string, List<string>> TextBlocks = new Dictionary<string, List<string>>();
 
-    private static readonly List<string> MovableModifiers = new List<string> { _g288._g324, _g288._g325, _g288.Copyright_LorriVik_g326 };
+    private static readonly List<string> MovableModifiers = new List<string> { Keywords.Private, Keywords.Protected, Keywords.Public };
 
-    private static readonly List<string> ModifierPrecedingKeywords = new List<string> { _g288._g168, _g288.Copyright_LorriVik_g306, _g288._g289 };
+    private static readonly List<string> ModifierPrecedingKeywords = new List<string> { Keywords.Static, Keywords.Final, Keywords.Abstract };
 
     /// <summary>
     /// The characters at which the statement scan in FindStatementBreak stops to decide on a split
@@ -90,7 +90,7 @@ public static class _g1033
 
         List<string> lines = _g1542._g1557(code);
 
-        if (_g1805._g1529.Count > 0)
+        if (DorbevoOptions.StringReplacements.Count > 0)
         {
             for (int i = 0; i < lines.Count; i++)
             {
@@ -105,7 +105,7 @@ public static class _g1033
             }
         }
 
-        _g2328._g2340(lines);
+        OtherReplacements.ConvertComments(lines);
 
         // The input length is only a starting capacity; the output may grow past it.
         StringBuilder convertedCode = new StringBuilder(code.Length);
@@ -123,7 +123,7 @@ public static class _g1033
 
         int ignoreLines = 0;
 
-        bool perseverePreBlankLines = _g133._g134 != _g133._g135;
+        bool perseverePreBlankLines = CommentHelper.CommentHeaderStart != CommentHelper.MultiLineCommentStart;
         bool showPerformanceResults = _g924._g935;
 
         // The index starts at -1 and is advanced as the first step inside the try, so every
@@ -182,10 +182,10 @@ public static class _g1033
                     isIgnoreLine = false;
                 }
 
-                // On lines starting with _g133._g134 only the leading tabs become indentation, so
+                // On lines starting with CommentHelper.CommentHeaderStart only the leading tabs become indentation, so
                 // tabs inside that text survive. Elsewhere every tab matched by the helper is
                 // replaced.
-                if (_g1542._g1558(line, 0, _g133._g134, true, true))
+                if (_g1542._g1558(line, 0, CommentHelper.CommentHeaderStart, true, true))
                 {
                     if (Copyright_LorriVik_g501._g512(line, "\t") > -1)
                     {
@@ -198,11 +198,11 @@ public static class _g1033
                     line = _g1542._g1575(line, "\t", Copyright_LorriVik_g2071.Copyright_LorriVik_g2086, true, true);
                 }
 
-                if (_g1542._g1558(line, 0, _g133._g134, true, true))
+                if (_g1542._g1558(line, 0, CommentHelper.CommentHeaderStart, true, true))
                 {
                     if (perseverePreBlankLines)
                     {
-                        line = _g1542._g1575(line, _g133._g134, _g133._g135, false, true);
+                        line = _g1542._g1575(line, CommentHelper.CommentHeaderStart, CommentHelper.MultiLineCommentStart, false, true);
                     }
 
                     // Blank lines met while a join is pending are dropped entirely, so the join
@@ -220,7 +220,7 @@ public static class _g1033
                 {
                     // The trailing comment is split off so that the checks below see only code; it
                     // is written back after the line at the end of this pass.
-                    _g133._g142(ref line, out comment);
+                    CommentHelper.Remove(ref line, out comment);
 
                     // _g5._g7 holds the text the catch block writes out when conversion of this
                     // line fails, so each later update to it sets what that fallback emits.
@@ -233,7 +233,7 @@ public static class _g1033
                     {
                         ConvertTextBlock(ref line, lines, i);
 
-                        if (!_g53._g57)
+                        if (!LanguageSettings.TargetIsCPlusPlus)
                         {
                             _g1392._g1445(ref line);
                         }
@@ -262,9 +262,9 @@ public static class _g1033
                         line = _g1542.Copyright_LorriVik_g1576(line, "} ;", "};", true, true);
                         ReorderModifiers(ref line);
                         _g1542._g1585(ref line);
-                        _g1707._g1787(ref line);
+                        ExpressionHelper.RemoveSpacesAroundDots(ref line);
 
-                        if (applyLineShortcuts && _g1707._g1788(ref line))
+                        if (applyLineShortcuts && ExpressionHelper.CommentOutDotLine(ref line))
                         {
                             lineAlreadyConverted = true;
                         }
@@ -290,12 +290,12 @@ public static class _g1033
                             string nextLine = "";
                             // The next code line is read with its comment removed, so the break
                             // decision only looks at code.
-                            int nextLineIndex = _g1707._g1762(lines, i + 1);
+                            int nextLineIndex = ExpressionHelper.NextNonCommentLine(lines, i + 1);
                             if (nextLineIndex > -1)
                             {
                                 nextLine = lines[nextLineIndex].Trim();
                                 string nextLineComment;
-                                _g133._g142(ref nextLine, out nextLineComment);
+                                CommentHelper.Remove(ref nextLine, out nextLineComment);
                             }
 
                             bool combineThisLineWithNextLine;
@@ -310,8 +310,8 @@ public static class _g1033
                             {
                                 if (line.Trim() != ",")
                                 {
-                                    Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.InvalidSyntax);
-                                    line = _g133._g144(line);
+                                    Copyright_LorriVik_g1316._g1338(ConversionIssue.InvalidSyntax);
+                                    line = CommentHelper.ReplaceWithEmptyMultiLineComment(line);
                                     combineThisLineWithNextLine = false;
                                 }
 
@@ -346,8 +346,8 @@ public static class _g1033
                                 }
                             }
 
-                            _g1707._g1752(ref line);
-                            _g1707._g1733(ref line);
+                            ExpressionHelper.RemoveSpaceBeforeCallParentheses(ref line);
+                            ExpressionHelper.RemoveParenthesesAroundStringLiterals(ref line);
 
                             // Embedded-block mode ends at a lone '}' or at a line ending in ';'
                             // whose last character passes the checks below.
@@ -357,10 +357,10 @@ public static class _g1033
                                 {
                                     perserveEmbeddedConditional = false;
                                 }
-                                else if (line.TrimEnd().EndsWith(';') && !_g1090.Copyright_LorriVik_g1121(line) && !_g1707._g1779(line))
+                                else if (line.TrimEnd().EndsWith(';') && !_g1090.Copyright_LorriVik_g1121(line) && !ExpressionHelper.IsJavaVariableDeclaration(line))
                                 {
                                     int indexOfLineEnd = line.AsSpan().TrimEnd().Length - 1;
-                                    if (!_g107._g119(line, indexOfLineEnd, _g105.Curly))
+                                    if (!BracketHelper.IsInsideBrackets(line, indexOfLineEnd, BracketType.Curly))
                                     {
                                         perserveEmbeddedConditional = false;
                                     }
@@ -368,7 +368,7 @@ public static class _g1033
                             }
                             else if (_g1090._g1109(line))
                             {
-                                if (_g272._g277(line, lines, i))
+                                if (CodeBlockHelper.HasBlock(line, lines, i))
                                 {
                                     perserveEmbeddedConditional = true;
                                 }
@@ -394,8 +394,8 @@ public static class _g1033
                                 int rightShiftAssignIndex = _g1542.Copyright_LorriVik_g1581(line, ">>>=", 0, true);
                                 if (rightShiftAssignIndex > -1)
                                 {
-                                    string numberVariable = _g1707._g1772(line, rightShiftAssignIndex, _g1705.None).Trim();
-                                    string translationSection = _g1707._g1773(line, rightShiftAssignIndex + (">>>=".Length - 1), _g1705.None).Trim();
+                                    string numberVariable = ExpressionHelper.GetLeftOperand(line, rightShiftAssignIndex, _g1705.None).Trim();
+                                    string translationSection = ExpressionHelper.GetRightOperand(line, rightShiftAssignIndex + (">>>=".Length - 1), _g1705.None).Trim();
                                     int startReplaceIndex = Copyright_LorriVik_g501._g517(line, numberVariable, rightShiftAssignIndex);
                                     int endReplaceIndex = Copyright_LorriVik_g501._g512(line, translationSection, rightShiftAssignIndex) + translationSection.Length;
                                     line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, startReplaceIndex, endReplaceIndex - startReplaceIndex, numberVariable + " = " + numberVariable + " >>> " + translationSection);
@@ -493,7 +493,7 @@ public static class _g1033
                                 _g643._g662(ref line);
                                 _g643._g663(ref line);
 
-                                _g2328._g2335(ref line);
+                                OtherReplacements.ReplaceThisKeywords(ref line);
                                 _g1542._g1585(ref line);
 
                                 // A step above can turn the line into the ignore marker; such
@@ -527,9 +527,9 @@ public static class _g1033
                                                 {
                                                     endIndexOfGeneric = line.IndexOf('>', idxOfQuestionMark + 1);
                                                 }
-                                                else if (_g1542._g1558(line, idxOfQuestionMark + 1, _g288._g303, true, true))
+                                                else if (_g1542._g1558(line, idxOfQuestionMark + 1, Keywords.Extends, true, true))
                                                 {
-                                                    endIndexOfGeneric = _g107._g130(line, startIndexOfGeneric);
+                                                    endIndexOfGeneric = BracketHelper.FindClosingAngleBracket(line, startIndexOfGeneric);
                                                 }
                                                 else
                                                 {
@@ -546,7 +546,7 @@ public static class _g1033
                                     }
                                 }
 
-                                _g2199.Copyright_LorriVik_g2221(ref line);
+                                HardCodedSolutions.ConvertNumericLimits(ref line);
 
                                 ConvertWrapperTypes(ref line);
 
@@ -591,7 +591,7 @@ public static class _g1033
                                             continue;
                                         }
 
-                                        if (_g53.Copyright_LorriVik_g56)
+                                        if (LanguageSettings.TargetIsCSharp)
                                         {
                                             line = _g1542._g1577(line, "java.lang.Class", "Class", true, true);
                                         }
@@ -612,7 +612,7 @@ public static class _g1033
 
                                 // A line counts as a block start when it ends in '{' or the next
                                 // line opens its block.
-                                bool isNonBlockLine = (line.EndsWith('{') || _g272._g277(line, lines, i));
+                                bool isNonBlockLine = (line.EndsWith('{') || CodeBlockHelper.HasBlock(line, lines, i));
 
                                 // headerImportsAdded records that a type-level declaration exists.
                                 // headerHandled records a bare void main(), which later wraps
@@ -659,7 +659,7 @@ public static class _g1033
 
                 if (comment.Length > 0)
                 {
-                    convertedCode.Append(" " + _g133._g135 + comment);
+                    convertedCode.Append(" " + CommentHelper.MultiLineCommentStart + comment);
                     comment = "";
                 }
             }
@@ -667,7 +667,7 @@ public static class _g1033
             {
                 // A line that throws is written as the error marker plus the text last stored in
                 // _g5._g7, so no source line disappears from the output.
-                Copyright_LorriVik_g1316._g1339(convertedCode, Copyright_LorriVik_g186.LineCouldNotBeConverted);
+                Copyright_LorriVik_g1316._g1339(convertedCode, ConversionIssue.LineCouldNotBeConverted);
 
                 convertedCode.Append("\r\n" + _g5._g7);
             }
@@ -709,14 +709,14 @@ public static class _g1033
                         {
                             string commentAndIndent = _g1542._g1553(line);
                             // main gets a full signature. When it has no indentation, its body
-                            // lines up to the index from _g272._g278 are indented here. Those
+                            // lines up to the index from CodeBlockHelper.FindBlockEnd are indented here. Those
                             // lines then carry indentation when they are reached, so the branch
                             // below does not indent them again.
                             if (line.Trim() == "void main()")
                             {
                                 bool noIndent = (commentAndIndent.Length == 0);
                                 line = (noIndent ? Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 : commentAndIndent) + "public static void main(String[] args)";
-                                int endForBracket = _g272._g278(holder, j);
+                                int endForBracket = CodeBlockHelper.FindBlockEnd(holder, j);
                                 if (noIndent)
                                 {
                                     for (int k = j + 1; k <= endForBracket; k++)
@@ -732,7 +732,7 @@ public static class _g1033
                                 {
                                     bool noIndent = (commentAndIndent.Length == 0);
                                     line = (noIndent ? Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 : commentAndIndent) + line;
-                                    int endForBracket = _g272._g278(holder, j);
+                                    int endForBracket = CodeBlockHelper.FindBlockEnd(holder, j);
                                     if (noIndent)
                                     {
                                         for (int k = j + 1; k <= endForBracket; k++)
@@ -785,13 +785,13 @@ public static class _g1033
     /// </summary>
     internal static void Copyright_LorriVik_g1041(string line, List<string> lines, int lineIndex)
     {
-        if (_g1542._g1558(line, 0, _g288._g333, true, true))
+        if (_g1542._g1558(line, 0, Keywords.Switch, true, true))
         {
-            int nextLineIndex = _g1707._g1762(lines, lineIndex + 1);
+            int nextLineIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
 
             if (nextLineIndex > -1)
             {
-                int nextBracketsIndexEnd = _g272._g278(lines, nextLineIndex);
+                int nextBracketsIndexEnd = CodeBlockHelper.FindBlockEnd(lines, nextLineIndex);
 
                 if (nextBracketsIndexEnd > -1)
                 {
@@ -811,25 +811,25 @@ public static class _g1033
                     {
                         string caseLine = lines[i].Trim();
 
-                        if (!_g1542._g1558(caseLine, 0, _g133.Copyright_LorriVik_g136, true, true))
+                        if (!_g1542._g1558(caseLine, 0, CommentHelper.CurrentCommentStart, true, true))
                         {
                             string commentForCaseLine;
-                            _g133._g142(ref caseLine, out commentForCaseLine);
+                            CommentHelper.Remove(ref caseLine, out commentForCaseLine);
 
                             bool lineIsCase = false;
                             bool lineIsDefault = false;
 
                             int caseStartIndex = -1;
 
-                            if (_g1542._g1558(caseLine, 0, _g288._g293, true, true))
+                            if (_g1542._g1558(caseLine, 0, Keywords.Case, true, true))
                             {
                                 lineIsCase = true;
-                                caseStartIndex = Copyright_LorriVik_g501._g512(caseLine, _g288._g293) + _g288._g293.Length;
+                                caseStartIndex = Copyright_LorriVik_g501._g512(caseLine, Keywords.Case) + Keywords.Case.Length;
                             }
-                            else if (_g1542._g1558(caseLine, 0, _g288._g298, true, true))
+                            else if (_g1542._g1558(caseLine, 0, Keywords.Default, true, true))
                             {
                                 lineIsDefault = true;
-                                caseStartIndex = Copyright_LorriVik_g501._g512(caseLine, _g288._g298) + _g288._g298.Length;
+                                caseStartIndex = Copyright_LorriVik_g501._g512(caseLine, Keywords.Default) + Keywords.Default.Length;
                             }
 
                             if (lineIsCase | lineIsDefault)
@@ -851,7 +851,7 @@ public static class _g1033
 
                                     string valueAfterArrow;
                                     // A case ending in ';' becomes its body statement plus a
-                                    // _g288._g292 statement on the next line; a trailing comment
+                                    // Keywords.Break statement on the next line; a trailing comment
                                     // stays on the body line.
                                     if (caseLine.AsSpan().EndsWith(";", StringComparison.Ordinal))
                                     {
@@ -862,19 +862,19 @@ public static class _g1033
 
                                         if (commentForCaseLine.Length > 0)
                                         {
-                                            valueAfterArrow = valueAfterArrow + " " + _g133._g135 + commentForCaseLine;
+                                            valueAfterArrow = valueAfterArrow + " " + CommentHelper.MultiLineCommentStart + commentForCaseLine;
                                         }
 
                                         if (lineIsCase)
                                         {
                                             caseLines[caseLines.Count - 1].Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + valueAfterArrow);
-                                            caseLines[caseLines.Count - 1].Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + _g288._g292 + ";");
+                                            caseLines[caseLines.Count - 1].Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Keywords.Break + ";");
                                             continue;
                                         }
                                         else
                                         {
                                             defaultLines.Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + valueAfterArrow);
-                                            defaultLines.Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + _g288._g292 + ";");
+                                            defaultLines.Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Keywords.Break + ";");
                                             continue;
                                         }
                                     }
@@ -883,14 +883,14 @@ public static class _g1033
                                     // A case with a block body copies the block, re-indenting its
                                     // first and last lines. A line with neither a single-line body
                                     // nor a block start is passed over.
-                                    bool lambdaStartFound = _g272._g277(caseLine, lines, i, out lambdaIndexStart);
+                                    bool lambdaStartFound = CodeBlockHelper.HasBlock(caseLine, lines, i, out lambdaIndexStart);
 
                                     if (!lambdaStartFound)
                                     {
                                         continue;
                                     }
 
-                                    int lambdaIndexStartEnd = _g272._g278(lines, lambdaIndexStart);
+                                    int lambdaIndexStartEnd = CodeBlockHelper.FindBlockEnd(lines, lambdaIndexStart);
 
                                     if (lambdaIndexStartEnd > -1)
                                     {
@@ -912,7 +912,7 @@ public static class _g1033
                                                 defaultLines.Add(lambdaLine);
                                             }
 
-                                            // The blank line and the _g288._g292 statement are
+                                            // The blank line and the Keywords.Break statement are
                                             // added after the line before the block's closing
                                             // brace, so they end up inside the block.
                                             if (lambdaLineCount == lambdaIndexStartEnd - 1) //exception for last line
@@ -920,12 +920,12 @@ public static class _g1033
                                                 if (lineIsCase)
                                                 {
                                                     caseLines[caseLines.Count - 1].Add(string.Empty);
-                                                    caseLines[caseLines.Count - 1].Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + _g288._g292 + ";");
+                                                    caseLines[caseLines.Count - 1].Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Keywords.Break + ";");
                                                 }
                                                 else
                                                 {
                                                     defaultLines.Add(string.Empty);
-                                                    defaultLines.Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + _g288._g292 + ";");
+                                                    defaultLines.Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Keywords.Break + ";");
                                                 }
                                             }
                                         }
@@ -966,7 +966,7 @@ public static class _g1033
                                 foreach (string singleCaseValue in _g1542._g1578(caseCheckValues[i], ',', false))
                                 {
                                     lineInsertIndex++;
-                                    lines.Insert(lineInsertIndex, tab + _g288._g293 + " " + singleCaseValue.Trim() + ":");
+                                    lines.Insert(lineInsertIndex, tab + Keywords.Case + " " + singleCaseValue.Trim() + ":");
                                 }
 
                                 foreach (string lineInCase in caseLines[i])
@@ -979,7 +979,7 @@ public static class _g1033
                             if (defaultLines.Count > 0)
                             {
                                 lineInsertIndex++;
-                                lines.Insert(lineInsertIndex, tab + _g288._g298 + ":");
+                                lines.Insert(lineInsertIndex, tab + Keywords.Default + ":");
                                 foreach (string lineInCase in defaultLines)
                                 {
                                     lineInsertIndex++;
@@ -1005,11 +1005,11 @@ public static class _g1033
         {
             line = _g1542._g1575(line, "System.@in", "System.in", true, true);
 
-            if (_g53.Copyright_LorriVik_g56)
+            if (LanguageSettings.TargetIsCSharp)
             {
                 line = _g1542._g1575(line, "System.@out", "System.out", true, true);
             }
-            else if (_g53._g57)
+            else if (LanguageSettings.TargetIsCPlusPlus)
             {
                 line = _g1542._g1575(line, "@delete", "delete", true, true);
             }
@@ -1123,7 +1123,7 @@ public static class _g1033
                 {
                     if (AppCore._g43) { return; }
 
-                    endIndexOfRoundBracket = _g107._g112(line, indexOfRoundBracket);
+                    endIndexOfRoundBracket = BracketHelper.FindClosingBracket(line, indexOfRoundBracket);
                     
                     if (endIndexOfRoundBracket == -1)
                     {
@@ -1186,7 +1186,7 @@ public static class _g1033
 
                     if (combinedLine.EndsWith(',') || combinedLine.EndsWith(';'))
                     {
-                        if (!_g107._g119(combinedLine, combinedLine.Length - 1, _g105.Round) && !_g107._g119(combinedLine, combinedLine.Length - 1, _g105.Curly))
+                        if (!BracketHelper.IsInsideBrackets(combinedLine, combinedLine.Length - 1, BracketType.Round) && !BracketHelper.IsInsideBrackets(combinedLine, combinedLine.Length - 1, BracketType.Curly))
                         {
                             line = combinedLine;
                             return;
@@ -1199,7 +1199,7 @@ public static class _g1033
                 int openBraceIndex = line.IndexOf('{');
                 // A '{' with no match on the line absorbs following lines, space-separated, until
                 // the brace at openBraceIndex has a match.
-                if (openBraceIndex > -1 && _g107._g112(line, openBraceIndex) == -1)
+                if (openBraceIndex > -1 && BracketHelper.FindClosingBracket(line, openBraceIndex) == -1)
                 {
                     string combinedLine = line;
                     for (int i = lineIndex + 1; i < lines.Count; i++)
@@ -1207,7 +1207,7 @@ public static class _g1033
                         combinedLine = combinedLine + " " + lines[i].Trim();
                         lines[i] = "ignore";
 
-                        if (_g107._g112(combinedLine, openBraceIndex) > -1)
+                        if (BracketHelper.FindClosingBracket(combinedLine, openBraceIndex) > -1)
                         {
                             line = combinedLine;
                             return;
@@ -1226,7 +1226,7 @@ public static class _g1033
             // A '}' that closes nothing earlier on this line is cut off and placed in front of the
             // next code line after its indentation. With no next code line it is added as a new
             // last line.
-            if (closeBracketBraceIndex > -1 && _g107._g113(line, closeBracketBraceIndex) == -1)
+            if (closeBracketBraceIndex > -1 && BracketHelper.FindOpeningBracket(line, closeBracketBraceIndex) == -1)
             {
                 string afterBracketBrace = line.Substring(closeBracketBraceIndex);
                 line = line.Substring(0, closeBracketBraceIndex).TrimEnd();
@@ -1254,13 +1254,13 @@ public static class _g1033
 
             // Inside the block, a line ending in a comma that passes the round-bracket check, or
             // one followed by a lone '}', stays as it is.
-            if ((lineTrimStart.EndsWith(',') && !_g107._g119(lineTrimStart, lineTrimStart.Length - 1, _g105.Round)) || nextLine == "}")
+            if ((lineTrimStart.EndsWith(',') && !BracketHelper.IsInsideBrackets(lineTrimStart, lineTrimStart.Length - 1, BracketType.Round)) || nextLine == "}")
             {
                 return;
             }
         }
 
-        if (Copyright_LorriVik_g501._g508(nextLine, _g288.Copyright_LorriVik_g336 + " "))
+        if (Copyright_LorriVik_g501._g508(nextLine, Keywords.Throws + " "))
         {
             if (nextLine.EndsWith(';'))
             {
@@ -1284,43 +1284,43 @@ public static class _g1033
         // which the rest is split off. endsWithRound means the statement has a parenthesised
         // header that ends at its matching ')'.
         string ifForWhileDoStartStatus = _g962._g972(lineTrimStart, 0);
-        if (ifForWhileDoStartStatus == _g288._g299)
+        if (ifForWhileDoStartStatus == Keywords.Do)
         {
-            startStatusPreLength = _g288._g299.Length;
+            startStatusPreLength = Keywords.Do.Length;
         }
-        else if (ifForWhileDoStartStatus == _g288._g338)
+        else if (ifForWhileDoStartStatus == Keywords.Try)
         {
             // A keyword written directly against '(' is treated as having a header; otherwise only
             // the keyword itself is split off.
-            if (Copyright_LorriVik_g501._g508(Copyright_LorriVik_g501._g505(line), _g288._g338 + "("))
+            if (Copyright_LorriVik_g501._g508(Copyright_LorriVik_g501._g505(line), Keywords.Try + "("))
             {
                 endsWithRound = true;
             }
             else
             {
-                startStatusPreLength = _g288._g338.Length;
+                startStatusPreLength = Keywords.Try.Length;
             }
         }
-        else if (ifForWhileDoStartStatus == _g288._g307)
+        else if (ifForWhileDoStartStatus == Keywords.Finally)
         {
-            startStatusPreLength = _g288._g307.Length;
+            startStatusPreLength = Keywords.Finally.Length;
         }
-        else if (ifForWhileDoStartStatus == _g288._g300)
+        else if (ifForWhileDoStartStatus == Keywords.Else)
         {
-            if (_g1542._g1558(lineTrimStart, _g288._g300.Length, _g288._g312, true, true))
+            if (_g1542._g1558(lineTrimStart, Keywords.Else.Length, Keywords.If, true, true))
             {
                 endsWithRound = true;
             }
             else
             {
-                startStatusPreLength = _g288._g300.Length;
+                startStatusPreLength = Keywords.Else.Length;
             }
         }
-        else if (ifForWhileDoStartStatus == _g288._g312 || ifForWhileDoStartStatus == _g288._g308 || ifForWhileDoStartStatus == _g288._g344)
+        else if (ifForWhileDoStartStatus == Keywords.If || ifForWhileDoStartStatus == Keywords.For || ifForWhileDoStartStatus == Keywords.While)
         {
             endsWithRound = true;
         }
-        else if (ifForWhileDoStartStatus == _g288._g333 || ifForWhileDoStartStatus == _g288._g294)
+        else if (ifForWhileDoStartStatus == Keywords.Switch || ifForWhileDoStartStatus == Keywords.Catch)
         {
             endsWithRound = true;
         }
@@ -1338,7 +1338,7 @@ public static class _g1033
                 }
             }
         }
-        else if (_g1542._g1558(lineTrimStart, 0, _g288._g293, false, true)) //case statement
+        else if (_g1542._g1558(lineTrimStart, 0, Keywords.Case, false, true)) //case statement
         {
             // For a case label the prefix runs through the first ':' found by the helper. In "
             // case 1: x++;" it is "case 1:", length 7.
@@ -1375,7 +1375,7 @@ public static class _g1033
             int openRoundIndex = line.IndexOf('(');
             if (openRoundIndex > -1)
             {
-                int closeBracketRoundIndex = _g107._g112(line, openRoundIndex);
+                int closeBracketRoundIndex = BracketHelper.FindClosingBracket(line, openRoundIndex);
                 // The header ends at the matching ')' of the first '(', and the split falls there.
                 if (closeBracketRoundIndex > -1 && closeBracketRoundIndex < line.Length)
                 {
@@ -1402,7 +1402,7 @@ public static class _g1033
                     if (wordStart > -1 && line[wordStart] == ')') //closeBracketRoundIndex == -1 from above
                     {
                         int openRoundBracket = line.LastIndexOf(')');
-                        int closeRoundBracket = _g107._g113(line, openRoundBracket);
+                        int closeRoundBracket = BracketHelper.FindOpeningBracket(line, openRoundBracket);
 
                         if (closeRoundBracket > -1)
                         {
@@ -1411,7 +1411,7 @@ public static class _g1033
                             {
                                 int idxOfName = Copyright_LorriVik_g501._g517(line, name, closeRoundBracket);
 
-                                if (_g1542._g1559(line, idxOfName - 1, _g288._g317, true, true))
+                                if (_g1542._g1559(line, idxOfName - 1, Keywords.NewKeyword, true, true))
                                 {
                                     if (!runUntilBrace)
                                     {
@@ -1490,7 +1490,7 @@ public static class _g1033
             {
                 // A '}' followed by anything other than the keyword checked here splits just
                 // before the brace.
-                if (indexCheck < line.Length - 1 && !_g1542._g1558(line, indexCheck + 1, _g288._g344, true, true))
+                if (indexCheck < line.Length - 1 && !_g1542._g1558(line, indexCheck + 1, Keywords.While, true, true))
                 {
                     splitIndex = (indexCheck - 1);
                     return;
@@ -1511,7 +1511,7 @@ public static class _g1033
                 }
 
                 int prevIndexCheck = indexCheck;
-                indexCheck = _g107._g112(line, indexCheck);
+                indexCheck = BracketHelper.FindClosingBracket(line, indexCheck);
                 if (indexCheck == -1)
                 {
                     // An opening brace with no match on this line is kept when the line is an
@@ -1521,14 +1521,14 @@ public static class _g1033
                     if (line.EndsWith(')') || Copyright_LorriVik_g501._g510(line, "){") || Copyright_LorriVik_g501._g510(line, ") {"))
                     {
                         int generickLessOpenRound = line.LastIndexOf(')');
-                        int generickLessCloseRound = _g107._g113(line, generickLessOpenRound);
+                        int generickLessCloseRound = BracketHelper.FindOpeningBracket(line, generickLessOpenRound);
                         if (generickLessCloseRound > -1)
                         {
                             string lambdaLineSegment;
                             if (_g1542._g1559(line, generickLessCloseRound - 1, '>', true))
                             {
                                 int idxOpenCaret = line.LastIndexOf('>', generickLessCloseRound - 1);
-                                int idxCloseCaret = _g107._g113(line, idxOpenCaret);
+                                int idxCloseCaret = BracketHelper.FindOpeningBracket(line, idxOpenCaret);
                                 if (idxCloseCaret > -1)
                                 {
                                     lambdaLineSegment = line.Substring(0, idxCloseCaret).TrimEnd();
@@ -1575,7 +1575,7 @@ public static class _g1033
             }
             else if (line[indexCheck] == '[')
             {
-                indexCheck = _g107._g128(line, indexCheck);
+                indexCheck = BracketHelper.FindClosingSquareBracket(line, indexCheck);
                 if (indexCheck == -1)
                 {
                     combineWithNextLine = true;
@@ -1585,7 +1585,7 @@ public static class _g1033
             else if (line[indexCheck] == '(')
             {
                 int prevIndexCheck = indexCheck;
-                indexCheck = _g107._g112(line, indexCheck);
+                indexCheck = BracketHelper.FindClosingBracket(line, indexCheck);
                 if (indexCheck == -1)
                 {
                     // An unclosed '(' whose line ends in an arrow, with the body brace on the next
@@ -1632,7 +1632,7 @@ public static class _g1033
                         if (line.EndsWith('{') || nextLine.StartsWith('{'))
                         {
                             int openRoundBracket = line.LastIndexOf(')');
-                            int closeRoundBracket = _g107._g113(line, openRoundBracket);
+                            int closeRoundBracket = BracketHelper.FindOpeningBracket(line, openRoundBracket);
                             if (closeRoundBracket > -1)
                             {
                                 string preBracketStringSegment = line.Substring(0, closeRoundBracket).TrimEnd();
@@ -1652,7 +1652,7 @@ public static class _g1033
                                 if (_g1542._g1559(line, closeRoundBracket - 1, '>', true))
                                 {
                                     int idxOpenCaret = line.LastIndexOf('>', closeRoundBracket - 1);
-                                    int idxCloseCaret = _g107._g113(line, idxOpenCaret);
+                                    int idxCloseCaret = BracketHelper.FindOpeningBracket(line, idxOpenCaret);
                                     if (idxCloseCaret > -1)
                                     {
                                         lambdaLineSegment = line.Substring(0, idxCloseCaret).TrimEnd();
@@ -1681,9 +1681,9 @@ public static class _g1033
                                             // split only happens when the line's closing brace is
                                             // not preceded by an arrow; otherwise control falls
                                             // through and the line is joined with the next.
-                                            if (_g107._g119(lambdaLineSegment, lastWhiteSpace, _g105.Curly))
+                                            if (BracketHelper.IsInsideBrackets(lambdaLineSegment, lastWhiteSpace, BracketType.Curly))
                                             {
-                                                int idxArrowIfEndsWtCurly = _g107.Copyright_LorriVik_g111(line, line.Length - 1, _g105.Curly);
+                                                int idxArrowIfEndsWtCurly = BracketHelper.EnclosingOpeningIndex(line, line.Length - 1, BracketType.Curly);
                                                 if (idxArrowIfEndsWtCurly > -1 && !_g1542._g1559(line, idxArrowIfEndsWtCurly - 1, "->", true, true))
                                                 {
                                                     if (line.EndsWith('{'))
@@ -1727,7 +1727,7 @@ public static class _g1033
                         if (charAfterArrow == '(')
                         {
                             int indexOflambdaOpen = line.IndexOf('(', indexOfArrow);
-                            int endIndexOflambdaOpen = _g107._g112(line, indexOflambdaOpen);
+                            int endIndexOflambdaOpen = BracketHelper.FindClosingBracket(line, indexOflambdaOpen);
 
                             if (endIndexOflambdaOpen > -1)
                             {
@@ -1822,7 +1822,7 @@ public static class _g1033
             line = _g1542._g1577(line, "Boolean.FALSE", "false", true, true);
         }
 
-        if (_g53.Copyright_LorriVik_g56)
+        if (LanguageSettings.TargetIsCSharp)
         {
             if (line.IndexOf('.') > -1)
             {
@@ -1856,10 +1856,10 @@ public static class _g1033
                     if (AppCore._g43) { return; }
 
                     int openBraceFirst = line.IndexOf('(', keyIndex);
-                    int closeBracketLast = _g107._g112(line, openBraceFirst);
+                    int closeBracketLast = BracketHelper.FindClosingBracket(line, openBraceFirst);
                     if (closeBracketLast > -1)
                     {
-                        List<string> parameters = _g1542._g1578(_g107._g109(line, openBraceFirst, closeBracketLast), ',', false);
+                        List<string> parameters = _g1542._g1578(BracketHelper.GetBracketContents(line, openBraceFirst, closeBracketLast), ',', false);
                         if (parameters.Count == 1)
                         {
                             line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, keyIndex, key.Length, ParseMethodReplacements[key]);
@@ -1940,7 +1940,7 @@ public static class _g1033
                         {
                             // Inside angle brackets, with the option checked here on, the type
                             // from _g1054._g1070 is used instead of the optional form.
-                            if (Options._g1142._g1144 && _g107._g119(line, typeIndex, _g105.Angle))
+                            if (Options._g1142._g1144 && BracketHelper.IsInsideBrackets(line, typeIndex, BracketType.Angle))
                             {
                                 line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, typeIndex, typeStatement.Length, _g1054._g1070(typeStatement));
                             }
@@ -2145,11 +2145,11 @@ public static class _g1033
                 {
                     if (IsEscaped(blockLine, idxOfQuote + 1))
                     {
-                        if (_g53.Copyright_LorriVik_g56)
+                        if (LanguageSettings.TargetIsCSharp)
                         {
                             blockLine = Copyright_LorriVik_g501.Copyright_LorriVik_g506(blockLine, idxOfQuote, 2, @"""""");
                         }
-                        else if (!_g53._g58 && _g53._g57)
+                        else if (!LanguageSettings.TargetIsJava && LanguageSettings.TargetIsCPlusPlus)
                         {
                             blockLine = blockLine.Remove(idxOfQuote, 1);
                             idxOfQuote--;
@@ -2162,7 +2162,7 @@ public static class _g1033
                     // Verbatim and LR"( )" literals do not process escape sequences, so a Java \\
                     // is collapsed to one backslash before the text is stored. Non-closing lines
                     // get the same step below.
-                    if (!_g53._g58)
+                    if (!LanguageSettings.TargetIsJava)
                     {
                         blockLine = blockLine.Replace(@"\\", @"\");
                     }
@@ -2177,7 +2177,7 @@ public static class _g1033
                     // The literal prefix is only added when this is the first block line, so a
                     // block whose closing delimiter sits on the line right after the opening one
                     // yields a single entry with both ends.
-                    if (_g53.Copyright_LorriVik_g56)
+                    if (LanguageSettings.TargetIsCSharp)
                     {
                         //This will make indentations not match since @"" keeps original whitespacing.
                         if (i == lineIndex + 1)
@@ -2189,7 +2189,7 @@ public static class _g1033
                             TextBlocks[token].Add(blockTextFinal + "\"");
                         }
                     }
-                    else if (_g53._g58)
+                    else if (LanguageSettings.TargetIsJava)
                     {
                         if (i == lineIndex + 1)
                         {
@@ -2200,7 +2200,7 @@ public static class _g1033
                             TextBlocks[token].Add(blockTextFinal + TextBlockDelimiter);
                         }
                     }
-                    else if (_g53._g57)
+                    else if (LanguageSettings.TargetIsCPlusPlus)
                     {
                         if (i == lineIndex + 1)
                         {
@@ -2223,12 +2223,12 @@ public static class _g1033
                         potentialDoubleQuotedLiteral = true;
                     }
 
-                    if (!_g53._g58)
+                    if (!LanguageSettings.TargetIsJava)
                     {
                         blockLine = blockLine.Replace(@"\\", @"\");
                     }
 
-                    if (_g53.Copyright_LorriVik_g56)
+                    if (LanguageSettings.TargetIsCSharp)
                     {
                         if (potentialDoubleQuotedLiteral)
                         {
@@ -2244,7 +2244,7 @@ public static class _g1033
                             TextBlocks[token].Add(blockLine);
                         }
                     }
-                    else if (_g53._g58)
+                    else if (LanguageSettings.TargetIsJava)
                     {
                         if (potentialDoubleQuotedLiteral)
                         {
@@ -2260,7 +2260,7 @@ public static class _g1033
                             TextBlocks[token].Add(blockLine);
                         }
                     }
-                    else if (_g53._g57)
+                    else if (LanguageSettings.TargetIsCPlusPlus)
                     {
                         if (potentialDoubleQuotedLiteral)
                         {
@@ -2361,7 +2361,7 @@ public static class _g1033
         {
             if (AppCore._g43) { return; }
 
-            int genericEnd = _g107._g130(line, genericStart + 1);
+            int genericEnd = BracketHelper.FindClosingAngleBracket(line, genericStart + 1);
             // The rewrite needs at least one character after genericEnd, to read a name from it.
             if (genericEnd > -1 && genericEnd < line.Length - 1)
             {

@@ -16,7 +16,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
       return;
 
     //determine if iterator type
-    var typeInfo = Copyright_LorriVik_g2456._g2420._g1703(iteratorName);
+    var typeInfo = ElvaLin_g2456._g2420.FindVariable(iteratorName);
 
     if (typeInfo == null || !typeInfo._g1059._g2369)
       return;
@@ -36,14 +36,14 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
       int blockStart = -1;
       int blockEnd = -1;
 
-      if (_g272._g277(line, lines, lineIndex))
+      if (CodeBlockHelper.HasBlock(line, lines, lineIndex))
       {
         int openBraceIndex;
-        if (_g272._g279(lines, "{", lineIndex + 1, true, false, out openBraceIndex, "", false))
+        if (CodeBlockHelper.FindInBlock(lines, "{", lineIndex + 1, true, false, out openBraceIndex, "", false))
         {
           // The body ends on the line before the closing brace and starts on the line after the
           // opening brace, so neither brace line is rewritten.
-          blockEnd = _g272._g278(lines, openBraceIndex) - 1;
+          blockEnd = CodeBlockHelper.FindBlockEnd(lines, openBraceIndex) - 1;
           // A block end of -1 or lower means no closing brace was found, and nothing is converted.
           if (blockEnd > -1)
           {
@@ -55,7 +55,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
       else
       {
         // An unbraced loop body is a single statement, so the start and end are the same line.
-        blockStart = _g1707._g1762(lines, lineIndex + 1);
+        blockStart = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
         blockEnd = blockStart;
         blockFound = true;
       }
@@ -76,7 +76,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
     //performs only for regular format for loops, not enhanced for loops
 
     int idx = line.IndexOf('(');
-    string header = _g107._g109(line, idx);
+    string header = BracketHelper.GetBracketContents(line, idx);
     if (header.Length == 0)
       return;
 
@@ -92,7 +92,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
         return;
 
       //determine if iterator type
-      var typeInfo = Copyright_LorriVik_g2456._g2420._g1703(iteratorName);
+      var typeInfo = ElvaLin_g2456._g2420.FindVariable(iteratorName);
 
       if (typeInfo == null || !typeInfo._g1059._g2369)
         return;
@@ -112,7 +112,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
       }
       else if (typeArguments.StartsWith('<'))
       {
-        int template2Lastindex = _g107._g130(typeArguments, 0);
+        int template2Lastindex = BracketHelper.FindClosingAngleBracket(typeArguments, 0);
         if (template2Lastindex == -1)
           return;
         // The substring keeps everything up to and including the returned index.
@@ -126,12 +126,12 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
         bool blockFound = false;
         int blockStart = -1;
         int blockEnd = -1;
-        if (_g272._g277(line, lines, lineIndex))
+        if (CodeBlockHelper.HasBlock(line, lines, lineIndex))
         {
           int openBraceIndex;
-          if (_g272._g279(lines, "{", lineIndex + 1, true, false, out openBraceIndex, "", false))
+          if (CodeBlockHelper.FindInBlock(lines, "{", lineIndex + 1, true, false, out openBraceIndex, "", false))
           {
-            blockEnd = _g272._g278(lines, openBraceIndex) - 1;
+            blockEnd = CodeBlockHelper.FindBlockEnd(lines, openBraceIndex) - 1;
             if (blockEnd > -1)
             {
               blockFound = true;
@@ -141,7 +141,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
         }
         else
         {
-          blockStart = _g1707._g1762(lines, lineIndex + 1);
+          blockStart = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
           blockEnd = blockStart;
 
           blockFound = true;
@@ -163,7 +163,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
               if (index == -1)
                 return;
               int start = index + iteratorName.Length;
-              _g2199.Copyright_LorriVik_g2241(line, iteratorName, ref afterIteratorName, start);
+              HardCodedSolutions.IsIteratorAssignment(line, iteratorName, ref afterIteratorName, start);
               if (afterIteratorName.Length == 0)
                 return;
             }
@@ -184,7 +184,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
 
             //convert to while loop if first and third part are empty
             idx = line.IndexOf('(');
-            header = _g107._g109(line, idx);
+            header = BracketHelper.GetBracketContents(line, idx);
             split = _g1542._g1578(header, ';', false);
             if (string.IsNullOrWhiteSpace(split[0]) && split[2].Length == 0)
               line = _g1542._g1553(line) + "while (" + split[1].Trim() + ")";
@@ -196,15 +196,15 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
     }
   }
 
-  private static void ConvertIteratorReferences(System.Collections.Generic.List<string> lines, int startLine, int endLine, string iteratorName, bool convertAccessors, _g2514 typeInfo, bool isBeginEndLoop)
+  private static void ConvertIteratorReferences(System.Collections.Generic.List<string> lines, int startLine, int endLine, string iteratorName, bool convertAccessors, Local_ typeInfo, bool isBeginEndLoop)
     {
     for (int i = startLine; i <= endLine; i++)
       {
-      if (!_g1542._g1558(lines[i], 0, _g133._g135, true, true)) //ignore line if markup
+      if (!_g1542._g1558(lines[i], 0, CommentHelper.MultiLineCommentStart, true, true)) //ignore line if markup
         {
         string code = lines[i];
         string trailingMarkup;
-        _g133._g142(ref code, out trailingMarkup);
+        CommentHelper.Remove(ref code, out trailingMarkup);
 
         if (convertAccessors)
         {
@@ -333,7 +333,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
         // Trailing markup is reattached with a separating space, except when the line was replaced
         // by "ignore".
         if (trailingMarkup.Length > 0 && code != "ignore")
-            code = code + " " + _g133._g135 + trailingMarkup;
+            code = code + " " + CommentHelper.MultiLineCommentStart + trailingMarkup;
 
         lines[i] = code;
         }

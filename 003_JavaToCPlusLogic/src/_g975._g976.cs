@@ -21,11 +21,11 @@ public static class IdiomaticNaming
     get
     {
       // Python targets get true as the fallback passed to Settings, and other targets get false.
-      return Settings.GetBool(UseLeadingUnderscoreForPrivateFieldsKey, Conversion.TargetIsPython);
+      return DorbevoOptions.GetOption(UseLeadingUnderscoreForPrivateFieldsKey, LanguageSettings.TargetIsPython);
     }
     set
     {
-      Settings.SetBool(UseLeadingUnderscoreForPrivateFieldsKey, value);
+      DorbevoOptions.SetOption(UseLeadingUnderscoreForPrivateFieldsKey, value);
     }
   }
 
@@ -35,11 +35,11 @@ public static class IdiomaticNaming
   {
     get
     {
-      return Settings.GetBool(UseLeadingUnderscoreForPrivateClassConstantsKey, false);
+      return DorbevoOptions.GetOption(UseLeadingUnderscoreForPrivateClassConstantsKey, false);
     }
     set
     {
-      Settings.SetBool(UseLeadingUnderscoreForPrivateClassConstantsKey, value);
+      DorbevoOptions.SetOption(UseLeadingUnderscoreForPrivateClassConstantsKey, value);
     }
   }
 
@@ -48,7 +48,7 @@ public static class IdiomaticNaming
     // Except for Java sources, every segment and dotted tail is registered recursively. "A.B.C"
     // adds "A", "B", "C", "B.C", then "A.B.C". Only names whose conversion changes them are
     // stored.
-    if (!Conversion.SourceIsJava)
+    if (!LanguageSettings.IsJava)
     {
       int index = name.IndexOf('.');
       if (index > -1)
@@ -115,7 +115,7 @@ public static class IdiomaticNaming
           // language, or when the next non-blank character is '.'. C++ also accepts a following
           // '::'. Python treats lines starting with "class " or "from " as declarations.
           bool isNamespace = false;
-          if (Conversion.TargetIsVB)
+          if (LanguageSettings.TargetIsVisualBasic)
           {
             if (WordSearch.StartsWithWord(line, 0, "Namespace ", true, true) || WordSearch.StartsWithWord(line, 0, "Imports ", true, true))
               isNamespace = true;
@@ -125,7 +125,7 @@ public static class IdiomaticNaming
             if (isNamespace)
               line = StringOps.ReplaceAt(line, index, type.Length, ConvertNamespaceName(type));
           }
-          else if (Conversion.TargetIsCSharp)
+          else if (LanguageSettings.TargetIsCSharp)
           {
             if (WordSearch.StartsWithWord(line, 0, "namespace ", true, true) || line.EndsWith(';') && WordSearch.StartsWithWord(line, 0, "using ", true, true))
               isNamespace = true;
@@ -135,7 +135,7 @@ public static class IdiomaticNaming
             if (isNamespace)
               line = StringOps.ReplaceAt(line, index, type.Length, ConvertNamespaceName(type));
           }
-          else if (Conversion.TargetIsCPlusPlus)
+          else if (LanguageSettings.TargetIsCPlusPlus)
           {
             if (WordSearch.StartsWithWord(line, 0, "namespace ", true, true) || line.EndsWith(';') && WordSearch.StartsWithWord(line, 0, "using ", true, true))
               isNamespace = true;
@@ -147,7 +147,7 @@ public static class IdiomaticNaming
             if (isNamespace)
               line = StringOps.ReplaceAt(line, index, type.Length, ConvertNamespaceName(type));
           }
-          else if (Conversion.TargetIsPython)
+          else if (LanguageSettings.TargetIsPython)
           {
             if (WordSearch.StartsWithWord(line, 0, "class ", true, true) || WordSearch.StartsWithWord(line, 0, "from ", true, true))
               isNamespace = true;
@@ -169,11 +169,11 @@ public static class IdiomaticNaming
   {
     get
     {
-      return Settings.GetEnum<NamingConvention>(NamespaceNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+      return DorbevoOptions.GetOption<NamingConvention>(NamespaceNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      Settings.SetEnum<NamingConvention>(NamespaceNamingKey, value);
+      DorbevoOptions.SetOption<NamingConvention>(NamespaceNamingKey, value);
     }
   }
 
@@ -183,11 +183,11 @@ public static class IdiomaticNaming
   {
     get
     {
-      return Settings.GetEnum<NamingConvention>(MethodNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+      return DorbevoOptions.GetOption<NamingConvention>(MethodNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      Settings.SetEnum<NamingConvention>( MethodNamingKey, value);
+      DorbevoOptions.SetOption<NamingConvention>( MethodNamingKey, value);
     }
   }
 
@@ -202,11 +202,11 @@ public static class IdiomaticNaming
   {
     get
     {
-      return Settings.GetEnum<NamingConvention>(FieldNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+      return DorbevoOptions.GetOption<NamingConvention>(FieldNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      Settings.SetEnum<NamingConvention>(FieldNamingKey, value);
+      DorbevoOptions.SetOption<NamingConvention>(FieldNamingKey, value);
     }
   }
 
@@ -216,11 +216,11 @@ public static class IdiomaticNaming
   {
     get
     {
-      return Settings.GetEnum<NamingConvention>(LocalNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+      return DorbevoOptions.GetOption<NamingConvention>(LocalNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      Settings.SetEnum<NamingConvention>(LocalNamingKey, value);
+      DorbevoOptions.SetOption<NamingConvention>(LocalNamingKey, value);
     }
   }
 
@@ -232,14 +232,14 @@ public static class IdiomaticNaming
     {
       // Python targets fall back to AllCaps for class constants, local constants and enum values.
       // Other targets fall back to None.
-      if (Conversion.TargetIsPython)
-        return Settings.GetEnum<NamingConvention>(ClassConstantNamingKey, nameof(NamingConvention.AllCaps), NamingConventionNames);
+      if (LanguageSettings.TargetIsPython)
+        return DorbevoOptions.GetOption<NamingConvention>(ClassConstantNamingKey, nameof(NamingConvention.AllCaps), NamingConventionNames);
       else
-        return Settings.GetEnum<NamingConvention>(ClassConstantNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+        return DorbevoOptions.GetOption<NamingConvention>(ClassConstantNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      Settings.SetEnum<NamingConvention>(ClassConstantNamingKey, value);
+      DorbevoOptions.SetOption<NamingConvention>(ClassConstantNamingKey, value);
     }
   }
 
@@ -253,14 +253,14 @@ public static class IdiomaticNaming
   {
     get
     {
-      if (Conversion.TargetIsPython)
-        return Settings.GetEnum<NamingConvention>(LocalConstantNamingKey, nameof(NamingConvention.AllCaps), NamingConventionNames);
+      if (LanguageSettings.TargetIsPython)
+        return DorbevoOptions.GetOption<NamingConvention>(LocalConstantNamingKey, nameof(NamingConvention.AllCaps), NamingConventionNames);
       else
-        return Settings.GetEnum<NamingConvention>(LocalConstantNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+        return DorbevoOptions.GetOption<NamingConvention>(LocalConstantNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      Settings.SetEnum<NamingConvention>(LocalConstantNamingKey, value);
+      DorbevoOptions.SetOption<NamingConvention>(LocalConstantNamingKey, value);
     }
   }
 
@@ -270,14 +270,14 @@ public static class IdiomaticNaming
   {
     get
     {
-      if (Conversion.TargetIsPython)
-        return Settings.GetEnum<NamingConvention>(EnumValueNamingKey, nameof(NamingConvention.AllCaps), NamingConventionNames);
+      if (LanguageSettings.TargetIsPython)
+        return DorbevoOptions.GetOption<NamingConvention>(EnumValueNamingKey, nameof(NamingConvention.AllCaps), NamingConventionNames);
       else
-        return Settings.GetEnum<NamingConvention>(EnumValueNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+        return DorbevoOptions.GetOption<NamingConvention>(EnumValueNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      Settings.SetEnum<NamingConvention>( EnumValueNamingKey, value);
+      DorbevoOptions.SetOption<NamingConvention>( EnumValueNamingKey, value);
     }
   }
 
@@ -287,11 +287,11 @@ public static class IdiomaticNaming
   {
     get
     {
-      return Settings.GetEnum<NamingConvention>(TypeNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+      return DorbevoOptions.GetOption<NamingConvention>(TypeNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      Settings.SetEnum<NamingConvention>(TypeNamingKey, value);
+      DorbevoOptions.SetOption<NamingConvention>(TypeNamingKey, value);
     }
   }
 
@@ -304,7 +304,7 @@ public static class IdiomaticNaming
   {
     // For C++ targets, a name containing '::' is normalized to '.', converted part by part and
     // rejoined with '::'. Any '.' in it therefore also becomes '::'.
-    if (Conversion.TargetIsCPlusPlus)
+    if (LanguageSettings.TargetIsCPlusPlus)
     {
       if (StringOps.IndexOfOrdinal(name, "::") > -1)
       {
@@ -399,11 +399,11 @@ public static class IdiomaticNaming
   public static string ConvertFieldName(string name, bool isConstant, bool isPrivate)
   {
     string result;
-    // Names equal to Keywords.SelfName or Keywords.BaseName are never renamed. An empty result
+    // Names equal to Keywords.ThisKeyword or Keywords.BaseName are never renamed. An empty result
     // means the name stays.
     if (isConstant)
       TryConvertClassConstantName(name, isPrivate, out result);
-    else if (name != Keywords.SelfName && name != Keywords.BaseName)
+    else if (name != Keywords.ThisKeyword && name != Keywords.BaseName)
       TryConvertFieldName(name, isPrivate, out result);
     else
       result = "";
@@ -432,17 +432,17 @@ public static class IdiomaticNaming
   {
     // These cleanup method names are never renamed for their source language, and "" means the
     // name stays.
-    if (Conversion.SourceIsJava)
+    if (LanguageSettings.IsJava)
     {
       if (name == "finalize" || name == "close")
         return "";
     }
-    else if (Conversion.SourceIsVB)
+    else if (LanguageSettings.IsVisualBasic)
     {
       if (name == "Finalize" || name == "Dispose")
         return "";
     }
-    else if (Conversion.SourceIsCSharp)
+    else if (LanguageSettings.IsCSharp)
     {
       if (name == "Dispose")
         return "";

@@ -391,7 +391,7 @@ internal sealed class Type
                 if (afterBracket != ']' && afterBracket != ',' && afterBracket != '[')
                 {
                     int indexCount;
-                    int accessEnd = Brackets.FindArrayAccessEnd(source, openBracket, arrayRank, out indexCount);
+                    int accessEnd = BracketHelper.FindArrayAccessEnd(source, openBracket, arrayRank, out indexCount);
                     if (accessEnd > -1)
                     {
                         end = accessEnd + 1;
@@ -422,7 +422,7 @@ internal sealed class Type
                 if (CodeScanner.NextNonSpaceChar(source, end) == '[')
                 {
                     int openBracket = source.IndexOf('[', end);
-                    int closeBracket = Brackets.FindClosing(source, openBracket);
+                    int closeBracket = BracketHelper.FindClosingBracket(source, openBracket);
                     if (closeBracket > -1)
                     {
                         // Both "[k]" and ".get(k)" are appended to variable, from end through the
@@ -436,7 +436,7 @@ internal sealed class Type
                 else if (CodeScanner.NextTextIs(source, end, ".get(", true, true))
                 {
                     int openParenthesis = source.IndexOf('(', end);
-                    int closeParenthesis = Brackets.FindClosing(source, openParenthesis);
+                    int closeParenthesis = BracketHelper.FindClosingBracket(source, openParenthesis);
                     if (closeParenthesis > -1)
                     {
                         variable = variable + source.Substring(end, 1 + closeParenthesis - end);
@@ -600,10 +600,10 @@ internal sealed class Type
                     if (end < source.Length && CodeScanner.NextTextIs(source, end, ".push_back(", false, true))
                     {
                         int openParenthesis = source.IndexOf('(', end);
-                        int closeParenthesis = Brackets.FindClosing(source, openParenthesis);
+                        int closeParenthesis = BracketHelper.FindClosingBracket(source, openParenthesis);
                         if (closeParenthesis > -1)
                         {
-                            string argument = Brackets.Inner(source, openParenthesis, closeParenthesis);
+                            string argument = BracketHelper.GetBracketContents(source, openParenthesis, closeParenthesis);
                             if (argument.Length > 0 && CodeScanner.SplitOutsideParentheses(argument, ',', false).Count == 1 && type.collectionElementType != null)
                             {
                                 string convertedArgument = argument;
@@ -743,9 +743,9 @@ internal sealed class Type
             // An equality test against the null keyword becomes a negated variable. The
             // comparison, with its leading spaces, is removed, and the inserted '!' shifts start
             // and end by one.
-            if (CodeScanner.NextTextIs(source, end, "== " + CPlusKeywords.Null, true, true))
+            if (CodeScanner.NextTextIs(source, end, "== " + Keywords.NullPointer, true, true))
             {
-                int comparisonEnd = StringFunctions.IndexOf(source, "== " + CPlusKeywords.Null, end) + "== ".Length + CPlusKeywords.Null.Length;
+                int comparisonEnd = StringFunctions.IndexOf(source, "== " + Keywords.NullPointer, end) + "== ".Length + Keywords.NullPointer.Length;
                 source = source.Remove(end, comparisonEnd - end);
                 source = source.Insert(start, "!");
                 start = start + 1;
@@ -755,9 +755,9 @@ internal sealed class Type
 
             // An inequality test against the null keyword is removed, leaving the optional itself
             // to be tested as a condition.
-            if (CodeScanner.NextTextIs(source, end, "!= " + CPlusKeywords.Null, true, true))
+            if (CodeScanner.NextTextIs(source, end, "!= " + Keywords.NullPointer, true, true))
             {
-                int comparisonEnd = StringFunctions.IndexOf(source, "!= " + CPlusKeywords.Null, end) + "!= ".Length + CPlusKeywords.Null.Length;
+                int comparisonEnd = StringFunctions.IndexOf(source, "!= " + Keywords.NullPointer, end) + "!= ".Length + Keywords.NullPointer.Length;
                 source = source.Remove(end, comparisonEnd - end);
                 return;
             }
@@ -825,7 +825,7 @@ internal sealed class Type
                 if (CodeScanner.NextTextIs(source, end, ".equals(", false, true))
                 {
                     int openParenthesis = source.IndexOf('(', end);
-                    int closeParenthesis = Brackets.FindClosing(source, openParenthesis);
+                    int closeParenthesis = BracketHelper.FindClosingBracket(source, openParenthesis);
                     if (closeParenthesis > -1)
                     {
                         source = source.Remove(closeParenthesis, 1);

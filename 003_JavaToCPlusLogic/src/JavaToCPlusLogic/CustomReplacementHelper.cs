@@ -21,7 +21,7 @@ namespace JavaToCPlusLogic
 			{
 				string helpText = "The converter allows you to specify your own custom type and member replacements in the converted code. This can be useful for cases where you wish to specify replacements for library member calls of a specific type that are not handled by the converter.\n\n"
 				+ "For each external type, you can specify an optional type replacement and multiple member replacements.";
-				if (LanguageOptions.TemplateSyntax)
+				if (LanguageSettings.IsCpp)
 				{
 					helpText += " For types, you can specify template/generic types, which may include '?' as a wildcard type.";
 				}
@@ -37,7 +37,7 @@ namespace JavaToCPlusLogic
 				+ "original type: Foo<?>\n"
 				+ "replacement type: Bar<?>";
 				helpText += "\n\n";
-				if (LanguageOptions.CSharpSyntax)
+				if (LanguageSettings.IsCSharp)
 				{
 					helpText += "For each member replacement, you specify the original member name, whether the member is static or not, and whether the member is a method or a field/property.";
 				}
@@ -47,7 +47,7 @@ namespace JavaToCPlusLogic
 				}
 				helpText += " You also specify the number of arguments you expect.";
 				helpText += "\n\n";
-				if (LanguageOptions.ReplacementsHaveProperties)
+				if (LanguageSettings.ReplacementsHaveProperties)
 				{
 					helpText += "For the replacement member, you specify whether the replacement is static or not, and whether the replacement is a method or a field/property.";
 				}
@@ -68,7 +68,7 @@ namespace JavaToCPlusLogic
 		/// </summary>
 		public static bool IsOutsideTypeArguments(string code, int position)
 		{
-			return (code.IndexOf('<') <= -1 || !BracketUtility.IsInsideBrackets(code, position, BracketType.Angle));
+			return (code.IndexOf('<') <= -1 || !BracketHelper.IsInsideBrackets(code, position, BracketType.Angle));
 		}
 
 		/// <summary>
@@ -164,11 +164,11 @@ namespace JavaToCPlusLogic
 			}
 			// At most one side is converted to "::": the replacement when replacements target C++,
 			// otherwise the original when the source is C++.
-			if (LanguageOptions.CppReplacements)
+			if (LanguageSettings.TargetIsCPlusPlus)
 			{
 				replacementType = replacementType.Replace(".", "::");
 			}
-			else if (LanguageOptions.CppSyntax)
+			else if (LanguageSettings.IsCpp)
 			{
 				originalType = originalType.Replace(".", "::");
 			}
@@ -309,7 +309,7 @@ namespace JavaToCPlusLogic
 				{
 					continue;
 				}
-				bool isGeneric = LanguageOptions.VisualBasicReplacements ? replacementType.Contains("(Of ") : replacementType.IndexOf('<') != -1;
+				bool isGeneric = LanguageSettings.TargetIsVisualBasic ? replacementType.Contains("(Of ") : replacementType.IndexOf('<') != -1;
 				if (!isGeneric)
 				{
 					if (replacementName == replacementType && typeArguments.Length == 0)
@@ -394,7 +394,7 @@ namespace JavaToCPlusLogic
 					// The argument range is edited before the name because argumentsStart and
 					// argumentsEnd are measured against the original name's length. Java keeps a
 					// diamond as "<>". Elsewhere an emptied list is removed.
-					if (newArguments.Length > 0 || LanguageOptions.JavaSyntax & isDiamond)
+					if (newArguments.Length > 0 || LanguageSettings.IsJava & isDiamond)
 					{
 						if (argumentsStart > -1 && argumentsEnd > -1)
 						{
@@ -436,9 +436,9 @@ namespace JavaToCPlusLogic
 					{
 						continue;
 					}
-					if (newArguments.Length > 0 || LanguageOptions.JavaSyntax & isDiamond)
+					if (newArguments.Length > 0 || LanguageSettings.IsJava & isDiamond)
 					{
-						string argumentList = LanguageOptions.VisualBasicSyntax ? "(Of " + newArguments + ")" : "<" + newArguments + ">";
+						string argumentList = LanguageSettings.IsVisualBasic ? "(Of " + newArguments + ")" : "<" + newArguments + ">";
 						if (argumentsStart > -1 && argumentsEnd > -1)
 						{
 							code = StringUtility.ReplaceRange(code, argumentsStart, 1 + argumentsEnd - argumentsStart, argumentList);
@@ -464,7 +464,7 @@ namespace JavaToCPlusLogic
 					appliedReplacements.Add(replacementType);
 				}
 
-				if (originalName.IndexOf('.') > -1 || LanguageOptions.CppSyntax && originalName.Contains("::"))
+				if (originalName.IndexOf('.') > -1 || LanguageSettings.IsCpp && originalName.Contains("::"))
 				{
 					string shortName = TypeNameUtility.GetUnqualifiedName(originalName);
 					if (ASTUtility.ShortNameResolvesTo(shortName, originalName))
@@ -480,7 +480,7 @@ namespace JavaToCPlusLogic
 							{
 								continue;
 							}
-							if (newArguments.Length > 0 || LanguageOptions.JavaSyntax & isDiamond)
+							if (newArguments.Length > 0 || LanguageSettings.IsJava & isDiamond)
 							{
 								if (argumentsStart > -1 && argumentsEnd > -1)
 								{
@@ -502,19 +502,19 @@ namespace JavaToCPlusLogic
 								continue;
 							}
 							bool hasTypeDeclaration = false;
-							if (LanguageOptions.JavaSyntax)
+							if (LanguageSettings.IsJava)
 							{
 								hasTypeDeclaration = ParseUtility.IndexOfWord(code, "class", 0, true) > -1 || ParseUtility.IndexOfWord(code, "interface", 0, true) > -1;
 							}
-							else if (LanguageOptions.CSharpSyntax)
+							else if (LanguageSettings.IsCSharp)
 							{
 								hasTypeDeclaration = ParseUtility.IndexOfWord(code, "class", 0, true) > -1 || ParseUtility.IndexOfWord(code, "struct", 0, true) > -1 || ParseUtility.IndexOfWord(code, "interface", 0, true) > -1;
 							}
-							else if (LanguageOptions.VisualBasicSyntax)
+							else if (LanguageSettings.IsVisualBasic)
 							{
 								hasTypeDeclaration = ParseUtility.IndexOfWord(code, "Class", 0, true) > -1 || ParseUtility.IndexOfWord(code, "Structure", 0, true) > -1 || ParseUtility.IndexOfWord(code, "Interface", 0, true) > -1;
 							}
-							else if (LanguageOptions.CppSyntax)
+							else if (LanguageSettings.IsCpp)
 							{
 								hasTypeDeclaration = ParseUtility.IndexOfWord(code, "class", 0, true) > -1 || ParseUtility.IndexOfWord(code, "struct", 0, true) > -1;
 							}
@@ -578,7 +578,7 @@ namespace JavaToCPlusLogic
 			{
 				name = type.Substring(0, index).TrimEnd();
 				typeArgumentText = type.Substring(index);
-				string contents = BracketUtility.GetContents(type, index);
+				string contents = BracketHelper.GetBracketContents(type, index);
 				if (contents.Length > 0)
 				{
 					arguments = ParseUtility.Split(contents, ',', false);
@@ -596,7 +596,7 @@ namespace JavaToCPlusLogic
 				{
 					name = type.Substring(0, index).TrimEnd();
 					typeArgumentText = type.Substring(index);
-					string contents = BracketUtility.GetContents(type, index).Substring("Of ".Length).Trim();
+					string contents = BracketHelper.GetBracketContents(type, index).Substring("Of ".Length).Trim();
 					if (contents.Length > 0)
 					{
 						arguments = ParseUtility.Split(contents, ',', false);
@@ -638,23 +638,23 @@ namespace JavaToCPlusLogic
 			if (position < code.Length && ParseUtility.NextNonSpaceChar(code, position) == '<')
 			{
 				argumentsStart = code.IndexOf('<', position);
-				argumentsEnd = BracketUtility.FindClosingAngle(code, argumentsStart);
+				argumentsEnd = BracketHelper.FindClosingAngleBracket(code, argumentsStart);
 				if (argumentsEnd <= -1)
 				{
 					return false;
 				}
-				string contents = BracketUtility.GetContents(code, argumentsStart, argumentsEnd);
+				string contents = BracketHelper.GetBracketContents(code, argumentsStart, argumentsEnd);
 				codeArguments = contents.Length > 0 ? ParseUtility.Split(contents, ',', false) : new List<string> { "" };
 			}
 			else if (position < code.Length && ParseUtility.StartsWithAt(code, position, "(Of ", true, true))
 			{
 				argumentsStart = code.IndexOf('(', position);
-				argumentsEnd = BracketUtility.FindClosingParenthesis(code, argumentsStart);
+				argumentsEnd = BracketHelper.FindClosingBracket(code, argumentsStart);
 				if (argumentsEnd <= -1)
 				{
 					return false;
 				}
-				codeArguments = ParseUtility.Split(BracketUtility.GetContents(code, argumentsStart, argumentsEnd).Substring("Of ".Length).Trim(), ',', false);
+				codeArguments = ParseUtility.Split(BracketHelper.GetBracketContents(code, argumentsStart, argumentsEnd).Substring("Of ".Length).Trim(), ',', false);
 			}
 
 			if ((originalArguments == null) != (codeArguments == null))
@@ -680,7 +680,7 @@ namespace JavaToCPlusLogic
 					string originalArgument = originalArguments[i].Trim();
 					// With template syntax, trailing '*', '&' and spaces are dropped before
 					// comparing.
-					string codeArgument = LanguageOptions.TemplateSyntax ? codeArguments[i].Trim().TrimEnd('*', '&', ' ') : codeArguments[i].Trim();
+					string codeArgument = LanguageSettings.IsCpp ? codeArguments[i].Trim().TrimEnd('*', '&', ' ') : codeArguments[i].Trim();
 					bool isWildcard = originalArgument == "?";
 					if (!isWildcard && codeArgument != originalArgument)
 					{

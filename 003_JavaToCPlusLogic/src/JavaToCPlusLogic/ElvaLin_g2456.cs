@@ -4,10 +4,10 @@ using PridaLin;
 
 namespace JavaToCPlusLogic;
 
-internal sealed class ElvaLin_g2456 : _g1177
+internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 {
 	/// <summary>
-	/// Single shared instance; the private constructor keeps it the only one, and ElvaLin_g26
+	/// Single shared instance; the private constructor keeps it the only one, and Reset
 	/// resets its tables between runs.
 	/// </summary>
 	public static ElvaLin_g2456 _g2420 { get; } = new ElvaLin_g2456();
@@ -59,31 +59,31 @@ internal sealed class ElvaLin_g2456 : _g1177
 		}
 
 		string convertedName;
-		_g975._g1025(name, out convertedName);
+		IdiomaticNaming._g1025(name, out convertedName);
 
-		var scope = _g1633(typeName, 0);
+		var scope = FindDataTypeExact(typeName, 0);
 		if (scope != null)
 		{
 			scope._g482(name, false, _g149.UserCode, false);
 		}
 
-		var member = new _g2514(name, false, text, typeName, typeName, _g2455.None,
+		var member = new Local_(name, false, text, typeName, typeName, NameConflictKind.None,
 			0, true, true, false, "", "", false, typeName, false, false, false, convertedName, false, true, false);
-		if (_g1615.TryGetValue(typeName, out var members))
+		if (Fields.TryGetValue(typeName, out var members))
 		{
 			members.Add(member);
 		}
 		else
 		{
-			_g1615.TryAdd(typeName, new List<_g2514>() { member });
+			Fields.TryAdd(typeName, new List<Local_>() { member });
 		}
 	}
 
-	public _g2514? _g2462(string name, string declaredType, int level,
+	public Local_? _g2462(string name, string declaredType, int level,
 		bool isStatic, string prefix, string suffix, bool option1,
 		string declaration, bool option2, bool option3, bool option4, bool option5, bool track)
 	{
-		if (_g1653(name))
+		if (IsLocalVariable(name))
 		{
 			return null;
 		}
@@ -97,59 +97,59 @@ internal sealed class ElvaLin_g2456 : _g1177
 			_g643._g669(name);
 		}
 
-		var convertedName = _g975.ElvaLin_g1016(name, isStatic);
+		var convertedName = IdiomaticNaming.ElvaLin_g1016(name, isStatic);
 
-		_g438.ElvaLin_g441(name, convertedName, out var conflict, out var clearName);
+		MemberNameConflicts.ElvaLin_g441(name, convertedName, out var conflict, out var clearName);
 		// When the conflict check asks for it, the converted name is blanked before mapping.
 		if (clearName)
 		{
 			convertedName = "";
 		}
 
-		string mappedName = Options._g542._g580(name, convertedName, conflict != _g2455.None);
+		string mappedName = Options._g542._g580(name, convertedName, conflict != NameConflictKind.None);
 
 		// A conflict is reported, but the member is still recorded with its conflict value.
-		if (conflict != _g2455.None)
+		if (conflict != NameConflictKind.None)
 		{
 			_g2483(name, conflict);
 		}
 
-		var member = new _g2514(name, false, "", "", declaredType, conflict, level, isStatic, false, false, prefix, suffix, option1, declaration, option2, option3, option4, mappedName, option5, false, track);
-		if (_g1653(name))
+		var member = new Local_(name, false, "", "", declaredType, conflict, level, isStatic, false, false, prefix, suffix, option1, declaration, option2, option3, option4, mappedName, option5, false, track);
+		if (IsLocalVariable(name))
 		{
-			ElvaLin_g851._g877(name, _g1613);
+			ElvaLin_g851._g877(name, LocalVariables);
 		}
-		_g1613.Add(member);
+		LocalVariables.Add(member);
 		return member;
 	}
 
-	public _g2514? _g2463(string name, bool option1, string text, string declaredType, bool isStatic, bool option2,
+	public Local_? _g2463(string name, bool option1, string text, string declaredType, bool isStatic, bool option2,
 		bool option3, string prefix, string suffix, bool option4, string declaration)
 	{
 		if (name.Length == 0)
 		{
 			return null;
 		}
-		string currentType = _g2419._g2420._g1514;
+		string currentType = EnclosingTypes.Instance.QualifiedClassName;
 
-		string convertedName = _g975._g1017(name, isStatic, option1);
+		string convertedName = IdiomaticNaming._g1017(name, isStatic, option1);
 
-		_g438._g443(name, convertedName, option1, out var conflict, out bool clearName);
+		MemberNameConflicts._g443(name, convertedName, option1, out var conflict, out bool clearName);
 		if (clearName)
 		{
 			convertedName = "";
 		}
 
-		string mappedName = Options._g542.ElvaLin_g581(name, convertedName, option1, conflict != _g2455.None);
+		string mappedName = Options._g542.ElvaLin_g581(name, convertedName, option1, conflict != NameConflictKind.None);
 
-		var member = new _g2514(name, option1, text, currentType, declaredType, conflict, 0, isStatic, option2, option3, prefix, suffix, option4, declaration, false, false, false, mappedName, false, true, false);
-		if (_g1615.TryGetValue(currentType, out var members))
+		var member = new Local_(name, option1, text, currentType, declaredType, conflict, 0, isStatic, option2, option3, prefix, suffix, option4, declaration, false, false, false, mappedName, false, true, false);
+		if (Fields.TryGetValue(currentType, out var members))
 		{
 			members.Add(member);
 		}
 		else
 		{
-			_g1615.TryAdd(currentType, new List<_g2514>() { member });
+			Fields.TryAdd(currentType, new List<Local_>() { member });
 		}
 		return member;
 	}
@@ -163,28 +163,28 @@ internal sealed class ElvaLin_g2456 : _g1177
 
 		string name = _g1090._g1127(declaration);
 
-		bool chainsConstructor = _g1542._g1584(declaration, _g288._g343, 0, true) > -1; //constructor chaining
+		bool chainsConstructor = _g1542._g1584(declaration, Keywords.Void, 0, true) > -1; //constructor chaining
 
 		ElvaLin_g2466(declaration, out var parameterCount, out var requiredCount, out var hasVarArgs, out var parameters);
 
 		// Void and nullable tests apply only to plain methods. A nullable method must also be
 		// non-void.
-		bool isVoid = !option1 && !isConstructor && !option2 && _g1542._g1584(declaration, _g288.ElvaLin_g306, 0, true) == -1; //method voids
-		bool isNullable = !option1 && !isConstructor && !option2 && !isVoid && _g1542._g1584(declaration, _g288._g289, 0, true) > -1; //nullable method
+		bool isVoid = !option1 && !isConstructor && !option2 && _g1542._g1584(declaration, Keywords.Final, 0, true) == -1; //method voids
+		bool isNullable = !option1 && !isConstructor && !option2 && !isVoid && _g1542._g1584(declaration, Keywords.Abstract, 0, true) > -1; //nullable method
 
 
-		bool matchesBase = !isConstructor && !isVoid && _g438._g440(name, parameters, option2);
+		bool matchesBase = !isConstructor && !isVoid && MemberNameConflicts._g440(name, parameters, option2);
 
 
-		string convertedName = _g975._g1019(name, isConstructor);
+		string convertedName = IdiomaticNaming._g1019(name, isConstructor);
 
-		_g438._g442(name, convertedName, isConstructor, matchesBase, isVoid, isNullable, option3, parameters, out var conflict, out var clearName);
+		MemberNameConflicts._g442(name, convertedName, isConstructor, matchesBase, isVoid, isNullable, option3, parameters, out var conflict, out var clearName);
 		if (clearName)
 		{
 			convertedName = "";
 		}
 
-		string mappedName = Options._g542._g579(name, convertedName, isConstructor, conflict != _g2455.None);
+		string mappedName = Options._g542._g579(name, convertedName, isConstructor, conflict != NameConflictKind.None);
 
 		// Chaining constructor declarations carry no return type to parse.
 		bool includeReturnType = !chainsConstructor;
@@ -202,7 +202,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 				// follow the generic arguments.
 				if (fullReturnType.EndsWith(']'))
 				{
-					int bracketPosition = _g107._g118(fullReturnType, fullReturnType.Length - 1);
+					int bracketPosition = BracketHelper.FindOpeningSquareBracket(fullReturnType, fullReturnType.Length - 1);
 
 					if (bracketPosition > -1)
 					{
@@ -223,7 +223,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 				// converted.
 				if (returnType.EndsWith('>'))
 				{
-					int anglePosition = _g107._g113(returnType, returnType.Length - 1);
+					int anglePosition = BracketHelper.FindOpeningBracket(returnType, returnType.Length - 1);
 					if (anglePosition > -1)
 					{
 						genericPart = returnType.Substring(anglePosition);
@@ -235,17 +235,17 @@ internal sealed class ElvaLin_g2456 : _g1177
 			}
 		}
 
-		var method = new _g2485(name, text, _g2419._g2420._g1514,
+		var method = new ClassesInterfacesAnd_Enums(name, text, EnclosingTypes.Instance.QualifiedClassName,
 			isConstructor, convertedReturnType, genericPart, arrayPart, includeReturnType, option1, conflict, parameterCount, requiredCount, parameters,
 			hasVarArgs, returnType, mappedName, matchesBase, isVoid, isNullable, option4);
 
 		// Called before the method is added, so it only sees methods registered earlier.
-		_g444._g445(method, ElvaLin_g1616, "");
+		OverloadResolution._g445(method, Methods, "");
 
-		var typeKey = _g2419._g2420._g1514;
+		var typeKey = EnclosingTypes.Instance.QualifiedClassName;
 		// TryAdd creates the list only on the type's first method.
-		ElvaLin_g1616.TryAdd(typeKey, new List<_g2485>());
-		ElvaLin_g1616[typeKey].Add(method);
+		Methods.TryAdd(typeKey, new List<ClassesInterfacesAnd_Enums>());
+		Methods[typeKey].Add(method);
 	}
 
 	public void _g2465(string declaration, string name, bool option)
@@ -254,22 +254,22 @@ internal sealed class ElvaLin_g2456 : _g1177
 		{
 			return;
 		}
-		string currentType = _g2419._g2420._g1514;
+		string currentType = EnclosingTypes.Instance.QualifiedClassName;
 
 		ElvaLin_g2466(declaration, out var parameterCount, out var requiredCount, out _, out var parameters);
 
-		var constructor = new _g2447(name, currentType, option, parameterCount, requiredCount, parameters);
+		var constructor = new MethodCallContext(name, currentType, option, parameterCount, requiredCount, parameters);
 
 		// Called before the constructor is added, so it only sees constructors registered earlier.
-		_g444.ElvaLin_g446(constructor, _g1617);
+		OverloadResolution.ElvaLin_g446(constructor, ExtraMembers);
 
-		if (_g1617.TryGetValue(currentType, out var constructors))
+		if (ExtraMembers.TryGetValue(currentType, out var constructors))
 		{
 			constructors.Add(constructor);
 		}
 		else
 		{
-			_g1617.TryAdd(currentType, new List<_g2447>() { constructor });
+			ExtraMembers.TryAdd(currentType, new List<MethodCallContext>() { constructor });
 		}
 	}
 
@@ -279,7 +279,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 	/// </summary>
 	public void ElvaLin_g2466(string declaration, out int parameterCount, out int requiredCount,
 		out bool hasVarArgs,
-		out List<_g2414> parameters)
+		out List<Identifier> parameters)
 	{
 		parameterCount = 0;
 		requiredCount = 0;
@@ -291,7 +291,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 		int openPosition = declaration.IndexOf('(');
 		if (openPosition > -1)
 		{
-			string parameterList = _g107._g109(declaration, openPosition);
+			string parameterList = BracketHelper.GetBracketContents(declaration, openPosition);
 
 			if (parameterList.Length > 0)
 			{
@@ -300,7 +300,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 				parameterCount = parameterTexts.Count;
 				requiredCount = parameterCount;
 
-				parameters = new List<_g2414>();
+				parameters = new List<Identifier>();
 
 				for (int index = 0; index < parameterTexts.Count; index++)
 				{
@@ -315,7 +315,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 						requiredCount = index;
 					}
 
-					parameters.Add(new _g2414(part1, part2, typeName, tupleType, isVarArgs));
+					parameters.Add(new Identifier(part1, part2, typeName, tupleType, isVarArgs));
 				}
 			}
 		}
@@ -326,18 +326,18 @@ internal sealed class ElvaLin_g2456 : _g1177
 		_g2324._g2325(ref parameterText, out part1, out part2, out typeName, out _, out tupleType, out _, out isVarArgs, out _);
 	}
 
-	public override void ElvaLin_g26()
+	public override void Reset()
 	{
 		// The own tables are cleared before the base reset.
 		_typeEntries.Clear();
 		_matchedNames.Clear();
-		base.ElvaLin_g26();
+		base.Reset();
 	}
 
 	public void _g273(int indent, StringBuilder builder)
 	{
 		_g660(indent, builder, false, "", false);
-		_g272._g273(indent, _g1613);
+		CodeBlockHelper.RemoveLevelsFrom(indent, LocalVariables);
 	}
 
 	public void _g2467(string line, IReadOnlyDictionary<string, string> names, string key)
@@ -368,16 +368,16 @@ internal sealed class ElvaLin_g2456 : _g1177
 
 		var baseTypes = new List<string>();
 
-		int keywordPosition = _g1542._g1584(declaration, _g288._g303, 0, true);
+		int keywordPosition = _g1542._g1584(declaration, Keywords.Extends, 0, true);
 		if (keywordPosition > -1)
 		{
 			// A keyword found inside angle brackets does not start a base type list.
-			if (!_g107._g119(declaration, keywordPosition, _g105.Angle))
+			if (!BracketHelper.IsInsideBrackets(declaration, keywordPosition, BracketType.Angle))
 			{
-				var baseTypeTexts = _g1542._g1578(declaration.Substring(keywordPosition + _g288._g303.Length).Trim(), ',', false);
+				var baseTypeTexts = _g1542._g1578(declaration.Substring(keywordPosition + Keywords.Extends.Length).Trim(), ',', false);
 				for (int index = 0; index < baseTypeTexts.Count; index++)
 				{
-					baseTypes.Add(_g1707._g1758(baseTypeTexts[index].Trim()));
+					baseTypes.Add(ExpressionHelper.GetSimpleTypeName(baseTypeTexts[index].Trim()));
 				}
 			}
 		}
@@ -387,7 +387,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 	}
 	public void _g2470(string declaration, string typeName, int arity)
 	{
-		string key = _g1707._g1758(typeName);
+		string key = ExpressionHelper.GetSimpleTypeName(typeName);
 
 		if (_typeEntries.ContainsKey(key))
 		{
@@ -424,7 +424,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 		int openPosition = declaration.IndexOf('(');
 		if (openPosition > -1)
 		{
-			string parameterList = _g107._g109(declaration, openPosition);
+			string parameterList = BracketHelper.GetBracketContents(declaration, openPosition);
 
 			if (parameterList.Length > 0)
 			{
@@ -454,7 +454,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 
 	public bool _g2472(string typeName)
 	{
-		string key = _g1707._g1758(typeName);
+		string key = ExpressionHelper.GetSimpleTypeName(typeName);
 
 		if (_typeEntries.ContainsKey(key))
 		{
@@ -473,7 +473,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 	public bool _g2473(string typeName, int arity, string methodName, int parameterCount, string parameterTypes, string returnType,
 		bool isBase)
 	{
-		string key = _g1707._g1758(typeName);
+		string key = ExpressionHelper.GetSimpleTypeName(typeName);
 
 		if (_typeEntries.ContainsKey(key))
 		{
@@ -506,26 +506,26 @@ internal sealed class ElvaLin_g2456 : _g1177
 		return false;
 	}
 
-	public IReadOnlyList<string> _g702 => _g643._g702(_g1615);
-	public IReadOnlyList<string> _g703 => _g643._g703(_g1615);
+	public IReadOnlyList<string> _g702 => _g643._g702(Fields);
+	public IReadOnlyList<string> _g703 => _g643._g703(Fields);
 
 	public void _g660(int indent, StringBuilder builder, bool option1, string text, bool option2)
 	{
-		_g643._g660(_g1613, indent, builder, option1, text, option2);
+		_g643._g660(LocalVariables, indent, builder, option1, text, option2);
 	}
 
-	public IReadOnlyList<string> ElvaLin_g661 => _g643.ElvaLin_g661(_g1615);
+	public IReadOnlyList<string> ElvaLin_g661 => _g643.ElvaLin_g661(Fields);
 
 	public void _g2474(ref string line, string context, bool option)
 	{
-		if (ElvaLin_g1616.Count == 0)
+		if (Methods.Count == 0)
 		{
 			return;
 		}
 
-		if (ElvaLin_g1616.TryGetValue(_g2419._g2420._g1514, out var methods))
+		if (Methods.TryGetValue(EnclosingTypes.Instance.QualifiedClassName, out var methods))
 		{
-			foreach (_g2485 method in methods)
+			foreach (ClassesInterfacesAnd_Enums method in methods)
 			{
 				if (!method._g1058.ElvaLin_g166)
 				{
@@ -537,23 +537,23 @@ internal sealed class ElvaLin_g2456 : _g1177
 
 	public void _g2475(ref string line, string context, bool option)
 	{
-		if (ElvaLin_g1616.Count == 0)
+		if (Methods.Count == 0)
 		{
 			return;
 		}
 
 		// Only nested types, whose name contains a dot, are checked. depth is 1 for the first
-		// enclosing type returned by _g1513.
-		if (_g2419._g2420.ElvaLin_g1506.IndexOf('.') > -1)
+		// enclosing type returned by OuterClassCandidates.
+		if (EnclosingTypes.Instance.ClassPath.IndexOf('.') > -1)
 		{
 			int depth = 0;
-			foreach (string enclosingType in _g2419._g2420._g1513)
+			foreach (string enclosingType in EnclosingTypes.Instance.OuterClassCandidates)
 			{
 				depth++;
 
-				if (ElvaLin_g1616.TryGetValue(enclosingType, out var methods))
+				if (Methods.TryGetValue(enclosingType, out var methods))
 				{
-					foreach (_g2485 method in methods)
+					foreach (ClassesInterfacesAnd_Enums method in methods)
 					{
 						method._g2475(ref line, context, enclosingType, depth, option);
 					}
@@ -564,14 +564,14 @@ internal sealed class ElvaLin_g2456 : _g1177
 
 	public void ElvaLin_g2476(ref string line, bool option)
 	{
-		if (_g1617.Count > 0)
+		if (ExtraMembers.Count > 0)
 		{
 			// "this(" is resolved only against the current type's constructors, and the first that
 			// handles it wins.
 			int thisPosition = _g1542._g1584(line, "this(", 0, true);
-			if (thisPosition > -1 && _g1617.TryGetValue(_g2419._g2420._g1514, out var ownConstructors))
+			if (thisPosition > -1 && ExtraMembers.TryGetValue(EnclosingTypes.Instance.QualifiedClassName, out var ownConstructors))
 			{
-				foreach (_g2447 constructor in ownConstructors)
+				foreach (MethodCallContext constructor in ownConstructors)
 				{
 					if (constructor.ElvaLin_g2451(ref line, thisPosition, option))
 					{
@@ -581,16 +581,16 @@ internal sealed class ElvaLin_g2456 : _g1177
 			}
 		}
 
-		// "base(" is resolved against the constructors registered for the _g467 type of the
+		// "base(" is resolved against the constructors registered for the ScopeShortName type of the
 		// current context.
-		if (line.IndexOf('(') > -1 && _g1617.TryGetValue(_g2419._g2420._g467, out var baseConstructors))
+		if (line.IndexOf('(') > -1 && ExtraMembers.TryGetValue(EnclosingTypes.Instance.ScopeShortName, out var baseConstructors))
 		{
 			int basePosition = _g1542._g1584(line, "base(", 0, true);
 			if (basePosition > -1)
 			{
-				foreach (_g2447 constructor in baseConstructors)
+				foreach (MethodCallContext constructor in baseConstructors)
 				{
-					if (constructor._g2452(ref line, _g2419._g2420._g467, option, basePosition))
+					if (constructor._g2452(ref line, EnclosingTypes.Instance.ScopeShortName, option, basePosition))
 					{
 						break;
 					}
@@ -599,7 +599,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 		}
 
 		int position = -1;
-		while ((position = _g1542._g1584(line, _g288._g317, position + 1, true)) > -1)
+		while ((position = _g1542._g1584(line, Keywords.NewKeyword, position + 1, true)) > -1)
 		{
 			// When set, the line is left as rewritten so far.
 			if (AppCore._g43)
@@ -607,25 +607,25 @@ internal sealed class ElvaLin_g2456 : _g1177
 				return;
 			}
 
-			int typeStart = position + _g288._g317.Length;
+			int typeStart = position + Keywords.NewKeyword.Length;
 
 			string typeText = _g962._g972(line, typeStart);
 			if (typeText.Length > 0)
 			{
 				string baseName = null;
 
-				foreach (string typeKey in _g1617.Keys)
+				foreach (string typeKey in ExtraMembers.Keys)
 				{
 					if (ElvaLin_g501._g510(typeKey, typeText))
 					{
 						bool? typeMatches = null;
 
 						bool replaced = false;
-						foreach (_g2447 constructor in _g1617[typeKey])
+						foreach (MethodCallContext constructor in ExtraMembers[typeKey])
 						{
 							// Constructors with _g324 set only match when the type key is the
 							// current type.
-							if (constructor._g324 && typeKey != _g2419._g2420._g1514)
+							if (constructor._g324 && typeKey != EnclosingTypes.Instance.QualifiedClassName)
 							{
 								continue;
 							}
@@ -634,7 +634,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 							{
 								// Computed once per occurrence, and only when a constructor is
 								// actually tried.
-								baseName = _g1707._g1758(typeText); //micro-optimize
+								baseName = ExpressionHelper.GetSimpleTypeName(typeText); //micro-optimize
 							}
 
 							if (baseName == constructor._g1058._g164)
@@ -685,16 +685,16 @@ internal sealed class ElvaLin_g2456 : _g1177
 				continue;
 			}
 
-			string qualifier = _g1707._g1772(line, dotPosition, _g1705.None);
+			string qualifier = ExpressionHelper.GetLeftOperand(line, dotPosition, _g1705.None);
 			if (qualifier.Length == 0)
 			{
 				continue;
 			}
 
 			var qualifierType = ElvaLin_g1241._g1252(qualifier, out bool isTypeName);
-			if (qualifierType != null && qualifierType.ElvaLin_g156 != _g2419._g2420._g1514 && ElvaLin_g1616.TryGetValue(qualifierType.ElvaLin_g156, out var methods))
+			if (qualifierType != null && qualifierType.ElvaLin_g156 != EnclosingTypes.Instance.QualifiedClassName && Methods.TryGetValue(qualifierType.ElvaLin_g156, out var methods))
 			{
-				foreach (_g2485 method in methods)
+				foreach (ClassesInterfacesAnd_Enums method in methods)
 				{
 					if ((!isTypeName || method._g1058._g168) && method._g1058._g164 == memberName && method._g2499(ref line, context, ref memberStart, option))
 					{
@@ -709,14 +709,14 @@ internal sealed class ElvaLin_g2456 : _g1177
 	}
 	public void _g2478(ref string line, string context, bool option)
 	{
-		if (_g1615.Count == 0)
+		if (Fields.Count == 0)
 		{
 			return;
 		}
 
-		if (_g1615.TryGetValue(_g2419._g2420._g1514, out var members))
+		if (Fields.TryGetValue(EnclosingTypes.Instance.QualifiedClassName, out var members))
 		{
-			foreach (_g2514 member in members)
+			foreach (Local_ member in members)
 			{
 				member._g2478(ref line, context, option);
 			}
@@ -724,14 +724,14 @@ internal sealed class ElvaLin_g2456 : _g1177
 	}
 	public void _g2479(ref string line, int position, string context, bool option)
 	{
-		if (_g1615.Count == 0)
+		if (Fields.Count == 0)
 		{
 			return;
 		}
 
-		if (_g1615.TryGetValue(_g2419._g2420._g1514, out var members))
+		if (Fields.TryGetValue(EnclosingTypes.Instance.QualifiedClassName, out var members))
 		{
-			foreach (_g2514 member in members)
+			foreach (Local_ member in members)
 			{
 				if (member._g164 == "this")
 				{
@@ -760,21 +760,21 @@ internal sealed class ElvaLin_g2456 : _g1177
 
 	public void _g2480(ref string line, string context, bool option)
 	{
-		if (_g1615.Count == 0)
+		if (Fields.Count == 0)
 		{
 			return;
 		}
 
-		if (_g2419._g2420.ElvaLin_g1506.IndexOf('.') > -1)
+		if (EnclosingTypes.Instance.ClassPath.IndexOf('.') > -1)
 		{
 			int depth = 0;
-			foreach (string enclosingType in _g2419._g2420._g1513)
+			foreach (string enclosingType in EnclosingTypes.Instance.OuterClassCandidates)
 			{
 				depth++;
 
-				if (_g1615.TryGetValue(enclosingType, out var members))
+				if (Fields.TryGetValue(enclosingType, out var members))
 				{
-					foreach (_g2514 member in members)
+					foreach (Local_ member in members)
 					{
 						member._g2480(ref line, context, enclosingType, depth, option);
 					}
@@ -785,7 +785,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 
 	public void ElvaLin_g2481(ref string line, string context, bool option)
 	{
-		foreach (_g2514 member in _g1613)
+		foreach (Local_ member in LocalVariables)
 		{
 			if (_g1542._g1584(line, member._g164, 0, true) > -1)
 			{
@@ -812,16 +812,16 @@ internal sealed class ElvaLin_g2456 : _g1177
 				continue;
 			}
 
-			string qualifier = _g1707._g1772(line, dotPosition, _g1705.None);
+			string qualifier = ExpressionHelper.GetLeftOperand(line, dotPosition, _g1705.None);
 			if (qualifier.Length == 0)
 			{
 				continue;
 			}
 
 			var qualifierType = ElvaLin_g1241._g1252(qualifier, out bool isTypeName);
-			if (qualifierType != null && qualifierType.ElvaLin_g156 != _g2419._g2420._g1514 && _g1615.TryGetValue(qualifierType.ElvaLin_g156, out var members))
+			if (qualifierType != null && qualifierType.ElvaLin_g156 != EnclosingTypes.Instance.QualifiedClassName && Fields.TryGetValue(qualifierType.ElvaLin_g156, out var members))
 			{
-				foreach (_g2514 member in members)
+				foreach (Local_ member in members)
 				{
 					if ((!isTypeName || member._g168) && member._g164 == memberName && member.ElvaLin_g2521(ref line, context, ref memberStart, option))
 					{
@@ -834,23 +834,23 @@ internal sealed class ElvaLin_g2456 : _g1177
 		}
 	}
 
-	public void _g2483(string name, _g2455 conflict)
+	public void _g2483(string name, NameConflictKind conflict)
 	{
 		switch (conflict)
 		{
-			case _g2455.MemberSameNameAsEnclosingType:
+			case NameConflictKind.MemberSameNameAsEnclosingType:
 			{
-				ElvaLin_g1316._g1338(ElvaLin_g186.MembersCannotBeNamedSameAsEnclosingType);
+				ElvaLin_g1316._g1338(ConversionIssue.MembersCannotBeNamedSameAsEnclosingType);
 				break;
 			}
-			case _g2455.FieldSameNameAsClassMethod:
+			case NameConflictKind.FieldSameNameAsClassMethod:
 			{
-				ElvaLin_g1316._g1338(ElvaLin_g186.FieldCannotBeNamedSameAsMethod);
+				ElvaLin_g1316._g1338(ConversionIssue.FieldCannotBeNamedSameAsMethod);
 				break;
 			}
-			case _g2455.MethodSameNameAsChangedMethodName:
+			case NameConflictKind.MethodSameNameAsChangedMethodName:
 			{
-				ElvaLin_g1316._g1338(ElvaLin_g186.MethodNameConflictsWithOtherMethodName);
+				ElvaLin_g1316._g1338(ConversionIssue.MethodNameConflictsWithOtherMethodName);
 				break;
 			}
 		}
@@ -858,7 +858,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 
 	public void _g2484(ref string line)
 	{
-		string fullTypeName = _g2419._g2420.ElvaLin_g1511;
+		string fullTypeName = EnclosingTypes.Instance.Namespace;
 		if (fullTypeName.Length > 0)
 		{
 			int dotPosition = fullTypeName.Length;
@@ -882,7 +882,7 @@ internal sealed class ElvaLin_g2456 : _g1177
 					}
 
 					string memberName = _g962._g972(line, scopePosition + (scopeName + "::").Length);
-					if (memberName.Length > 0 && _g1634(scopeName + "::" + memberName))
+					if (memberName.Length > 0 && IsDataType(scopeName + "::" + memberName))
 					{
 						// Only the scope name is replaced, and "::member" is kept.
 						line = ElvaLin_g501.ElvaLin_g506(line, scopePosition, scopeName.Length, "BelmeVex::" + scopeName);

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using JavaToCPlusTranslator;
+using LorriVik;
 
 namespace JavaToCPlusLogic;
 internal sealed class IdentifierType
@@ -142,7 +144,7 @@ internal sealed class IdentifierType
 
             if (_isString)
             {
-                expression = TypeMapper.GetDefaultValue(PrimitiveType.String);
+                expression = JavaConversion.GetDefaultValue(PrimitiveType.String);
                 return true;
             }
 
@@ -193,7 +195,7 @@ internal sealed class IdentifierType
         {
             expression = TextUtils.Replace(expression, _typeName + " <>", _typeName + "<>", true, true);
             var startIndex = TextUtils.IndexOfToken(expression, "<>", 0, true);
-            if (startIndex > -1 && !Brackets.IsInside(expression, startIndex, BracketType.Round))
+            if (startIndex > -1 && !BracketHelper.IsInsideBrackets(expression, startIndex, BracketType.Round))
             {
                 expression = TextUtils.Replace(expression, "<>", _templateArguments, true, true);
                 TemplateSpacing.Normalize(ref expression);
@@ -495,7 +497,7 @@ internal sealed class Identifier
         {
             if (postfixToHandle.Length > 0)
             {
-                TypeMapper.ConvertArrayPostfix(ref postfixToHandle, ref types,
+                JavaConversion.ConvertArrayToVector(ref postfixToHandle, ref types,
                     ref template);
             }
         }
@@ -608,7 +610,7 @@ internal sealed class EnclosingTypes : TypeScopeStack
                             var templateStart = enclosingTypes[i].TemplateDeclaration.IndexOf('<');
                             if (templateStart > -1)
                             {
-                                var templateEnd = Brackets.FindClosingAngle(enclosingTypes[i].TemplateDeclaration, templateStart);
+                                var templateEnd = BracketHelper.FindClosingAngleBracket(enclosingTypes[i].TemplateDeclaration, templateStart);
                                 if (templateEnd > -1)
                                 {
                                     var templateArgs = enclosingTypes[i].TemplateDeclaration.Substring(templateStart, 1 + templateEnd - templateStart);
@@ -803,9 +805,9 @@ internal sealed class MethodCallContext
 
     public bool ConvertThisCall(ref string line, int index, bool isStaticContext)
     {
-        return UpcastResolver.TryResolve(line, Keywords.This, index, out var upcastClass,
+        return UpcastResolver.TryResolve(line, Keywords.ThisKeyword, index, out var upcastClass,
                    out var beforeIndex, out var afterIndex, isStaticContext, Method, Variables, _inConstructor, false) &&
-               ConvertParentCall(ref line, Keywords.This, upcastClass, index);
+               ConvertParentCall(ref line, Keywords.ThisKeyword, upcastClass, index);
     }
 
     public bool ConvertBaseCall(ref string line, string qualifier, bool isStaticContext, int index)
@@ -840,7 +842,7 @@ internal sealed class MethodCallContext
                 return false;
             }
 
-            var argList = Brackets.GetArguments(line, dotIndex);
+            var argList = BracketHelper.GetBracketContents(line, dotIndex);
 
             if (argList.Length > 0)
             {
@@ -848,7 +850,7 @@ internal sealed class MethodCallContext
                     out var called);
                 if (called)
                 {
-                    var rParenIndex = Brackets.FindClosingParen(line, dotIndex);
+                    var rParenIndex = BracketHelper.FindClosingBracket(line, dotIndex);
                     if (rParenIndex > -1)
                     {
                         // The text between the dot and the closing parenthesis, both excluded, is

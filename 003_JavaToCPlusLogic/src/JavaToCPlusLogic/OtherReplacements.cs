@@ -174,7 +174,7 @@ internal static class OtherReplacements
                 continue;
             }
 
-            var closingIndex = BracketHelper.GetClosingAngleBracketIndex(returnValue, index);
+            var closingIndex = BracketHelper.FindClosingAngleBracket(returnValue, index);
             if (closingIndex > -1)
             {
                 var length = 1 + closingIndex - index;
@@ -201,8 +201,8 @@ internal static class OtherReplacements
             return typeArguments;
         }
 
-        var closingIndex = BracketHelper.GetClosingAngleBracketIndex(typeArguments, 0);
-        var contents = BracketHelper.GetContents(typeArguments, 0, closingIndex);
+        var closingIndex = BracketHelper.FindClosingAngleBracket(typeArguments, 0);
+        var contents = BracketHelper.GetBracketContents(typeArguments, 0, closingIndex);
         if (contents.Length == 0)
         {
             return "<>";
@@ -252,7 +252,7 @@ internal static class OtherReplacements
 
     public static string ConvertTypeParameters(string typeParameters, List<string>? lines, int lineIndex)
     {
-        var closingIndex = BracketHelper.GetClosingAngleBracketIndex(typeParameters, 0);
+        var closingIndex = BracketHelper.FindClosingAngleBracket(typeParameters, 0);
         // Returns an empty string when the "<" at position 0 has no matching ">".
         if (closingIndex == -1)
         {
@@ -285,7 +285,7 @@ internal static class OtherReplacements
                     // A bracketed parameter is accepted only when its bracket closes at the end.
                     // Otherwise processing stops, and only the parameters collected so far are
                     // returned.
-                    if (BracketHelper.GetClosingIndex(typeList[i], bracketIndex) != typeList[i].AsSpan().TrimEnd().Length - 1)
+                    if (BracketHelper.FindClosingBracket(typeList[i], bracketIndex) != typeList[i].AsSpan().TrimEnd().Length - 1)
                     {
                         break;
                     }
@@ -503,7 +503,7 @@ internal static class OtherReplacements
                 else
                 {
                     var nextWordPatternVariable = WordHelper.GetFirstEntireWordFromIndex(returnValue, afterPatternVariable);
-                    if (nextWordPatternVariable.Length > 0 && !ReservedWords.IsReserved(nextWordPatternVariable))
+                    if (nextWordPatternVariable.Length > 0 && !Keywords.IsKeyword(nextWordPatternVariable))
                     {
                         // Java pattern variables, as in "if (x instanceof Foo f)", need parameter
                         // context, a non-empty left operand and a line not starting with else. A
@@ -678,7 +678,7 @@ internal static class OtherReplacements
             var line = lines[startIndex];
             if (inIgnoreBlock)
             {
-                if (StringUtilities.MatchesAt(line, 0, CommentHelper.LineCommentMarker, true, true) &&
+                if (StringUtilities.MatchesAt(line, 0, CommentHelper.CommentHeaderStart, true, true) &&
                     StringUtilities.IndexOfCode(line, ignoreCloseTag, 0, true) > -1)
                 {
                     inIgnoreBlock = false;
@@ -690,7 +690,7 @@ internal static class OtherReplacements
             }
             else if (inPassThroughBlock)
             {
-                if (StringUtilities.MatchesAt(line, 0, CommentHelper.LineCommentMarker, true, true) &&
+                if (StringUtilities.MatchesAt(line, 0, CommentHelper.CommentHeaderStart, true, true) &&
                     StringUtilities.IndexOfCode(line, passThroughCloseTag, 0, true) > -1)
                 {
                     inPassThroughBlock = false;
@@ -704,7 +704,7 @@ internal static class OtherReplacements
             }
             else
             {
-                if (StringUtilities.MatchesAt(line, 0, CommentHelper.LineCommentMarker, true, true))
+                if (StringUtilities.MatchesAt(line, 0, CommentHelper.CommentHeaderStart, true, true))
                 {
                     if (Options.CommentTags.IgnoreTag.Length > 0 &&
                         StringUtilities.IndexOfCode(line, ignoreOpenTag, 0, true) > -1)
@@ -719,8 +719,8 @@ internal static class OtherReplacements
                     if (Options.CommentTags.PassThroughTag.Length > 0 && !inBlockComment &&
                         StringUtilities.IndexOfCode(line, passThroughOpenTag, 0, true) > -1)
                     {
-                        var markerIndex = TextHelper.IndexOf(line, CommentHelper.LineCommentMarker);
-                        if (StringUtilities.MatchesAt(line, markerIndex + CommentHelper.LineCommentMarker.Length,
+                        var markerIndex = TextHelper.IndexOf(line, CommentHelper.CommentHeaderStart);
+                        if (StringUtilities.MatchesAt(line, markerIndex + CommentHelper.CommentHeaderStart.Length,
                                 passThroughOpenTag, true, true))
                         {
                             inPassThroughBlock = true;
@@ -732,7 +732,7 @@ internal static class OtherReplacements
 
                 if (!inBlockComment)
                 {
-                    if (StringUtilities.MatchesAt(line, 0, CommentHelper.LineCommentMarker, true, true))
+                    if (StringUtilities.MatchesAt(line, 0, CommentHelper.CommentHeaderStart, true, true))
                     {
                         continue;
                     }
@@ -766,7 +766,7 @@ internal static class OtherReplacements
             startIndex += 1;
             var i = startIndex;
             var line = lines[startIndex];
-            if (StringUtilities.MatchesAt(line, 0, CommentHelper.LineCommentMarker, true, true))
+            if (StringUtilities.MatchesAt(line, 0, CommentHelper.CommentHeaderStart, true, true))
             {
                 Options.CommentTags.ProcessTagComment(line, lines, startIndex, ref i, ref tagState);
             }
@@ -824,7 +824,7 @@ internal static class OtherReplacements
         if (StringUtilities.IndexOfCode(line, "/*", 0, true) > -1)
         {
             blockCommentIndentation = "";
-            var lineCommentIndex = CommentHelper.GetLineCommentIndex(line);
+            var lineCommentIndex = CommentHelper.IndexOfComment(line);
             var index = -1;
             while ((index = StringUtilities.IndexOfCode(line, "/*", index + 1, true)) > -1)
             {
@@ -987,7 +987,7 @@ internal static class OtherReplacements
             if (StringUtilities.NextNonWhitespaceChar(line, nameIndex + name.Length) == '(')
             {
                 var openIndex = StringUtilities.IndexOfCode(line, '(', nameIndex);
-                var closeIndex = BracketHelper.GetClosingIndex(line, openIndex);
+                var closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
                 hasUnconvertedAnnotation = true;
                 index = closeIndex + 1;
             }

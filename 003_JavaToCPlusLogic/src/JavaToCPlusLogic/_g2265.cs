@@ -2,6 +2,11 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using System.Linq;
+using LorriVik;
+using Copyright.LorriVik.JavaToCPlusLogic;
+using JavaToCPlusLogic.ConvertMainlyMethodBodyMisc;
+using WelveTor.Logic.Code;
+using JavaToCSharpConverter;
 
 namespace JavaToCPlusLogic
 {
@@ -16,10 +21,10 @@ namespace JavaToCPlusLogic
 		private int catchCounter = 0;
 		private string currentAccessModifier = "";
 		private bool isStaticMember = false;
-		private _g2167 enumConverter = new _g2167();
+		private EnumConverter enumConverter = new EnumConverter();
 		private string pendingLabel = "";
 		private bool hasOverrideAnnotation = false;
-		private _g2392 returnType = null;
+		private IdentifierType returnType = null;
 		private bool inConstructor = false;
 		private bool inEnum = false;
 		private _g417 typeMappings = new _g417();
@@ -29,8 +34,8 @@ namespace JavaToCPlusLogic
 		public Dictionary<string, string> _g2280 {get; private set;} = new Dictionary<string, string>();
 		public Dictionary<string, string> Copyright_LorriVik_g2281 {get; private set;} = new Dictionary<string, string>();
 		public StringBuilder _g2282 {get; private set;}
-		public Stack<_g2149> _g2283 {get; private set;} = new Stack<_g2149>();
-		public _g200 _g2284 {get; private set;} = new _g200();
+		public Stack<BlockState> _g2283 {get; private set;} = new Stack<BlockState>();
+		public IncludeTracker _g2284 {get; private set;} = new IncludeTracker();
 		public string _g2285 {get; private set;} = "";
 		public bool Copyright_LorriVik_g2286 {get; private set;} = false;
 
@@ -51,11 +56,11 @@ namespace JavaToCPlusLogic
 		/// builder, stay shared, because MemberwiseClone copies only references.
 		/// </summary>
 		public _g2265 _g350 => new Func<_g2265>(() => {var clone = (_g2265) this.MemberwiseClone();
-			clone._g2283 = Copyright_LorriVik_g541._g350<_g2149>(this._g2283, c => c._g350);
+			clone._g2283 = Copyright_LorriVik_g541._g350<BlockState>(this._g2283, c => c.Copy);
 			clone._g2280 = Copyright_LorriVik_g541._g350<string, string>(this._g2280);
 			clone.Copyright_LorriVik_g2281 = Copyright_LorriVik_g541._g350<string, string>(this.Copyright_LorriVik_g2281);
 			clone._g2279 = Copyright_LorriVik_g541._g350<string>(this._g2279, null);
-			clone.enumConverter = this.enumConverter._g350;
+			clone.enumConverter = this.enumConverter.DeepCopy;
 			return clone;
 		}) ();
 
@@ -95,13 +100,13 @@ namespace JavaToCPlusLogic
 			string templateDeclaration = "";
 			var openCaseBrace = false;
 			var closeDoWhile = false;
-			var lineType = _g1087.MethodLogic;
+			var lineType = StatementCategory.MethodLogic;
 
 			try
 			{
 				if (!isSubLine && line.Length > 0)
 				{
-					if (_g2419._g2420.Copyright_LorriVik_g1501 > 0 && this.inNamespace)
+					if (EnclosingTypes.Instance.NamespaceDepth > 0 && this.inNamespace)
 					{
 						// Content inside a namespace gets one extra indent unit, the same text
 						// GetNamespaceIndent returns, so it nests under the namespace brace.
@@ -114,14 +119,14 @@ namespace JavaToCPlusLogic
 					}
 				}
 
-				if (!_g1542._g1558(line, 0, _g133._g135, true, true) && !string.IsNullOrWhiteSpace(line))
+				if (!_g1542._g1558(line, 0, CommentHelper.MultiLineCommentStart, true, true) && !string.IsNullOrWhiteSpace(line))
 				{
 					_g537._g539();
 					// The trailing comment is split off so the conversion steps see only code. It
 					// is appended again after the line is written.
-					_g133._g142(ref line, out trailingComment);
-					Copyright_LorriVik_g2456._g2420._g1185(ref line, this._g2280);
-					Copyright_LorriVik_g2456._g2420._g1185(ref line, this.Copyright_LorriVik_g2281);
+					CommentHelper.Remove(ref line, out trailingComment);
+					ElvaLin_g2456._g2420.ApplyTypeRenames(ref line, this._g2280);
+					ElvaLin_g2456._g2420.ApplyTypeRenames(ref line, this.Copyright_LorriVik_g2281);
 					if (!isSubLine)
 					{
 						_g5._g7 = line;
@@ -142,8 +147,8 @@ namespace JavaToCPlusLogic
 					_g1073.Copyright_LorriVik_g1081(ref line, isSubLine, this.inEnum, out _, out this.hasOverrideAnnotation, out isAnnotationDefinition, out _);
 					if (isAnnotationDefinition)
 					{
-						Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.AnnotationDefinitions);
-						_g272._g275(ref line, lines, lineIndex);
+						Copyright_LorriVik_g1316._g1338(ConversionIssue.AnnotationDefinitions);
+						CodeBlockHelper.CommentOutBlock(ref line, lines, lineIndex);
 					}
 					else
 					{
@@ -194,15 +199,15 @@ namespace JavaToCPlusLogic
 									line = _g1542._g1575(line, "->", "=>", true, true);
 									if (!_g1542._g1558(line, 0, "import ", true, true))
 									{
-										_g1300._g1310(ref line, lines, lineIndex);
-										_g1300._g1309(ref line);
-										_g520._g529(ref line);
-										_g2199._g2244(ref line, _g2284);
+										MethodManglers.UnmangleReferences(ref line, lines, lineIndex);
+										MethodManglers.ManglePerfectMethodMatches(ref line);
+										CustomReplacementHelper.ReplaceTypes(ref line);
+										HardCodedSolutions.ConvertFunctionalInterfaces(ref line, _g2284);
 									}
 
 									string anonymousBaseType, anonymousArguments;
 									int anonymousStart, bodyStart, bodyEnd;
-									if (_g387._g393(line, lines, lineIndex, out anonymousBaseType, out anonymousArguments, out anonymousStart, out bodyStart, out bodyEnd))
+									if (AnonymousInnerClassConverter.IsAnonymousClassStart(line, lines, lineIndex, out anonymousBaseType, out anonymousArguments, out anonymousStart, out bodyStart, out bodyEnd))
 									{
 										bool convertedToLambda = false;
 										string lambdaParameters;
@@ -211,19 +216,19 @@ namespace JavaToCPlusLogic
 										// type qualifies, and a parameter list can be built from
 										// its body. The line is then cut at the class start and
 										// ends in "[&] (params)".
-										if (Options._g2404._g2413 && _g1054.Copyright_LorriVik_g1066(anonymousBaseType) && _g1073._g1080(lines, bodyStart, bodyEnd, out lambdaParameters))
+										if (Options._g2404._g2413 && JavaTypeInfo.IsFunctionalInterface(anonymousBaseType) && _g1073._g1080(lines, bodyStart, bodyEnd, out lambdaParameters))
 										{
 											line = line.Substring(0, anonymousStart) + "[&] (" + lambdaParameters + ")";
 											convertedToLambda = true;
 										}
 
 										// If neither the lambda nor the regular conversion
-										// succeeds, the line goes to _g272._g275, the note is
+										// succeeds, the line goes to CodeBlockHelper.CommentOutBlock, the note is
 										// added, and all remaining steps are skipped.
-										if (!convertedToLambda && !_g387.Copyright_LorriVik_g396(ref line, this._g2278, this.isStaticMember, anonymousBaseType, anonymousArguments, lines, lineIndex, anonymousStart, bodyEnd))
+										if (!convertedToLambda && !AnonymousInnerClassConverter.ConvertAnonymousClass(ref line, this._g2278, this.isStaticMember, anonymousBaseType, anonymousArguments, lines, lineIndex, anonymousStart, bodyEnd))
 										{
-											_g272._g275(ref line, lines, lineIndex);
-											Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.AnonymousInnerClassCouldNotBeConverted);
+											CodeBlockHelper.CommentOutBlock(ref line, lines, lineIndex);
+											Copyright_LorriVik_g1316._g1338(ConversionIssue.AnonymousInnerClassCouldNotBeConverted);
 											goto WriteLine;
 										}
 									}
@@ -232,7 +237,7 @@ namespace JavaToCPlusLogic
 									if (this.inEnum)
 									{
 										bool stopConversion = false, enumLineHandled = false;
-										this.enumConverter._g2172(ref line, this, lines, lineIndex, ref trailingComment, ref stopConversion, ref enumLineHandled);
+										this.enumConverter.ProcessEnumBodyStatement(ref line, this, lines, lineIndex, ref trailingComment, ref stopConversion, ref enumLineHandled);
 										if (stopConversion)
 										{
 											return;
@@ -243,7 +248,7 @@ namespace JavaToCPlusLogic
 											goto WriteLine;
 										}
 									}
-									else if (_g2419._g2420._g1498 == _g153.InterfaceType && !this._g2278)
+									else if (EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType && !this._g2278)
 									{
 										this.ConvertInterfaceMember(ref line, lines, lineIndex, ref templateDeclaration, out isAbstractMember);
 										if (!isSubLine)
@@ -260,19 +265,19 @@ namespace JavaToCPlusLogic
 										line = line.TrimEnd();
 										if (this._g2278 || string.IsNullOrWhiteSpace(line))
 										{
-											lineType = _g1087.MethodLogic;
+											lineType = StatementCategory.MethodLogic;
 										}
 										else
 										{
-											lineType = _g1090._g1105(line, _g272._g277(line, lines, lineIndex), _g2419._g2420._g1505());
+											lineType = _g1090._g1105(line, CodeBlockHelper.HasBlock(line, lines, lineIndex), EnclosingTypes.Instance.CurrentClassName());
 
 											switch (lineType)
 											{
-												case _g1087.APIDeclaration:
+												case StatementCategory.APIDeclaration:
 
 													this.ConvertNativeDeclaration(ref line, lines, lineIndex, ref templateDeclaration);
 													break;
-												case _g1087.StandardMethodHeader:
+												case StatementCategory.StandardMethodHeader:
 
 													if (_g1090._g1110(line))
 													{
@@ -284,40 +289,40 @@ namespace JavaToCPlusLogic
 													}
 
 													break;
-												case _g1087.ConstructorMethodHeader:
+												case StatementCategory.ConstructorMethodHeader:
 
 													this.ConvertConstructorHeader(ref line, lines, lineIndex, ref splitHeaderAndSource, splitByDefault, ref isMethodHeader, ref trailingComment, ref templateDeclaration, ref initializerList);
 													break;
-												case _g1087.ClassHeader:
+												case StatementCategory.ClassHeader:
 
 													this.ConvertClassHeader(ref line, lines, lineIndex, splitByDefault, ref splitHeaderAndSource, ref trailingComment);
 													break;
-												case _g1087.InterfaceHeader:
+												case StatementCategory.InterfaceHeader:
 
 													this.ConvertInterfaceHeader(ref line, lines, lineIndex);
 													break;
-												case _g1087.RecordHeader:
+												case StatementCategory.RecordHeader:
 
-													Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.RecordsNotConverted);
-													_g272._g275(ref line, lines, lineIndex);
+													Copyright_LorriVik_g1316._g1338(ConversionIssue.RecordsNotConverted);
+													CodeBlockHelper.CommentOutBlock(ref line, lines, lineIndex);
 													goto WriteLine;
-												case _g1087.EnumHeader:
+												case StatementCategory.EnumHeader:
 
 													this.inEnum = true;
-													this.enumConverter.Copyright_LorriVik_g2171(ref line, this);
+													this.enumConverter.ConvertEnumHeader(ref line, this);
 													break;
-												case _g1087.FieldDeclaration:
+												case StatementCategory.FieldDeclaration:
 
-													if (_g1542._g1584(line, _g288._g168, 0, true) > -1)
+													if (_g1542._g1584(line, Keywords.Static, 0, true) > -1)
 													{
 														_g643._g657(ref line, ref currentIndex, lines);
 													}
 
-													Copyright_LorriVik_g2526._g2529(ref line, _g2419._g2420._g1505(), false, false, out _);
+													ArrayHandling.ConvertFieldDeclaration(ref line, EnclosingTypes.Instance.CurrentClassName(), false, false, out _);
 													isDeclaration = true;
-													_g387._g394(lines, ref currentIndex);
+													AnonymousInnerClassConverter.InsertConvertedClasses(lines, ref currentIndex);
 													break;
-												case _g1087.ImportStatement:
+												case StatementCategory.ImportStatement:
 
 													bool skipImport;
 													this.ConvertImport(ref line, splitHeaderAndSource, sourceBuilder, fileName, out skipImport);
@@ -326,9 +331,9 @@ namespace JavaToCPlusLogic
 														return;
 													}
 
-													Copyright_LorriVik_g2456._g2420._g2484(ref line);
+													ElvaLin_g2456._g2420._g2484(ref line);
 													goto WriteLine;
-												case _g1087.PackageStatement:
+												case StatementCategory.PackageStatement:
 
 													bool packageHandled;
 													this.ConvertPackage(ref line, splitHeaderAndSource, sourceBuilder, isSubLine, ref openNamespaceBrace, out packageHandled);
@@ -341,12 +346,12 @@ namespace JavaToCPlusLogic
 											}
 										}
 
-										if (lineType == _g1087.MethodLogic)
+										if (lineType == StatementCategory.MethodLogic)
 										{
-											if (_g1542._g1558(line, 0, _g288._g295, true, true))
+											if (_g1542._g1558(line, 0, Keywords.ClassKeyword, true, true))
 											{
-												Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.LocalClasses);
-												_g272._g275(ref line, lines, lineIndex);
+												Copyright_LorriVik_g1316._g1338(ConversionIssue.LocalClasses);
+												CodeBlockHelper.CommentOutBlock(ref line, lines, lineIndex);
 												goto WriteLine;
 											}
 
@@ -357,27 +362,27 @@ namespace JavaToCPlusLogic
 											else if (Copyright_LorriVik_g851.Copyright_LorriVik_g866(line))
 											{
 												this._g2278 = true;
-												_g272._g287(lines, lineIndex);
+												CodeBlockHelper.AddMissingBraces(lines, lineIndex);
 												this.ConvertCondition(ref line);
 
-												_g2149 ifBlock = new _g2149(_g2148.IfBlock, this, _g1542._g1553(line));
+												BlockState ifBlock = new BlockState(BlockType.IfBlock, this, _g1542._g1553(line));
 												this._g2283.Push(ifBlock);
 											}
 											else if (Copyright_LorriVik_g851._g867(line))
 											{
 												this._g2278 = true;
 												this.ConvertCondition(ref line);
-												this._g2283.Push(new _g2149(_g2148.ElseIfBlock, this, _g1542._g1553(line)));
+												this._g2283.Push(new BlockState(BlockType.ElseIfBlock, this, _g1542._g1553(line)));
 											}
 											else if (Copyright_LorriVik_g851._g868(line))
 											{
-												_g272._g287(lines, lineIndex);
+												CodeBlockHelper.AddMissingBraces(lines, lineIndex);
 												this._g2278 = true;
 												// A ';' inside the for parentheses marks a classic
 												// three-part loop. Without one, the header is a
 												// for-each.
 												int openParen = line.IndexOf('(');
-												if (_g1542.Copyright_LorriVik_g1581(_g107._g108(line, openParen), ';', 0) > -1)
+												if (_g1542.Copyright_LorriVik_g1581(BracketHelper.GetBracketContents(line, openParen), ';', 0) > -1)
 												{
 													this.ConvertForLoop(ref line, lines, lineIndex);
 												}
@@ -386,7 +391,7 @@ namespace JavaToCPlusLogic
 													this.ConvertForEachLoop(ref line, lines, lineIndex);
 												}
 
-												var forBlock = new _g2149(_g2148.ForBlock, this, _g1542._g1553(line));
+												var forBlock = new BlockState(BlockType.ForBlock, this, _g1542._g1553(line));
 												this._g2283.Push(forBlock);
 											}
 											else if (Copyright_LorriVik_g851._g869(line, out bool isWhileLoop, out bool isDoWhileEnd))
@@ -405,19 +410,19 @@ namespace JavaToCPlusLogic
 														line = line.TrimEnd(';');
 													}
 
-													_g272._g287(lines, lineIndex);
+													CodeBlockHelper.AddMissingBraces(lines, lineIndex);
 
 													string whileCondition;
 													_g643._g744(line, out whileCondition);
 
-													_g2149 whileBlock = new _g2149(_g2148.WhileBlock, whileCondition, this, _g1542._g1553(line));
+													BlockState whileBlock = new BlockState(BlockType.WhileBlock, whileCondition, this, _g1542._g1553(line));
 													_g2195.Copyright_LorriVik_g2196(ref line, lines, lineIndex);
 													this._g2283.Push(whileBlock);
 												}
 												else if (isDoWhileEnd)
 												{
 													this.ConvertCondition(ref line);
-													if (this._g2283.Count > 0 && this._g2283.Peek().Copyright_LorriVik_g2156 == _g2148.DoWhileBlock)
+													if (this._g2283.Count > 0 && this._g2283.Peek().State == BlockType.DoWhileBlock)
 													{
 														// This only marks the block for closing. The pop
 														// happens after the line is written, so the closing
@@ -426,32 +431,32 @@ namespace JavaToCPlusLogic
 													}
 												}
 											}
-											else if (_g1542._g1558(line, 0, _g288._g329, true, true))
+											else if (_g1542._g1558(line, 0, Keywords.Return, true, true))
 											{
 												if (this.returnType != null)
 												{
-													int returnPosition = Copyright_LorriVik_g501._g512(line, _g288._g329);
+													int returnPosition = StringExtensions.IndexOfOrdinal(line, Keywords.Return);
 													if (returnPosition > -1)
 													{
-														string returnValue = line.Substring(returnPosition + _g288._g329.Length).TrimStart().TrimEnd(';', ' ');
+														string returnValue = line.Substring(returnPosition + Keywords.Return.Length).TrimStart().TrimEnd(';', ' ');
 														// The line is rebuilt from indent, keyword, value
 														// and ';' only when _g2399 changed the value.
 														// Without a recorded return type, the line is left
 														// as it is.
-														if (this.returnType._g2399(ref returnValue, false))
+														if (this.returnType.ConvertValue(ref returnValue, false))
 														{
-															line = _g1542._g1553(line) + _g288._g329 + " " + returnValue + ";";
+															line = _g1542._g1553(line) + Keywords.Return + " " + returnValue + ";";
 														}
 													}
 												}
 											}
-											else if (_g1542._g1558(line, 0, _g288._g294, true, true))
+											else if (_g1542._g1558(line, 0, Keywords.Catch, true, true))
 											{
 												this.ConvertCatch(ref line);
 
-												this._g2283.Push(new _g2149(_g2148.CatchBlock, this, _g1542._g1553(line)));
+												this._g2283.Push(new BlockState(BlockType.CatchBlock, this, _g1542._g1553(line)));
 											}
-											else if (_g1542._g1558(line, 0, _g288._g293, true, true))
+											else if (_g1542._g1558(line, 0, Keywords.Case, true, true))
 											{
 												this._g2278 = true;
 												_g643._g658(line, lines, lineIndex, ref currentIndex);
@@ -459,35 +464,35 @@ namespace JavaToCPlusLogic
 
 												if (this._g2283.Count > 0)
 												{
-													this._g2283.Peek()._g2163(ref line, this, lines, lineIndex, ref openCaseBrace);
+													this._g2283.Peek().ProcessCaseLine(ref line, this, lines, lineIndex, ref openCaseBrace);
 												}
 											}
-											else if (_g1542._g1558(line, 0, _g288._g333, true, true))
+											else if (_g1542._g1558(line, 0, Keywords.Switch, true, true))
 											{
 												this._g2278 = true;
-												_g2149 switchBlock = new _g2149(_g2148.SwitchBlock, this, _g1542._g1553(line));
+												BlockState switchBlock = new BlockState(BlockType.SwitchBlock, this, _g1542._g1553(line));
 												this._g2283.Push(switchBlock);
-												switchBlock._g2162(ref line, lines, lineIndex);
+												switchBlock.ProcessSwitchLine(ref line, lines, lineIndex);
 
-												if (switchBlock._g2158)
+												if (switchBlock.IsSwitchOnString)
 												{
 													goto WriteLine;
 												}
 											}
-											else if (Copyright_LorriVik_g501._g505(line) == _g288._g298 + ":")
+											else if (StringExtensions.RemoveSpaces(line) == Keywords.Default + ":")
 											{
 												this._g2278 = true;
 												if (this._g2283.Count > 0)
 												{
 													bool isCaseHandled;
-													this._g2283.Peek()._g2164(ref line, this, ref openCaseBrace, out isCaseHandled);
+													this._g2283.Peek().ProcessDefaultLine(ref line, this, ref openCaseBrace, out isCaseHandled);
 													if (isCaseHandled)
 													{
 														goto WriteLine;
 													}
 												}
 											}
-											else if (line.EndsWith(':') && _g962._g967(line.TrimEnd(':').Trim()))
+											else if (line.EndsWith(':') && IdentifierHelper.IsIdentifier(line.TrimEnd(':').Trim()))
 											{
 												// A label is held back and not written. _g2322 hands
 												// it to the next block that is not a type, method or
@@ -496,24 +501,24 @@ namespace JavaToCPlusLogic
 												this.pendingLabel = line.TrimEnd(':').TrimEnd();
 												return;
 											}
-											else if (_g1542._g1558(line, 0, _g288._g292 + " ", true, true))
+											else if (_g1542._g1558(line, 0, Keywords.Break + " ", true, true))
 											{
 												// A labelled jump becomes a goto. The keyword is
 												// replaced, and a fixed suffix, different for each
 												// of the two keywords, is appended to the label
 												// before the ';'.
-												line = _g1542._g1575(line, _g288._g292, "goto", false, true);
+												line = _g1542._g1575(line, Keywords.Break, "goto", false, true);
 												line = line.TrimEnd(';').TrimEnd() + _g1090._g1132 + ";";
 											}
-											else if (_g1542._g1558(line, 0, _g288._g297 + " ", true, true))
+											else if (_g1542._g1558(line, 0, Keywords.Continue + " ", true, true))
 											{
-												line = _g1542._g1575(line, _g288._g297, "goto", false, true);
+												line = _g1542._g1575(line, Keywords.Continue, "goto", false, true);
 												line = line.TrimEnd(';').TrimEnd() + _g1090.Copyright_LorriVik_g1131 + ";";
 											}
 											else if (_g1542._g1558(line, 0, "synchronized", true, true))
 											{
 												this._g2278 = true;
-												var lockBlock = new _g2149(_g2148.LockBlock, this, _g1542._g1553(line));
+												var lockBlock = new BlockState(BlockType.LockBlock, this, _g1542._g1553(line));
 												this._g2283.Push(lockBlock);
 
 												// With the option on, a scoped_lock becomes the
@@ -524,15 +529,15 @@ namespace JavaToCPlusLogic
 												// or lock_object when none is known.
 												if (Options._g753.Copyright_LorriVik_g776)
 												{
-													int braceIndex = _g1707._g1762(lines, lineIndex + 1);
+													int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
 													if (braceIndex > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true))
 													{
 														int openParen = line.IndexOf('(');
-														int closeParen = _g107._g112(line, openParen);
+														int closeParen = BracketHelper.FindClosingBracket(line, openParen);
 														if (closeParen > -1)
 														{
-															string lockTarget = _g107._g109(line, openParen, closeParen);
-															if (lockTarget == _g288._g334)
+															string lockTarget = BracketHelper.GetBracketContents(line, openParen, closeParen);
+															if (lockTarget == Keywords.ThisKeyword)
 															{
 																string lockField = _g643._g668;
 																if (lockField.Length > 0)
@@ -562,19 +567,19 @@ namespace JavaToCPlusLogic
 												}
 												else
 												{
-													Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.MultithreadLocking);
+													Copyright_LorriVik_g1316._g1338(ConversionIssue.MultithreadLocking);
 												}
 											}
-											else if (_g1542._g1558(line, 0, _g288._g338, true, true) && Copyright_LorriVik_g501._g508(Copyright_LorriVik_g501._g505(line), _g288._g338 + "("))
+											else if (_g1542._g1558(line, 0, Keywords.Try, true, true) && StringExtensions.StartsWithOrdinal(StringExtensions.RemoveSpaces(line), Keywords.Try + "("))
 											{
 												this._g2278 = true;
-												if (_g272._g277(line, lines, lineIndex))
+												if (CodeBlockHelper.HasBlock(line, lines, lineIndex))
 												{
 													this.ConvertTryWithResources(line, lines, lineIndex, out string resourceCode, out bool _);
 
-													_g2149 tryBlock = new _g2149(_g2148.TryWithResourceManagementBlock, this, _g1542._g1553(line));
+													BlockState tryBlock = new BlockState(BlockType.TryWithResourceManagementBlock, this, _g1542._g1553(line));
 													this._g2283.Push(tryBlock);
-													tryBlock._g2159();
+													tryBlock.WaitForClosingBrace();
 
 													// The resource setup is appended directly, and the
 													// try line itself is never written.
@@ -589,10 +594,10 @@ namespace JavaToCPlusLogic
 													return;
 												}
 											}
-											else if (this._g2278 && _g1707._g1779(line))
+											else if (this._g2278 && ExpressionHelper.IsJavaVariableDeclaration(line))
 											{
 												isDeclaration = true;
-												Copyright_LorriVik_g2526._g2528(ref line, this, lines, lineIndex);
+												ArrayHandling.ConvertLocalDeclaration(ref line, this, lines, lineIndex);
 											}
 
 											if (!isSubLine)
@@ -600,7 +605,7 @@ namespace JavaToCPlusLogic
 												_g1073.Copyright_LorriVik_g1076(ref line, this._g2282, lines, lineIndex, this);
 											}
 
-											string usingNamespace = _g2419._g2420._g467;
+											string usingNamespace = EnclosingTypes.Instance.ScopeShortName;
 											if (usingNamespace.Length > 0)
 											{
 												_g370.Copyright_LorriVik_g371(ref line, usingNamespace);
@@ -611,11 +616,11 @@ namespace JavaToCPlusLogic
 												goto WriteLine;
 											}
 
-											_g2199._g2214(ref line, this.typeMappings._g418);
+											HardCodedSolutions.ConvertSystemOutPrintf(ref line, this.typeMappings._g418);
 											this.ConvertGenericCreations(ref line);
 										}
 
-										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 										{
 											bool isUnsupportedReference;
 											this.ConvertMethodReferences(ref line, out isUnsupportedReference);
@@ -624,53 +629,53 @@ namespace JavaToCPlusLogic
 												goto WriteLine;
 											}
 
-											_g2199._g2212(ref line, this.typeMappings._g418);
-											_g2199.Copyright_LorriVik_g2211(ref line, this.typeMappings._g418, isDeclaration, this._g2282);
-											_g2199.Copyright_LorriVik_g2216(ref line);
-											_g2199._g2215(ref line, this.typeMappings._g424);
+											HardCodedSolutions.ConvertSystemOutPrint(ref line, this.typeMappings._g418);
+											HardCodedSolutions.ConvertSystemInRead(ref line, this.typeMappings._g418, isDeclaration, this._g2282);
+											HardCodedSolutions.ConvertStringFormat(ref line);
+											HardCodedSolutions.ConvertCharacterMethods(ref line, this.typeMappings._g424);
 											// A property cannot be passed by ref, so the flag goes
 											// through a local and is then written back.
 											bool flag = this.Copyright_LorriVik_g2286;
-											_g2199._g2219(ref line, this.typeMappings._g422, this._g2284, ref flag);
+											HardCodedSolutions.ConvertMathMethods(ref line, this.typeMappings._g422, this._g2284, ref flag);
 											this.Copyright_LorriVik_g2286 = flag;
-											_g2199._g2220(ref line);
+											HardCodedSolutions.ConvertSizeConstantsAndSystemMethods(ref line);
 										}
 
-										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration || lineType == _g1087.StandardMethodHeader || lineType == _g1087.ConstructorMethodHeader)
+										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration || lineType == StatementCategory.StandardMethodHeader || lineType == StatementCategory.ConstructorMethodHeader)
 										{
-											Copyright_LorriVik_g401._g368(ref line, isDeclaration);
+											ImportManager.ApplyToLine(ref line, isDeclaration);
 										}
 
-										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 										{
 											this.ConvertUnsignedRightShift(ref line);
 											this.ConvertEnumMethods(ref line);
-											_g2199.Copyright_LorriVik_g2226(ref line);
+											HardCodedSolutions.ConvertFileMethods(ref line);
 										}
 
 										_g643._g704(ref line);
 										if (!isSubLine)
 										{
-											_g817._g825(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, lineType == _g1087.StandardMethodHeader || lineType == _g1087.ConstructorMethodHeader);
+											_g817._g825(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, lineType == StatementCategory.StandardMethodHeader || lineType == StatementCategory.ConstructorMethodHeader);
 										}
 
-										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 										{
-											_g2328._g2330(ref line);
-											_g2328._g2333(ref line, lines, lineIndex, this);
+											OtherReplacements.ConvertGenericArguments(ref line);
+											OtherReplacements.ReplaceInstanceOf(ref line, lines, lineIndex, this);
 											if (_g1542.Copyright_LorriVik_g1581(line, ".class", 0, true) > -1)
 											{
-												Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.NoEquivalentToClassMethod);
+												Copyright_LorriVik_g1316._g1338(ConversionIssue.NoEquivalentToClassMethod);
 											}
 
-											_g2328._g2338(ref line);
+											OtherReplacements.ConvertCasts(ref line);
 											this.ParenthesizeCasts(ref line);
 										}
 
-										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 										{
-											string className = _g2419._g2420._g1505();
-											Copyright_LorriVik_g2456._g2420._g2478(ref line, className, isDeclaration);
+											string className = EnclosingTypes.Instance.CurrentClassName();
+											ElvaLin_g2456._g2420._g2478(ref line, className, isDeclaration);
 											// Each of these passes may clear the line to show it
 											// has been consumed. Nothing is written then, not even
 											// an empty line.
@@ -679,57 +684,57 @@ namespace JavaToCPlusLogic
 												return;
 											}
 
-											Copyright_LorriVik_g2456._g2420._g2480(ref line, className, isDeclaration);
+											ElvaLin_g2456._g2420._g2480(ref line, className, isDeclaration);
 											if (line.Length == 0)
 											{
 												return;
 											}
 
-											Copyright_LorriVik_g2456._g2420._g2482(ref line, className, isDeclaration);
+											ElvaLin_g2456._g2420._g2482(ref line, className, isDeclaration);
 											if (line.Length == 0)
 											{
 												return;
 											}
 
-											if (lineType == _g1087.MethodLogic)
+											if (lineType == StatementCategory.MethodLogic)
 											{
-												Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g2481(ref line, className, isDeclaration);
+												ElvaLin_g2456._g2420.ElvaLin_g2481(ref line, className, isDeclaration);
 												if (line.Length == 0)
 												{
 													return;
 												}
 											}
 
-											Copyright_LorriVik_g2456._g2420._g1188(ref line, false);
-											Copyright_LorriVik_g2456._g2420._g1187(ref line, false);
-											Copyright_LorriVik_g2456._g2420._g2474(ref line, className, isDeclaration);
-											Copyright_LorriVik_g2456._g2420._g2475(ref line, className, isDeclaration);
-											Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g2476(ref line, isDeclaration);
-											Copyright_LorriVik_g2456._g2420._g2477(ref line, className, isDeclaration);
+											ElvaLin_g2456._g2420.AddOuterInstanceArguments(ref line, false);
+											ElvaLin_g2456._g2420.ReplaceOuterThis(ref line, false);
+											ElvaLin_g2456._g2420._g2474(ref line, className, isDeclaration);
+											ElvaLin_g2456._g2420._g2475(ref line, className, isDeclaration);
+											ElvaLin_g2456._g2420.ElvaLin_g2476(ref line, isDeclaration);
+											ElvaLin_g2456._g2420._g2477(ref line, className, isDeclaration);
 										}
 
-										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 										{
-											_g2199._g2222(ref line);
+											HardCodedSolutions.ConvertUtilityMethods(ref line);
 										}
 
-										_g1054._g1064(ref line, isDeclaration);
-										_g2199._g2210(ref line);
+										JavaTypeInfo.ApplyKnownReturnTypes(ref line, isDeclaration);
+										HardCodedSolutions.ConvertStringMethods(ref line);
 										_g643._g693(ref line);
 									}
 
-									_g2328._g2339(ref line);
-									if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+									OtherReplacements.ConvertTypeName(ref line);
+									if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 									{
 										_g1073._g1084(ref line);
 										this.ConvertNewExpressions(ref line);
 									}
 
-									_g975._g1032(ref line);
-									Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1186(ref line, this._g2280);
-									_g2199._g2223(ref line);
+									IdiomaticNaming.ConvertTypeNames(ref line);
+									ElvaLin_g2456._g2420.RevertTypeRenames(ref line, this._g2280);
+									HardCodedSolutions.ConvertParseAndValueOf(ref line);
 
-									if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+									if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 									{
 										_g643._g678(ref line);
 										if (!isSubLine)
@@ -742,7 +747,7 @@ namespace JavaToCPlusLogic
 									// and without a space after '<'.
 									if (_g1542.Copyright_LorriVik_g1581(line, "<?", 0, true) > -1 || _g1542.Copyright_LorriVik_g1581(line, "< ?", 0, true) > -1)
 									{
-										Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.WildcardGenerics);
+										Copyright_LorriVik_g1316._g1338(ConversionIssue.WildcardGenerics);
 									}
 
 									if (!isSubLine)
@@ -750,7 +755,7 @@ namespace JavaToCPlusLogic
 										_g643._g679(ref line);
 									}
 
-									Copyright_LorriVik_g2456._g2420._g2484(ref line);
+									ElvaLin_g2456._g2420._g2484(ref line);
 								}
 							}
 						}
@@ -761,9 +766,9 @@ namespace JavaToCPlusLogic
 				// handling but are still appended below.
 				WriteLine: if (line.Trim().Length > 1)
 				{
-					if (_g1542._g1558(line, 0, _g133._g135, true, true))
+					if (_g1542._g1558(line, 0, CommentHelper.MultiLineCommentStart, true, true))
 					{
-						if (_g1542._g1558(line, 0, _g133._g135 + "static_assert", true, true))
+						if (_g1542._g1558(line, 0, CommentHelper.MultiLineCommentStart + "static_assert", true, true))
 						{
 							this._g2284._g237();
 						}
@@ -779,8 +784,8 @@ namespace JavaToCPlusLogic
 							this.HandleScopeExit(line);
 						}
 
-						this._g2284.Copyright_LorriVik_g241(line);
-						bool isTypeHeader = lineType == _g1087.ClassHeader || lineType == _g1087.InterfaceHeader;
+						this._g2284.AddIncludesFor(line);
+						bool isTypeHeader = lineType == StatementCategory.ClassHeader || lineType == StatementCategory.InterfaceHeader;
 						_g643._g700(ref line, _g1090._g1122(lineType), isTypeHeader, false, false, false, this._g2282, ref this.currentAccessModifier);
 					}
 				}
@@ -813,12 +818,12 @@ namespace JavaToCPlusLogic
 
 				if (trailingComment.Length > 0)
 				{
-					this._g2282.Append(" " + _g133._g135 + trailingComment);
+					this._g2282.Append(" " + CommentHelper.MultiLineCommentStart + trailingComment);
 				}
 
 				if (openCaseBrace && this._g2283.Count > 0)
 				{
-					this._g2282.Append("\r\n" + this._g2283.Peek()._g2155 + "{");
+					this._g2282.Append("\r\n" + this._g2283.Peek().IndentString + "{");
 				}
 
 				if (openNamespaceBrace)
@@ -835,21 +840,21 @@ namespace JavaToCPlusLogic
 				{
 					this.PopBlock(lines, lineIndex, false, out _, out _, out _, out _, out restoreHeaderBuilder);
 
-					Copyright_LorriVik_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
+					ElvaLin_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
 				}
 
 				// When _g5._g14 is set and no further line follows, an open method or constructor
 				// that is the only block left is closed here with '}'.
-				if (lineType == _g1087.MethodLogic && !isSubLine && _g5._g14 && _g1707._g1762(lines, lineIndex + 1) == -1)
+				if (lineType == StatementCategory.MethodLogic && !isSubLine && _g5._g14 && ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1) == -1)
 				{
-					if (this._g2278 && this._g2283.Count == 1 && (this._g2283.Peek().Copyright_LorriVik_g2156 == _g2148.MethodBlock || this._g2283.Peek().Copyright_LorriVik_g2156 == _g2148.ConstructorBlock))
+					if (this._g2278 && this._g2283.Count == 1 && (this._g2283.Peek().State == BlockType.MethodBlock || this._g2283.Peek().State == BlockType.ConstructorBlock))
 					{
 						this._g2282.Append("\r\n}");
 						this.EndMethod(lines, ref currentIndex);
 					}
 					else
 					{
-						_g387._g394(lines, ref currentIndex);
+						AnonymousInnerClassConverter.InsertConvertedClasses(lines, ref currentIndex);
 					}
 				}
 			}
@@ -860,7 +865,7 @@ namespace JavaToCPlusLogic
 
 			if (splitHeaderAndSource && isMethodHeader && !isSubLine)
 			{
-				this._g2284.Copyright_LorriVik_g241(initializerList);
+				this._g2284.AddIncludesFor(initializerList);
 				this.WriteSourceDefinition(ref line, sourceBuilder, initializerList, templateDeclaration);
 			}
 
@@ -903,14 +908,14 @@ namespace JavaToCPlusLogic
 			this.returnType = null;
 			this.inConstructor = false;
 			_g537._g540(this._g2282, this._g2283.Count + 1);
-			_g2419._g2420._g1482();
-			_g387._g394(lines, ref lineIndex);
+			EnclosingTypes.Instance.ClearMethodTypeParameters();
+			AnonymousInnerClassConverter.InsertConvertedClasses(lines, ref lineIndex);
 		}
 
 		private void ConvertMethodHeader(ref string line, List<string> lines, int lineIndex, ref bool splitHeaderAndSource, bool splitByDefault, ref bool isMethodHeader, ref string templateDeclaration)
 		{
 			this._g2278 = true;
-			this.isStaticMember = _g1542._g1584(line, _g288._g168, 0, true) > -1;
+			this.isStaticMember = _g1542._g1584(line, Keywords.Static, 0, true) > -1;
 			this.inConstructor = false;
 			this.catchCounter = 0;
 
@@ -922,19 +927,19 @@ namespace JavaToCPlusLogic
 			if (_g643._g674 && line.Contains("void close()"))
 			{
 				isCloseMethod = true;
-				if (_g643._g664 && _g2419._g2420._g1497 > 0)
+				if (_g643._g664 && EnclosingTypes.Instance.ClassDepth > 0)
 				{
-					int braceIndex = _g1707._g1762(lines, lineIndex + 1);
+					int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
 					if (braceIndex > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true))
 					{
 						string bodyIndent = _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
 						int insertIndex = braceIndex;
 
-						IReadOnlyList<string> deleteStatements = Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g661;
+						IReadOnlyList<string> deleteStatements = ElvaLin_g2456._g2420.ElvaLin_g661;
 						if (deleteStatements != null)
 						{
 							List<string> closeCalls = new List<string>();
-							_g272._g280(lines, "close", braceIndex + 1, false, false, closeCalls);
+							CodeBlockHelper.CollectInBlock(lines, "close", braceIndex + 1, false, false, closeCalls);
 
 							for (int i = 0; i < closeCalls.Count; i++)
 							{
@@ -956,23 +961,23 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			// _g665 is tried only while _g2433 is unset. If it returns false, _g2434 still runs
+			// _g665 is tried only while CurrentTypeFlagged is unset. If it returns false, FlagCurrentType still runs
 			// through the second check.
-			if (!_g2419._g2420._g2433 && _g643._g665(this._g2282, ref this.currentAccessModifier, _g1542._g1553(line)))
+			if (!EnclosingTypes.Instance.CurrentTypeFlagged && _g643._g665(this._g2282, ref this.currentAccessModifier, _g1542._g1553(line)))
 			{
-				_g2419._g2420._g2434();
+				EnclosingTypes.Instance.FlagCurrentType();
 			}
 
-			if (!_g2419._g2420._g2433)
+			if (!EnclosingTypes.Instance.CurrentTypeFlagged)
 			{
-				_g2419._g2420._g2434();
+				EnclosingTypes.Instance.FlagCurrentType();
 			}
 
-			_g2419._g2420._g1518(line);
+			EnclosingTypes.Instance.SetMethodTypeParameters(line);
 			bool isSynchronized;
 			int methodFlags;
 			_g177 returnTypeInfo;
-			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, _g2419._g2420._g1505(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out isSynchronized, out methodFlags, false, out returnTypeInfo, _g2419._g2420._g2442, this._g2284, isCloseMethod);
+			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out isSynchronized, out methodFlags, false, out returnTypeInfo, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, isCloseMethod);
 
 			// A templated method stays in the header, because C++ needs a template's definition
 			// wherever it is used. Otherwise the option may keep the method in the header, or the
@@ -983,7 +988,7 @@ namespace JavaToCPlusLogic
 				{
 					splitHeaderAndSource = false;
 				}
-				else if (Options._g753._g808 && _g2419._g2420._g2435)
+				else if (Options._g753._g808 && EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
 				{
 					splitHeaderAndSource = false;
 				}
@@ -1001,18 +1006,18 @@ namespace JavaToCPlusLogic
 			if (this.isStaticMember && methodName == "main" && _g1542._g1558(line, 0, "public static void main(", true, true))
 			{
 				int openParen = line.IndexOf('(');
-				int closeParen = _g107._g112(line, openParen);
+				int closeParen = BracketHelper.FindClosingBracket(line, openParen);
 				if (closeParen > -1)
 				{
-					string parameters = _g107._g109(line, openParen);
-					if (parameters.Length > 0 && _g1542._g1578(parameters, ',', false).Count == 1 && Copyright_LorriVik_g501._g508(parameters, "array<std::wstring>"))
+					string parameters = BracketHelper.GetBracketContents(line, openParen);
+					if (parameters.Length > 0 && _g1542._g1578(parameters, ',', false).Count == 1 && StringExtensions.StartsWithOrdinal(parameters, "array<std::wstring>"))
 					{
 						isMainWithArgs = true;
 						if (Options._g753._g759)
 						{
-							string argsName = _g962._g969(parameters, -1);
+							string argsName = IdentifierHelper.GetQualifiedIdentifierBackwards(parameters, -1);
 							string newParameters = "std::vector<std::wstring> &" + argsName;
-							line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, openParen + 1, closeParen - openParen - 1, newParameters);
+							line = StringExtensions.ReplaceAt(line, openParen + 1, closeParen - openParen - 1, newParameters);
 							_g355._g360(true);
 						}
 					}
@@ -1020,11 +1025,11 @@ namespace JavaToCPlusLogic
 			}
 
 			// A main with arguments keeps its name, since C++ starts a program at main.
-			if (!isMainWithArgs && Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1666(out string newName, out _g2455 renameKind))
+			if (!isMainWithArgs && ElvaLin_g2456._g2420.TryGetCurrentMethodAlias(out string newName, out NameConflictKind renameKind))
 			{
-				if (renameKind != default(_g2455))
+				if (renameKind != default(NameConflictKind))
 				{
-					Copyright_LorriVik_g2456._g2420._g2483(methodName, renameKind);
+					ElvaLin_g2456._g2420._g2483(methodName, renameKind);
 				}
 
 				line = _g1542._g1577(line, methodName, newName, false, true);
@@ -1039,7 +1044,7 @@ namespace JavaToCPlusLogic
 					_g643.Copyright_LorriVik_g716(ref typeText, ref typeName, ref typeGenerics);
 				}
 
-				this.returnType = new _g2392(typeName, typeGenerics, typeText);
+				this.returnType = new IdentifierType(typeName, typeGenerics, typeText);
 			}
 			else
 			{
@@ -1048,16 +1053,16 @@ namespace JavaToCPlusLogic
 
 			bool isFinalizer;
 
-			if (methodName == "finalize" && _g2419._g2420._g1505().Length > 0)
+			if (methodName == "finalize" && EnclosingTypes.Instance.CurrentClassName().Length > 0)
 			{
 				isFinalizer = true;
 
-				if (Copyright_LorriVik_g501._g510(line, " override"))
+				if (StringExtensions.EndsWithOrdinal(line, " override"))
 				{
 					line = line.Substring(0, line.Length - " override".Length);
 				}
 
-				Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.Finalizer);
+				Copyright_LorriVik_g1316._g1338(ConversionIssue.Finalizer);
 			}
 			else
 			{
@@ -1067,12 +1072,12 @@ namespace JavaToCPlusLogic
 			// A static member drops final, because C++ accepts final only on virtual members.
 			if (this.isStaticMember)
 			{
-				line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " ", "", false, true);
+				line = _g1542._g1577(line, Keywords.Final + " ", "", false, true);
 			}
 			else if (!isFinalizer && !line.Contains("public ~") && !line.Contains("virtual ~"))
 			{
 				this.AddVirtualOrOverride(ref line, methodName, false);
-				_g520.Copyright_LorriVik_g536(ref line, ref methodName, methodFlags, !this.isStaticMember);
+				CustomReplacementHelper.ApplyMemberReplacements(ref line, ref methodName, methodFlags, !this.isStaticMember);
 			}
 
 			isMethodHeader = true;
@@ -1087,30 +1092,30 @@ namespace JavaToCPlusLogic
 				this.ConvertSynchronizedMethod(lines, lineIndex);
 			}
 
-			var methodBlock = new _g2149(_g2148.MethodBlock, this, _g1542._g1553(line));
+			var methodBlock = new BlockState(BlockType.MethodBlock, this, _g1542._g1553(line));
 			this._g2283.Push(methodBlock);
 		}
 
 		private void ConvertConstructorHeader(ref string line, List<string> lines, int lineIndex, ref bool splitHeaderAndSource, bool splitByDefault, ref bool isMethodHeader, ref string comment, ref string templateDeclaration, ref string initializerList)
 		{
 			this._g2278 = true;
-			this.isStaticMember = _g1542._g1584(line, _g288._g168, 0, true) > -1;
+			this.isStaticMember = _g1542._g1584(line, Keywords.Static, 0, true) > -1;
 			this.inConstructor = true;
 			this.returnType = null;
 			this.catchCounter = 0;
 
-			if (!_g2419._g2420._g2433 && _g643._g665(this._g2282, ref this.currentAccessModifier, _g1542._g1553(line)))
+			if (!EnclosingTypes.Instance.CurrentTypeFlagged && _g643._g665(this._g2282, ref this.currentAccessModifier, _g1542._g1553(line)))
 			{
-				_g2419._g2420._g2434();
+				EnclosingTypes.Instance.FlagCurrentType();
 			}
 
-			if (!_g2419._g2420._g2433)
+			if (!EnclosingTypes.Instance.CurrentTypeFlagged)
 			{
-				_g2419._g2420._g2434();
+				EnclosingTypes.Instance.FlagCurrentType();
 			}
 
-			_g2419._g2420._g1518(line);
-			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, _g2419._g2420._g1505(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, true, out _g177 _, _g2419._g2420._g2442, this._g2284, false);
+			EnclosingTypes.Instance.SetMethodTypeParameters(line);
+			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, true, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
 
 			if (Options._g753._g810)
 			{
@@ -1118,7 +1123,7 @@ namespace JavaToCPlusLogic
 				{
 					splitHeaderAndSource = false;
 				}
-				else if (Options._g753._g808 && _g2419._g2420._g2435)
+				else if (Options._g753._g808 && EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
 				{
 					splitHeaderAndSource = false;
 				}
@@ -1132,20 +1137,20 @@ namespace JavaToCPlusLogic
 			string baseInitializer = "";
 			bool callsThis = false;
 
-			if (_g2419._g2420._g1505() != _g643._g719)
+			if (EnclosingTypes.Instance.CurrentClassName() != _g643._g719)
 			{
-				if (_g975._g1015(constructorName, out string newName))
+				if (IdiomaticNaming.TryConvertTypeName(constructorName, out string newName))
 				{
 					line = _g1542._g1577(line, constructorName, newName, false, true);
 				}
 
-				int braceIndex = _g1707._g1762(lines, lineIndex + 1);
+				int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
 				if (braceIndex > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true))
 				{
-					bool needsOuterInstance = !this.isStaticMember && _g2419._g2420.Copyright_LorriVik_g2446;
+					bool needsOuterInstance = !this.isStaticMember && EnclosingTypes.Instance.IsNestedNonStaticType;
 
-					int firstStatementIndex = _g1707._g1762(lines, braceIndex + 1);
-					int closingBraceIndex = _g272._g278(lines, braceIndex);
+					int firstStatementIndex = ExpressionHelper.NextNonCommentLine(lines, braceIndex + 1);
+					int closingBraceIndex = CodeBlockHelper.FindBlockEnd(lines, braceIndex);
 
 					if (closingBraceIndex > -1)
 					{
@@ -1156,7 +1161,7 @@ namespace JavaToCPlusLogic
 						{
 							if (_g1542._g1558(lines[i], 0, "this(", true, true) || _g1542._g1558(lines[i], 0, "base(", true, true))
 							{
-								Copyright_LorriVik_g1316._g1340(lines, i, Copyright_LorriVik_g186.FlexibleConstructorBody);
+								Copyright_LorriVik_g1316._g1340(lines, i, ConversionIssue.FlexibleConstructorBody);
 								break;
 							}
 						}
@@ -1175,8 +1180,8 @@ namespace JavaToCPlusLogic
 						bodyIndent = _g1542._g1553(lines[firstStatementIndex]);
 					}
 
-					callsThis = Copyright_LorriVik_g501._g508(firstStatement, "this(");
-					bool callsBase = !callsThis && Copyright_LorriVik_g501._g508(firstStatement, "base(");
+					callsThis = StringExtensions.StartsWithOrdinal(firstStatement, "this(");
+					bool callsBase = !callsThis && StringExtensions.StartsWithOrdinal(firstStatement, "base(");
 
 					int insertIndex;
 					if (callsThis || callsBase)
@@ -1184,7 +1189,7 @@ namespace JavaToCPlusLogic
 						insertIndex = firstStatementIndex;
 
 						bool hasLambda = _g1542.Copyright_LorriVik_g1581(firstStatement, "->", 0, true) > -1;
-						bool hasAnonymousClass = !hasLambda && _g387._g393(firstStatement, lines, firstStatementIndex, out _, out _, out _, out _, out _);
+						bool hasAnonymousClass = !hasLambda && AnonymousInnerClassConverter.IsAnonymousClassStart(firstStatement, lines, firstStatementIndex, out _, out _, out _, out _, out _);
 						if (hasLambda || hasAnonymousClass)
 						{
 							// A chained call that holds a lambda or an anonymous class is not
@@ -1194,15 +1199,15 @@ namespace JavaToCPlusLogic
 
 							if (callsThis)
 							{
-								if (_g2419._g2420._g1505().Length > 0)
+								if (EnclosingTypes.Instance.CurrentClassName().Length > 0)
 								{
-									firstStatement = _g1542._g1577(firstStatement, _g288._g334, _g2419._g2420._g1505(), false, true);
+									firstStatement = _g1542._g1577(firstStatement, Keywords.ThisKeyword, EnclosingTypes.Instance.CurrentClassName(), false, true);
 									lines[firstStatementIndex] = firstStatement;
 								}
 							}
-							else if (callsBase && _g2419._g2420.Copyright_LorriVik_g466.Length > 0)
+							else if (callsBase && EnclosingTypes.Instance.ScopeFullName.Length > 0)
 							{
-								firstStatement = _g1542._g1577(firstStatement, "base", _g2419._g2420._g465, false, true);
+								firstStatement = _g1542._g1577(firstStatement, "base", EnclosingTypes.Instance.ScopeParentName, false, true);
 								lines[firstStatementIndex] = firstStatement;
 							}
 						}
@@ -1211,7 +1216,7 @@ namespace JavaToCPlusLogic
 							if (needsOuterInstance)
 							{
 								int openParen = firstStatement.IndexOf('(');
-								if (_g107._g108(firstStatement, openParen).Length == 0)
+								if (BracketHelper.GetBracketContents(firstStatement, openParen).Length == 0)
 								{
 									// An inner-class constructor forwards the outer instance.
 									// "this(a);" becomes "this(outerInstance, a);", and "this();"
@@ -1224,9 +1229,9 @@ namespace JavaToCPlusLogic
 								}
 							}
 
-							if (_g2419._g2420._g1505().Length == 0)
+							if (EnclosingTypes.Instance.CurrentClassName().Length == 0)
 							{
-								Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.NoCurrentClassCanBeDetermined);
+								Copyright_LorriVik_g1316._g1338(ConversionIssue.NoCurrentClassCanBeDetermined);
 								if (comment.Length > 0)
 								{
 									comment = comment + " - " + firstStatement;
@@ -1239,8 +1244,8 @@ namespace JavaToCPlusLogic
 							else
 							{
 								firstStatement = _g2259._g2263(firstStatement, true, this, false);
-								firstStatement = _g1542._g1577(firstStatement, _g288._g334, _g2419._g2420._g1505(), false, true);
-								_g133._g142(ref firstStatement, out string statementComment);
+								firstStatement = _g1542._g1577(firstStatement, Keywords.ThisKeyword, EnclosingTypes.Instance.CurrentClassName(), false, true);
+								CommentHelper.Remove(ref firstStatement, out string statementComment);
 
 								if (comment.Length > 0)
 								{
@@ -1263,7 +1268,7 @@ namespace JavaToCPlusLogic
 						{
 							if (needsOuterInstance)
 							{
-								_g179 outerInfo = Copyright_LorriVik_g2456._g2420._g1645(_g2419._g2420._g1514, _g2419._g2420.Copyright_LorriVik_g1496);
+								_g179 outerInfo = ElvaLin_g2456._g2420.GetBaseType(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
 								if (outerInfo != null)
 								{
 									int openParen = firstStatement.IndexOf('(');
@@ -1276,7 +1281,7 @@ namespace JavaToCPlusLogic
 										// adjust them. Only the text from the first '(' onward is
 										// kept and placed after base.
 										string newExpression = "x = new " + outerInfo._g182 + outerInfo._g183 + arguments;
-										Copyright_LorriVik_g2456._g2420._g1188(ref newExpression, false);
+										ElvaLin_g2456._g2420.AddOuterInstanceArguments(ref newExpression, false);
 										int newExpressionParen = newExpression.IndexOf('(');
 
 										if (newExpressionParen > -1)
@@ -1288,9 +1293,9 @@ namespace JavaToCPlusLogic
 								}
 							}
 
-							if (_g2419._g2420.Copyright_LorriVik_g466.Length == 0)
+							if (EnclosingTypes.Instance.ScopeFullName.Length == 0)
 							{
-								Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.NoBaseClassCanBeDetermined);
+								Copyright_LorriVik_g1316._g1338(ConversionIssue.NoBaseClassCanBeDetermined);
 								firstStatement = _g1542._g1577(firstStatement, "base", "super", false, true);
 								if (comment.Length > 0)
 								{
@@ -1304,8 +1309,8 @@ namespace JavaToCPlusLogic
 							else
 							{
 								firstStatement = _g2259._g2263(firstStatement, true, this, false);
-								firstStatement = _g1542._g1577(firstStatement, "base", _g2419._g2420._g465, false, true);
-								_g133._g142(ref firstStatement, out string statementComment);
+								firstStatement = _g1542._g1577(firstStatement, "base", EnclosingTypes.Instance.ScopeParentName, false, true);
+								CommentHelper.Remove(ref firstStatement, out string statementComment);
 
 								if (comment.Length > 0)
 								{
@@ -1326,13 +1331,13 @@ namespace JavaToCPlusLogic
 					{
 						if (needsOuterInstance)
 						{
-							_g179 outerInfo = Copyright_LorriVik_g2456._g2420._g1645(_g2419._g2420._g1514, _g2419._g2420.Copyright_LorriVik_g1496);
+							_g179 outerInfo = ElvaLin_g2456._g2420.GetBaseType(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
 							if (outerInfo != null)
 							{
-								_g2503 baseClassInfo = Copyright_LorriVik_g2456._g2420._g1633(outerInfo._g182);
+								MiscellaneousStatements baseClassInfo = ElvaLin_g2456._g2420.FindDataTypeExact(outerInfo._g182);
 								if (baseClassInfo != null && baseClassInfo._g488)
 								{
-									string baseArguments = _g1073._g1078(outerInfo._g180, _g2419._g2420._g1508);
+									string baseArguments = _g1073._g1078(outerInfo._g180, EnclosingTypes.Instance.OuterClassPath);
 									initializerList = " : " + outerInfo._g180 + "(" + baseArguments + ")";
 								}
 							}
@@ -1344,10 +1349,10 @@ namespace JavaToCPlusLogic
 					if (needsOuterInstance)
 					{
 						int openParen = line.IndexOf('(');
-						string parameters = _g107._g109(line, openParen);
-						if (Copyright_LorriVik_g501._g512(parameters, "outerInstance") == -1)
+						string parameters = BracketHelper.GetBracketContents(line, openParen);
+						if (StringExtensions.IndexOfOrdinal(parameters, "outerInstance") == -1)
 						{
-							string outerGenerics = _g2419._g2420.Copyright_LorriVik_g471;
+							string outerGenerics = EnclosingTypes.Instance.UsingList;
 							string pointerKind = "*";
 							string outerParameter;
 							// The outer-instance parameter is a shared_ptr when the option applies
@@ -1355,11 +1360,11 @@ namespace JavaToCPlusLogic
 							// _g643._g687.
 							if (Options._g753._g815(pointerKind))
 							{
-								outerParameter = "std::shared_ptr<" + _g2419._g2420._g1508.Replace(".", "::") + outerGenerics + "> outerInstance";
+								outerParameter = "std::shared_ptr<" + EnclosingTypes.Instance.OuterClassPath.Replace(".", "::") + outerGenerics + "> outerInstance";
 							}
 							else
 							{
-								outerParameter = _g2419._g2420._g1508 + outerGenerics + _g643._g687(pointerKind) + "outerInstance";
+								outerParameter = EnclosingTypes.Instance.OuterClassPath + outerGenerics + _g643._g687(pointerKind) + "outerInstance";
 							}
 
 							if (parameters.Length == 0)
@@ -1377,8 +1382,8 @@ namespace JavaToCPlusLogic
 							// body statement.
 							lines.Insert(insertIndex, _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "this.outerInstance = outerInstance;");
 
-							Copyright_LorriVik_g2456._g2420._g2462("outerInstance", _g2419._g2420._g1508, 0, false, outerGenerics, "", false, _g2419._g2420._g1508, false, false, false, false, false);
-							_g2503 classInfo = Copyright_LorriVik_g2456._g2420._g1630;
+							ElvaLin_g2456._g2420._g2462("outerInstance", EnclosingTypes.Instance.OuterClassPath, 0, false, outerGenerics, "", false, EnclosingTypes.Instance.OuterClassPath, false, false, false, false, false);
+							MiscellaneousStatements classInfo = ElvaLin_g2456._g2420.CurrentDataType;
 
 							if (classInfo != null)
 							{
@@ -1394,7 +1399,7 @@ namespace JavaToCPlusLogic
 
 					if (!this.isStaticMember)
 					{
-						_g2503 constructorInfo = Copyright_LorriVik_g2456._g2420._g1630;
+						MiscellaneousStatements constructorInfo = ElvaLin_g2456._g2420.CurrentDataType;
 						if (constructorInfo != null)
 						{
 							// This call is not added when the constructor delegates with
@@ -1414,11 +1419,11 @@ namespace JavaToCPlusLogic
 					}
 				}
 
-				if (_g2419._g2420._g1497 > 0 && !this.isStaticMember)
+				if (EnclosingTypes.Instance.ClassDepth > 0 && !this.isStaticMember)
 				{
-					_g2419._g2420._g2440();
+					EnclosingTypes.Instance.MarkCurrentTypeHandled();
 
-					int closingIndex = _g272._g278(lines, lineIndex);
+					int closingIndex = CodeBlockHelper.FindBlockEnd(lines, lineIndex);
 					// Field initializers are never merged into a delegating constructor, because a
 					// C++ constructor that delegates may have nothing else in its initializer
 					// list.
@@ -1442,7 +1447,7 @@ namespace JavaToCPlusLogic
 
 			if (this.isStaticMember)
 			{
-				line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " ", "", false, true);
+				line = _g1542._g1577(line, Keywords.Final + " ", "", false, true);
 			}
 
 			isMethodHeader = true;
@@ -1469,7 +1474,7 @@ namespace JavaToCPlusLogic
 				line = line + initializerList;
 			}
 
-			var constructorBlock = new _g2149(_g2148.ConstructorBlock, this, _g1542._g1553(line));
+			var constructorBlock = new BlockState(BlockType.ConstructorBlock, this, _g1542._g1553(line));
 			this._g2283.Push(constructorBlock);
 		}
 
@@ -1479,14 +1484,14 @@ namespace JavaToCPlusLogic
 
 			line = line.TrimStart();
 			_g643._g675(ref line);
-			string classQualifier = _g2419._g2420.Copyright_LorriVik_g2436;
+			string classQualifier = EnclosingTypes.Instance.QualifiedTypePrefix;
 			if (line.StartsWith('~'))
 			{
 				line = classQualifier + line;
 			}
 			else
 			{
-				if (!_g1542._g1558(line, 0, _g2419._g2420._g1505() + "(", true, true))
+				if (!_g1542._g1558(line, 0, EnclosingTypes.Instance.CurrentClassName() + "(", true, true))
 				{
 					_g643._g684(ref line);
 				}
@@ -1494,7 +1499,7 @@ namespace JavaToCPlusLogic
 				int openParen = line.IndexOf('(');
 				if (openParen > -1)
 				{
-					string methodName = _g962._g969(line, openParen - 1);
+					string methodName = IdentifierHelper.GetQualifiedIdentifierBackwards(line, openParen - 1);
 					line = _g1542._g1577(line, methodName + "(", classQualifier + methodName + "(", false, true);
 
 					if (initializerList.Length > 0)
@@ -1506,9 +1511,9 @@ namespace JavaToCPlusLogic
 			}
 
 			sourceBuilder.Append("\r\n");
-			if (_g2419._g2420._g2432.Length > 0)
+			if (EnclosingTypes.Instance.CurrentTemplateDeclaration.Length > 0)
 			{
-				sourceBuilder.Append("\r\n" + _g2419._g2420._g2432);
+				sourceBuilder.Append("\r\n" + EnclosingTypes.Instance.CurrentTemplateDeclaration);
 			}
 
 			if (templateDeclaration.Length > 0)
@@ -1531,7 +1536,7 @@ namespace JavaToCPlusLogic
 
 			var blockLineType = _g1090.Copyright_LorriVik_g1096(line, this.inEnum);
 
-			if (blockLineType == _g1089.None)
+			if (blockLineType == LineStartKind.None)
 			{
 				isBlockLine = false;
 				return;
@@ -1541,34 +1546,34 @@ namespace JavaToCPlusLogic
 
 			line = line.TrimEnd();
 
-			if (blockLineType == _g1089.OpeningBrace)
+			if (blockLineType == LineStartKind.OpeningBrace)
 			{
-				_g2149 currentBlock;
+				BlockState currentBlock;
 				if (this._g2283.Count > 0)
 				{
 					currentBlock = this._g2283.Peek();
 				}
 				else
 				{
-					currentBlock = new _g2149(_g2148.UnknownBlock, this, _g1542._g1553(line));
+					currentBlock = new BlockState(BlockType.UnknownBlock, this, _g1542._g1553(line));
 				}
 
 				// The '{' after a try-with-resources header is not written; only its block state
 				// is advanced.
-				if (this._g2283.Count > 0 && currentBlock._g2157 != _g850.WaitingForClosingBrace && currentBlock.Copyright_LorriVik_g2156 == _g2148.TryWithResourceManagementBlock)
+				if (this._g2283.Count > 0 && currentBlock.Status != TypeParseState.WaitingForClosingBrace && currentBlock.State == BlockType.TryWithResourceManagementBlock)
 				{
-					currentBlock._g2159();
+					currentBlock.WaitForClosingBrace();
 					stopProcessing = true;
 					return;
 				}
-				else if (this._g2283.Count == 0 || currentBlock._g2157 != default(_g850))
+				else if (this._g2283.Count == 0 || currentBlock.Status != default(TypeParseState))
 				{
 					// This brace opens no recorded block. If _g1090._g1115 allows it, lines at
 					// this position are rewritten and lineIndex steps back one. Otherwise the
 					// brace becomes an UnknownBlock that waits for its '}'.
-					if (_g1090._g1115(lines, lineIndex, this._g2278 || _g2419._g2420._g1498 == _g153.InterfaceType || this.inEnum))
+					if (_g1090._g1115(lines, lineIndex, this._g2278 || EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType || this.inEnum))
 					{
-						if (_g2419._g2420.Copyright_LorriVik_g2441)
+						if (EnclosingTypes.Instance.CurrentTypeIsAbstract)
 						{
 							_g1073._g1083(lines, lineIndex);
 						}
@@ -1584,29 +1589,29 @@ namespace JavaToCPlusLogic
 					}
 					else
 					{
-						this._g2283.Push(new _g2149(_g2148.UnknownBlock, _g850.WaitingForClosingBrace, this, _g1542._g1553(line)));
+						this._g2283.Push(new BlockState(BlockType.UnknownBlock, TypeParseState.WaitingForClosingBrace, this, _g1542._g1553(line)));
 						return;
 					}
 				}
-				else if (currentBlock._g2157 == default(_g850))
+				else if (currentBlock.Status == default(TypeParseState))
 				{
 					// The brace belongs to the block its header just pushed. The block state is
 					// advanced, and the brace is written as usual.
-					currentBlock._g2159();
+					currentBlock.WaitForClosingBrace();
 					return;
 				}
 			}
-			else if (blockLineType == _g1089.ClosingBrace)
+			else if (blockLineType == LineStartKind.ClosingBrace)
 			{
 				if (this._g2283.Count > 0)
 				{
 					// With requireWaitingForClosingBrace set, PopBlock returns null for a block
 					// that was not waiting, so closedBlock may be null below.
-					_g2149 closedBlock = this.PopBlock(lines, lineIndex, true, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out restoreHeaderBuilder);
+					BlockState closedBlock = this.PopBlock(lines, lineIndex, true, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out restoreHeaderBuilder);
 
-					if (closedClass && !_g2419._g2420._g2433 && _g643._g665(this._g2282, ref this.currentAccessModifier, _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086))
+					if (closedClass && !EnclosingTypes.Instance.CurrentTypeFlagged && _g643._g665(this._g2282, ref this.currentAccessModifier, _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086))
 					{
-						_g2419._g2420._g2434();
+						EnclosingTypes.Instance.FlagCurrentType();
 					}
 
 					if (closedMethod)
@@ -1615,7 +1620,7 @@ namespace JavaToCPlusLogic
 
 						if (Options._g753._g810)
 						{
-							if (Options._g753._g808 && _g2419._g2420._g2435)
+							if (Options._g753._g808 && EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
 							{
 								splitHeaderAndSource = false;
 							}
@@ -1634,13 +1639,13 @@ namespace JavaToCPlusLogic
 						{
 							if (closedBlock != null)
 							{
-								closedBlock.Copyright_LorriVik_g2161(line, lines, lineIndex, this._g2282, ref trailingComment);
+								closedBlock.AppendOpeningBrace(line, lines, lineIndex, this._g2282, ref trailingComment);
 							}
 
 							// The enum converter finishes the enum and writes its output, so
 							// nothing more is written for this line.
 							this.inEnum = false;
-							this.enumConverter._g2170(line, this, headerBuilder);
+							this.enumConverter.WriteEnumHelperClass(line, this, headerBuilder);
 							stopProcessing = true;
 							return;
 						}
@@ -1655,28 +1660,28 @@ namespace JavaToCPlusLogic
 					{
 						_g537._g538();
 
-						if (Copyright_LorriVik_g501._g512(_g2419._g2420._g1505(), "AnonymousInnerClass") == -1)
+						if (StringExtensions.IndexOfOrdinal(EnclosingTypes.Instance.CurrentClassName(), "AnonymousInnerClass") == -1)
 						{
-							_g387._g392();
+							AnonymousInnerClassConverter.ResetNameCounts();
 						}
 
-						if (Options._g753._g814 && _g2419._g2420._g465.Length > 0 && !_g2419._g2420.Copyright_LorriVik_g2431)
+						if (Options._g753._g814 && EnclosingTypes.Instance.ScopeParentName.Length > 0 && !EnclosingTypes.Instance.CurrentTypeExtendsStdType)
 						{
 							if (!_g5._g14 || _g2259._g2262)
 							{
-								this._g2284._g238();
-								string baseClass = _g2419._g2420._g465;
-								_g2328._g2339(ref baseClass);
-								_g643.Copyright_LorriVik_g726(_g1542._g1553(line), this._g2282, _g2419._g2420._g1505(), baseClass, lines, lineIndex);
+								this._g2284.RequireMemoryHeader();
+								string baseClass = EnclosingTypes.Instance.ScopeParentName;
+								OtherReplacements.ConvertTypeName(ref baseClass);
+								_g643.Copyright_LorriVik_g726(_g1542._g1553(line), this._g2282, EnclosingTypes.Instance.CurrentClassName(), baseClass, lines, lineIndex);
 							}
 						}
 
-						_g2503 classInfo = Copyright_LorriVik_g2456._g2420._g1630;
+						MiscellaneousStatements classInfo = ElvaLin_g2456._g2420.CurrentDataType;
 						if (classInfo != null)
 						{
 							classInfo.Copyright_LorriVik_g2511(line, headerBuilder, sourceBuilder, splitHeaderAndSource, this.GetNamespaceIndent(this.inNamespace));
 
-							if (!_g2419._g2420._g2439)
+							if (!EnclosingTypes.Instance.CurrentTypeHandled)
 							{
 								// In this case a public no-argument constructor is generated. It
 								// gets an initializer list when _g2509 is set, and a call to the
@@ -1686,7 +1691,7 @@ namespace JavaToCPlusLogic
 									var classIndent = _g1542._g1553(line);
 
 									this._g2282.Append("\r\n\r\npublic:");
-									this._g2282.Append("\r\n" + classIndent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + _g2419._g2420._g1505() + "()");
+									this._g2282.Append("\r\n" + classIndent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + EnclosingTypes.Instance.CurrentClassName() + "()");
 
 									if (classInfo._g2509)
 									{
@@ -1711,22 +1716,22 @@ namespace JavaToCPlusLogic
 						Copyright_LorriVik_g1316.Copyright_LorriVik_g1331(this._g2282);
 					}
 
-					Copyright_LorriVik_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
+					ElvaLin_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
 
 					if (closedBlock != null)
 					{
-						closedBlock.Copyright_LorriVik_g2161(line, lines, lineIndex, this._g2282, ref trailingComment);
+						closedBlock.AppendOpeningBrace(line, lines, lineIndex, this._g2282, ref trailingComment);
 					}
 
 					if (closedClass || closedInterface)
 					{
-						_g2419._g2420._g1500();
+						EnclosingTypes.Instance.PopClass();
 					}
 
 					// The end of a class may change the split mode for the members that follow.
 					if (closedClass && Options._g753._g808)
 					{
-						if (_g2419._g2420._g2435)
+						if (EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
 						{
 							splitHeaderAndSource = false;
 						}
@@ -1746,33 +1751,33 @@ namespace JavaToCPlusLogic
 				}
 				else
 				{
-					Copyright_LorriVik_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
+					ElvaLin_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
 				}
 			}
 			else
 			{
 				if (this._g2283.Count > 0)
 				{
-					if (blockLineType == _g1089.Break)
+					if (blockLineType == LineStartKind.Break)
 					{
-						_g2149 innermostBlock = null;
+						BlockState innermostBlock = null;
 
 						// ToArray returns the innermost block first. UnknownBlock entries pushed
 						// for unrecognized braces are passed over, so a break is judged by the
-						// nearest recognized block. When that block has _g2158 set, the break line
+						// nearest recognized block. When that block has IsSwitchOnString set, the break line
 						// is not written.
 						var blocks = this._g2283.ToArray();
 
 						for (var i = 0; i < blocks.Length; i++)
 						{
-							if (blocks[i].Copyright_LorriVik_g2156 != _g2148.UnknownBlock)
+							if (blocks[i].State != BlockType.UnknownBlock)
 							{
 								innermostBlock = blocks[i];
 								break;
 							}
 						}
 
-						if (innermostBlock != null && innermostBlock._g2158)
+						if (innermostBlock != null && innermostBlock.IsSwitchOnString)
 						{
 							stopProcessing = true;
 							return;
@@ -1780,29 +1785,29 @@ namespace JavaToCPlusLogic
 					}
 				}
 
-				if (blockLineType == _g1089.Else)
+				if (blockLineType == LineStartKind.Else)
 				{
 					// Else, try, finally and do headers only push a block. The caller still writes
 					// the line unchanged.
-					this._g2283.Push(new _g2149(_g2148.ElseBlock, this, _g1542._g1553(line)));
+					this._g2283.Push(new BlockState(BlockType.ElseBlock, this, _g1542._g1553(line)));
 					return;
 				}
-				else if (blockLineType == _g1089.Try)
+				else if (blockLineType == LineStartKind.Try)
 				{
 					this._g2278 = true;
-					this._g2283.Push(new _g2149(_g2148.TryBlock, this, _g1542._g1553(line)));
+					this._g2283.Push(new BlockState(BlockType.TryBlock, this, _g1542._g1553(line)));
 					return;
 				}
-				else if (blockLineType == _g1089.Finally)
+				else if (blockLineType == LineStartKind.Finally)
 				{
-					this._g2283.Push(new _g2149(_g2148.FinallyBlock, this, _g1542._g1553(line)));
+					this._g2283.Push(new BlockState(BlockType.FinallyBlock, this, _g1542._g1553(line)));
 					return;
 				}
-				else if (blockLineType == _g1089.Do)
+				else if (blockLineType == LineStartKind.Do)
 				{
 					this._g2278 = true;
-					_g272._g287(lines, lineIndex);
-					this._g2283.Push(new _g2149(_g2148.DoWhileBlock, this, _g1542._g1553(line)));
+					CodeBlockHelper.AddMissingBraces(lines, lineIndex);
+					this._g2283.Push(new BlockState(BlockType.DoWhileBlock, this, _g1542._g1553(line)));
 				}
 			}
 		}
@@ -1811,7 +1816,7 @@ namespace JavaToCPlusLogic
 		{
 			isAbstractMember = false;
 
-			_g1087 memberType = _g1090._g1105(line, _g272._g277(line, lines, lineIndex), "");
+			StatementCategory memberType = _g1090._g1105(line, CodeBlockHelper.HasBlock(line, lines, lineIndex), "");
 
 			if (_g1090._g1135(memberType))
 			{
@@ -1822,59 +1827,59 @@ namespace JavaToCPlusLogic
 
 			// Java interface fields are implicitly static and final, so missing keywords are
 			// added.
-			if (memberType == _g1087.FieldDeclaration)
+			if (memberType == StatementCategory.FieldDeclaration)
 			{
-				if (_g1542._g1584(line, _g288.Copyright_LorriVik_g306, 0, true) == -1)
+				if (_g1542._g1584(line, Keywords.Final, 0, true) == -1)
 				{
-					line = _g1542._g1553(line) + _g288.Copyright_LorriVik_g306 + " " + line.TrimStart();
+					line = _g1542._g1553(line) + Keywords.Final + " " + line.TrimStart();
 				}
 
-				if (_g1542._g1584(line, _g288._g168, 0, true) == -1)
+				if (_g1542._g1584(line, Keywords.Static, 0, true) == -1)
 				{
-					line = _g1542._g1553(line) + _g288._g168 + " " + line.TrimStart();
+					line = _g1542._g1553(line) + Keywords.Static + " " + line.TrimStart();
 				}
 			}
-			else if (memberType == _g1087.StandardMethodHeader)
+			else if (memberType == StatementCategory.StandardMethodHeader)
 			{
 				if (_g1090._g1120(line).Length == 0)
 				{
-					line = _g1542._g1553(line) + _g288.Copyright_LorriVik_g326 + " " + line.TrimStart();
+					line = _g1542._g1553(line) + Keywords.Public + " " + line.TrimStart();
 				}
 
 				if (_g1090._g1102(line, lines, lineIndex))
 				{
-					line = _g1542._g1577(line, _g288._g298 + " ", "", false, true);
+					line = _g1542._g1577(line, Keywords.Default + " ", "", false, true);
 				}
 			}
-			else if (memberType == _g1087.MethodLogic)
+			else if (memberType == StatementCategory.MethodLogic)
 			{
 				// A method line without a body is a declaration. It ends in "= 0;", a pure virtual
 				// function, and is prefixed with _g342 unless a template declaration was produced.
 				isAbstractMember = true;
 
-				if (line.Contains(_g288.Copyright_LorriVik_g326))
+				if (line.Contains(Keywords.Public))
 				{
-					line = _g1542._g1577(line, _g288.Copyright_LorriVik_g326 + " ", "", false, true);
+					line = _g1542._g1577(line, Keywords.Public + " ", "", false, true);
 				}
 
-				if (line.Contains(_g288._g289))
+				if (line.Contains(Keywords.Abstract))
 				{
-					line = _g1542._g1577(line, _g288._g289 + " ", "", false, true);
+					line = _g1542._g1577(line, Keywords.Abstract + " ", "", false, true);
 				}
 
-				_g2419._g2420._g1518(line);
-				_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, "", false, true, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, _g2419._g2420._g2442, this._g2284, false);
+				EnclosingTypes.Instance.SetMethodTypeParameters(line);
+				_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, "", false, true, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
 				// State from the signature pass is cleared at once, because no body follows.
-				_g2419._g2420._g1482();
+				EnclosingTypes.Instance.ClearMethodTypeParameters();
 				this.hasOverrideAnnotation = false;
 
 				if (templateDeclaration.Length == 0)
 				{
-					line = _g1542._g1553(line) + _g288.Copyright_LorriVik_g326 + " " + _g288._g342 + " " + line.TrimStart().TrimEnd(';');
+					line = _g1542._g1553(line) + Keywords.Public + " " + Keywords.Virtual + " " + line.TrimStart().TrimEnd(';');
 				}
 				else
 				{
-					line = _g1542._g1553(line) + _g288.Copyright_LorriVik_g326 + " " + line.TrimStart().TrimEnd(';');
+					line = _g1542._g1553(line) + Keywords.Public + " " + line.TrimStart().TrimEnd(';');
 				}
 
 				line = line + " = 0;";
@@ -1887,12 +1892,12 @@ namespace JavaToCPlusLogic
 			isHandled = false;
 			if (_g5._g14)
 			{
-				Copyright_LorriVik_g401.Copyright_LorriVik_g391();
+				ImportManager.ClearImports();
 			}
 
 			string packageName = _g1090.Copyright_LorriVik_g1126(line);
-			_g2419._g2420._g1502(packageName);
-			line = _g1542._g1577(line, _g288._g323, _g288.Copyright_LorriVik_g316, false, true);
+			EnclosingTypes.Instance.SetNamespace(packageName);
+			line = _g1542._g1577(line, Keywords.Package, Keywords.NamespaceKeyword, false, true);
 			line = line.TrimStart();
 
 			if (!isSubLine)
@@ -1923,7 +1928,7 @@ namespace JavaToCPlusLogic
 			int sealedIndex = _g1542._g1584(line, "sealed interface", 0, true);
 			if (sealedIndex > -1)
 			{
-				Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.SealedInterface);
+				Copyright_LorriVik_g1316._g1338(ConversionIssue.SealedInterface);
 
 				// A sealed interface loses "sealed" and its permits clause, and the note records
 				// the change.
@@ -1937,7 +1942,7 @@ namespace JavaToCPlusLogic
 
 			string interfaceName = _g1090._g1118(line);
 
-			string outerName = _g2419._g2420._g1514;
+			string outerName = EnclosingTypes.Instance.QualifiedClassName;
 
 			string fullName;
 			if (outerName.Length > 0)
@@ -1950,63 +1955,63 @@ namespace JavaToCPlusLogic
 			}
 
 			bool convertedToFunction = false;
-			if (Options._g2404._g2413 && _g1054.Copyright_LorriVik_g1066(fullName, out string _, out string functionReturnType, out string functionParameters))
+			if (Options._g2404._g2413 && JavaTypeInfo.IsFunctionalInterface(fullName, out string _, out string functionReturnType, out string functionParameters))
 			{
-				int braceIndex = _g1707._g1762(lines, lineIndex + 1);
+				int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
 
-				if (braceIndex > -1 && lines[braceIndex].IndexOf('{') > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true) && _g272._g278(lines, braceIndex) > -1)
+				if (braceIndex > -1 && lines[braceIndex].IndexOf('{') > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true) && CodeBlockHelper.FindBlockEnd(lines, braceIndex) > -1)
 				{
-					_g272._g284(lines, lineIndex);
+					CodeBlockHelper.RemoveBlockBody(lines, lineIndex);
 
 					if (line.EndsWith('>'))
 					{
-						int genericStart = _g107._g113(line, line.Length - 1);
+						int genericStart = BracketHelper.FindOpeningBracket(line, line.Length - 1);
 						if (genericStart > -1)
 						{
-							string templateLine = _g2328._g2332(line.Substring(genericStart), lines, lineIndex);
+							string templateLine = OtherReplacements.ConvertTypeParameters(line.Substring(genericStart), lines, lineIndex);
 							this._g2282.Append("\r\n" + _g1542._g1553(line) + templateLine);
 						}
 					}
 
 					// For return type int and parameter int, this builds "<_g339> Name =
-					// std::function<int(int)>;". An empty return type falls back to _g288._g343.
-					line = _g1542._g1553(line) + _g288._g339 + " " + interfaceName + " = std::function<" + (functionReturnType.Length > 0 ? functionReturnType : _g288._g343) + "(" + functionParameters + ")>;";
+					// std::function<int(int)>;". An empty return type falls back to Keywords.Void.
+					line = _g1542._g1553(line) + Keywords.Using + " " + interfaceName + " = std::function<" + (functionReturnType.Length > 0 ? functionReturnType : Keywords.Void) + "(" + functionParameters + ")>;";
 					convertedToFunction = true;
 				}
 			}
 
 			// Interfaces are recorded by their outer-qualified name, for example "Outer.Listener".
-			this._g2279.Add((_g2419._g2420._g1514.Length > 0 ? _g2419._g2420._g1514 + "." : "") + interfaceName);
+			this._g2279.Add((EnclosingTypes.Instance.QualifiedClassName.Length > 0 ? EnclosingTypes.Instance.QualifiedClassName + "." : "") + interfaceName);
 
 			if (!convertedToFunction)
 			{
 				_g1090._g1140(lines[lineIndex], out var typeParameters, out var typeConstraints);
 
-				bool isTopLevel = _g2419._g2420._g1497 == 0 || (_g5._g14 && _g2419._g2420._g1497 == 1 && _g2419._g2420._g1498 == _g153.InterfaceType);
+				bool isTopLevel = EnclosingTypes.Instance.ClassDepth == 0 || (_g5._g14 && EnclosingTypes.Instance.ClassDepth == 1 && EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType);
 
 				_g643.Copyright_LorriVik_g676(interfaceName);
 
 				string genericPart, baseInterfaces;
 				_g2522._g2524(ref line, isTopLevel, out genericPart, out baseInterfaces);
 
-				_g2419._g2420._g2430(interfaceName, typeParameters, typeConstraints, _g153.InterfaceType, "", false, false, false, Array.Empty<string>());
+				EnclosingTypes.Instance.EnterType(interfaceName, typeParameters, typeConstraints, TypeKind.InterfaceType, "", false, false, false, Array.Empty<string>());
 
 				if (genericPart.Length > 0)
 				{
-					string templateLine = _g2328._g2332(genericPart, lines, lineIndex);
+					string templateLine = OtherReplacements.ConvertTypeParameters(genericPart, lines, lineIndex);
 					this._g2282.Append("\r\n" + _g1542._g1553(line) + templateLine);
 				}
 
-				this._g2283.Push(new _g2149(_g2148.InterfaceBlock, this, _g1542._g1553(line)));
+				this._g2283.Push(new BlockState(BlockType.InterfaceBlock, this, _g1542._g1553(line)));
 
 				if (baseInterfaces.Length > 0)
 				{
-					_g2328._g2330(ref baseInterfaces);
+					OtherReplacements.ConvertGenericArguments(ref baseInterfaces);
 					line = line + " : " + baseInterfaces;
 				}
 			}
 
-			if (_g975._g1015(interfaceName, out string newName))
+			if (IdiomaticNaming.TryConvertTypeName(interfaceName, out string newName))
 			{
 				line = _g1542._g1577(line, interfaceName, newName, false, true);
 			}
@@ -2019,7 +2024,7 @@ namespace JavaToCPlusLogic
 			int nonSealedIndex = _g1542._g1584(line, "non-sealed ", 0, true);
 			if (nonSealedIndex > -1)
 			{
-				Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.NonSealedClass);
+				Copyright_LorriVik_g1316._g1338(ConversionIssue.NonSealedClass);
 				line = line.Remove(nonSealedIndex, "non-sealed ".Length);
 			}
 
@@ -2030,7 +2035,7 @@ namespace JavaToCPlusLogic
 			string className = _g1090.Copyright_LorriVik_g1116(line);
 			_g643.Copyright_LorriVik_g676(className);
 
-			bool isTopLevel = _g2419._g2420._g1497 == 0 || (_g5._g14 && _g2419._g2420._g1497 == 1 && _g2419._g2420._g1498 == _g153.InterfaceType);
+			bool isTopLevel = EnclosingTypes.Instance.ClassDepth == 0 || (_g5._g14 && EnclosingTypes.Instance.ClassDepth == 1 && EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType);
 
 			List<string> interfaces = new List<string>();
 			_g2522._g2523(ref line, isTopLevel, out string baseClass, out string genericPart, interfaces, out bool _, out bool isFinal, out bool _, out bool isStaticClass);
@@ -2038,12 +2043,12 @@ namespace JavaToCPlusLogic
 			string templateLine = "";
 			if (genericPart.Length > 0)
 			{
-				templateLine = _g2328._g2332(genericPart, lines, lineIndex);
+				templateLine = OtherReplacements.ConvertTypeParameters(genericPart, lines, lineIndex);
 				if (templateLine.Length > 0)
 				{
 					this._g2282.Append("\r\n" + _g1542._g1553(line) + templateLine);
 
-					if (_g2199._g2204(templateLine))
+					if (HardCodedSolutions.UndefinedRequiresMethodForBase(templateLine))
 					{
 						this._g2284._g239();
 					}
@@ -2058,7 +2063,7 @@ namespace JavaToCPlusLogic
 			}
 			else if (Options._g753._g808)
 			{
-				if (_g2419._g2420._g2435)
+				if (EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
 				{
 					splitHeaderAndSource = false;
 				}
@@ -2068,33 +2073,33 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			this._g2283.Push(new _g2149(_g2148.ClassBlock, this, _g1542._g1553(line)));
+			this._g2283.Push(new BlockState(BlockType.ClassBlock, this, _g1542._g1553(line)));
 
-			_g2419._g2420._g2430(className, typeParameters, typeConstraints, _g153.ClassType, templateLine, isFinal, isStaticClass, className.Contains("AnonymousInnerClass"), interfaces);
+			EnclosingTypes.Instance.EnterType(className, typeParameters, typeConstraints, TypeKind.ClassType, templateLine, isFinal, isStaticClass, className.Contains("AnonymousInnerClass"), interfaces);
 
 			string baseName, baseGenerics;
-			_g1707._g1750(baseClass, out baseName, out baseGenerics);
-			_g2419._g2420._g464(baseName, baseGenerics);
+			ExpressionHelper.SplitGenericType(baseClass, out baseName, out baseGenerics);
+			EnclosingTypes.Instance.SetScopeParent(baseName, baseGenerics);
 
-			_g2419._g2420._g474(baseName, _g944._g953(baseGenerics));
+			EnclosingTypes.Instance.AddReturnType(baseName, _g944._g953(baseGenerics));
 
-			_g2419._g2420._g472(interfaces);
+			EnclosingTypes.Instance.AddGenericReturnTypes(interfaces);
 
-			if (baseClass.Length > 0 && _g2419._g2420._g1508 == baseClass)
+			if (baseClass.Length > 0 && EnclosingTypes.Instance.OuterClassPath == baseClass)
 			{
 				_g643._g708(ref trailingComment);
 			}
 
-			_g520._g533(className, _g944._g945(typeParameters));
+			CustomReplacementHelper.LoadMemberReplacements(className, _g944._g945(typeParameters));
 
 			if (baseClass.Length > 0)
 			{
-				_g520._g533(baseName, baseGenerics);
+				CustomReplacementHelper.LoadMemberReplacements(baseName, baseGenerics);
 			}
 
 			if (interfaces != null)
 			{
-				_g520._g535(interfaces);
+				CustomReplacementHelper.LoadMemberReplacements(interfaces);
 			}
 
 			if (!isTopLevel && !isStaticClass && className != _g643._g719)
@@ -2102,13 +2107,13 @@ namespace JavaToCPlusLogic
 				this.AddOuterInstanceMembers(line, className, lines, lineIndex, baseClass);
 			}
 
-			this._g2279.Add(_g2419._g2420._g1514);
+			this._g2279.Add(EnclosingTypes.Instance.QualifiedClassName);
 
 			if (isFinal)
 			{
 				// final goes after the class name and before the base list, as in "class Foo final
 				// : Base".
-				line = line + " " + _g288.Copyright_LorriVik_g306;
+				line = line + " " + Keywords.Final;
 			}
 
 			// With base Base and interfaces I1 and I2, the result is " : Base, I1, I2". With no
@@ -2118,10 +2123,10 @@ namespace JavaToCPlusLogic
 			if (baseClass.Length > 0)
 			{
 				inheritance = inheritance + " : " + baseClass;
-				if (Options._g753._g814 && _g2419._g2420.Copyright_LorriVik_g2431 && (!_g5._g14 || _g2259._g2262))
+				if (Options._g753._g814 && EnclosingTypes.Instance.CurrentTypeExtendsStdType && (!_g5._g14 || _g2259._g2262))
 				{
 					inheritance = inheritance + ", std::enable_shared_from_this<" + className + genericPart + ">";
-					this._g2284._g238();
+					this._g2284.RequireMemoryHeader();
 				}
 			}
 			else if (Options._g753._g814)
@@ -2129,7 +2134,7 @@ namespace JavaToCPlusLogic
 				if (!_g5._g14 || _g2259._g2262)
 				{
 					inheritance = inheritance + " : std::enable_shared_from_this<" + className + genericPart + ">";
-					this._g2284._g238();
+					this._g2284.RequireMemoryHeader();
 				}
 			}
 
@@ -2162,22 +2167,22 @@ namespace JavaToCPlusLogic
 
 			if (inheritance.Length > 0)
 			{
-				_g2328._g2330(ref inheritance);
+				OtherReplacements.ConvertGenericArguments(ref inheritance);
 				line = line + inheritance;
 			}
 
-			if (_g975._g1015(className, out string newName))
+			if (IdiomaticNaming.TryConvertTypeName(className, out string newName))
 			{
 				line = _g1542._g1577(line, className, newName, false, true);
 			}
 
-			var classInfo = Copyright_LorriVik_g2456._g2420._g1630;
+			var classInfo = ElvaLin_g2456._g2420.CurrentDataType;
 			if (classInfo != null && classInfo.Copyright_LorriVik_g2506)
 			{
-				int braceIndex = _g1707._g1762(lines, lineIndex + 1);
+				int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
 				if (braceIndex > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true) && _g643._g668.Length == 0)
 				{
-					if (_g1707._g1762(lines, braceIndex + 1) > -1)
+					if (ExpressionHelper.NextNonCommentLine(lines, braceIndex + 1) > -1)
 					{
 						// Both inserts use braceIndex + 1, so the later lock line lands above the
 						// blank line. The class body then starts with the lock_object member,
@@ -2199,7 +2204,7 @@ namespace JavaToCPlusLogic
 			// removed, and the declaration is marked __declspec(dllimport) with a note.
 			line = line.TrimEnd(';', ' ');
 
-			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, "", false, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, _g2419._g2420._g2442, this._g2284, false);
+			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, "", false, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
 
 			this.hasOverrideAnnotation = false;
 
@@ -2207,8 +2212,8 @@ namespace JavaToCPlusLogic
 
 			line = _g1542._g1577(line, "native ", "", false, true);
 
-			Copyright_LorriVik_g1316._g1339(this._g2282, Copyright_LorriVik_g186.JavaNativeDeclarationConvertedViaDeclspec);
-			this._g2282.Append("\r\n" + _g133._g144(_g5._g7));
+			Copyright_LorriVik_g1316._g1339(this._g2282, ConversionIssue.JavaNativeDeclarationConvertedViaDeclspec);
+			this._g2282.Append("\r\n" + CommentHelper.ReplaceWithEmptyMultiLineComment(_g5._g7));
 			line = _g1542._g1553(line) + "__declspec(dllimport) " + line.TrimStart();
 		}
 
@@ -2218,17 +2223,17 @@ namespace JavaToCPlusLogic
 		/// </summary>
 		private void ConvertAbstractMethodDeclaration(ref string line, List<string> lines, int lineIndex, ref string templateDeclaration)
 		{
-			_g2419._g2420._g1518(line);
+			EnclosingTypes.Instance.SetMethodTypeParameters(line);
 
-			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, _g2419._g2420._g1505(), true, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, _g2419._g2420._g2442, this._g2284, false);
+			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), true, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
 			this.hasOverrideAnnotation = false;
 
 			string methodName = _g1090._g1127(line);
 
 			this.AddVirtualOrOverride(ref line, methodName, true);
 
-			_g2419._g2420._g1482();
-			if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1666(out string newName))
+			EnclosingTypes.Instance.ClearMethodTypeParameters();
+			if (ElvaLin_g2456._g2420.TryGetCurrentMethodAlias(out string newName))
 			{
 				line = _g1542._g1577(line, methodName + "(", newName + "(", false, true);
 			}
@@ -2236,22 +2241,22 @@ namespace JavaToCPlusLogic
 
 		private bool OverridesBaseMethod(string methodName)
 		{
-			IReadOnlyList<_g2485> baseMethods = _g2419._g2420._g2438;
+			IReadOnlyList<ClassesInterfacesAnd_Enums> baseMethods = EnclosingTypes.Instance.BaseTypeMembers;
 
 			if (baseMethods != null && baseMethods.Count > 0)
 			{
 				int parameterCount;
-				List<_g2414> parameterTypes;
+				List<Identifier> parameterTypes;
 
 				// Parameter types are read from _g5._g8, the raw line stored at the start of
 				// _g2289, not from the partly converted header.
-				Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g2466(_g5._g8, out parameterCount, out int _, out bool _, out parameterTypes);
+				ElvaLin_g2456._g2420.ElvaLin_g2466(_g5._g8, out parameterCount, out int _, out bool _, out parameterTypes);
 
-				foreach (_g2485 baseMethod in baseMethods)
+				foreach (ClassesInterfacesAnd_Enums baseMethod in baseMethods)
 				{
 					// A base method matches by name, parameter count and parameter types. Entries
 					// with _g1058._g168 set are skipped.
-					if (!baseMethod._g1058._g168 && baseMethod._g1058._g164 == methodName && baseMethod._g1058._g170 == parameterCount && Copyright_LorriVik_g2456._g2420._g1643(parameterTypes, baseMethod._g2449))
+					if (!baseMethod._g1058._g168 && baseMethod._g1058._g164 == methodName && baseMethod._g1058._g170 == parameterCount && ElvaLin_g2456._g2420.ParametersMatch(parameterTypes, baseMethod._g2449))
 					{
 						return true;
 					}
@@ -2274,23 +2279,23 @@ namespace JavaToCPlusLogic
 				overridesBase = true;
 			}
 
-			if (!isDeclarationOnly && _g1542._g1584(line, _g288.Copyright_LorriVik_g306, 0, true) > -1)
+			if (!isDeclarationOnly && _g1542._g1584(line, Keywords.Final, 0, true) > -1)
 			{
 				if (overridesBase)
 				{
 					if (!this.hasOverrideAnnotation)
 					{
-						line = line + " " + _g288._g322;
+						line = line + " " + Keywords.Override;
 					}
 
-					if (_g2419._g2420._g1488 == 0)
+					if (EnclosingTypes.Instance.MethodTypeParameterCount == 0)
 					{
-						line = _g1542._g1553(line) + _g288._g342 + " " + line.TrimStart();
+						line = _g1542._g1553(line) + Keywords.Virtual + " " + line.TrimStart();
 					}
 				}
 				else
 				{
-					line = _g1542._g1577(line, " " + _g288.Copyright_LorriVik_g306, "", false, true);
+					line = _g1542._g1577(line, " " + Keywords.Final, "", false, true);
 				}
 			}
 			else if (overridesBase)
@@ -2299,22 +2304,22 @@ namespace JavaToCPlusLogic
 				{
 					if (isDeclarationOnly)
 					{
-						line = line.TrimEnd(';') + " " + _g288._g322 + ";";
+						line = line.TrimEnd(';') + " " + Keywords.Override + ";";
 					}
 					else
 					{
-						line = line + " " + _g288._g322;
+						line = line + " " + Keywords.Override;
 					}
 				}
 
-				if (!isDeclarationOnly && _g2419._g2420._g1488 == 0)
+				if (!isDeclarationOnly && EnclosingTypes.Instance.MethodTypeParameterCount == 0)
 				{
-					line = _g1542._g1553(line) + _g288._g342 + " " + line.TrimStart();
+					line = _g1542._g1553(line) + Keywords.Virtual + " " + line.TrimStart();
 				}
 			}
-			else if (!_g2419._g2420.Copyright_LorriVik_g2441 && !isDeclarationOnly && _g1542._g1584(line, _g288._g324, 0, true) == -1 && !_g2419._g2420._g2443 && _g2419._g2420._g1488 == 0)
+			else if (!EnclosingTypes.Instance.CurrentTypeIsAbstract && !isDeclarationOnly && _g1542._g1584(line, Keywords.Private, 0, true) == -1 && !EnclosingTypes.Instance.CurrentTypeIsInterface && EnclosingTypes.Instance.MethodTypeParameterCount == 0)
 			{
-				line = _g1542._g1553(line) + _g288._g342 + " " + line.TrimStart();
+				line = _g1542._g1553(line) + Keywords.Virtual + " " + line.TrimStart();
 			}
 		}
 
@@ -2328,41 +2333,41 @@ namespace JavaToCPlusLogic
 
 			if (statement == "return")
 			{
-				Copyright_LorriVik_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, "", false);
+				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, "", false);
 				return;
 			}
 			else if (_g1542._g1558(statement, 0, "return", false, true))
 			{
 				string returnValue = statement.Substring("return".Length).TrimStart();
-				Copyright_LorriVik_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, returnValue, false);
+				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, returnValue, false);
 				return;
 			}
-			else if (statement == _g288._g335)
+			else if (statement == Keywords.Throw)
 			{
-				Copyright_LorriVik_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, "", false);
+				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, "", false);
 				return;
 			}
-			else if (_g1542._g1558(statement, 0, _g288._g335, false, true))
+			else if (_g1542._g1558(statement, 0, Keywords.Throw, false, true))
 			{
-				string thrownValue = statement.Substring(_g288._g335.Length).TrimStart();
-				Copyright_LorriVik_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, thrownValue, false);
+				string thrownValue = statement.Substring(Keywords.Throw.Length).TrimStart();
+				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, thrownValue, false);
 				return;
 			}
-			else if (statement == _g288._g292 || statement == _g288._g297)
+			else if (statement == Keywords.Break || statement == Keywords.Continue)
 			{
-				_g2149[] blocks = this._g2283.ToArray();
+				BlockState[] blocks = this._g2283.ToArray();
 				for (int i = 0; i < blocks.Length; i++)
 				{
-					_g2149 block = blocks[i];
+					BlockState block = blocks[i];
 
-					if (block.Copyright_LorriVik_g2156 == _g2148.DoWhileBlock || block.Copyright_LorriVik_g2156 == _g2148.ForBlock || block.Copyright_LorriVik_g2156 == _g2148.WhileBlock)
+					if (block.State == BlockType.DoWhileBlock || block.State == BlockType.ForBlock || block.State == BlockType.WhileBlock)
 					{
 						// Stack.ToArray lists the top block first, so i counts the blocks above
 						// the loop. With [if, for, method] from the top, the for is found at i =
 						// 1, and loopDepth is 3 - 1 = 2.
 						int loopDepth = this._g2283.Count - i;
 
-						Copyright_LorriVik_g2456._g2420._g660(loopDepth, this._g2282, false, "", true);
+						ElvaLin_g2456._g2420._g660(loopDepth, this._g2282, false, "", true);
 
 						return;
 					}
@@ -2374,15 +2379,15 @@ namespace JavaToCPlusLogic
 		{
 			int openParen = line.IndexOf('(');
 
-			int closeParen = _g107._g112(line, openParen);
+			int closeParen = BracketHelper.FindClosingBracket(line, openParen);
 
 			if (closeParen > -1)
 			{
-				string condition = _g107._g109(line, openParen, closeParen).Trim();
-				// The parentheses are rewritten only when _g2392._g2402 changed the condition.
-				if (_g2392._g2402(ref condition, _g152.Boolean))
+				string condition = BracketHelper.GetBracketContents(line, openParen, closeParen).Trim();
+				// The parentheses are rewritten only when IdentifierType.AppendOptionalValue changed the condition.
+				if (IdentifierType.AppendOptionalValue(ref condition, PrimitiveType.Boolean))
 				{
-					line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, openParen + 1, closeParen - openParen - 1, condition);
+					line = StringExtensions.ReplaceAt(line, openParen + 1, closeParen - openParen - 1, condition);
 				}
 			}
 		}
@@ -2411,7 +2416,7 @@ namespace JavaToCPlusLogic
 			}
 			else
 			{
-				int conditionStart = Copyright_LorriVik_g501._g512(line, "assert") + "assert".Length;
+				int conditionStart = StringExtensions.IndexOfOrdinal(line, "assert") + "assert".Length;
 
 				string condition = line.Substring(conditionStart, colonIndex - conditionStart).Trim();
 				string message = line.Substring(colonIndex + 1).Trim().TrimEnd(';');
@@ -2438,12 +2443,12 @@ namespace JavaToCPlusLogic
 
 				int nameStart = position + "::".Length;
 
-				string memberName = _g962._g972(line, nameStart);
+				string memberName = IdentifierHelper.GetQualifiedIdentifierForwards(line, nameStart);
 				if (memberName.Length > 0)
 				{
-					if (memberName == _g1197._g1234)
+					if (memberName == Keywords.NewKeyword)
 					{
-						Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.MethodReferenceConstructorSyntax);
+						Copyright_LorriVik_g1316._g1338(ConversionIssue.MethodReferenceConstructorSyntax);
 						isUnsupported = true;
 					}
 					else
@@ -2457,8 +2462,8 @@ namespace JavaToCPlusLogic
 							}
 						}
 
-						string qualifier = _g962._g969(line, position - 1);
-						if (qualifier.Length > 0 && qualifier != _g1197._g1235)
+						string qualifier = IdentifierHelper.GetQualifiedIdentifierBackwards(line, position - 1);
+						if (qualifier.Length > 0 && qualifier != Keywords.ThisKeyword)
 						{
 							// An std:: qualifier is already C++ and stays.
 							if (qualifier == "std")
@@ -2466,23 +2471,23 @@ namespace JavaToCPlusLogic
 								continue;
 							}
 
-							if (Copyright_LorriVik_g2456._g2420._g1634(qualifier, out _g2503 typeInfo))
+							if (ElvaLin_g2456._g2420.IsDataType(qualifier, out MiscellaneousStatements typeInfo))
 							{
-								IReadOnlyList<string> methodNames = Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1681(typeInfo._g478);
+								IReadOnlyList<string> methodNames = ElvaLin_g2456._g2420.GetInstanceMethodNames(typeInfo._g478);
 
 								// Type::method, where the type itself has that method, is the
 								// arbitrary-object form. It is reported and left unchanged.
 								if (methodNames != null && methodNames.Contains(memberName))
 								{
-									Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.MethodReferenceArbitraryObjectSyntax);
+									Copyright_LorriVik_g1316._g1338(ConversionIssue.MethodReferenceArbitraryObjectSyntax);
 									isUnsupported = true;
 									continue;
 								}
 							}
 
 							// In other cases "obj::run" becomes "obj.run". With no qualifier, or
-							// the _g1197._g1235 one, the "::" is removed.
-							line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, position, "::".Length, ".");
+							// the Keywords.ThisKeyword one, the "::" is removed.
+							line = StringExtensions.ReplaceAt(line, position, "::".Length, ".");
 						}
 						else
 						{
@@ -2497,29 +2502,29 @@ namespace JavaToCPlusLogic
 		{
 			// Only reports case labels with pattern variables or a when guard; the line is not
 			// changed.
-			int caseIndex = Copyright_LorriVik_g501._g512(line, _g288._g293, 0);
+			int caseIndex = StringExtensions.IndexOfOrdinal(line, Keywords.Case, 0);
 
-			string caseLabel = line.Substring(caseIndex + _g288._g293.Length).TrimStart().TrimEnd(':', ' ');
+			string caseLabel = line.Substring(caseIndex + Keywords.Case.Length).TrimStart().TrimEnd(':', ' ');
 
 			if (caseLabel.IndexOf(' ') > -1)
 			{
-				string typeName = _g1707._g1773(caseLabel, -1, _g1705.None);
+				string typeName = ExpressionHelper.GetRightOperand(caseLabel, -1, OperatorPrecedence.None);
 
 				if (typeName.EndsWith(')'))
 				{
-					Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.CasePatternVariable);
+					Copyright_LorriVik_g1316._g1338(ConversionIssue.CasePatternVariable);
 
 					return;
 				}
 				else if (_g1542._g1584(line, "when", 0, true) > -1)
 				{
-					Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.CasePatternVariable);
+					Copyright_LorriVik_g1316._g1338(ConversionIssue.CasePatternVariable);
 
 					return;
 				}
-				else if (_g1707._g1779(caseLabel + ";") && typeName.Length > 0 && caseLabel.Substring(typeName.Length).TrimStart().Length > 0)
+				else if (ExpressionHelper.IsJavaVariableDeclaration(caseLabel + ";") && typeName.Length > 0 && caseLabel.Substring(typeName.Length).TrimStart().Length > 0)
 				{
-					Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.CasePatternVariable);
+					Copyright_LorriVik_g1316._g1338(ConversionIssue.CasePatternVariable);
 					return;
 				}
 			}
@@ -2530,7 +2535,7 @@ namespace JavaToCPlusLogic
 			string lockTarget;
 			if (this.isStaticMember)
 			{
-				string className = _g2419._g2420._g1505();
+				string className = EnclosingTypes.Instance.CurrentClassName();
 
 				if (className.Length == 0)
 				{
@@ -2561,7 +2566,7 @@ namespace JavaToCPlusLogic
 				lockTarget = "this";
 			}
 
-			int braceIndex = _g1707._g1762(lines, lineIndex + 1);
+			int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
 
 			if (braceIndex > -1)
 			{
@@ -2571,7 +2576,7 @@ namespace JavaToCPlusLogic
 				}
 				else
 				{
-					int closingBraceIndex = _g272._g278(lines, braceIndex);
+					int closingBraceIndex = CodeBlockHelper.FindBlockEnd(lines, braceIndex);
 
 					if (closingBraceIndex > -1)
 					{
@@ -2606,15 +2611,15 @@ namespace JavaToCPlusLogic
 					return;
 				}
 
-				if (_g107.Copyright_LorriVik_g131(line, position + 2) > -1)
+				if (BracketHelper.FindOpeningAngleBracket(line, position + 2) > -1)
 				{
 					continue;
 				}
 
-				string leftOperand = _g1707._g1772(line, position, _g1705.None).Trim();
+				string leftOperand = ExpressionHelper.GetLeftOperand(line, position, OperatorPrecedence.None).Trim();
 				string operandType = _g1945._g1647(leftOperand, false);
 
-				int leftStart = Copyright_LorriVik_g501._g517(line, leftOperand, position);
+				int leftStart = StringExtensions.LastIndexOfOrdinal(line, leftOperand, position);
 
 				string castType, unsignedOperand;
 				switch (operandType)
@@ -2639,11 +2644,11 @@ namespace JavaToCPlusLogic
 						break;
 				}
 
-				string rightOperand = _g1707._g1773(line, position + 2, _g1705.None);
+				string rightOperand = ExpressionHelper.GetRightOperand(line, position + 2, OperatorPrecedence.None);
 
 				if (rightOperand.Length > 0)
 				{
-					int rightEnd = Copyright_LorriVik_g501._g512(line, rightOperand, position + 2) + rightOperand.Length;
+					int rightEnd = StringExtensions.IndexOfOrdinal(line, rightOperand, position + 2) + rightOperand.Length;
 
 					// Edits run from right to left so earlier positions stay valid. The ')' goes
 					// after the right operand, then one '>' is removed to leave '>>', then the
@@ -2653,7 +2658,7 @@ namespace JavaToCPlusLogic
 					line = line.Insert(rightEnd, ")");
 					line = line.Remove(position, 1);
 
-					line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, leftStart, leftOperand.Length, castType + "(" + unsignedOperand);
+					line = StringExtensions.ReplaceAt(line, leftStart, leftOperand.Length, castType + "(" + unsignedOperand);
 				}
 			}
 		}
@@ -2664,9 +2669,9 @@ namespace JavaToCPlusLogic
 
 			Copyright_LorriVik_g851._g863(initializer, out string variableName, out string declaredType);
 
-			if (declaredType.Length > 0 && !(Copyright_LorriVik_g2456._g2420._g1653(variableName)))
+			if (declaredType.Length > 0 && !(ElvaLin_g2456._g2420.IsLocalVariable(variableName)))
 			{
-				_g1707.Copyright_LorriVik_g1751(declaredType, out string typeName, out string generics, out string arrayRank);
+				ExpressionHelper.SplitTypeName(declaredType, out string typeName, out string generics, out string arrayRank);
 
 				string cppType, declaration;
 				bool isVar;
@@ -2680,7 +2685,7 @@ namespace JavaToCPlusLogic
 						{
 							typeName = inferredType;
 
-							cppType = _g2142._g2147(typeName);
+							cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
 							generics = inferredGenerics;
 							arrayRank = inferredRank;
 						}
@@ -2697,22 +2702,22 @@ namespace JavaToCPlusLogic
 				else
 				{
 					isVar = false;
-					cppType = _g2142._g2147(typeName);
+					cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
 
-					if (_g1054._g1065(typeName))
+					if (JavaTypeInfo.IsIterator(typeName))
 					{
 						int equalsIndex = initializer.IndexOf('=');
 
 						if (equalsIndex > -1)
 						{
 							string initialValue = initializer.Substring(equalsIndex + 1).TrimStart();
-							_g2199._g2240(ref cppType, ref generics, initialValue);
+							HardCodedSolutions.ConvertIteratorDeclarationType(ref cppType, ref generics, initialValue);
 						}
 					}
 				}
 
 				// The loop variable is registered one level deeper than the current block depth.
-				Copyright_LorriVik_g2456._g2420._g2462(variableName, cppType, this._g2283.Count + 1, false, generics, "", false, typeName, false, false, false, false, false);
+				ElvaLin_g2456._g2420._g2462(variableName, cppType, this._g2283.Count + 1, false, generics, "", false, typeName, false, false, false, false, false);
 
 				if (isVar)
 				{
@@ -2740,9 +2745,9 @@ namespace JavaToCPlusLogic
 
 		private void ConvertForEachLoop(ref string line, List<string> lines, int lineIndex)
 		{
-			line = _g1542._g1577(line, _g288.Copyright_LorriVik_g306 + " ", "", false, true);
+			line = _g1542._g1577(line, Keywords.Final + " ", "", false, true);
 
-			int colonIndex = _g1542.Copyright_LorriVik_g1581(line, _g288._g308, 0, true);
+			int colonIndex = _g1542.Copyright_LorriVik_g1581(line, Keywords.For, 0, true);
 			// Colons that belong to a "::" pair are stepped over so the for-each separator is
 			// found. In "for (std::wstring s : names)" the colon after std is followed by another
 			// colon and is skipped. The search then lands on the lone ':'.
@@ -2765,7 +2770,7 @@ namespace JavaToCPlusLogic
 			// A declaration ending in ')' is a record pattern. It is reported and left unchanged.
 			if (declaration.EndsWith(')'))
 			{
-				Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.ForLoopPatternVariable);
+				Copyright_LorriVik_g1316._g1338(ConversionIssue.ForLoopPatternVariable);
 				return;
 			}
 
@@ -2780,7 +2785,7 @@ namespace JavaToCPlusLogic
 			string javaElementType;
 			bool isImplicitlyTyped;
 
-			if (Copyright_LorriVik_g2526._g2527(declaration, false, out string _, out elementType, out elementArrayRank, out variableNames, out canUseVar, out List<string> _, out elementGenerics, out typeSuffix, out bool _, out bool _, out List<string> _, out bool _, out javaElementType, out isImplicitlyTyped))
+			if (ArrayHandling.ParseDeclaration(declaration, false, out string _, out elementType, out elementArrayRank, out variableNames, out canUseVar, out List<string> _, out elementGenerics, out typeSuffix, out bool _, out bool _, out List<string> _, out bool _, out javaElementType, out isImplicitlyTyped))
 			{
 				variableName = variableNames[0];
 				hasTypeSuffix = typeSuffix.Length > 0;
@@ -2791,7 +2796,7 @@ namespace JavaToCPlusLogic
 				hasTypeSuffix = false;
 			}
 
-			int closeParen = _g107._g112(line, openParen);
+			int closeParen = BracketHelper.FindClosingBracket(line, openParen);
 
 			if (closeParen == -1)
 			{
@@ -2806,7 +2811,7 @@ namespace JavaToCPlusLogic
 			{
 				useAuto = true;
 			}
-			else if (canUseVar && elementArrayRank.Length == 0 && _g1945._g2008(elementType) == _g152.Object && !Options._g753._g778)
+			else if (canUseVar && elementArrayRank.Length == 0 && _g1945._g2008(elementType) == PrimitiveType.Object && !Options._g753._g778)
 			{
 				elementType = "var";
 				useAuto = true;
@@ -2835,7 +2840,7 @@ namespace JavaToCPlusLogic
 
 			// keySet() and values() loops iterate the map itself. For implicit types, the element
 			// type is generic argument 0 for keys and 1 for values.
-			if (Copyright_LorriVik_g501._g510(collection, ".keySet()"))
+			if (StringExtensions.EndsWithOrdinal(collection, ".keySet()"))
 			{
 				string mapExpression = collection.Substring(0, collection.Length - ".keySet()".Length);
 
@@ -2849,11 +2854,11 @@ namespace JavaToCPlusLogic
 					if (isImplicitlyTyped && foundGenerics.Length > 0)
 					{
 						javaElementType = _g944._g950(foundGenerics, 0);
-						elementType = _g2142._g2147(javaElementType);
+						elementType = JavaToCPlusTypes.ConvertTypeName(javaElementType);
 					}
 				}
 			}
-			else if (Copyright_LorriVik_g501._g510(collection, ".values()"))
+			else if (StringExtensions.EndsWithOrdinal(collection, ".values()"))
 			{
 				string mapExpression = collection.Substring(0, collection.Length - ".values()".Length);
 
@@ -2867,11 +2872,11 @@ namespace JavaToCPlusLogic
 					if (isImplicitlyTyped && foundGenerics.Length > 0)
 					{
 						javaElementType = _g944._g950(foundGenerics, 1);
-						elementType = _g2142._g2147(javaElementType);
+						elementType = JavaToCPlusTypes.ConvertTypeName(javaElementType);
 					}
 				}
 			}
-			else if (Copyright_LorriVik_g501._g510(collection, ".entrySet()"))
+			else if (StringExtensions.EndsWithOrdinal(collection, ".entrySet()"))
 			{
 				string mapExpression = collection.Substring(0, collection.Length - ".entrySet()".Length);
 
@@ -2901,14 +2906,14 @@ namespace JavaToCPlusLogic
 						if (foundRank.Length > 0)
 						{
 							javaElementType = foundType;
-							elementType = _g2142._g2147(javaElementType);
+							elementType = JavaToCPlusTypes.ConvertTypeName(javaElementType);
 							elementGenerics = foundGenerics;
 						}
-						else if (foundGenerics.Length == 0 && _g1945._g2008(collectionType) == _g152.String)
+						else if (foundGenerics.Length == 0 && _g1945._g2008(collectionType) == PrimitiveType.String)
 						{
 							// A String with no generics iterates as char.
 							javaElementType = "char";
-							elementType = _g2142._g2147(javaElementType);
+							elementType = JavaToCPlusTypes.ConvertTypeName(javaElementType);
 						}
 						else
 						{
@@ -2916,16 +2921,16 @@ namespace JavaToCPlusLogic
 							{
 								if (collectionGenerics.Length > 0 && (collectionType == "Iterable" || collectionType == "java.lang.Iterable"))
 								{
-									_g1707.Copyright_LorriVik_g1751(_g944._g959(collectionGenerics), out foundType, out foundGenerics, out foundRank);
+									ExpressionHelper.SplitTypeName(_g944._g959(collectionGenerics), out foundType, out foundGenerics, out foundRank);
 									javaElementType = foundType;
-									elementType = _g2142._g2147(javaElementType);
+									elementType = JavaToCPlusTypes.ConvertTypeName(javaElementType);
 									typeSuffix = foundGenerics;
 									elementArrayRank = foundRank;
 								}
 								else if (_g1945._g1649(collection + "[0]", out foundType, out foundGenerics, out foundRank, false, true))
 								{
 									javaElementType = foundType;
-									elementType = _g2142._g2147(javaElementType);
+									elementType = JavaToCPlusTypes.ConvertTypeName(javaElementType);
 									elementGenerics = foundGenerics;
 									elementArrayRank = foundRank;
 								}
@@ -2942,10 +2947,10 @@ namespace JavaToCPlusLogic
 			string dereference = "";
 			if (!Options._g753._g814)
 			{
-				string rootName = _g962.Copyright_LorriVik_g971(collection, 0);
+				string rootName = IdentifierHelper.GetIdentifierForwards(collection, 0);
 				if (rootName.Length > 0)
 				{
-					_g2514 variableInfo = Copyright_LorriVik_g2456._g2420._g1703(rootName);
+					Local_ variableInfo = ElvaLin_g2456._g2420.FindVariable(rootName);
 					if (variableInfo != null && variableInfo._g1059.Copyright_LorriVik_g2366)
 					{
 						dereference = "*";
@@ -2953,11 +2958,11 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			Copyright_LorriVik_g2456._g2420._g2462(variableName, elementType, this._g2283.Count + 1, false, elementGenerics, elementArrayRank, false, javaElementType, true, iteratesKeys, iteratesValues, false, false);
+			ElvaLin_g2456._g2420._g2462(variableName, elementType, this._g2283.Count + 1, false, elementGenerics, elementArrayRank, false, javaElementType, true, iteratesKeys, iteratesValues, false, false);
 
 			string iteratorType = collectionType + collectionGenerics + "::const_iterator";
 
-			string iteratorLoop = _g1542._g1553(line) + _g288._g308 + " (" + iteratorType + " " + variableName + " = " + collection + ".begin(); " + variableName + " != " + collection + ".end(); ++" + variableName + ")";
+			string iteratorLoop = _g1542._g1553(line) + Keywords.For + " (" + iteratorType + " " + variableName + " = " + collection + ".begin(); " + variableName + " != " + collection + ".end(); ++" + variableName + ")";
 			_g2195._g2197(ref iteratorLoop, lines, lineIndex, true);
 
 			// Only an unresolved collection keeps an explicit element type; a known one always
@@ -2966,24 +2971,24 @@ namespace JavaToCPlusLogic
 			{
 				if (Options._g753._g815(pointerKind))
 				{
-					line = _g1542._g1553(line) + _g288._g308 + " (std::shared_ptr<" + elementType.Replace(".", "::") + typeSuffix + "> " + variableName + " : " + collection + ")";
+					line = _g1542._g1553(line) + Keywords.For + " (std::shared_ptr<" + elementType.Replace(".", "::") + typeSuffix + "> " + variableName + " : " + collection + ")";
 				}
 				else
 				{
 					if (useAuto)
 					{
-						line = _g1542._g1553(line) + _g288._g308 + " (auto " + variableName + " : " + dereference + collection + ")";
+						line = _g1542._g1553(line) + Keywords.For + " (auto " + variableName + " : " + dereference + collection + ")";
 					}
 					else
 					{
 						string elementDeclaration = elementType + typeSuffix + elementArrayRank + _g643._g687(pointerKind);
-						line = _g1542._g1553(line) + _g288._g308 + " (" + elementDeclaration + variableName + " : " + dereference + collection + ")";
+						line = _g1542._g1553(line) + Keywords.For + " (" + elementDeclaration + variableName + " : " + dereference + collection + ")";
 					}
 				}
 			}
 			else
 			{
-				line = _g1542._g1553(line) + _g288._g308 + " (auto " + variableName + " : " + dereference + collection + ")";
+				line = _g1542._g1553(line) + Keywords.For + " (auto " + variableName + " : " + dereference + collection + ")";
 			}
 		}
 
@@ -2995,14 +3000,14 @@ namespace JavaToCPlusLogic
 			}
 
 			int position = -1;
-			while ((position = _g1542._g1584(line, _g1197._g1234, position + 1, true)) > -1)
+			while ((position = _g1542._g1584(line, Keywords.NewKeyword, position + 1, true)) > -1)
 			{
 				if (AppCore._g43)
 				{
 					return;
 				}
 
-				int afterKeyword = position + _g1197._g1234.Length;
+				int afterKeyword = position + Keywords.NewKeyword.Length;
 				if (afterKeyword == line.Length)
 				{
 					continue;
@@ -3019,7 +3024,7 @@ namespace JavaToCPlusLogic
 						continue;
 				}
 
-				string typeName = _g962._g972(line, afterKeyword + 1);
+				string typeName = IdentifierHelper.GetQualifiedIdentifierForwards(line, afterKeyword + 1);
 				if (typeName.Length == 0)
 				{
 					continue;
@@ -3031,7 +3036,7 @@ namespace JavaToCPlusLogic
 					continue;
 				}
 
-				int typeEnd = Copyright_LorriVik_g501._g512(line, typeName, afterKeyword + 1) + typeName.Length;
+				int typeEnd = StringExtensions.IndexOfOrdinal(line, typeName, afterKeyword + 1) + typeName.Length;
 
 				string typeArguments;
 				int argumentsStart;
@@ -3040,7 +3045,7 @@ namespace JavaToCPlusLogic
 				if (charAfterType == '<')
 				{
 					int genericStart = line.IndexOf('<', typeEnd);
-					int genericEnd = _g107._g130(line, genericStart);
+					int genericEnd = BracketHelper.FindClosingAngleBracket(line, genericStart);
 					// Only a generic type immediately followed by '(' is converted.
 					if (_g1542._g1597(line, genericEnd + 1) != '(')
 					{
@@ -3062,16 +3067,16 @@ namespace JavaToCPlusLogic
 					typeArguments = "";
 				}
 
-				if (!_g1707._g1767(ref line, ref position, ref argumentsStart, out int expressionStart, out int argumentsEnd))
+				if (!ExpressionHelper.ParenthesizeMemberAccess(ref line, ref position, ref argumentsStart, out int expressionStart, out int argumentsEnd))
 				{
 					continue;
 				}
 
-				string cppType = _g2142._g2147(typeName);
-				_g2344 creation = new _g2344(typeName, cppType, typeArguments, "", false, false, false, false, false);
+				string cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
+				Copyright_LorriVik.Type creation = new Copyright_LorriVik.Type(typeName, cppType, typeArguments, "", false, false, false, false, false);
 
 				int expressionEnd = argumentsEnd + 1;
-				_g2344._g2388(creation, ref line, ref expressionStart, ref expressionEnd);
+				Copyright_LorriVik.Type.ConvertUsage(creation, ref line, ref expressionStart, ref expressionEnd);
 			}
 		}
 
@@ -3085,17 +3090,17 @@ namespace JavaToCPlusLogic
 					return;
 				}
 
-				if (_g962._g970(line, valuesIndex))
+				if (IdentifierHelper.IsPrecededByScopeResolution(line, valuesIndex))
 				{
 					string enumName = Copyright_LorriVik_g1241.Copyright_LorriVik_g1251(line, valuesIndex);
 
-					if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1646(enumName))
+					if (ElvaLin_g2456._g2420.IsEnumType(enumName))
 					{
-						int nameStart = Copyright_LorriVik_g501._g517(line, enumName, valuesIndex);
+						int nameStart = StringExtensions.LastIndexOfOrdinal(line, enumName, valuesIndex);
 						int closeParen = line.IndexOf(')', valuesIndex);
 						// For example, "Color.values()" becomes the helper class for Color plus
 						// "::values()".
-						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, nameStart, 1 + closeParen - nameStart, HelperClasses.EnumHelperClassName(enumName) + "::values()");
+						line = StringExtensions.ReplaceAt(line, nameStart, 1 + closeParen - nameStart, HelperClasses.EnumHelperClassName(enumName) + "::values()");
 					}
 				}
 			}
@@ -3103,24 +3108,24 @@ namespace JavaToCPlusLogic
 			int valueOfIndex = -1;
 			while ((valueOfIndex = _g1542.Copyright_LorriVik_g1581(line, "valueOf(", valueOfIndex + 1, true)) > -1)
 			{
-				if (_g962._g970(line, valueOfIndex))
+				if (IdentifierHelper.IsPrecededByScopeResolution(line, valueOfIndex))
 				{
 					int openParen = line.IndexOf('(', valueOfIndex);
-					int closeParen = _g107._g112(line, openParen);
+					int closeParen = BracketHelper.FindClosingBracket(line, openParen);
 
 					if (closeParen > -1)
 					{
-						string argument = _g107._g109(line, openParen, closeParen);
+						string argument = BracketHelper.GetBracketContents(line, openParen, closeParen);
 
 						// Only a valueOf with exactly one argument maps to enumFromString.
 						if (argument.Length > 0 && _g1542._g1578(argument, ',', false).Count == 1)
 						{
 							string enumName = Copyright_LorriVik_g1241.Copyright_LorriVik_g1251(line, valueOfIndex);
 
-							if (Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1646(enumName))
+							if (ElvaLin_g2456._g2420.IsEnumType(enumName))
 							{
-								int nameStart = Copyright_LorriVik_g501._g517(line, enumName, valueOfIndex);
-								line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, nameStart, 1 + closeParen - nameStart, HelperClasses.EnumHelperClassName(enumName) + "::enumFromString(" + argument + ")");
+								int nameStart = StringExtensions.LastIndexOfOrdinal(line, enumName, valueOfIndex);
+								line = StringExtensions.ReplaceAt(line, nameStart, 1 + closeParen - nameStart, HelperClasses.EnumHelperClassName(enumName) + "::enumFromString(" + argument + ")");
 							}
 						}
 					}
@@ -3152,7 +3157,7 @@ namespace JavaToCPlusLogic
 
 			string indent = _g1542._g1553(line);
 
-			Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.TryWithResourcesBlockReplaced);
+			Copyright_LorriVik_g1316._g1338(ConversionIssue.TryWithResourcesBlockReplaced);
 			if (hasCatch || hasFinally)
 			{
 				wrapInTry = true;
@@ -3167,14 +3172,14 @@ namespace JavaToCPlusLogic
 
 			resourceCode = "\r\n" + indent + "{";
 
-			var resources = _g1542._g1578(_g107._g109(line, openParen), ';', false);
+			var resources = _g1542._g1578(BracketHelper.GetBracketContents(line, openParen), ';', false);
 
 			for (var i = 0; i < resources.Count; i++)
 			{
 				string resource = resources[i].Trim();
 
 				string resourceName = "";
-				string firstWord = _g962._g972(resource, 0);
+				string firstWord = IdentifierHelper.GetQualifiedIdentifierForwards(resource, 0);
 
 				if (resource == firstWord)
 				{
@@ -3183,7 +3188,7 @@ namespace JavaToCPlusLogic
 				}
 				else
 				{
-					if (Copyright_LorriVik_g501._g508(Copyright_LorriVik_g501._g505(resource), firstWord + "="))
+					if (StringExtensions.StartsWithOrdinal(StringExtensions.RemoveSpaces(resource), firstWord + "="))
 					{
 						resourceName = firstWord;
 						_g643._g669(resourceName);
@@ -3201,15 +3206,15 @@ namespace JavaToCPlusLogic
 
 						// An unnamed "new Foo(...)" resource gets the generated name, so the code
 						// becomes "Foo <name> = new Foo(...);".
-						if (_g1542._g1558(resource, 0, _g288._g317, false, true))
+						if (_g1542._g1558(resource, 0, Keywords.NewKeyword, false, true))
 						{
-							firstWord = _g962._g972(resource.Substring(_g288._g317.Length), 0);
+							firstWord = IdentifierHelper.GetQualifiedIdentifierForwards(resource.Substring(Keywords.NewKeyword.Length), 0);
 							resourceName = Copyright_LorriVik_g2071._g2099;
 							resourceDeclaration = indent + firstWord + " " + resourceName + " = " + resource + ";";
 						}
 						else
 						{
-							resourceName = _g962.Copyright_LorriVik_g971(resource.Substring(firstWord.Length), 0);
+							resourceName = IdentifierHelper.GetIdentifierForwards(resource.Substring(firstWord.Length), 0);
 							resourceDeclaration = indent + resource + ";";
 						}
 
@@ -3229,7 +3234,7 @@ namespace JavaToCPlusLogic
 				// With a catch or finally, a try goes inside the new scope. A '}' for the scope is
 				// inserted after the original closing brace. The lines from the try through that
 				// brace move one unit deeper.
-				resourceCode = resourceCode + "\r\n" + indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + _g288._g338;
+				resourceCode = resourceCode + "\r\n" + indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Keywords.Try;
 
 				lines.Insert(closingBraceIndex + 1, indent + "}");
 
@@ -3247,22 +3252,22 @@ namespace JavaToCPlusLogic
 
 			if (openParen > -1)
 			{
-				string parameter = _g107._g109(line, openParen);
+				string parameter = BracketHelper.GetBracketContents(line, openParen);
 
 				//Handle multi-catch (Java 7).
 				if (parameter.IndexOf('|') > -1)
 				{
-					Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.MultiCatch);
+					Copyright_LorriVik_g1316._g1338(ConversionIssue.MultiCatch);
 				}
 				else
 				{
 					//Eliminate "final" from a catch parameter (Java 7).
-					if (Copyright_LorriVik_g501._g508(parameter, _g288.Copyright_LorriVik_g306 + " "))
+					if (StringExtensions.StartsWithOrdinal(parameter, Keywords.Final + " "))
 					{
-						parameter = parameter.Substring(_g288.Copyright_LorriVik_g306.Length + 1);
+						parameter = parameter.Substring(Keywords.Final.Length + 1);
 
 						line = _g1542._g1575(line, "(final ", "(", false, true);
-						Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.FinalCatchParameter);
+						Copyright_LorriVik_g1316._g1338(ConversionIssue.FinalCatchParameter);
 					}
 
 					int spaceIndex = parameter.IndexOf(' ');
@@ -3274,33 +3279,33 @@ namespace JavaToCPlusLogic
 						string typeName;
 						string generics;
 						string arrayRank;
-						_g1707.Copyright_LorriVik_g1751(parameter, out typeName, out generics, out arrayRank);
+						ExpressionHelper.SplitTypeName(parameter, out typeName, out generics, out arrayRank);
 
-						string cppType = _g2142._g2147(typeName);
+						string cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
 
 						// Unnamed catch parameters become e1, e2, and so on within a member,
 						// because each method or constructor header resets the counter.
-						string newParameter = _g288.Copyright_LorriVik_g296 + " " + cppType + generics + arrayRank + _g643._g687("&") + "e" + this.catchCounter.ToString();
+						string newParameter = Keywords.Const + " " + cppType + generics + arrayRank + _g643._g687("&") + "e" + this.catchCounter.ToString();
 
-						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, openParen + 1, parameter.Length, newParameter);
-						Copyright_LorriVik_g191._g197(ref line, cppType, this._g2284, "");
+						line = StringExtensions.ReplaceAt(line, openParen + 1, parameter.Length, newParameter);
+						Exceptions.AddIfSystemOrCustomException(ref line, cppType, this._g2284, "");
 					}
 					else
 					{
 						string typeText = parameter.Substring(0, spaceIndex);
 
 						string typeName, generics, arrayRank;
-						_g1707.Copyright_LorriVik_g1751(typeText, out typeName, out generics, out arrayRank);
+						ExpressionHelper.SplitTypeName(typeText, out typeName, out generics, out arrayRank);
 
-						string cppType = _g2142._g2147(typeName);
+						string cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
 
-						string newType = _g288.Copyright_LorriVik_g296 + " " + cppType + generics + arrayRank + _g643._g687("&");
+						string newType = Keywords.Const + " " + cppType + generics + arrayRank + _g643._g687("&");
 						string exceptionName = parameter.Substring(spaceIndex + 1);
 
 						line = _g1542._g1575(line, typeText + " " + exceptionName, newType + exceptionName, false, true);
 
-						Copyright_LorriVik_g191._g197(ref line, cppType, this._g2284, "");
-						Copyright_LorriVik_g2456._g2420._g2462(exceptionName, cppType, this._g2283.Count + 1, false, generics, arrayRank, false, typeName, false, false, false, false, false);
+						Exceptions.AddIfSystemOrCustomException(ref line, cppType, this._g2284, "");
+						ElvaLin_g2456._g2420._g2462(exceptionName, cppType, this._g2283.Count + 1, false, generics, arrayRank, false, typeName, false, false, false, false, false);
 					}
 				}
 			}
@@ -3318,7 +3323,7 @@ namespace JavaToCPlusLogic
 			skipLine = false;
 
 			bool suppressOriginal = false;
-			if (_g1542._g1584(line, _g288._g168, 0, true) > -1)
+			if (_g1542._g1584(line, Keywords.Static, 0, true) > -1)
 			{
 				//It's a static import, so write a comment to denote it.
 				if (this.typeMappings.Copyright_LorriVik_g426(line))
@@ -3334,7 +3339,7 @@ namespace JavaToCPlusLogic
 				else
 				{
 					string namespaceName;
-					if (Copyright_LorriVik_g401._g410(_g962._g969(line.TrimEnd(';', '.', '*'), -1), out namespaceName) && namespaceName.Length > 0 && !Copyright_LorriVik_g401._g414(namespaceName))
+					if (ImportManager.TryRegisterType(IdentifierHelper.GetQualifiedIdentifierBackwards(line.TrimEnd(';', '.', '*'), -1), out namespaceName) && namespaceName.Length > 0 && !ImportManager.IsKnownPackage(namespaceName))
 					{
 						string usingDirective = _g1542._g1553(line) + "using namespace " + namespaceName.Replace(".", "::") + ";";
 						this._g2282.Append("\r\n" + usingDirective);
@@ -3343,12 +3348,12 @@ namespace JavaToCPlusLogic
 							sourceBuilder.Append("\r\n" + usingDirective);
 						}
 
-						Copyright_LorriVik_g401.Copyright_LorriVik_g411(namespaceName);
+						ImportManager.AddImport(namespaceName);
 					}
 
-					Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.ImportStaticCannotBeConverted);
+					Copyright_LorriVik_g1316._g1338(ConversionIssue.ImportStaticCannotBeConverted);
 
-					line = _g133._g144(line);
+					line = CommentHelper.ReplaceWithEmptyMultiLineComment(line);
 				}
 			}
 			else
@@ -3356,15 +3361,15 @@ namespace JavaToCPlusLogic
 				if (line.Contains(".*"))
 				{
 					line = _g1542._g1575(line, ".*", "", false, true);
-					string packageName = _g962._g969(line.TrimEnd(';'), -1);
+					string packageName = IdentifierHelper.GetQualifiedIdentifierBackwards(line.TrimEnd(';'), -1);
 
-					if (Copyright_LorriVik_g401._g414(packageName))
+					if (ImportManager.IsKnownPackage(packageName))
 					{
 						skipLine = true;
 						return;
 					}
 
-					Copyright_LorriVik_g401.Copyright_LorriVik_g411(packageName, out bool alreadyImported);
+					ImportManager.AddImport(packageName, out bool alreadyImported);
 
 					if (Options._g1142._g1164(line))
 					{
@@ -3381,7 +3386,7 @@ namespace JavaToCPlusLogic
 
 						// Each package is written once. Repeats and packages that _g414 or the
 						// option reject are dropped.
-						line = _g1542._g1577(line, "import", _g288._g339 + " " + _g288.Copyright_LorriVik_g316, false, true);
+						line = _g1542._g1577(line, "import", Keywords.Using + " " + Keywords.NamespaceKeyword, false, true);
 					}
 				}
 				else
@@ -3401,28 +3406,28 @@ namespace JavaToCPlusLogic
 
 						if (splitHeaderAndSource)
 						{
-							string importedName = _g962._g969(line.TrimEnd(';', ' '), -1);
+							string importedName = IdentifierHelper.GetQualifiedIdentifierBackwards(line.TrimEnd(';', ' '), -1);
 
-							if (!Copyright_LorriVik_g2456._g2420._g2468(importedName, fileName))
+							if (!ElvaLin_g2456._g2420._g2468(importedName, fileName))
 							{
 								suppressOriginal = true;
 							}
 						}
 
-						qualifiedName = _g962._g969(line.TrimEnd(';'), -1);
+						qualifiedName = IdentifierHelper.GetQualifiedIdentifierBackwards(line.TrimEnd(';'), -1);
 
 						_g817._g825(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, false);
 
 						typeParameterCount = 0;
 						_g817._g824(qualifiedName, typeParameterCount);
-						alias = _g1707._g1758(qualifiedName);
+						alias = ExpressionHelper.GetSimpleTypeName(qualifiedName);
 
 						// A single-type import becomes an alias, as in "import a.b.Foo;" turning
-						// into "<_g339> <alias> = a::b::Foo;". The alias comes from _g1707._g1758.
-						line = _g1542._g1553(line) + _g288._g339 + " " + alias + " = " + qualifiedName.Replace(".", "::") + ";";
+						// into "<_g339> <alias> = a::b::Foo;". The alias comes from ExpressionHelper.GetSimpleTypeName.
+						line = _g1542._g1553(line) + Keywords.Using + " " + alias + " = " + qualifiedName.Replace(".", "::") + ";";
 					}
 
-					line = _g1542._g1577(line, "import", _g288._g339, false, true);
+					line = _g1542._g1577(line, "import", Keywords.Using, false, true);
 				}
 
 				line = line.Replace(".", "::");
@@ -3489,7 +3494,7 @@ namespace JavaToCPlusLogic
 				}
 
 				int genericStart = line.IndexOf('<', position);
-				int genericEnd = _g107._g130(line, genericStart);
+				int genericEnd = BracketHelper.FindClosingAngleBracket(line, genericStart);
 
 				if (genericEnd > -1)
 				{
@@ -3497,7 +3502,7 @@ namespace JavaToCPlusLogic
 					{
 						int argumentStart = line.IndexOf('(', genericEnd + 1);
 
-						int argumentEnd = _g107._g112(line, argumentStart);
+						int argumentEnd = BracketHelper.FindClosingBracket(line, argumentStart);
 
 						if (argumentEnd > -1)
 						{
@@ -3541,7 +3546,7 @@ namespace JavaToCPlusLogic
 				//Replace "(static_cast<type_name>(expression)).method()" with "static_cast<type_name>(expression).method()"
 				//Replace "(static_cast<type_name>(expression)).field" with "static_cast<type_name>(expression).field"
 
-				int closeIndex = _g107._g112(line, position);
+				int closeIndex = BracketHelper.FindClosingBracket(line, position);
 
 				if (closeIndex == -1)
 				{
@@ -3552,17 +3557,17 @@ namespace JavaToCPlusLogic
 				bool isMemberAccess = _g1542._g1597(line, afterCast) == '.';
 
 				// A "->" after the wrapped cast becomes '.', so both forms go through
-				// _g2344._g2388.
+				// Copyright_LorriVik.Type.ConvertUsage.
 				if (!isMemberAccess && _g1542._g1558(line, afterCast, "->", false, true))
 				{
-					line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, afterCast, "->".Length, ".");
+					line = StringExtensions.ReplaceAt(line, afterCast, "->".Length, ".");
 					isMemberAccess = true;
 				}
 
 				if (isMemberAccess)
 				{
 					int genericStart = line.IndexOf('<', position);
-					string castType = _g107._g109(line, genericStart);
+					string castType = BracketHelper.GetBracketContents(line, genericStart);
 					castType = castType.TrimEnd('*', '&', ' ');
 
 					if (castType.Length == 0)
@@ -3573,13 +3578,13 @@ namespace JavaToCPlusLogic
 					string typeName;
 					string generics;
 					string arrayRank;
-					_g1707.Copyright_LorriVik_g1751(castType, out typeName, out generics, out arrayRank);
+					ExpressionHelper.SplitTypeName(castType, out typeName, out generics, out arrayRank);
 
-					string cppType = _g2142._g2147(typeName);
+					string cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
 
-					_g2344 castInfo = new _g2344(typeName, cppType, generics, arrayRank, false, false, false, false, false);
+					Copyright_LorriVik.Type castInfo = new Copyright_LorriVik.Type(typeName, cppType, generics, arrayRank, false, false, false, false, false);
 
-					_g2344._g2388(castInfo, ref line, ref position, ref afterCast);
+					Copyright_LorriVik.Type.ConvertUsage(castInfo, ref line, ref position, ref afterCast);
 				}
 			}
 		}
@@ -3587,16 +3592,16 @@ namespace JavaToCPlusLogic
 		private void ConvertNewExpressions(ref string line)
 		{
 			int position = -1;
-			while ((position = _g1542._g1584(line, _g288._g317 + " ", position + 1, true)) > -1)
+			while ((position = _g1542._g1584(line, Keywords.NewKeyword + " ", position + 1, true)) > -1)
 			{
 				if (AppCore._g43)
 				{
 					return;
 				}
 
-				int typeStart = position + _g288._g317.Length + 1;
+				int typeStart = position + Keywords.NewKeyword.Length + 1;
 
-				string typeName = _g962._g972(line.Substring(typeStart), 0);
+				string typeName = IdentifierHelper.GetQualifiedIdentifierForwards(line.Substring(typeStart), 0);
 				if (typeName.Length == 0)
 				{
 					continue;
@@ -3613,7 +3618,7 @@ namespace JavaToCPlusLogic
 
 					string pointerKind = _g643._g688(typeName, false);
 
-					int bracketsEnd = _g107._g128(line, bracketIndex);
+					int bracketsEnd = BracketHelper.FindClosingSquareBracket(line, bracketIndex);
 
 					int initializerStart;
 					if (_g1542._g1597(line, bracketsEnd + 1) == '{')
@@ -3631,10 +3636,10 @@ namespace JavaToCPlusLogic
 					{
 						string sizedBrackets = _g643._g718(line, initializerStart);
 
-						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, bracketIndex, brackets.Length, sizedBrackets);
+						line = StringExtensions.ReplaceAt(line, bracketIndex, brackets.Length, sizedBrackets);
 						brackets = sizedBrackets;
 
-						bracketsEnd = _g107._g128(line, bracketIndex);
+						bracketsEnd = BracketHelper.FindClosingSquareBracket(line, bracketIndex);
 					}
 
 					int genericStart = _g1542.Copyright_LorriVik_g1581(line, '<', position);
@@ -3642,20 +3647,20 @@ namespace JavaToCPlusLogic
 					string generics;
 					if (genericStart > -1 && genericStart < bracketIndex)
 					{
-						generics = "<" + _g107._g108(line, genericStart) + ">";
-						generics = _g2328.Copyright_LorriVik_g2331(generics);
+						generics = "<" + BracketHelper.GetBracketContents(line, genericStart) + ">";
+						generics = OtherReplacements.FormatGenericArguments(generics);
 					}
 					else
 					{
 						generics = "";
 					}
 
-					int dimensions = _g107._g120(brackets, _g105.Square);
+					int dimensions = BracketHelper.BracketGroupCount(brackets, BracketType.Square);
 					bool hasSecondDimension;
 					if (dimensions > 1)
 					{
-						int secondStart = Copyright_LorriVik_g501._g512(brackets, "][") + 1;
-						hasSecondDimension = (_g107._g109(brackets, secondStart).Length > 0);
+						int secondStart = StringExtensions.IndexOfOrdinal(brackets, "][") + 1;
+						hasSecondDimension = (BracketHelper.GetBracketContents(brackets, secondStart).Length > 0);
 					}
 					else
 					{
@@ -3676,15 +3681,15 @@ namespace JavaToCPlusLogic
 						if (dimensions > 1)
 						{
 							int lastClose = brackets.LastIndexOf(']');
-							int lastOpen = _g107._g113(brackets, lastClose);
+							int lastOpen = BracketHelper.FindOpeningBracket(brackets, lastClose);
 
 							if (lastOpen > -1)
 							{
-								if (hasSecondDimension && _g107._g109(brackets, lastOpen) != "0")
+								if (hasSecondDimension && BracketHelper.GetBracketContents(brackets, lastOpen) != "0")
 								{
 									IReadOnlyList<string> sizes = Copyright_LorriVik_g851._g854(brackets);
-									_g1707.Copyright_LorriVik_g1751(line.Substring(typeStart, bracketIndex - typeStart).Trim(), out string elementTypeName, out string elementGenerics, out string _);
-									string elementType = _g2142._g2147(elementTypeName);
+									ExpressionHelper.SplitTypeName(line.Substring(typeStart, bracketIndex - typeStart).Trim(), out string elementTypeName, out string elementGenerics, out string _);
+									string elementType = JavaToCPlusTypes.ConvertTypeName(elementTypeName);
 
 									string creation = _g1168._g1173 + "::" + _g1168._g1174(elementType) + elementGenerics + "(";
 									for (int i = 1; i <= sizes.Count; i++)
@@ -3698,16 +3703,16 @@ namespace JavaToCPlusLogic
 									}
 									creation = creation + ")";
 
-									line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, position, 1 + bracketsEnd - position, creation);
+									line = StringExtensions.ReplaceAt(line, position, 1 + bracketsEnd - position, creation);
 
 									_g1168._g1172(elementType, elementGenerics, sizes);
-									Copyright_LorriVik_g1316._g1338(Copyright_LorriVik_g186.RectangularArrayInitialization);
+									Copyright_LorriVik_g1316._g1338(ConversionIssue.RectangularArrayInitialization);
 
 									continue;
 								}
 							}
 
-							int firstClose = _g107._g112(brackets, 0);
+							int firstClose = BracketHelper.FindClosingBracket(brackets, 0);
 
 							brackets = brackets.Substring(0, firstClose + 1);
 						}
@@ -3724,12 +3729,12 @@ namespace JavaToCPlusLogic
 									continue;
 								}
 
-								if (!_g107._g119(brackets, i, _g105.Square))
+								if (!BracketHelper.IsInsideBrackets(brackets, i, BracketType.Square))
 								{
 									continue;
 								}
 							}
-							else if (brackets[i] == ']' && (i == brackets.Length - 1 || !_g107._g119(brackets, i, _g105.Square)))
+							else if (brackets[i] == ']' && (i == brackets.Length - 1 || !BracketHelper.IsInsideBrackets(brackets, i, BracketType.Square)))
 							{
 								continue;
 							}
@@ -3741,7 +3746,7 @@ namespace JavaToCPlusLogic
 						bool hasEmptyInitializer;
 						if (initializerStart > -1)
 						{
-							hasEmptyInitializer = _g107._g109(line, initializerStart).Length == 0;
+							hasEmptyInitializer = BracketHelper.GetBracketContents(line, initializerStart).Length == 0;
 						}
 						else
 						{
@@ -3752,7 +3757,7 @@ namespace JavaToCPlusLogic
 						if (initializerStart > -1 && sizeExpression.Length == 0 && !hasEmptyInitializer)
 						{
 							//Handle initializations like 'int[] newArray = new int[] {0, 2, 4, 6, 8};'
-							newExpression = _g288._g317 + " " + arrayType;
+							newExpression = Keywords.NewKeyword + " " + arrayType;
 						}
 						else
 						{
@@ -3763,20 +3768,20 @@ namespace JavaToCPlusLogic
 								if (sizeExpression.Length == 0 || !_g1542._g1567(sizeExpression, ","))
 								{
 									//Handle initializations like 'int[] newArray = new int[] {};'
-									newExpression = _g288._g317 + " " + arrayType;
+									newExpression = Keywords.NewKeyword + " " + arrayType;
 								}
 								else
 								{
-									newExpression = _g288._g317 + " " + arrayType + "(" + sizeExpression + ")";
+									newExpression = Keywords.NewKeyword + " " + arrayType + "(" + sizeExpression + ")";
 								}
 							}
 							else
 							{
-								newExpression = _g288._g317 + " " + arrayType + "(" + sizeExpression + ")";
+								newExpression = Keywords.NewKeyword + " " + arrayType + "(" + sizeExpression + ")";
 							}
 						}
 
-						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, position, 1 + bracketsEnd - position, newExpression);
+						line = StringExtensions.ReplaceAt(line, position, 1 + bracketsEnd - position, newExpression);
 
 						//Fix the bracing code placement if there's an array creation that contains an initialization in curly braces.
 						line = _g1542._g1575(line, "  {", " {", false, true);
@@ -3784,79 +3789,79 @@ namespace JavaToCPlusLogic
 				}
 				else
 				{
-					string cppType = _g2142._g2147(typeName);
+					string cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
 					string typeArguments = "";
 
 					if (parenIndex > -1 && _g1542._g1599(line, parenIndex - 1) == '>')
 					{
 						int genericEnd = line.LastIndexOf('>', parenIndex - 1);
 
-						int genericStart = _g107.Copyright_LorriVik_g131(line, genericEnd);
+						int genericStart = BracketHelper.FindOpeningAngleBracket(line, genericEnd);
 
 						if (genericStart > -1)
 						{
 							typeArguments = line.Substring(genericStart, 1 + genericEnd - genericStart);
 
-							typeArguments = _g2328.Copyright_LorriVik_g2331(typeArguments);
+							typeArguments = OtherReplacements.FormatGenericArguments(typeArguments);
 						}
 					}
 
 					_g817._g824(cppType, _g944._g953(typeArguments));
 
-					Copyright_LorriVik_g191._g199(ref line, cppType, position, ref parenIndex);
+					Exceptions.ConstructorHandled(ref line, cppType, position, ref parenIndex);
 
 					// In a throw statement the new is removed, because C++ throws the object
-					// itself. For types accepted by _g194, a string argument is converted to bytes
+					// itself. For types accepted by IsSystemException, a string argument is converted to bytes
 					// according to the selected string type.
-					if (_g1542._g1558(line, 0, _g288._g335, true, true))
+					if (_g1542._g1558(line, 0, Keywords.Throw, true, true))
 					{
-						int afterNew = position + _g288._g317.Length;
-						string createdType = _g962._g972(line, afterNew);
+						int afterNew = position + Keywords.NewKeyword.Length;
+						string createdType = IdentifierHelper.GetQualifiedIdentifierForwards(line, afterNew);
 						if (createdType.Length > 0 && parenIndex > -1)
 						{
-							int closeParen = _g107._g112(line, parenIndex);
+							int closeParen = BracketHelper.FindClosingBracket(line, parenIndex);
 							if (closeParen > -1)
 							{
-								string arguments = _g107._g109(line, parenIndex, closeParen);
+								string arguments = BracketHelper.GetBracketContents(line, parenIndex, closeParen);
 
-								if (Copyright_LorriVik_g191._g194(createdType))
+								if (Exceptions.IsSystemException(createdType))
 								{
 									if (!_g1542._g1565(arguments) && _g1945._g1990(arguments))
 									{
 										parenIndex = line.IndexOf('(', afterNew);
-										closeParen = _g107._g112(line, parenIndex);
+										closeParen = BracketHelper.FindClosingBracket(line, parenIndex);
 
-										if (Options._g753.Copyright_LorriVik_g751 == Copyright_LorriVik_g751.StdWString)
+										if (Options._g753.Copyright_LorriVik_g751 == CppStringType.StdWString)
 										{
-											line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, parenIndex + 1, closeParen - parenIndex - 1, "std::wstring_convert<std::codecvt_utf8<wchar_t>, wchar_t>().to_bytes(" + arguments + ")");
+											line = StringExtensions.ReplaceAt(line, parenIndex + 1, closeParen - parenIndex - 1, "std::wstring_convert<std::codecvt_utf8<wchar_t>, wchar_t>().to_bytes(" + arguments + ")");
 										}
-										else if (Options._g753.Copyright_LorriVik_g751 == Copyright_LorriVik_g751.StdU16String)
+										else if (Options._g753.Copyright_LorriVik_g751 == CppStringType.StdU16String)
 										{
-											line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, parenIndex + 1, closeParen - parenIndex - 1, "std::wstring_convert<std::codecvt_utf8_utf16<char16_t>, char16_t>().to_bytes(" + arguments + ")");
+											line = StringExtensions.ReplaceAt(line, parenIndex + 1, closeParen - parenIndex - 1, "std::wstring_convert<std::codecvt_utf8_utf16<char16_t>, char16_t>().to_bytes(" + arguments + ")");
 										}
-										else if (Options._g753.Copyright_LorriVik_g751 == Copyright_LorriVik_g751.StdU32String)
+										else if (Options._g753.Copyright_LorriVik_g751 == CppStringType.StdU32String)
 										{
-											line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, parenIndex + 1, closeParen - parenIndex - 1, "std::wstring_convert<std::codecvt_utf8<char32_t>, char32_t>().to_bytes(" + arguments + ")");
+											line = StringExtensions.ReplaceAt(line, parenIndex + 1, closeParen - parenIndex - 1, "std::wstring_convert<std::codecvt_utf8<char32_t>, char32_t>().to_bytes(" + arguments + ")");
 										}
 									}
 								}
 								else
 								{
-									Copyright_LorriVik_g191._g197(ref line, createdType, this._g2284, arguments);
+									Exceptions.AddIfSystemOrCustomException(ref line, createdType, this._g2284, arguments);
 								}
 							}
 						}
 
-						line = line.Remove(position, _g288._g317.Length + 1);
+						line = line.Remove(position, Keywords.NewKeyword.Length + 1);
 					}
 					else if (_g643.Copyright_LorriVik_g671(line, position))
 					{
-						line = line.Remove(position, _g288._g317.Length + 1);
+						line = line.Remove(position, Keywords.NewKeyword.Length + 1);
 					}
-					else if (_g2142._g2145(cppType) && !(Copyright_LorriVik_g2456._g2420.Copyright_LorriVik_g1646(cppType)))
+					else if (JavaToCPlusTypes.IsValueType(cppType) && !(ElvaLin_g2456._g2420.IsEnumType(cppType)))
 					{
 						//Remove the 'new' keyword when the object type is a value type.
-						line = line.Remove(position, _g288._g317.Length + 1);
+						line = line.Remove(position, Keywords.NewKeyword.Length + 1);
 					}
 					else if (Options._g753._g814)
 					{
@@ -3864,7 +3869,7 @@ namespace JavaToCPlusLogic
 						// "std::make_shared<Foo<Bar>>(x)". Only the text from new to the end of
 						// the type is replaced. An unclosed '<' ends the whole method, so later
 						// new expressions in the line stay as they are.
-						int typeNameStart = Copyright_LorriVik_g501._g512(line, typeName, position);
+						int typeNameStart = StringExtensions.IndexOfOrdinal(line, typeName, position);
 						int typeNameEnd = typeNameStart + typeName.Length;
 
 						int typeEnd;
@@ -3872,7 +3877,7 @@ namespace JavaToCPlusLogic
 						{
 							int genericStart = line.IndexOf('<', typeNameEnd);
 
-							int genericEnd = _g107._g130(line, genericStart);
+							int genericEnd = BracketHelper.FindClosingAngleBracket(line, genericStart);
 
 							if (genericEnd > -1)
 							{
@@ -3891,11 +3896,11 @@ namespace JavaToCPlusLogic
 
 						string fullType = line.Substring(typeNameStart, 1 + typeEnd - typeNameStart);
 
-						line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, position, 1 + typeEnd - position, "std::make_shared<" + fullType + ">");
+						line = StringExtensions.ReplaceAt(line, position, 1 + typeEnd - position, "std::make_shared<" + fullType + ">");
 					}
-					else if (this._g2278 && _g107._g119(line, position, _g105.Round) && !Options._g753._g814)
+					else if (this._g2278 && BracketHelper.IsInsideBrackets(line, position, BracketType.Round) && !Options._g753._g814)
 					{
-						int closeParen = _g107._g112(line, parenIndex);
+						int closeParen = BracketHelper.FindClosingBracket(line, parenIndex);
 
 						if (closeParen > -1 && closeParen + 1 < line.Length)
 						{
@@ -3903,7 +3908,7 @@ namespace JavaToCPlusLogic
 
 							if (followingChar == ',' || followingChar == ')')
 							{
-								if (!_g1090._g1114(line) || _g1542._g1558(line, 0, _g288._g312, true, true) || _g1542._g1558(line, 0, _g288._g344, true, true))
+								if (!_g1090._g1114(line) || _g1542._g1558(line, 0, Keywords.If, true, true) || _g1542._g1558(line, 0, Keywords.While, true, true))
 								{
 									_g643._g714(ref line, ref position, cppType, typeArguments, parenIndex, closeParen);
 								}
@@ -3921,10 +3926,10 @@ namespace JavaToCPlusLogic
 		/// </summary>
 		private void AddOuterInstanceMembers(string line, string className, List<string> lines, int lineIndex, string baseClass)
 		{
-			if (_g272._g279(lines, "{", lineIndex, true, false, out int braceIndex, "", false))
+			if (CodeBlockHelper.FindInBlock(lines, "{", lineIndex, true, false, out int braceIndex, "", false))
 			{
 				string indent = _g1542._g1553(line);
-				if (_g2419._g2420.Copyright_LorriVik_g1501 > 0 && indent.Length > Copyright_LorriVik_g2071.Copyright_LorriVik_g2086.Length)
+				if (EnclosingTypes.Instance.NamespaceDepth > 0 && indent.Length > Copyright_LorriVik_g2071.Copyright_LorriVik_g2086.Length)
 				{
 					// One indent unit is taken off because inserted lines pass through _g2289
 					// later. That method adds the namespace unit again when the same counter is
@@ -3932,15 +3937,15 @@ namespace JavaToCPlusLogic
 					indent = indent.Substring(Copyright_LorriVik_g2071.Copyright_LorriVik_g2086.Length);
 				}
 
-				string outerClass = _g2419._g2420._g1508;
-				string outerGenerics = _g2419._g2420.Copyright_LorriVik_g471;
+				string outerClass = EnclosingTypes.Instance.OuterClassPath;
+				string outerGenerics = EnclosingTypes.Instance.UsingList;
 
 				int insertIndex = braceIndex + 1;
 				lines.Insert(insertIndex, indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "private " + outerClass + outerGenerics + " outerInstance;");
 				insertIndex++;
 				lines.Insert(insertIndex, "");
 
-				_g2503 classInfo = Copyright_LorriVik_g2456._g2420._g1630;
+				MiscellaneousStatements classInfo = ElvaLin_g2456._g2420.CurrentDataType;
 				if (classInfo == null || !(classInfo._g492))
 				{
 					insertIndex++;
@@ -3950,7 +3955,7 @@ namespace JavaToCPlusLogic
 
 					if (baseClass.Length > 0)
 					{
-						_g2503 baseClassInfo = Copyright_LorriVik_g2456._g2420._g1632(baseClass);
+						MiscellaneousStatements baseClassInfo = ElvaLin_g2456._g2420.FindDataType(baseClass);
 
 						if (baseClassInfo != null && baseClassInfo._g488)
 						{
@@ -3973,11 +3978,11 @@ namespace JavaToCPlusLogic
 		/// A pending label goes to the first block that is not a class, enum, interface, method or
 		/// constructor, and is cleared once handed over.
 		/// </summary>
-		public void _g2322(_g2148 blockType, out string label)
+		public void _g2322(BlockType blockType, out string label)
 		{
 			label = "";
 
-			if (blockType != _g2148.ClassBlock && blockType != _g2148.EnumBlock && blockType != _g2148.InterfaceBlock && blockType != _g2148.MethodBlock && blockType != _g2148.ConstructorBlock)
+			if (blockType != BlockType.ClassBlock && blockType != BlockType.EnumBlock && blockType != BlockType.InterfaceBlock && blockType != BlockType.MethodBlock && blockType != BlockType.ConstructorBlock)
 			{
 				if (this.pendingLabel.Length > 0)
 				{
@@ -3991,7 +3996,7 @@ namespace JavaToCPlusLogic
 		/// Reports which kind of block closed. restoreHeaderBuilder is set only for methods and
 		/// constructors.
 		/// </summary>
-		private _g2149 PopBlock(List<string> lines, int lineIndex, bool requireWaitingForClosingBrace, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out bool restoreHeaderBuilder)
+		private BlockState PopBlock(List<string> lines, int lineIndex, bool requireWaitingForClosingBrace, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out bool restoreHeaderBuilder)
 		{
 			closedClass = false;
 			closedMethod = false;
@@ -4009,55 +4014,55 @@ namespace JavaToCPlusLogic
 			var block = this._g2283.Pop();
 			if (requireWaitingForClosingBrace)
 			{
-				if (block._g2157 != _g850.WaitingForClosingBrace)
+				if (block.Status != TypeParseState.WaitingForClosingBrace)
 				{
 					return null;
 				}
 			}
 
-			switch (block.Copyright_LorriVik_g2156)
+			switch (block.State)
 			{
-				case _g2148.MethodBlock:
-				case _g2148.ConstructorBlock:
+				case BlockType.MethodBlock:
+				case BlockType.ConstructorBlock:
 
 					closedMethod = true;
 					restoreHeaderBuilder = true;
 					break;
-				case _g2148.EnumBlock:
+				case BlockType.EnumBlock:
 
 					closedEnum = true;
 					break;
-				case _g2148.InterfaceBlock:
+				case BlockType.InterfaceBlock:
 
 					closedInterface = true;
 					break;
-				case _g2148.ClassBlock:
+				case BlockType.ClassBlock:
 
 					closedClass = true;
 					break;
-				case _g2148.UnknownBlock:
+				case BlockType.UnknownBlock:
 
 					// the block wasn't recognized, so do nothing
 					break;
-				case _g2148.LockBlock:
+				case BlockType.LockBlock:
 					break;
-				case _g2148.IfBlock:
+				case BlockType.IfBlock:
 					break;
-				case _g2148.ElseIfBlock:
+				case BlockType.ElseIfBlock:
 					break;
-				case _g2148.ElseBlock:
+				case BlockType.ElseBlock:
 					break;
-				case _g2148.SwitchBlock:
+				case BlockType.SwitchBlock:
 					break;
-				case _g2148.DoWhileBlock:
+				case BlockType.DoWhileBlock:
 					break;
-				case _g2148.WhileBlock:
+				case BlockType.WhileBlock:
 					break;
-				case _g2148.ForBlock:
+				case BlockType.ForBlock:
 					break;
-				case _g2148.TryBlock:
+				case BlockType.TryBlock:
 					break;
-				case _g2148.CatchBlock:
+				case BlockType.CatchBlock:
 
 					break;
 			}

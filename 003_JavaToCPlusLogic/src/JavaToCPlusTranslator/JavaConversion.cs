@@ -308,7 +308,7 @@ namespace JavaToCPlusTranslator
                     if (arrowIndex > 0 && StringHelper.PreviousNonSpaceChar(line, arrowIndex - 1) == ')')
                     {
                         var closeParen = line.LastIndexOf(')', arrowIndex - 1);
-                        var openParen = BracketHelper.OpeningBracketIndex(line, closeParen);
+                        var openParen = BracketHelper.FindOpeningBracket(line, closeParen);
                         if ((openParen == 0 || string.IsNullOrWhiteSpace(line.Substring(0, openParen))) && StringHelper.NextNonSpaceChar(line, openParen + 1) == '*')
                             continue;
                     }
@@ -397,7 +397,7 @@ namespace JavaToCPlusTranslator
                             joined += current;
 
                             var braceIndex = joined.IndexOf('{');
-                            if (BracketHelper.ClosingBracketIndex(joined, braceIndex) > -1)
+                            if (BracketHelper.FindClosingBracket(joined, braceIndex) > -1)
                             {
                                 var trailing = "";
 
@@ -1016,7 +1016,7 @@ namespace JavaToCPlusTranslator
                 if (methodName == "Equals" || methodName == "ToString" || methodName == "GetHashCode")
                 {
                     var openParen = line.IndexOf('(');
-                    var parameters = BracketHelper.BracketContents(line, openParen);
+                    var parameters = BracketHelper.GetBracketContents(line, openParen);
 
                     if (methodName == "Equals")
                     {
@@ -1032,7 +1032,7 @@ namespace JavaToCPlusTranslator
                 if (methodName == "equals" || methodName == "toString" || methodName == "hashCode" || methodName == "clone")
                 {
                     var openParen = line.IndexOf('(');
-                    var parameters = BracketHelper.BracketContents(line, openParen);
+                    var parameters = BracketHelper.GetBracketContents(line, openParen);
 
                     if (methodName == "equals")
                     {
@@ -1060,11 +1060,11 @@ namespace JavaToCPlusTranslator
                     return;
 
                 var openBracket = line.IndexOf('[', index);
-                var closeBracket = BracketHelper.ClosingBracketIndex(line, openBracket);
+                var closeBracket = BracketHelper.FindClosingBracket(line, openBracket);
                 if (closeBracket == -1)
                     return;
 
-                var arguments = BracketHelper.BracketContents(line, openBracket, closeBracket);
+                var arguments = BracketHelper.GetBracketContents(line, openBracket, closeBracket);
                 line = TextHelper.ReplaceAt(line, openBracket, 1 + closeBracket - openBracket, "->operator[](" + arguments + ")");
             }
         }
@@ -1083,11 +1083,11 @@ namespace JavaToCPlusTranslator
                     return;
 
                 var openBracket = line.IndexOf('[', index);
-                var closeBracket = BracketHelper.ClosingBracketIndex(line, openBracket);
+                var closeBracket = BracketHelper.FindClosingBracket(line, openBracket);
                 if (closeBracket == -1)
                     return;
 
-                var arguments = BracketHelper.BracketContents(line, openBracket, closeBracket);
+                var arguments = BracketHelper.GetBracketContents(line, openBracket, closeBracket);
                 line = TextHelper.ReplaceAt(line, index, 1 + closeBracket - index, "this->operator[](" + arguments + ")");
             }
 
@@ -1293,7 +1293,7 @@ namespace JavaToCPlusTranslator
         {
             if (type.EndsWith('>'))
             {
-                var openAngle = BracketHelper.OpeningBracketIndex(type, type.Length - 1);
+                var openAngle = BracketHelper.FindOpeningBracket(type, type.Length - 1);
                 if (openAngle > -1)
                     type = type.Substring(0, openAngle).TrimEnd();
             }
@@ -1384,7 +1384,7 @@ namespace JavaToCPlusTranslator
         {
             if (elementType.EndsWith('>'))
             {
-                var openAngle = BracketHelper.OpeningBracketIndex(elementType, elementType.Length - 1);
+                var openAngle = BracketHelper.FindOpeningBracket(elementType, elementType.Length - 1);
                 if (openAngle > -1)
                     elementType = elementType.Substring(0, openAngle).TrimEnd();
             }
@@ -1460,7 +1460,7 @@ namespace JavaToCPlusTranslator
                 // expression being accessed is what gets looked up.
                 if (qualifier[0] == '(')
                 {
-                    var closeParen = BracketHelper.ClosingBracketIndex(qualifier, 0);
+                    var closeParen = BracketHelper.FindClosingBracket(qualifier, 0);
                     if (closeParen > -1 && closeParen < qualifier.Length - 1 && IdentifierHelper.IsIdentifierStartChar(StringHelper.NextNonSpaceChar(qualifier, closeParen + 1)))
                         qualifier = qualifier.Substring(closeParen + 1).TrimStart();
                 }
@@ -1540,7 +1540,7 @@ namespace JavaToCPlusTranslator
                 // qualifier ending in ')' that does not start with '(' is a call result.
                 if (qualifier.EndsWith(']'))
                 {
-                    var openBracket = BracketHelper.OpeningSquareBracketsIndex(qualifier, qualifier.Length - 1);
+                    var openBracket = BracketHelper.FindOpeningSquareBracket(qualifier, qualifier.Length - 1);
                     target = qualifier.Substring(0, openBracket).TrimEnd();
                     isIndexed = true;
                 }
@@ -1612,7 +1612,7 @@ namespace JavaToCPlusTranslator
                     if (afterMember < line.Length && StringHelper.NextNonSpaceChar(line, afterMember) == '(')
                     {
                         var openParen = line.IndexOf('(', afterMember);
-                        var closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
+                        var closeParen = BracketHelper.FindClosingBracket(line, openParen);
                         if (closeParen > -1)
                             signature = member + line.Substring(openParen, 1 + closeParen - openParen);
                     }
@@ -1649,7 +1649,7 @@ namespace JavaToCPlusTranslator
                     // An element taken from a "->Items" collection by index gets "->".
                     if (qualifier.EndsWith(']'))
                     {
-                        var openBracket = BracketHelper.OpeningBracketIndex(qualifier, qualifier.Length - 1);
+                        var openBracket = BracketHelper.FindOpeningBracket(qualifier, qualifier.Length - 1);
                         if (openBracket > -1 && TextHelper.EndsWithOrdinal(qualifier.Substring(0, openBracket).TrimEnd(), "->Items"))
                         {
                             line = TextHelper.ReplaceCharAt(line, dotIndex, "->");
@@ -2077,7 +2077,7 @@ namespace JavaToCPlusTranslator
                 if (StringHelper.NextNonSpaceChar(line, afterType) == '<')
                 {
                     var openAngle = line.IndexOf('<', afterType);
-                    var closeAngle = BracketHelper.ClosingAngleIndex(line, openAngle);
+                    var closeAngle = BracketHelper.FindClosingAngleBracket(line, openAngle);
                     if (closeAngle == -1 || closeAngle == line.Length - 1)
                         return;
 
@@ -2089,7 +2089,7 @@ namespace JavaToCPlusTranslator
 
                 if (openParen > -1)
                 {
-                    var closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
+                    var closeParen = BracketHelper.FindClosingBracket(line, openParen);
                     if (closeParen == -1 || closeParen == line.Length - 1)
                         return;
 
@@ -2214,8 +2214,8 @@ namespace JavaToCPlusTranslator
                 return;
             }
 
-            var openBracket = BracketHelper.OpeningBracketIndex(line, bracketEnd);
-            var contents = BracketHelper.BracketContents(line, openBracket, bracketEnd);
+            var openBracket = BracketHelper.FindOpeningBracket(line, bracketEnd);
+            var contents = BracketHelper.GetBracketContents(line, openBracket, bracketEnd);
 
             // Nothing changes when the line's last bracket pair holds anything but commas, or when
             // a brace initializer follows.
@@ -2236,10 +2236,10 @@ namespace JavaToCPlusTranslator
                 if (AppCore.CancellationPending)
                     return;
 
-                var closeBracket = BracketHelper.ClosingBracketIndex(brackets, bracketIndex);
+                var closeBracket = BracketHelper.FindClosingBracket(brackets, bracketIndex);
                 if (closeBracket > -1)
                 {
-                    var dimension = BracketHelper.BracketContents(brackets, bracketIndex);
+                    var dimension = BracketHelper.GetBracketContents(brackets, bracketIndex);
                     if (dimension == "0")
                     {
                         hasZeroDimension = true;
@@ -2530,10 +2530,10 @@ namespace JavaToCPlusTranslator
         /// </summary>
         public static string InitializerRank(string line, int braceIndex)
         {
-            var closeBrace = BracketHelper.ClosingBracketIndex(line, braceIndex);
+            var closeBrace = BracketHelper.FindClosingBracket(line, braceIndex);
             if (closeBrace > -1)
             {
-                var contents = BracketHelper.BracketContents(line, braceIndex, closeBrace);
+                var contents = BracketHelper.GetBracketContents(line, braceIndex, closeBrace);
                 if (contents.Length > 0)
                     return "[" + StringHelper.SplitTopLevel(contents, ',', false).Count.ToString() + "]";
             }
@@ -2632,7 +2632,7 @@ namespace JavaToCPlusTranslator
         /// "static_cast&lt;Foo*&gt;(p)" gives "std::static_pointer_cast&lt;Foo&gt;(p)". A '*' as
         /// the last character of the line ends the scan.
         /// </summary>
-        public static void ConvertPointersToSharedPointers(ref string line, HeaderRequirements requirements)
+        public static void ConvertPointersToSharedPointers(ref string line, IncludeTracker requirements)
         {
             if (!Options.Cpp.UseSmartPointers)
                 return;
@@ -2649,16 +2649,16 @@ namespace JavaToCPlusTranslator
                 if (next == '>')
                 {
                     var angleIndex = line.IndexOf('>', starIndex + 1);
-                    openingAngle = BracketHelper.OpeningAngleIndex(line, angleIndex);
+                    openingAngle = BracketHelper.FindOpeningAngleBracket(line, angleIndex);
                 }
                 else if (next == '(')
                 {
                     var openParen = line.IndexOf('(', starIndex + 1);
-                    var closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
+                    var closeParen = BracketHelper.FindClosingBracket(line, openParen);
                     if (closeParen > -1 && StringHelper.NextNonSpaceChar(line, closeParen + 1) == '>')
                     {
                         var angleIndex = line.IndexOf('>', closeParen + 1);
-                        openingAngle = BracketHelper.OpeningAngleIndex(line, angleIndex);
+                        openingAngle = BracketHelper.FindOpeningAngleBracket(line, angleIndex);
                     }
                 }
                 else if (next == ',' && line.IndexOf('>', starIndex + 1) > starIndex)
@@ -3014,7 +3014,7 @@ namespace JavaToCPlusTranslator
 
                             if (FormatMethods.IsFormatMethod(methodName))
                             {
-                                var closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
+                                var closeParen = BracketHelper.FindClosingBracket(line, openParen);
                                 if (closeParen <= -1)
                                     continue;
 
@@ -3258,13 +3258,13 @@ namespace JavaToCPlusTranslator
                     continue;
 
                 var declarationOpen = declaration.IndexOf('<', 0);
-                var declarationClose = BracketHelper.ClosingAngleIndex(declaration, declarationOpen);
+                var declarationClose = BracketHelper.FindClosingAngleBracket(declaration, declarationOpen);
                 if (declarationClose <= -1 || !IdentifierHelper.IsIdentifier(declaration.Substring(declarationClose + 1).Trim()))
                     continue;
 
                 var valueOpen = line.IndexOf('<', assignmentIndex);
-                var valueClose = BracketHelper.ClosingAngleIndex(line, valueOpen);
-                if (valueClose <= -1 || BracketHelper.BracketContents(declaration, declarationOpen, declarationClose) != BracketHelper.BracketContents(line, valueOpen, valueClose))
+                var valueClose = BracketHelper.FindClosingAngleBracket(line, valueOpen);
+                if (valueClose <= -1 || BracketHelper.GetBracketContents(declaration, declarationOpen, declarationClose) != BracketHelper.GetBracketContents(line, valueOpen, valueClose))
                     continue;
 
                 if (endsWithCall)
@@ -3313,11 +3313,11 @@ namespace JavaToCPlusTranslator
                     return;
 
                 var openAngle = arrayIndex + "array".Length;
-                var arguments = StringHelper.SplitTopLevel(BracketHelper.BracketContents(line, openAngle), ',', false);
+                var arguments = StringHelper.SplitTopLevel(BracketHelper.GetBracketContents(line, openAngle), ',', false);
 
                 if (Options.Cpp.UseVectorsForArrays && arguments.Count <= 2)
                 {
-                    var closeAngle = BracketHelper.ClosingAngleIndex(line, openAngle);
+                    var closeAngle = BracketHelper.FindClosingAngleBracket(line, openAngle);
                     if (closeAngle == -1)
                         return;
 
@@ -3416,7 +3416,7 @@ namespace JavaToCPlusTranslator
 
                         if (elementType.EndsWith(']'))
                         {
-                            var bracketStart = BracketHelper.OpeningSquareBracketsIndex(elementType, elementType.Length - 1);
+                            var bracketStart = BracketHelper.FindOpeningSquareBracket(elementType, elementType.Length - 1);
                             if (bracketStart > -1)
                             {
                                 nestedRank = 1;
@@ -3432,7 +3432,7 @@ namespace JavaToCPlusTranslator
                         rank++;
 
                     var isReference = false;
-                    var closeAngle = BracketHelper.ClosingAngleIndex(line, openAngle);
+                    var closeAngle = BracketHelper.FindClosingAngleBracket(line, openAngle);
                     var rest = line.Substring(closeAngle + 1).TrimStart('*', ' ');
 
                     if (!string.IsNullOrWhiteSpace(rest))
@@ -3527,11 +3527,11 @@ namespace JavaToCPlusTranslator
                     continue;
 
                 var openAngle = line.IndexOf('<', afterKeyword);
-                var closeAngle = BracketHelper.ClosingAngleIndex(line, openAngle);
+                var closeAngle = BracketHelper.FindClosingAngleBracket(line, openAngle);
                 if (closeAngle == -1)
                     return;
 
-                var typeArguments = BracketHelper.BracketContents(line, openAngle, closeAngle);
+                var typeArguments = BracketHelper.GetBracketContents(line, openAngle, closeAngle);
                 if (typeArguments.Length == 0)
                     return;
 
@@ -3547,14 +3547,14 @@ namespace JavaToCPlusTranslator
                         if (nextChar == '{')
                         {
                             var openBrace = line.IndexOf('{', closeAngle + 1);
-                            var closeBrace = BracketHelper.ClosingBracketIndex(line, openBrace);
-                            if (closeBrace > -1 && !StringHelper.ConsistsOf(BracketHelper.BracketContents(line, openBrace, closeBrace), "{},"))
+                            var closeBrace = BracketHelper.FindClosingBracket(line, openBrace);
+                            if (closeBrace > -1 && !StringHelper.ConsistsOf(BracketHelper.GetBracketContents(line, openBrace, closeBrace), "{},"))
                                 line = TextHelper.ReplaceAt(line, openBrace, 1 + closeBrace - openBrace, "()");
                         }
                         else if (nextChar == '(')
                         {
                             var openParen = line.IndexOf('(', closeAngle + 1);
-                            var closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
+                            var closeParen = BracketHelper.FindClosingBracket(line, openParen);
 
                             if (closeParen + 1 == line.Length)
                             {
@@ -3588,10 +3588,10 @@ namespace JavaToCPlusTranslator
                                 // "(n) {}" loses its empty braces and becomes a plain vector
                                 // creation. "(n) {a, b}" keeps only the brace list.
                                 var openBrace = line.IndexOf('{', closeParen + 1);
-                                var closeBrace = BracketHelper.ClosingBracketIndex(line, openBrace);
+                                var closeBrace = BracketHelper.FindClosingBracket(line, openBrace);
                                 if (closeBrace > -1)
                                 {
-                                    if (BracketHelper.BracketContents(line, openBrace, closeBrace).Length == 0)
+                                    if (BracketHelper.GetBracketContents(line, openBrace, closeBrace).Length == 0)
                                     {
                                         line = line.Remove(openBrace, 1 + closeBrace - openBrace);
                                         if (openBrace > 0 && line[openBrace - 1] == ' ')
@@ -3627,7 +3627,7 @@ namespace JavaToCPlusTranslator
                     if (closeAngle + 1 < line.Length && StringHelper.NextNonSpaceChar(line, closeAngle + 1) == '(')
                     {
                         var openParen = StringHelper.IndexOfCode(line, '(', closeAngle);
-                        var sizes = StringHelper.SplitTopLevel(BracketHelper.BracketContents(line, openParen), ',', false);
+                        var sizes = StringHelper.SplitTopLevel(BracketHelper.GetBracketContents(line, openParen), ',', false);
 
                         dimensions = "[";
                         for (var i = 0; i < sizes.Count; i++)
@@ -3639,7 +3639,7 @@ namespace JavaToCPlusTranslator
                         }
 
                         dimensions += "]";
-                        endIndex = BracketHelper.ClosingBracketIndex(line, openParen);
+                        endIndex = BracketHelper.FindClosingBracket(line, openParen);
                     }
                     else
                     {
@@ -3661,7 +3661,7 @@ namespace JavaToCPlusTranslator
                     if (StringHelper.NextNonSpaceChar(line, endIndex + 1) == '[')
                     {
                         var openBracket = line.IndexOf('[', endIndex + 1);
-                        var closeBracket = BracketHelper.ClosingSquareBracketsIndex(line, openBracket);
+                        var closeBracket = BracketHelper.FindClosingSquareBracket(line, openBracket);
                         line = line.Insert(closeBracket + 1, dimensions);
                         line = TextHelper.ReplaceAt(line, newIndex, 1 + endIndex - newIndex, "new " + elementType);
                     }
@@ -3680,13 +3680,13 @@ namespace JavaToCPlusTranslator
         public static void ConvertIndexOfComparison(ref string line, ref int expressionStart, ref int methodIndex)
         {
             var openParen = line.IndexOf('(', methodIndex);
-            var closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
+            var closeParen = BracketHelper.FindClosingBracket(line, openParen);
 
             if (closeParen > -1 && closeParen <= line.Length - 1)
             {
                 if (SourceLanguage.IsCSharp)
                 {
-                    var arguments = StringHelper.SplitTopLevel(BracketHelper.BracketContents(line, openParen, closeParen), ',', false);
+                    var arguments = StringHelper.SplitTopLevel(BracketHelper.GetBracketContents(line, openParen, closeParen), ',', false);
                     if (arguments.Count == 2)
                     {
                         // C++ find compares ordinally already, so a trailing
@@ -3694,7 +3694,7 @@ namespace JavaToCPlusTranslator
                         if (arguments[1].Trim() == "StringComparison.Ordinal" || arguments[1].Trim() == "System.StringComparison.Ordinal")
                         {
                             line = TextHelper.ReplaceAt(line, openParen + 1, closeParen - openParen - 1, arguments[0].Trim());
-                            closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
+                            closeParen = BracketHelper.FindClosingBracket(line, openParen);
                         }
                     }
                     else if (arguments.Count == 3)
@@ -3702,7 +3702,7 @@ namespace JavaToCPlusTranslator
                         if (arguments[2].Trim() == "StringComparison.Ordinal" || arguments[2].Trim() == "System.StringComparison.Ordinal")
                         {
                             line = TextHelper.ReplaceAt(line, openParen + 1, closeParen - openParen - 1, arguments[0].Trim() + ", " + arguments[1].Trim());
-                            closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
+                            closeParen = BracketHelper.FindClosingBracket(line, openParen);
                         }
                     }
                 }

@@ -57,7 +57,9 @@ namespace LorriVik
         RectangularVectors,
         StringBuilderHelper,
         StringHelper,
-        VectorHelper
+        VectorHelper,
+        MathTanHelper,
+        Scanner
     }
 
     /// <summary>
@@ -170,7 +172,8 @@ namespace LorriVik
         FieldDeclaration,
         APIDeclaration,
         ImportStatement,
-        PackageStatement
+        PackageStatement,
+        None
     }
 
     /// <summary>

@@ -23,11 +23,11 @@ namespace Options
             {
                 // true is passed as the fallback here and for the four snippet import options
                 // below.
-                return _g1805._g1842(UsePrimitivesForGenericTypeArgsKey, true);
+                return DorbevoOptions.GetOption(UsePrimitivesForGenericTypeArgsKey, true);
             }
             set
             {
-                _g1805.Copyright_LorriVik_g1846(UsePrimitivesForGenericTypeArgsKey, value);
+                DorbevoOptions.SetOption(UsePrimitivesForGenericTypeArgsKey, value);
             }
         }
 
@@ -36,11 +36,11 @@ namespace Options
         {
             get
             {
-                return _g1805._g1842(AssumeJavaUtilImportKey, true);
+                return DorbevoOptions.GetOption(AssumeJavaUtilImportKey, true);
             }
             set
             {
-                _g1805.Copyright_LorriVik_g1846(AssumeJavaUtilImportKey, value);
+                DorbevoOptions.SetOption(AssumeJavaUtilImportKey, value);
             }
         }
 
@@ -49,11 +49,11 @@ namespace Options
         {
             get
             {
-                return _g1805._g1842(AssumeJavaUtilConcurrentImportKey, true);
+                return DorbevoOptions.GetOption(AssumeJavaUtilConcurrentImportKey, true);
             }
             set
             {
-                _g1805.Copyright_LorriVik_g1846(AssumeJavaUtilConcurrentImportKey, value);
+                DorbevoOptions.SetOption(AssumeJavaUtilConcurrentImportKey, value);
             }
         }
 
@@ -62,11 +62,11 @@ namespace Options
         {
             get
             {
-                return _g1805._g1842(AssumeJavaUtilFunctionImportKey, true);
+                return DorbevoOptions.GetOption(AssumeJavaUtilFunctionImportKey, true);
             }
             set
             {
-                _g1805.Copyright_LorriVik_g1846(AssumeJavaUtilFunctionImportKey, value);
+                DorbevoOptions.SetOption(AssumeJavaUtilFunctionImportKey, value);
             }
         }
 
@@ -75,11 +75,11 @@ namespace Options
         {
             get
             {
-                return _g1805._g1842(AssumeJavaUtilStreamImportKey, true);
+                return DorbevoOptions.GetOption(AssumeJavaUtilStreamImportKey, true);
             }
             set
             {
-                _g1805.Copyright_LorriVik_g1846(AssumeJavaUtilStreamImportKey, value);
+                DorbevoOptions.SetOption(AssumeJavaUtilStreamImportKey, value);
             }
         }
 
@@ -90,11 +90,11 @@ namespace Options
             {
                 // The tags default to empty, and each tag handler below does nothing while its tag
                 // is empty.
-                return _g1805.Copyright_LorriVik_g1841(DeleteCodeTagKey, "");
+                return DorbevoOptions.GetOption(DeleteCodeTagKey, "");
             }
             set
             {
-                _g1805._g1845(DeleteCodeTagKey, value);
+                DorbevoOptions.SetOption(DeleteCodeTagKey, value);
             }
         }
 
@@ -103,11 +103,11 @@ namespace Options
         {
             get
             {
-                return _g1805.Copyright_LorriVik_g1841(CommentCodeTagKey, "");
+                return DorbevoOptions.GetOption(CommentCodeTagKey, "");
             }
             set
             {
-                _g1805._g1845(CommentCodeTagKey, value);
+                DorbevoOptions.SetOption(CommentCodeTagKey, value);
             }
         }
 
@@ -116,11 +116,11 @@ namespace Options
         {
             get
             {
-                return _g1805.Copyright_LorriVik_g1841(ConvertAndUncommentTagKey, "");
+                return DorbevoOptions.GetOption(ConvertAndUncommentTagKey, "");
             }
             set
             {
-                _g1805._g1845(ConvertAndUncommentTagKey, value);
+                DorbevoOptions.SetOption(ConvertAndUncommentTagKey, value);
             }
         }
 
@@ -129,11 +129,11 @@ namespace Options
         {
             get
             {
-                return _g1805.Copyright_LorriVik_g1841(UncommentWithoutConversionTagKey, "");
+                return DorbevoOptions.GetOption(UncommentWithoutConversionTagKey, "");
             }
             set
             {
-                _g1805._g1845(UncommentWithoutConversionTagKey, value);
+                DorbevoOptions.SetOption(UncommentWithoutConversionTagKey, value);
             }
         }
 
@@ -146,7 +146,7 @@ namespace Options
         {
             get
             {
-                return _g1805.Copyright_LorriVik_g1841(IgnoreImportsKey, DefaultIgnoreImports);
+                return DorbevoOptions.GetOption(IgnoreImportsKey, DefaultIgnoreImports);
             }
             // Trims each entry and drops empty ones. Example: " java ; ;javax; " is stored as
             // "java;javax". An empty value stores "".
@@ -175,7 +175,7 @@ namespace Options
                     newValue = newValue.TrimEnd(';');
                 }
 
-                _g1805._g1845(IgnoreImportsKey, newValue);
+                DorbevoOptions.SetOption(IgnoreImportsKey, newValue);
             }
         }
 
@@ -210,8 +210,8 @@ namespace Options
                 var tagIndex = _g1542.Copyright_LorriVik_g1581(line, tag, 0, true);
                 if (tagIndex > -1)
                 {
-                    var commentIndex = Copyright_LorriVik_g501._g512(line, _g133._g134);
-                    if (_g1542._g1558(line, commentIndex + _g133._g134.Length, tag, true, true))
+                    var commentIndex = Copyright_LorriVik_g501._g512(line, CommentHelper.CommentHeaderStart);
+                    if (_g1542._g1558(line, commentIndex + CommentHelper.CommentHeaderStart.Length, tag, true, true))
                     {
                         insideTag = true;
 
@@ -221,7 +221,7 @@ namespace Options
                         if (afterTagIndex < line.Length && line.Substring(afterTagIndex).Trim().Length > 0)
                         {
                             insertIndex = insertIndex + 1;
-                            lines.Insert(insertIndex, _g133._g134 + line.Substring(afterTagIndex));
+                            lines.Insert(insertIndex, CommentHelper.CommentHeaderStart + line.Substring(afterTagIndex));
                         }
 
                         // Overwriting with "ignore" instead of removing the line keeps lineIndex
@@ -240,8 +240,8 @@ namespace Options
                         _g1542.Copyright_LorriVik_g1581(line, closingTag, 0, true);
                     if (closingTagIndex > -1)
                     {
-                        var commentIndex = Copyright_LorriVik_g501._g512(line, _g133._g134);
-                        if (_g1542._g1558(line, commentIndex + _g133._g134.Length, closingTag, true, true))
+                        var commentIndex = Copyright_LorriVik_g501._g512(line, CommentHelper.CommentHeaderStart);
+                        if (_g1542._g1558(line, commentIndex + CommentHelper.CommentHeaderStart.Length, closingTag, true, true))
                         {
                             insideTag = false;
                             lines[lineIndex] = "ignore";
@@ -254,10 +254,10 @@ namespace Options
                         // comment marker and the tag.
                         insertIndex = insertIndex + 1;
                         lines.Insert(insertIndex,
-                            _g1542._g1553(line) + _g133._g134 + line.Substring(closingTagIndex));
+                            _g1542._g1553(line) + CommentHelper.CommentHeaderStart + line.Substring(closingTagIndex));
 
                         line = line.Substring(0, closingTagIndex).TrimEnd();
-                        line = line.Substring(commentIndex + _g133._g134.Length);
+                        line = line.Substring(commentIndex + CommentHelper.CommentHeaderStart.Length);
                         lines[lineIndex] = line;
 
                         return;
@@ -266,8 +266,8 @@ namespace Options
                     {
                         // open comment tag but no closing tag, so uncomment all of the following code
 
-                        var commentIndex = Copyright_LorriVik_g501._g512(line, _g133._g134);
-                        line = _g1542._g1553(line) + line.Substring(commentIndex + _g133._g134.Length);
+                        var commentIndex = Copyright_LorriVik_g501._g512(line, CommentHelper.CommentHeaderStart);
+                        line = _g1542._g1553(line) + line.Substring(commentIndex + CommentHelper.CommentHeaderStart.Length);
                         lines[lineIndex] = line;
                     }
                 }
@@ -295,7 +295,7 @@ namespace Options
                     if (afterTagIndex < line.Length && line.Substring(afterTagIndex).Trim().Length > 0)
                     {
                         var firstSlashesIndex = Copyright_LorriVik_g501._g512(line,
-                            _g133._g135);
+                            CommentHelper.MultiLineCommentStart);
                         // Keeps the text before the first marker and drops the marker and the tag.
                         output.Append("\r\n" + line.Substring(0, firstSlashesIndex) +
                                              line.Substring(afterTagIndex));
@@ -304,7 +304,7 @@ namespace Options
                     for (var i = lineIndex + 1; i < lines.Count; i++)
                     {
                         var nextString = lines[i];
-                        if (_g1542._g1558(nextString, 0, _g133._g135, true, true))
+                        if (_g1542._g1558(nextString, 0, CommentHelper.MultiLineCommentStart, true, true))
                         {
                             // uncomment code without conversion
 
@@ -317,22 +317,22 @@ namespace Options
                                 nextString = nextString.Substring(0, closingTagIndex);
 
                             var firstSlashesIndex =
-                                Copyright_LorriVik_g501._g512(nextString, _g133._g135);
+                                Copyright_LorriVik_g501._g512(nextString, CommentHelper.MultiLineCommentStart);
                             if (closingTagIndex > -1)
                             {
                                 // On the closing line, code before the tag is written only if it
                                 // is not blank.
-                                if (firstSlashesIndex + _g133._g135.Length < nextString.Length &&
-                                    nextString.Substring(firstSlashesIndex + _g133._g135.Length).Trim().Length > 0)
+                                if (firstSlashesIndex + CommentHelper.MultiLineCommentStart.Length < nextString.Length &&
+                                    nextString.Substring(firstSlashesIndex + CommentHelper.MultiLineCommentStart.Length).Trim().Length > 0)
                                 {
                                     output.Append("\r\n" + nextString.Substring(0, firstSlashesIndex) +
-                                                         nextString.Substring(firstSlashesIndex + _g133._g135.Length));
+                                                         nextString.Substring(firstSlashesIndex + CommentHelper.MultiLineCommentStart.Length));
                                 }
                             }
                             else
                             {
                                 output.Append("\r\n" + nextString.Substring(0, firstSlashesIndex) +
-                                                     nextString.Substring(firstSlashesIndex + _g133._g135.Length));
+                                                     nextString.Substring(firstSlashesIndex + CommentHelper.MultiLineCommentStart.Length));
                             }
 
                             // Consumed lines are overwritten rather than removed, so later indexes

@@ -21,16 +21,16 @@ public static class ConverterOptions
 
     public static string HeaderFilesTopText
     {
-        get => AppSettings.GetString(HeaderFilesTopKey, "");
+        get => DorbevoOptions.GetOption(HeaderFilesTopKey, "");
         set
         {
             // Non-empty text is stored ending in "\r\n", so whatever follows it starts on a new
             // line; "// generated" is stored as "// generated\r\n". Empty text stays empty. Text
             // that ends only in "\n" gets "\r\n" added after it.
             if (value.Length == 0 || StringUtils.EndsWithOrdinal(value, "\r\n"))
-                AppSettings.SetString(HeaderFilesTopKey, value);
+                DorbevoOptions.SetOption(HeaderFilesTopKey, value);
             else
-                AppSettings.SetString(HeaderFilesTopKey, value + "\r\n");
+                DorbevoOptions.SetOption(HeaderFilesTopKey, value + "\r\n");
         }
     }
 
@@ -38,13 +38,13 @@ public static class ConverterOptions
 
     public static string CppFilesTopText
     {
-        get => AppSettings.GetString(CppFilesTopKey, "");
+        get => DorbevoOptions.GetOption(CppFilesTopKey, "");
         set
         {
             if (value.Length == 0 || StringUtils.EndsWithOrdinal(value, "\r\n"))
-                AppSettings.SetString(CppFilesTopKey, value);
+                DorbevoOptions.SetOption(CppFilesTopKey, value);
             else
-                AppSettings.SetString(CppFilesTopKey, value + "\r\n");
+                DorbevoOptions.SetOption(CppFilesTopKey, value + "\r\n");
         }
     }
 
@@ -52,38 +52,38 @@ public static class ConverterOptions
 
     public static bool KeepConsoleOpen
     {
-        get => AppSettings.GetBool(KeepConsoleOpenKey, true);
-        set => AppSettings.SetBool(KeepConsoleOpenKey, value);
+        get => DorbevoOptions.GetOption(KeepConsoleOpenKey, true);
+        set => DorbevoOptions.SetOption(KeepConsoleOpenKey, value);
     }
 
     private const string SlashNLineEndingsKey = "slash_n_line_endings";
 
     public static bool SlashNLineEndings
     {
-        get => AppSettings.GetBool(SlashNLineEndingsKey, false);
-        set => AppSettings.SetBool(SlashNLineEndingsKey, value);
+        get => DorbevoOptions.GetOption(SlashNLineEndingsKey, false);
+        set => DorbevoOptions.SetOption(SlashNLineEndingsKey, value);
     }
 
     private const string CopyNonCodeFilesKey = "copy_non_code_files_in_folder_conversion";
 
     public static bool CopyNonCodeFiles
     {
-        get => AppSettings.GetBool(CopyNonCodeFilesKey, false);
-        set => AppSettings.SetBool(CopyNonCodeFilesKey, value);
+        get => DorbevoOptions.GetOption(CopyNonCodeFilesKey, false);
+        set => DorbevoOptions.SetOption(CopyNonCodeFilesKey, value);
     }
 
     private const string NoteMessageKey = "note_message";
 
     public static string NoteMessage
     {
-        get => AppSettings.GetString(NoteMessageKey, NoteMarkerDefault);
+        get => DorbevoOptions.GetOption(NoteMessageKey, NoteMarkerDefault);
         set
         {
             // An empty marker is never stored; it resets to the default instead.
             if (value.Length > 0)
-                AppSettings.SetString(NoteMessageKey, value);
+                DorbevoOptions.SetOption(NoteMessageKey, value);
             else
-                AppSettings.SetString(NoteMessageKey, NoteMarkerDefault);
+                DorbevoOptions.SetOption(NoteMessageKey, NoteMarkerDefault);
         }
     }
 
@@ -91,13 +91,13 @@ public static class ConverterOptions
 
     public static string WarningMessage
     {
-        get => AppSettings.GetString(WarningMessageKey, WarningMarkerDefault);
+        get => DorbevoOptions.GetOption(WarningMessageKey, WarningMarkerDefault);
         set
         {
             if (value.Length > 0)
-                AppSettings.SetString(WarningMessageKey, value);
+                DorbevoOptions.SetOption(WarningMessageKey, value);
             else
-                AppSettings.SetString(WarningMessageKey, WarningMarkerDefault);
+                DorbevoOptions.SetOption(WarningMessageKey, WarningMarkerDefault);
         }
     }
 
@@ -105,13 +105,13 @@ public static class ConverterOptions
 
     public static string TaskMessage
     {
-        get => AppSettings.GetString(TaskMessageKey, TaskMarkerDefault);
+        get => DorbevoOptions.GetOption(TaskMessageKey, TaskMarkerDefault);
         set
         {
             if (value.Length > 0)
-                AppSettings.SetString(TaskMessageKey, value);
+                DorbevoOptions.SetOption(TaskMessageKey, value);
             else
-                AppSettings.SetString(TaskMessageKey, TaskMarkerDefault);
+                DorbevoOptions.SetOption(TaskMessageKey, TaskMarkerDefault);
         }
     }
 
@@ -119,12 +119,12 @@ public static class ConverterOptions
 
     public static int TabSize
     {
-        get => AppSettings.GetInt(TabSizeKey, 4);
+        get => DorbevoOptions.GetOption(TabSizeKey, 4);
         set
         {
             // Indentation is updated as well, so IndentString, which every breaker uses, follows
             // the new size at once. The getter reads only the stored value.
-            AppSettings.SetInt(TabSizeKey, value);
+            DorbevoOptions.SetOption(TabSizeKey, value);
             Indentation.SetTabSize(value);
         }
     }
@@ -137,12 +137,12 @@ public static class ConverterOptions
         {
             // The default depends on the target language at the moment of reading. A stored value
             // takes precedence for every language.
-            if (TargetLanguage.IsPython)
-                return AppSettings.GetBool(LeadingWhiteSpaceTabsKey, false);
+            if (LanguageSettings.TargetIsPython)
+                return DorbevoOptions.GetOption(LeadingWhiteSpaceTabsKey, false);
             else
-                return AppSettings.GetBool(LeadingWhiteSpaceTabsKey, true);
+                return DorbevoOptions.GetOption(LeadingWhiteSpaceTabsKey, true);
         }
-        set => AppSettings.SetBool(LeadingWhiteSpaceTabsKey, value);
+        set => DorbevoOptions.SetOption(LeadingWhiteSpaceTabsKey, value);
     }
 
     public static bool IsValidRenamingToken(string token)
@@ -204,7 +204,7 @@ public static class ConverterOptions
 
     public static string RenamingToken
     {
-        get => AppSettings.GetString(RenamingTokenKey, DefaultRenamingToken);
+        get => DorbevoOptions.GetOption(RenamingTokenKey, DefaultRenamingToken);
         set
         {
             // An empty token falls back to "_Conflict"; any other value is stored as given.
@@ -212,7 +212,7 @@ public static class ConverterOptions
             if (token.Length == 0)
                 token = DefaultRenamingToken;
 
-            AppSettings.SetString(RenamingTokenKey, token);
+            DorbevoOptions.SetOption(RenamingTokenKey, token);
         }
     }
 
@@ -220,8 +220,8 @@ public static class ConverterOptions
 
     public static bool RenamingAsSuffix
     {
-        get => AppSettings.GetBool(RenamingSuffixKey, true);
-        set => AppSettings.SetBool(RenamingSuffixKey, value);
+        get => DorbevoOptions.GetOption(RenamingSuffixKey, true);
+        set => DorbevoOptions.SetOption(RenamingSuffixKey, value);
     }
 
     public static string GetMethodRename(string name, string replacement, bool scopeFlag, bool rename)
@@ -275,32 +275,32 @@ public static class ConverterOptions
 
     public static bool BreakStringConcatenation
     {
-        get => AppSettings.GetBool(BreakStringConcatenationKey, false);
-        set => AppSettings.SetBool(BreakStringConcatenationKey, value);
+        get => DorbevoOptions.GetOption(BreakStringConcatenationKey, false);
+        set => DorbevoOptions.SetOption(BreakStringConcatenationKey, value);
     }
 
     private const string BreakStringConcatenationOperatorAtStartKey = "break_string_concatenation_with_operator_at_start";
 
     public static bool BreakStringConcatenationOperatorAtStart
     {
-        get => AppSettings.GetBool(BreakStringConcatenationOperatorAtStartKey, true);
-        set => AppSettings.SetBool(BreakStringConcatenationOperatorAtStartKey, value);
+        get => DorbevoOptions.GetOption(BreakStringConcatenationOperatorAtStartKey, true);
+        set => DorbevoOptions.SetOption(BreakStringConcatenationOperatorAtStartKey, value);
     }
 
     private const string BreakStringConcatenationMinimumLineLengthKey = "break_string_concatenation_minimum_line_length";
 
     public static int BreakStringConcatenationMinimumLineLength
     {
-        get => AppSettings.GetInt(BreakStringConcatenationMinimumLineLengthKey, 30);
-        set => AppSettings.SetInt(BreakStringConcatenationMinimumLineLengthKey, value);
+        get => DorbevoOptions.GetOption(BreakStringConcatenationMinimumLineLengthKey, 30);
+        set => DorbevoOptions.SetOption(BreakStringConcatenationMinimumLineLengthKey, value);
     }
 
     public static string PreviewStringConcatenation(bool breakLines, bool operatorAtStart, int minimumLineLength)
     {
         string line;
-        if (TargetLanguage.IsVisualBasic)
+        if (LanguageSettings.TargetIsVisualBasic)
             line = "test = \"literal1\" & \"literal2\" & \"literal3\" & \"literal4\" & \"literal5\"";
-        else if (TargetLanguage.IsPython)
+        else if (LanguageSettings.TargetIsPython)
             line = "test = \"literal1\" + \"literal2\" + \"literal3\" + \"literal4\" + \"literal5\"";
         else
             line = "test = \"literal1\" + \"literal2\" + \"literal3\" + \"literal4\" + \"literal5\";";
@@ -335,64 +335,64 @@ public static class ConverterOptions
 
     public static bool BreakControlStructures
     {
-        get => AppSettings.GetBool(BreakControlStructuresKey, false);
-        set => AppSettings.SetBool(BreakControlStructuresKey, value);
+        get => DorbevoOptions.GetOption(BreakControlStructuresKey, false);
+        set => DorbevoOptions.SetOption(BreakControlStructuresKey, value);
     }
 
     private const string BreakControlStructuresLogicalOpsAtStartKey = "break_control_structures_logical_ops_at_start";
 
     public static bool BreakControlStructuresLogicalOpsAtStart
     {
-        get => AppSettings.GetBool(BreakControlStructuresLogicalOpsAtStartKey, true);
-        set => AppSettings.SetBool(BreakControlStructuresLogicalOpsAtStartKey, value);
+        get => DorbevoOptions.GetOption(BreakControlStructuresLogicalOpsAtStartKey, true);
+        set => DorbevoOptions.SetOption(BreakControlStructuresLogicalOpsAtStartKey, value);
     }
 
     private const string BreakControlStructuresFirstConditionOnNewLineKey = "break_control_structures_first_condition_on_new_line";
 
     public static bool BreakControlStructuresFirstConditionOnNewLine
     {
-        get => AppSettings.GetBool(BreakControlStructuresFirstConditionOnNewLineKey, false);
-        set => AppSettings.SetBool(BreakControlStructuresFirstConditionOnNewLineKey, value);
+        get => DorbevoOptions.GetOption(BreakControlStructuresFirstConditionOnNewLineKey, false);
+        set => DorbevoOptions.SetOption(BreakControlStructuresFirstConditionOnNewLineKey, value);
     }
 
     private const string BreakControlStructuresClosingParenthesisOnNewLineKey = "break_control_structures_closing_parenthesis_on_new_line";
 
     public static bool BreakControlStructuresClosingParenthesisOnNewLine
     {
-        get => AppSettings.GetBool(BreakControlStructuresClosingParenthesisOnNewLineKey, false);
-        set => AppSettings.SetBool(BreakControlStructuresClosingParenthesisOnNewLineKey, value);
+        get => DorbevoOptions.GetOption(BreakControlStructuresClosingParenthesisOnNewLineKey, false);
+        set => DorbevoOptions.SetOption(BreakControlStructuresClosingParenthesisOnNewLineKey, value);
     }
 
     private const string BreakControlStructuresIndentClosingParenthesisKey = "break_control_structures_indent_closing_parenthesis";
 
     public static bool BreakControlStructuresIndentClosingParenthesis
     {
-        get => AppSettings.GetBool(BreakControlStructuresIndentClosingParenthesisKey, true);
-        set => AppSettings.SetBool(BreakControlStructuresIndentClosingParenthesisKey, value);
+        get => DorbevoOptions.GetOption(BreakControlStructuresIndentClosingParenthesisKey, true);
+        set => DorbevoOptions.SetOption(BreakControlStructuresIndentClosingParenthesisKey, value);
     }
 
     private const string BreakControlStructuresMinimumConditionsKey = "break_control_structures_minimum_conditions";
 
     public static int BreakControlStructuresMinimumConditions
     {
-        get => AppSettings.GetInt(BreakControlStructuresMinimumConditionsKey, 2);
-        set => AppSettings.SetInt(BreakControlStructuresMinimumConditionsKey, value);
+        get => DorbevoOptions.GetOption(BreakControlStructuresMinimumConditionsKey, 2);
+        set => DorbevoOptions.SetOption(BreakControlStructuresMinimumConditionsKey, value);
     }
 
     private const string BreakControlStructuresMinimumLineLengthKey = "break_control_structures_minimum_line_length";
 
     public static int BreakControlStructuresMinimumLineLength
     {
-        get => AppSettings.GetInt(BreakControlStructuresMinimumLineLengthKey, 20);
-        set => AppSettings.SetInt(BreakControlStructuresMinimumLineLengthKey, value);
+        get => DorbevoOptions.GetOption(BreakControlStructuresMinimumLineLengthKey, 20);
+        set => DorbevoOptions.SetOption(BreakControlStructuresMinimumLineLengthKey, value);
     }
 
     private const string BreakControlStructuresRequireBothConditionsKey = "break_control_structures_require_both_conditions";
 
     public static bool BreakControlStructuresRequireBothConditions
     {
-        get => AppSettings.GetBool(BreakControlStructuresRequireBothConditionsKey, true);
-        set => AppSettings.SetBool(BreakControlStructuresRequireBothConditionsKey, value);
+        get => DorbevoOptions.GetOption(BreakControlStructuresRequireBothConditionsKey, true);
+        set => DorbevoOptions.SetOption(BreakControlStructuresRequireBothConditionsKey, value);
     }
 
     public static string PreviewVisualBasicControlStructure(bool breakLines, bool logicalOpsAtStart, int minimumConditions, int minimumLineLength)
@@ -495,32 +495,32 @@ public static class ConverterOptions
 
     public static bool BreakMethodDeclarations
     {
-        get => AppSettings.GetBool(BreakMethodDeclarationsKey, false);
-        set => AppSettings.SetBool(BreakMethodDeclarationsKey, value);
+        get => DorbevoOptions.GetOption(BreakMethodDeclarationsKey, false);
+        set => DorbevoOptions.SetOption(BreakMethodDeclarationsKey, value);
     }
 
     private const string BreakMethodDeclarationsFirstItemOnNewLineKey = "break_method_declarations_first_item_on_new_line";
 
     public static bool BreakMethodDeclarationsFirstItemOnNewLine
     {
-        get => AppSettings.GetBool(BreakMethodDeclarationsFirstItemOnNewLineKey, false);
-        set => AppSettings.SetBool(BreakMethodDeclarationsFirstItemOnNewLineKey, value);
+        get => DorbevoOptions.GetOption(BreakMethodDeclarationsFirstItemOnNewLineKey, false);
+        set => DorbevoOptions.SetOption(BreakMethodDeclarationsFirstItemOnNewLineKey, value);
     }
 
     private const string BreakMethodDeclarationsClosingParenthesisOnNewLineKey = "break_method_declarations_closing_parenthesis_on_new_line";
 
     public static bool BreakMethodDeclarationsClosingParenthesisOnNewLine
     {
-        get => AppSettings.GetBool(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, false);
-        set => AppSettings.SetBool(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, value);
+        get => DorbevoOptions.GetOption(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, false);
+        set => DorbevoOptions.SetOption(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, value);
     }
 
     private const string BreakMethodDeclarationsIndentClosingParenthesisKey = "break_method_declarations_indent_closing_parenthesis";
 
     public static bool BreakMethodDeclarationsIndentClosingParenthesis
     {
-        get => AppSettings.GetBool(BreakMethodDeclarationsIndentClosingParenthesisKey, true);
-        set => AppSettings.SetBool(BreakMethodDeclarationsIndentClosingParenthesisKey, value);
+        get => DorbevoOptions.GetOption(BreakMethodDeclarationsIndentClosingParenthesisKey, true);
+        set => DorbevoOptions.SetOption(BreakMethodDeclarationsIndentClosingParenthesisKey, value);
     }
 
     private const string BreakMethodDeclarationsMaximumCharactersPerLineKey = "break_method_declarations_maximum_characters_per_line";
@@ -530,28 +530,28 @@ public static class ConverterOptions
         get
         {
             // Same pattern as above: Python defaults to 20 characters, other targets to 30.
-            if (TargetLanguage.IsPython)
-                return AppSettings.GetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, 20);
+            if (LanguageSettings.TargetIsPython)
+                return DorbevoOptions.GetOption(BreakMethodDeclarationsMaximumCharactersPerLineKey, 20);
             else
-                return AppSettings.GetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, 30);
+                return DorbevoOptions.GetOption(BreakMethodDeclarationsMaximumCharactersPerLineKey, 30);
         }
-        set => AppSettings.SetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, value);
+        set => DorbevoOptions.SetOption(BreakMethodDeclarationsMaximumCharactersPerLineKey, value);
     }
 
     private const string BreakMethodDeclarationsMinimumItemsKey = "break_method_declarations_minimum_items";
 
     public static int BreakMethodDeclarationsMinimumItems
     {
-        get => AppSettings.GetInt(BreakMethodDeclarationsMinimumItemsKey, 2);
-        set => AppSettings.SetInt(BreakMethodDeclarationsMinimumItemsKey, value);
+        get => DorbevoOptions.GetOption(BreakMethodDeclarationsMinimumItemsKey, 2);
+        set => DorbevoOptions.SetOption(BreakMethodDeclarationsMinimumItemsKey, value);
     }
 
     public static string PreviewMethodDeclaration(bool breakLines, bool firstItemOnNewLine, bool closingParenthesisOnNewLine, bool indentClosingParenthesis, int minimumItems, int maximumCharactersPerLine)
     {
         string line;
-        if (TargetLanguage.IsVisualBasic)
+        if (LanguageSettings.TargetIsVisualBasic)
             line = "Sub method(parameterOne As Foo, parameterTwo As Bar)";
-        else if (TargetLanguage.IsPython)
+        else if (LanguageSettings.TargetIsPython)
             line = "def method(parameterOne, parameterTwo):";
         else
             line = "void method(Foo parameterOne, Bar parameterTwo)";
@@ -589,54 +589,54 @@ public static class ConverterOptions
 
     public static bool BreakMethodCalls
     {
-        get => AppSettings.GetBool(BreakMethodCallsKey, false);
-        set => AppSettings.SetBool(BreakMethodCallsKey, value);
+        get => DorbevoOptions.GetOption(BreakMethodCallsKey, false);
+        set => DorbevoOptions.SetOption(BreakMethodCallsKey, value);
     }
 
     private const string BreakMethodCallsFirstItemOnNewLineKey = "break_method_calls_first_item_on_new_line";
 
     public static bool BreakMethodCallsFirstItemOnNewLine
     {
-        get => AppSettings.GetBool(BreakMethodCallsFirstItemOnNewLineKey, false);
-        set => AppSettings.SetBool(BreakMethodCallsFirstItemOnNewLineKey, value);
+        get => DorbevoOptions.GetOption(BreakMethodCallsFirstItemOnNewLineKey, false);
+        set => DorbevoOptions.SetOption(BreakMethodCallsFirstItemOnNewLineKey, value);
     }
 
     private const string BreakMethodCallsClosingParenthesisOnNewLineKey = "break_method_calls_closing_parenthesis_on_new_line";
 
     public static bool BreakMethodCallsClosingParenthesisOnNewLine
     {
-        get => AppSettings.GetBool(BreakMethodCallsClosingParenthesisOnNewLineKey, false);
-        set => AppSettings.SetBool(BreakMethodCallsClosingParenthesisOnNewLineKey, value);
+        get => DorbevoOptions.GetOption(BreakMethodCallsClosingParenthesisOnNewLineKey, false);
+        set => DorbevoOptions.SetOption(BreakMethodCallsClosingParenthesisOnNewLineKey, value);
     }
 
     private const string BreakMethodCallsIndentClosingParenthesisKey = "break_method_calls_indent_closing_parenthesis";
 
     public static bool BreakMethodCallsIndentClosingParenthesis
     {
-        get => AppSettings.GetBool(BreakMethodCallsIndentClosingParenthesisKey, true);
-        set => AppSettings.SetBool(BreakMethodCallsIndentClosingParenthesisKey, value);
+        get => DorbevoOptions.GetOption(BreakMethodCallsIndentClosingParenthesisKey, true);
+        set => DorbevoOptions.SetOption(BreakMethodCallsIndentClosingParenthesisKey, value);
     }
 
     private const string BreakMethodCallsMaximumCharactersPerLineKey = "break_method_calls_maximum_characters_per_line";
 
     public static int BreakMethodCallsMaximumCharactersPerLine
     {
-        get => AppSettings.GetInt(BreakMethodCallsMaximumCharactersPerLineKey, 30);
-        set => AppSettings.SetInt(BreakMethodCallsMaximumCharactersPerLineKey, value);
+        get => DorbevoOptions.GetOption(BreakMethodCallsMaximumCharactersPerLineKey, 30);
+        set => DorbevoOptions.SetOption(BreakMethodCallsMaximumCharactersPerLineKey, value);
     }
 
     private const string BreakMethodCallsMinimumItemsKey = "break_method_calls_minimum_items";
 
     public static int BreakMethodCallsMinimumItems
     {
-        get => AppSettings.GetInt(BreakMethodCallsMinimumItemsKey, 2);
-        set => AppSettings.SetInt(BreakMethodCallsMinimumItemsKey, value);
+        get => DorbevoOptions.GetOption(BreakMethodCallsMinimumItemsKey, 2);
+        set => DorbevoOptions.SetOption(BreakMethodCallsMinimumItemsKey, value);
     }
 
     public static string PreviewMethodCall(bool breakLines, bool firstItemOnNewLine, bool closingParenthesisOnNewLine, bool indentClosingParenthesis, int minimumItems, int maximumCharactersPerLine)
     {
         string line;
-        if (TargetLanguage.IsVisualBasic || TargetLanguage.IsPython)
+        if (LanguageSettings.TargetIsVisualBasic || LanguageSettings.TargetIsPython)
             line = "method(methodArgumentOne, methodArgumentTwo)";
         else
             line = "method(methodArgumentOne, methodArgumentTwo);";
@@ -673,7 +673,7 @@ public static class ConverterOptions
     internal static void BreakLongLine(ref string line, List<string> lines, int lineIndex)
     {
         // This is taken from the line as given, before any breaker shortens it.
-        bool isPythonDef = TargetLanguage.IsPython && StringUtils.StartsWithOrdinal(line.TrimStart(), "def ");
+        bool isPythonDef = LanguageSettings.TargetIsPython && StringUtils.StartsWithOrdinal(line.TrimStart(), "def ");
         // Order matters. Each breaker works on whatever is left of line after the one before it,
         // and each inserts its extra lines directly after lineIndex. That puts them ahead of lines
         // an earlier breaker inserted, which is where they belong, since they continue the first
@@ -706,7 +706,7 @@ public static class ConverterOptions
                         // The first '(' on the line is taken as the condition's. A line whose
                         // parenthesis has no match is left as it is.
                         int openParenthesis = line.IndexOf('(');
-                        if (TypeConverter.FindClosingParenthesis(line, openParenthesis) == -1)
+                        if (BracketHelper.FindClosingBracket(line, openParenthesis) == -1)
                             return;
 
                         bool isDoWhile = StringUtils.StartsWithOrdinal(compact, "}while(");
@@ -739,7 +739,7 @@ public static class ConverterOptions
                                 // nested call or a grouped sub-expression stays within its piece.
                                 // For "} while (" the depth is measured on the trimmed line with
                                 // its leading brace dropped.
-                                if ((!isDoWhile && TypeConverter.GetParenthesisDepth(line, operatorIndex) == 1) || (isDoWhile && TypeConverter.GetParenthesisDepth(line.Trim()[1..], operatorIndex) == 1))
+                                if ((!isDoWhile && BracketHelper.GetNestingLevel(line, operatorIndex) == 1) || (isDoWhile && BracketHelper.GetNestingLevel(line.Trim()[1..], operatorIndex) == 1))
                                 {
                                     conditionCount++;
                                     // The first top-level operator decides the first line. In "if
@@ -876,10 +876,10 @@ public static class ConverterOptions
                 // shortened after a break, the search for further '(' continues on the shortened
                 // text.
                 int insertIndex = lineIndex;
-                int closeParenthesis = TypeConverter.FindClosingParenthesis(line, openParenthesis);
+                int closeParenthesis = BracketHelper.FindClosingBracket(line, openParenthesis);
                 if (closeParenthesis > -1)
                 {
-                    string inside = TypeConverter.GetTextBetween(line, openParenthesis, closeParenthesis);
+                    string inside = BracketHelper.GetBracketContents(line, openParenthesis, closeParenthesis);
                     if (inside.Length > 0)
                     {
                         List<string> items = Identifier.SplitOutsideBrackets(inside, ',', false);
@@ -887,7 +887,7 @@ public static class ConverterOptions
                         // "def", or, for other targets, if its first item looks like "Type name".
                         // BreakMethodCall uses the opposite test, so each pair is handled by at
                         // most one of the two.
-                        if (isPythonDef || (TargetLanguage.IsPython == false && IsParameterDeclaration(items[0])))
+                        if (isPythonDef || (LanguageSettings.TargetIsPython == false && IsParameterDeclaration(items[0])))
                         {
                             if (items.Count > 1 && items.Count >= BreakMethodDeclarationsMinimumItems)
                             {
@@ -922,7 +922,7 @@ public static class ConverterOptions
                                                 {
                                                     // Python parameter lines get two indent levels, one
                                                     // more than the body that follows the ':'.
-                                                    if (TargetLanguage.IsPython)
+                                                    if (LanguageSettings.TargetIsPython)
                                                         lines.Insert(insertIndex, indent + Indentation.IndentString + Indentation.IndentString + current);
                                                     else
                                                         lines.Insert(insertIndex, indent + Indentation.IndentString + current);
@@ -930,7 +930,7 @@ public static class ConverterOptions
                                                     insertIndex++;
                                                     if (BreakMethodDeclarationsIndentClosingParenthesis)
                                                     {
-                                                        if (TargetLanguage.IsPython)
+                                                        if (LanguageSettings.TargetIsPython)
                                                             lines.Insert(insertIndex, indent + Indentation.IndentString + Indentation.IndentString + ")" + rest);
                                                         else
                                                             lines.Insert(insertIndex, indent + Indentation.IndentString + ")" + rest);
@@ -938,14 +938,14 @@ public static class ConverterOptions
                                                     else
                                                         lines.Insert(insertIndex, indent + ")" + rest);
                                                 }
-                                                else if (TargetLanguage.IsPython)
+                                                else if (LanguageSettings.TargetIsPython)
                                                     lines.Insert(insertIndex, indent + Indentation.IndentString + Indentation.IndentString + current + ")" + rest);
                                                 else
                                                     lines.Insert(insertIndex, indent + Indentation.IndentString + current + ")" + rest);
                                             }
                                             else
                                             {
-                                                if (TargetLanguage.IsPython)
+                                                if (LanguageSettings.TargetIsPython)
                                                     lines.Insert(insertIndex, indent + Indentation.IndentString + Indentation.IndentString + current + ",");
                                                 else
                                                     lines.Insert(insertIndex, indent + Indentation.IndentString + current + ",");
@@ -959,7 +959,7 @@ public static class ConverterOptions
                                 else
                                 {
                                     string alignment;
-                                    if (TargetLanguage.IsPython)
+                                    if (LanguageSettings.TargetIsPython)
                                         alignment = Identifier.Repeat((line[..(openParenthesis + 1)]).Length, " ");
                                     else
                                         alignment = "";
@@ -981,7 +981,7 @@ public static class ConverterOptions
                                             {
                                                 if (BreakMethodDeclarationsClosingParenthesisOnNewLine)
                                                 {
-                                                    if (TargetLanguage.IsPython)
+                                                    if (LanguageSettings.TargetIsPython)
                                                         lines.Insert(insertIndex, alignment + current);
                                                     else
                                                         lines.Insert(insertIndex, indent + Indentation.IndentString + current);
@@ -989,7 +989,7 @@ public static class ConverterOptions
                                                     insertIndex++;
                                                     if (BreakMethodDeclarationsIndentClosingParenthesis)
                                                     {
-                                                        if (TargetLanguage.IsPython)
+                                                        if (LanguageSettings.TargetIsPython)
                                                             lines.Insert(insertIndex, alignment + ")" + rest);
                                                         else
                                                             lines.Insert(insertIndex, indent + Indentation.IndentString + ")" + rest);
@@ -997,14 +997,14 @@ public static class ConverterOptions
                                                     else
                                                         lines.Insert(insertIndex, indent + ")" + rest);
                                                 }
-                                                else if (TargetLanguage.IsPython)
+                                                else if (LanguageSettings.TargetIsPython)
                                                     lines.Insert(insertIndex, alignment + current + ")" + rest);
                                                 else
                                                     lines.Insert(insertIndex, indent + Indentation.IndentString + current + ")" + rest);
                                             }
                                             else
                                             {
-                                                if (TargetLanguage.IsPython)
+                                                if (LanguageSettings.TargetIsPython)
                                                     lines.Insert(insertIndex, alignment + current + ",");
                                                 else
                                                     lines.Insert(insertIndex, indent + Indentation.IndentString + current + ",");
@@ -1035,10 +1035,10 @@ public static class ConverterOptions
                     return;
 
                 int insertIndex = lineIndex;
-                int closeParenthesis = TypeConverter.FindClosingParenthesis(line, openParenthesis);
+                int closeParenthesis = BracketHelper.FindClosingBracket(line, openParenthesis);
                 if (closeParenthesis > -1)
                 {
-                    string inside = TypeConverter.GetTextBetween(line, openParenthesis, closeParenthesis);
+                    string inside = BracketHelper.GetBracketContents(line, openParenthesis, closeParenthesis);
                     if (inside.Length > 0)
                     {
                         List<string> items = Identifier.SplitOutsideBrackets(inside, ',', false);
@@ -1046,7 +1046,7 @@ public static class ConverterOptions
                         // "def", and for other targets, pairs whose first item does not look like
                         // "Type name". Call arguments always take one indent level, with no Python
                         // alignment.
-                        if ((TargetLanguage.IsPython && isPythonDef == false) || (TargetLanguage.IsPython == false && IsParameterDeclaration(items[0]) == false))
+                        if ((LanguageSettings.TargetIsPython && isPythonDef == false) || (LanguageSettings.TargetIsPython == false && IsParameterDeclaration(items[0]) == false))
                         {
                             if (items.Count > 1 && items.Count >= BreakMethodCallsMinimumItems)
                             {
@@ -1192,7 +1192,7 @@ public static class ConverterOptions
     {
         // For Visual Basic, an item is treated as a parameter declaration only if it contains " As
         // ".
-        if (TargetLanguage.IsVisualBasic)
+        if (LanguageSettings.TargetIsVisualBasic)
             return StringUtils.IndexOfText(item, " As ") > -1;
         else
         {
@@ -1207,7 +1207,7 @@ public static class ConverterOptions
                 string typeName = item[..nameIndex].TrimEnd();
                 // For C++ output, trailing pointer and reference markers are removed, so "Foo* p"
                 // and "Foo& r" both yield "Foo".
-                if (TargetLanguage.IsCPlusPlus)
+                if (LanguageSettings.TargetIsCPlusPlus)
                     typeName = typeName.TrimEnd('*', '&', ' ');
 
                 // Array and generic suffixes are removed, so "int[] a" yields "int" and
@@ -1215,14 +1215,14 @@ public static class ConverterOptions
                 // remains must be a single identifier.
                 if (typeName.EndsWith(']'))
                 {
-                    int openBracket = TypeConverter.FindOpeningSquareBracket(typeName, typeName.Length - 1);
+                    int openBracket = BracketHelper.FindOpeningSquareBracket(typeName, typeName.Length - 1);
                     if (openBracket > 0)
                         typeName = typeName[..openBracket].TrimEnd();
                 }
 
                 if (typeName.EndsWith('>'))
                 {
-                    int openAngle = TypeConverter.FindOpeningAngleBracket(typeName, typeName.Length - 1);
+                    int openAngle = BracketHelper.FindOpeningAngleBracket(typeName, typeName.Length - 1);
                     if (openAngle > 0)
                         typeName = typeName[..openAngle].TrimEnd();
                 }

@@ -14,12 +14,12 @@ public static class JavaToCSharpConversionOptions
 	{
 		get
 		{
-			return AppSettings.@YesNoOption(@SettingName_UseStdOptionalForWrapperTypes, true);
+			return DorbevoOptions.GetOption(@SettingName_UseStdOptionalForWrapperTypes, true);
 		}
 
 		set
 		{
-			AppSettings.@SetYesNoOption(@SettingName_UseStdOptionalForWrapperTypes, value);
+			DorbevoOptions.SetOption(@SettingName_UseStdOptionalForWrapperTypes, value);
 		}
 	}
 
@@ -28,12 +28,12 @@ public static class JavaToCSharpConversionOptions
 	{
 		get
 		{
-			return AppSettings.@YesNoOption(@SettingName_ConvertCloseableCloseToDestructor, false);
+			return DorbevoOptions.GetOption(@SettingName_ConvertCloseableCloseToDestructor, false);
 		}
 
 		set
 		{
-			AppSettings.@SetYesNoOption(@SettingName_ConvertCloseableCloseToDestructor, value);
+			DorbevoOptions.SetOption(@SettingName_ConvertCloseableCloseToDestructor, value);
 		}
 	}
 
@@ -51,12 +51,12 @@ public static class JavaToCSharpConversionOptions
 	{
 		get
 		{
-			return AppSettings.@ListOption<ThrowsConversion>(@SettingName_ThrowsConversion, "RemoveClause", @availableThrowsConversions);
+			return DorbevoOptions.GetOption<ThrowsConversion>(@SettingName_ThrowsConversion, "RemoveClause", @availableThrowsConversions);
 		}
 
 		set
 		{
-			AppSettings.@SetListOption<ThrowsConversion>(@SettingName_ThrowsConversion, value);
+			DorbevoOptions.SetOption<ThrowsConversion>(@SettingName_ThrowsConversion, value);
 		}
 	}
 
@@ -65,11 +65,11 @@ public static class JavaToCSharpConversionOptions
 	{
 		get
 		{
-			return AppSettings.@YesNoOption(@SettingName_FunctionalInterfacesToFunctionPointers, true);
+			return DorbevoOptions.GetOption(@SettingName_FunctionalInterfacesToFunctionPointers, true);
 		}
 		set
 		{
-			AppSettings.@SetYesNoOption(@SettingName_FunctionalInterfacesToFunctionPointers, value);
+			DorbevoOptions.SetOption(@SettingName_FunctionalInterfacesToFunctionPointers, value);
 		}
 	}
 }

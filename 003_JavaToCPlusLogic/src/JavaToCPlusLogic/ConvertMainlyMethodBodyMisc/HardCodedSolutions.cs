@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using JavaToCPlusTranslator;
 
 //This class supports some hard-coded solutions that are applied within the method body scope.
 internal static class HardCodedSolutions
@@ -297,7 +298,7 @@ internal static class HardCodedSolutions
             // In a declaration the target is, for example, "String s", and the name is extracted
             // from it. Otherwise the target is the assigned expression itself.
             if (isDeclaration)
-                variableName = IdentifierUtil.GetDeclaredVariableName(target, -1);
+                variableName = IdentifierHelper.GetIdentifierBackwards(target, -1);
             else
                 variableName = target;
 
@@ -334,11 +335,11 @@ internal static class HardCodedSolutions
         {
             int printIndex = StringUtil.IndexOfOrdinal(mStr, "System.out.print");
             int openParenIndex = mStr.IndexOf('(', printIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex == -1)
                 return;
 
-            string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+            string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
             // An empty println() becomes a bare std::endl. An empty print() is left unchanged.
             if (parameters.Length == 0)
             {
@@ -362,7 +363,7 @@ internal static class HardCodedSolutions
                     // For "++", the loop skips past its second '+'.
                     if (plusIndex + 1 < argument.Length && argument[plusIndex + 1] == '+')
                         plusIndex++;
-                    else if (!MiscUtil.IsWithinBrackets(argument, plusIndex, BracketType.Square) && !MiscUtil.IsWithinBrackets(argument, plusIndex, BracketType.Round))
+                    else if (!BracketHelper.IsInsideBrackets(argument, plusIndex, BracketType.Square) && !BracketHelper.IsInsideBrackets(argument, plusIndex, BracketType.Round))
                         argument = StringUtil.ReplaceCharAt(argument, plusIndex, "<<");
                 }
 
@@ -433,7 +434,7 @@ internal static class HardCodedSolutions
             if (Util.NextNonWhiteSpaceChar(mStr, printfIndex + "printf".Length) == '(')
             {
                 int openParenIndex = mStr.IndexOf('(', printfIndex);
-                string parameters = MiscUtil.GetTextWithinParens(mStr, openParenIndex);
+                string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex);
                 if (parameters.Length > 0)
                 {
                     List<string> paramList = Util.GetParameterListFromParameterSet(parameters, ',', false);
@@ -474,11 +475,11 @@ internal static class HardCodedSolutions
                 return;
 
             int openParenIndex = mStr.IndexOf('(', index);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex == -1)
                 return;
 
-            string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+            string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
             if (parameters.Length == 0)
                 continue;
 
@@ -548,7 +549,7 @@ internal static class HardCodedSolutions
                     // converted and this one and all later ones still in Java syntax.
                     string testResultString = resultString;
 
-                    ConversionHelper.ProcessSpecifier(ref resultString, specifierIndex, formatNum,
+                    JavaTypeInfo.ParseFormatSpecifier(ref resultString, specifierIndex, formatNum,
                         out int specifierEndIndex, out bool leftJust, out int argumentIndex, out string width, out string precision, out bool fillWithZeroes, out char conversion);
 
                     char conversion2;
@@ -640,7 +641,7 @@ internal static class HardCodedSolutions
                 if (AppCore.StopRequested)
                     return;
 
-                string target = ExpressionScanner.GetObjectBefore(mStr, index + 1);
+                string target = ExpressionHelper.GetLeftOperand(mStr, index);
                 if (target.Length > 0 && TypeInference.TryGetVariableType(target, out string targetType, out string targetTypeArguments, out string targetPointer, false, false))
                 {
                     BasicType optionalType = WrapperTypes.OptionalGetters[getterName];
@@ -677,10 +678,10 @@ internal static class HardCodedSolutions
                 return;
 
             int openParenIndex = mStr.IndexOf('(', roundIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                 // The closing ')' for the cast is inserted before the name is replaced. The
                 // insertion point lies after roundIndex, so roundIndex stays valid. Replacing
                 // first would shift closeParenIndex. With a float x, Math.round(x) becomes
@@ -703,10 +704,10 @@ internal static class HardCodedSolutions
                 return;
 
             int openParenIndex = mStr.IndexOf('(', rintIndex);
-            if (MiscUtil.IndexOfEndingParen(mStr, openParenIndex) > -1)
+            if (BracketHelper.FindClosingBracket(mStr, openParenIndex) > -1)
             {
                 mStr = StringUtil.ReplaceRange(mStr, rintIndex, "Math.rint".Length, HelperClasses.BankersRoundingHelperClassName + "::round");
-                RequiredHelpers.Add(HelperType.BankersRounding);
+                HelperClassManager.AddHelperClass(HelperType.BankersRounding);
             }
         }
 
@@ -769,8 +770,8 @@ internal static class HardCodedSolutions
         mStr = Util.ReplaceWholeWord(mStr, "Integer.SIZE", "sizeof(int)", true, true);
         mStr = Util.ReplaceWholeWord(mStr, "Long.SIZE", "sizeof(CvtCoreTempLong)", true, true);
         mStr = Util.ReplaceWholeWord(mStr, "Short.SIZE", "sizeof(short)", true, true);
-        MethodReplacer.ReplaceStaticMethod(ref mStr, "Thread.sleep", "delay", 1);
-        MethodReplacer.ReplaceStaticMethod(ref mStr, "System.exit", "exit", 1);
+        FunctionReplacement.ReplaceFunctionName(ref mStr, "Thread.sleep", "delay", 1);
+        FunctionReplacement.ReplaceFunctionName(ref mStr, "System.exit", "exit", 1);
     }
 
     public static void ConvertNumericLimits(ref string mStr)
@@ -823,10 +824,10 @@ internal static class HardCodedSolutions
                 return;
 
             int openParenIndex = mStr.IndexOf('(', equalsIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                 if (parameters.Length > 0)
                 {
                     List<string> paramList = Util.GetParameterListFromParameterSet(parameters, ',', false);
@@ -876,10 +877,10 @@ internal static class HardCodedSolutions
                     return;
 
                 int openParenIndex = mStr.IndexOf('(', copyIndex);
-                int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+                int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
                 if (closeParenIndex > -1)
                 {
-                    string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                    string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                     if (parameters.Length > 0)
                     {
                         List<string> paramList = Util.GetParameterListFromParameterSet(parameters, ',', false);
@@ -913,17 +914,17 @@ internal static class HardCodedSolutions
                 return;
 
             int openParenIndex = mStr.IndexOf('(', newListIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                 if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
                 {
                     int subListIndex = Util.IndexOfOutsideQuotes(argument, ".subList(", 0, true);
                     if (subListIndex > -1)
                     {
                         int subListOpenIndex = argument.IndexOf('(', subListIndex);
-                        int subListCloseIndex = MiscUtil.IndexOfEndingParen(argument, subListOpenIndex);
+                        int subListCloseIndex = BracketHelper.FindClosingBracket(argument, subListOpenIndex);
                         // The argument must be exactly the subList call, meaning its closing paren
                         // ends the argument.
                         if (subListCloseIndex == argument.Length - 1)
@@ -933,7 +934,7 @@ internal static class HardCodedSolutions
                             // iterators. Only the constructor's argument list is rewritten.
                             if (TypeInference.TryGetVariableType(source, out string sourceType, out string sourceTypeArguments, out string sourcePointer, false, false) && sourceType == "std::vector")
                             {
-                                string subListArguments = MiscUtil.GetTextWithin(argument, subListOpenIndex, subListCloseIndex);
+                                string subListArguments = BracketHelper.GetBracketContents(argument, subListOpenIndex, subListCloseIndex);
                                 if (subListArguments.Length > 0)
                                 {
                                     List<string> rangeList = Util.GetParameterListFromParameterSet(subListArguments, ',', false);
@@ -967,20 +968,20 @@ internal static class HardCodedSolutions
                 return;
 
             int openParenIndex = mStr.IndexOf('(', index);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                 if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
                 {
                     if (index > 0 && Util.PreviousNonWhiteSpaceChar(mStr, index - 1) == '!')
                     {
                         int notIndex = mStr.LastIndexOf('!', index - 1);
-                        mStr = StringUtil.ReplaceRange(mStr, notIndex, 1 + closeParenIndex - notIndex, argument + negatedComparison + CPlusKeywords.Null);
+                        mStr = StringUtil.ReplaceRange(mStr, notIndex, 1 + closeParenIndex - notIndex, argument + negatedComparison + Keywords.NullPointer);
                     }
                     else
                     {
-                        mStr = StringUtil.ReplaceRange(mStr, index, 1 + closeParenIndex - index, argument + comparison + CPlusKeywords.Null);
+                        mStr = StringUtil.ReplaceRange(mStr, index, 1 + closeParenIndex - index, argument + comparison + Keywords.NullPointer);
                     }
                 }
             }
@@ -1012,7 +1013,7 @@ internal static class HardCodedSolutions
                 if (AppCore.StopRequested)
                     return;
 
-                string typeName = IdentifierUtil.GetIdentifierEndingAt(mStr, index - 1);
+                string typeName = IdentifierHelper.GetIdentifierBackwards(mStr, index - 1);
                 if (typeName.Length == 0)
                     continue;
 
@@ -1020,11 +1021,11 @@ internal static class HardCodedSolutions
                 if (openParenIndex == -1)
                     continue;
 
-                int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+                int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
                 if (closeParenIndex == -1)
                     continue;
 
-                string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                 if (parameters.Length == 0)
                     continue;
 
@@ -1054,7 +1055,7 @@ internal static class HardCodedSolutions
                                 continue;
 
                             mStr = StringUtil.ReplaceRange(mStr, typeStartIndex, openParenIndex - typeStartIndex, HelperClasses.StringHelperClassName + "::toString");
-                            RequiredHelpers.Add(HelperType.StringHelper);
+                            HelperClassManager.AddHelperClass(HelperType.StringHelper);
                             continue;
                         }
                     }
@@ -1104,13 +1105,13 @@ internal static class HardCodedSolutions
                             {
                                 convertedFromString = true;
                                 string javaTypeName;
-                                if (ConversionHelper.IsWrapperType(typeName))
-                                    javaTypeName = ConversionHelper.GetPrimitiveType(typeName);
+                                if (JavaTypeInfo.IsWrapperType(typeName))
+                                    javaTypeName = JavaTypeInfo.GetPrimitiveType(typeName);
                                 else
                                     javaTypeName = typeName;
                                 string cPlusTypeName = TypeConverter.ToCPlusType(javaTypeName);
                                 mStr = StringUtil.ReplaceRange(mStr, typeStartIndex, openParenIndex - typeStartIndex, HelperClasses.StringHelperClassName + "::fromString<" + cPlusTypeName + ">");
-                                RequiredHelpers.Add(HelperType.StringHelper);
+                                HelperClassManager.AddHelperClass(HelperType.StringHelper);
                             }
                         }
 
@@ -1143,14 +1144,14 @@ internal static class HardCodedSolutions
 
             if (accessIndex > -1)
             {
-                string target = ExpressionUtil.GetExpressionBefore(mStr, accessIndex, ExpressionBoundary.None).Trim();
+                string target = ExpressionHelper.GetLeftOperand(mStr, accessIndex, ExpressionBoundary.None).Trim();
                 if (target.Length > 0)
                 {
                     int targetStartIndex = StringUtil.LastIndexOfOrdinal(mStr, target, accessIndex);
                     int closeParenIndex = mStr.IndexOf(')', accessIndex);
                     // targetStartIndex was found with the parentheses still on, so the replaced
                     // span covers them. (a + b).toString() becomes std::to_wstring(a + b).
-                    target = ExpressionUtil.RemoveOuterParentheses(target);
+                    target = ExpressionHelper.RemoveOuterParentheses(target);
                     if (TypeInference.IsNumericType(TypeInference.InferBasicType(target)) && Options.Config.StringType != StringType.StdU8String && Options.Config.StringType != StringType.StdU16String && Options.Config.StringType != StringType.StdU32String)
                     {
                         mStr = StringUtil.ReplaceRange(mStr, targetStartIndex, 1 + closeParenIndex - targetStartIndex, "std::to_wstring(" + target + ")");
@@ -1158,7 +1159,7 @@ internal static class HardCodedSolutions
                     else if (CommonConversions.CanUseToStringHelper(target))
                     {
                         mStr = StringUtil.ReplaceRange(mStr, targetStartIndex, 1 + closeParenIndex - targetStartIndex, HelperClasses.StringHelperClassName + "::toString(" + target + ")");
-                        RequiredHelpers.Add(HelperType.StringHelper);
+                        HelperClassManager.AddHelperClass(HelperType.StringHelper);
                     }
                 }
             }
@@ -1171,7 +1172,7 @@ internal static class HardCodedSolutions
             if (AppCore.StopRequested)
                 return;
 
-            string target = ExpressionUtil.GetExpressionBefore(mStr, dotToStringIndex, ExpressionBoundary.None);
+            string target = ExpressionHelper.GetLeftOperand(mStr, dotToStringIndex, ExpressionBoundary.None);
             if (target.Length > 0 && !WrapperTypes.IsWrapperClass(target.Replace("::", ".")))
                 unconvertedToString = true;
         }
@@ -1187,7 +1188,7 @@ internal static class HardCodedSolutions
                 if (AppCore.StopRequested)
                     return;
 
-                string target = ExpressionUtil.GetExpressionBefore(mStr, arrowToStringIndex, ExpressionBoundary.None);
+                string target = ExpressionHelper.GetLeftOperand(mStr, arrowToStringIndex, ExpressionBoundary.None);
                 if (target.Length > 0)
                 {
                     if (WrapperTypes.IsWrapperClass(target.Replace("::", ".")))
@@ -1206,7 +1207,7 @@ internal static class HardCodedSolutions
                 if (AppCore.StopRequested)
                     return;
 
-                if (IdentifierUtil.GetIdentifierEndingAt(mStr, staticToStringIndex - 1) != HelperClasses.StringHelperClassName)
+                if (IdentifierHelper.GetIdentifierBackwards(mStr, staticToStringIndex - 1) != HelperClasses.StringHelperClassName)
                     unconvertedToString = true;
             }
         }
@@ -1244,8 +1245,8 @@ internal static class HardCodedSolutions
             if (IdentifierUtil.IsInstanceMethodCall(mStr, index) && mStr[index - 1] != ':')
             {
                 int openParenIndex = mStr.IndexOf('(', index);
-                int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
-                List<string> paramList = Util.GetParameterListFromParameterSet(MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex), ',', false);
+                int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+                List<string> paramList = Util.GetParameterListFromParameterSet(BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex), ',', false);
                 if (paramList.Count == 1 || paramList.Count == 2)
                     mStr = StringUtil.ReplaceRange(mStr, index, javaMethod.Length, cPlusMethod);
                 else
@@ -1273,7 +1274,7 @@ internal static class HardCodedSolutions
     private static void ReplaceWithStringHelperCall(ref string mStr, string variableName, ref int startIndex, ref int endIndex, int closeParenIndex, string helperCall)
     {
         mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, HelperClasses.StringHelperClassName + "::" + helperCall);
-        RequiredHelpers.Add(HelperType.StringHelper);
+        HelperClassManager.AddHelperClass(HelperType.StringHelper);
         // This end index covers only the helper class name. ConvertChainedCall finds the next '('
         // from there, which is the helper call's own parenthesis. Anything chained after the
         // helper call is then converted as a String.
@@ -1296,7 +1297,7 @@ internal static class HardCodedSolutions
             return;
 
         ExpressionUtil.PrepareVariableAccess(ref mStr, variableName);
-        if (MethodReplacer.ReplaceGetterWithIndexer(ref mStr, variableName, startIndex, "charAt"))
+        if (FunctionReplacement.ReplaceGetMethodWithIndexer(ref mStr, variableName, startIndex, "charAt"))
             return;
 
         if (Options.Config.UseVectorForArrays && Util.StartsWith(mStr, endIndex, ".toCharArray()", false, true))
@@ -1309,16 +1310,16 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".split(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                 if (Util.GetParameterListFromParameterSet(parameters, ',', false).Count == 1 && TypeInference.IsStringArgument(parameters))
                 {
                     mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, HelperClasses.StringHelperClassName + "::split(" + variableName + ", " + parameters + ")");
                     startIndex = Util.IndexOfWholeWord(mStr, variableName, startIndex, true);
                     endIndex = startIndex + variableName.Length;
-                    RequiredHelpers.Add(HelperType.StringHelper);
+                    HelperClassManager.AddHelperClass(HelperType.StringHelper);
                 }
             }
             // The method returns even when not rewritten, so no later pattern acts on ".split(".
@@ -1328,7 +1329,7 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".toLowerCase()", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
                 ReplaceWithStringHelperCall(ref mStr, variableName, ref startIndex, ref endIndex, closeParenIndex, "toLower(" + variableName + ")");
             return;
@@ -1337,7 +1338,7 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".toUpperCase()", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
                 ReplaceWithStringHelperCall(ref mStr, variableName, ref startIndex, ref endIndex, closeParenIndex, "toUpper(" + variableName + ")");
             return;
@@ -1346,10 +1347,10 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".replace(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                 if (parameters.Length > 0 && Util.GetParameterListFromParameterSet(parameters, ',', false).Count == 2)
                     ReplaceWithStringHelperCall(ref mStr, variableName, ref startIndex, ref endIndex, closeParenIndex, "replace(" + variableName + ", " + parameters + ")");
             }
@@ -1358,7 +1359,7 @@ internal static class HardCodedSolutions
 
         if (Options.Config.UseStartsWith)
         {
-            if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "startsWith", "starts_with", 1))
+            if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "startsWith", "starts_with", 1))
                 return;
         }
         else if (Util.StartsWith(mStr, endIndex, ".startsWith(", false, true))
@@ -1369,7 +1370,7 @@ internal static class HardCodedSolutions
 
         if (Options.Config.UseStartsWith)
         {
-            if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "endsWith", "ends_with", 1))
+            if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "endsWith", "ends_with", 1))
                 return;
         }
         else if (Util.StartsWith(mStr, endIndex, ".endsWith(", false, true))
@@ -1402,7 +1403,7 @@ internal static class HardCodedSolutions
             mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, HelperClasses.StringHelperClassName + "::isEmptyOrWhiteSpace(" + variableName + ")");
             startIndex = Util.IndexOfWholeWord(mStr, variableName, startIndex, true);
             endIndex = startIndex + variableName.Length;
-            RequiredHelpers.Add(HelperType.StringHelper);
+            HelperClassManager.AddHelperClass(HelperType.StringHelper);
             return;
         }
 
@@ -1434,8 +1435,8 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".equals(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
-            string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
             if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
             {
                 if (Util.PreviousNonWhiteSpaceChar(mStr, startIndex - 1) == '!')
@@ -1472,7 +1473,7 @@ internal static class HardCodedSolutions
             if (startIndex == 0 || string.IsNullOrWhiteSpace(mStr.Substring(0, startIndex)) || mStr.Substring(0, startIndex).Trim() == variableName + " =")
             {
                 int openParenIndex = mStr.IndexOf('(', endIndex);
-                int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+                int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
                 if (ExpressionUtil.IsEndOfStatement(mStr, closeParenIndex + 1))
                 {
                     // std::wstring::insert changes the string in place, so the self-assignment
@@ -1488,13 +1489,13 @@ internal static class HardCodedSolutions
                     return;
                 }
 
-                if (IdentifierUtil.IsSimpleIdentifier(variableName) && !StringUtil.StartsWithOrdinal(mStr.TrimStart(), variableName + " ="))
+                if (IdentifierHelper.IsIdentifier(variableName) && !StringUtil.StartsWithOrdinal(mStr.TrimStart(), variableName + " ="))
                 {
                     TranslationRisk.AddComment(ExceptionMessageStrings.NoEquivalentForStringInsertUnlessAssigningToString);
                     return;
                 }
             }
-            else if (IdentifierUtil.IsSimpleIdentifier(variableName) && !StringUtil.StartsWithOrdinal(mStr.TrimStart(), variableName + " ="))
+            else if (IdentifierHelper.IsIdentifier(variableName) && !StringUtil.StartsWithOrdinal(mStr.TrimStart(), variableName + " ="))
             {
                 TranslationRisk.AddComment(ExceptionMessageStrings.NoEquivalentForStringInsertUnlessAssigningToString);
             }
@@ -1504,19 +1505,19 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".substring(", false, true))
             ConvertChainedCall(ref mStr, "java.lang.String", ref startIndex, ref endIndex);
 
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "compareTo", "compare"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "compareTo", "compare"))
             return;
 
         // find and rfind take (value) or (value, position), matching the one- and two-argument
         // Java forms. The comparison that follows is handed to ConvertFindResultComparison because
         // a miss is reported as npos, not -1.
-        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "indexOf", "find", 1) || MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "indexOf", "find", 2) || MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "lastIndexOf", "rfind", 1) || MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "lastIndexOf", "rfind", 2))
+        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "indexOf", "find", 1) || FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "indexOf", "find", 2) || FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "lastIndexOf", "rfind", 1) || FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "lastIndexOf", "rfind", 2))
         {
             CommonConversions.ConvertFindResultComparison(ref mStr, ref startIndex, ref endIndex);
             return;
         }
 
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "iterator()", "begin()"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "iterator()", "begin()"))
             return;
 
         // Java's matches and std::regex_match both require the whole string to match, unlike
@@ -1524,10 +1525,10 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".matches(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string pattern = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                string pattern = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                 mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, "std::regex_match(" + variableName + ", std::regex(" + pattern + "))");
                 startIndex = Util.IndexOfWholeWord(mStr, variableName, startIndex, true);
                 endIndex = startIndex + variableName.Length;
@@ -1539,17 +1540,17 @@ internal static class HardCodedSolutions
         // only without it.
         if (Options.Config.UseStringContains)
         {
-            MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "contains", "contains", 1);
+            FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "contains", "contains", 1);
             return;
         }
 
         if (Util.StartsWith(mStr, endIndex, ".contains(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                 // !s.contains(x) becomes s.find(x) == std::wstring::npos, with the '!' absorbed
                 // into the comparison.
                 if (startIndex > 0 && Util.PreviousNonWhiteSpaceChar(mStr, startIndex - 1) == '!')
@@ -1571,16 +1572,16 @@ internal static class HardCodedSolutions
     private static void ConvertToStringHelperPredicate(ref string mStr, string variableName, ref int startIndex, ref int endIndex, string helperMethod)
     {
         int openParenIndex = mStr.IndexOf('(', endIndex);
-        int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+        int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
         if (closeParenIndex > -1)
         {
-            string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+            string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
             if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
             {
                 mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, HelperClasses.StringHelperClassName + "::" + helperMethod + "(" + variableName + ", " + argument + ")");
                 startIndex = Util.IndexOfWholeWord(mStr, variableName, startIndex, true);
                 endIndex = startIndex + variableName.Length;
-                RequiredHelpers.Add(HelperType.StringHelper);
+                HelperClassManager.AddHelperClass(HelperType.StringHelper);
             }
         }
     }
@@ -1591,8 +1592,8 @@ internal static class HardCodedSolutions
     private static void ConvertToStringHelperTrim(ref string mStr, string variableName, ref int startIndex, ref int endIndex, string helperMethod)
     {
         int openParenIndex = mStr.IndexOf('(', endIndex);
-        int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
-        if (closeParenIndex > -1 && MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex).Length == 0)
+        int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+        if (closeParenIndex > -1 && BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex).Length == 0)
             ReplaceWithStringHelperCall(ref mStr, variableName, ref startIndex, ref endIndex, closeParenIndex, helperMethod + "(" + variableName + ")");
     }
 
@@ -1600,41 +1601,41 @@ internal static class HardCodedSolutions
     {
         foreach ((string javaMethod, string helperMethod) in new[] { ("mkdirs()", "createDirectory"), ("mkdir()", "createDirectory"), ("exists()", "pathExists"), ("isFile()", "fileExists"), ("isDirectory()", "directoryExists"), ("getAbsolutePath()", "getFullPath"), ("getName()", "getFileName"), ("getParent()", "getDirectoryName") })
         {
-            MethodReplacer.ReplaceInstanceMethodWithStatic(ref mStr, javaMethod, HelperClasses.FileSystemHelperClassName + "." + helperMethod, "java.io.File", 1);
-            MethodReplacer.ReplaceInstanceMethodWithStatic(ref mStr, javaMethod, HelperClasses.FileSystemHelperClassName + "." + helperMethod, "File", 1);
+            FunctionReplacement.ReplaceConstructedMethodWithFunction(ref mStr, javaMethod, HelperClasses.FileSystemHelperClassName + "." + helperMethod, "java.io.File", 1);
+            FunctionReplacement.ReplaceConstructedMethodWithFunction(ref mStr, javaMethod, HelperClasses.FileSystemHelperClassName + "." + helperMethod, "File", 1);
         }
 
         mStr = Util.ReplaceWholeWord(mStr, "java.io.File.separatorChar", HelperClasses.FileSystemHelperClassName + ".preferredSeparator()", true, true);
         mStr = Util.ReplaceWholeWord(mStr, "File.separatorChar", HelperClasses.FileSystemHelperClassName + ".preferredSeparator()", true, true);
         // The helper is required only when a helper call was produced.
         if (Util.IndexOfWholeWord(mStr, HelperClasses.FileSystemHelperClassName + ".", 0, true) > -1)
-            RequiredHelpers.Add(HelperType.FileSystem);
+            HelperClassManager.AddHelperClass(HelperType.FileSystem);
     }
 
     public static void ConvertMapMethods(ref string mStr, string variableName, ref int startIndex, ref int endIndex)
     {
         if (CommonConversions.ConvertIsEmpty(ref mStr, ref startIndex, ref endIndex, "empty"))
             return;
-        if (MethodReplacer.ReplaceGetterWithIndexer(ref mStr, variableName, startIndex, "get"))
+        if (FunctionReplacement.ReplaceGetMethodWithIndexer(ref mStr, variableName, startIndex, "get"))
             return;
-        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "put", "emplace", 2))
+        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "put", "emplace", 2))
             return;
         // Both putIfAbsent and try_emplace leave an existing value untouched.
-        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "putIfAbsent", "try_emplace", 2))
+        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "putIfAbsent", "try_emplace", 2))
             return;
 
         if (Options.Config.UseMapContains)
         {
-            if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "containsKey", "contains", 1))
+            if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "containsKey", "contains", 1))
                 return;
         }
         else if (endIndex < mStr.Length && Util.StartsWith(mStr, endIndex, ".containsKey(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string key = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                string key = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                 if (startIndex - 1 > 0 && Util.PreviousNonWhiteSpaceChar(mStr, startIndex - 1) == '!')
                 {
                     int notIndex = mStr.LastIndexOf('!', startIndex - 1);
@@ -1651,13 +1652,13 @@ internal static class HardCodedSolutions
             }
         }
 
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "entrySet().iterator()", "begin()"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "entrySet().iterator()", "begin()"))
             return;
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "remove", "erase"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "remove", "erase"))
             return;
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "size() == 0", "empty()"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "size() == 0", "empty()"))
             return;
-        MethodReplacer.ReplaceMethod(ref mStr, endIndex, "isEmpty()", "empty()");
+        FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "isEmpty()", "empty()");
     }
 
     /// <summary>
@@ -1668,9 +1669,9 @@ internal static class HardCodedSolutions
         if (endIndex >= mStr.Length)
             return;
 
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "getMessage()", "what()"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "getMessage()", "what()"))
             return;
-        MethodReplacer.ReplaceMethod(ref mStr, endIndex, "toString()", "what()");
+        FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "toString()", "what()");
     }
 
     /// <summary>
@@ -1682,9 +1683,9 @@ internal static class HardCodedSolutions
             return;
         // "length == 0" is tried before "length", so the comparison becomes empty() rather than
         // size() == 0.
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "length == 0", "empty()"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "length == 0", "empty()"))
             return;
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "length", "size()"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "length", "size()"))
             return;
 
         // This applies only when the variable is the source, the first argument.
@@ -1693,13 +1694,13 @@ internal static class HardCodedSolutions
         if (startIndex > 0 && Util.EndsWith(mStr, startIndex - 1, "System.arraycopy(", false, true))
         {
             int openParenIndex = mStr.LastIndexOf('(', startIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
                 int copyIndex = Util.IndexOfWholeWord(mStr, "System.arraycopy(", 0, true);
                 if (copyIndex > -1)
                 {
-                    List<string> args = Util.GetParameterListFromParameterSet(MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex), ',', false);
+                    List<string> args = Util.GetParameterListFromParameterSet(BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex), ',', false);
                     if (args.Count == 5 && args[0].Trim() == variableName)
                     {
                         string sourceOffset = args[1].Trim() == "0" ? "" : " + " + args[1].Trim();
@@ -1717,11 +1718,11 @@ internal static class HardCodedSolutions
     /// </summary>
     private static bool ConvertCollectionMethods(ref string mStr, string argument, ref int argsStart, ref int argsEnd)
     {
-        if (MethodReplacer.ReplaceMethod(ref mStr, argsEnd, "iterator()", "begin()"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, argsEnd, "iterator()", "begin()"))
             return true;
-        if (MethodReplacer.ReplaceMethod(ref mStr, argsEnd, "size() == 0", "empty()"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, argsEnd, "size() == 0", "empty()"))
             return true;
-        if (MethodReplacer.ReplaceMethod(ref mStr, argsEnd, "isEmpty()", "empty()"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, argsEnd, "isEmpty()", "empty()"))
             return true;
 
         // Only a call whose sole argument is exactly this collection is rewritten. The replacement
@@ -1729,8 +1730,8 @@ internal static class HardCodedSolutions
         if (argsStart > 0 && Util.EndsWith(mStr, argsStart - 1, "Collections.reverse(", false, true))
         {
             int m = mStr.LastIndexOf('(', argsStart);
-            int endingIndex = MiscUtil.IndexOfEndingParen(mStr, m);
-            if (endingIndex > -1 && MiscUtil.GetTextWithin(mStr, m, endingIndex) == argument)
+            int endingIndex = BracketHelper.FindClosingBracket(mStr, m);
+            if (endingIndex > -1 && BracketHelper.GetBracketContents(mStr, m, endingIndex) == argument)
             {
                 int startIndex;
                 if (Util.EndsWith(mStr, argsStart - 1, "java.util.Collections.reverse(", false, true))
@@ -1747,10 +1748,10 @@ internal static class HardCodedSolutions
         if (argsStart > 0 && Util.EndsWith(mStr, argsStart - 1, "Collections.sort(", false, true))
         {
             int m = mStr.LastIndexOf('(', argsStart);
-            int endingIndex = MiscUtil.IndexOfEndingParen(mStr, m);
+            int endingIndex = BracketHelper.FindClosingBracket(mStr, m);
             if (endingIndex > -1)
             {
-                string text = MiscUtil.GetTextWithin(mStr, m, endingIndex);
+                string text = BracketHelper.GetBracketContents(mStr, m, endingIndex);
                 int startIndex;
                 if (Util.EndsWith(mStr, argsStart - 1, "java.util.Collections.sort(", false, true))
                     startIndex = StringUtil.LastIndexOfOrdinal(mStr, "java", argsStart);
@@ -1792,7 +1793,7 @@ internal static class HardCodedSolutions
             int endingParenIndex = mStr.IndexOf(')', argsEnd);
             if (endingParenIndex > -1)
             {
-                string parameters = MiscUtil.GetTextWithin(mStr, m, endingParenIndex);
+                string parameters = BracketHelper.GetBracketContents(mStr, m, endingParenIndex);
                 if (parameters.Length > 0 && Util.GetParameterListFromParameterSet(parameters, ',', false).Count == 1)
                 {
                     // list.contains(x) becomes std::find(list.begin(), list.end(), x) !=
@@ -1816,7 +1817,7 @@ internal static class HardCodedSolutions
     /// </summary>
     public static void ConvertObjectMethods(ref string mStr, string argument, ref int argsStart, ref int argsEnd)
     {
-        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, argsEnd, "getClass", "type", 0))
+        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, argsEnd, "getClass", "type", 0))
             return;
 
         if (Options.Config.UseStdAny)
@@ -1830,10 +1831,10 @@ internal static class HardCodedSolutions
                 if (castStart > 0 && Util.PreviousNonWhiteSpaceChar(mStr, castStart - 1) == '>')
                 {
                     int castBlockStart = mStr.LastIndexOf('>', castStart - 1);
-                    int staticCastStart = MiscUtil.IndexOfStartingAngleBracket(mStr, castBlockStart);
+                    int staticCastStart = BracketHelper.FindOpeningAngleBracket(mStr, castBlockStart);
                     if (staticCastStart > 0 && Util.EndsWith(mStr, staticCastStart - 1, "static_cast", true, true))
                     {
-                        string castString = MiscUtil.GetTextWithin(mStr, staticCastStart, castBlockStart);
+                        string castString = BracketHelper.GetBracketContents(mStr, staticCastStart, castBlockStart);
                         if (castString.Length > 0)
                         {
                             int startIndex = StringUtil.LastIndexOfOrdinal(mStr, "static_cast", staticCastStart - 1);
@@ -1848,21 +1849,21 @@ internal static class HardCodedSolutions
 
     public static void ConvertClassMethods(ref string mStr, ref int argsStart, ref int argsEnd)
     {
-        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, argsEnd, "hashCode", "hash_code", 0))
+        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, argsEnd, "hashCode", "hash_code", 0))
             return;
-        MethodReplacer.ReplaceMethodWithArgCount(ref mStr, argsEnd, "getSimpleName", "name", 0);
+        FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, argsEnd, "getSimpleName", "name", 0);
     }
 
     public static void ConvertSetMethods(ref string mStr, string argument, ref int argsStart, ref int argsEnd)
     {
-        if (MethodReplacer.ReplaceMethod(ref mStr, argsEnd, "add", "insert"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, argsEnd, "add", "insert"))
             return;
         ConvertCollectionMethods(ref mStr, argument, ref argsStart, ref argsEnd);
     }
 
     public static void ConvertSortedSetMethods(ref string mStr, string argument, ref int argsStart, ref int argsEnd)
     {
-        if (MethodReplacer.ReplaceMethod(ref mStr, argsEnd, "add", "insert"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, argsEnd, "add", "insert"))
             return;
         ConvertCollectionMethods(ref mStr, argument, ref argsStart, ref argsEnd);
     }
@@ -1874,7 +1875,7 @@ internal static class HardCodedSolutions
         if (Options.Config.UseVectorForArrays)
             ConvertArrayMethods(ref mStr, variableName, startIndex, endIndex);
 
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "add", "push_back"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "add", "push_back"))
             return;
 
         if (endIndex < mStr.Length && Util.StartsWith(mStr, endIndex, ".addAll(", false, true))
@@ -1885,14 +1886,14 @@ internal static class HardCodedSolutions
             if (variableName.IndexOf(')') == -1)
             {
                 int openParenIndex = mStr.IndexOf('(', endIndex);
-                int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+                int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
                 if (closeParenIndex > -1)
                 {
-                    string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                    string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                     if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1 && argument.IndexOf(')') == -1)
                     {
-                        string target = ExpressionUtil.NeedsParentheses(variableName) ? "(" + variableName + ")" : variableName;
-                        string source = ExpressionUtil.NeedsParentheses(argument) ? "(" + argument + ")" : argument;
+                        string target = ExpressionHelper.IsComplexExpression(variableName) ? "(" + variableName + ")" : variableName;
+                        string source = ExpressionHelper.IsComplexExpression(argument) ? "(" + argument + ")" : argument;
                         mStr = StringUtil.ReplaceRange(mStr, endIndex, 1 + closeParenIndex - endIndex, ".insert(" + target + ".end(), " + source + ".begin(), " + source + ".end())");
                     }
                 }
@@ -1920,17 +1921,17 @@ internal static class HardCodedSolutions
         if (endIndex < mStr.Length && Util.StartsWith(mStr, endIndex, ".remove(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                 if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
                 {
                     string eraseAtIndex = ".erase(" + variableName + ".begin() + " + argument + ")";
 
                     // Removing the last element, given as size()-1 on the list or on a get(...)
                     // element of it, becomes pop_back().
-                    if (StringUtil.RemoveWhiteSpace(argument) == variableName + ".size()-1" || StringUtil.StartsWithOrdinal(argument, IdentifierUtil.GetIdentifierStartingAt(variableName, 0) + ".get(") && StringUtil.EndsWithOrdinal(StringUtil.RemoveWhiteSpace(argument), ").size()-1"))
+                    if (StringUtil.RemoveWhiteSpace(argument) == variableName + ".size()-1" || StringUtil.StartsWithOrdinal(argument, IdentifierHelper.GetIdentifierForwards(variableName, 0) + ".get(") && StringUtil.EndsWithOrdinal(StringUtil.RemoveWhiteSpace(argument), ").size()-1"))
                     {
                         mStr = StringUtil.ReplaceRange(mStr, endIndex, 1 + closeParenIndex - endIndex, ".pop_back()");
                         return;
@@ -1955,7 +1956,7 @@ internal static class HardCodedSolutions
                     // pointer is flagged.
                     if (elementType.Length > 0)
                     {
-                        string elementCPlusType = TypeMapper.MapJavaType(elementType);
+                        string elementCPlusType = JavaToCPlusTypes.ConvertTypeName(elementType);
                         if (elementCPlusType == "short" || elementCPlusType == "int" || elementCPlusType == "CvtCoreTempLong")
                         {
                             if (TypeInference.TryGetVariableType(argument, out string argumentType, out string argumentTypeArguments, out string argumentPointer, false, false))
@@ -1993,13 +1994,13 @@ internal static class HardCodedSolutions
 
         if (CommonConversions.ConvertIsEmpty(ref mStr, ref startIndex, ref endIndex, "empty"))
             return;
-        if (MethodReplacer.ReplaceSetterWithIndexer(ref mStr, variableName, "set"))
+        if (FunctionReplacement.ReplaceSetMethodWithIndexer(ref mStr, variableName, "set"))
             return;
-        if (MethodReplacer.ReplaceGetterWithIndexer(ref mStr, variableName, startIndex, "get"))
+        if (FunctionReplacement.ReplaceGetMethodWithIndexer(ref mStr, variableName, startIndex, "get"))
             return;
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "ensureCapacity", "reserve"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "ensureCapacity", "reserve"))
             return;
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "listIterator()", "begin()"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "listIterator()", "begin()"))
             return;
         if (ConvertCollectionMethods(ref mStr, variableName, ref startIndex, ref endIndex))
             return;
@@ -2020,7 +2021,7 @@ internal static class HardCodedSolutions
             }
         }
 
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "addElement", "push_back"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "addElement", "push_back"))
             return;
 
         // setElementAt takes (value, index), while set takes (index, value). Swapping the
@@ -2028,24 +2029,24 @@ internal static class HardCodedSolutions
         if (endIndex < mStr.Length && Util.StartsWith(mStr, endIndex, ".setElementAt(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            string parameters = MiscUtil.GetTextWithinParens(mStr, openParenIndex);
+            string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex);
             if (parameters.Length > 0)
             {
                 List<string> paramList = Util.GetParameterListFromParameterSet(parameters, ',', false);
                 if (paramList.Count == 2)
                 {
                     string swappedParameters = paramList[1].Trim() + ", " + paramList[0].Trim();
-                    int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+                    int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
                     mStr = StringUtil.ReplaceRange(mStr, openParenIndex + 1, closeParenIndex - openParenIndex - 1, swappedParameters);
                 }
             }
         }
 
-        if (MethodReplacer.ReplaceSetterWithIndexer(ref mStr, variableName, "setElementAt"))
+        if (FunctionReplacement.ReplaceSetMethodWithIndexer(ref mStr, variableName, "setElementAt"))
             return;
-        if (MethodReplacer.ReplaceGetterWithIndexer(ref mStr, variableName, startIndex, "elementAt"))
+        if (FunctionReplacement.ReplaceGetMethodWithIndexer(ref mStr, variableName, startIndex, "elementAt"))
             return;
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "removeAllElements", "clear"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "removeAllElements", "clear"))
             return;
 
         // removeElementAt is always positional, so no object check is needed. The last index gives
@@ -2053,10 +2054,10 @@ internal static class HardCodedSolutions
         if (endIndex < mStr.Length && Util.StartsWith(mStr, endIndex, ".removeElementAt(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+                string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
                 if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
                 {
                     if (StringUtil.RemoveWhiteSpace(argument) == variableName + ".size()-1")
@@ -2083,13 +2084,13 @@ internal static class HardCodedSolutions
     private static void ConvertToVectorHelperCall(ref string mStr, string variableName, int startIndex, int endIndex, string helperMethod)
     {
         int openParenIndex = mStr.IndexOf('(', endIndex);
-        int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+        int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
         if (closeParenIndex > -1)
         {
-            string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
+            string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
             if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
             {
-                RequiredHelpers.Add(HelperType.VectorHelper);
+                HelperClassManager.AddHelperClass(HelperType.VectorHelper);
                 mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, HelperClasses.VectorHelperClassName + "::" + helperMethod + "(" + variableName + ", " + argument + ")");
             }
         }
@@ -2127,7 +2128,7 @@ internal static class HardCodedSolutions
 
         foreach ((string javaMethod, string cPlusMethod) in queueMethods)
         {
-            if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, javaMethod, cPlusMethod))
+            if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, javaMethod, cPlusMethod))
                 return;
         }
 
@@ -2135,7 +2136,7 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".add(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            string parameters = MiscUtil.GetTextWithinParens(mStr, openParenIndex);
+            string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex);
             if (parameters.Length > 0 && Util.GetParameterListFromParameterSet(parameters, ',', false).Count == 1)
                 mStr = StringUtil.ReplaceRange(mStr, endIndex, ".add".Length, ".push_back");
             return;
@@ -2146,7 +2147,7 @@ internal static class HardCodedSolutions
 
     public static void ConvertStackMethods(ref string mStr, string variableName, ref int startIndex, ref int endIndex)
     {
-        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "peek()", "top()"))
+        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "peek()", "top()"))
             return;
         ConvertCollectionMethods(ref mStr, variableName, ref startIndex, ref endIndex);
     }
@@ -2157,13 +2158,13 @@ internal static class HardCodedSolutions
     /// </summary>
     public static void ConvertStringBuilderMethods(ref string mStr, ref int startIndex, ref int endIndex)
     {
-        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "delete", "remove", 2))
+        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "delete", "remove", 2))
         {
             ConvertChainedCall(ref mStr, "StringBuilder", ref startIndex, ref endIndex);
             return;
         }
 
-        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "toString", StringBuilderToStringName, 0))
+        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "toString", StringBuilderToStringName, 0))
             ConvertChainedCall(ref mStr, "java.lang.String", ref startIndex, ref endIndex);
     }
 
@@ -2178,7 +2179,7 @@ internal static class HardCodedSolutions
         if (initializer.Length == 0)
             return;
 
-        if (ConversionHelper.IsIteratorType(typeName))
+        if (JavaTypeInfo.IsIterator(typeName))
         {
             int iteratorIndex = StringUtil.IndexOfOrdinal(initializer, ".iterator()");
             if (iteratorIndex == -1)
@@ -2191,11 +2192,11 @@ internal static class HardCodedSolutions
                 if (StringUtil.EndsWithOrdinal(collectionExpression, ".entrySet()"))
                 {
                     int entrySetIndex = StringUtil.LastIndexOfOrdinal(collectionExpression, ".entrySet()");
-                    collectionName = IdentifierUtil.GetIdentifierEndingAt(collectionExpression.Substring(0, entrySetIndex), -1);
+                    collectionName = IdentifierHelper.GetIdentifierBackwards(collectionExpression.Substring(0, entrySetIndex), -1);
                 }
                 else
                 {
-                    collectionName = IdentifierUtil.GetIdentifierEndingAt(collectionExpression, -1);
+                    collectionName = IdentifierHelper.GetIdentifierBackwards(collectionExpression, -1);
                 }
 
                 if (collectionName.Length > 0)
@@ -2225,7 +2226,7 @@ internal static class HardCodedSolutions
             // "==" is excluded so that a comparison is not taken for an assignment.
             if (mStr[equalsIndex + 1] != '=')
             {
-                string value = ExpressionUtil.GetExpressionAfter(mStr, equalsIndex, ExpressionBoundary.None).Trim();
+                string value = ExpressionHelper.GetRightOperand(mStr, equalsIndex, ExpressionBoundary.None).Trim();
                 if (value.Length > 0)
                 {
                     if (StringUtil.EndsWithOrdinal(value, ".iterator()") || StringUtil.EndsWithOrdinal(value, ".listIterator()") || StringUtil.EndsWithOrdinal(value, ".begin()"))
@@ -2261,7 +2262,7 @@ internal static class HardCodedSolutions
             return;
         }
 
-        if (!Util.StartsWith(mStr, 0, JavaKeywords.For, true, true) && !Util.StartsWith(mStr, 0, JavaKeywords.While, true, true))
+        if (!Util.StartsWith(mStr, 0, Keywords.For, true, true) && !Util.StartsWith(mStr, 0, Keywords.While, true, true))
         {
             if (collectionType == CollectionType.DictionaryType && Util.StartsWith(mStr, endIndex, ".getKey()", false, true))
             {
@@ -2285,7 +2286,7 @@ internal static class HardCodedSolutions
         int openParenIndex = mStr.IndexOf('(', endIndex);
         if (openParenIndex > -1)
         {
-            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
                 int afterCallIndex = closeParenIndex + 1;
@@ -2293,7 +2294,7 @@ internal static class HardCodedSolutions
                     return;
 
                 int originalStartIndex = startIndex;
-                VariableConverter.ConvertVariable(new VariableConverter(javaTypeName, TypeConverter.ToCPlusType(javaTypeName), "", "", false, false, false, false, false), ref mStr, ref startIndex, ref afterCallIndex);
+                Copyright_LorriVik.Type.ConvertUsage(new Copyright_LorriVik.Type(javaTypeName, TypeConverter.ToCPlusType(javaTypeName), "", "", false, false, false, false, false), ref mStr, ref startIndex, ref afterCallIndex);
                 // endIndex is shifted by the same amount startIndex moved, so the pair still spans
                 // the same text.
                 endIndex = endIndex + (startIndex - originalStartIndex);
@@ -2305,25 +2306,25 @@ internal static class HardCodedSolutions
     {
         // Bare interface names are rewritten only when java.util.function is imported, or in
         // snippet mode with the matching option. Otherwise only fully qualified names are.
-        bool assumeJavaUtilFunction = Imports.IsImported("java.util.function") || ConversionMode.IsSnippet && Options.Snippet.AssumeJavaUtilFunction;
+        bool assumeJavaUtilFunction = ImportManager.IsImported("java.util.function") || ConversionMode.IsSnippet && Options.Snippet.AssumeJavaUtilFunction;
 
         // Each generic conversion returns false only on a stop request, which ends the whole
         // method before includes are added.
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "Consumer", 1, (text, list) => "std::function<void(" + CommonConversions.ToParameterType(text) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "Consumer", 1, (text, list) => "std::function<void(" + JavaConversion.ParameterTypeName(text) + ")>"))
             return;
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "BiConsumer", 2, (text, list) => "std::function<void(" + JoinParameterTypes(list, list.Count) + ")>"))
             return;
         ReplaceFunctionalInterface(ref mStr, assumeJavaUtilFunction, "IntConsumer", "std::function<void(int)>");
         ReplaceFunctionalInterface(ref mStr, assumeJavaUtilFunction, "DoubleConsumer", "std::function<void(double)>");
         ReplaceFunctionalInterface(ref mStr, assumeJavaUtilFunction, "LongConsumer", "std::function<void(long)>");
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ObjIntConsumer", 1, (text, list) => "std::function<void(" + CommonConversions.ToParameterType(text) + ", int)>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ObjIntConsumer", 1, (text, list) => "std::function<void(" + JavaConversion.ParameterTypeName(text) + ", int)>"))
             return;
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ObjDoubleConsumer", 1, (text, list) => "std::function<void(" + CommonConversions.ToParameterType(text) + ", double)>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ObjDoubleConsumer", 1, (text, list) => "std::function<void(" + JavaConversion.ParameterTypeName(text) + ", double)>"))
             return;
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ObjLongConsumer", 1, (text, list) => "std::function<void(" + CommonConversions.ToParameterType(text) + ", long)>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ObjLongConsumer", 1, (text, list) => "std::function<void(" + JavaConversion.ParameterTypeName(text) + ", long)>"))
             return;
 
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "Predicate", 1, (text, list) => "std::function<bool(" + CommonConversions.ToParameterType(text) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "Predicate", 1, (text, list) => "std::function<bool(" + JavaConversion.ParameterTypeName(text) + ")>"))
             return;
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "BiPredicate", 2, (text, list) => "std::function<bool(" + JoinParameterTypes(list, list.Count) + ")>"))
             return;
@@ -2341,11 +2342,11 @@ internal static class HardCodedSolutions
         // BinaryOperator<T> takes two T and returns T.
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "BinaryOperator", 1, (text, list) =>
             {
-                string parameterType = CommonConversions.ToParameterType(text);
+                string parameterType = JavaConversion.ParameterTypeName(text);
                 return "std::function<" + GetFunctionReturnType(text) + "(" + parameterType + ", " + parameterType + ")>";
             }))
             return;
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "UnaryOperator", 1, (text, list) => "std::function<" + GetFunctionReturnType(text) + "(" + CommonConversions.ToParameterType(text) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "UnaryOperator", 1, (text, list) => "std::function<" + GetFunctionReturnType(text) + "(" + JavaConversion.ParameterTypeName(text) + ")>"))
             return;
         ReplaceFunctionalInterface(ref mStr, assumeJavaUtilFunction, "DoubleBinaryOperator", "std::function<double(double, double)>");
         ReplaceFunctionalInterface(ref mStr, assumeJavaUtilFunction, "DoubleUnaryOperator", "std::function<double(double)>");
@@ -2357,7 +2358,7 @@ internal static class HardCodedSolutions
         // The return type comes from the last type argument, and the parameters come from the
         // earlier ones. Function<A, R> becomes std::function<R'(A')>, where the primes mark the
         // converted types.
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "Function", 2, (text, list) => "std::function<" + GetFunctionReturnType(list[1].Trim()) + "(" + CommonConversions.ToParameterType(list[0].Trim()) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "Function", 2, (text, list) => "std::function<" + GetFunctionReturnType(list[1].Trim()) + "(" + JavaConversion.ParameterTypeName(list[0].Trim()) + ")>"))
             return;
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "BiFunction", 3, (text, list) => "std::function<" + GetFunctionReturnType(list[2].Trim()) + "(" + JoinParameterTypes(list, list.Count - 1) + ")>"))
             return;
@@ -2376,15 +2377,15 @@ internal static class HardCodedSolutions
 
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToDoubleBiFunction", 2, (text, list) => "std::function<double(" + JoinParameterTypes(list, list.Count) + ")>"))
             return;
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToDoubleFunction", 1, (text, list) => "std::function<double(" + CommonConversions.ToParameterType(text) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToDoubleFunction", 1, (text, list) => "std::function<double(" + JavaConversion.ParameterTypeName(text) + ")>"))
             return;
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToIntBiFunction", 2, (text, list) => "std::function<int(" + JoinParameterTypes(list, list.Count) + ")>"))
             return;
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToIntFunction", 1, (text, list) => "std::function<int(" + CommonConversions.ToParameterType(text) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToIntFunction", 1, (text, list) => "std::function<int(" + JavaConversion.ParameterTypeName(text) + ")>"))
             return;
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToLongBiFunction", 2, (text, list) => "std::function<long(" + JoinParameterTypes(list, list.Count) + ")>"))
             return;
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToLongFunction", 1, (text, list) => "std::function<long(" + CommonConversions.ToParameterType(text) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToLongFunction", 1, (text, list) => "std::function<long(" + JavaConversion.ParameterTypeName(text) + ")>"))
             return;
 
         includes.AddIncludesFor(mStr);
@@ -2409,10 +2410,10 @@ internal static class HardCodedSolutions
                 return false;
 
             int openAngleIndex = mStr.IndexOf('<', index);
-            int closeAngleIndex = MiscUtil.IndexOfEndingAngleBracket(mStr, openAngleIndex);
+            int closeAngleIndex = BracketHelper.FindClosingAngleBracket(mStr, openAngleIndex);
             if (closeAngleIndex > -1)
             {
-                string typeArguments = MiscUtil.GetTextWithin(mStr, openAngleIndex, closeAngleIndex);
+                string typeArguments = BracketHelper.GetBracketContents(mStr, openAngleIndex, closeAngleIndex);
                 if (typeArguments.Length > 0)
                 {
                     List<string> typeArgumentList = Util.GetParameterListFromParameterSet(typeArguments, ',', false);
@@ -2446,7 +2447,7 @@ internal static class HardCodedSolutions
         {
             if (i > 0)
                 result += ", ";
-            result += CommonConversions.ToParameterType(typeArguments[i].Trim());
+            result += JavaConversion.ParameterTypeName(typeArguments[i].Trim());
         }
 
         return result;
@@ -2459,7 +2460,7 @@ internal static class HardCodedSolutions
     private static string GetFunctionReturnType(string typeText)
     {
         string returnType = typeText.TrimEnd(new char[] { '*', ' ' });
-        bool isPointer = CommonConversions.GetPointerSuffix(returnType, false) == "*";
+        bool isPointer = JavaConversion.PointerSuffix(returnType, false) == "*";
         return returnType + (isPointer ? "*" : "");
     }
 }

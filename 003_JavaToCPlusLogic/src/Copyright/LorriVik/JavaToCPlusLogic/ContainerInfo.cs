@@ -11,11 +11,11 @@ internal abstract class ContainerInfo : Copyright_LorriVik_g1936
     /// <summary>
     /// The access specifiers recorded for this container.
     /// </summary>
-    public List<_g1520> AccessSpecifiers { get; } = new();
+    public List<NestedTypeReference> AccessSpecifiers { get; } = new();
 
     public string FullName { get; }
 
-    public _g153 Kind { get; }
+    public TypeKind Kind { get; }
 
     public IReadOnlyList<string> GenericTypes { get; }
 
@@ -23,7 +23,7 @@ internal abstract class ContainerInfo : Copyright_LorriVik_g1936
 
     public string TypeName { get; }
 
-    protected ContainerInfo(string fullname, string type, _g153 kind, IReadOnlyList<string> genericTypes)
+    protected ContainerInfo(string fullname, string type, TypeKind kind, IReadOnlyList<string> genericTypes)
     {
         FullName = fullname;
 
@@ -67,7 +67,7 @@ internal abstract class ContainerInfo : Copyright_LorriVik_g1936
 
     public void AddSpecifier(string name, bool isMember, int line, int column, bool isPackage, _g149 isProtected, bool isPrivate, bool manage)
     {
-        AccessSpecifiers.Add(new _g1520(name, false, false, isMember, line, column, isPrivate, isPackage, isProtected, manage));
+        AccessSpecifiers.Add(new NestedTypeReference(name, false, false, isMember, line, column, isPrivate, isPackage, isProtected, manage));
     }
 
     ///<summary>
@@ -77,7 +77,7 @@ internal abstract class ContainerInfo : Copyright_LorriVik_g1936
     {
         // Implemented and interface entries carry no position (0, 0) and manage false. They differ
         // only in which of the two leading flags is true.
-        AccessSpecifiers.Add(new _g1520(name, false, true, false, 0, 0, isPrivate, isPackage, isProtected, false));
+        AccessSpecifiers.Add(new NestedTypeReference(name, false, true, false, 0, 0, isPrivate, isPackage, isProtected, false));
     }
 
     ///<summary>
@@ -85,6 +85,6 @@ internal abstract class ContainerInfo : Copyright_LorriVik_g1936
     ///</summary>
     public void AddInterfaceSpecifier(string name, bool isPackage, _g149 isProtected, bool isPrivate)
     {
-        AccessSpecifiers.Add(new _g1520(name, true, false, false, 0, 0, isPrivate, isPackage, isProtected, false));
+        AccessSpecifiers.Add(new NestedTypeReference(name, true, false, false, 0, 0, isPrivate, isPackage, isProtected, false));
     }
 }

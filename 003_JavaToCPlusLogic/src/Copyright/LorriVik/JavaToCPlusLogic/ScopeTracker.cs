@@ -3,16 +3,16 @@ using System.Collections.Generic;
 namespace Copyright.LorriVik.JavaToCPlusLogic;
 
 /// <summary>
-/// Current-scope queries read the top of _g1474, and most return "" or 0 when no scope is pushed.
+/// Current-scope queries read the top of ClassStack, and most return "" or 0 when no scope is pushed.
 /// </summary>
-internal abstract class ScopeTracker : _g1465
+internal abstract class ScopeTracker : global::ScopeTracker
 {
     public string CurrentName { get; private set; }
 
     public void SetName(bool value, string fullName)
     {
         // The base call runs before CurrentName is stored.
-        base.Copyright_LorriVik_g1481(value);
+        base.Reset(value);
 
         CurrentName = fullName;
     }
@@ -24,16 +24,16 @@ internal abstract class ScopeTracker : _g1465
     {
         // Does nothing before the first push. PushScope pushes ScopeEntry instances, and the cast
         // throws for any other entry type on top.
-        if (_g1474 != null && _g1474.Count > 0)
+        if (ClassStack != null && ClassStack.Count > 0)
         {
-            ((ScopeEntry)_g1474.Peek()).SetParent(parentName, genericText);
+            ((ScopeEntry)ClassStack.Peek()).SetParent(parentName, genericText);
         }
     }
 
     /// <summary>
     /// Returns the parent name of the current scope.
     /// </summary>
-    public string ScopeParentName => _g1474 != null && _g1474.Count > 0 ? ((ScopeEntry)_g1474.Peek()).ParentName : "";
+    public string ScopeParentName => ClassStack != null && ClassStack.Count > 0 ? ((ScopeEntry)ClassStack.Peek()).ParentName : "";
 
     /// <summary>
     /// Returns the fully qualified name of the current scope.
@@ -44,9 +44,9 @@ internal abstract class ScopeTracker : _g1465
         {
             // Stays "" after a push until SetScopeParent runs, because the ScopeEntry constructor
             // clears it.
-            if (_g1474.Count > 0)
+            if (ClassStack.Count > 0)
             {
-                return ((ScopeEntry)_g1474.Peek()).FullName;
+                return ((ScopeEntry)ClassStack.Peek()).FullName;
             }
             else
             {
@@ -63,9 +63,9 @@ internal abstract class ScopeTracker : _g1465
     {
         get
         {
-            if (_g1474.Count > 0)
+            if (ClassStack.Count > 0)
             {
-                return ((ScopeEntry)_g1474.Peek()).ShortName;
+                return ((ScopeEntry)ClassStack.Peek()).ShortName;
             }
             else
             {
@@ -84,9 +84,9 @@ internal abstract class ScopeTracker : _g1465
         {
             // Generics is null when the parent was set with empty generic text, which reads as 0
             // here.
-            if (_g1474 != null && _g1474.Count > 0 && ((ScopeEntry)_g1474.Peek()).Generics != null)
+            if (ClassStack != null && ClassStack.Count > 0 && ((ScopeEntry)ClassStack.Peek()).Generics != null)
             {
-                return ((ScopeEntry)_g1474.Peek()).Generics.Count;
+                return ((ScopeEntry)ClassStack.Peek()).Generics.Count;
             }
             else
             {
@@ -100,9 +100,9 @@ internal abstract class ScopeTracker : _g1465
     /// </summary>
     public string GetScopeGeneric(int index)
     {
-        if (_g1474 != null && _g1474.Count > 0)
+        if (ClassStack != null && ClassStack.Count > 0)
         {
-            var genericTypes = ((ScopeEntry)_g1474.Peek()).Generics;
+            var genericTypes = ((ScopeEntry)ClassStack.Peek()).Generics;
 
             // An index at or past the count returns "". A negative index passes this check and
             // throws from the indexer.
@@ -120,12 +120,12 @@ internal abstract class ScopeTracker : _g1465
     /// </summary>
     public string GenericParameterList
     {
-        // Built from _g1495, not from the scope's Generics. For example ["K", "V"] gives "<K, V>",
+        // Built from ClassTypeParameters, not from the scope's Generics. For example ["K", "V"] gives "<K, V>",
         // and an empty list gives "".
         get
         {
             var generics = "";
-            var genericTypes = _g1495;
+            var genericTypes = ClassTypeParameters;
             if (genericTypes != null && genericTypes.Count > 0)
             {
                 foreach (var type in genericTypes)
@@ -153,11 +153,11 @@ internal abstract class ScopeTracker : _g1465
 
     public string UsingList
     {
-        // Same "<a, b>" format as GenericParameterList, applied to _g1475.
+        // Same "<a, b>" format as GenericParameterList, applied to OuterClassTypeParameters.
         get
         {
             var generics = "";
-            var usings = _g1475;
+            var usings = OuterClassTypeParameters;
             if (usings.Count > 0)
             {
                 foreach (var type in usings)
@@ -184,26 +184,26 @@ internal abstract class ScopeTracker : _g1465
     /// </summary>
     public void AddGenericReturnTypes(IReadOnlyList<string> genericTypes)
     {
-        if (_g1474.Count > 0 && genericTypes != null && genericTypes.Count > 0)
+        if (ClassStack.Count > 0 && genericTypes != null && genericTypes.Count > 0)
         {
             foreach (var type in genericTypes)
             {
                 // Each entry is split into a base type and modifiers. A match adds the resolved
-                // name plus whatever _g1637 appends to the same list, and a miss adds the bare
+                // name plus whatever CollectInterfaceNames appends to the same list, and a miss adds the bare
                 // base type.
-                _g1707._g1750(type, out var baseType, out var modifiers);
+                ExpressionHelper.SplitGenericType(type, out var baseType, out var modifiers);
 
-                var match = Copyright_LorriVik_g2456._g2420._g1632(baseType, _g944._g953(modifiers), out var resolvedName);
+                var match = ElvaLin_g2456._g2420.FindDataType(baseType, _g944._g953(modifiers), out var resolvedName);
 
                 if (match != null)
                 {
-                    _g1474.Peek()._g1479.Add(resolvedName);
-                    Copyright_LorriVik_g2456._g2420._g1637(match._g490, _g1474.Peek()._g1479);
+                    ClassStack.Peek().CollectedNames.Add(resolvedName);
+                    ElvaLin_g2456._g2420.CollectInterfaceNames(match._g490, ClassStack.Peek().CollectedNames);
                 }
                 else
                 {
                     //Just add it, and move on
-                    _g1474.Peek()._g1479.Add(baseType);
+                    ClassStack.Peek().CollectedNames.Add(baseType);
                 }
             }
         }
@@ -213,10 +213,10 @@ internal abstract class ScopeTracker : _g1465
     ///  Pushes a new scope for the given name, unless it is already the current scope.
     /// </summary>
     /// <param name="fullname"></param>
-    public void PushScope(string fullname, IReadOnlyList<string> genericTypes, IReadOnlyDictionary<string, System.Collections.Generic.List<string>> strings, _g153 kind)
+    public void PushScope(string fullname, IReadOnlyList<string> genericTypes, IReadOnlyDictionary<string, System.Collections.Generic.List<string>> strings, TypeKind kind)
     {
         //We could already be in this scope, so don't add it again
-        if (_g1474.Count > 0 && _g1474.Peek()._g257 == fullname)
+        if (ClassStack.Count > 0 && ClassStack.Peek()._g257 == fullname)
         {
             return;
         }
@@ -224,11 +224,11 @@ internal abstract class ScopeTracker : _g1465
         //Push this scope on the stack
         var currentScope = new ScopeEntry(fullname, genericTypes, kind, strings);
 
-        _g1474.Push(currentScope);
+        ClassStack.Push(currentScope);
 
-        _g1509();
+        RebuildClassPaths();
 
-        Copyright_LorriVik_g1516();
+        RebuildQualifiedNames();
     }
 
     /// <summary>
@@ -237,31 +237,31 @@ internal abstract class ScopeTracker : _g1465
 
     public void AddReturnType(string typeName, int arrayCount)
     {
-        if (_g1474.Count > 0 && typeName.Length > 0)
+        if (ClassStack.Count > 0 && typeName.Length > 0)
         {
             // Collected locally so the scope list is appended once, and not at all when the lookup
             // finds nothing.
             List<string> scopeReturns = new();
 
-            var type = Copyright_LorriVik_g2456._g2420._g1632(typeName, arrayCount);
+            var type = ElvaLin_g2456._g2420.FindDataType(typeName, arrayCount);
 
             if (type != null)
             {
                 scopeReturns.Add(type._g478);
 
-                Copyright_LorriVik_g2456._g2420._g1637(type._g490, scopeReturns);
+                ElvaLin_g2456._g2420.CollectInterfaceNames(type._g490, scopeReturns);
 
-                foreach (var childType in Copyright_LorriVik_g2456._g2420._g1704(type))
+                foreach (var childType in ElvaLin_g2456._g2420.GetBaseTypes(type))
                 {
                     scopeReturns.Add(childType._g478);
 
-                    Copyright_LorriVik_g2456._g2420._g1637(childType._g490, scopeReturns);
+                    ElvaLin_g2456._g2420.CollectInterfaceNames(childType._g490, scopeReturns);
                 }
             }
 
             if (scopeReturns.Count > 0)
             {
-                _g1474.Peek()._g1479.AddRange(scopeReturns);
+                ClassStack.Peek().CollectedNames.AddRange(scopeReturns);
             }
         }
     }
@@ -273,7 +273,7 @@ internal abstract class ScopeTracker : _g1465
     /// <summary>
     /// The scope will contain all related information to this scope.
     /// </summary>
-    protected class ScopeEntry : _g1465._g1477
+    protected class ScopeEntry : global::ScopeTracker.ClassScope
     {
         ///<summary>
         /// The generic types of the parent of this scope.
@@ -292,7 +292,7 @@ internal abstract class ScopeTracker : _g1465
         /// </summary>
         public string ShortName { get; private set; } = "";
 
-        public ScopeEntry(string fullName, IReadOnlyList<string> genericTypes, _g153 kind, IReadOnlyDictionary<string, System.Collections.Generic.List<string>> strings)
+        public ScopeEntry(string fullName, IReadOnlyList<string> genericTypes, TypeKind kind, IReadOnlyDictionary<string, System.Collections.Generic.List<string>> strings)
             : base(fullName, genericTypes, kind, strings)
         {
             // These are cleared whatever the base constructor did, and they stay empty until
@@ -310,13 +310,13 @@ internal abstract class ScopeTracker : _g1465
         {
             ParentName = parentName;
 
-            // Empty genericText leaves Generics null. The generic count is then passed to _g1632
+            // Empty genericText leaves Generics null. The generic count is then passed to FindDataType
             // alongside the name.
             Generics = genericText.Length == 0 ? null : _g944.Copyright_LorriVik_g961(genericText);
 
             var count = Generics != null ? Generics.Count : 0;
 
-            var arrayType = Copyright_LorriVik_g2456._g2420._g1632(parentName, count);
+            var arrayType = ElvaLin_g2456._g2420.FindDataType(parentName, count);
 
             if (arrayType != null)
             {
@@ -327,7 +327,7 @@ internal abstract class ScopeTracker : _g1465
             else
             {
                 // Without a match, the short name is the parent name exactly as given.
-                FullName = _g1707._g1758(parentName);
+                FullName = ExpressionHelper.GetSimpleTypeName(parentName);
 
                 ShortName = parentName;
             }

@@ -27,11 +27,11 @@ internal abstract class TypeContainerInfo : ContainerInfo
     private bool findDefaultConstructor;
     private string defaultConstructorName = "", defaultConstructorReturn = "", defaultConstructorParameters = "";
 
-    protected TypeContainerInfo(string name, string type, _g153 kind, IReadOnlyList<string> genericTypes, bool variableOnly, bool findingConstructor) : base(name, type, kind, genericTypes)
+    protected TypeContainerInfo(string name, string type, TypeKind kind, IReadOnlyList<string> genericTypes, bool variableOnly, bool findingConstructor) : base(name, type, kind, genericTypes)
     {
         // Qualification is needed only when the container is not variable-only, kind equals 0 and
-        // _g1497 exceeds 1.
-        RequiresQualification = (!variableOnly && kind == 0 && _g2419._g2420._g1497 > 1);
+        // ClassDepth exceeds 1.
+        RequiresQualification = (!variableOnly && kind == 0 && EnclosingTypes.Instance.ClassDepth > 1);
 
         findDefaultConstructor = findingConstructor;
     }
@@ -74,7 +74,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
     {
         if (BaseType != null)
         {
-            var parentInterfaceJToken = Copyright_LorriVik_g2456._g2420._g1633(BaseType._g182, BaseType._g184);
+            var parentInterfaceJToken = ElvaLin_g2456._g2420.FindDataTypeExact(BaseType._g182, BaseType._g184);
             if (parentInterfaceJToken != null)
             {
                 foreach (var managed in parentInterfaceJToken._g363)
@@ -122,7 +122,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
     ///</summary>
     public void ResolveContainedMembers()
     {
-        var containedMethods = Copyright_LorriVik_g2456._g2420._g1179(TypeName);
+        var containedMethods = ElvaLin_g2456._g2420.GetMethodReferences(TypeName);
 
         // A null lookup leaves HasContainedMembers unchanged.
         if (containedMethods != null)
@@ -133,7 +133,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
         if (findDefaultConstructor)
         {
             //Retrieve the default constructor if there is one
-            var containedConstructors = Copyright_LorriVik_g2456._g2420._g1677(TypeName);
+            var containedConstructors = ElvaLin_g2456._g2420.GetMethods(TypeName);
 
             if (containedConstructors != null)
             {
@@ -210,13 +210,13 @@ internal abstract class TypeContainerInfo : ContainerInfo
         if (result.Length > 0)
         {
             var type = _g1945._g2043(result, _g944._g953(modifiers));
-            BaseType = new _g179(_g1707._g1758(result), result, type, modifiers);
+            BaseType = new _g179(ExpressionHelper.GetSimpleTypeName(result), result, type, modifiers);
         }
 
-        var attributeStart = _g1542._g1584(line, _g288._g313, 0, true);
+        var attributeStart = _g1542._g1584(line, Keywords.Implements, 0, true);
 
         // A hit from _g119 with Angle cancels the start, so no arguments are parsed.
-        if (_g107._g119(line, attributeStart, _g105.Angle))
+        if (BracketHelper.IsInsideBrackets(line, attributeStart, BracketType.Angle))
         {
             attributeStart = -1;
         }
@@ -225,11 +225,11 @@ internal abstract class TypeContainerInfo : ContainerInfo
         {
             // The text after the marker is split on commas. Each trimmed piece becomes a
             // constructor argument, in order.
-            var attributeParameters = _g1542._g1578(line.Substring(attributeStart + _g288._g313.Length).Trim(), ',', false);
+            var attributeParameters = _g1542._g1578(line.Substring(attributeStart + Keywords.Implements.Length).Trim(), ',', false);
             for (var j = 0; j < attributeParameters.Count; j++)
             {
-                _g1707._g1750(attributeParameters[j].Trim(), out var type, out var kw);
-                var fullName = _g1707._g1758(type);
+                ExpressionHelper.SplitGenericType(attributeParameters[j].Trim(), out var type, out var kw);
+                var fullName = ExpressionHelper.GetSimpleTypeName(type);
                 var suffix = _g1945._g2043(type, _g944._g953(kw));
                 AddConstructorArgument(new _g179(fullName, type, suffix, kw));
             }

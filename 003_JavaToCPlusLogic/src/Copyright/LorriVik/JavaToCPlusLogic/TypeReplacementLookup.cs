@@ -11,7 +11,7 @@ internal static class TypeReplacementLookup
     ///<summary>
     /// Looks up a replacement for the given type name using the converter's replacement settings.
     ///</summary>
-    public static bool TryGetImportedReplacement(_g2344 converter, string fullname, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
+    public static bool TryGetImportedReplacement(Copyright_LorriVik.Type converter, string fullname, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
     {
         // Replacement is only attempted when at least one of the two replacement flags is set.
         // Otherwise all three outputs are empty and the result is false.
@@ -25,7 +25,7 @@ internal static class TypeReplacementLookup
             // set.
             if (converter.Copyright_LorriVik_g2371._g353 && fullname.IndexOf('.') > -1)
             {
-                endingName = _g1707._g1795(fullname);
+                endingName = ExpressionHelper.GetQualifier(fullname);
             }
             else if (converter.Copyright_LorriVik_g2371._g352)
             {
@@ -75,7 +75,7 @@ internal static class TypeReplacementLookup
     ///<summary>
     /// If a type is no longer matched, but was already converted before, this finds the converted format again.
     ///</summary>
-    public static bool TryGetPreviousReplacement(_g2344 jToken, string fullname, bool reversed, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
+    public static bool TryGetPreviousReplacement(Copyright_LorriVik.Type jToken, string fullname, bool reversed, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
     {
         //Count how many array dimensions follow this type name
         var arrayCount = 1;
@@ -84,7 +84,7 @@ internal static class TypeReplacementLookup
         // ']' and a one-dimensional array both leave it at 1.
         if (fullname.EndsWith(']'))
         {
-            var firstOfArray = _g107._g118(fullname, fullname.Length - 1);
+            var firstOfArray = BracketHelper.FindOpeningSquareBracket(fullname, fullname.Length - 1);
 
             if (firstOfArray > -1)
             {
@@ -113,7 +113,7 @@ internal static class TypeReplacementLookup
                 for (var index = 1; index <= suffixArrayCount; index++)
                 {
                     var firstArray = startName.Length - 1;
-                    firstArray = _g107._g113(startName, firstArray);
+                    firstArray = BracketHelper.FindOpeningBracket(startName, firstArray);
 
                     if (firstArray == -1)
                     {
@@ -167,7 +167,7 @@ internal static class TypeReplacementLookup
                 {
                     if (arrayCount == 1)
                     {
-                        _g1707.Copyright_LorriVik_g1751(typeName, out renamed, out arrangedName, out suffix);
+                        ExpressionHelper.SplitTypeName(typeName, out renamed, out arrangedName, out suffix);
                     }
                     else
                     {
@@ -183,7 +183,7 @@ internal static class TypeReplacementLookup
                         // arrangedName stops early, and the outputs are those of the last split.
                         for (var index = 1; index <= arrayCount; index++)
                         {
-                            _g1707.Copyright_LorriVik_g1751(next, out renamed, out arrangedName, out suffix);
+                            ExpressionHelper.SplitTypeName(next, out renamed, out arrangedName, out suffix);
 
                             if (index < arrayCount)
                             {
@@ -230,16 +230,16 @@ internal static class TypeReplacementLookup
     #region ResolveGenericTypes
 
     /// <summary>
-    /// Names pass straight to _g1307 when _g1476 is set or when _g528 yields no split results.
+    /// Names pass straight to _g1307 when Flag is set or when _g528 yields no split results.
     /// </summary>
     public static IReadOnlyList<_g1272> ResolveGenericTypes(string startName, string endingName, _g179 source)
     {
-        if (_g2419._g2420.Copyright_LorriVik_g1476)
+        if (EnclosingTypes.Instance.Flag)
         {
             return _g1300._g1307(startName, endingName, source);
         }
 
-        var splitEndingName = _g520._g528(startName, endingName);
+        var splitEndingName = CustomReplacementHelper.GetOriginalTypes(startName, endingName);
 
         if (splitEndingName.Count > 0)
         {

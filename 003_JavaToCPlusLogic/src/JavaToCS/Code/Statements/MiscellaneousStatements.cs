@@ -139,12 +139,12 @@ namespace JavaToCS.Code.Statements
 				}
 
 				Class.Append("\r\n\r\n" + Helpers.GetTabIndent(className) + "private:\r\n"
-					+ declarationIndent + "void " + Constants.InitializeInstanceFieldsMethodName + "()");
+					+ declarationIndent + "void " + Keywords.InitializeInstanceFieldsMethodName + "()");
 
 				if (replacingAbstractMethods)
 				{
 					Class.Append(";");
-					cppClassDeclaration.Append("\r\n\r\n" + blockIndent + "void " + ConversionContext.Current.ClassQualifier + Constants.InitializeInstanceFieldsMethodName + "()");
+					cppClassDeclaration.Append("\r\n\r\n" + blockIndent + "void " + ConversionContext.Current.ClassQualifier + Keywords.InitializeInstanceFieldsMethodName + "()");
 				}
 
 				string methodIndent = blockIndent + Constants.Access;

@@ -276,14 +276,14 @@ namespace JavaToCS.Code.TypesAndMembers
 					return false;
 				}
 
-				string arguments = ParenthesesHelper.GetInnerText(text, argumentsStart);
+				string arguments = BracketHelper.GetBracketContents(text, argumentsStart);
 				if (arguments.Length > 0)
 				{
 					bool changed;
 					string convertedArguments = ArgumentConverter.Convert(arguments, this.Signature, this.Parameters, qualifier, typeArguments, out changed);
 					if (changed)
 					{
-						int argumentsEnd = ParenthesesHelper.FindClosingParenthesis(text, argumentsStart);
+						int argumentsEnd = BracketHelper.FindClosingBracket(text, argumentsStart);
 						if (argumentsEnd > -1)
 						{
 							// Only the text between the parentheses is replaced; the parentheses
@@ -311,7 +311,7 @@ namespace JavaToCS.Code.TypesAndMembers
 							}
 							else
 							{
-								prefix = Keywords.This;
+								prefix = Keywords.ThisKeyword;
 							}
 						}
 					}
@@ -328,7 +328,7 @@ namespace JavaToCS.Code.TypesAndMembers
 					}
 					else
 					{
-						prefix = Keywords.This;
+						prefix = Keywords.ThisKeyword;
 					}
 				}
 

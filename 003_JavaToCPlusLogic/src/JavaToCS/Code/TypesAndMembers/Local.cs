@@ -141,7 +141,7 @@ namespace JavaToCS.Code.TypesAndMembers
 				}
 
 				// this and base are never given a class-level or outer-instance qualifier.
-				if (this.Name != Keywords.This && this.Name != "base" && Helpers.FindIdentifier(text, this.Name, 0, true) > -1)
+				if (this.Name != Keywords.ThisKeyword && this.Name != "base" && Helpers.FindIdentifier(text, this.Name, 0, true) > -1)
 				{
 					this.ReplaceReferences(ref text, ReferenceScope.ClassLevel, classQualifier, isStatement, true, outerLevel);
 				}
@@ -264,7 +264,7 @@ namespace JavaToCS.Code.TypesAndMembers
 							}
 							else
 							{
-								prefix = Keywords.This;
+								prefix = Keywords.ThisKeyword;
 							}
 						}
 					}
@@ -279,7 +279,7 @@ namespace JavaToCS.Code.TypesAndMembers
 					}
 					else
 					{
-						prefix = Keywords.This;
+						prefix = Keywords.ThisKeyword;
 					}
 				}
 

@@ -1,0 +1,64 @@
+using System;
+using System.Text;
+
+using LorriVik;
+
+/// <summary>
+/// Application-wide state: the product this build is, and the one cancel flag that every scan loop
+/// reads to stop the running conversion.
+/// </summary>
+public static class AppCore
+{
+	public static ConverterProduct _currentProductEnum { get; } = ConverterProduct.JavaToCPlusConverter;
+	public static string CurrentProductName { get; } = "Dorbevo";
+	public static string CompanyName { get; } = "Brightfield Codeworks";
+
+	/// <summary>
+	/// Set by StartCancel and read by the conversion loops, which return at once while it is set.
+	/// Initialize clears it for the next conversion.
+	/// </summary>
+	public static bool CancellationRequested { get; private set; }
+
+	/// <summary>
+	/// When the current cancel was asked for; null while no cancel is pending.
+	/// </summary>
+	public static DateTime? CancelStarted { get; private set; }
+
+	/// <summary>
+	/// Medium conversion stops type and use analysis at the first level.
+	/// </summary>
+	public static bool isMediumConversion { get; set; }
+
+	public static bool _g28 { get; set; }
+
+	/// <summary>
+	/// Text put above every file of a project conversion.
+	/// </summary>
+	public static string ProjectFileHeader { get; set; } = "";
+
+	public static void Initialize()
+	{
+		CancellationRequested = false;
+		CancelStarted = null;
+	}
+
+	public static void StartCancel()
+	{
+		// The first request's time is kept, so a caller can tell how long the cancel has waited.
+		CancelStarted ??= DateTime.Now;
+		CancellationRequested = true;
+	}
+
+	/// <summary>
+	/// Called once per converted statement; returns true when the conversion is to stop.
+	/// </summary>
+	public static bool ReportProgressAndCheckCancellation(int progressCounter)
+	{
+		return CancellationRequested;
+	}
+
+	public static void AppendCancellationNotice(StringBuilder result)
+	{
+		result.Append("\r\n" + CommentHelper.CommentHeaderStart + " " + CurrentProductName + ": the conversion was cancelled at this point.");
+	}
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using System.Linq;
+using JavaToCPlusLogic;
+
+/// <summary>
+/// Exception types the converter writes no custom exception class for.
+/// </summary>
+internal static class ExceptionHelper
+{
+    /// <summary>
+    /// The C++ types that the user's type replacements map Java types to. Code that throws one of
+    /// them uses the user's own class.
+    /// </summary>
+    public static HashSet<string> SystemCustomSet
+    {
+        get { return DorbevoOptions.TypeReplacements.Values.ToHashSet(); }
+    }
+}

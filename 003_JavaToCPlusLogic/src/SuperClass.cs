@@ -1,0 +1,13 @@
+using JavaToCPlusLogic;
+
+internal static class SuperClass
+{
+    /// <summary>
+    /// True when the type is declared in the converted code, so it is a class of its own (or a
+    /// subclass of one) and needs no generated exception class.
+    /// </summary>
+    public static bool IsTypeOrSubType(string typeName)
+    {
+        return ElvaLin_g2456._g2420.IsDataType(typeName);
+    }
+}
