@@ -215,10 +215,10 @@ public static bool RegisterAnonymousClass(string sourceLine, bool isInstanceCont
                 {
                     string line = anonymousClassBody[x].Trim();
 
-                    if (line.Length == 0 || TextHelper.StartsWithText(line, CommentHelper.LineCommentStart))
+                    if (line.Length == 0 || TextHelper.StartsWithText(line, CommentHelper.CommentHeaderStart))
                         continue;
 
-                    CommentHelper.StripTrailingComment(ref line, out string originalLine);
+                    CommentHelper.Remove(ref line, out string originalLine);
 
                     // Only the first initializer block is handled.
                     if (!ignoreAdded && MethodHelper.IsInitializerBlock(anonymousClassBody, x, false))
@@ -494,10 +494,10 @@ public static bool ConvertAnonymousClass(ref string sourceLine, bool isInstanceC
                 {
                     string line = innerClassBody[x].Trim();
 
-                    if (line.Length == 0 || TextHelper.StartsWithText(line, CommentHelper.LineCommentStart))
+                    if (line.Length == 0 || TextHelper.StartsWithText(line, CommentHelper.CommentHeaderStart))
                         continue;
 
-                    CommentHelper.StripTrailingComment(ref line, out string originalLine);
+                    CommentHelper.Remove(ref line, out string originalLine);
 
                     if (!ignoreAdded && MethodHelper.IsInitializerBlock(innerClassBody, x, false))
                     {

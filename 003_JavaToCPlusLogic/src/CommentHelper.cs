@@ -12,6 +12,11 @@ public static class CommentHelper
 	public static string MultiLineCommentStart {get;} = "//";
 	public static string CurrentCommentStart {get; private set;} = CommentHeaderStart;
 
+	/// <summary>
+	/// Starts of lines that carry no code: comment lines and lines dropped as "ignore".
+	/// </summary>
+	public static string[] IgnoredLineMarkers {get;} = [CommentHeaderStart, MultiLineCommentStart, "ignore"];
+
 	public static void UseCommentHeaderStart()
 	{
 		CurrentCommentStart = CommentHeaderStart;
@@ -115,6 +120,46 @@ public static class CommentHelper
 	public static string ReplaceWithEmptyCommentHeader(string line)
 	{
 		return CommentHeaderStart + LineText(line);
+	}
+
+	/// <summary>
+	/// Removes the comment marker that starts the line, keeping the indentation: "\t//x = 1;"
+	/// gives "\tx = 1;". A line that does not start with the marker is returned as it is.
+	/// </summary>
+	public static string Uncomment(string line)
+	{
+		string code = line.TrimStart();
+		if (!code.StartsWith(CommentHeaderStart, System.StringComparison.Ordinal))
+		{
+			return line;
+		}
+		return line.Substring(0, line.Length - code.Length) + code.Substring(CommentHeaderStart.Length);
+	}
+
+	/// <summary>
+	/// Appends a comment line naming the output section, its words split at the capitals:
+	/// ForwardClassDeclarations gives "// Forward class declarations:".
+	/// </summary>
+	public static void AddSectionComment(ref string comment, LorriVik.ConversionIssue section)
+	{
+		string name = section.ToString();
+		System.Text.StringBuilder words = new System.Text.StringBuilder();
+		for (int i = 0; i < name.Length; i++)
+		{
+			if (i > 0 && char.IsUpper(name[i]))
+			{
+				words.Append(' ').Append(char.ToLowerInvariant(name[i]));
+			}
+			else
+			{
+				words.Append(name[i]);
+			}
+		}
+		if (comment.Length > 0)
+		{
+			comment += "\r\n";
+		}
+		comment += CommentHeaderStart + " " + words + ":";
 	}
 
 	public static void Comment_Out_Conditionally_Compiled_Code(List<string> code, int directiveIndex)

@@ -16,7 +16,7 @@ public static class JavaTypeInfo
 	{
 		private readonly string declaringType;
 		private readonly string returnType;
-		private readonly _g163 methodSignature;
+		private readonly FindEntry methodSignature;
 		private readonly Copyright_LorriVik.Type typeReplacement;
 		/// <summary>
 		/// The argument count is used as both the minimum and the maximum, so only calls with
@@ -26,7 +26,7 @@ public static class JavaTypeInfo
 		{
 			this.declaringType = declaringType;
 			this.returnType = returnType;
-			methodSignature = new _g163(methodName, true, false, false, parameterCount, parameterCount, false, isStatic, false);
+			methodSignature = new FindEntry(methodName, true, false, false, parameterCount, parameterCount, false, isStatic, false);
 			string returnTypeText = _g2142._g2147(this.returnType);
 			typeReplacement = new Copyright_LorriVik.Type(this.returnType, returnTypeText, "", "", false, false, false, false, false);
 			// Static methods with a declaring type also get a second entry under the name with
@@ -34,7 +34,7 @@ public static class JavaTypeInfo
 			// entry.
 			if (isStatic && this.declaringType.Length > 0)
 			{
-				_g1272 typeDetails = _g1300._g1305(this.declaringType, methodSignature._g170, methodSignature._g164);
+				_g1272 typeDetails = _g1300._g1305(this.declaringType, methodSignature.ReplacementIndexInSource, methodSignature.FullFind);
 				if (!(typeDetails is null))
 				{
 					int argumentCount;
@@ -61,7 +61,7 @@ public static class JavaTypeInfo
 		public void Apply(ref string code, string scope, bool option)
 		{
 			int position=-1;
-			while ((position = _g1542.Copyright_LorriVik_g1581(code, methodSignature._g164, position + 1, true)) > -1)
+			while ((position = _g1542.Copyright_LorriVik_g1581(code, methodSignature.FullFind, position + 1, true)) > -1)
 			{
 				// Stops at once when _g43 is set, leaving any rewrites already made in code.
 				if (AppCore._g43)
@@ -70,7 +70,7 @@ public static class JavaTypeInfo
 				int start;
 				int end;
 				string extra;
-				if (Copyright_LorriVik_g1241._g1253(code, methodSignature._g164, position, VariableScope.Global, declaringType, 0, null, out match, out start, out end, out extra, false, scope, methodSignature, option, _g149.UserCode, null, false, false, false, false))
+				if (Copyright_LorriVik_g1241._g1253(code, methodSignature.FullFind, position, VariableScope.Global, declaringType, 0, null, out match, out start, out end, out extra, false, scope, methodSignature, option, CodeOrigin.UserCode, null, false, false, false, false))
 					Copyright_LorriVik.Type.ConvertUsage(typeReplacement, ref code, ref start, ref end);
 			}
 		}

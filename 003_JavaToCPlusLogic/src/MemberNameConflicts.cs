@@ -61,7 +61,7 @@ static class MemberNameConflicts
                 {
                     foreach (var methodInfo in list)
                     {
-                        if (methodInfo._g1058._g164 == methodName && ElvaLin_g2456._g2420.ParametersMatch(parameters, methodInfo._g2449))
+                        if (methodInfo.Signature.FullFind == methodName && ElvaLin_g2456._g2420.ParametersMatch(parameters, methodInfo.Parameters))
                         {
                             return true;
                         }
@@ -80,7 +80,7 @@ static class MemberNameConflicts
             {
                 foreach (var methodInfo in list)
                 {
-                    if (methodInfo._g1058._g164 == methodName && ElvaLin_g2456._g2420.ParametersMatch(parameters, methodInfo._g2449))
+                    if (methodInfo.Signature.FullFind == methodName && ElvaLin_g2456._g2420.ParametersMatch(parameters, methodInfo.Parameters))
                     {
                         return true;
                     }
@@ -145,7 +145,7 @@ static class MemberNameConflicts
             }
             else if (ElvaLin_g2456._g2420.IsMethodWithoutAlias(newName, out ClassesInterfacesAnd_Enums method))
             {
-                if (ElvaLin_g2456._g2420.ParametersMatch(parameters, method._g2449))
+                if (ElvaLin_g2456._g2420.ParametersMatch(parameters, method.Parameters))
                 {
                     // A static rename always conflicts. An override, virtual or abstract rename
                     // marks the other method instead, unless that method has any of its three
@@ -156,9 +156,9 @@ static class MemberNameConflicts
                     }
                     else if (isOverride || isVirtual || isAbstract)
                     {
-                        if (!method.ElvaLin_g2486 && !method._g2487 && !method._g2488)
+                        if (!method.IsVirtual && !method.IsAbstract && !method.IsOverride)
                         {
-                            method._g2497(NameConflictKind.MethodSameNameAsChangedMethodName, isStatic);
+                            method.SetReplacement(NameConflictKind.MethodSameNameAsChangedMethodName, isStatic);
                         }
                     }
                     else
@@ -175,7 +175,7 @@ static class MemberNameConflicts
                 }
                 else if (isOverride || isVirtual || isAbstract)
                 {
-                    field._g2497(NameConflictKind.FieldSameNameAsClassMethod, isStatic);
+                    field.SetReplacement(NameConflictKind.FieldSameNameAsClassMethod, isStatic);
                 }
                 else
                 {
@@ -184,18 +184,18 @@ static class MemberNameConflicts
             }
             else if (ElvaLin_g2456._g2420.IsFieldAlias(newName, out field))
             {
-                // A static rename conflicts with this field unless the field's _g324 is set; every
+                // A static rename conflicts with this field unless the field's IsPublic is set; every
                 // other case marks the field instead.
-                if (isStatic && !field._g324)
+                if (isStatic && !field.IsPublic)
                 {
                     hasConflict = true;
                 }
                 else
                 {
-                    field.ElvaLin_g2496();
+                    field.ClearReplacement();
                 }
             }
-            else if (ElvaLin_g2456._g2420.IsMethodAlias(newName, out method) && memberName != method._g1058._g164 && ElvaLin_g2456._g2420.ParametersMatch(parameters, method._g2449))
+            else if (ElvaLin_g2456._g2420.IsMethodAlias(newName, out method) && memberName != method.Signature.FullFind && ElvaLin_g2456._g2420.ParametersMatch(parameters, method.Parameters))
             {
                 if (isStatic)
                 {
@@ -203,9 +203,9 @@ static class MemberNameConflicts
                 }
                 else if (isOverride || isVirtual || isAbstract)
                 {
-                    if (!method.ElvaLin_g2486 && !method._g2487 && !method._g2488)
+                    if (!method.IsVirtual && !method.IsAbstract && !method.IsOverride)
                     {
-                        method.ElvaLin_g2496();
+                        method.ClearReplacement();
                     }
                 }
                 else
@@ -224,32 +224,32 @@ static class MemberNameConflicts
             }
             else if (ElvaLin_g2456._g2420.IsFieldWithoutAlias(memberName, out Local_ field))
             {
-                field._g2497(NameConflictKind.FieldSameNameAsClassMethod, isStatic);
+                field.SetReplacement(NameConflictKind.FieldSameNameAsClassMethod, isStatic);
             }
             else if (ElvaLin_g2456._g2420.IsFieldAlias(memberName, out field))
             {
-                field.ElvaLin_g2496();
+                field.ClearReplacement();
             }
-            else if (ElvaLin_g2456._g2420.IsMethodAlias(memberName, out ClassesInterfacesAnd_Enums method) && ElvaLin_g2456._g2420.ParametersMatch(parameters, method._g2449))
+            else if (ElvaLin_g2456._g2420.IsMethodAlias(memberName, out ClassesInterfacesAnd_Enums method) && ElvaLin_g2456._g2420.ParametersMatch(parameters, method.Parameters))
             {
-                if (method._g324)
+                if (method.IsPublic)
                 {
-                    method.ElvaLin_g2496();
+                    method.ClearReplacement();
                 }
                 else if (isOverride || isVirtual || isAbstract)
                 {
-                    if (!method.ElvaLin_g2486 && !method._g2487 && !method._g2488)
+                    if (!method.IsVirtual && !method.IsAbstract && !method.IsOverride)
                     {
-                        method.ElvaLin_g2496();
+                        method.ClearReplacement();
                     }
                 }
-                else if (method.ElvaLin_g2486 || method._g2487 || method._g2488)
+                else if (method.IsVirtual || method.IsAbstract || method.IsOverride)
                 {
                     conflictKind = NameConflictKind.MethodSameNameAsChangedMethodName;
                 }
                 else
                 {
-                    method.ElvaLin_g2496();
+                    method.ClearReplacement();
                 }
             }
         }
@@ -277,10 +277,10 @@ static class MemberNameConflicts
             else if (ElvaLin_g2456._g2420.IsFieldAlias(newName, out Local_ field))
             {
                 // The only tolerated clash with this kind of field is a non-static rename against
-                // a field whose _g324 is set. All other combinations conflict.
-                if (!isStatic && field._g324)
+                // a field whose IsPublic is set. All other combinations conflict.
+                if (!isStatic && field.IsPublic)
                 {
-                    field.ElvaLin_g2496();
+                    field.ClearReplacement();
                 }
                 else
                 {
@@ -304,19 +304,19 @@ static class MemberNameConflicts
             }
             else if (ElvaLin_g2456._g2420.IsFieldAlias(memberName, out Local_ field))
             {
-                field.ElvaLin_g2496();
+                field.ClearReplacement();
             }
             else if (ElvaLin_g2456._g2420.IsMethodAlias(memberName, out ClassesInterfacesAnd_Enums method))
             {
                 // A method with any of the three flags cannot be marked, so the clash is reported
                 // back through conflictKind.
-                if (method.ElvaLin_g2486 || method._g2487 || method._g2488)
+                if (method.IsVirtual || method.IsAbstract || method.IsOverride)
                 {
                     conflictKind = NameConflictKind.FieldSameNameAsClassMethod;
                 }
                 else
                 {
-                    method.ElvaLin_g2496();
+                    method.ClearReplacement();
                 }
             }
         }

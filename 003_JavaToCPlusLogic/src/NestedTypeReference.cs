@@ -7,7 +7,7 @@ internal sealed class NestedTypeReference
 
     public bool IsFlagged { get; }
 
-    public NestedTypeReference(string name, bool skipMatcher, bool matcherOptionA, bool matcherOptionB, int matcherValueA, int matcherValueB, bool isFlagged, bool extraOption, _g149 context, bool matcherOptionC)
+    public NestedTypeReference(string name, bool skipMatcher, bool matcherOptionA, bool matcherOptionB, int matcherValueA, int matcherValueB, bool isFlagged, bool extraOption, CodeOrigin context, bool matcherOptionC)
     {
         Name = name;
         this.skipMatcher = skipMatcher;
@@ -18,13 +18,13 @@ internal sealed class NestedTypeReference
         if (this.skipMatcher)
             matcher = null;
         else
-            matcher = new _g163(name, matcherOptionB, false, matcherOptionA, matcherValueA, matcherValueB, false, true, matcherOptionC);
+            matcher = new FindEntry(name, matcherOptionB, false, matcherOptionA, matcherValueA, matcherValueB, false, true, matcherOptionC);
     }
 
     private readonly bool extraOption;
     private readonly bool skipMatcher;
-    private readonly _g149 context;
-    private readonly _g163 matcher;
+    private readonly CodeOrigin context;
+    private readonly FindEntry matcher;
 
     /// <summary>
     /// MemberwiseClone is shallow, so copies share the same matcher instance.

@@ -6,7 +6,7 @@ using System.Linq;
 
 /// <summary>
 /// Decides whether call arguments fit method parameters. A conversion is refused when another
-/// overload, named in the parameter's _g2416 set, would take the argument more directly.
+/// overload, named in the parameter's PossibleTypes set, would take the argument more directly.
 /// </summary>
 static class OverloadResolution
 {
@@ -17,7 +17,7 @@ static class OverloadResolution
     /// </summary>
     public static void MarkMethodParameterChanges(ClassesInterfacesAnd_Enums method, IReadOnlyDictionary<string, List<ClassesInterfacesAnd_Enums>> methodsByType, string typeName = "")
     {
-        if (method._g2449 != null && method._g2449.Count > 0)
+        if (method.Parameters != null && method.Parameters.Count > 0)
         {
             string typeFullName;
             if (typeName.Length == 0)
@@ -33,41 +33,41 @@ static class OverloadResolution
             {
                 foreach (var methodInfo in list)
                 {
-                    if (methodInfo._g2449 != null && methodInfo._g2449.Count > 0 && methodInfo._g1058._g170 >= method._g1058.ElvaLin_g171 && methodInfo._g1058.ElvaLin_g171 <= method._g1058._g170 && methodInfo._g1058._g164 == method._g1058._g164)
+                    if (methodInfo.Parameters != null && methodInfo.Parameters.Count > 0 && methodInfo.Signature.ReplacementIndexInSource >= method.Signature.FindLength && methodInfo.Signature.FindLength <= method.Signature.ReplacementIndexInSource && methodInfo.Signature.FullFind == method.Signature.FullFind)
                     {
                         bool paramChanged = false;
 
                         // Comparison stops at the shorter list, so trailing extra parameters never
                         // count as a change. If the list holds the method itself, every position
                         // is equal and nothing is marked.
-                        for (int i = 0; i < method._g2449.Count; i++)
+                        for (int i = 0; i < method.Parameters.Count; i++)
                         {
-                            if (i == methodInfo._g2449.Count)
+                            if (i == methodInfo.Parameters.Count)
                             {
                                 break;
                             }
-                            if (method._g2449[i]._g178 != methodInfo._g2449[i]._g178)
+                            if (method.Parameters[i].Postfix != methodInfo.Parameters[i].Postfix)
                             {
                                 paramChanged = true;
                             }
-                            if (method._g2449[i].ElvaLin_g156 != methodInfo._g2449[i].ElvaLin_g156)
+                            if (method.Parameters[i].TypeName != methodInfo.Parameters[i].TypeName)
                             {
                                 paramChanged = true;
-                                // Each side records the other's type kind. These are the _g2416
+                                // Each side records the other's type kind. These are the PossibleTypes
                                 // sets that ArgumentMatchesParameter consults later to refuse a
                                 // weaker conversion.
-                                if (method._g2449[i]._g2345._g2398 != methodInfo._g2449[i]._g2345._g2398)
+                                if (method.Parameters[i].TypeInfo.Primitive != methodInfo.Parameters[i].TypeInfo.Primitive)
                                 {
-                                    method._g2449[i].ElvaLin_g2416.Add(methodInfo._g2449[i]._g2345._g2398);
-                                    methodInfo._g2449[i].ElvaLin_g2416.Add(method._g2449[i]._g2345._g2398);
+                                    method.Parameters[i].PossibleTypes.Add(methodInfo.Parameters[i].TypeInfo.Primitive);
+                                    methodInfo.Parameters[i].PossibleTypes.Add(method.Parameters[i].TypeInfo.Primitive);
                                 }
                             }
                         }
 
                         if (paramChanged)
                         {
-                            method._g2450();
-                            methodInfo._g2450();
+                            method.MarkParametersComplete();
+                            methodInfo.MarkParametersComplete();
                         }
                     }
                 }
@@ -81,7 +81,7 @@ static class OverloadResolution
     /// </summary>
     public static void MarkSignatureParameterChanges(MethodCallContext signature, IReadOnlyDictionary<string, List<MethodCallContext>> signaturesByType)
     {
-        if (signature._g2449 != null && signature._g2449.Count > 0)
+        if (signature.Variables != null && signature.Variables.Count > 0)
         {
             string typeFullName = EnclosingTypes.Instance.QualifiedClassName;
 
@@ -89,35 +89,35 @@ static class OverloadResolution
             {
                 foreach (var methodInfo in list)
                 {
-                    if (methodInfo._g2449 != null && methodInfo._g2449.Count > 0 && methodInfo._g1058._g170 >= signature._g1058.ElvaLin_g171 && methodInfo._g1058.ElvaLin_g171 <= signature._g1058._g170 && methodInfo._g1058._g164 == signature._g1058._g164)
+                    if (methodInfo.Variables != null && methodInfo.Variables.Count > 0 && methodInfo.Method.ReplacementIndexInSource >= signature.Method.FindLength && methodInfo.Method.FindLength <= signature.Method.ReplacementIndexInSource && methodInfo.Method.FullFind == signature.Method.FullFind)
                     {
                         bool paramChanged = false;
 
-                        for (int i = 0; i < signature._g2449.Count; i++)
+                        for (int i = 0; i < signature.Variables.Count; i++)
                         {
-                            if (i == methodInfo._g2449.Count)
+                            if (i == methodInfo.Variables.Count)
                             {
                                 break;
                             }
-                            if (signature._g2449[i]._g178 != methodInfo._g2449[i]._g178)
+                            if (signature.Variables[i].Postfix != methodInfo.Variables[i].Postfix)
                             {
                                 paramChanged = true;
                             }
-                            if (signature._g2449[i].ElvaLin_g156 != methodInfo._g2449[i].ElvaLin_g156)
+                            if (signature.Variables[i].TypeName != methodInfo.Variables[i].TypeName)
                             {
                                 paramChanged = true;
-                                if (signature._g2449[i]._g2345._g2398 != methodInfo._g2449[i]._g2345._g2398)
+                                if (signature.Variables[i].TypeInfo.Primitive != methodInfo.Variables[i].TypeInfo.Primitive)
                                 {
-                                    signature._g2449[i].ElvaLin_g2416.Add(methodInfo._g2449[i]._g2345._g2398);
-                                    methodInfo._g2449[i].ElvaLin_g2416.Add(signature._g2449[i]._g2345._g2398);
+                                    signature.Variables[i].PossibleTypes.Add(methodInfo.Variables[i].TypeInfo.Primitive);
+                                    methodInfo.Variables[i].PossibleTypes.Add(signature.Variables[i].TypeInfo.Primitive);
                                 }
                             }
                         }
 
                         if (paramChanged)
                         {
-                            signature._g2450();
-                            methodInfo._g2450();
+                            signature.MarkInConstructor();
+                            methodInfo.MarkInConstructor();
                         }
                     }
                 }
@@ -139,29 +139,29 @@ static class OverloadResolution
         // known kind, and is Boolean, Char, IntPtr, UIntPtr, Date or a kind accepted by _g2003.
         if (argument == Keywords.Null)
         {
-            if (parameter._g2375.Length == 0 && parameter._g178.Length == 0 && parameter._g2345._g2398 != PrimitiveType.None)
+            if (parameter._g2375.Length == 0 && parameter._g178.Length == 0 && parameter.TypeInfo.Primitive != PrimitiveType.None)
             {
-                if (parameter._g2345._g2398 == PrimitiveType.Boolean)
+                if (parameter.TypeInfo.Primitive == PrimitiveType.Boolean)
                 {
                     return false;
                 }
-                if (parameter._g2345._g2398 == PrimitiveType.Char)
+                if (parameter.TypeInfo.Primitive == PrimitiveType.Char)
                 {
                     return false;
                 }
-                if (parameter._g2345._g2398 == PrimitiveType.IntPtr)
+                if (parameter.TypeInfo.Primitive == PrimitiveType.IntPtr)
                 {
                     return false;
                 }
-                if (parameter._g2345._g2398 == PrimitiveType.UIntPtr)
+                if (parameter.TypeInfo.Primitive == PrimitiveType.UIntPtr)
                 {
                     return false;
                 }
-                if (parameter._g2345._g2398 == PrimitiveType.Date)
+                if (parameter.TypeInfo.Primitive == PrimitiveType.Date)
                 {
                     return false;
                 }
-                if (_g1945._g2003(parameter._g2345._g2398))
+                if (_g1945._g2003(parameter.TypeInfo.Primitive))
                 {
                     return false;
                 }
@@ -175,16 +175,16 @@ static class OverloadResolution
         // An argument that leaves no name part can only go to an Object parameter.
         if (leftNameNoNamespaces.Length == 0)
         {
-            if (parameter._g2345._g2398 == PrimitiveType.Object)
+            if (parameter.TypeInfo.Primitive == PrimitiveType.Object)
             {
                 return true;
             }
             return false;
         }
 
-        // The argument and the parameter must agree on whether each extra part is present. _g2415
+        // The argument and the parameter must agree on whether each extra part is present. IsFinal
         // lets a parameter with _g178 accept an argument lacking it.
-        if (firstArgNoNamespaces.Length == 0 && parameter._g178.Length > 0 && !parameter._g2415)
+        if (firstArgNoNamespaces.Length == 0 && parameter._g178.Length > 0 && !parameter.IsFinal)
         {
             return false;
         }
@@ -202,7 +202,7 @@ static class OverloadResolution
             return false;
         }
 
-        var firstType = parameter._g2345._g2398;
+        var firstType = parameter.TypeInfo.Primitive;
 
         PrimitiveType secondType;
 
@@ -217,7 +217,7 @@ static class OverloadResolution
             secondType = _g1945._g2008(leftNameNoNamespaces);
         }
 
-        // Each wider target defers to narrower candidates in _g2416, in the order integral, Float,
+        // Each wider target defers to narrower candidates in PossibleTypes, in the order integral, Float,
         // Double, Object. For example, an int argument to a double parameter is refused when
         // another overload takes float.
         if (secondType != PrimitiveType.None && firstType != PrimitiveType.None)
@@ -231,12 +231,12 @@ static class OverloadResolution
             {
                 if (_g1945._g1999(secondType))
                 {
-                    return IsBestIntegralConversion(secondType, firstType, parameter.ElvaLin_g2416);
+                    return IsBestIntegralConversion(secondType, firstType, parameter.PossibleTypes);
                 }
 
                 // char has no direct integral rule, so it is treated as an UnsignedShort source.
                 // The rule is skipped when another overload takes char exactly.
-                if (secondType == PrimitiveType.Char && !ContainsType(PrimitiveType.Char, parameter.ElvaLin_g2416) && IsBestIntegralConversion(PrimitiveType.UnsignedShort, firstType, parameter.ElvaLin_g2416))
+                if (secondType == PrimitiveType.Char && !ContainsType(PrimitiveType.Char, parameter.PossibleTypes) && IsBestIntegralConversion(PrimitiveType.UnsignedShort, firstType, parameter.PossibleTypes))
                 {
                     return true;
                 }
@@ -245,12 +245,12 @@ static class OverloadResolution
             {
                 if (_g1945._g1999(secondType))
                 {
-                    if (!ContainsIntegralWidening(secondType, parameter.ElvaLin_g2416))
+                    if (!ContainsIntegralWidening(secondType, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
-                else if (secondType == PrimitiveType.Char && !ContainsType(PrimitiveType.Char, parameter.ElvaLin_g2416) && !ContainsCharWideningType(parameter.ElvaLin_g2416))
+                else if (secondType == PrimitiveType.Char && !ContainsType(PrimitiveType.Char, parameter.PossibleTypes) && !ContainsCharWideningType(parameter.PossibleTypes))
                 {
                     return true;
                 }
@@ -259,19 +259,19 @@ static class OverloadResolution
             {
                 if (_g1945._g1999(secondType))
                 {
-                    if (!ContainsIntegralWidening(secondType, parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Float, parameter.ElvaLin_g2416))
+                    if (!ContainsIntegralWidening(secondType, parameter.PossibleTypes) && !ContainsType(PrimitiveType.Float, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
                 else if (secondType == PrimitiveType.Float)
                 {
-                    if (!ContainsType(PrimitiveType.Float, parameter.ElvaLin_g2416))
+                    if (!ContainsType(PrimitiveType.Float, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
-                else if (secondType == PrimitiveType.Char && !ContainsType(PrimitiveType.Char, parameter.ElvaLin_g2416) && !ContainsCharWideningType(parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Float, parameter.ElvaLin_g2416))
+                else if (secondType == PrimitiveType.Char && !ContainsType(PrimitiveType.Char, parameter.PossibleTypes) && !ContainsCharWideningType(parameter.PossibleTypes) && !ContainsType(PrimitiveType.Float, parameter.PossibleTypes))
                 {
                     return true;
                 }
@@ -280,33 +280,33 @@ static class OverloadResolution
             {
                 if (_g1945._g1999(secondType))
                 {
-                    if (!ContainsIntegralWidening(secondType, parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Float, parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Double, parameter.ElvaLin_g2416))
+                    if (!ContainsIntegralWidening(secondType, parameter.PossibleTypes) && !ContainsType(PrimitiveType.Float, parameter.PossibleTypes) && !ContainsType(PrimitiveType.Double, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
                 else if (secondType == PrimitiveType.Float)
                 {
-                    if (!ContainsType(PrimitiveType.Float, parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Double, parameter.ElvaLin_g2416))
+                    if (!ContainsType(PrimitiveType.Float, parameter.PossibleTypes) && !ContainsType(PrimitiveType.Double, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
                 else if (secondType == PrimitiveType.Double)
                 {
-                    if (!ContainsType(PrimitiveType.Double, parameter.ElvaLin_g2416))
+                    if (!ContainsType(PrimitiveType.Double, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
                 else if (secondType == PrimitiveType.Char)
                 {
-                    if (!ContainsType(PrimitiveType.Char, parameter.ElvaLin_g2416) && !ContainsCharWideningType(parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Float, parameter.ElvaLin_g2416) && !ContainsType(PrimitiveType.Double, parameter.ElvaLin_g2416))
+                    if (!ContainsType(PrimitiveType.Char, parameter.PossibleTypes) && !ContainsCharWideningType(parameter.PossibleTypes) && !ContainsType(PrimitiveType.Float, parameter.PossibleTypes) && !ContainsType(PrimitiveType.Double, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
-                else if (!ContainsType(secondType, parameter.ElvaLin_g2416))
+                else if (!ContainsType(secondType, parameter.PossibleTypes))
                 {
                     return true;
                 }
@@ -491,7 +491,7 @@ static class OverloadResolution
     /// match. Blank arguments are skipped and count as matching. parameters needs an entry for
     /// every position checked, or indexing throws.
     /// </summary>
-    public static bool ArgumentsMismatch(List<string> arguments, _g163 signature, IReadOnlyList<Identifier> parameters)
+    public static bool ArgumentsMismatch(List<string> arguments, FindEntry signature, IReadOnlyList<Identifier> parameters)
     {
         int count = arguments.Count;
 

@@ -617,8 +617,8 @@ abstract class SymbolTableBase
     {
         if (LocalVariables.Count > 0 && _g962._g967(name)) {
             for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
-                if (LocalVariables[variableIndex]._g164.TrimStart('@') == name.TrimStart('@') ||
-                    LocalVariables[variableIndex]._g2493.TrimStart('@') == name.TrimStart('@')) {
+                if (LocalVariables[variableIndex].Name.TrimStart('@') == name.TrimStart('@') ||
+                    LocalVariables[variableIndex].ReplacementName.TrimStart('@') == name.TrimStart('@')) {
                     return LocalVariables[variableIndex];
                 }
             }
@@ -640,9 +640,9 @@ abstract class SymbolTableBase
     public bool IsLocalArrayVariable(string name)
     {
         var variable = FindLocalVariable(name);
-        // _g1059._g178 is what TryGetVariableType reports as arrayRanks. Non-empty means the local
+        // Type._g178 is what TryGetVariableType reports as arrayRanks. Non-empty means the local
         // has array ranks.
-        return variable != null && variable._g1059._g178.Length > 0;
+        return variable != null && variable.Type._g178.Length > 0;
     }
 
     /// <summary>
@@ -652,8 +652,8 @@ abstract class SymbolTableBase
     {
         if (LocalVariables.Count > 0 && _g962._g967(name)) {
             for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
-                if (LocalVariables[variableIndex]._g2493.Length == 0 &&
-                    LocalVariables[variableIndex]._g164.TrimStart('@') == name.TrimStart('@')) {
+                if (LocalVariables[variableIndex].ReplacementName.Length == 0 &&
+                    LocalVariables[variableIndex].Name.TrimStart('@') == name.TrimStart('@')) {
                     return true;
                 }
             }
@@ -665,7 +665,7 @@ abstract class SymbolTableBase
     {
         if (LocalVariables.Count > 0 && _g962._g967(alias)) {
             for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
-                if (LocalVariables[variableIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                if (LocalVariables[variableIndex].ReplacementName.TrimStart('@') == alias.TrimStart('@')) {
                     return true;
                 }
             }
@@ -680,8 +680,8 @@ abstract class SymbolTableBase
     {
         if (LocalVariables.Count > 0 && _g962._g967(alias)) {
             for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
-                if (LocalVariables[variableIndex]._g2493.TrimStart('@') == alias.TrimStart('@') &&
-                    LocalVariables[variableIndex]._g164.TrimStart('@') != name.TrimStart('@')) {
+                if (LocalVariables[variableIndex].ReplacementName.TrimStart('@') == alias.TrimStart('@') &&
+                    LocalVariables[variableIndex].Name.TrimStart('@') != name.TrimStart('@')) {
                     return true;
                 }
             }
@@ -717,8 +717,8 @@ abstract class SymbolTableBase
                     compareVariableName = name;
                 }
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
-                    if (variables[variableIndex]._g164.TrimStart('@') == compareVariableName.TrimStart('@') ||
-                        variables[variableIndex]._g2493.TrimStart('@') == compareVariableName.TrimStart('@')) {
+                    if (variables[variableIndex].Name.TrimStart('@') == compareVariableName.TrimStart('@') ||
+                        variables[variableIndex].ReplacementName.TrimStart('@') == compareVariableName.TrimStart('@')) {
                         if (!EnclosingTypes.Instance.Flag) {
                             fieldCache.TryAdd(name, variables[variableIndex]);
                         }
@@ -740,7 +740,7 @@ abstract class SymbolTableBase
     {
         var variable = FindField(name);
         if (variable != null) {
-            isStatic = variable._g168;
+            isStatic = variable.IsStatic;
             return true;
         }
         else {
@@ -777,7 +777,7 @@ abstract class SymbolTableBase
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
-                    if (variables[variableIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                    if (variables[variableIndex].ReplacementName.TrimStart('@') == alias.TrimStart('@')) {
                         return true;
                     }
                 }
@@ -792,7 +792,7 @@ abstract class SymbolTableBase
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
-                    if (variables[variableIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                    if (variables[variableIndex].ReplacementName.TrimStart('@') == alias.TrimStart('@')) {
                         field = variables[variableIndex];
                         return true;
                     }
@@ -809,8 +809,8 @@ abstract class SymbolTableBase
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
-                    if (variables[variableIndex]._g2493.Length == 0 &&
-                        variables[variableIndex]._g164.TrimStart('@') == name.TrimStart('@')) {
+                    if (variables[variableIndex].ReplacementName.Length == 0 &&
+                        variables[variableIndex].Name.TrimStart('@') == name.TrimStart('@')) {
                         return true;
                     }
                 }
@@ -825,8 +825,8 @@ abstract class SymbolTableBase
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
-                    if (variables[variableIndex]._g2493.Length == 0 &&
-                        variables[variableIndex]._g164.TrimStart('@') == name.TrimStart('@')) {
+                    if (variables[variableIndex].ReplacementName.Length == 0 &&
+                        variables[variableIndex].Name.TrimStart('@') == name.TrimStart('@')) {
                         field = variables[variableIndex];
                         return true;
                     }
@@ -846,7 +846,7 @@ abstract class SymbolTableBase
         if (Fields.Count > 0 && _g962._g967(alias)) {
             if (Fields.TryGetValue(typeName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
-                    if (variables[variableIndex]._g168 && variables[variableIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                    if (variables[variableIndex].IsStatic && variables[variableIndex].ReplacementName.TrimStart('@') == alias.TrimStart('@')) {
                         return true;
                     }
                 }
@@ -870,8 +870,8 @@ abstract class SymbolTableBase
             foreach (string namespaceName in EnclosingTypes.Instance.OuterClassCandidates) {
                 if (Fields.TryGetValue(namespaceName, out var variables)) {
                     for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
-                        if (variables[variableIndex]._g164.TrimStart('@') == name.TrimStart('@') ||
-                            variables[variableIndex]._g2493.TrimStart('@') == name.TrimStart('@')) {
+                        if (variables[variableIndex].Name.TrimStart('@') == name.TrimStart('@') ||
+                            variables[variableIndex].ReplacementName.TrimStart('@') == name.TrimStart('@')) {
                             return variables[variableIndex];
                         }
                     }
@@ -882,8 +882,8 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
-    /// Returns the first method of the current type whose _g2489 equals _g5._g8 after trimming. An
-    /// empty _g2489 never matches.
+    /// Returns the first method of the current type whose NamespaceName equals _g5._g8 after trimming. An
+    /// empty NamespaceName never matches.
     /// </summary>
     public ClassesInterfacesAnd_Enums CurrentMethod
     {
@@ -893,8 +893,8 @@ abstract class SymbolTableBase
                 string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
                 if (Methods.TryGetValue(namespaceName, out var methods)) {
                     for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
-                        if (methods[methodIndex]._g2489.Length > 0 &&
-                            methods[methodIndex]._g2489 == _g5._g8.Trim()) {
+                        if (methods[methodIndex].NamespaceName.Length > 0 &&
+                            methods[methodIndex].NamespaceName == _g5._g8.Trim()) {
                             return methods[methodIndex];
                         }
                     }
@@ -911,7 +911,7 @@ abstract class SymbolTableBase
     {
         var method = CurrentMethod;
         if (method != null) {
-            alias = method._g2493;
+            alias = method.ReplacementName;
             return alias.Length > 0;
         }
         else {
@@ -923,9 +923,9 @@ abstract class SymbolTableBase
     public bool TryGetCurrentMethodAlias(out string alias, out NameConflictKind aliasKind)
     {
         var method = CurrentMethod;
-        if (method != null && method._g2493.Length > 0) {
-            alias = method._g2493;
-            aliasKind = method._g2492;
+        if (method != null && method.ReplacementName.Length > 0) {
+            alias = method.ReplacementName;
+            aliasKind = method.ReplacementKind;
             return true;
         }
         else {
@@ -942,8 +942,8 @@ abstract class SymbolTableBase
     {
         var variable = FindField(name);
         if (variable != null) {
-            aliasKind = variable._g2492;
-            alias = variable._g2493;
+            aliasKind = variable.ReplacementKind;
+            alias = variable.ReplacementName;
             return alias.Length > 0;
         }
         else {
@@ -958,7 +958,7 @@ abstract class SymbolTableBase
         if (Methods.Count > 0 && _g962._g967(alias)) {
             if (Methods.TryGetValue(typeName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
-                    if (methods[methodIndex]._g1058._g168 && methods[methodIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                    if (methods[methodIndex].Signature.PostConversion && methods[methodIndex].ReplacementName.TrimStart('@') == alias.TrimStart('@')) {
                         return true;
                     }
                 }
@@ -980,8 +980,8 @@ abstract class SymbolTableBase
         int numberOfMethods = 0;
         if (Methods.TryGetValue(namespaceName, out var methods)) {
             for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
-                if (methods[methodIndex]._g1058._g164.TrimStart('@') == name.TrimStart('@') ||
-                    methods[methodIndex]._g2493.TrimStart('@') == name.TrimStart('@')) {
+                if (methods[methodIndex].Signature.FullFind.TrimStart('@') == name.TrimStart('@') ||
+                    methods[methodIndex].ReplacementName.TrimStart('@') == name.TrimStart('@')) {
                     numberOfMethods++;
                 }
             }
@@ -990,7 +990,7 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
-    /// Same cache rules as FindField, keyed by the name as passed. Methods flagged on _g1058 as
+    /// Same cache rules as FindField, keyed by the name as passed. Methods flagged on Signature as
     /// tested in the loop are never returned.
     /// </summary>
     public ClassesInterfacesAnd_Enums FindMethod(string name)
@@ -1013,9 +1013,9 @@ abstract class SymbolTableBase
                     compareMethodName = name;
                 }
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
-                    if (!methods[methodIndex]._g1058.Copyright_LorriVik_g166) {
-                        if (methods[methodIndex]._g1058._g164.TrimStart('@') == compareMethodName.TrimStart('@') ||
-                            methods[methodIndex]._g2493.TrimStart('@') == compareMethodName.TrimStart('@')) {
+                    if (!methods[methodIndex].Signature.MatchWholeWord) {
+                        if (methods[methodIndex].Signature.FullFind.TrimStart('@') == compareMethodName.TrimStart('@') ||
+                            methods[methodIndex].ReplacementName.TrimStart('@') == compareMethodName.TrimStart('@')) {
                             if (!EnclosingTypes.Instance.Flag) {
                                 methodCache.TryAdd(name, methods[methodIndex]);
                             }
@@ -1042,8 +1042,8 @@ abstract class SymbolTableBase
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
-                    if (methods[methodIndex]._g2493.Length == 0 &&
-                        methods[methodIndex]._g1058._g164.TrimStart('@') == name.TrimStart('@')) {
+                    if (methods[methodIndex].ReplacementName.Length == 0 &&
+                        methods[methodIndex].Signature.FullFind.TrimStart('@') == name.TrimStart('@')) {
                         return true;
                     }
                 }
@@ -1058,8 +1058,8 @@ abstract class SymbolTableBase
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
-                    if (methods[methodIndex]._g2493.Length == 0 &&
-                        methods[methodIndex]._g1058._g164.TrimStart('@') == name.TrimStart('@')) {
+                    if (methods[methodIndex].ReplacementName.Length == 0 &&
+                        methods[methodIndex].Signature.FullFind.TrimStart('@') == name.TrimStart('@')) {
                         method = methods[methodIndex];
                         return true;
                     }
@@ -1076,7 +1076,7 @@ abstract class SymbolTableBase
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
-                    if (methods[methodIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                    if (methods[methodIndex].ReplacementName.TrimStart('@') == alias.TrimStart('@')) {
                         return true;
                     }
                 }
@@ -1091,7 +1091,7 @@ abstract class SymbolTableBase
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
-                    if (methods[methodIndex]._g2493.TrimStart('@') == alias.TrimStart('@')) {
+                    if (methods[methodIndex].ReplacementName.TrimStart('@') == alias.TrimStart('@')) {
                         method = methods[methodIndex];
                         return true;
                     }
@@ -1117,9 +1117,9 @@ abstract class SymbolTableBase
             foreach (string namespaceName in EnclosingTypes.Instance.OuterClassCandidates) {
                 if (Methods.TryGetValue(namespaceName, out var methods)) {
                     for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
-                        if (!methods[methodIndex]._g1058.Copyright_LorriVik_g166) {
-                            if (methods[methodIndex]._g1058._g164.TrimStart('@') == name.TrimStart('@') ||
-                                methods[methodIndex]._g2493.TrimStart('@') == name.TrimStart('@')) {
+                        if (!methods[methodIndex].Signature.MatchWholeWord) {
+                            if (methods[methodIndex].Signature.FullFind.TrimStart('@') == name.TrimStart('@') ||
+                                methods[methodIndex].ReplacementName.TrimStart('@') == name.TrimStart('@')) {
                                 return methods[methodIndex];
                             }
                         }
@@ -1148,18 +1148,18 @@ abstract class SymbolTableBase
 
     /// <summary>
     /// Returns null both when the type is unknown and when no field qualifies, never an empty list.
-    /// Static fields and fields with _g2518 are left out.
+    /// Static fields and fields with IsField are left out.
     /// </summary>
     public IReadOnlyList<string> GetInstanceFieldNames(string typeName)
     {
         if (Fields.Count > 0 && Fields.TryGetValue(typeName, out var variablesList)) {
             List<string> variables = null;
             for (int variableIndex = 0; variableIndex < variablesList.Count; variableIndex++) {
-                if (!variablesList[variableIndex]._g168 && !variablesList[variableIndex]._g2518) {
+                if (!variablesList[variableIndex].IsStatic && !variablesList[variableIndex].IsField) {
                     if (variables == null) {
                         variables = new List<string>();
                     }
-                    variables.Add(variablesList[variableIndex]._g164);
+                    variables.Add(variablesList[variableIndex].Name);
                 }
             }
             return variables;
@@ -1168,18 +1168,18 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
-    /// Null rather than an empty list when no static field without _g2518 exists.
+    /// Null rather than an empty list when no static field without IsField exists.
     /// </summary>
     public IReadOnlyList<string> GetStaticFieldNames(string typeName)
     {
         if (Fields.Count > 0 && Fields.TryGetValue(typeName, out var variablesList)) {
             List<string> variables = null;
             for (int variableIndex = 0; variableIndex < variablesList.Count; variableIndex++) {
-                if (variablesList[variableIndex]._g168 && !variablesList[variableIndex]._g2518) {
+                if (variablesList[variableIndex].IsStatic && !variablesList[variableIndex].IsField) {
                     if (variables == null) {
                         variables = new List<string>();
                     }
-                    variables.Add(variablesList[variableIndex]._g164);
+                    variables.Add(variablesList[variableIndex].Name);
                 }
             }
             return variables;
@@ -1196,12 +1196,12 @@ abstract class SymbolTableBase
         if (Methods.Count > 0 && Methods.TryGetValue(typeName, out var methodsList)) {
             List<string> methods = null;
             for (int methodIndex = 0; methodIndex < methodsList.Count; methodIndex++) {
-                if (!methodsList[methodIndex]._g1058.Copyright_LorriVik_g166 && methodsList[methodIndex]._g1058._g165 &&
-                    !methodsList[methodIndex]._g1058._g168) {
+                if (!methodsList[methodIndex].Signature.MatchWholeWord && methodsList[methodIndex].Signature.MatchCase &&
+                    !methodsList[methodIndex].Signature.PostConversion) {
                     if (methods == null) {
                         methods = new List<string>();
                     }
-                    methods.Add(methodsList[methodIndex]._g1058._g164);
+                    methods.Add(methodsList[methodIndex].Signature.FullFind);
                 }
             }
             return methods;
@@ -1236,7 +1236,7 @@ abstract class SymbolTableBase
         if (isArrayAccess || isIndexerAccess) {
             return false;
         }
-        if (method != null && method._g1058._g165)
+        if (method != null && method.Signature.MatchCase)
             return true;
         return false;
     }
@@ -1285,8 +1285,8 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
-    /// True whenever a method with a return type (_g2494) is found, even if the helper cannot work
-    /// out the type. The declared strings of _g1059 are then used unchanged. The trailing false
+    /// True whenever a method with a return type (HasReturnType) is found, even if the helper cannot work
+    /// out the type. The declared strings of Type are then used unchanged. The trailing false
     /// selects the source form, and the Target variant passes true.
     /// </summary>
     public bool TryGetMethodReturnType(string expression, out string typeName, out string typeArguments, out string arrayRanks)
@@ -1296,22 +1296,22 @@ abstract class SymbolTableBase
         arrayRanks = "";
         bool isArrayAccess, isIndexerAccess;
         ClassesInterfacesAnd_Enums? method = FindMethodCall(expression, true, out isArrayAccess, out isIndexerAccess);
-        if (method != null && method._g2494) {
+        if (method != null && method.HasReturnType) {
             if (isArrayAccess || isIndexerAccess) {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g455(method._g1059, expression, isIndexerAccess, out d1, out d2, out d3, false))
+                if (TypeReplacementLookup._g455(method.ReturnType, expression, isIndexerAccess, out d1, out d2, out d3, false))
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
-                else { typeName = method._g1059.Copyright_LorriVik_g156; typeArguments = method._g1059._g2375; arrayRanks = method._g1059._g178; }
+                else { typeName = method.ReturnType.Copyright_LorriVik_g156; typeArguments = method.ReturnType._g2375; arrayRanks = method.ReturnType._g178; }
             }
             else {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g454(method._g1059, expression, out d1, out d2, out d3, false))
+                if (TypeReplacementLookup._g454(method.ReturnType, expression, out d1, out d2, out d3, false))
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
-                else { typeName = method._g1059.Copyright_LorriVik_g156; typeArguments = method._g1059._g2375; arrayRanks = method._g1059._g178; }
+                else { typeName = method.ReturnType.Copyright_LorriVik_g156; typeArguments = method.ReturnType._g2375; arrayRanks = method.ReturnType._g178; }
             }
             return true;
         }
@@ -1325,22 +1325,22 @@ abstract class SymbolTableBase
         arrayRanks = "";
         bool isArrayAccess, isIndexerAccess;
         ClassesInterfacesAnd_Enums? method = FindMethodCall(expression, true, out isArrayAccess, out isIndexerAccess);
-        if (method != null && method._g2494) {
+        if (method != null && method.HasReturnType) {
             if (isArrayAccess || isIndexerAccess) {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g455(method._g1059, expression, isIndexerAccess, out d1, out d2, out d3, true))
+                if (TypeReplacementLookup._g455(method.ReturnType, expression, isIndexerAccess, out d1, out d2, out d3, true))
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
-                else { typeName = method._g1059.Copyright_LorriVik_g156; typeArguments = method._g1059._g2375; arrayRanks = method._g1059._g178; }
+                else { typeName = method.ReturnType.Copyright_LorriVik_g156; typeArguments = method.ReturnType._g2375; arrayRanks = method.ReturnType._g178; }
             }
             else {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g454(method._g1059, expression, out d1, out d2, out d3, true))
+                if (TypeReplacementLookup._g454(method.ReturnType, expression, out d1, out d2, out d3, true))
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
-                else { typeName = method._g1059._g2374; typeArguments = method._g1059.Copyright_LorriVik_g2376; arrayRanks = method._g1059._g178; }
+                else { typeName = method.ReturnType._g2374; typeArguments = method.ReturnType.Copyright_LorriVik_g2376; arrayRanks = method.ReturnType._g178; }
             }
             return true;
         }
@@ -1361,19 +1361,19 @@ abstract class SymbolTableBase
         if (variable != null) {
             if (isArrayAccess || isIndexerAccess) {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g455(variable._g1059, expression, isIndexerAccess, out d1, out d2, out d3, false))
+                if (TypeReplacementLookup._g455(variable.Type, expression, isIndexerAccess, out d1, out d2, out d3, false))
                     { typeName = d1; typeArguments = d2; arrayRanks = d3; }
                 else
                 {
-                    typeName = variable._g1059.Copyright_LorriVik_g156; typeArguments = variable._g1059._g2375; arrayRanks = variable._g1059._g178;
+                    typeName = variable.Type.Copyright_LorriVik_g156; typeArguments = variable.Type._g2375; arrayRanks = variable.Type._g178;
                     AdjustIndexedStringType(ref typeName, arrayRanks, expression, isIndexerAccess);
                 }
             }
             else {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g454(variable._g1059, expression, out d1, out d2, out d3, false))
+                if (TypeReplacementLookup._g454(variable.Type, expression, out d1, out d2, out d3, false))
                     { typeName = d1; typeArguments = d2; arrayRanks = d3; }
-                else { typeName = variable._g1059.Copyright_LorriVik_g156; typeArguments = variable._g1059._g2375; arrayRanks = variable._g1059._g178; }
+                else { typeName = variable.Type.Copyright_LorriVik_g156; typeArguments = variable.Type._g2375; arrayRanks = variable.Type._g178; }
             }
             return true;
         }
@@ -1390,19 +1390,19 @@ abstract class SymbolTableBase
         if (variable != null) {
             if (isArrayAccess || isIndexerAccess) {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g455(variable._g1059, expression, isIndexerAccess, out d1, out d2, out d3, true))
+                if (TypeReplacementLookup._g455(variable.Type, expression, isIndexerAccess, out d1, out d2, out d3, true))
                     { typeName = d1; typeArguments = d2; arrayRanks = d3; }
                 else
                 {
-                    typeName = variable._g1059._g2374; typeArguments = variable._g1059.Copyright_LorriVik_g2376; arrayRanks = variable._g1059._g178;
+                    typeName = variable.Type._g2374; typeArguments = variable.Type.Copyright_LorriVik_g2376; arrayRanks = variable.Type._g178;
                     AdjustIndexedStringType(ref typeName, arrayRanks, expression, isIndexerAccess, targetType: true);
                 }
             }
             else {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g454(variable._g1059, expression, out d1, out d2, out d3, true))
+                if (TypeReplacementLookup._g454(variable.Type, expression, out d1, out d2, out d3, true))
                     { typeName = d1; typeArguments = d2; arrayRanks = d3; }
-                else { typeName = variable._g1059._g2374; typeArguments = variable._g1059.Copyright_LorriVik_g2376; arrayRanks = variable._g1059._g178; }
+                else { typeName = variable.Type._g2374; typeArguments = variable.Type.Copyright_LorriVik_g2376; arrayRanks = variable.Type._g178; }
             }
             return true;
         }
@@ -1429,7 +1429,7 @@ abstract class SymbolTableBase
     {
         bool isArrayAccess, isIndexerAccess;
         var method = FindMethodCall(expression, false, out isArrayAccess, out isIndexerAccess);
-        return method != null && !method._g1058._g168;
+        return method != null && !method.Signature.PostConversion;
     }
 #nullable disable
 
@@ -1460,7 +1460,7 @@ abstract class SymbolTableBase
         if (isArrayAccess || isIndexerAccess) {
             return false;
         }
-        return method != null && !method._g2494;
+        return method != null && !method.HasReturnType;
     }
 
     public bool IsMethodCall(string expression)
@@ -1498,7 +1498,7 @@ abstract class SymbolTableBase
         if (isArrayAccess || isIndexerAccess) {
             return false;
         }
-        return method != null && method._g1058._g168;
+        return method != null && method.Signature.PostConversion;
     }
 
     /// <summary>
@@ -1534,16 +1534,16 @@ abstract class SymbolTableBase
         if (variable != null) {
             // For an element access, the element flag _g2384 decides, otherwise _g2370.
             if (isArrayAccess) {
-                return variable._g1059._g2384;
+                return variable.Type._g2384;
             }
-            return variable._g1059._g2370;
+            return variable.Type._g2370;
         }
         var method = FindMethodCall(operand, true, out isArrayAccess, out isIndexerAccess);
-        if (method != null && method._g2494) {
+        if (method != null && method.HasReturnType) {
             if (isArrayAccess) {
-                return method._g1059._g2384;
+                return method.ReturnType._g2384;
             }
-            return method._g1059._g2370;
+            return method.ReturnType._g2370;
         }
         return false;
     }
@@ -1737,33 +1737,33 @@ abstract class SymbolTableBase
                     // With matchArgumentCount set, the argument-count test runs first and also
                     // sets isIndexerAccess for the filters below. With it off, isIndexerAccess
                     // keeps the false it was given at entry.
-                    if (matchArgumentCount == false || Copyright_LorriVik_g1241._g1267(expression, methods[methodIndex]._g1058._g170, methods[methodIndex]._g1058._g170, false, out isIndexerAccess)) {
-                        if (isArrayAccess == false || methods[methodIndex]._g2494 == false || methods[methodIndex]._g1059._g2377) {
-                            if (isIndexerAccess == false || methods[methodIndex]._g2494 == false || methods[methodIndex]._g1059._g2379) {
-                                bool compareMethodName = methods[methodIndex]._g1058._g164 == methodName;
-                                if (!compareMethodName && methods[methodIndex]._g2493.Length > 0) {
-                                    compareMethodName = methods[methodIndex]._g2493 == methodName; // e.g. public override string Method() { Method(); base.Method(); }
+                    if (matchArgumentCount == false || Copyright_LorriVik_g1241._g1267(expression, methods[methodIndex].Signature.ReplacementIndexInSource, methods[methodIndex].Signature.ReplacementIndexInSource, false, out isIndexerAccess)) {
+                        if (isArrayAccess == false || methods[methodIndex].HasReturnType == false || methods[methodIndex].ReturnType._g2377) {
+                            if (isIndexerAccess == false || methods[methodIndex].HasReturnType == false || methods[methodIndex].ReturnType._g2379) {
+                                bool compareMethodName = methods[methodIndex].Signature.FullFind == methodName;
+                                if (!compareMethodName && methods[methodIndex].ReplacementName.Length > 0) {
+                                    compareMethodName = methods[methodIndex].ReplacementName == methodName; // e.g. public override string Method() { Method(); base.Method(); }
                                 }
                                 if (compareMethodName) {
-                                    if (foundMethodCall == false || methods[methodIndex]._g1058._g168 == true) {
+                                    if (foundMethodCall == false || methods[methodIndex].Signature.PostConversion == true) {
                                         // Static methods are accepted only for an unqualified call
                                         // or for a qualifier naming the current type or its base
                                         // type. Instance methods need no such check.
-                                        if (methods[methodIndex]._g1058._g168 == false || typeIdentifierParsed == false || IsCurrentTypeName(dataType) || IsCurrentBaseTypeName(dataType)) {
-                                            if (methods[methodIndex]._g1058._g170 > 0 && methods[methodIndex]._g2449 != null) {
-                                                int openParenIndex = ExpressionHelper.FindCallParenthesis(expression, 0, methods[methodIndex]._g1058._g164);
+                                        if (methods[methodIndex].Signature.PostConversion == false || typeIdentifierParsed == false || IsCurrentTypeName(dataType) || IsCurrentBaseTypeName(dataType)) {
+                                            if (methods[methodIndex].Signature.ReplacementIndexInSource > 0 && methods[methodIndex].Parameters != null) {
+                                                int openParenIndex = ExpressionHelper.FindCallParenthesis(expression, 0, methods[methodIndex].Signature.FullFind);
                                                 if (openParenIndex > -1) {
                                                     string arguments = BracketHelper.GetBracketContents(expression, openParenIndex);
                                                     if (arguments.Length > 0) {
-                                                        if (methods[methodIndex]._g2448) {
+                                                        if (methods[methodIndex].ParametersComplete) {
                                                             var argumentList = _g1542._g1578(arguments, ',');
                                                             // A true result from OverloadResolution._g452 rejects this
                                                             // overload and moves on to the next candidate. Among
                                                             // methods with the same name, the first whose
                                                             // arguments pass wins. The test only runs when the
-                                                            // method has parameters, _g2449 is set and _g2448 is
+                                                            // method has parameters, Parameters is set and ParametersComplete is
                                                             // true.
-                                                            if (OverloadResolution._g452(argumentList, methods[methodIndex]._g1058, methods[methodIndex]._g2449)) {
+                                                            if (OverloadResolution._g452(argumentList, methods[methodIndex].Signature, methods[methodIndex].Parameters)) {
                                                                 continue;
                                                             }
                                                         }
@@ -1793,34 +1793,34 @@ abstract class SymbolTableBase
             }
             foreach (var method in Methods[classType]) {
                 // A qualifier that names a type reaches only static methods.
-                if (isTypeName == false || method._g1058._g168 == true) {
-                    if (isArrayAccess == false || method._g2494 == false || method._g1059._g2377) {
-                        bool isMethodNameEqual = methodName == method._g1058._g164;
-                        if (!isMethodNameEqual && method._g2493.Length > 0) {
-                            isMethodNameEqual = method._g2493 == methodName; // e.g. public override void Method() { base.Method(); }
+                if (isTypeName == false || method.Signature.PostConversion == true) {
+                    if (isArrayAccess == false || method.HasReturnType == false || method.ReturnType._g2377) {
+                        bool isMethodNameEqual = methodName == method.Signature.FullFind;
+                        if (!isMethodNameEqual && method.ReplacementName.Length > 0) {
+                            isMethodNameEqual = method.ReplacementName == methodName; // e.g. public override void Method() { base.Method(); }
                         }
                         if (isMethodNameEqual) {
-                            if (matchArgumentCount == false || Copyright_LorriVik_g1241._g1267(expression, method._g1058._g170, method._g1058._g170, false, out isIndexerAccess)) {
-                                if (isIndexerAccess == false || method._g2494 == false || method._g1059._g2379) {
+                            if (matchArgumentCount == false || Copyright_LorriVik_g1241._g1267(expression, method.Signature.ReplacementIndexInSource, method.Signature.ReplacementIndexInSource, false, out isIndexerAccess)) {
+                                if (isIndexerAccess == false || method.HasReturnType == false || method.ReturnType._g2379) {
                                     // Non-static methods must agree with the qualifier on
-                                    // generics. If _g2490 is above 0 the qualifier must carry type
-                                    // arguments, and if _g2490 is 0 it must carry none. Static
+                                    // generics. If ClassLevel is above 0 the qualifier must carry type
+                                    // arguments, and if ClassLevel is 0 it must carry none. Static
                                     // methods skip this test.
-                                    if (method._g1058._g168 == true || classType.Length == 0 || (!(method._g2490 > 0 && typeArguments.Length == 0) && !(method._g2490 == 0 && typeArguments.Length > 0))) {
-                                        if (method._g1058._g170 > 0 && method._g2449 != null) {
+                                    if (method.Signature.PostConversion == true || classType.Length == 0 || (!(method.ClassLevel > 0 && typeArguments.Length == 0) && !(method.ClassLevel == 0 && typeArguments.Length > 0))) {
+                                        if (method.Signature.ReplacementIndexInSource > 0 && method.Parameters != null) {
                                             // Both separators become '.' so that the search for
                                             // qualifier, dot and method name finds the call
                                             // whatever separator was written. Example:
                                             // "Foo::Bar(x)" becomes "Foo.Bar(x)". The cache key
                                             // still holds the text as passed in.
                                             expression = expression.Replace("->", ".").Replace("::", ".");
-                                            int openParenIndex = ExpressionHelper.FindCallParenthesis(expression, 0, dataType + "." + method._g1058._g164);
+                                            int openParenIndex = ExpressionHelper.FindCallParenthesis(expression, 0, dataType + "." + method.Signature.FullFind);
                                             if (openParenIndex > -1) {
                                                 string arguments = BracketHelper.GetBracketContents(expression, openParenIndex);
                                                 if (arguments.Length > 0) {
-                                                    if (method._g2448) {
+                                                    if (method.ParametersComplete) {
                                                         var argumentList = _g1542._g1578(arguments, ',');
-                                                        if (OverloadResolution._g452(argumentList, method._g1058, method._g2449)) {
+                                                        if (OverloadResolution._g452(argumentList, method.Signature, method.Parameters)) {
                                                             continue;
                                                         }
                                                     }
@@ -1909,9 +1909,9 @@ abstract class SymbolTableBase
         if (!typeIdentifierParsed) {
             if (LocalVariables != null) {
                 for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
-                    if (isArrayAccess == false || LocalVariables[variableIndex]._g1059._g2377) {
-                        if (isIndexerAccess == false || LocalVariables[variableIndex]._g1059._g2379) {
-                            if (LocalVariables[variableIndex]._g164 == variableName || LocalVariables[variableIndex]._g2493 == variableName) { // if field and parameter have the same name, the parameter gets precedence. e.g. public X(string loc) { loc = loc; }
+                    if (isArrayAccess == false || LocalVariables[variableIndex].Type._g2377) {
+                        if (isIndexerAccess == false || LocalVariables[variableIndex].Type._g2379) {
+                            if (LocalVariables[variableIndex].Name == variableName || LocalVariables[variableIndex].ReplacementName == variableName) { // if field and parameter have the same name, the parameter gets precedence. e.g. public X(string loc) { loc = loc; }
                                 variableResolutionCache.TryAdd(variableIdentifierForCaching, new VariableLookupResult(LocalVariables[variableIndex], isArrayAccess, isIndexerAccess));
                                 return LocalVariables[variableIndex];
                             }
@@ -1958,15 +1958,15 @@ abstract class SymbolTableBase
             }
             if (variables != null) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
-                    if (isArrayAccess == false || variables[variableIndex]._g1059._g2377) {
-                        if (isIndexerAccess == false || variables[variableIndex]._g1059._g2379) {
-                            if (variables[variableIndex]._g164 == variableName || variables[variableIndex]._g2493 == variableName) {
-                                if (foundVariable == false || variables[variableIndex]._g168 == true) {
-                                    // Instance fields without _g2518 match whatever the qualifier.
-                                    // Static fields and fields with _g2518 match only when there
+                    if (isArrayAccess == false || variables[variableIndex].Type._g2377) {
+                        if (isIndexerAccess == false || variables[variableIndex].Type._g2379) {
+                            if (variables[variableIndex].Name == variableName || variables[variableIndex].ReplacementName == variableName) {
+                                if (foundVariable == false || variables[variableIndex].IsStatic == true) {
+                                    // Instance fields without IsField match whatever the qualifier.
+                                    // Static fields and fields with IsField match only when there
                                     // is no qualifier, or when it names the current type or its
                                     // base type.
-                                    if ((variables[variableIndex]._g168 == false && variables[variableIndex]._g2518 == false) || (typeIdentifierParsed == false || IsCurrentTypeName(dataType) || IsCurrentBaseTypeName(dataType))) {
+                                    if ((variables[variableIndex].IsStatic == false && variables[variableIndex].IsField == false) || (typeIdentifierParsed == false || IsCurrentTypeName(dataType) || IsCurrentBaseTypeName(dataType))) {
                                         variableResolutionCache.TryAdd(variableIdentifierForCaching, new VariableLookupResult(variables[variableIndex], isArrayAccess, isIndexerAccess));
                                         return variables[variableIndex];
                                     }
@@ -1991,10 +1991,10 @@ abstract class SymbolTableBase
             // A qualifier naming a type reaches only static fields. The first field in list order
             // whose name or alias matches wins.
             foreach (var variable in Fields[classType]) {
-                if (isTypeName == false || variable._g168 == true) {
-                    if (isArrayAccess == false || variable._g1059._g2377) {
-                        if (isIndexerAccess == false || variable._g1059._g2379) {
-                            if (variableName == variable._g164 || variableName == variable._g2493) {
+                if (isTypeName == false || variable.IsStatic == true) {
+                    if (isArrayAccess == false || variable.Type._g2377) {
+                        if (isIndexerAccess == false || variable.Type._g2379) {
+                            if (variableName == variable.Name || variableName == variable.ReplacementName) {
                                 variableResolutionCache.TryAdd(variableIdentifierForCaching, new VariableLookupResult(variable, isArrayAccess, isIndexerAccess));
                                 return variable;
                             }

@@ -18,18 +18,18 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
     //determine if iterator type
     var typeInfo = ElvaLin_g2456._g2420.FindVariable(iteratorName);
 
-    if (typeInfo == null || !typeInfo._g1059._g2369)
+    if (typeInfo == null || !typeInfo.Type._g2369)
       return;
 
-    var iteratorType = typeInfo._g1059.Copyright_LorriVik_g156;
-    var typeArguments = typeInfo._g1059._g2375;
+    var iteratorType = typeInfo.Type.Copyright_LorriVik_g156;
+    var typeArguments = typeInfo.Type._g2375;
     // Const iterator types, and types whose arguments are wrapped in angle brackets, are
     // converted. All others are skipped.
     if (Copyright_LorriVik_g501._g510(iteratorType, "::const_iterator") || (typeArguments.StartsWith('<') && typeArguments.EndsWith('>')))
     {
       // The collection name is needed to build the end() comparison. Without it the loop is left
       // unchanged.
-      if (typeInfo._g1059._g2373.Length == 0)
+      if (typeInfo.Type._g2373.Length == 0)
         return;
 
       bool blockFound = false;
@@ -64,7 +64,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
       {
         // For example, "while (it.hasNext())" becomes "while (it != list1.end())" when the
         // collection is list1.
-        line = _g1542._g1575(line, iteratorName + ".hasNext()", iteratorName + " != " + typeInfo._g1059._g2373 + ".end()", true, true); //handles iterators assigned to variable
+        line = _g1542._g1575(line, iteratorName + ".hasNext()", iteratorName + " != " + typeInfo.Type._g2373 + ".end()", true, true); //handles iterators assigned to variable
 
         ConvertIteratorReferences(lines, blockStart, blockEnd, iteratorName, true, typeInfo, false);
       }
@@ -94,11 +94,11 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
       //determine if iterator type
       var typeInfo = ElvaLin_g2456._g2420.FindVariable(iteratorName);
 
-      if (typeInfo == null || !typeInfo._g1059._g2369)
+      if (typeInfo == null || !typeInfo.Type._g2369)
         return;
 
-      var iteratorType = typeInfo._g1059.Copyright_LorriVik_g156;
-      var typeArguments = typeInfo._g1059._g2375;
+      var iteratorType = typeInfo.Type.Copyright_LorriVik_g156;
+      var typeArguments = typeInfo.Type._g2375;
 
       bool isStringIterator = false;
       if (Copyright_LorriVik_g501._g510(iteratorType, ">::const_iterator"))
@@ -155,7 +155,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
           {
             string afterIteratorName = "";
 
-            if (typeInfo._g1059._g2373.Length == 0)
+            if (typeInfo.Type._g2373.Length == 0)
             {
               //must get how it's obtained, look in Begin part of for loop
               //for (this.Port.begin(); this.Port.hasNext();
@@ -168,7 +168,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
                 return;
             }
             else
-              afterIteratorName = typeInfo._g1059._g2373;
+              afterIteratorName = typeInfo.Type._g2373;
 
             // For example, "for (; it.hasNext(); )" becomes "for (; it != coll.end(); ++it)". The
             // step is added because next() no longer advances the iterator.
@@ -219,18 +219,18 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
           code = _g1542._g1577(code, iteratorName + ".nextElement()", "*" + iteratorName, true, true);
 
           bool isDictionaryIterator = false;
-          if (typeInfo._g1059._g2364 == _g642.DictionaryType)
+          if (typeInfo.Type._g2364 == _g642.DictionaryType)
           {
             isDictionaryIterator = true;
             code = _g1542._g1577(code, iteratorName + ".getKey()", iteratorName + "=>first", true, true);
             code = _g1542._g1577(code, iteratorName + ".getValue()", iteratorName + "=>second", true, true);
           }
-          else if (typeInfo._g1059._g2364 == _g642.DictionaryKeyCollectionType)
+          else if (typeInfo.Type._g2364 == _g642.DictionaryKeyCollectionType)
           {
             isDictionaryIterator = true;
             code = _g1542._g1577(code, iteratorName, iteratorName + "=>first", true, true);
           }
-          else if (typeInfo._g1059._g2364 == _g642.DictionaryValueCollectionType)
+          else if (typeInfo.Type._g2364 == _g642.DictionaryValueCollectionType)
           {
             isDictionaryIterator = true;
             code = _g1542._g1577(code, iteratorName, iteratorName + "=>second", true, true);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using JavaToCPlusTranslator;
 
 namespace JavaToCPlus
 {
@@ -48,7 +49,7 @@ namespace JavaToCPlus
             if (TypeResolver.Instance.IsDeclaredLocally(typeName, position))
                 return;
 
-            string className = TypeNameHelper.GetClassName(typeName);
+            string className = ExpressionHelper.GetSimpleTypeName(typeName);
             if (className.Length == 0)
                 return;
 
@@ -86,7 +87,7 @@ namespace JavaToCPlus
             if (StringHelper.StartsWith(typeName, "DorbevoCoreTemp") || StringHelper.StartsWith(typeName, "unknown::") || StringHelper.StartsWith(typeName, "std::"))
                 return;
 
-            string className = TypeNameHelper.GetClassName(typeName);
+            string className = ExpressionHelper.GetSimpleTypeName(typeName);
             if (className.Length == 0)
                 return;
 
@@ -162,7 +163,7 @@ namespace JavaToCPlus
             headerFile.AddIncludes(ref includes);
 
             AppendHelperInclude(ref includes, HelperClassType.ArrayHelper, ArrayHelper.FileName, currentFolder);
-            AppendHelperInclude(ref includes, HelperClassType.ExceptionHelper, ExceptionHelper.FileName, currentFolder);
+            AppendHelperInclude(ref includes, HelperClassType.ExceptionHelper, HelperClasses.ExceptionHelperFileName, currentFolder);
             AppendHelperInclude(ref includes, HelperClassType.BankersRounding, HelperClasses.BankersRoundingHelperClassFileName, currentFolder);
             AppendHelperInclude(ref includes, HelperClassType.StringHelper, HelperClasses.StringHelperClassFileName, currentFolder);
             AppendHelperInclude(ref includes, HelperClassType.StringBuilderHelper, HelperClasses.StringBuilderHelperClassFileName, currentFolder);
@@ -177,7 +178,7 @@ namespace JavaToCPlus
 
         private static void AppendHelperInclude(ref string includes, HelperClassType helperClass, string fileName, string currentFolder)
         {
-            if (!HelperClassUsage.IsRequired(helperClass))
+            if (!HelperClassManager.IsHelperClassAdded(helperClass))
                 return;
 
             if (ConversionSettings.UseModules)
@@ -293,7 +294,7 @@ namespace JavaToCPlus
                 foreach (string className in AllReferencedTypesAndLocations[headerFileName].Keys)
                 {
                     foreach (string qualifier in AllReferencedTypesAndLocations[headerFileName][className])
-                        declarations += TypeMaps.GetForwardDeclaration(qualifier, className, "", false) + "\r\n";
+                        declarations += JavaConversion.ForwardDeclaration(qualifier, className, "", false) + "\r\n";
                 }
             }
 

@@ -6,7 +6,7 @@ namespace JavaToCPlusLogic
 
 	/// <summary>
 	/// Helpers for user-defined type and member replacements. Type rules live in
-	/// CustomReplacements.TypeReplacements as original text mapped to replacement text, where an
+	/// DorbevoOptions.TypeReplacements as original text mapped to replacement text, where an
 	/// empty replacement means the entry has no type replacement.
 	/// </summary>
 	public static class CustomReplacementHelper
@@ -183,7 +183,7 @@ namespace JavaToCPlusLogic
 			get
 			{
 				List<string> originalTypes = new List<string>();
-				foreach (string originalType in CustomReplacements.TypeReplacements.Keys)
+				foreach (string originalType in DorbevoOptions.TypeReplacements.Keys)
 				{
 					originalTypes.Add(originalType);
 				}
@@ -196,9 +196,9 @@ namespace JavaToCPlusLogic
 		/// </summary>
 		public static bool IsReplacementType(string type)
 		{
-			foreach (string originalType in CustomReplacements.TypeReplacements.Keys)
+			foreach (string originalType in DorbevoOptions.TypeReplacements.Keys)
 			{
-				if (CustomReplacements.TypeReplacements[originalType] == type)
+				if (DorbevoOptions.TypeReplacements[originalType] == type)
 				{
 					return true;
 				}
@@ -211,9 +211,9 @@ namespace JavaToCPlusLogic
 		/// </summary>
 		public static string GetReplacementType(string originalType)
 		{
-			if (CustomReplacements.TypeReplacements.ContainsKey(originalType))
+			if (DorbevoOptions.TypeReplacements.ContainsKey(originalType))
 			{
-				return CustomReplacements.TypeReplacements[originalType];
+				return DorbevoOptions.TypeReplacements[originalType];
 			}
 			return "";
 		}
@@ -261,7 +261,7 @@ namespace JavaToCPlusLogic
 			if (replacedName != typeName)
 			{
 				string splitArguments, splitSuffix;
-				TypeNameUtility.SplitTypeNameWithSuffix(replacedName, out newTypeName, out splitArguments, out splitSuffix);
+				ExpressionHelper.SplitTypeName(replacedName, out newTypeName, out splitArguments, out splitSuffix);
 				// Arguments carried by the replacement name are used only when no argument was
 				// rewritten.
 				if (splitArguments.Length > 0 && newTypeArguments.Length == 0)
@@ -278,7 +278,7 @@ namespace JavaToCPlusLogic
 				if (StringUtility.Normalize(replacedType) != StringUtility.Normalize(fullType))
 				{
 					string suffix;
-					TypeNameUtility.SplitTypeNameWithSuffix(replacedType, out newTypeName, out newTypeArguments, out suffix);
+					ExpressionHelper.SplitTypeName(replacedType, out newTypeName, out newTypeArguments, out suffix);
 					replaced = true;
 				}
 				else
@@ -302,9 +302,9 @@ namespace JavaToCPlusLogic
 		{
 			List<string> originalTypes = new List<string>();
 			List<string> arguments = SplitTypeArgumentList(typeArguments);
-			foreach (string originalType in CustomReplacements.TypeReplacements.Keys)
+			foreach (string originalType in DorbevoOptions.TypeReplacements.Keys)
 			{
-				string replacementType = CustomReplacements.TypeReplacements[originalType];
+				string replacementType = DorbevoOptions.TypeReplacements[originalType];
 				if (replacementType.Length == 0)
 				{
 					continue;
@@ -343,13 +343,13 @@ namespace JavaToCPlusLogic
 				return;
 			}
 			HashSet<string> appliedReplacements = new HashSet<string>();
-			foreach (string originalType in CustomReplacements.TypeReplacements.Keys)
+			foreach (string originalType in DorbevoOptions.TypeReplacements.Keys)
 			{
-				if (CustomReplacements.TypeReplacements[originalType].Length == 0)
+				if (DorbevoOptions.TypeReplacements[originalType].Length == 0)
 				{
 					continue;
 				}
-				string replacementType = CustomReplacements.TypeReplacements[originalType].Replace(".", "::");
+				string replacementType = DorbevoOptions.TypeReplacements[originalType].Replace(".", "::");
 				string originalName, originalArgumentText;
 				List<string> originalArguments;
 				SplitGenericType(originalType, out originalName, out originalArgumentText, out originalArguments);
@@ -466,7 +466,7 @@ namespace JavaToCPlusLogic
 
 				if (originalName.IndexOf('.') > -1 || LanguageSettings.IsCpp && originalName.Contains("::"))
 				{
-					string shortName = TypeNameUtility.GetUnqualifiedName(originalName);
+					string shortName = ExpressionHelper.GetSimpleTypeName(originalName);
 					if (ASTUtility.ShortNameResolvesTo(shortName, originalName))
 					{
 						position = -1;
@@ -522,7 +522,7 @@ namespace JavaToCPlusLogic
 							// unqualified replacement name is written.
 							if (hasTypeDeclaration)
 							{
-								code = StringUtility.ReplaceRange(code, position, shortName.Length, TypeNameUtility.GetUnqualifiedName(replacementName));
+								code = StringUtility.ReplaceRange(code, position, shortName.Length, ExpressionHelper.GetSimpleTypeName(replacementName));
 							}
 							else
 							{
@@ -761,7 +761,7 @@ namespace JavaToCPlusLogic
 			foreach (string type in types)
 			{
 				string typeName, typeArguments;
-				TypeNameUtility.SplitTypeName(type, out typeName, out typeArguments);
+				ExpressionHelper.SplitGenericType(type, out typeName, out typeArguments);
 				LoadMemberReplacements(typeName, typeArguments);
 			}
 		}

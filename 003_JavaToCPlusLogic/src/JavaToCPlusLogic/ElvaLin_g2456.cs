@@ -64,7 +64,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		var scope = FindDataTypeExact(typeName, 0);
 		if (scope != null)
 		{
-			scope._g482(name, false, _g149.UserCode, false);
+			scope._g482(name, false, CodeOrigin.UserCode, false);
 		}
 
 		var member = new Local_(name, false, text, typeName, typeName, NameConflictKind.None,
@@ -527,9 +527,9 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		{
 			foreach (ClassesInterfacesAnd_Enums method in methods)
 			{
-				if (!method._g1058.ElvaLin_g166)
+				if (!method.Signature.MatchWholeWord)
 				{
-					method._g2474(ref line, context, option);
+					method.ConvertClassLevelReferences(ref line, context, option);
 				}
 			}
 		}
@@ -555,7 +555,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 				{
 					foreach (ClassesInterfacesAnd_Enums method in methods)
 					{
-						method._g2475(ref line, context, enclosingType, depth, option);
+						method.ConvertReferences(ref line, context, enclosingType, depth, option);
 					}
 				}
 			}
@@ -573,7 +573,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 			{
 				foreach (MethodCallContext constructor in ownConstructors)
 				{
-					if (constructor.ElvaLin_g2451(ref line, thisPosition, option))
+					if (constructor.ConvertThisCall(ref line, thisPosition, option))
 					{
 						break;
 					}
@@ -590,7 +590,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 			{
 				foreach (MethodCallContext constructor in baseConstructors)
 				{
-					if (constructor._g2452(ref line, EnclosingTypes.Instance.ScopeShortName, option, basePosition))
+					if (constructor.ConvertBaseCall(ref line, EnclosingTypes.Instance.ScopeShortName, option, basePosition))
 					{
 						break;
 					}
@@ -623,9 +623,9 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 						bool replaced = false;
 						foreach (MethodCallContext constructor in ExtraMembers[typeKey])
 						{
-							// Constructors with _g324 set only match when the type key is the
+							// Constructors with IsPublic set only match when the type key is the
 							// current type.
-							if (constructor._g324 && typeKey != EnclosingTypes.Instance.QualifiedClassName)
+							if (constructor.IsStatic && typeKey != EnclosingTypes.Instance.QualifiedClassName)
 							{
 								continue;
 							}
@@ -637,7 +637,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 								baseName = ExpressionHelper.GetSimpleTypeName(typeText); //micro-optimize
 							}
 
-							if (baseName == constructor._g1058._g164)
+							if (baseName == constructor.Method.FullFind)
 							{
 								// Evaluated at most once per type key. A mismatch skips that key's
 								// remaining constructors.
@@ -647,7 +647,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 									break;
 								}
 
-								if (constructor._g2453(ref line, baseName, typeStart, option))
+								if (constructor.ConvertQualifiedCall(ref line, baseName, typeStart, option))
 								{
 									replaced = true;
 									break;
@@ -696,7 +696,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 			{
 				foreach (ClassesInterfacesAnd_Enums method in methods)
 				{
-					if ((!isTypeName || method._g1058._g168) && method._g1058._g164 == memberName && method._g2499(ref line, context, ref memberStart, option))
+					if ((!isTypeName || method.Signature.PostConversion) && method.Signature.FullFind == memberName && method.ConvertGlobalReference(ref line, context, ref memberStart, option))
 					{
 						// Resume after the text the rewrite reported through memberStart, so
 						// inserted text is not scanned again.
@@ -718,7 +718,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		{
 			foreach (Local_ member in members)
 			{
-				member._g2478(ref line, context, option);
+				member.ConvertClassLevelReferences(ref line, context, option);
 			}
 		}
 	}
@@ -733,13 +733,13 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		{
 			foreach (Local_ member in members)
 			{
-				if (member._g164 == "this")
+				if (member.Name == "this")
 				{
 					// A temporary "this." lets the member rewrite treat the bare reference as
 					// qualified.
 					line = line.Insert(position, "this.");
 
-					member._g2478(ref line, context, option);
+					member.ConvertClassLevelReferences(ref line, context, option);
 
 					// If the temporary "this." prefix is no longer at position, the member rewrite
 					// changed it, and that result is kept. The length check stops a read past the
@@ -776,7 +776,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 				{
 					foreach (Local_ member in members)
 					{
-						member._g2480(ref line, context, enclosingType, depth, option);
+						member.ConvertReferences(ref line, context, enclosingType, depth, option);
 					}
 				}
 			}
@@ -787,9 +787,9 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 	{
 		foreach (Local_ member in LocalVariables)
 		{
-			if (_g1542._g1584(line, member._g164, 0, true) > -1)
+			if (_g1542._g1584(line, member.Name, 0, true) > -1)
 			{
-				member.ElvaLin_g2481(ref line, context, option);
+				member.ConvertLocalReferences(ref line, context, option);
 			}
 		}
 	}
@@ -823,7 +823,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 			{
 				foreach (Local_ member in members)
 				{
-					if ((!isTypeName || member._g168) && member._g164 == memberName && member.ElvaLin_g2521(ref line, context, ref memberStart, option))
+					if ((!isTypeName || member.IsStatic) && member.Name == memberName && member.ConvertGlobalReference(ref line, context, ref memberStart, option))
 					{
 						// Resume after the rewritten text, as in _g2477.
 						dotPosition = memberStart;

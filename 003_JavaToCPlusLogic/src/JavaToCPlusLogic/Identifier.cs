@@ -84,7 +84,7 @@ internal sealed class IdentifierType
 
             // ReturnType and the lambda strings are set only here, so they stay null unless the
             // type is a functional interface and the option is on.
-            if (Options.Lambdas.ConvertFunctionalInterfaces && FunctionalInterfaces.TryGetSignature(
+            if (Options.Lambdas.ConvertFunctionalInterfaces && JavaTypeInfo.IsFunctionalInterface(
                     _typeName, out _, out var returnType, out var parameterList))
             {
                 _isFunctionalInterface = true;
@@ -205,14 +205,14 @@ internal sealed class IdentifierType
 
         if (_isVector)
         {
-            if (CollectionInitializers.ConvertVector(ref expression, _typeName, _templateArguments))
+            if (CollectionInitializerConverter.ConvertListInitializer(ref expression, _typeName, _templateArguments))
             {
                 return true;
             }
         }
         else if (_isMap)
         {
-            if (CollectionInitializers.ConvertMap(ref expression, _typeName, _templateArguments))
+            if (CollectionInitializerConverter.ConvertMapInitializer(ref expression, _typeName, _templateArguments))
             {
                 return true;
             }
@@ -297,7 +297,7 @@ internal sealed class IdentifierType
                 // The expression is searched from this point so that an identical text earlier in
                 // the line is not replaced.
                 var equalsSignIndex = StringSearch.IndexOf(line, variableType, endIndex) + variableType.Length;
-                var expression = ExpressionParser.GetExpressionAfter(line, equalsSignIndex - 1, ExpressionStop.None).Trim();
+                var expression = ExpressionHelper.GetRightOperand(line, equalsSignIndex - 1, ExpressionStop.None).Trim();
                 var expressionLength = expression.Length;
                 if (expressionLength == 0)
                 {
@@ -369,7 +369,7 @@ internal sealed class IdentifierType
                 {
                     // Compound expressions are wrapped first, e.g. "a + b" becomes "(a +
                     // b).value()".
-                    if (ExpressionParser.NeedsParentheses(expression))
+                    if (ExpressionHelper.IsComplexExpression(expression))
                     {
                         expression = "(" + expression + ").value()";
                     }
@@ -383,7 +383,7 @@ internal sealed class IdentifierType
             }
             else if (TypeClassifier.GetPrimitiveType(optionalValueType) == targetType)
             {
-                if (ExpressionParser.NeedsParentheses(expression))
+                if (ExpressionHelper.IsComplexExpression(expression))
                 {
                     expression = "(" + expression + ").value()";
                 }
@@ -475,7 +475,7 @@ internal sealed class Identifier
             if (refVariable.Length > 0)
             {
                 DeclaredType.ClearGenericParameter();
-                ExpressionParser.SplitTypeName(refVariable, out var type, out var templateArg,
+                ExpressionHelper.SplitTypeName(refVariable, out var type, out var templateArg,
                     out var postfixName);
                 TypeName = type;
                 TemplateArguments = templateArg;

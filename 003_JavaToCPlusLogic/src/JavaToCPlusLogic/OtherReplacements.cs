@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using JavaToCPlusTranslator;
 
 namespace JavaToCPlusLogic;
 
@@ -161,7 +162,7 @@ internal static class OtherReplacements
                 continue;
             }
 
-            var previousWord = WordHelper.GetLastEntireWordBeforeIndex(returnValue, index - 1);
+            var previousWord = IdentifierHelper.GetIdentifierBackwards(returnValue, index - 1);
             // Casts keep their angle-bracket text, because ConvertCasts already produced it from a
             // converted type.
             if (previousWord == "array" || previousWord == "dynamic_cast" || previousWord == "static_cast")
@@ -267,7 +268,7 @@ internal static class OtherReplacements
 
         for (var i = 0; i < typeList.Count; i++)
         {
-            var word = WordHelper.GetFirstEntireWordFromIndex(typeList[i], 0);
+            var word = IdentifierHelper.GetIdentifierForwards(typeList[i], 0);
             // A "super" bound arrives here already rewritten to "base", because
             // ReplacementsDictionary maps super to base. It has no C++ counterpart, so it is
             // dropped and tagged.
@@ -323,7 +324,7 @@ internal static class OtherReplacements
                             int insertIndex;
                             // The assert goes just below a "{" found within the next few lines.
                             // Failing that, it goes below the declaration line itself.
-                            if (ExpressionParser.FindLineStartingWith(lines, "{", lineIndex + 1, 3, true, false, out var bodyStartIndex))
+                            if (ExpressionHelper.FindLineWithin(lines, "{", lineIndex + 1, 3, true, false, out var bodyStartIndex))
                             {
                                 insertIndex = bodyStartIndex;
                             }
@@ -440,7 +441,7 @@ internal static class OtherReplacements
 
             var endIndex = index + "instanceof".Length;
 
-            var type = ExpressionParser.GetNextExpression(returnValue, endIndex, ExpressionOptions.None);
+            var type = ExpressionHelper.GetRightOperand(returnValue, endIndex, ExpressionOptions.None);
             if (type.Length == 0)
             {
                 continue;
@@ -448,7 +449,7 @@ internal static class OtherReplacements
 
             var after = TextHelper.IndexOf(returnValue, type, endIndex);
 
-            var instanceExpression = ExpressionParser.GetPreviousExpression(returnValue, index, ExpressionOptions.None);
+            var instanceExpression = ExpressionHelper.GetLeftOperand(returnValue, index, ExpressionOptions.None);
             var instanceObject = VariableTypes.Instance.GetExpressionType(instanceExpression.Trim());
 
             var typeCPlusOriginal = PointerTypeHelper.ConvertType(type.Trim());
@@ -502,14 +503,14 @@ internal static class OtherReplacements
                 }
                 else
                 {
-                    var nextWordPatternVariable = WordHelper.GetFirstEntireWordFromIndex(returnValue, afterPatternVariable);
+                    var nextWordPatternVariable = IdentifierHelper.GetIdentifierForwards(returnValue, afterPatternVariable);
                     if (nextWordPatternVariable.Length > 0 && !Keywords.IsKeyword(nextWordPatternVariable))
                     {
                         // Java pattern variables, as in "if (x instanceof Foo f)", need parameter
                         // context, a non-empty left operand and a line not starting with else. A
                         // declaration "Foo f = dynamic_cast<...>(x);" is inserted before the
                         // statement, and the test becomes "f != nullptr".
-                        if (parameterPatterns != null && parameterList != null && parameterIndex > -1 && ExpressionParser.GetPreviousExpression(returnValue, index, ExpressionOptions.None).Trim().Length > 0 && !StringUtilities.MatchesAt(returnValue, 0, Keywords.Else, true, true))
+                        if (parameterPatterns != null && parameterList != null && parameterIndex > -1 && ExpressionHelper.GetLeftOperand(returnValue, index, ExpressionOptions.None).Trim().Length > 0 && !StringUtilities.MatchesAt(returnValue, 0, Keywords.Else, true, true))
                         {
                             var split = ExpressionParser.SplitStatement(returnValue);
                             var newLine = VariableAssignmentHelper.ReplaceAssignmentExpression($"{type} {nextWordPatternVariable} = dynamic_cast<{typeCPlusOriginal}>({instanceExpression.Trim()});", true, parameterPatterns, false);
@@ -575,7 +576,7 @@ internal static class OtherReplacements
     {
         hadNoAccessModifier = false;
 
-        var accessModifier = AccessModifierHelper.GetAccessModifier(value);
+        var accessModifier = JavaConversion.GetAccessModifier(value);
         if (removeAccessModifier)
         {
             if (accessModifier.Length > 0)
@@ -619,7 +620,7 @@ internal static class OtherReplacements
 
                 // static_cast supplies its own parentheses, so outer ones on the operand would be
                 // doubled.
-                expression = ExpressionParser.StripOuterParentheses(expression);
+                expression = ExpressionHelper.RemoveOuterParentheses(expression);
 
                 var convertedType = PointerTypeHelper.ConvertType(castType);
 
@@ -980,7 +981,7 @@ internal static class OtherReplacements
                 break;
             }
 
-            var name = WordHelper.GetFirstEntireWordFromIndex(line, annotationIndex + "@@".Length);
+            var name = IdentifierHelper.GetIdentifierForwards(line, annotationIndex + "@@".Length);
             var nameIndex = TextHelper.IndexOf(line, name, annotationIndex);
             // An annotation with arguments is always counted as unconverted, and scanning
             // continues after its closing parenthesis.

@@ -1,3 +1,5 @@
+using JavaToCPlusTranslator;
+using Options;
 namespace JavaToCPlusLogic
 {
 
@@ -85,7 +87,7 @@ internal sealed class TypeHeaderInfo
 		{
 			bool isQualified;
 			int qualifierEnd;
-			isQualified = ScopeResolution.IsQualified(line, typeIndex, out qualifierEnd);
+			isQualified = IdentifierHelper.IsPrecededByScopeResolution(line, typeIndex, out qualifierEnd);
 			string qualifier;
 			if (isQualified)
 			{
@@ -278,7 +280,7 @@ internal sealed class TypeHeaderInfo
 		get
 		{
 			// Built from the namespace only, without enclosing types.
-			return ForwardDeclarations.Build(_namespaceName, _typeName, _templatePrefix, true);
+			return JavaConversion.ForwardDeclaration(_namespaceName, _typeName, _templatePrefix, true);
 		}
 	}
 
@@ -304,7 +306,7 @@ internal sealed class TypeHeaderInfo
 
 		if (typeIndex > -1)
 		{
-			bool isQualified = ScopeResolution.IsQualified(qualifiedTypeName, typeIndex);
+			bool isQualified = IdentifierHelper.IsPrecededByScopeResolution(qualifiedTypeName, typeIndex);
 			string qualifier;
 
 			if (isQualified)

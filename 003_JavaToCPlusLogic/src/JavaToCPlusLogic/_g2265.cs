@@ -2255,8 +2255,8 @@ namespace JavaToCPlusLogic
 				foreach (ClassesInterfacesAnd_Enums baseMethod in baseMethods)
 				{
 					// A base method matches by name, parameter count and parameter types. Entries
-					// with _g1058._g168 set are skipped.
-					if (!baseMethod._g1058._g168 && baseMethod._g1058._g164 == methodName && baseMethod._g1058._g170 == parameterCount && ElvaLin_g2456._g2420.ParametersMatch(parameterTypes, baseMethod._g2449))
+					// with Signature.PostConversion set are skipped.
+					if (!baseMethod.Signature.PostConversion && baseMethod.Signature.FullFind == methodName && baseMethod.Signature.ReplacementIndexInSource == parameterCount && ElvaLin_g2456._g2420.ParametersMatch(parameterTypes, baseMethod.Parameters))
 					{
 						return true;
 					}
@@ -2951,7 +2951,7 @@ namespace JavaToCPlusLogic
 				if (rootName.Length > 0)
 				{
 					Local_ variableInfo = ElvaLin_g2456._g2420.FindVariable(rootName);
-					if (variableInfo != null && variableInfo._g1059.Copyright_LorriVik_g2366)
+					if (variableInfo != null && variableInfo.Type.Copyright_LorriVik_g2366)
 					{
 						dereference = "*";
 					}

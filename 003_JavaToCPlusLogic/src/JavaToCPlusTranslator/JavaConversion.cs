@@ -216,10 +216,10 @@ namespace JavaToCPlusTranslator
                     return false;
 
                 var line = lines[i].Trim();
-                if (TextHelper.StartsWithOrdinal(line, CommentHelper.LineComment))
+                if (TextHelper.StartsWithOrdinal(line, CommentHelper.CommentHeaderStart))
                     continue;
 
-                CommentHelper.SplitOffComment(ref line, out _);
+                CommentHelper.Remove(ref line, out _);
 
                 var index = -1;
                 while ((index = StringHelper.IndexOfWord(line, "this", index + 1, true)) > -1)
@@ -391,9 +391,9 @@ namespace JavaToCPlusTranslator
                         // current was trimmed at the end, so a whitespace-only line has length
                         // zero and TrimStart()[0] is never taken on an empty string. Block comment
                         // starts, '#' lines and lines equal to "ignore" are not joined.
-                        if (foundBrace && current.Length > 0 && !StringHelper.StartsWithAt(current, 0, CommentHelper.BlockCommentStart, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                        if (foundBrace && current.Length > 0 && !StringHelper.StartsWithAt(current, 0, CommentHelper.MultiLineCommentStart, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
                         {
-                            CommentHelper.SplitOffComment(ref current, out _);
+                            CommentHelper.Remove(ref current, out _);
                             joined += current;
 
                             var braceIndex = joined.IndexOf('{');
@@ -416,9 +416,9 @@ namespace JavaToCPlusTranslator
                                     while (nextIndex < lines.Count)
                                     {
                                         var nextLine = lines[nextIndex].TrimEnd();
-                                        CommentHelper.SplitOffComment(ref nextLine, out var comment);
+                                        CommentHelper.Remove(ref nextLine, out var comment);
 
-                                        if (nextLine.EndsWith(';') && !StringHelper.StartsWithAt(nextLine, 0, CommentHelper.BlockCommentStart, true, true))
+                                        if (nextLine.EndsWith(';') && !StringHelper.StartsWithAt(nextLine, 0, CommentHelper.MultiLineCommentStart, true, true))
                                         {
                                             var trimmed = nextLine.TrimStart();
                                             var combined = expression + joined + trimmed;
@@ -441,7 +441,7 @@ namespace JavaToCPlusTranslator
                                             lines.RemoveAt(nextIndex);
 
                                             if (comment.Length > 0)
-                                                continuation = continuation + " " + CommentHelper.LineComment + comment;
+                                                continuation = continuation + " " + CommentHelper.CommentHeaderStart + comment;
 
                                             break;
                                         }
@@ -650,7 +650,7 @@ namespace JavaToCPlusTranslator
             if (nextIndex > -1)
             {
                 var nextLine = lines[nextIndex].Trim();
-                CommentHelper.SplitOffComment(ref nextLine, out _);
+                CommentHelper.Remove(ref nextLine, out _);
 
                 if (nextLine != "{" && CaseSectionDeclaresVariables(lines, lineIndex, out var endIndex) && endIndex > -1)
                 {
@@ -677,10 +677,10 @@ namespace JavaToCPlusTranslator
             for (var i = lineIndex + 1; i < lines.Count; i++)
             {
                 var line = lines[i].Trim();
-                if (line.Length == 0 || TextHelper.StartsWithOrdinal(line, CommentHelper.BlockCommentStart))
+                if (line.Length == 0 || TextHelper.StartsWithOrdinal(line, CommentHelper.MultiLineCommentStart))
                     continue;
 
-                CommentHelper.SplitOffComment(ref line, out _);
+                CommentHelper.Remove(ref line, out _);
 
                 if (braces.ProcessLine(line, out var closed))
                 {
@@ -1763,7 +1763,7 @@ namespace JavaToCPlusTranslator
                     initializerList = initializerList + ", ";
 
                 var assignment = lines[assignmentIndex].Trim();
-                CommentHelper.SplitOffComment(ref assignment, out var comment);
+                CommentHelper.Remove(ref assignment, out var comment);
 
                 var equalsIndex = assignment.IndexOf('=');
                 // For a nullptr value, pointer and array fields get "name(nullptr)" and other
@@ -1910,7 +1910,7 @@ namespace JavaToCPlusTranslator
             if (Options.Notes.Enabled && DestructorGenerated && StringHelper.IndexOfCode(line, "base.close(", 0, true) > -1)
             {
                 ConversionNotes.Add(NoteKind.NoCallToBaseClassDestructor);
-                line = CommentHelper.CommentOut(line);
+                line = CommentHelper.ReplaceWithEmptyCommentHeader(line);
                 return true;
             }
 

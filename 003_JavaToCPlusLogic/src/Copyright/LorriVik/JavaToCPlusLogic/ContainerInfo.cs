@@ -51,8 +51,8 @@ internal abstract class ContainerInfo : Copyright_LorriVik_g1936
     {
         foreach (var qualificationTemp in AccessSpecifiers)
         {
-            // Compares _g164 with ordinal, case-sensitive equality.
-            if (qualificationTemp._g164 == temp)
+            // Compares Name with ordinal, case-sensitive equality.
+            if (qualificationTemp.Name == temp)
             {
                 return true;
             }
@@ -65,7 +65,7 @@ internal abstract class ContainerInfo : Copyright_LorriVik_g1936
     /// Set an access specifier.
     ///</summary>
 
-    public void AddSpecifier(string name, bool isMember, int line, int column, bool isPackage, _g149 isProtected, bool isPrivate, bool manage)
+    public void AddSpecifier(string name, bool isMember, int line, int column, bool isPackage, CodeOrigin isProtected, bool isPrivate, bool manage)
     {
         AccessSpecifiers.Add(new NestedTypeReference(name, false, false, isMember, line, column, isPrivate, isPackage, isProtected, manage));
     }
@@ -73,7 +73,7 @@ internal abstract class ContainerInfo : Copyright_LorriVik_g1936
     ///<summary>
     /// Set an access specifier.
     ///</summary>
-    public void AddImplementedSpecifier(string name, bool isPackage, _g149 isProtected, bool isPrivate)
+    public void AddImplementedSpecifier(string name, bool isPackage, CodeOrigin isProtected, bool isPrivate)
     {
         // Implemented and interface entries carry no position (0, 0) and manage false. They differ
         // only in which of the two leading flags is true.
@@ -83,7 +83,7 @@ internal abstract class ContainerInfo : Copyright_LorriVik_g1936
     ///<summary>
     /// Set an access specifier.
     ///</summary>
-    public void AddInterfaceSpecifier(string name, bool isPackage, _g149 isProtected, bool isPrivate)
+    public void AddInterfaceSpecifier(string name, bool isPackage, CodeOrigin isProtected, bool isPrivate)
     {
         AccessSpecifiers.Add(new NestedTypeReference(name, true, false, false, 0, 0, isPrivate, isPackage, isProtected, false));
     }

@@ -147,33 +147,33 @@ internal abstract class TypeContainerInfo : ContainerInfo
                 {
                     var constructorJToken = containedConstructors[0];
 
-                    defaultConstructorName = constructorJToken._g1058._g164;
+                    defaultConstructorName = constructorJToken.Signature.FullFind;
 
-                    // The return text is only built when _g2494 is set, as the three name parts
+                    // The return text is only built when HasReturnType is set, as the three name parts
                     // joined.
-                    if (!constructorJToken._g2494)
+                    if (!constructorJToken.HasReturnType)
                     {
                         defaultConstructorReturn = "";
                     }
                     else
                     {
-                        defaultConstructorReturn = constructorJToken._g1059.Copyright_LorriVik_g156 + constructorJToken._g1059._g2375 + constructorJToken._g1059._g178;
+                        defaultConstructorReturn = constructorJToken.ReturnType.Copyright_LorriVik_g156 + constructorJToken.ReturnType._g2375 + constructorJToken.ReturnType._g178;
                     }
 
                     var parameters = "";
 
-                    if (constructorJToken._g2449 != null)
+                    if (constructorJToken.Parameters != null)
                     {
                         // Two parameters give "TypeA a, TypeB b". Each type is three joined name
-                        // parts, then a space, then _g164.
-                        for (var j = 0; j < constructorJToken._g2449.Count; j++)
+                        // parts, then a space, then Name.
+                        for (var j = 0; j < constructorJToken.Parameters.Count; j++)
                         {
                             if (j > 0)
                             {
                                 parameters += ", ";
                             }
 
-                            parameters += constructorJToken._g2449[j].Copyright_LorriVik_g156 + constructorJToken._g2449[j]._g2375 + constructorJToken._g2449[j]._g178 + " " + constructorJToken._g2449[j]._g164;
+                            parameters += constructorJToken.Parameters[j].Copyright_LorriVik_g156 + constructorJToken.Parameters[j]._g2375 + constructorJToken.Parameters[j]._g178 + " " + constructorJToken.Parameters[j].Name;
                         }
                     }
 

@@ -1,0 +1,48 @@
+using System;
+using System.Text;
+
+/// <summary>
+/// Trace of what the program has done, as "+ step" and "- step" lines, kept so it can be written
+/// out when something fails.
+/// </summary>
+public static class Logger
+{
+	private static readonly StringBuilder _trace = new StringBuilder();
+
+	/// <summary>
+	/// When set, the passes log every statement they convert and the time each file took.
+	/// </summary>
+	public static bool DetailedLoggingProcessOutputMode { get; set; }
+
+	/// <summary>
+	/// Every line logged so far, oldest first.
+	/// </summary>
+	public static string StartupSequence
+	{
+		get
+		{
+			lock (_trace)
+			{
+				return _trace.ToString();
+			}
+		}
+	}
+
+	public static void Log(string text)
+	{
+		lock (_trace)
+		{
+			_trace.Append(text).Append("\r\n");
+		}
+	}
+
+	public static void LogStatement(string statement, string method, string className, bool isSourceFile)
+	{
+		Log($"  {method} [{className}{(isSourceFile ? ".cpp" : ".h")}]: {statement}");
+	}
+
+	public static void LogTiming(string className, int milliseconds, string pass)
+	{
+		Log($"  {pass} {className}: {milliseconds} ms");
+	}
+}
