@@ -132,7 +132,7 @@ internal static class FolderConversion
             Copyright_LorriVik_g2586.Copyright_LorriVik_g2596 = targetFolder;
             Copyright_LorriVik_g2586.Copyright_LorriVik_g2594 = sourceFolder;
 
-            Copyright_LorriVik_g1316.Copyright_LorriVik_g1329();
+            ConversionNotes.ResetCounts();
 
             Copyright_LorriVik_g537.Copyright_LorriVik_g26();
 
@@ -161,7 +161,7 @@ internal static class FolderConversion
                 await new Dorbevo.winWait("Converting...", "", true, () => Task.Run(async () => await conversionLogic.ConvertFilesAsync())).ShowDialog(Copyright_LorriVik_g2535.Copyright_LorriVik_g2539);
             }
 
-            if (AppCore.Copyright_LorriVik_g43)
+            if (AppCore.CancellationRequested)
             {
                 await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541(Copyright_LorriVik_g2603.Copyright_LorriVik_g2605);
 
@@ -172,7 +172,7 @@ internal static class FolderConversion
 
             foreach (HelperClassManager.HelperClassType comment in HelperClassManager.AddedHelperClasses)
             {
-                conversionLogic.MAIN_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(comment.Copyright_LorriVik_g2182, new UTF8Encoding(Copyright_LorriVik_g2649.Copyright_LorriVik_g2721), System.IO.Path.Combine(targetFolder, comment.Copyright_LorriVik_g2184)));
+                conversionLogic.MAIN_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(comment.OutputText, new UTF8Encoding(Copyright_LorriVik_g2649.Copyright_LorriVik_g2721), System.IO.Path.Combine(targetFolder, comment.HelperClassFileName)));
             }
 
             WriteConvertedFiles(conversionLogic);
@@ -190,7 +190,7 @@ internal static class FolderConversion
             }
 
             int numberOfCommentaryWarnings = 0, numberOfProcessingWarnings = 0, numberOfErrors = 0;
-            Copyright_LorriVik_g1316.Copyright_LorriVik_g1326(ref numberOfCommentaryWarnings, ref numberOfProcessingWarnings, ref numberOfErrors);
+            ConversionNotes.GetCounts(ref numberOfCommentaryWarnings, ref numberOfProcessingWarnings, ref numberOfErrors);
 
             Copyright_LorriVik_g2649.Copyright_LorriVik_g2709(sourceFolder, targetFolder, numberOfCommentaryWarnings, numberOfProcessingWarnings, numberOfErrors);
 
@@ -379,11 +379,11 @@ internal sealed class FolderConversionLogic
 
         for (var i = 0; i < filePaths.Count; i++)
         {
-            var temp = JavaToCPlusLogic.Copyright_LorriVik_g1542.Copyright_LorriVik_g1576(filePaths[i], sourceFolder, targetFolder, false, true);
+            var temp = StringHelper.ReplaceText(filePaths[i], sourceFolder, targetFolder, false, true);
 
             if (Copyright_LorriVik_g2574.Copyright_LorriVik_g2578)
             {
-                temp = temp.Substring(0, temp.Length - LanguageSettings.SourceFileExtension.Length) + Options.Copyright_LorriVik_g753.Copyright_LorriVik_g755;
+                temp = temp.Substring(0, temp.Length - LanguageSettings.SourceFileExtension.Length) + Options.CPlusOptions.ModuleExtension;
             }
             else
             {
@@ -402,7 +402,7 @@ internal sealed class FolderConversionLogic
         {
             foreach (var workingFile in FILES_TO_BE_PROCESSED)
             {
-                if (AppCore.Copyright_LorriVik_g43)
+                if (AppCore.CancellationRequested)
                 {
                     return;
                 }
@@ -420,7 +420,7 @@ internal sealed class FolderConversionLogic
 
             foreach (var workingFile in FILES_TO_BE_PROCESSED)
             {
-                if (AppCore.Copyright_LorriVik_g43)
+                if (AppCore.CancellationRequested)
                 {
                     return;
                 }
@@ -432,7 +432,7 @@ internal sealed class FolderConversionLogic
 
             foreach (var workingFile in FILES_TO_BE_PROCESSED)
             {
-                if (AppCore.Copyright_LorriVik_g43)
+                if (AppCore.CancellationRequested)
                 {
                     return;
                 }
@@ -444,7 +444,7 @@ internal sealed class FolderConversionLogic
 
             foreach (var workingFile in FILES_TO_BE_PROCESSED)
             {
-                if (AppCore.Copyright_LorriVik_g43)
+                if (AppCore.CancellationRequested)
                 {
                     return;
                 }
@@ -456,7 +456,7 @@ internal sealed class FolderConversionLogic
 
             foreach (var workingFile in FILES_TO_BE_PROCESSED)
             {
-                if (AppCore.Copyright_LorriVik_g43)
+                if (AppCore.CancellationRequested)
                 {
                     return;
                 }
@@ -468,7 +468,7 @@ internal sealed class FolderConversionLogic
 
             foreach (var workingFile in FILES_TO_BE_PROCESSED)
             {
-                if (AppCore.Copyright_LorriVik_g43)
+                if (AppCore.CancellationRequested)
                 {
                     return;
                 }
@@ -480,7 +480,7 @@ internal sealed class FolderConversionLogic
 
             foreach (var workingFile in FILES_TO_BE_PROCESSED)
             {
-                if (AppCore.Copyright_LorriVik_g43)
+                if (AppCore.CancellationRequested)
                 {
                     return;
                 }
@@ -495,7 +495,7 @@ internal sealed class FolderConversionLogic
 
             foreach (var workingFile in FILES_TO_BE_PROCESSED)
             {
-                if (AppCore.Copyright_LorriVik_g43)
+                if (AppCore.CancellationRequested)
                 {
                     return;
                 }

@@ -7,7 +7,7 @@ internal static class OptionsFile
 {
     public static void InitializeOptions()
     {
-        Copyright_LorriVik_g924.Copyright_LorriVik_g936("+ InitializeOptions");
+        Logger.Log("+ InitializeOptions");
 
         string optionsFilename = AppCore.CurrentProductName.Replace('/', ' ') + OPTIONS_FILE_EXTENSION;
 
@@ -23,7 +23,7 @@ internal static class OptionsFile
             Copyright_LorriVik_g1805.Copyright_LorriVik_g1837();
         }
 
-        Copyright_LorriVik_g924.Copyright_LorriVik_g936("- InitializeOptions");
+        Logger.Log("- InitializeOptions");
     }
 
     public static void SaveTempOptions()
@@ -79,7 +79,7 @@ internal static class OptionsFile
 
     private static void MakeOptionsFileBackup()
     {
-        Copyright_LorriVik_g924.Copyright_LorriVik_g936("+ MakeOptionsFileBackup");
+        Logger.Log("+ MakeOptionsFileBackup");
 
         if (System.IO.File.Exists(OptionsFilePath))
         {
@@ -88,7 +88,7 @@ internal static class OptionsFile
             System.IO.File.Copy(OptionsFilePath, backupOptionsFilePath, true);
         }
 
-        Copyright_LorriVik_g924.Copyright_LorriVik_g936("- MakeOptionsFileBackup");
+        Logger.Log("- MakeOptionsFileBackup");
     }
 
     public const string OPTIONS_FILE_EXTENSION = ".opt";

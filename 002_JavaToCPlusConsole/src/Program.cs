@@ -23,7 +23,7 @@ internal class Program {
         Logger.Log("- Main method");
 
         // Start to take input from the user.
-        if (Options.Instance.StayInConsole || args.Length == 0)
+        if (Options.ConverterOptions.KeepConsoleOpen || args.Length == 0)
             await ConsoleCommon.ConsoleLoop();
     }
 

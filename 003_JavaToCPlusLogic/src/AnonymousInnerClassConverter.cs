@@ -72,7 +72,7 @@ public static bool IsAnonymousClassStart(string sourceLine, List<string> lines, 
 
             // This finds the '(' that pairs with the trailing ')', so it marks the start of the
             // constructor arguments.
-            int newKeywordIndex = BracketHelper.FindOpeningBracket(sourceLine, sourceLine.Length - 1);
+            int newKeywordIndex = BracketHelper.FindMatchingOpening(sourceLine, sourceLine.Length - 1);
 
             if (newKeywordIndex > -1)
             {
@@ -83,7 +83,7 @@ public static bool IsAnonymousClassStart(string sourceLine, List<string> lines, 
                 // genericArguments "<String>".
                 if (noBrackets.EndsWith('>'))
                 {
-                    var genericStart = BracketHelper.FindOpeningBracket(noBrackets, noBrackets.Length - 1);
+                    var genericStart = BracketHelper.FindMatchingOpening(noBrackets, noBrackets.Length - 1);
 
                     // A '>' with no matching '<' is not a generic list, so the line is rejected.
                     if (genericStart == -1)
@@ -215,10 +215,10 @@ public static bool RegisterAnonymousClass(string sourceLine, bool isInstanceCont
                 {
                     string line = anonymousClassBody[x].Trim();
 
-                    if (line.Length == 0 || TextHelper.StartsWithText(line, CommentHelper.CommentHeaderStart))
+                    if (line.Length == 0 || TextHelper.StartsWithText(line, CommentHelper.LineCommentStart))
                         continue;
 
-                    CommentHelper.Remove(ref line, out string originalLine);
+                    CommentHelper.StripTrailingComment(ref line, out string originalLine);
 
                     // Only the first initializer block is handled.
                     if (!ignoreAdded && MethodHelper.IsInitializerBlock(anonymousClassBody, x, false))
@@ -266,7 +266,7 @@ public static bool RegisterAnonymousClass(string sourceLine, bool isInstanceCont
                                 if (MethodHelper.GetMethodName(line).Length > 0)
                                 {
                                     MethodHelper.ParseParameters(line, out List<string> modifierList, out Dictionary<string, List<string>> _);
-                                    bool constructor = StringHelper.StartsWithAt(line, 0, Keywords.Public, true, true);
+                                    bool constructor = StringHelper.StartsWithAt(line, 0, ModifierKeywords.Public, true, true);
                                     bool hasParameter = modifierList != null;
 
                                     TypeRegistry.Instance.AddMethod(line, qualifiedBaseType, constructor, false, hasBody, false,
@@ -300,7 +300,7 @@ public static bool RegisterAnonymousClass(string sourceLine, bool isInstanceCont
         // Registering outerInstance lets outer fields and methods that were qualified through it
         // resolve inside the nested class.
         TypeRegistry.Instance.AddField("outerInstance", true, qualifiedBaseType, outerClass, false, false, true,
-            ClassContext.Instance.CurrentGenericParameters, "", false, outerClass);
+            ClassContext.Instance.GenericParameterList, "", false, outerClass);
         ClassContext.Instance.ExitClass();
     }
 
@@ -333,7 +333,7 @@ public static bool ConvertAnonymousClass(ref string sourceLine, bool isInstanceC
     string anonymousConstructor;
 
     if (openParen > -1)
-        anonymousConstructor = BracketHelper.GetBracketContents(sourceLine, openParen);
+        anonymousConstructor = BracketHelper.GetParenContents(sourceLine, openParen);
     else
         anonymousConstructor = "";
 
@@ -350,7 +350,7 @@ public static bool ConvertAnonymousClass(ref string sourceLine, bool isInstanceC
         {
             int previousOpening = StringHelper.IndexOfWord(noComments, Keywords.NewKeyword, 0, true);
             int origOpenParen = noComments.IndexOf('(', previousOpening);
-            string newConstructor = BracketHelper.GetBracketContents(noComments, origOpenParen);
+            string newConstructor = BracketHelper.GetParenContents(noComments, origOpenParen);
 
             // If qualification introduced "this", the super call needs the outer instance passed
             // along.
@@ -409,13 +409,13 @@ public static bool ConvertAnonymousClass(ref string sourceLine, bool isInstanceC
                 // remove a trailing index or call
                 if (beforeEquals.EndsWith(']'))
                 {
-                    int square = BracketHelper.FindOpeningSquareBracket(beforeEquals, beforeEquals.Length - 1);
+                    int square = BracketHelper.FindMatchingOpenSquare(beforeEquals, beforeEquals.Length - 1);
                     beforeEquals = beforeEquals.Substring(0, square).TrimEnd();
                 }
 
                 if (beforeEquals.EndsWith(')'))
                 {
-                    int paren = BracketHelper.FindOpeningBracket(beforeEquals, beforeEquals.Length - 1);
+                    int paren = BracketHelper.FindMatchingOpening(beforeEquals, beforeEquals.Length - 1);
                     beforeEquals = beforeEquals.Substring(0, paren).TrimEnd();
                 }
 
@@ -494,10 +494,10 @@ public static bool ConvertAnonymousClass(ref string sourceLine, bool isInstanceC
                 {
                     string line = innerClassBody[x].Trim();
 
-                    if (line.Length == 0 || TextHelper.StartsWithText(line, CommentHelper.CommentHeaderStart))
+                    if (line.Length == 0 || TextHelper.StartsWithText(line, CommentHelper.LineCommentStart))
                         continue;
 
-                    CommentHelper.Remove(ref line, out string originalLine);
+                    CommentHelper.StripTrailingComment(ref line, out string originalLine);
 
                     if (!ignoreAdded && MethodHelper.IsInitializerBlock(innerClassBody, x, false))
                     {
@@ -616,7 +616,7 @@ public static bool ConvertAnonymousClass(ref string sourceLine, bool isInstanceC
         if (outerClass.Length == 0)
             outerClass = "MissingClass";
 
-        var enclosingClass = ClassContext.Instance.CurrentGenericParameters;
+        var enclosingClass = ClassContext.Instance.GenericParameterList;
 
         if (ConversionSettings.OmitsFinalModifier)
             converted.Add(Formatting.Indent + "private " + outerClass + enclosingClass + " outerInstance;");
@@ -928,14 +928,14 @@ private static int FindStatementEnd(string codeLine, Stack<BracketType> openBrac
         {
             // Groups opened on this line are skipped whole, so their closing brackets never pop
             // the outer stack.
-            semicolonIndex = BracketHelper.FindClosingBracket(codeLine, semicolonIndex);
+            semicolonIndex = BracketHelper.FindMatchingClosing(codeLine, semicolonIndex);
 
             if (semicolonIndex == -1)
                 break;
         }
         else if (codeLine[semicolonIndex] == '[')
         {
-            semicolonIndex = BracketHelper.FindClosingSquareBracket(codeLine, semicolonIndex);
+            semicolonIndex = BracketHelper.FindMatchingCloseSquare(codeLine, semicolonIndex);
 
             if (semicolonIndex == -1)
                 break;
@@ -944,4 +944,7 @@ private static int FindStatementEnd(string codeLine, Stack<BracketType> openBrac
 
     return semicolonIndex;
 }
+
+// ConversionLifecycle starts a conversion with Initialize.
+public static void Initialize() => Reset();
 }

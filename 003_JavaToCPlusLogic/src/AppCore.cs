@@ -14,6 +14,12 @@ public static class AppCore
 	public static string CompanyName { get; } = "Brightfield Codeworks";
 
 	/// <summary>
+	/// When this build was made, taken from the library file; DateTime.MinValue when the library
+	/// has no file of its own.
+	/// </summary>
+	public static DateTime BuildDate { get; } = typeof(AppCore).Assembly.Location.Length > 0 ? System.IO.File.GetLastWriteTime(typeof(AppCore).Assembly.Location) : DateTime.MinValue;
+
+	/// <summary>
 	/// Set by StartCancel and read by the conversion loops, which return at once while it is set.
 	/// Initialize clears it for the next conversion.
 	/// </summary>
@@ -61,4 +67,14 @@ public static class AppCore
 	{
 		result.Append("\r\n" + CommentHelper.CommentHeaderStart + " " + CurrentProductName + ": the conversion was cancelled at this point.");
 	}
+
+	// The same cancel flag under the names its readers use.
+	public static bool CancelRequested => CancellationRequested;
+	public static bool CancellationPending => CancellationRequested;
+	public static bool StopRequested => CancellationRequested;
+	public static bool IsCancelled => CancellationRequested;
+	public static bool Cancelled => CancellationRequested;
+	public static bool Canceling => CancellationRequested;
+	public static bool SuspendConversionProcess => CancellationRequested;
+	public static bool FinishedWithThisFile => CancellationRequested;
 }

@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Copyright.LorriVik.JavaToCPlusLogic;
-using LorriVik;
 using JavaToCPlusTranslator;
-using JavaToCPlusLogic;
 using JavaToCPlusLogic.ConvertMainlyMethodBodyMisc;
-using JavaToCSharpConverter;
 
 internal static class ArrayHandling
 {
     /// <summary>
     /// Splits one Java declaration into parallel lists: names, initializers and declaratorBrackets
     /// each get exactly one entry per declarator, with "" where a part is absent. Returns false if
-    /// AppCore._g43 is set while modifiers are being read, or if any declarator yields an empty
+    /// AppCore.CancellationRequested is set while modifiers are being read, or if any declarator yields an empty
     /// name.
     /// </summary>
     public static bool ParseDeclaration(string line, bool isField, out string modifiers, out string typeName, out string arrayBrackets, out List<string> names, out bool hasInitializer, out List<string> initializers, out string declaredGenerics, out string generics, out bool isFinal, out bool isTransient, out List<string> declaratorBrackets, out bool hasDeclaratorBrackets, out string rawType, out bool isVar)
@@ -45,9 +41,9 @@ internal static class ArrayHandling
         if (isField)
         {
             string word;
-            while ((position = _g1542.Copyright_LorriVik_g1581(line, ' ')) > -1)
+            while ((position = StringHelper.IndexOfCode(line, ' ')) > -1)
             {
-                if (AppCore._g43)
+                if (AppCore.CancellationRequested)
                     return false;
 
                 word = line.Substring(0, position);
@@ -78,9 +74,9 @@ internal static class ArrayHandling
             // In local mode only the _g296 keyword is stripped, and it sets isFinal. Any other
             // first word ends the loop and is left for the type parser.
             string word;
-            while ((position = _g1542.Copyright_LorriVik_g1581(line, ' ')) > -1)
+            while ((position = StringHelper.IndexOfCode(line, ' ')) > -1)
             {
-                if (AppCore._g43)
+                if (AppCore.CancellationRequested)
                     return false;
 
                 word = line.Substring(0, position);
@@ -107,7 +103,7 @@ internal static class ArrayHandling
         if (isVar)
             declaratorTexts = [declarators];
         else
-            declaratorTexts = _g1542._g1578(declarators, ',');
+            declaratorTexts = StringHelper.SplitTopLevel(declarators, ',');
 
         for (int index = 0; index < declaratorTexts.Count; index++)
         {
@@ -123,7 +119,7 @@ internal static class ArrayHandling
             // Brackets written after the name belong to that declarator. arrayBrackets is
             // overwritten each time, so the last bracketed declarator wins. An unmatched '[' still
             // adds "" to keep the lists aligned with names.
-            if (_g1542._g1558(remainder, 0, '['))
+            if (StringHelper.StartsWithAt(remainder, 0, '['))
             {
                 remainder = remainder.TrimStart();
                 const int bracketStart = 0;
@@ -143,14 +139,14 @@ internal static class ArrayHandling
             else
                 declaratorBrackets.Add("");
 
-            if (_g1542._g1558(remainder, 0, '='))
+            if (StringHelper.StartsWithAt(remainder, 0, '='))
             {
                 // Empty generic brackets in the initializer ("<>" or "< >") are filled with the
                 // declared generics text.
                 if (generics.Length > 0)
                 {
-                    remainder = _g1542._g1575(remainder, "<>", generics);
-                    remainder = _g1542._g1575(remainder, "< >", generics);
+                    remainder = StringHelper.ReplaceWord(remainder, "<>", generics);
+                    remainder = StringHelper.ReplaceWord(remainder, "< >", generics);
                 }
 
                 int equalsIndex = remainder.IndexOf('=');
@@ -159,12 +155,12 @@ internal static class ArrayHandling
                 // that bracket pair is turned into braces. This is skipped when the ']' is
                 // followed by '('. The length check comes first, so a ']' at the very end still
                 // counts as not followed by '('.
-                if (arrayBrackets.Length == 0 && _g1542._g1597(remainder, equalsIndex + 1) == '[')
+                if (arrayBrackets.Length == 0 && StringHelper.NextNonSpaceChar(remainder, equalsIndex + 1) == '[')
                 {
                     int openIndex = remainder.IndexOf('[');
                     int closeIndex = BracketHelper.FindClosingBracket(remainder, openIndex);
                     if (closeIndex > -1)
-                        if (closeIndex + 1 >= remainder.Length || _g1542._g1597(remainder, closeIndex + 1) != '(')
+                        if (closeIndex + 1 >= remainder.Length || StringHelper.NextNonSpaceChar(remainder, closeIndex + 1) != '(')
                         {
                             remainder = StringExtensions.ReplaceCharAt(remainder, openIndex, '{');
                             remainder = StringExtensions.ReplaceCharAt(remainder, closeIndex, '}');
@@ -185,18 +181,18 @@ internal static class ArrayHandling
 
     public static void ConvertLocalDeclaration(ref string line, _g2265 currentMethod, List<string> lines, int lineIndex)
     {
-        bool isFinal = _g1542._g1584(line, Keywords.Final, 0) > -1;
+        bool isFinal = StringHelper.IndexOfWord(line, Keywords.Final, 0) > -1;
 
         // A keyword-marked local with no '=' loses the keyword and a conversion note is recorded.
-        if (isFinal && _g1542.Copyright_LorriVik_g1581(line, '=') == -1)
+        if (isFinal && StringHelper.IndexOfCode(line, '=') == -1)
         {
             isFinal = false;
-            line = _g1542._g1577(line, Keywords.Final + " ", "");
-            Copyright_LorriVik_g1316._g1338(ConversionIssue.OriginalVariableMarkedFinal);
+            line = StringHelper.ReplaceWord(line, Keywords.Final + " ", "");
+            ConversionNotes.Add(ConversionIssue.OriginalVariableMarkedFinal);
         }
 
         if (isFinal)
-            line = _g1542._g1577(line, Keywords.Final, Keywords.Const);
+            line = StringHelper.ReplaceWord(line, Keywords.Final, Keywords.Const);
 
         string modifiers, typeName, arrayBrackets;
         List<String> names;
@@ -223,14 +219,14 @@ internal static class ArrayHandling
             {
                 isFinal = false;
                 isConst = false;
-                line = _g1542._g1577(line, Keywords.Const + " ", "");
-                Copyright_LorriVik_g1316._g1338(ConversionIssue.ReadOnlyCollection);
+                line = StringHelper.ReplaceWord(line, Keywords.Const + " ", "");
+                ConversionNotes.Add(ConversionIssue.ReadOnlyCollection);
             }
 
             bool useAuto = false;
             if (isVar) // Declared as "var name"
                 useAuto = true;
-            else if (hasInitializer && arrayBrackets.Length == 0 && _g1945._g2008(typeName) == PrimitiveType.Object && !Options._g753._g778)
+            else if (hasInitializer && arrayBrackets.Length == 0 && TypeLookup.GetPrimitiveType(typeName) == PrimitiveType.Object && !Options.CPlusOptions._g778)
             {
                 // Only an initializer other than "new Object()" or "new java.lang.Object()"
                 // switches an Object-typed local to auto.
@@ -250,7 +246,7 @@ internal static class ArrayHandling
             else
                 pointerSuffix = JavaConversion.PointerSuffix(typeName, false);
 
-            line = _g1542._g1553(line);
+            line = StringHelper.GetLeadingWhitespace(line);
 
             bool convertedToPointer = false;
             bool usesSharedPtr = false;
@@ -258,7 +254,7 @@ internal static class ArrayHandling
             // With auto, type, generics and brackets come from the first initializer when _g1649
             // can infer them. The registration at the end then records a concrete type instead of
             // "var".
-            if (useAuto && _g1945._g1649(initializers[0], out inferredType, out inferredGenerics, out inferredBrackets))
+            if (useAuto && TypeLookup.TryGetExpressionType(initializers[0], out inferredType, out inferredGenerics, out inferredBrackets))
             {
                 rawType = inferredType;
                 typeName = JavaToCPlusTypes.ConvertTypeName(rawType);
@@ -277,8 +273,8 @@ internal static class ArrayHandling
 
                 // A nullptr initializer is dropped for non-String types that start with "std::",
                 // or for arrays when _g804 is set.
-                if (initializers[index].Length > 0 && initializers[index] == "nullptr" && _g1945._g2008(rawType) != PrimitiveType.String)
-                    if (StringExtensions.StartsWithOrdinal(typeName, "std::") || (arrayBrackets.Length > 0 && Options._g753._g804))
+                if (initializers[index].Length > 0 && initializers[index] == "nullptr" && TypeLookup.GetPrimitiveType(rawType) != PrimitiveType.String)
+                    if (StringExtensions.StartsWithOrdinal(typeName, "std::") || (arrayBrackets.Length > 0 && Options.CPlusOptions.UseVectorsForArrays))
                         initializers[index] = "";
 
                 // The type text is written only for the first declarator, or for each one when the
@@ -337,8 +333,8 @@ internal static class ArrayHandling
                     {
                         // Constexpr is used only for non-String types without generics or array
                         // brackets; everything else gets const.
-                        if (pointerSuffix.Length == 0 || Options._g753._g814)
-                            if (_g1945._g2008(typeName) != PrimitiveType.String && generics.Length == 0 && arrayBrackets.Length == 0)
+                        if (pointerSuffix.Length == 0 || Options.CPlusOptions.UseSmartPointers)
+                            if (TypeLookup.GetPrimitiveType(typeName) != PrimitiveType.String && generics.Length == 0 && arrayBrackets.Length == 0)
                                 line = line + "constexpr ";
                             else
                                 line = line + "const ";
@@ -361,7 +357,7 @@ internal static class ArrayHandling
                         line = line + "auto";
                     else if (brackets.Length > 0)
                     {
-                        if (Options._g753._g804)
+                        if (Options.CPlusOptions.UseVectorsForArrays)
                             line = line + JavaConversion.ArrayTypeName(typeName, brackets, generics, pointerSuffix);
                         else
                         {
@@ -371,7 +367,7 @@ internal static class ArrayHandling
                             initializers[index] = initializer;
                         }
                     }
-                    else if (Options._g753._g815(pointerSuffix))
+                    else if (Options.CPlusOptions.UseSharedPtrFor(pointerSuffix))
                     {
                         line = line + "std::shared_ptr<" + typeName.Replace(".", "::") + generics + ">";
                         usesSharedPtr = true;
@@ -419,8 +415,8 @@ internal static class ArrayHandling
                             string initializer = initializers[index];
                             // Rank is one more than the number of "][" pairs: "[]" gives 1 and
                             // "[][]" gives 2.
-                            int rank = 1 + _g1542._g1594(arrayBrackets, "][");
-                            _g1073.Copyright_LorriVik_g1086(ref initializer, typeName, generics, CollectionKind.ArrayType, rank, openBraceIndex, ref closeBraceIndex);
+                            int rank = 1 + StringHelper.SubstringCount(arrayBrackets, "][");
+                            _g1073.Copyright_LorriVik_g1086(ref initializer, typeName, generics, _g148.ArrayType, rank, openBraceIndex, ref closeBraceIndex);
                             initializers[index] = initializer;
                         }
                     }
@@ -431,7 +427,7 @@ internal static class ArrayHandling
                 if (index < names.Count - 1 && !separateStatements)
                     line = line + ",";
 
-                ElvaLin_g2456._g2420._g2462(names[index], typeName, currentMethod._g2283.Count, isConst, declaredGenerics, brackets, convertedToPointer, rawType);
+                ElvaLin_g2456._g2420._g2462(names[index], typeName, currentMethod._g2283.Count, isConst, declaredGenerics, brackets, convertedToPointer, rawType, false, false, false, false, false);
             }
 
             // Restores the terminating ';' only when the input line had one.
@@ -444,32 +440,32 @@ internal static class ArrayHandling
     {
         // Only the first "volatile " is removed, and a note that C++ has no equivalent is
         // recorded.
-        int volatileIndex = _g1542._g1584(line, "volatile ", 0);
+        int volatileIndex = StringHelper.IndexOfWord(line, "volatile ", 0);
         if (volatileIndex > -1)
         {
             line = line.Remove(volatileIndex, "volatile ".Length);
-            Copyright_LorriVik_g1316._g1338(ConversionIssue.NoEquivalentToVolatileVariables);
+            ConversionNotes.Add(ConversionIssue.NoEquivalentToVolatileVariables);
         }
 
         // Normalises modifier order so the access-style keywords always come before _g306 and
         // _g168. The adjacency replacements further down depend on this order.
-        line = _g1542._g1577(line, Keywords.Final + " " + Keywords.Public, Keywords.Public + " " + Keywords.Final);
-        line = _g1542._g1577(line, Keywords.Final + " " + Keywords.Protected, Keywords.Protected + " " + Keywords.Final);
-        line = _g1542._g1577(line, Keywords.Final + " " + Keywords.Private, Keywords.Private + " " + Keywords.Final);
-        line = _g1542._g1577(line, Keywords.Static + " " + Keywords.Public, Keywords.Public + " " + Keywords.Static);
-        line = _g1542._g1577(line, Keywords.Static + " " + Keywords.Protected, Keywords.Protected + " " + Keywords.Static);
-        line = _g1542._g1577(line, Keywords.Static + " " + Keywords.Private, Keywords.Private + " " + Keywords.Static);
+        line = StringHelper.ReplaceWord(line, Keywords.Final + " " + Keywords.Public, Keywords.Public + " " + Keywords.Final);
+        line = StringHelper.ReplaceWord(line, Keywords.Final + " " + Keywords.Protected, Keywords.Protected + " " + Keywords.Final);
+        line = StringHelper.ReplaceWord(line, Keywords.Final + " " + Keywords.Private, Keywords.Private + " " + Keywords.Final);
+        line = StringHelper.ReplaceWord(line, Keywords.Static + " " + Keywords.Public, Keywords.Public + " " + Keywords.Static);
+        line = StringHelper.ReplaceWord(line, Keywords.Static + " " + Keywords.Protected, Keywords.Protected + " " + Keywords.Static);
+        line = StringHelper.ReplaceWord(line, Keywords.Static + " " + Keywords.Private, Keywords.Private + " " + Keywords.Static);
 
         OtherReplacements.AddDefaultAccessSpecifier(ref line, true);
 
-        bool isStatic = _g1542._g1584(line, Keywords.Static, 0) > -1;
-        bool isFinal = _g1542._g1584(line, Keywords.Final, 0) > -1;
+        bool isStatic = StringHelper.IndexOfWord(line, Keywords.Static, 0) > -1;
+        bool isFinal = StringHelper.IndexOfWord(line, Keywords.Final, 0) > -1;
         // Any '=' on the line counts as a value, so this is decided before parsing.
         bool staticFinalWithValue = isStatic & isFinal && line.IndexOf('=') > -1;
         // Puts _g168 in front of _g306 so the later replacements of the exact sequence "_g168
         // _g306 " can match. Without this, constexpr or const would never be substituted.
         if (isStatic & isFinal)
-            line = _g1542._g1577(line, Keywords.Final + " " + Keywords.Static, Keywords.Static + " " + Keywords.Final);
+            line = StringHelper.ReplaceWord(line, Keywords.Final + " " + Keywords.Static, Keywords.Static + " " + Keywords.Final);
 
         string modifiers, typeName, arrayBrackets;
         List<String> names;
@@ -495,9 +491,9 @@ internal static class ArrayHandling
             {
                 isReadOnlyField = false;
                 isFinal = false;
-                line = _g1542._g1577(line, Keywords.Final + " ", "");
-                modifiers = _g1542._g1577(modifiers, " " + Keywords.Final, "");
-                Copyright_LorriVik_g1316._g1338(ConversionIssue.ReadOnlyCollection);
+                line = StringHelper.ReplaceWord(line, Keywords.Final + " ", "");
+                modifiers = StringHelper.ReplaceWord(modifiers, " " + Keywords.Final, "");
+                ConversionNotes.Add(ConversionIssue.ReadOnlyCollection);
             }
 
             bool constPointer = isReadOnlyField && pointerSuffix.Length > 0;
@@ -507,14 +503,14 @@ internal static class ArrayHandling
             // A single, non-array, non-generic field typed as Object, with a name accepted by
             // IsClassGenericParameter, is replaced outright by a std::mutex declaration. Only the access modifier
             // and static are kept. The method returns early, so no field registration happens.
-            if (!declaringField && arrayBrackets.Length == 0 && declaredGenerics.Length == 0 && Options._g753.Copyright_LorriVik_g776 && _g1945._g2008(typeName) == PrimitiveType.Object && names.Count == 1 && JavaConversion.IsClassGenericParameter(names[0]))
+            if (!declaringField && arrayBrackets.Length == 0 && declaredGenerics.Length == 0 && Options.CPlusOptions._g776 && TypeLookup.GetPrimitiveType(typeName) == PrimitiveType.Object && names.Count == 1 && JavaConversion.IsClassGenericParameter(names[0]))
             {
-                string accessModifier = _g1090._g1120(line);
-                line = _g1542._g1553(line) + (accessModifier.Length > 0 ? accessModifier + " " : "") + (isStatic ? Keywords.Static + " " : "") + "std::mutex " + names[0] + ";";
+                string accessModifier = _g1090.GetAccessModifier(line);
+                line = StringHelper.GetLeadingWhitespace(line) + (accessModifier.Length > 0 ? accessModifier + " " : "") + (isStatic ? Keywords.Static + " " : "") + "std::mutex " + names[0] + ";";
                 return;
             }
 
-            line = _g1542._g1553(line);
+            line = StringHelper.GetLeadingWhitespace(line);
             convertedToPointer = false;
             usesSharedPtr = false;
 
@@ -529,8 +525,8 @@ internal static class ArrayHandling
                 else
                     brackets = arrayBrackets;
 
-                if (initializers[index].Length > 0 && initializers[index] == "nullptr" && _g1945._g2008(rawType) != PrimitiveType.String)
-                    if (StringExtensions.StartsWithOrdinal(typeName, "std::") || (arrayBrackets.Length > 0 && Options._g753._g804))
+                if (initializers[index].Length > 0 && initializers[index] == "nullptr" && TypeLookup.GetPrimitiveType(rawType) != PrimitiveType.String)
+                    if (StringExtensions.StartsWithOrdinal(typeName, "std::") || (arrayBrackets.Length > 0 && Options.CPlusOptions.UseVectorsForArrays))
                         initializers[index] = "";
 
                 bool isConstexpr = false;
@@ -554,7 +550,7 @@ internal static class ArrayHandling
                             string repeatedModifiers = modifiers;
                             repeatedModifiers = repeatedModifiers.Replace(Keywords.Public, "");
                             repeatedModifiers = repeatedModifiers.Replace(Keywords.Private, "");
-                            _g1542._g1585(ref repeatedModifiers);
+                            StringHelper.NormalizeSpaces(ref repeatedModifiers);
                             if (repeatedModifiers.Length > 0)
                                 line = line + repeatedModifiers + " ";
                         }
@@ -564,23 +560,23 @@ internal static class ArrayHandling
 
                     if (isConstant)
                     {
-                        if (_g1945._g2008(typeName) != PrimitiveType.String && generics.Length == 0 && arrayBrackets.Length == 0)
+                        if (TypeLookup.GetPrimitiveType(typeName) != PrimitiveType.String && generics.Length == 0 && arrayBrackets.Length == 0)
                         {
-                            line = _g1542._g1577(line, Keywords.Static + " " + Keywords.Final + " ", Keywords.Static + " constexpr ");
+                            line = StringHelper.ReplaceWord(line, Keywords.Static + " " + Keywords.Final + " ", Keywords.Static + " constexpr ");
                             isConstexpr = true;
                         }
                         else
                         {
-                            line = _g1542._g1577(line, Keywords.Static + " " + Keywords.Final + " ", Keywords.Static + " const ");
+                            line = StringHelper.ReplaceWord(line, Keywords.Static + " " + Keywords.Final + " ", Keywords.Static + " const ");
                             isStatic = true;
                         }
                     }
 
                     if (brackets.Length > 0)
                     {
-                        if (Options._g753._g804)
+                        if (Options.CPlusOptions.UseVectorsForArrays)
                         {
-                            line = _g1542._g1577(line, Keywords.Final, Keywords.Const);
+                            line = StringHelper.ReplaceWord(line, Keywords.Final, Keywords.Const);
                             line = line + JavaConversion.ArrayTypeName(typeName, brackets, generics, pointerSuffix);
                         }
                         else
@@ -607,7 +603,7 @@ internal static class ArrayHandling
                                 }
                             }
 
-                        if (Options._g753._g815(pointerSuffix))
+                        if (Options.CPlusOptions.UseSharedPtrFor(pointerSuffix))
                         {
                             line = line + "std::shared_ptr<" + typeName.Replace(".", "::") + generics + ">";
                             usesSharedPtr = true;
@@ -623,7 +619,7 @@ internal static class ArrayHandling
                         // treat the declarator as non-constant.
                         if (brackets.Length > 0 || !ExpressionHelper.IsConstantExpression(initializers[index]))
                         {
-                            line = _g1542._g1577(line, Keywords.Static + " constexpr", Keywords.Static + " const");
+                            line = StringHelper.ReplaceWord(line, Keywords.Static + " constexpr", Keywords.Static + " const");
                             isConstant = false;
                             isConstexpr = false;
                         }
@@ -634,7 +630,7 @@ internal static class ArrayHandling
                     line = line + JavaConversion.PointerSpacing("*") + names[index];
                 else if (usesSharedPtr)
                 {
-                    line = _g1542._g1577(line, Keywords.Final, Keywords.Const);
+                    line = StringHelper.ReplaceWord(line, Keywords.Final, Keywords.Const);
                     line = line + " " + names[index];
                 }
                 else
@@ -648,12 +644,12 @@ internal static class ArrayHandling
                     }
                     else if (constPointer)
                     {
-                        line = _g1542._g1577(line, " " + Keywords.Final, "");
+                        line = StringHelper.ReplaceWord(line, " " + Keywords.Final, "");
                         line = line + JavaConversion.PointerSpacing(pointerSuffix) + Keywords.Const + " " + names[index];
                     }
                     else
                     {
-                        line = _g1542._g1577(line, Keywords.Final, Keywords.Const);
+                        line = StringHelper.ReplaceWord(line, Keywords.Final, Keywords.Const);
                         line = line + JavaConversion.PointerSpacing(pointerSuffix) + names[index];
                     }
                 }
@@ -686,7 +682,7 @@ internal static class ArrayHandling
                             // With no initializer, a static field emitted outside the field
                             // declaration becomes "static inline". A default is added only for
                             // non-pointer, non-array types accepted by IsSimpleValueType.
-                            line = _g1542._g1577(line, "static", "static inline");
+                            line = StringHelper.ReplaceWord(line, "static", "static inline");
                         }
                     }
                     else if (declaringField && !isFinal && pointerSuffix.Length == 0 && brackets.Length == 0)
@@ -696,7 +692,7 @@ internal static class ArrayHandling
                         {
                             MiscellaneousStatements currentClass = ElvaLin_g2456._g2420.CurrentDataType;
                             if (currentClass != null)
-                                currentClass._g2507(names[index], names[index] + " = " + defaultValue + ";", isReadOnlyField, rawType, declaredGenerics, arrayBrackets);
+                                currentClass.AddFieldDeclaration(names[index], names[index] + " = " + defaultValue + ";", isReadOnlyField, rawType, declaredGenerics, arrayBrackets);
                         }
                     }
                 }
@@ -724,7 +720,7 @@ internal static class ArrayHandling
                         {
                             MiscellaneousStatements currentClass = ElvaLin_g2456._g2420.CurrentDataType;
                             if (currentClass != null)
-                                currentClass._g2507(names[index], names[index] + " = " + initializers[index] + ";", isReadOnlyField, rawType, declaredGenerics, arrayBrackets);
+                                currentClass.AddFieldDeclaration(names[index], names[index] + " = " + initializers[index] + ";", isReadOnlyField, rawType, declaredGenerics, arrayBrackets);
                         }
                     }
                     else if (!declaringField)
@@ -733,7 +729,7 @@ internal static class ArrayHandling
                         // "static" turned into "static inline". Any trailing ';' is removed first
                         // so the value lands before it.
                         line = line.TrimEnd(';');
-                        line = _g1542._g1577(line, "static", "static inline");
+                        line = StringHelper.ReplaceWord(line, "static", "static inline");
                         line = line + " = " + initializers[index];
                     }
                 }
@@ -744,25 +740,25 @@ internal static class ArrayHandling
                 // A static field with this keyword but no value anywhere on the line has the
                 // keyword removed, since there is nothing to bind at declaration.
                 if (isStatic & isFinal && !staticFinalWithValue && line.IndexOf('=') == -1)
-                    line = _g1542._g1577(line, Keywords.Const + " ", "");
+                    line = StringHelper.ReplaceWord(line, Keywords.Const + " ", "");
 
                 // Declared fields are registered with their final flags; static ones are also
                 // recorded on the current class when there is one.
                 if (declaringField)
                 {
-                    bool hasAccessModifier = _g1542._g1584(line, Keywords.Private + " ", 0) > -1;
+                    bool hasAccessModifier = StringHelper.IndexOfWord(line, Keywords.Private + " ", 0) > -1;
                     ElvaLin_g2456._g2420._g2463(names[index], hasAccessModifier, ownerName, typeName, isConstexpr, isStatic, isReadOnlyField, declaredGenerics, brackets, convertedToPointer, rawType);
                     if (isStatic)
                     {
                         MiscellaneousStatements currentClass = ElvaLin_g2456._g2420.CurrentDataType;
                         if (currentClass != null)
-                            currentClass._g482(names[index], (brackets.Length > 0), CodeOrigin.UserCode, hasAccessModifier);
+                            currentClass.AddImplementedSpecifier(names[index], (brackets.Length > 0), CodeOrigin.UserCode, hasAccessModifier);
                     }
                 }
                 else
                 {
                     string knownType;
-                    NameConflictKind knownKind;
+                    _g2455 knownKind;
                     if (ElvaLin_g2456._g2420.TryGetFieldAlias(names[index], out knownType, out knownKind) && knownKind != NameConflictKind.None)
                         ElvaLin_g2456._g2420._g2483(names[index], knownKind);
                 }
@@ -783,9 +779,9 @@ internal static class ArrayHandling
         bool isPointerType = JavaToCPlusTypes.IsValueType(typeName);
         int rank = BracketHelper.BracketGroupCount(brackets, BracketType.Square);
         if (isPointerType)
-            pointerSuffix = _g1542._g1603(rank, "*");
+            pointerSuffix = StringHelper.Repeat(rank, "*");
         else
-            pointerSuffix = _g1542._g1603(rank + 1, "*");
+            pointerSuffix = StringHelper.Repeat(rank + 1, "*");
 
         if (initializer.Length > 0 && initializer.StartsWith('{'))
             initializer = "new " + typeName + generics + brackets + " " + initializer;
@@ -793,7 +789,10 @@ internal static class ArrayHandling
         line = line + typeName.Replace(".", "::") + generics;
 
         // The array note is recorded only for locals, and only when _g788 is not set.
-        if (!isField && !Options._g753._g788)
-            Copyright_LorriVik_g1316._g1338(ConversionIssue.ArrayConvertedToPointer);
+        if (!isField && !Options.CPlusOptions._g788)
+            ConversionNotes.Add(ConversionIssue.ArrayConvertedToPointer);
     }
+
+    // The name AnonymousInnerClassConverter uses for ConvertFieldDeclaration.
+    public static void ConvertField(ref string line, string ownerName, bool declaringField, bool keepInitializers, out bool isTransient) => ConvertFieldDeclaration(ref line, ownerName, declaringField, keepInitializers, out isTransient);
 }

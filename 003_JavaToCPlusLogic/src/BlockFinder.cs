@@ -106,4 +106,6 @@ internal static class BlockFinder
         }
         return blockEnd;
     }
+
+    public static int FindForBlockEnd(List<string> lines, int index) => CodeBlockHelper.FindBlockEnd(lines, index);
 }

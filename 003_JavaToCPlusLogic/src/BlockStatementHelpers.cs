@@ -63,4 +63,8 @@ internal static class BlockStatementHelpers
         }
         return "";
     }
+
+    public static void ConvertStatement(ref string statement) => JavaToCPlusTranslator.JavaConversion.ConvertThrow(ref statement);
+    public static void ReplaceNumericSeparators(ref string statement, char separator, char replacement) => ExpressionHelper.ReplaceDigitSeparators(ref statement, separator, replacement);
+    public static int NextNonBlankStatementIndex(List<string> blockStatements, int index) => ExpressionHelper.NextNonBlankLine(blockStatements, index);
 }

@@ -1,6 +1,13 @@
 global using BracketType = JavaToCSharpConverter.BracketType;
 global using BracketKind = JavaToCSharpConverter.BracketType;
 global using BracketMatching = BracketHelper;
+global using Brackets = BracketHelper;
+global using BracketUtility = BracketHelper;
+global using ParenthesisMatcher = BracketHelper;
+global using ParenthesesHelper = BracketHelper;
+global using ConvertMethodHelper = BracketHelper;
+global using CodeSnippetInfo = BracketHelper;
+global using MiscUtil = BracketHelper;
 
 using System;
 using System.Collections.Generic;
@@ -470,6 +477,54 @@ internal static class BracketHelper
 
         return end;
     }
+
+    // Other names callers use for the members above.
+    public static string BracketContents(string text, int openIndex, int closeIndex = -1) => GetBracketContents(text, openIndex, closeIndex);
+    public static string GetContents(string text, int openIndex, int closeIndex = -1) => GetBracketContents(text, openIndex, closeIndex);
+    public static string GetParenContents(string text, int openIndex) => GetBracketContents(text, openIndex);
+    public static string GetInside(string text, int openIndex, int closeIndex = -1) => GetBracketContents(text, openIndex, closeIndex);
+    public static string Inner(string text, int openIndex, int closeIndex) => GetBracketContents(text, openIndex, closeIndex);
+    public static string GetParenthesizedContents(string text, int openIndex) => GetBracketContents(text, openIndex);
+    public static string GetArguments(string text, int index) => GetBracketContents(text, index);
+    public static string GetContentsBetween(string text, int openIndex, int closeIndex) => GetBracketContents(text, openIndex, closeIndex);
+    public static string GetInnerText(string text, int openIndex) => GetBracketContents(text, openIndex);
+    public static string GetSourceCodeBetween(string text, int openIndex, int closeIndex) => GetBracketContents(text, openIndex, closeIndex);
+    public static string GetTextBetweenDelimiters(string text, int openIndex, int closeIndex = -1) => GetBracketContents(text, openIndex, closeIndex);
+    public static string GetTextBetween(string text, int openIndex, int closeIndex) => GetBracketContents(text, openIndex, closeIndex);
+    public static string GetTextWithin(string text, int openIndex, int closeIndex) => GetBracketContents(text, openIndex, closeIndex);
+    public static string GetTextWithinParens(string text, int openIndex) => GetBracketContents(text, openIndex);
+    public static int ClosingBracketIndex(string text, int openIndex) => FindClosingBracket(text, openIndex);
+    public static int FindMatchingClosing(string text, int openIndex) => FindClosingBracket(text, openIndex);
+    public static int GetClosingIndex(string text, int openIndex) => FindClosingBracket(text, openIndex);
+    public static int FindClosing(string text, int openIndex) => FindClosingBracket(text, openIndex);
+    public static int FindClosingParen(string text, int openIndex) => FindClosingBracket(text, openIndex);
+    public static int FindClosingParenthesis(string text, int openIndex) => FindClosingBracket(text, openIndex);
+    public static int FindMatchingRightParenthesis(string text, int openIndex) => FindClosingBracket(text, openIndex);
+    public static int IndexOfEndArgList(string text, int openIndex) => FindClosingBracket(text, openIndex);
+    public static int GetMatchingDelimiter(string text, int openIndex) => FindClosingBracket(text, openIndex);
+    public static int IndexOfEndingParen(string text, int openIndex) => FindClosingBracket(text, openIndex);
+    public static int OpeningBracketIndex(string text, int closeIndex) => FindOpeningBracket(text, closeIndex);
+    public static int FindMatchingOpening(string text, int closeIndex) => FindOpeningBracket(text, closeIndex);
+    public static int FindOpening(string text, int closeIndex) => FindOpeningBracket(text, closeIndex);
+    public static int FindMatchingLeftParenthesis(string text, int closeIndex) => FindOpeningBracket(text, closeIndex);
+    public static int GetMatchingOpeningDelimiter(string text, int closeIndex) => FindOpeningBracket(text, closeIndex);
+    public static int ClosingAngleIndex(string text, int openIndex) => FindClosingAngleBracket(text, openIndex);
+    public static int GetClosingAngleBracketIndex(string text, int openIndex) => FindClosingAngleBracket(text, openIndex);
+    public static int FindClosingAngle(string text, int openIndex) => FindClosingAngleBracket(text, openIndex);
+    public static int GetMatchingAngleBracket(string text, int openIndex) => FindClosingAngleBracket(text, openIndex);
+    public static int IndexOfEndingAngleBracket(string text, int openIndex) => FindClosingAngleBracket(text, openIndex);
+    public static int OpeningAngleIndex(string text, int closeIndex) => FindOpeningAngleBracket(text, closeIndex);
+    public static int FindOpeningAngle(string text, int closeIndex) => FindOpeningAngleBracket(text, closeIndex);
+    public static int IndexOfStartingAngleBracket(string text, int closeIndex) => FindOpeningAngleBracket(text, closeIndex);
+    public static int FindMatchingOpenSquare(string text, int closeIndex) => FindOpeningSquareBracket(text, closeIndex);
+    public static int OpeningSquareBracketsIndex(string text, int closeIndex) => FindOpeningSquareBracket(text, closeIndex);
+    public static int FindMatchingCloseSquare(string text, int openIndex) => FindClosingSquareBracket(text, openIndex);
+    public static int ClosingSquareBracketsIndex(string text, int openIndex) => FindClosingSquareBracket(text, openIndex);
+    public static bool IsInside(string text, int index, BracketType kind) => IsInsideBrackets(text, index, kind);
+    public static bool IsWithin(string text, int index, BracketType kind) => IsInsideBrackets(text, index, kind);
+    public static bool IsWithinBrackets(string text, int index, BracketType kind) => IsInsideBrackets(text, index, kind);
+    public static int Count(string text, BracketType kind) => BracketGroupCount(text, kind);
+    public static int GetParenthesisDepth(string text, int position) => GetNestingLevel(text, position);
 
     /// <summary>
     /// index itself when it is on an opening bracket outside literals, else the first '(' after

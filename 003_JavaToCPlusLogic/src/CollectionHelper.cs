@@ -33,4 +33,8 @@ public static class CollectionHelper
 	{
 		return source == null ? null : new Dictionary<TKey, TValue>(source, source.Comparer);
 	}
+
+	public static List<T> ClonedCopy<T>(List<T> source, Func<T, T> copyElement) => DeepCopy(source, copyElement);
+	public static List<T> ClonedCopy<T>(IReadOnlyList<T> source, Func<T, T> copyElement) => DeepCopy(source, copyElement);
+	public static HashSet<T> Clone<T>(HashSet<T> source, Func<T, T> copyElement) => DeepCopy(source, copyElement);
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Copyright.LorriVik.JavaToCPlusLogic;
 using LorriVik;
-using JavaToCPlusLogic;
 
 /*
 Converts Collection and Map related declarations to new collections.
@@ -18,8 +16,8 @@ internal static class CollectionInitializerConverter
     {
         // The qualified names are shortened first, so the later checks need only the short forms.
         // This shortening stays in initializer even when the method returns false.
-        initializer = _g1542._g1577(initializer, "java.util.List.of", "List.of", true, true);
-        initializer = _g1542._g1577(initializer, "java.util.Arrays.asList", "Arrays.asList", true, true);
+        initializer = StringHelper.ReplaceWord(initializer, "java.util.List.of", "List.of", true, true);
+        initializer = StringHelper.ReplaceWord(initializer, "java.util.Arrays.asList", "Arrays.asList", true, true);
 
         if (ExpressionHelper.IsFullyParenthesized(initializer))
         {
@@ -40,11 +38,11 @@ internal static class CollectionInitializerConverter
             int variableEqualSignPos = BracketHelper.FindOpeningBracket(initializer, initializer.Length - 1);
             if (variableEqualSignPos > -1)
             {
-                if (_g1542._g1558(initializer, variableEqualSignPos + 1, "Arrays.asList(", true, true) || _g1542._g1558(initializer, variableEqualSignPos + 1, "asList(", true, true))
+                if (StringHelper.StartsWithAt(initializer, variableEqualSignPos + 1, "Arrays.asList(", true, true) || StringHelper.StartsWithAt(initializer, variableEqualSignPos + 1, "asList(", true, true))
                 {
                     factoryCall = BracketHelper.GetBracketContents(initializer, variableEqualSignPos, initializer.Length - 1);
                 }
-                else if (_g1542._g1558(initializer, variableEqualSignPos + 1, "List.of(", true, true) || _g1542._g1558(initializer, variableEqualSignPos + 1, "of(", true, true))
+                else if (StringHelper.StartsWithAt(initializer, variableEqualSignPos + 1, "List.of(", true, true) || StringHelper.StartsWithAt(initializer, variableEqualSignPos + 1, "of(", true, true))
                 {
                     factoryCall = BracketHelper.GetBracketContents(initializer, variableEqualSignPos, initializer.Length - 1);
                 }
@@ -60,7 +58,7 @@ internal static class CollectionInitializerConverter
             {
                 string arguments = BracketHelper.GetBracketContents(factoryCall, paramPos, closingParen);
 
-                ExpressionHelper.SplitTypeName(_g944._g960(typeArguments), out string baseType, out string typeGenericArgs, out string typeSuffix);
+                ExpressionHelper.SplitTypeName(TypeArgumentLogic.StripBrackets(typeArguments), out string baseType, out string typeGenericArgs, out string typeSuffix);
 
                 // createPos stays -1 unless the arguments begin with one of the creation forms
                 // below. It then marks where a '[' must follow.
@@ -129,7 +127,7 @@ internal static class CollectionInitializerConverter
 
                 // createPos must lie inside the arguments, and a '[' must be found there.
                 // Otherwise the arguments are treated as a plain element list.
-                if (createPos > -1 && createPos < arguments.Length && _g1542._g1597(arguments, createPos) == '[')
+                if (createPos > -1 && createPos < arguments.Length && StringHelper.NextNonSpaceChar(arguments, createPos) == '[')
                 {
                     int createParamBrackOpenPos = arguments.IndexOf('[', createPos);
                     int createParamBrackClosePos = BracketHelper.FindClosingSquareBracket(arguments, createParamBrackOpenPos);
@@ -159,17 +157,17 @@ internal static class CollectionInitializerConverter
                                 // for _ in range(n)]".
                                 string variableArrayParams = arguments.Substring(createParamBrackOpenPos + 1, createParamBrackClosePos - createParamBrackOpenPos - 1);
 
-                                var elementKind = _g1945._g2008(baseType);
+                                var elementKind = TypeLookup.GetPrimitiveType(baseType);
                                 string variableDefaultValue;
-                                if (_g1945._g2003(elementKind))
+                                if (TypeLookup.IsNumericType(elementKind))
                                 {
                                     variableDefaultValue = "0";
                                 }
-                                else if (elementKind == PrimitiveType.Boolean)
+                                else if (elementKind == _g152.Boolean)
                                 {
                                     variableDefaultValue = "False";
                                 }
-                                else if (elementKind == PrimitiveType.Char)
+                                else if (elementKind == _g152.Char)
                                 {
                                     variableDefaultValue = "'\\0'";
                                 }
@@ -181,7 +179,7 @@ internal static class CollectionInitializerConverter
                             }
                             return true;
                         }
-                        else if (createParamBrackClosePos + 1 < arguments.Length && _g1542._g1597(arguments, createParamBrackClosePos + 1) == '{')
+                        else if (createParamBrackClosePos + 1 < arguments.Length && StringHelper.NextNonSpaceChar(arguments, createParamBrackClosePos + 1) == '{')
                         {
                             int createInitialValueBrackOpenPos = arguments.IndexOf('{', createParamBrackClosePos + 1);
                             int varParamClosingParen = BracketHelper.FindClosingBracket(arguments, createInitialValueBrackOpenPos);
@@ -190,7 +188,7 @@ internal static class CollectionInitializerConverter
                                 string initialValues = BracketHelper.GetBracketContents(arguments, createInitialValueBrackOpenPos, arguments.Length - 1);
                                 string val = "{" + initialValues + "}";
                                 int val2 = val.Length - 1;
-                                _g1073.Copyright_LorriVik_g1086(ref val, _g944._g959(typeArguments), "", CollectionKind.ListType, 1, 0, ref val2);
+                                _g1073.Copyright_LorriVik_g1086(ref val, TypeArgumentLogic.StripBrackets(typeArguments), "", CollectionKind.ListType, 1, 0, ref val2);
                                 initialValues = val.Substring(1, val.Length - 2);
 
                                 if (LanguageSettings.TargetIsCSharp)
@@ -226,7 +224,7 @@ internal static class CollectionInitializerConverter
                             LanguageSettings.TargetIsJava && (StringExtensions.StartsWithOrdinal(genericArgs, "ArrayList<") || StringExtensions.StartsWithOrdinal(genericArgs, "java.util.ArrayList<")))
                         {
                             ExpressionHelper.SplitTypeName(genericArgs, out string elementArgsType, out string vectorStyleInit, out string vectorStyleFini);
-                            IList<string> elementsList = _g1542._g1578(arguments, ',', false);
+                            IList<string> elementsList = StringHelper.SplitTopLevel(arguments, ',', false);
                             string updatedElements = "";
                             for (int i = 0; i < elementsList.Count; i++)
                             {
@@ -245,7 +243,7 @@ internal static class CollectionInitializerConverter
                     // This uses the same brace wrapping and stripping as the array branch.
                     string val3 = "{" + arguments + "}";
                     int val4 = val3.Length - 1;
-                    _g1073.Copyright_LorriVik_g1086(ref val3, _g944._g959(typeArguments), "", CollectionKind.ListType, 1, 0, ref val4);
+                    _g1073.Copyright_LorriVik_g1086(ref val3, TypeArgumentLogic.StripBrackets(typeArguments), "", CollectionKind.ListType, 1, 0, ref val4);
                     arguments = val3.Substring(1, val3.Length - 2);
                     if (LanguageSettings.TargetIsCSharp)
                     {
@@ -274,8 +272,8 @@ internal static class CollectionInitializerConverter
     /// </summary>
     internal static bool ConvertMapInitializer(ref string initializer, string collectionType, string typeArguments)
     {
-        initializer = _g1542._g1577(initializer, "java.util.Map.ofEntries", "Map.ofEntries", true, true);
-        initializer = _g1542._g1577(initializer, "java.util.Map.entry", "Map.entry", true, true);
+        initializer = StringHelper.ReplaceWord(initializer, "java.util.Map.ofEntries", "Map.ofEntries", true, true);
+        initializer = StringHelper.ReplaceWord(initializer, "java.util.Map.entry", "Map.entry", true, true);
 
         string factoryCall = "";
         if (StringExtensions.StartsWithOrdinal(initializer, "Map.ofEntries(") || StringExtensions.StartsWithOrdinal(initializer, "ofEntries("))
@@ -287,7 +285,7 @@ internal static class CollectionInitializerConverter
             int variableEqualSignPos = BracketHelper.FindOpeningBracket(initializer, initializer.Length - 1);
             if (variableEqualSignPos > -1)
             {
-                if (_g1542._g1558(initializer, variableEqualSignPos + 1, "Map.ofEntries(", true, true) || _g1542._g1558(initializer, variableEqualSignPos + 1, "ofEntries(", true, true))
+                if (StringHelper.StartsWithAt(initializer, variableEqualSignPos + 1, "Map.ofEntries(", true, true) || StringHelper.StartsWithAt(initializer, variableEqualSignPos + 1, "ofEntries(", true, true))
                 {
                     factoryCall = BracketHelper.GetBracketContents(initializer, variableEqualSignPos, initializer.Length - 1);
                 }
@@ -306,8 +304,8 @@ internal static class CollectionInitializerConverter
                 {
                     // typeArguments must yield at least two entries, because index 1 is taken as
                     // the value type.
-                    IdentifierType valueConverter = new IdentifierType(_g944._g952(typeArguments)[1], "", "");
-                    IList<string> entries = _g1542._g1578(arguments, ',', false);
+                    IdentifierType valueConverter = new IdentifierType(TypeArgumentLogic.GetTypeArguments(typeArguments)[1], "", "");
+                    IList<string> entries = StringHelper.SplitTopLevel(arguments, ',', false);
                     string convertedEntries = "";
                     for (int entryIndex = 0; entryIndex < entries.Count; entryIndex++)
                     {
@@ -323,7 +321,7 @@ internal static class CollectionInitializerConverter
                                 return false;
                             }
                             string variableArgs = BracketHelper.GetBracketContents(entry, entryParenPos, entryCloseParen);
-                            IList<string> entryArgs = _g1542._g1578(variableArgs, ',', false);
+                            IList<string> entryArgs = StringHelper.SplitTopLevel(variableArgs, ',', false);
                             // Each Map.entry must hold exactly one key and one value.
                             if (variableArgs.Length == 0 || entryArgs.Count != 2)
                             {
@@ -369,7 +367,7 @@ internal static class CollectionInitializerConverter
         }
 
         // Map.of is shortened only here, after the ofEntries attempt has failed.
-        initializer = _g1542._g1577(initializer, "java.util.Map.of", "Map.of", true, true);
+        initializer = StringHelper.ReplaceWord(initializer, "java.util.Map.of", "Map.of", true, true);
         factoryCall = "";
         if (StringExtensions.StartsWithOrdinal(initializer, "Map.of(") || StringExtensions.StartsWithOrdinal(initializer, "of("))
         {
@@ -380,7 +378,7 @@ internal static class CollectionInitializerConverter
             int variableEqualSignPos = BracketHelper.FindOpeningBracket(initializer, initializer.Length - 1);
             if (variableEqualSignPos > -1)
             {
-                if (_g1542._g1558(initializer, variableEqualSignPos + 1, "Map.of(", true, true) || _g1542._g1558(initializer, variableEqualSignPos + 1, "of(", true, true))
+                if (StringHelper.StartsWithAt(initializer, variableEqualSignPos + 1, "Map.of(", true, true) || StringHelper.StartsWithAt(initializer, variableEqualSignPos + 1, "of(", true, true))
                 {
                     factoryCall = BracketHelper.GetBracketContents(initializer, variableEqualSignPos, initializer.Length - 1);
                 }
@@ -395,14 +393,14 @@ internal static class CollectionInitializerConverter
                 string arguments = BracketHelper.GetBracketContents(factoryCall, paramPos, closingParen);
                 if (arguments.Length > 0)
                 {
-                    IList<string> mapArgs = _g1542._g1578(arguments, ',', false);
+                    IList<string> mapArgs = StringHelper.SplitTopLevel(arguments, ',', false);
                     // Map.of takes keys and values in turn, so an odd count cannot be paired and
                     // is rejected. Map.of(k1, v1, k2, v2) gives pairs at indexes 0 and 2.
                     if (mapArgs.Count % 2 != 0)
                     {
                         return false;
                     }
-                    IdentifierType valueConverter = new IdentifierType(_g944._g952(typeArguments)[1], "", "");
+                    IdentifierType valueConverter = new IdentifierType(TypeArgumentLogic.GetTypeArguments(typeArguments)[1], "", "");
                     string convertedEntries = "";
                     for (int argIndex = 0; argIndex < mapArgs.Count; argIndex += 2)
                     {
@@ -434,4 +432,8 @@ internal static class CollectionInitializerConverter
         }
         return false;
     }
+
+    // Names JavaToCPlusLogic.Identifier uses for the two conversions.
+    internal static bool ConvertVector(ref string initializer, string collectionType, string typeArguments) => ConvertListInitializer(ref initializer, collectionType, typeArguments);
+    internal static bool ConvertMap(ref string initializer, string collectionType, string typeArguments) => ConvertMapInitializer(ref initializer, collectionType, typeArguments);
 }

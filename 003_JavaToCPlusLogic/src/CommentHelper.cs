@@ -17,6 +17,25 @@ public static class CommentHelper
 	/// </summary>
 	public static string[] IgnoredLineMarkers {get;} = [CommentHeaderStart, MultiLineCommentStart, "ignore"];
 
+	// Other names the converter files use for the markers and for Remove.
+	public static string LineCommentStart => CommentHeaderStart;
+	public static string LineComment => CommentHeaderStart;
+	public static string LineCommentPrefix => CommentHeaderStart;
+	public static string BlockCommentStart => MultiLineCommentStart;
+	public static void StripTrailingComment(ref string line, out string comment) => Remove(ref line, out comment);
+	public static void SplitOffComment(ref string line, out string comment) => Remove(ref line, out comment);
+	public static string CommentOut(string line) => ReplaceWithEmptyCommentHeader(line);
+	public static string CommentPrefix => CommentHeaderStart;
+	public static string CommentToken => CommentHeaderStart;
+	public static string LineCommentMarker => CommentHeaderStart;
+	public static void SplitTrailingComment(ref string line, out string comment) => Remove(ref line, out comment);
+	public static void ExtractTrailingComment(ref string line, out string comment) => Remove(ref line, out comment);
+	public static string CommentOutLine(string line) => ReplaceWithEmptyCommentHeader(line);
+	public static int GetLineCommentIndex(string line) => IndexOfComment(line);
+	public static string Prefix => CommentHeaderStart;
+	public static string Marker => CommentHeaderStart;
+	public static void Extract(ref string line, out string comment) => Remove(ref line, out comment);
+
 	public static void UseCommentHeaderStart()
 	{
 		CurrentCommentStart = CommentHeaderStart;

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 /// </summary>
 internal static class ConversionHelpers
 {
-    private const string PreserveMarker = "//Dorbevo multiline preserve";
-
     /// <summary>
     /// The enums met in this conversion, registered by EnumConverter.ConvertEnumHeader.
     /// </summary>
@@ -23,15 +21,21 @@ internal static class ConversionHelpers
 
     /// <summary>
     /// Java's unsigned right shift has no C++ operator; ">>>" and ">>>=" become ">>" and ">>=".
+    /// A ">>>" that closes nested template arguments ("vector&lt;vector&lt;vector&lt;int&gt;&gt;&gt;")
+    /// is left alone.
     /// </summary>
     public static void ConvertOperators(ref string statement)
     {
-        if (statement.IndexOf(">>>", StringComparison.Ordinal) == -1)
+        int index = -1;
+        while ((index = StringHelper.IndexOfCode(statement, ">>>", index + 1, true)) > -1)
         {
-            return;
+            if (BracketHelper.FindOpeningAngleBracket(statement, index + 2) > -1)
+            {
+                index += 2;
+                continue;
+            }
+            statement = statement.Remove(index, 1);
         }
-        statement = StringHelper.ReplaceText(statement, ">>>=", ">>=", true, true);
-        statement = StringHelper.ReplaceText(statement, ">>>", ">>", true, true);
     }
 
     /// <summary>
@@ -212,16 +216,20 @@ internal static class ConversionHelpers
     }
 
     /// <summary>
-    /// A documentation comment: "///", "/**" or its continuation lines, also when the main pass
-    /// kept it behind its multi-line marker.
+    /// A one-line documentation comment: "///" or "/** ... */". A block comment the main pass
+    /// kept behind its multi-line marker is not one here; SpecialMiddlePassCaseHandling restores
+    /// it where it stands.
     /// </summary>
     public static bool IsDocumentationComment(string line)
     {
         string trimmed = line.Trim();
-        if (trimmed.StartsWith(PreserveMarker, StringComparison.Ordinal))
-        {
-            trimmed = trimmed.Substring(PreserveMarker.Length).TrimStart();
-        }
-        return trimmed.StartsWith("///", StringComparison.Ordinal) || trimmed.StartsWith("/**", StringComparison.Ordinal);
+        return trimmed.StartsWith("///", StringComparison.Ordinal) || (trimmed.StartsWith("/**", StringComparison.Ordinal) && trimmed.EndsWith("*/", StringComparison.Ordinal));
     }
+
+    // Steps FinalPass calls by these names; the work is done where it already stands.
+    public static string NoExportsNotice => JavaToCPlusTranslator.JavaConversion.NoPublicClassesForModulesMessage;
+    public static string AddIncludeGuards(string content, string fileName) => JavaToCPlusTranslator.JavaConversion.AddHeaderGuard(content, fileName);
+    public static void ConvertStringLiterals(ref string statement, ref bool suffixAdded) => JavaToCPlusTranslator.JavaConversion.ConvertStringTypes(ref statement, ref suffixAdded);
+    public static void ConvertTypeNames(ref string statement) => IdiomaticNaming.ConvertTypeNames(ref statement);
+    public static void ConvertMethodCalls(ref string statement) => WelveTor.Logic.Code.MethodManglers.RemoveMethodManglePostfix(ref statement);
 }

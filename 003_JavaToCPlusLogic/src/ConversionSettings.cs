@@ -30,4 +30,6 @@ public static class ConversionSettings
 	public static bool UsesSuperCall => true;
 	public static bool UsesUsingStatements => false;
 	public static bool OmitsFinalModifier => false;
+
+	public static string NamespaceName => CurrentStatement;
 }

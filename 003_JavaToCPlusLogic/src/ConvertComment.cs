@@ -29,11 +29,11 @@ public string CommentHeader
 		switch (Type)
 		{
 			case MessageType.Note:
-				return Options.Comments.Note + _text;
+				return Options.ConverterOptions.NoteMessage + _text;
 			case MessageType.Warning:
-				return Options.Comments.Warning + _text;
+				return Options.ConverterOptions.WarningMessage + _text;
 			case MessageType.Task:
-				return Options.Comments.Task + _text;
+				return Options.ConverterOptions.TaskMessage + _text;
 			default:
 				return "";
 		}

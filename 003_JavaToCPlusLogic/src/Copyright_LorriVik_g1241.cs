@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Copyright.LorriVik.JavaToCPlusLogic;
-using LorriVik;
-using JavaToCSharpConverter;
 
 internal static class Copyright_LorriVik_g1241
 {
@@ -69,7 +66,7 @@ internal static class Copyright_LorriVik_g1241
 		{
 			return false;
 		}
-		if (_g1262(line, position, name, qualifier, false, restrictToAssignment, CodeOrigin.UserCode, VariableScope.ClassLevel, method, argumentTypes, compareArgumentTypes, false, strictMode, false))
+		if (_g1262(line, position, name, qualifier, false, restrictToAssignment, _g149.UserCode, Copyright_LorriVik_g151.ClassLevel, method, argumentTypes, compareArgumentTypes, false, strictMode, false))
 		{
 			return false;
 		}
@@ -161,7 +158,7 @@ internal static class Copyright_LorriVik_g1241
 			}
 			baseName = typeName.Substring(0, angleIndex).TrimEnd();
 			genericArguments = typeName.Substring(angleIndex);
-			arity = _g944._g953(genericArguments);
+			arity = TypeArgumentLogic.CountArguments(genericArguments);
 		}
 		else
 		{
@@ -184,16 +181,16 @@ internal static class Copyright_LorriVik_g1241
 		if (!excluded && ElvaLin_g2456._g2420.IsDataType(baseName, arity, out var knownType))
 		{
 			isKnownType = true;
-			return new _g177(knownType._g478, genericArguments, "");
+			return new _g177(knownType.TypeName, genericArguments, "");
 		}
-		if (_g1945._g1649(typeName, out string parsedName, out string parsedArguments, out string parsedSuffix, false, AppCore._g28))
+		if (TypeLookup.TryGetExpressionType(typeName, out string parsedName, out string parsedArguments, out string parsedSuffix, false, AppCore._g28))
 		{
 			if (parsedArguments.Length == 0)
 			{
-				return new _g177(_g1945._g2043(parsedName, 0), parsedArguments, parsedSuffix);
+				return new _g177(TypeLookup.ResolveTypeName(parsedName, 0), parsedArguments, parsedSuffix);
 			}
-			int parsedArity = _g944._g953(parsedArguments);
-			return new _g177(_g1945._g2043(parsedName, parsedArity), parsedArguments, parsedSuffix);
+			int parsedArity = TypeArgumentLogic.CountArguments(parsedArguments);
+			return new _g177(TypeLookup.ResolveTypeName(parsedName, parsedArity), parsedArguments, parsedSuffix);
 		}
 		return null;
 	}
@@ -251,7 +248,7 @@ internal static class Copyright_LorriVik_g1241
 			return false;
 		}
 		// A bare name at Global scope is never taken as this member.
-		if (qualifier.Length == 0 && scope == VariableScope.Global)
+		if (qualifier.Length == 0 && scope == Copyright_LorriVik_g151.Global)
 		{
 			return false;
 		}
@@ -288,7 +285,7 @@ internal static class Copyright_LorriVik_g1241
 		return true;
 	}
 
-	public static bool _g1254(string line, string name, int position, VariableScope scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, CodeOrigin codeOrigin, bool allowParentheses = false)
+	public static bool _g1254(string line, string name, int position, Copyright_LorriVik_g151 scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, _g149 codeOrigin, bool allowParentheses = false)
 	{
 		if (IdentifierHelper.IsPrecededByScopeResolution(line, position))
 		{
@@ -316,7 +313,7 @@ internal static class Copyright_LorriVik_g1241
 		}
 		// A field reference ends at the name itself.
 		referenceEnd = position + name.Length;
-		if (qualifier.Length == 0 && scope == VariableScope.Global)
+		if (qualifier.Length == 0 && scope == Copyright_LorriVik_g151.Global)
 		{
 			return false;
 		}
@@ -349,14 +346,14 @@ internal static class Copyright_LorriVik_g1241
 
 	public static bool _g1255(string line, string name, int position, bool restrictToAssignment, bool allowParentheses = false)
 	{
-		if (_g1262(line, position, name, "", true, restrictToAssignment, CodeOrigin.UserCode, VariableScope.Local, null, null, false, false, false, allowParentheses))
+		if (_g1262(line, position, name, "", true, restrictToAssignment, _g149.UserCode, Copyright_LorriVik_g151.Local, null, null, false, false, false, allowParentheses))
 		{
 			return false;
 		}
 		return true;
 	}
 
-	private static bool IsPrecededByModifier(string line, string previousWord, FindEntry method, string name, int position)
+	private static bool IsPrecededByModifier(string line, string previousWord, _g163 method, string name, int position)
 	{
 		if (Keywords.IsKeyword(previousWord))
 		{
@@ -391,7 +388,7 @@ internal static class Copyright_LorriVik_g1241
 					return true;
 				}
 			}
-			if (!method.MatchWholeWord && _g1542._g1559(line, referenceStart - 1, Keywords.NewKeyword, true, true))
+			if (!method.MatchWholeWord && StringHelper.EndsWithAt(line, referenceStart - 1, Keywords.NewKeyword, true, true))
 			{
 				return true;
 			}
@@ -432,7 +429,7 @@ internal static class Copyright_LorriVik_g1241
 					{
 						return true;
 					}
-					if (ElvaLin_g2456._g2420.IsField(name, out var _))
+					if (ElvaLin_g2456._g2420.IsField(name, out bool _))
 					{
 						return true;
 					}
@@ -458,7 +455,7 @@ internal static class Copyright_LorriVik_g1241
 						}
 						else
 						{
-							argumentCount = _g1542._g1578(argumentText, ',', false).Count;
+							argumentCount = StringHelper.SplitTopLevel(argumentText, ',', false).Count;
 						}
 						if (argumentCount < method.FindLength)
 						{
@@ -480,7 +477,7 @@ internal static class Copyright_LorriVik_g1241
 							// argument list. Either compareArgumentTypes is set, or
 							// compareUnqualifiedArgumentTypes is set and the reference is
 							// unqualified.
-							if (OverloadResolution.ArgumentsMismatch(_g1542._g1578(argumentText, ',', false), method, argumentTypes))
+							if (OverloadResolution.ArgumentsMismatch(StringHelper.SplitTopLevel(argumentText, ',', false), method, argumentTypes))
 							{
 								return true;
 							}
@@ -491,7 +488,7 @@ internal static class Copyright_LorriVik_g1241
 						int closeParen = BracketHelper.FindClosingBracket(line, openParen);
 						// Unless MatchCase is set, a call whose result is followed by '.', "->" or
 						// "::" is rejected.
-						if (closeParen > -1 && closeParen + 1 < line.Length && (line[closeParen + 1] == '.' || _g1542._g1558(line, closeParen + 1, "->", false, true) || _g1542._g1558(line, closeParen + 1, "::", false, true)))
+						if (closeParen > -1 && closeParen + 1 < line.Length && (line[closeParen + 1] == '.' || StringHelper.StartsWithAt(line, closeParen + 1, "->", false, true) || StringHelper.StartsWithAt(line, closeParen + 1, "::", false, true)))
 						{
 							return true;
 						}
@@ -511,7 +508,7 @@ internal static class Copyright_LorriVik_g1241
 		return false;
 	}
 
-	private static bool FailsFieldChecks(string line, char nextChar, bool allowParentheses, int position, int referenceStart, string qualifier, string name, VariableScope scope)
+	private static bool FailsFieldChecks(string line, char nextChar, bool allowParentheses, int position, int referenceStart, string qualifier, string name, Copyright_LorriVik_g151 scope)
 	{
 		if (nextChar == '(')
 		{
@@ -546,7 +543,7 @@ internal static class Copyright_LorriVik_g1241
 		return false;
 	}
 
-	private static bool IsTypeUsage(string line, FindEntry method, bool isField, char nextChar, int position, string name, int nameEnd, string previousWord)
+	private static bool IsTypeUsage(string line, _g163 method, bool isField, char nextChar, int position, string name, int nameEnd, string previousWord)
 	{
 		// For methods this check applies only to MatchInComments methods.
 		if (!isField)
@@ -559,7 +556,7 @@ internal static class Copyright_LorriVik_g1241
 		if (nextChar == '.' && ElvaLin_g2456._g2420.IsDataType(name, out var knownType))
 		{
 			string nextWord = IdentifierHelper.GetIdentifierForwards(line, nameEnd + 1);
-			if (nextWord.Length > 0 && knownType._g479(nextWord))
+			if (nextWord.Length > 0 && knownType.ContainsSpecifier(nextWord))
 			{
 				return true;
 			}
@@ -568,7 +565,7 @@ internal static class Copyright_LorriVik_g1241
 		{
 			return true;
 		}
-		char previousChar = ((position <= 0) ? '\0' : _g1542._g1599(line, position - 1));
+		char previousChar = ((position <= 0) ? '\0' : StringHelper.PreviousNonSpaceChar(line, position - 1));
 		if (nameEnd < line.Length)
 		{
 			// A name between '<' or ',' and '>', ',' or '<' inside angle brackets is a generic
@@ -583,7 +580,7 @@ internal static class Copyright_LorriVik_g1241
 			else if (nextChar == ')' && position > 0 && previousChar == '(')
 			{
 				int closeParen = line.IndexOf(')', nameEnd);
-				if (closeParen + 1 < line.Length && IdentifierHelper.IsIdentifierStartChar(_g1542._g1597(line, closeParen + 1)) && !Keywords.IsKeyword(IdentifierHelper.GetQualifiedIdentifierForwards(line, closeParen + 1)))
+				if (closeParen + 1 < line.Length && IdentifierHelper.IsIdentifierStartChar(StringHelper.NextNonSpaceChar(line, closeParen + 1)) && !Keywords.IsKeyword(IdentifierHelper.GetQualifiedIdentifierForwards(line, closeParen + 1)))
 				{
 					return true;
 				}
@@ -591,11 +588,11 @@ internal static class Copyright_LorriVik_g1241
 		}
 		if (position > 1)
 		{
-			if (_g1542._g1599(line, position - 1) == '(' && _g1542._g1559(line, position - 1, "typeid(", false, true))
+			if (StringHelper.PreviousNonSpaceChar(line, position - 1) == '(' && StringHelper.EndsWithAt(line, position - 1, "typeid(", false, true))
 			{
 				return true;
 			}
-			if (nameEnd < line.Length && line[nameEnd] == '.' && _g1542._g1558(line, nameEnd, ".class", false, true))
+			if (nameEnd < line.Length && line[nameEnd] == '.' && StringHelper.StartsWithAt(line, nameEnd, ".class", false, true))
 			{
 				return true;
 			}
@@ -628,7 +625,7 @@ internal static class Copyright_LorriVik_g1241
 		{
 			if (name == Keywords.ThisKeyword || name == Keywords.BaseName)
 			{
-				if (!_g1542._g1558(line, 0, name, true, true))
+				if (!StringHelper.StartsWithAt(line, 0, name, true, true))
 				{
 					return true;
 				}
@@ -668,7 +665,7 @@ internal static class Copyright_LorriVik_g1241
 	public static bool _g1262(string line, int position, string name, string qualifier, bool isField, bool restrictToAssignment, CodeOrigin codeOrigin, VariableScope scope, FindEntry method, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false)
 	{
 		int nameEnd = position + name.Length;
-		char nextChar = _g1542._g1597(line, nameEnd);
+		char nextChar = StringHelper.NextNonSpaceChar(line, nameEnd);
 		if (!isField && RemoveGenericArguments(ref line, nameEnd, nextChar))
 		{
 			if (method == null || method.MatchInComments)
@@ -681,7 +678,7 @@ internal static class Copyright_LorriVik_g1241
 			}
 			// The removed text started at nameEnd, so the character now at nameEnd is the one that
 			// followed the closing angle.
-			nextChar = _g1542._g1597(line, nameEnd);
+			nextChar = StringHelper.NextNonSpaceChar(line, nameEnd);
 		}
 		// Drops the first '*' at or after nameEnd so the checks below see the character that
 		// follows it.
@@ -689,7 +686,7 @@ internal static class Copyright_LorriVik_g1241
 		{
 			int index = line.IndexOf('*', nameEnd);
 			line = line.Remove(index, 1);
-			nextChar = _g1542._g1597(line, nameEnd);
+			nextChar = StringHelper.NextNonSpaceChar(line, nameEnd);
 		}
 		// For a field, a name before the first '=' must itself be followed by '=' or ','. With no
 		// '=' at all, only ';', ',' or the line end may follow. A method reference must lie after
@@ -698,7 +695,7 @@ internal static class Copyright_LorriVik_g1241
 		{
 			if (isField)
 			{
-				int assignmentIndex = _g1542.Copyright_LorriVik_g1581(line, '=', 0);
+				int assignmentIndex = StringHelper.IndexOfCode(line, '=', 0);
 				if (assignmentIndex > -1)
 				{
 					if (position < assignmentIndex && nextChar != '=' && nextChar != ',')
@@ -724,7 +721,7 @@ internal static class Copyright_LorriVik_g1241
 			}
 			else
 			{
-				int assignmentIndex = _g1542.Copyright_LorriVik_g1581(line, '=', 0);
+				int assignmentIndex = StringHelper.IndexOfCode(line, '=', 0);
 				if (assignmentIndex == -1 || position < assignmentIndex)
 				{
 					return true;
@@ -801,7 +798,7 @@ internal static class Copyright_LorriVik_g1241
 		if (firstChar == '(')
 		{
 			int closeParen = BracketHelper.FindClosingBracket(expression, 0);
-			if (closeParen > -1 && closeParen < expression.Length - 1 && IdentifierHelper.IsIdentifierStartChar(_g1542._g1597(expression, closeParen + 1)))
+			if (closeParen > -1 && closeParen < expression.Length - 1 && IdentifierHelper.IsIdentifierStartChar(StringHelper.NextNonSpaceChar(expression, closeParen + 1)))
 			{
 				return;
 			}
@@ -851,7 +848,7 @@ internal static class Copyright_LorriVik_g1241
 				normalized = normalized.Substring(0, openAngle).TrimEnd();
 			}
 		}
-		int lastDot = _g1542.Copyright_LorriVik_g1586(normalized, '.', -1);
+		int lastDot = StringHelper.LastIndexOfCode(normalized, '.', -1);
 		if (lastDot > -1)
 		{
 			string lastPart = normalized.Substring(lastDot + 1);
@@ -874,7 +871,7 @@ internal static class Copyright_LorriVik_g1241
 					else
 					{
 						isQualified = true;
-						if (qualifier[0] == '(' && _g1542._g1597(qualifier, 0) != '(')
+						if (qualifier[0] == '(' && StringHelper.NextNonSpaceChar(qualifier, 0) != '(')
 						{
 							int closeParen = BracketHelper.FindClosingBracket(qualifier, 0);
 							if (closeParen > -1 && closeParen != qualifier.Length - 1 && closeParen + 1 < qualifier.Length)
@@ -902,7 +899,7 @@ internal static class Copyright_LorriVik_g1241
 		if (expression.Length > 0 && expression.EndsWith(')'))
 		{
 			int openParen = BracketHelper.FindOpeningBracket(expression, expression.Length - 1);
-			if (openParen > -1 && _g1542._g1559(expression, openParen - 1, ".get", false, true))
+			if (openParen > -1 && StringHelper.EndsWithAt(expression, openParen - 1, ".get", false, true))
 			{
 				int getterStart = StringExtensions.LastIndexOfOrdinal(expression, ".get", openParen);
 				expression = expression.Substring(0, getterStart);
@@ -956,7 +953,7 @@ internal static class Copyright_LorriVik_g1241
 				{
 					return false;
 				}
-				List<string> argumentList = _g1542._g1578(argumentText, ',', false);
+				List<string> argumentList = StringHelper.SplitTopLevel(argumentText, ',', false);
 				if (argumentList.Count < minArguments)
 				{
 					return false;
@@ -1033,7 +1030,7 @@ internal static class Copyright_LorriVik_g1241
 
 	private static bool IsQualifiedByTypeName(string line, string qualifier, string name, int position)
 	{
-		char nextChar = ((position + name.Length < line.Length) ? _g1542._g1597(line, position + name.Length) : '\0');
+		char nextChar = ((position + name.Length < line.Length) ? StringHelper.NextNonSpaceChar(line, position + name.Length) : '\0');
 		switch (nextChar)
 		{
 		case '(':
@@ -1051,7 +1048,7 @@ internal static class Copyright_LorriVik_g1241
 		return false;
 	}
 
-	public static bool Copyright_LorriVik_g1271(VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, bool isStatic, string qualifier, string outerType, CodeOrigin codeOrigin, FindEntry method)
+	public static bool Copyright_LorriVik_g1271(Copyright_LorriVik_g151 scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, bool isStatic, string qualifier, string outerType, _g149 codeOrigin, _g163 method)
 	{
 		if (qualifier.Length == 0)
 		{
@@ -1063,11 +1060,11 @@ internal static class Copyright_LorriVik_g1241
 			return false;
 		}
 		bool checkQualifierType = true;
-		if (scope == VariableScope.ClassLevel)
+		if (scope == Copyright_LorriVik_g151.ClassLevel)
 		{
 			if (isStatic)
 			{
-				if (_g1945._g2048(qualifier, containingType))
+				if (TypeLookup.NamesMatch(qualifier, containingType))
 				{
 					return true;
 				}
@@ -1077,7 +1074,7 @@ internal static class Copyright_LorriVik_g1241
 					{
 						return true;
 					}
-					if (_g1945._g1649(qualifier, out string qualifierName, out string _, out string _, true, false) && _g1945._g2048(qualifierName, containingType))
+					if (TypeLookup.TryGetExpressionType(qualifier, out string qualifierName, out string _, out string _, true, false) && TypeLookup.NamesMatch(qualifierName, containingType))
 					{
 						return true;
 					}
@@ -1087,7 +1084,7 @@ internal static class Copyright_LorriVik_g1241
 				{
 					for (int index = typeParameters.Count - 1; index >= 0; index--)
 					{
-						if (_g1945._g2048(qualifier, typeParameters[index]))
+						if (TypeLookup.NamesMatch(qualifier, typeParameters[index]))
 						{
 							return true;
 						}
@@ -1104,13 +1101,13 @@ internal static class Copyright_LorriVik_g1241
 			{
 				return true;
 			}
-			if (_g1945._g1649(qualifier, out string parsedName, out string parsedArguments, out string parsedSuffix, true, false))
+			if (TypeLookup.TryGetExpressionType(qualifier, out string parsedName, out string parsedArguments, out string parsedSuffix, true, false))
 			{
-				if (_g1945._g2048(parsedName, EnclosingTypes.Instance.QualifiedClassName))
+				if (TypeLookup.NamesMatch(parsedName, EnclosingTypes.Instance.QualifiedClassName))
 				{
 					return true;
 				}
-				int arity = ((parsedArguments.Length <= 0) ? 0 : _g944._g953(parsedSuffix));
+				int arity = ((parsedArguments.Length <= 0) ? 0 : TypeArgumentLogic.CountArguments(parsedSuffix));
 				if (ElvaLin_g2456._g2420.InheritsFrom(parsedName, arity, outerType, typeParameterCount))
 				{
 					return true;
@@ -1144,7 +1141,7 @@ internal static class Copyright_LorriVik_g1241
 				}
 				baseName = qualifier;
 			}
-			if (_g1945._g2048(baseName, containingType))
+			if (TypeLookup.NamesMatch(baseName, containingType))
 			{
 				return true;
 			}
@@ -1159,9 +1156,9 @@ internal static class Copyright_LorriVik_g1241
 		}
 		if (!isStatic || checkQualifierType)
 		{
-			if (_g1945._g1649(qualifier, out string typeName, out string typeArguments, out string typeSuffix, false, false))
+			if (TypeLookup.TryGetExpressionType(qualifier, out string typeName, out string typeArguments, out string typeSuffix, false, false))
 			{
-				int arity = ((typeArguments.Length <= 0) ? 0 : _g944._g953(typeArguments));
+				int arity = ((typeArguments.Length <= 0) ? 0 : TypeArgumentLogic.CountArguments(typeArguments));
 				// A qualifier with a suffix after its type is never the containing type.
 				if (typeSuffix.Length > 0)
 				{
@@ -1177,7 +1174,7 @@ internal static class Copyright_LorriVik_g1241
 				{
 					return false;
 				}
-				if (_g1945._g2048(typeName, containingType))
+				if (TypeLookup.NamesMatch(typeName, containingType))
 				{
 					return true;
 				}
@@ -1194,4 +1191,16 @@ internal static class Copyright_LorriVik_g1241
 		}
 		return true;
 	}
+
+	// ConversionLifecycle ends a conversion with Complete.
+	public static void Complete() => _g539();
+
+	// Names the symbol records and the method manglers use for the reference tests above.
+	public static bool IsMethodReference(string line, string name, int position, VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, out string arguments, bool skipTypeCheck, string outerType, FindEntry method, bool restrictToAssignment, CodeOrigin codeOrigin, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false) => _g1253(line, name, position, scope, containingType, typeParameterCount, typeParameters, out qualifier, out referenceStart, out referenceEnd, out arguments, skipTypeCheck, outerType, method, restrictToAssignment, codeOrigin, argumentTypes, compareArgumentTypes, compareUnqualifiedArgumentTypes, strictMode, allowParentheses);
+	public static bool FindMethodInvocation(string line, string name, int position, VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, out string arguments, bool skipTypeCheck, string outerType, FindEntry method, bool restrictToAssignment, CodeOrigin codeOrigin, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false) => _g1253(line, name, position, scope, containingType, typeParameterCount, typeParameters, out qualifier, out referenceStart, out referenceEnd, out arguments, skipTypeCheck, outerType, method, restrictToAssignment, codeOrigin, argumentTypes, compareArgumentTypes, compareUnqualifiedArgumentTypes, strictMode, allowParentheses);
+	public static bool IsFieldReference(string line, string name, int position, VariableScope scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, CodeOrigin codeOrigin, bool allowParentheses = false) => _g1254(line, name, position, scope, isStatic, containingType, typeParameterCount, typeParameters, out qualifier, out referenceStart, out referenceEnd, skipTypeCheck, outerType, restrictToAssignment, codeOrigin, allowParentheses);
+	public static bool FindFieldReference(string line, string name, int position, VariableScope scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, CodeOrigin codeOrigin, bool allowParentheses = false) => _g1254(line, name, position, scope, isStatic, containingType, typeParameterCount, typeParameters, out qualifier, out referenceStart, out referenceEnd, skipTypeCheck, outerType, restrictToAssignment, codeOrigin, allowParentheses);
+	public static bool IsLocalReference(string line, string name, int position, bool restrictToAssignment, bool allowParentheses = false) => _g1255(line, name, position, restrictToAssignment, allowParentheses);
+	public static bool IsReferenceAt(string line, string name, int position, bool restrictToAssignment, bool allowParentheses = false) => _g1255(line, name, position, restrictToAssignment, allowParentheses);
+	public static bool FindConstructorInvocation(string line, string name, int position, out string qualifier, out int referenceStart, out int referenceEnd, bool restrictToAssignment, FindEntry method, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool strictMode = false) => _g1248(line, name, position, out qualifier, out referenceStart, out referenceEnd, restrictToAssignment, method, argumentTypes, compareArgumentTypes, strictMode);
 }

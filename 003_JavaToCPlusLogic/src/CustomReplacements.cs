@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Copyright.LorriVik.JavaToCPlusLogic;
 
 /// <summary>
 /// Applies the user's find-and-replace rules in list order, so each rule sees the text already
@@ -25,7 +24,7 @@ public static class CustomReplacements
                 string replacement = Unescape(rule._replace);
                 // Where the _g1558 check holds for the line, only rules with _matchInComments set
                 // are applied.
-                if (!_g1542._g1558(line, 0, CommentHelper.CurrentCommentStart, true, true) || rule._matchInComments)
+                if (!StringHelper.StartsWithAt(line, 0, CommentHelper.CurrentCommentStart, true, true) || rule._matchInComments)
                 {
                     if (rule._regex)
                     {
@@ -42,9 +41,9 @@ public static class CustomReplacements
                     else if (rule._matchInStringLiterals)
                         line = ReplaceIncludingStringLiterals(line, rule._find, replacement, true, !rule._matchWholeWord, rule._matchCase);
                     else if (rule._matchWholeWord)
-                        line = _g1542._g1575(line, rule._find, replacement, true, rule._matchCase);
+                        line = StringHelper.ReplaceWord(line, rule._find, replacement, true, rule._matchCase);
                     else
-                        line = _g1542.Copyright_LorriVik_g1576(line, rule._find, replacement, true, rule._matchCase);
+                        line = StringHelper.ReplaceText(line, rule._find, replacement, true, rule._matchCase);
                 }
             }
         }
@@ -59,7 +58,7 @@ public static class CustomReplacements
     /// </summary>
     private static string ReplaceIncludingStringLiterals(string text, string find, string replacement, bool replaceAll, bool allowPartialWord, bool matchCase)
     {
-        int position = _g1542._g1582(text, find, 0, allowPartialWord, matchCase);
+        int position = StringHelper._g1582(text, find, 0, allowPartialWord, matchCase);
         if (position > -1)
         {
             if (replaceAll)
@@ -67,7 +66,7 @@ public static class CustomReplacements
                 do
                 {
                     text = text.Remove(position, find.Length).Insert(position, replacement);
-                    position = _g1542._g1582(text, find, position + replacement.Length, allowPartialWord, matchCase);
+                    position = StringHelper._g1582(text, find, position + replacement.Length, allowPartialWord, matchCase);
                 }
                 while (position > -1);
 
@@ -86,9 +85,9 @@ public static class CustomReplacements
     /// </summary>
     private static string Unescape(string text)
     {
-        text = _g1542.Copyright_LorriVik_g1576(text, "\\n", "\n", true, true);
-        text = _g1542.Copyright_LorriVik_g1576(text, "\\r", "\r", true, true);
-        text = _g1542.Copyright_LorriVik_g1576(text, "\\t", "\t", true, true);
+        text = StringHelper.ReplaceText(text, "\\n", "\n", true, true);
+        text = StringHelper.ReplaceText(text, "\\r", "\r", true, true);
+        text = StringHelper.ReplaceText(text, "\\t", "\t", true, true);
         return text;
     }
 
@@ -122,9 +121,9 @@ public static class CustomReplacements
                     else if (rule._matchInStringLiterals)
                         code = ReplaceIncludingStringLiterals(code, find, replacement, true, !rule._matchWholeWord, rule._matchCase);
                     else if (rule._matchWholeWord)
-                        code = _g1542._g1575(code, find, replacement, true, rule._matchCase);
+                        code = StringHelper.ReplaceWord(code, find, replacement, true, rule._matchCase);
                     else
-                        code = _g1542.Copyright_LorriVik_g1576(code, find, replacement, true, rule._matchCase);
+                        code = StringHelper.ReplaceText(code, find, replacement, true, rule._matchCase);
                 }
             }
         }
@@ -147,7 +146,7 @@ public static class CustomReplacements
     /// </summary>
     private static void ApplyPostConversionPerLine(ref string code)
     {
-        List<string> lines = _g1542._g1557(code);
+        List<string> lines = StringHelper.SplitLines(code);
         System.Text.StringBuilder builder = new System.Text.StringBuilder();
         for (int index = 0; index < lines.Count; index++)
         {
@@ -179,7 +178,7 @@ public static class CustomReplacements
             if (rule._active && rule._find.Length > 0 && rule.PostConversion && StringExtensions.IndexOfOrdinal(rule._find, "\\n") == -1 && rule._find.IndexOf('\n') == -1)
             {
                 string replacement = Unescape(rule._replace);
-                if (!_g1542._g1558(line, 0, CommentHelper.CurrentCommentStart, true, true) || rule._matchInComments)
+                if (!StringHelper.StartsWithAt(line, 0, CommentHelper.CurrentCommentStart, true, true) || rule._matchInComments)
                 {
                     if (rule._regex)
                     {
@@ -192,9 +191,9 @@ public static class CustomReplacements
                     else if (rule._matchInStringLiterals)
                         line = ReplaceIncludingStringLiterals(line, rule._find, replacement, true, !rule._matchWholeWord, rule._matchCase);
                     else if (rule._matchWholeWord)
-                        line = _g1542._g1575(line, rule._find, replacement, true, rule._matchCase);
+                        line = StringHelper.ReplaceWord(line, rule._find, replacement, true, rule._matchCase);
                     else
-                        line = _g1542.Copyright_LorriVik_g1576(line, rule._find, replacement, true, rule._matchCase);
+                        line = StringHelper.ReplaceText(line, rule._find, replacement, true, rule._matchCase);
                     if (rule._matchInComments && comment.Length > 0)
                     {
                         if (rule._regex)
@@ -206,9 +205,9 @@ public static class CustomReplacements
                             catch { }
                         }
                         else if (rule._matchWholeWord)
-                            comment = _g1542._g1575(comment, rule._find, replacement, true, rule._matchCase);
+                            comment = StringHelper.ReplaceWord(comment, rule._find, replacement, true, rule._matchCase);
                         else
-                            comment = _g1542.Copyright_LorriVik_g1576(comment, rule._find, replacement, true, rule._matchCase);
+                            comment = StringHelper.ReplaceText(comment, rule._find, replacement, true, rule._matchCase);
                     }
                 }
             }
@@ -243,11 +242,17 @@ public static class CustomReplacements
                     else if (rule._matchInStringLiterals)
                         code = ReplaceIncludingStringLiterals(code, find, replacement, true, !rule._matchWholeWord, rule._matchCase);
                     else if (rule._matchWholeWord)
-                        code = _g1542._g1575(code, find, replacement, true, rule._matchCase);
+                        code = StringHelper.ReplaceWord(code, find, replacement, true, rule._matchCase);
                     else
-                        code = _g1542.Copyright_LorriVik_g1576(code, find, replacement, true, rule._matchCase);
+                        code = StringHelper.ReplaceText(code, find, replacement, true, rule._matchCase);
                 }
             }
         }
     }
+
+    /// <summary>
+    /// The user's type replacements (DorbevoOptions.TypeReplacements), read here by
+    /// CustomReplacementHelper.
+    /// </summary>
+    public static IReadOnlyDictionary<string, string> TypeReplacements => JavaToCPlusLogic.DorbevoOptions.TypeReplacements;
 }

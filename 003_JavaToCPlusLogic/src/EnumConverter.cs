@@ -3,6 +3,14 @@ using System.Collections.Generic;
 using System.Text;
 using JavaToCPlusLogic;
 using LorriVik;
+using BlockKind = LorriVik.BlockType;
+using BlockInfo = BlockState;
+using FinalPassContext = JavaToCPlusLogic._g2265;
+using StatementKind = LorriVik.StatementCategory;
+using ConversionProblemType = LorriVik.ConversionIssue;
+using BlockHandling = JavaToCPlusLogic.CodeBlockHelper;
+using IdentifierParser = IdentifierHelper;
+using CommentHandling = CommentHelper;
 
 /// <summary>
 /// Holds the state for the enum being converted: its name, the member names collected so far in
@@ -35,11 +43,11 @@ internal sealed class EnumConverter
     /// were collected. The state is cleared in either case, so this must run once per enum before
     /// the next enum header is handled.
     /// </summary>
-    public void WriteEnumHelperClass(string leadingWhiteSpace, _g2265 finalPass, StringBuilder result)
+    public void WriteEnumHelperClass(string leadingWhiteSpace, FinalPassContext finalPass, StringBuilder result)
     {
         if (this.EnumMemberList.Count > 0)
         {
-            finalPass._g2284.MarkUsed();
+            finalPass.EnumHelperClassUsage.MarkUsed();
 
             string outerWhiteSpace = TextUtility.GetLeadingWhiteSpace(leadingWhiteSpace);
 
@@ -137,7 +145,7 @@ internal sealed class EnumConverter
     /// Rewrites a Java enum header as a C++ enum class declaration. Registers the name, and pushes
     /// an EnumBlock so the following statements are handled as an enum body.
     /// </summary>
-    public void ConvertEnumHeader(ref string sourceLine, _g2265 finalPass)
+    public void ConvertEnumHeader(ref string sourceLine, FinalPassContext finalPass)
     {
         string enumName = DeclarationParser.ExtractTypeName(sourceLine);
         this.EnumName = enumName;
@@ -150,22 +158,22 @@ internal sealed class EnumConverter
         // modifier is removed and whether the enum may be exported.
         bool isTopLevelEnum = (TypeContext.Current.NestingLevel == 0) || (ConversionSettings.IsSnippetConversion && (TypeContext.Current.NestingLevel == 1) && (TypeContext.Current.NestedTypeKind == TypeKind.InterfaceType));
 
-        sourceLine = TextUtility.ReplaceName(sourceLine, Keywords.Public + " ", "", false, true);
+        sourceLine = TextUtility.ReplaceName(sourceLine, LanguageConstant.ModifierKeyword + " ", "", false, true);
         bool isPrivate;
-        OtherReplacements.ConvertToAccessSpecifierFormatting(ref sourceLine, isTopLevelEnum, out isPrivate);
+        FinalPassMethods.RemoveAccessModifier(ref sourceLine, isTopLevelEnum, out isPrivate);
         // An enum class scopes its members, which the helper class depends on when it writes
         // Name::Member.
-        sourceLine = TextUtility.ReplaceToken(sourceLine, Keywords.EnumKeyword, Keywords.EnumKeyword + " " + Keywords.ClassKeyword, false, true);
+        sourceLine = TextUtility.ReplaceToken(sourceLine, LanguageConstant.EnumKeyword, LanguageConstant.EnumKeyword + " " + LanguageConstant.ClassKeyword, false, true);
 
         // The header is cut at the first brace outside literals, so the brace and anything after
         // it on this line are not kept.
-        int indexOfLeftCurlyBrace = TextUtility.IndexOfOutsideLiterals(sourceLine, Keywords.LeftCurlyBrace, 0, true);
+        int indexOfLeftCurlyBrace = TextUtility.IndexOfOutsideLiterals(sourceLine, LanguageConstant.LeftCurlyBrace, 0, true);
         if (indexOfLeftCurlyBrace > -1)
         {
             sourceLine = sourceLine.Substring(0, indexOfLeftCurlyBrace).TrimEnd();
         }
 
-        finalPass._g2283.Push(new BlockState(BlockType.EnumBlock, finalPass, TextUtility.GetLeadingWhiteSpace(sourceLine)));
+        finalPass.BlockStack.Push(new BlockInfo(BlockKind.EnumBlock, finalPass, TextUtility.GetLeadingWhiteSpace(sourceLine)));
         // Only an enum that is top-level and not private is exported, and only when modules are in
         // use.
         if (ConversionSettings.UseModules & isTopLevelEnum && !isPrivate)
@@ -175,7 +183,7 @@ internal sealed class EnumConverter
 
         // The enum is recorded under its dotted qualified name. For Color inside a type qualified
         // as a.B the entry is "a.B.Color". An empty qualified name gives just "Color".
-        finalPass._g2279.Add((TypeContext.Current.QualifiedName.Length > 0 ? TypeContext.Current.QualifiedName + "." : "") + enumName);
+        finalPass.EnumNames.Add((TypeContext.Current.QualifiedName.Length > 0 ? TypeContext.Current.QualifiedName + "." : "") + enumName);
 
         string qualifiedEnumName;
         if (QualifiedNames.TryGetQualifiedName(enumName, out qualifiedEnumName))
@@ -190,32 +198,32 @@ internal sealed class EnumConverter
     /// and lambda arguments. skipFurtherConversion tells the caller to leave the statement as it
     /// is. Statements inside an inner class are not touched.
     /// </summary>
-    public void ProcessEnumBodyStatement(ref string statement, _g2265 finalPass, List<string> blockStatements, int blockIndex, ref string pendingComment, ref bool conversionComplete, ref bool skipFurtherConversion)
+    public void ProcessEnumBodyStatement(ref string statement, FinalPassContext finalPass, List<string> blockStatements, int blockIndex, ref string pendingComment, ref bool conversionComplete, ref bool skipFurtherConversion)
     {
-        if (finalPass._g2278 == false)
+        if (finalPass.InsideInnerClass == false)
         {
-            StatementCategory statementKind;
+            StatementKind statementKind;
             bool isClassInitialization, isLambdaInInitialization;
 
-            ParseEnumStatement(ref statement, blockStatements, blockIndex, ref pendingComment, finalPass._g2282, out conversionComplete, out skipFurtherConversion, out statementKind, out isClassInitialization, out isLambdaInInitialization);
-            if (statementKind == StatementCategory.FieldDeclaration)
+            ParseEnumStatement(ref statement, blockStatements, blockIndex, ref pendingComment, finalPass.Output, out conversionComplete, out skipFurtherConversion, out statementKind, out isClassInitialization, out isLambdaInInitialization);
+            if (statementKind == StatementKind.FieldDeclaration)
             {
-                StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionIssue.EnumField);
-                statement = CommentHelper.ReplaceWithEmptyCommentHeader(statement);
+                StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionProblemType.EnumField);
+                statement = CommentHandling.CommentOutLine(statement);
                 skipFurtherConversion = true;
             }
-            else if (statementKind == StatementCategory.StandardMethodHeader || statementKind == StatementCategory.ConstructorMethodHeader) // method in enum
+            else if (statementKind == StatementKind.StandardMethodHeader || statementKind == StatementKind.ConstructorMethodHeader) // method in enum
             {
-                StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionIssue.EnumMethod);
+                StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionProblemType.EnumMethod);
                 // For a static method only this line is commented out. Any other method or
                 // constructor has the whole block starting here commented out.
                 if (DeclarationParser.IsStatic(statement))
                 {
-                    statement = CommentHelper.ReplaceWithEmptyCommentHeader(statement);
+                    statement = CommentHandling.CommentOutLine(statement);
                 }
                 else
                 {
-                    CodeBlockHelper.CommentOutBlock(ref statement, blockStatements, blockIndex);
+                    BlockHandling.CommentOutBlock(ref statement, blockStatements, blockIndex);
                 }
                 skipFurtherConversion = true;
             }
@@ -224,30 +232,30 @@ internal sealed class EnumConverter
             {
                 if (isClassInitialization)
                 {
-                    StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionIssue.EnumMemberValueSpecificClassBody);
-                    statement = CommentHelper.ReplaceWithEmptyCommentHeader(statement);
+                    StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionProblemType.EnumMemberValueSpecificClassBody);
+                    statement = CommentHandling.CommentOutLine(statement);
                 }
                 else if (isLambdaInInitialization)
                 {
-                    StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionIssue.EnumMemberLambdaInConstructorCall);
-                    statement = CommentHelper.ReplaceWithEmptyCommentHeader(statement);
+                    StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionProblemType.EnumMemberLambdaInConstructorCall);
+                    statement = CommentHandling.CommentOutLine(statement);
                 }
                 skipFurtherConversion = true;
             }
             // A member built with arguments, such as RED(1), can only become an enumerator value
             // when the argument text parses as one int. RED(1) passes. RED("r") or RED(1, 2) is
             // counted as NonOrdinalEnumValueConstruction and loses its trailing semicolon.
-            if (statementKind == StatementCategory.None)
+            if (statementKind == StatementKind.None)
             {
                 string trimmedLine = statement.TrimEnd(',', ';', ' ');
                 if (trimmedLine.EndsWith(')'))
                 {
                     int rightParenthesisIndex = trimmedLine.Length - 1;
-                    int leftParenthesisIndex = BracketHelper.FindOpeningBracket(trimmedLine, rightParenthesisIndex);
+                    int leftParenthesisIndex = ParenthesisMatcher.FindMatchingLeftParenthesis(trimmedLine, rightParenthesisIndex);
                     int number;
-                    if (int.TryParse(BracketHelper.GetBracketContents(trimmedLine, leftParenthesisIndex, rightParenthesisIndex), out number) == false) // then arguments are not an integer; we can't use an integer to construct an enum member
+                    if (int.TryParse(ParenthesisMatcher.GetContentsBetween(trimmedLine, leftParenthesisIndex, rightParenthesisIndex), out number) == false) // then arguments are not an integer; we can't use an integer to construct an enum member
                     {
-                        StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionIssue.NonOrdinalEnumValueConstruction);
+                        StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionProblemType.NonOrdinalEnumValueConstruction);
                         statement = statement.TrimEnd(';', ' ');
                     }
                 }
@@ -260,13 +268,13 @@ internal sealed class EnumConverter
     /// checked for a class body or lambda. Each member is written straight to result as an
     /// enumerator on its own line, and its name goes into EnumMemberList for the helper class.
     /// </summary>
-    private void ParseEnumStatement(ref string statement, List<string> blockStatements, int blockIndex, ref string pendingComment, StringBuilder result, out bool conversionComplete, out bool skipFurtherConversion, out StatementCategory statementKind, out bool isClassInitialization, out bool isLambdaInInitialization)
+    private void ParseEnumStatement(ref string statement, List<string> blockStatements, int blockIndex, ref string pendingComment, StringBuilder result, out bool conversionComplete, out bool skipFurtherConversion, out StatementKind statementKind, out bool isClassInitialization, out bool isLambdaInInitialization)
     {
         conversionComplete = false;
         skipFurtherConversion = false;
         // MethodLogic is the default because it matches none of the caller's field, method or None
         // branches.
-        statementKind = StatementCategory.MethodLogic;
+        statementKind = StatementKind.MethodLogic;
         isClassInitialization = false;
         isLambdaInInitialization = false;
 
@@ -309,15 +317,15 @@ internal sealed class EnumConverter
 
             // Once the member list is complete, an unrecognized statement is returned unwritten
             // and conversionComplete stays false.
-            if (statementKind == StatementCategory.None && this.EnumMembersComplete)
+            if (statementKind == StatementKind.None && this.EnumMembersComplete)
             {
                 return;
             }
 
-            if (statementKind == StatementCategory.RecordHeader)
+            if (statementKind == StatementKind.RecordHeader)
             {
-                StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionIssue.RecordsNotConverted);
-                CodeBlockHelper.CommentOutBlock(ref statement, blockStatements, blockIndex);
+                StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionProblemType.RecordsNotConverted);
+                BlockHandling.CommentOutBlock(ref statement, blockStatements, blockIndex);
                 skipFurtherConversion = true;
                 return;
             }
@@ -347,7 +355,7 @@ internal sealed class EnumConverter
                 if (OrdinalText.StartsWith(enumMember, "@@"))
                 {
                     bool returnCalled, isConstructorChainCall;
-                    OtherReplacements.ConvertAnnotations(ref enumMember, out memberComment, out returnCalled, out isConstructorChainCall);
+                    FinalPassMethods.ExtractAnnotations(ref enumMember, out memberComment, out returnCalled, out isConstructorChainCall);
                 }
                 else
                 {
@@ -355,7 +363,7 @@ internal sealed class EnumConverter
                 }
                 // The name is taken before the initializer is rewritten, so EnumMemberList holds
                 // the bare identifier.
-                memberName = IdentifierHelper.GetIdentifierForwards(enumMember, 0);
+                memberName = IdentifierParser.GetIdentifierAt(enumMember, 0);
 
                 this.EnumMemberList.Add(memberName);
 
@@ -369,10 +377,10 @@ internal sealed class EnumConverter
                 // is an integer.
                 if (enumMember.EndsWith(')'))
                 {
-                    int tempLeftParenthesisIndex = BracketHelper.FindOpeningBracket(enumMember, enumMember.Length - 1);
+                    int tempLeftParenthesisIndex = ParenthesisMatcher.FindMatchingLeftParenthesis(enumMember, enumMember.Length - 1);
                     if (tempLeftParenthesisIndex > -1)
                     {
-                        string tempParameters = BracketHelper.GetBracketContents(enumMember, tempLeftParenthesisIndex, enumMember.Length - 1);
+                        string tempParameters = ParenthesisMatcher.GetContentsBetween(enumMember, tempLeftParenthesisIndex, enumMember.Length - 1);
                         enumMember = memberName + " = " + tempParameters;
                     }
                 }
@@ -396,7 +404,7 @@ internal sealed class EnumConverter
             // The pending comment is attached to the last member line written and is then used up.
             if (pendingComment.Length > 0)
             {
-                result.Append(" " + CommentHelper.CommentHeaderStart + pendingComment);
+                result.Append(" " + CommentHandling.CommentPrefix + pendingComment);
                 pendingComment = "";
             }
             conversionComplete = true;

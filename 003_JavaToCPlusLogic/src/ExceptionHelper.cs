@@ -15,4 +15,11 @@ internal static class ExceptionHelper
     {
         get { return DorbevoOptions.TypeReplacements.Values.ToHashSet(); }
     }
+
+    /// <summary>
+    /// The text of the exception helper file: the custom exception classes in use.
+    /// </summary>
+    public static string ExceptionHelperClassText => Exceptions.NewCPlusExceptionClass;
+
+    public static string FileName => HelperClasses.ExceptionHelperFileName;
 }

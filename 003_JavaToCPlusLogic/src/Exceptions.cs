@@ -50,11 +50,11 @@ internal static class Exceptions
             return false;
         }
 
-        public static void AddIfSystemOrCustomException(ref string source, string name, IncludeTracker ex, string initializingValue = "")
+        public static void AddIfSystemOrCustomException(ref string source, string name, ConvertIfStatement ex, string initializingValue = "")
         {
             // A disabled option, a listed standard exception, a SystemCustomSet entry or a
             // SuperClass type each leave source untouched and register nothing.
-            if (!Options.Settings.SupportCustomExceptions)
+            if (!Options.CPlusOptions.SupportCustomExceptions)
             {
                 return;
             }
@@ -80,7 +80,7 @@ internal static class Exceptions
             // class, flag ex, replace name with className as a whole word, and record className.
             if (initializingValue.Length == 0)
             {
-                HelperClassManager.AddHelperClass(HelperClassType.ExceptionHelper);
+                HelperClasses.Require(HelperClassType.ExceptionHelper);
                 if (ex != null)
                 {
                     ex.IsExceptionType();
@@ -93,7 +93,7 @@ internal static class Exceptions
                 }
             else if (Split(initializingValue, ',', false).Count == 1 && LiteralHelper.IsCharacters(initializingValue))
             {
-                HelperClassManager.AddHelperClass(HelperClassType.ExceptionHelper);
+                HelperClasses.Require(HelperClassType.ExceptionHelper);
                 if (ex != null)
                 {
                     ex.IsExceptionType();
@@ -122,7 +122,7 @@ internal static class Exceptions
                 c += "\r\n#include <exception>";
                 // codecvt and locale are needed only by the wide-string overloads, which use
                 // std::wstring_convert.
-                if (Options.Settings.StdStringType == WStringType.StdWString || Options.Settings.StdStringType == WStringType.StdU16String || Options.Settings.StdStringType == WStringType.StdU32String)
+                if (Options.CPlusOptions.StringType == WStringType.StdWString || Options.CPlusOptions.StringType == WStringType.StdU16String || Options.CPlusOptions.StringType == WStringType.StdU32String)
                 {
                     c += "\r\n#include <codecvt>";
                     c += "\r\n#include <locale>";
@@ -147,7 +147,7 @@ internal static class Exceptions
 
                     // Adds a constructor for the configured wide string type that converts the
                     // message to UTF-8 bytes stored in msg.
-                    if (Options.Settings.StdStringType == WStringType.StdWString)
+                    if (Options.CPlusOptions.StringType == WStringType.StdWString)
                     {
                         c += "\r\n" + Indent + className + "(const std::wstring &message)";
                         c += "\r\n" + Indent + "{";
@@ -155,7 +155,7 @@ internal static class Exceptions
                         c += "\r\n" + Indent + "}";
                         c += "\r\n";
                     }
-                    else if (Options.Settings.StdStringType == WStringType.StdU16String)
+                    else if (Options.CPlusOptions.StringType == WStringType.StdU16String)
                     {
                         c += "\r\n" + Indent + className + "(const std::u16string &message)";
                         c += "\r\n" + Indent + "{";
@@ -163,7 +163,7 @@ internal static class Exceptions
                         c += "\r\n" + Indent + "}";
                         c += "\r\n";
                     }
-                    else if (Options.Settings.StdStringType == WStringType.StdU32String)
+                    else if (Options.CPlusOptions.StringType == WStringType.StdU32String)
                     {
                         c += "\r\n" + Indent + className + "(const std::u32string &message)";
                         c += "\r\n" + Indent + "{";
@@ -199,10 +199,10 @@ internal static class Exceptions
                 int nextIsoIndex = IndexOf(source, statement, isoIndex) + statement.Length;
                 if (GetCharAtIndex(source, nextIsoIndex) == '(')
                 {
-                int endCtorArgListIndex = BracketHelper.FindClosingBracket(source, beginCtorArgListIndex);
+                int endCtorArgListIndex = ConvertMethodHelper.IndexOfEndArgList(source, beginCtorArgListIndex);
                 if (endCtorArgListIndex > -1)
                 {
-                    string ctorArgList = BracketHelper.GetBracketContents(source, beginCtorArgListIndex, endCtorArgListIndex);
+                    string ctorArgList = ConvertMethodHelper.GetSourceCodeBetween(source, beginCtorArgListIndex, endCtorArgListIndex);
                     if (ctorArgList.Length > 0)
                     {
                         var leftRightSplitter = Split(ctorArgList, ',', false);
@@ -229,4 +229,6 @@ internal static class Exceptions
             }
         }
 
+        // Type.cs asks whether a type is one of these standard exceptions as LibraryTypes.IsMapped.
+        public static bool IsMapped(string typeName) => IsSystemException(typeName);
 }

@@ -1,6 +1,8 @@
-using System.Collections.ObjectModel;
 using JavaToCPlusLogic;
 using LorriVik;
+using BlockType = LorriVik.ControlBlockType;
+using BlockKind = LorriVik.BlockType;
+using BlockEntry = BlockState;
 
 /// <summary>
 /// Text-level helpers that find operands, recognise declarations and reshape generated lines. All
@@ -41,10 +43,10 @@ internal static class ExpressionHelper {
         LogicalOrOperators = new System.Collections.Generic.List<string>();
         // IList and IDictionary match only when written in full. The other names also match by
         // their last segment, so "List" matches but "IList" alone does not.
-        DotNetCollectionTypes = new ReadOnlyCollection<ExpressionHelper.TypeNameMatcher>(new ExpressionHelper.TypeNameMatcher[]{new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.List", false), new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.IReadOnlyList", false), new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.IList", true), new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.Dictionary", false), new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.IReadOnlyDictionary", false), new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.IDictionary", true), new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.SortedDictionary", false), new ExpressionHelper.TypeNameMatcher("System.Collections.ObjectModel.Collection", false), new ExpressionHelper.TypeNameMatcher("System.Collections.Concurrent.ConcurrentDictionary", false)});
-        JavaCollectionTypes = new ReadOnlyCollection<ExpressionHelper.TypeNameMatcher>(new ExpressionHelper.TypeNameMatcher[]{new ExpressionHelper.TypeNameMatcher("java.util.AbstractList", false), new ExpressionHelper.TypeNameMatcher("java.util.ArrayList", false), new ExpressionHelper.TypeNameMatcher("java.util.List", false), new ExpressionHelper.TypeNameMatcher("java.util.Vector", false), new ExpressionHelper.TypeNameMatcher("java.util.Collection", false), new ExpressionHelper.TypeNameMatcher("java.util.Map", false), new ExpressionHelper.TypeNameMatcher("java.util.HashMap", false), new ExpressionHelper.TypeNameMatcher("java.util.Hashtable", false), new ExpressionHelper.TypeNameMatcher("java.util.EnumMap", false), new ExpressionHelper.TypeNameMatcher("java.util.TreeMap", false)});
-        PythonCollectionTypes = new ReadOnlyCollection<ExpressionHelper.TypeNameMatcher>(new ExpressionHelper.TypeNameMatcher[]{new ExpressionHelper.TypeNameMatcher("list", false), new ExpressionHelper.TypeNameMatcher("dict", false)});
-        CppCollectionTypes = new ReadOnlyCollection<ExpressionHelper.TypeNameMatcher>(new ExpressionHelper.TypeNameMatcher[]{new ExpressionHelper.TypeNameMatcher("std::map", false), new ExpressionHelper.TypeNameMatcher("std::unordered_map", false), new ExpressionHelper.TypeNameMatcher("std::vector", false)});
+        DotNetCollectionTypes = new ReadOnlyItemList<ExpressionHelper.TypeNameMatcher>(new ExpressionHelper.TypeNameMatcher[]{new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.List", false), new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.IReadOnlyList", false), new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.IList", true), new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.Dictionary", false), new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.IReadOnlyDictionary", false), new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.IDictionary", true), new ExpressionHelper.TypeNameMatcher("System.Collections.Generic.SortedDictionary", false), new ExpressionHelper.TypeNameMatcher("System.Collections.ObjectModel.Collection", false), new ExpressionHelper.TypeNameMatcher("System.Collections.Concurrent.ConcurrentDictionary", false)});
+        JavaCollectionTypes = new ReadOnlyItemList<ExpressionHelper.TypeNameMatcher>(new ExpressionHelper.TypeNameMatcher[]{new ExpressionHelper.TypeNameMatcher("java.util.AbstractList", false), new ExpressionHelper.TypeNameMatcher("java.util.ArrayList", false), new ExpressionHelper.TypeNameMatcher("java.util.List", false), new ExpressionHelper.TypeNameMatcher("java.util.Vector", false), new ExpressionHelper.TypeNameMatcher("java.util.Collection", false), new ExpressionHelper.TypeNameMatcher("java.util.Map", false), new ExpressionHelper.TypeNameMatcher("java.util.HashMap", false), new ExpressionHelper.TypeNameMatcher("java.util.Hashtable", false), new ExpressionHelper.TypeNameMatcher("java.util.EnumMap", false), new ExpressionHelper.TypeNameMatcher("java.util.TreeMap", false)});
+        PythonCollectionTypes = new ReadOnlyItemList<ExpressionHelper.TypeNameMatcher>(new ExpressionHelper.TypeNameMatcher[]{new ExpressionHelper.TypeNameMatcher("list", false), new ExpressionHelper.TypeNameMatcher("dict", false)});
+        CppCollectionTypes = new ReadOnlyItemList<ExpressionHelper.TypeNameMatcher>(new ExpressionHelper.TypeNameMatcher[]{new ExpressionHelper.TypeNameMatcher("std::map", false), new ExpressionHelper.TypeNameMatcher("std::unordered_map", false), new ExpressionHelper.TypeNameMatcher("std::vector", false)});
         // Used by ContainsOperator. Unlike IsOperatorChar, this set includes '?' and has no '%'.
         OperatorChars = new char[]{'=', '/', '<', '>', '+', '*', '-', '^', '~', '&', '|', '?', '!'};
         // The lists are created empty above and filled here. Each level copies the one before it,
@@ -55,26 +57,26 @@ internal static class ExpressionHelper {
         // Each list holds its own operators after all tighter ones. Example: the additive list is
         // "!", "~", "++", "--", "*", "/", "%", "+", "-", without "%" when the language is
         // case-insensitive.
-        UnaryOperators.AddRange(new ReadOnlyCollection<string>(new string[]{"!", "~", "++", "--"}));
+        UnaryOperators.AddRange(new ReadOnlyItemList<string>(new string[]{"!", "~", "++", "--"}));
         MultiplicativeOperators.AddRange(UnaryOperators);
         // Case-insensitive languages leave "%" out of this level and every wider one.
         if (LanguageSettings.IsCaseInsensitive) {
-            MultiplicativeOperators.AddRange(new ReadOnlyCollection<string>(new string[]{"*", "/"}));
+            MultiplicativeOperators.AddRange(new ReadOnlyItemList<string>(new string[]{"*", "/"}));
         } else {
-            MultiplicativeOperators.AddRange(new ReadOnlyCollection<string>(new string[]{"*", "/", "%"}));
+            MultiplicativeOperators.AddRange(new ReadOnlyItemList<string>(new string[]{"*", "/", "%"}));
         }
         AdditiveOperators.AddRange(MultiplicativeOperators);
-        AdditiveOperators.AddRange(new ReadOnlyCollection<string>(new string[]{"+", "-"}));
+        AdditiveOperators.AddRange(new ReadOnlyItemList<string>(new string[]{"+", "-"}));
         ShiftOperators.AddRange(AdditiveOperators);
-        ShiftOperators.AddRange(new ReadOnlyCollection<string>(new string[]{"<<", ">>"}));
+        ShiftOperators.AddRange(new ReadOnlyItemList<string>(new string[]{"<<", ">>"}));
         if (LanguageSettings.IsJava || LanguageSettings.IsJavaScript) {
             ShiftOperators.Add(">>>");
         }
         RelationalOperators.AddRange(ShiftOperators);
-        RelationalOperators.AddRange(new ReadOnlyCollection<string>(new string[]{"<", "<=", ">", ">="}));
+        RelationalOperators.AddRange(new ReadOnlyItemList<string>(new string[]{"<", "<=", ">", ">="}));
         // Multi-word operators such as "not in" are matched as written, with one space.
         if (LanguageSettings.TargetIsPython) {
-            RelationalOperators.AddRange(new ReadOnlyCollection<string>(new string[]{"in", "not in", "is not"}));
+            RelationalOperators.AddRange(new ReadOnlyItemList<string>(new string[]{"in", "not in", "is not"}));
         }
         if (LanguageSettings.HasIsAsOperators || LanguageSettings.TargetIsPython) {
             RelationalOperators.Add("is");
@@ -88,7 +90,7 @@ internal static class ExpressionHelper {
         // From here on each level adds only its own operators, and the logical-or list ends up
         // holding every operator.
         EqualityOperators.AddRange(RelationalOperators);
-        EqualityOperators.AddRange(new ReadOnlyCollection<string>(new string[]{"==", "!="}));
+        EqualityOperators.AddRange(new ReadOnlyItemList<string>(new string[]{"==", "!="}));
         BitwiseAndOperators.AddRange(EqualityOperators);
         BitwiseAndOperators.Add("&");
         BitwiseXorOperators.AddRange(BitwiseAndOperators);
@@ -385,7 +387,7 @@ internal static class ExpressionHelper {
         int level = BracketHelper.GetNestingLevel(text, position);
         while ((braceIndex = StringHelper.IndexOfCode(text, '{', braceIndex + 1)) > -1) {
             if (level == BracketHelper.GetNestingLevel(text, braceIndex)) {
-                int newIndex = StringHelper.IndexOfWord(text, Keywords.NewKeyword, position + 1, true);
+                int newIndex = StringHelper.IndexOfWord(text, Keywords.New, position + 1, true);
                 if (newIndex <= -1 || newIndex >= braceIndex || BracketHelper.GetNestingLevel(text, newIndex) != BracketHelper.GetNestingLevel(text, braceIndex)) {
                     break;
                 }
@@ -589,7 +591,7 @@ internal static class ExpressionHelper {
         // The loop reads two characters before '(', so a '(' at index 0 or 1 ends it.
         while ((index = StringHelper.IndexOfCode(text, '(', index + 1)) > 1) {
             if (text[index - 1] == ' ') {
-                if (IdentifierHelper.IsIdentifierLetter(text[index - 2]) || char.IsDigit(text[index - 2]) || text[index - 2] == '_') {
+                if (IdentifierHelper.IsLetter(text[index - 2]) || char.IsDigit(text[index - 2]) || text[index - 2] == '_') {
                     System.ReadOnlySpan<char> before = System.MemoryExtensions.Trim(System.MemoryExtensions.AsSpan(text).Slice(0, index));
                     // Compared against the whole trimmed text before '(', so a keyword keeps its
                     // space only when it begins the text.
@@ -738,7 +740,7 @@ internal static class ExpressionHelper {
                         index = index + 1;
                         if (n == newLines.Count - 1) {
                             if (comment.Length > 0) {
-                                lines.Insert(index, newLines[n] + " " + CommentHelper.CommentHeaderStart + comment);
+                                lines.Insert(index, newLines[n] + " " + CommentHelper.CommentPrefix + comment);
                             } else {
                                 lines.Insert(index, newLines[n]);
                             }
@@ -776,7 +778,7 @@ internal static class ExpressionHelper {
                 if (contents.Length > 0) {
                     System.Collections.Generic.List<string> items = StringHelper.SplitTopLevel(contents, ',', false);
                     if (items.Count > 1) {
-                        if (StringHelper.StartsWithWord(items[0], 0, Keywords.NewKeyword + " ", true, true) || (LanguageSettings.IsVisualBasic && (StringHelper.EndsWithWord(line, braceIndex - 1, "With", true, true) || StringHelper.IndexOfCode(items[0], '=', 0) > -1) || LanguageSettings.IsCSharp && StringHelper.IndexOfCode(items[0], '=', 0) > -1)) {
+                        if (StringHelper.StartsWithWord(items[0], 0, Keywords.New + " ", true, true) || (LanguageSettings.IsVisualBasic && (StringHelper.EndsWithWord(line, braceIndex - 1, "With", true, true) || StringHelper.IndexOfCode(items[0], '=', 0) > -1) || LanguageSettings.IsCSharp && StringHelper.IndexOfCode(items[0], '=', 0) > -1)) {
                             // Starts at the closing brace, so it carries the "}" and whatever
                             // follows it.
                             string rest = line.Substring(closeIndex).TrimStart();
@@ -820,12 +822,12 @@ internal static class ExpressionHelper {
             if (count > maxLines) {
                 break;
             }
-            if (line.Length != 0 && !TextExtensions.StartsWithOrdinal(line, CommentHelper.CommentHeaderStart)) {
+            if (line.Length != 0 && !TextExtensions.StartsWithOrdinal(line, CommentHelper.CommentToken)) {
                 // Trailing comments are dropped for exact and contains matching, so text inside a
                 // comment does not match.
                 if (!startsWith) {
                     string comment;
-                    CommentHelper.Remove(ref line, out comment);
+                    CommentHelper.SplitTrailingComment(ref line, out comment);
                 }
                 if (exactMatch) {
                     if (line.Length == text.Length && line == text) {
@@ -889,7 +891,7 @@ internal static class ExpressionHelper {
         if (text.Length > 0 && text[0] == '(') {
             text = text.Substring(1).TrimStart();
         }
-        string word = IdentifierHelper.GetIdentifierForwards(text, 0);
+        string word = IdentifierHelper.GetWordAt(text, 0);
         if (IdentifierHelper.IsIdentifier(word)) {
             int afterWord = TextExtensions.IndexOfOrdinal(text, word) + word.Length;
             if (StringHelper.StartsWithWord(text, afterWord, '=', true)) {
@@ -967,7 +969,7 @@ internal static class ExpressionHelper {
     /// </summary>
     public static int NextNonCommentLine(System.Collections.Generic.IReadOnlyList<string> lines, int startIndex) {
         for (int n = startIndex; n < lines.Count; n++) {
-            if (!string.IsNullOrWhiteSpace(lines[n]) && !StringHelper.StartsWithWord(lines[n], 0, CommentHelper.CommentHeaderStart, true, true) && lines[n] != "ignore") {
+            if (!string.IsNullOrWhiteSpace(lines[n]) && !StringHelper.StartsWithWord(lines[n], 0, CommentHelper.CommentToken, true, true) && lines[n] != "ignore") {
                 return n;
             }
         }
@@ -989,7 +991,7 @@ internal static class ExpressionHelper {
     public static int NextCodeLine(System.Collections.Generic.IReadOnlyList<string> lines, int startIndex, bool skipAlternateBranches = true) {
         for (int n = startIndex; n < lines.Count; n++) {
             string line = lines[n].Trim();
-            if (line.Length > 0 && !TextExtensions.StartsWithOrdinal(line, CommentHelper.CommentHeaderStart) && lines[n] != "ignore") {
+            if (line.Length > 0 && !TextExtensions.StartsWithOrdinal(line, CommentHelper.CommentToken) && lines[n] != "ignore") {
                 if (line[0] != '#') {
                     return n;
                 }
@@ -1018,7 +1020,7 @@ internal static class ExpressionHelper {
     public static int PreviousNonCommentLine(System.Collections.Generic.IReadOnlyList<string> lines, int startIndex) {
         for (int n = startIndex; n > -1; n--) {
             string line = lines[n].Trim();
-            if (line.Length > 0 && !TextExtensions.StartsWithOrdinal(line, CommentHelper.CommentHeaderStart) && lines[n] != "ignore") {
+            if (line.Length > 0 && !TextExtensions.StartsWithOrdinal(line, CommentHelper.CommentToken) && lines[n] != "ignore") {
                 if (TextExtensions.EndsWithOrdinal(line, "*/")) {
                     return -1;
                 }
@@ -1034,7 +1036,7 @@ internal static class ExpressionHelper {
     public static int PreviousCodeLine(System.Collections.Generic.IReadOnlyList<string> lines, int startIndex) {
         for (int n = startIndex; n > -1; n--) {
             string line = lines[n].Trim();
-            if (line.Length > 0 && !TextExtensions.StartsWithOrdinal(line, CommentHelper.CommentHeaderStart) && lines[n] != "ignore") {
+            if (line.Length > 0 && !TextExtensions.StartsWithOrdinal(line, CommentHelper.CommentToken) && lines[n] != "ignore") {
                 if (TextExtensions.EndsWithOrdinal(line, "*/")) {
                     return -1;
                 }
@@ -1266,7 +1268,7 @@ internal static class ExpressionHelper {
         char current = StringHelper.PreviousNonSpaceChar(text, position - 1);
         // The operand must end in a character that can close a value: a bracket, quote, digit,
         // letter, '_' or '>'. Otherwise "" is returned.
-        if (current != ')' && current != ']' && current != '}' && !char.IsDigit(current) && current != '"' && current != '\'' && !IdentifierHelper.IsIdentifierLetter(current) && current != '_' && current != '>') {
+        if (current != ')' && current != ']' && current != '}' && !char.IsDigit(current) && current != '"' && current != '\'' && !IdentifierHelper.IsLetter(current) && current != '_' && current != '>') {
             return "";
         }
         bool afterIdentifier = false;
@@ -1332,8 +1334,8 @@ internal static class ExpressionHelper {
                     start = index + 1;
                     break;
                 }
-            } else if (IdentifierHelper.IsIdentifierLetter(current) || current == '_' || char.IsDigit(current)) {
-                string word = IdentifierHelper.GetIdentifierBackwards(text, index);
+            } else if (IdentifierHelper.IsLetter(current) || current == '_' || char.IsDigit(current)) {
+                string word = IdentifierHelper.GetWordBefore(text, index);
                 // A digit word is read again as a full numeric literal so "1.5" is not cut at the
                 // dot.
                 if (char.IsDigit(current) && word.Length > 0 && char.IsDigit(word[0])) {
@@ -1341,7 +1343,7 @@ internal static class ExpressionHelper {
                 } else if (previous != '.' && previous != '\0' && previous != '[' && previous != ':' && previous != '-') {
                     if (previous != '<' || word != "static_cast" && word != "dynamic_cast") {
                         if (Keywords.IsKeyword(word) || Keywords.IsTypeKeyword(word)) {
-                            if (word != Keywords.ThisKeyword && word != Keywords.BaseName && word != Keywords.Null && word != Keywords.True && word != Keywords.False && !Keywords.IsOperatorKeyword(word)) {
+                            if (word != Keywords.This && word != Keywords.Base && word != Keywords.Null && word != Keywords.True && word != Keywords.False && !Keywords.IsOperatorKeyword(word)) {
                                 start = index + 2;
                                 break;
                             }
@@ -1417,9 +1419,9 @@ internal static class ExpressionHelper {
             // operand. A "new" in front of the name is kept, so "new Foo" stays whole. A ']', '}'
             // or '>' in front of the name also ends the operand.
             if (afterIdentifier) {
-                if (IdentifierHelper.IsIdentifierLetter(current) || current == '_') {
-                    if (current == 'w' && StringHelper.EndsWithWord(text, index - 1, Keywords.NewKeyword, true, true)) {
-                        start = index - 1 - Keywords.NewKeyword.Length;
+                if (IdentifierHelper.IsLetter(current) || current == '_') {
+                    if (current == 'w' && StringHelper.EndsWithWord(text, index - 1, Keywords.New, true, true)) {
+                        start = index - 1 - Keywords.New.Length;
                         break;
                     }
                     start = index;
@@ -1524,7 +1526,7 @@ internal static class ExpressionHelper {
         char current = StringHelper.NextNonSpaceChar(text, position + 1);
         int ternaryDepth = 0;
         // Only a character that can begin a value may start the operand; anything else gives "".
-        if (current != '(' && current != '[' && current != '{' && !char.IsDigit(current) && current != '.' && current != '-' && current != '!' && current != '~' && current != '&' && current != '"' && current != '\'' && !IdentifierHelper.IsIdentifierLetter(current) && current != '@' && current != '_') {
+        if (current != '(' && current != '[' && current != '{' && !char.IsDigit(current) && current != '.' && current != '-' && current != '!' && current != '~' && current != '&' && current != '"' && current != '\'' && !IdentifierHelper.IsLetter(current) && current != '@' && current != '_') {
             return "";
         }
         int index = position;
@@ -1587,11 +1589,11 @@ internal static class ExpressionHelper {
                     previous = current;
                 } else if (previous == '\0' && (current == '!' || current == '~')) {
                     previous = current;
-                } else if (IdentifierHelper.IsIdentifierLetter(current) || current == '_' || current == '@' && (previous == '\0' || previous == '.')) {
+                } else if (IdentifierHelper.IsLetter(current) || current == '_' || current == '@' && (previous == '\0' || previous == '.')) {
                     // "new " is stepped over so the constructed type and its arguments stay in one
                     // operand.
-                    if (TextExtensions.StartsWithOrdinal(System.MemoryExtensions.AsSpan(text).Slice(index), Keywords.NewKeyword + " ")) {
-                        index += (Keywords.NewKeyword + " ").Length;
+                    if (TextExtensions.StartsWithOrdinal(System.MemoryExtensions.AsSpan(text).Slice(index), Keywords.New + " ")) {
+                        index += (Keywords.New + " ").Length;
                     } else if (previous == ']' || (afterAngleBracket && previous == '>' || afterParenthesis && previous == ')')) {
                         end = index - 1;
                         if (end > -1 && text[end] == ' ') {
@@ -1599,12 +1601,12 @@ internal static class ExpressionHelper {
                         }
                         break;
                     }
-                    string word = IdentifierHelper.GetIdentifierForwards(text, index);
+                    string word = IdentifierHelper.GetWordAt(text, index);
                     // A keyword after ')', other than this, base, null, true or false, starts a
                     // new clause, so the operand ends before it.
                     if (previous == ')') {
                         if (Keywords.IsKeyword(word) || Keywords.IsTypeKeyword(word)) {
-                            if (word != Keywords.ThisKeyword && word != Keywords.BaseName && word != Keywords.Null && word != Keywords.True && word != Keywords.False) {
+                            if (word != Keywords.This && word != Keywords.Base && word != Keywords.Null && word != Keywords.True && word != Keywords.False) {
                                 end = index - 1;
                                 if (end > -1 && text[end] == ' ') {
                                     end--;
@@ -1641,7 +1643,7 @@ internal static class ExpressionHelper {
                         }
                         // Two names in a row, such as a type and a variable, end the operand after
                         // the first.
-                        if (IdentifierHelper.IsIdentifierStartChar(next)) {
+                        if (IdentifierHelper.IsIdentifierStart(next)) {
                             end = index;
                             break;
                         }
@@ -1667,8 +1669,8 @@ internal static class ExpressionHelper {
                         }
                     }
                 } else if (current == '&' && index + 1 < text.Length && text[index + 1] != '&') {
-                    string following = IdentifierHelper.GetIdentifierForwards(text, index + 1);
-                    string preceding = index > 0 ? IdentifierHelper.GetIdentifierBackwards(text, index - 1) : "";
+                    string following = IdentifierHelper.GetWordAt(text, index + 1);
+                    string preceding = index > 0 ? IdentifierHelper.GetWordBefore(text, index - 1) : "";
                     if (following.Length > 0 && preceding.Length == 0 && (index == position + 1 || (System.MemoryExtensions.SequenceEqual<char>(System.MemoryExtensions.AsSpan(text).Slice(position + 1, index - position - 1), System.MemoryExtensions.AsSpan(" ")) || TypeRegistry.Current.IsVariable(following)))) {
                         if (index < text.Length) {
                             previous = text[index];
@@ -2030,7 +2032,7 @@ internal static class ExpressionHelper {
             hasArraySuffix = false;
             arraySuffix = "";
         }
-        firstWord = IdentifierHelper.GetIdentifierForwards(line, 0);
+        firstWord = IdentifierHelper.GetWordAt(line, 0);
         if (firstWord.Length == 0) {
             return false;
         }
@@ -2056,7 +2058,7 @@ internal static class ExpressionHelper {
         if (spaceIndex != typeName.Length) {
             return false;
         }
-        name = IdentifierHelper.GetIdentifierForwards(line, spaceIndex + 1);
+        name = IdentifierHelper.GetIdentifierAt(line, spaceIndex + 1);
         if (StringHelper.IndexOfCode(line, ' ', spaceIndex + 1) == -1) {
             if (line == typeName + " " + name) {
                 return true;
@@ -2122,7 +2124,7 @@ internal static class ExpressionHelper {
             line = line.Substring("static".Length).TrimStart();
         }
         if (StringHelper.StartsWithWord(line, 0, "const", false, true)) {
-            string word = IdentifierHelper.GetIdentifierForwards(line, "const".Length);
+            string word = IdentifierHelper.GetWordAt(line, "const".Length);
             // "const x = ..." with no separate type counts as a declaration.
             if (TextExtensions.StartsWithOrdinal(TextExtensions.RemoveWhitespace(line), "const" + word + "=")) {
                 return true;
@@ -2138,7 +2140,7 @@ internal static class ExpressionHelper {
         line = StringHelper.ReplaceText(line, "volatile ", "", false, true);
         line = StringHelper.ReplaceText(line, "extern ", "", false, true);
         line = StringHelper.ReplaceText(line, "constexpr ", "", false, true);
-        firstWord = IdentifierHelper.GetIdentifierForwards(line, 0);
+        firstWord = IdentifierHelper.GetWordAt(line, 0);
         if (firstWord == "decltype" && StringHelper.NextNonSpaceChar(line, firstWord.Length) == '(') {
             return true;
         }
@@ -2146,7 +2148,7 @@ internal static class ExpressionHelper {
             int bracketOpen = line.IndexOf('[');
             int bracketClose = BracketHelper.FindClosingSquareBracket(line, bracketOpen);
             if (bracketClose > -1) {
-                if (!IdentifierHelper.IsIdentifierStartChar(StringHelper.NextNonSpaceChar(line, bracketClose + 1))) {
+                if (!IdentifierHelper.IsIdentifierStart(StringHelper.NextNonSpaceChar(line, bracketClose + 1))) {
                     return false;
                 }
                 spaceIndex = StringHelper.IndexOfCode(line, ' ', bracketClose);
@@ -2180,7 +2182,7 @@ internal static class ExpressionHelper {
         // Pointer and reference marks between the type and the name are dropped before the name is
         // read.
         rest = rest.TrimStart(new char[]{'*', '&', ' '});
-        name = IdentifierHelper.GetIdentifierForwards(rest, 0);
+        name = IdentifierHelper.GetIdentifierAt(rest, 0);
         if (name.Length == 0) {
             return false;
         }
@@ -2200,7 +2202,7 @@ internal static class ExpressionHelper {
     public static bool IsVariableDeclaration(string line, out bool isTupleDeclaration) {
         isTupleDeclaration = false;
         line = line.Trim();
-        if (StringHelper.StartsWithWord(line, 0, "goto", false, true) || StringHelper.StartsWithWord(line, 0, "throw", false, true) || StringHelper.StartsWithWord(line, 0, "await", false, true) || StringHelper.StartsWithWord(line, 0, "return", false, true) || (LanguageSettings.TargetIsVisualBasic && StringHelper.StartsWithWord(line, 0, "Return", false, true) || (StringHelper.StartsWithWord(line, 0, "yield", false, true) || LanguageSettings.TargetIsCPlusPlus && StringHelper.StartsWithWord(line, 0, "delete", false, true)))) {
+        if (StringHelper.StartsWithWord(line, 0, "goto", false, true) || StringHelper.StartsWithWord(line, 0, "throw", false, true) || StringHelper.StartsWithWord(line, 0, "await", false, true) || StringHelper.StartsWithWord(line, 0, "return", false, true) || (LanguageSettings.TargetIsVisualBasic && StringHelper.StartsWithWord(line, 0, "Return", false, true) || (StringHelper.StartsWithWord(line, 0, "yield", false, true) || LanguageSettings.TargetIsCpp && StringHelper.StartsWithWord(line, 0, "delete", false, true)))) {
             return false;
         }
         if (TextExtensions.StartsWithOrdinal(line, "ref readonly ")) {
@@ -2241,7 +2243,7 @@ internal static class ExpressionHelper {
                 } else {
                     nameStart = closeIndex + 1;
                 }
-                tupleName = IdentifierHelper.GetIdentifierForwards(line, nameStart);
+                tupleName = IdentifierHelper.GetWordAt(line, nameStart);
                 if (tupleName.Length > 0) {
                     int nameEnd = TextExtensions.IndexOfOrdinal(line, tupleName, nameStart) + tupleName.Length;
                     if (nameEnd == line.TrimEnd(';').Length || StringHelper.NextNonSpaceChar(line, nameEnd) == '=') {
@@ -2252,7 +2254,7 @@ internal static class ExpressionHelper {
                 return false;
             }
         }
-        firstWord = IdentifierHelper.GetIdentifierForwards(line, 0);
+        firstWord = IdentifierHelper.GetWordAt(line, 0);
         if (StringHelper.NextNonSpaceChar(line, firstWord.Length) == '[') {
             int bracketOpen = line.IndexOf('[');
             int bracketClose = BracketHelper.FindClosingSquareBracket(line, bracketOpen);
@@ -2274,7 +2276,7 @@ internal static class ExpressionHelper {
         if (equalsIndex > -1 && line[equalsIndex - 1] != ' ') {
             line = line.Insert(equalsIndex, " ");
         }
-        name = IdentifierHelper.GetIdentifierForwards(line, spaceIndex + 1);
+        name = IdentifierHelper.GetIdentifierAt(line, spaceIndex + 1);
         if (StringHelper.IndexOfCode(line, ' ', spaceIndex + 1) == -1) {
             if (line.TrimEnd(';') == typeName + " " + name) {
                 return true;
@@ -2379,7 +2381,7 @@ internal static class ExpressionHelper {
             // A dot that follows another dot, as in a ".." range, keeps the space after it.
             if (dotSpace + 2 < text.Length && StringHelper.PreviousNonSpaceChar(text, dotSpace - 1) != '.') {
                 char after = StringHelper.NextNonSpaceChar(text, dotSpace + 2);
-                if (IdentifierHelper.IsIdentifierStartChar(after)) {
+                if (IdentifierHelper.IsIdentifierStart(after)) {
                     int afterIndex = text.IndexOf(after, dotSpace + 2);
                     text = string.Concat(System.MemoryExtensions.AsSpan(text, 0, dotSpace + 1), System.MemoryExtensions.AsSpan(text, afterIndex));
                 }
@@ -2393,7 +2395,7 @@ internal static class ExpressionHelper {
     public static bool CommentOutDotLine(ref string line) {
         if (line.Length > 0) {
             if (TextExtensions.StartsWithOrdinal(System.MemoryExtensions.TrimStart(System.MemoryExtensions.AsSpan(line)), "..") || !StringHelper.ContainsOtherThan(line.Trim(), ". ")) {
-                line = StringHelper.GetLeadingWhitespace(line) + CommentHelper.CommentHeaderStart + line.TrimStart();
+                line = StringHelper.GetLeadingWhitespace(line) + CommentHelper.CommentPrefix + line.TrimStart();
                 return true;
             }
         }
@@ -2405,7 +2407,7 @@ internal static class ExpressionHelper {
     /// FindIfBlockEnd sees a braced block.
     /// </summary>
     public static void ConvertElseIfToElse(System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, int index, string indent) {
-        CodeBlockHelper.AddMissingBraces(lines, index);
+        BlockHelper.AddMissingBraces(lines, index);
         int blockEnd = BlockFinder.FindIfBlockEnd(lines, index);
         if (blockEnd == -1) {
             return;
@@ -2425,7 +2427,7 @@ internal static class ExpressionHelper {
     /// Rewrites "else if X" as "else { if X ... }" inside lines.
     /// </summary>
     public static void ConvertElseIfToElse(System.Collections.Generic.List<string> lines, int index, string indent) {
-        CodeBlockHelper.AddMissingBraces(lines, index);
+        BlockHelper.AddMissingBraces(lines, index);
         int blockEnd = BlockFinder.FindIfBlockEnd(lines, index);
         if (blockEnd == -1) {
             return;
@@ -2512,31 +2514,31 @@ internal static class ExpressionHelper {
     /// "if". The while test comes before the ';' test, so a do-while line ending in ';' is not
     /// taken for a plain statement.
     /// </summary>
-    public static ControlBlockType GetBlockType(string line) {
+    public static BlockType GetBlockType(string line) {
         System.ReadOnlySpan<char> trimmed = System.MemoryExtensions.TrimStart(System.MemoryExtensions.AsSpan(line));
         if (StringHelper.StartsWithWord(trimmed, 0, "if", false, true)) {
-            return ControlBlockType.IfBlock;
+            return BlockType.IfBlock;
         }
         if (StringHelper.StartsWithWord(trimmed, 0, "else if", false, true)) {
-            return ControlBlockType.ElseIfBlock;
+            return BlockType.ElseIfBlock;
         }
         if (StringHelper.StartsWithWord(trimmed, 0, "for", false, true)) {
-            return ControlBlockType.ForBlock;
+            return BlockType.ForBlock;
         }
         bool isWhile, isDoWhile;
         if (BlockFinder.IsWhileStatement(line, out isWhile, out isDoWhile)) {
             if (isWhile) {
-                return ControlBlockType.WhileBlock;
+                return BlockType.WhileBlock;
             }
-            return ControlBlockType.DoWhileBlock;
+            return BlockType.DoWhileBlock;
         }
-        if (StringHelper.StartsWithWord(trimmed, 0, Keywords.Switch, false, true)) {
-            return ControlBlockType.SwitchBlock;
+        if (StringHelper.StartsWithWord(trimmed, 0, StatementKeywords.Switch, false, true)) {
+            return BlockType.SwitchBlock;
         }
         if (line.EndsWith(';')) {
-            return ControlBlockType.NoBlock;
+            return BlockType.NoBlock;
         }
-        return ControlBlockType.OtherBlock;
+        return BlockType.OtherBlock;
     }
     /// <summary>
     /// Writes text to output for the block line and prepares the block in lines. An else-if becomes
@@ -2545,38 +2547,38 @@ internal static class ExpressionHelper {
     /// goes in front of the line at the block's end, after braces are added;
     /// InsertStatementAfterBlock uses blockEnd + 1 to place a line after the loop instead.
     /// </summary>
-    public static void PrepareBlockStatement(ref string line, ControlBlockType blockType, System.Text.StringBuilder output, string text, System.Collections.Generic.List<string> lines, int index, out bool convertedElseIf, _g2265 state, string loopStatement = "", string prefix = "") {
+    public static void PrepareBlockStatement(ref string line, BlockType blockType, System.Text.StringBuilder output, string text, System.Collections.Generic.List<string> lines, int index, out bool convertedElseIf, ConversionState state, string loopStatement = "", string prefix = "") {
         convertedElseIf = false;
         string indent = StringHelper.GetLeadingWhitespace(line);
-        if (blockType == ControlBlockType.ElseIfBlock && lines != null) {
+        if (blockType == BlockType.ElseIfBlock && lines != null) {
             ConvertElseIfToElse(output, lines, index, indent);
             if (TextExtensions.StartsWithOrdinal(System.MemoryExtensions.TrimStart(System.MemoryExtensions.AsSpan(line)), "else if")) {
                 line = indent + CodeFormat.Indent + "if " + line.TrimStart().Substring("else if".Length).TrimStart();
             }
             convertedElseIf = true;
-            if (state._g2283.Peek().State == BlockType.ElseIfBlock) {
-                state._g2283.Peek().ChangeElseIfToElse();
-                state._g2283.Peek().WaitForClosingBrace();
-                state._g2283.Push(new BlockState(BlockType.IfBlock, state, StringHelper.GetLeadingWhitespace(line)));
+            if (state.Blocks.Peek().Kind == BlockKind.ElseIfBlock) {
+                state.Blocks.Peek().Close();
+                state.Blocks.Peek().Complete();
+                state.Blocks.Push(new BlockEntry(BlockKind.IfBlock, state, StringHelper.GetLeadingWhitespace(line)));
             }
-        } else if (blockType == ControlBlockType.WhileBlock && loopStatement.Length > 0 && lines != null) {
-            CodeBlockHelper.AddMissingBraces(lines, index);
+        } else if (blockType == BlockType.WhileBlock && loopStatement.Length > 0 && lines != null) {
+            BlockHelper.AddMissingBraces(lines, index);
             int blockEnd;
             bool isDoWhile;
             blockEnd = BlockFinder.FindWhileBlockEnd(lines, index, out isDoWhile);
             if (blockEnd > -1) {
                 lines.Insert(blockEnd, indent + CodeFormat.Indent + loopStatement);
             }
-        } else if (blockType == ControlBlockType.ForBlock && loopStatement.Length > 0 && lines != null) {
-            CodeBlockHelper.AddMissingBraces(lines, index);
-            int blockEnd = CodeBlockHelper.FindBlockEnd(lines, index);
+        } else if (blockType == BlockType.ForBlock && loopStatement.Length > 0 && lines != null) {
+            BlockHelper.AddMissingBraces(lines, index);
+            int blockEnd = BlockFinder.FindForBlockEnd(lines, index);
             if (blockEnd > -1) {
                 lines.Insert(blockEnd, indent + CodeFormat.Indent + loopStatement);
             }
         }
         // Else-if text is written one indent deeper because the rewritten if sits inside the new
         // else block. Do-while text also gets one extra indent.
-        string blockIndent = blockType == ControlBlockType.ElseIfBlock || blockType == ControlBlockType.DoWhileBlock ? CodeFormat.Indent : "";
+        string blockIndent = blockType == BlockType.ElseIfBlock || blockType == BlockType.DoWhileBlock ? CodeFormat.Indent : "";
         output.Append("\r\n" + indent + prefix + blockIndent + text);
     }
     /// <summary>
@@ -2586,17 +2588,17 @@ internal static class ExpressionHelper {
     /// also added to the else path, and an else branch is created when there is none.
     /// returnReplaced is set only in the return case.
     /// </summary>
-    public static void InsertStatementAfterBlock(ref string line, ControlBlockType blockType, System.Collections.Generic.List<string> lines, int index, string statement, ref bool returnReplaced, bool handleElse = true) {
+    public static void InsertStatementAfterBlock(ref string line, BlockType blockType, System.Collections.Generic.List<string> lines, int index, string statement, ref bool returnReplaced, bool handleElse = true) {
         string trimmed = line.TrimStart();
         bool isReturn;
-        if (blockType == ControlBlockType.NoBlock) {
+        if (blockType == BlockType.NoBlock) {
             isReturn = StringHelper.StartsWithWord(trimmed, 0, Keywords.Return, false, true);
         } else {
             isReturn = false;
         }
         string indent = StringHelper.CurrentIndentation;
         // For block headers, the statement goes one indent deeper, into the body.
-        statement = indent + (blockType == ControlBlockType.IfBlock || blockType == ControlBlockType.ElseIfBlock || blockType == ControlBlockType.WhileBlock || blockType == ControlBlockType.ForBlock ? CodeFormat.Indent : "") + statement;
+        statement = indent + (blockType == BlockType.IfBlock || blockType == BlockType.ElseIfBlock || blockType == BlockType.WhileBlock || blockType == BlockType.ForBlock ? CodeFormat.Indent : "") + statement;
         int insertIndex = index + 1;
         int nextLine = NextCodeLine(lines, insertIndex, true);
         if (nextLine > -1 && StringHelper.StartsWithWord(lines[nextLine], 0, '{', true)) {
@@ -2612,7 +2614,7 @@ internal static class ExpressionHelper {
                 line = StringHelper.GetLeadingWhitespace(line) + "var " + variableName + " = " + trimmed.Substring("return".Length).TrimStart();
             } else if (LanguageSettings.TargetIsJava) {
                 line = StringHelper.GetLeadingWhitespace(line) + "var " + variableName + " = " + trimmed.Substring("return".Length).TrimStart();
-            } else if (LanguageSettings.TargetIsCPlusPlus) {
+            } else if (LanguageSettings.TargetIsCpp) {
                 line = StringHelper.GetLeadingWhitespace(line) + "auto " + variableName + " = " + trimmed.Substring("return".Length).TrimStart();
             } else if (LanguageSettings.TargetIsVisualBasic) {
                 line = StringHelper.GetLeadingWhitespace(line) + "Dim " + variableName + " = " + trimmed.Substring("Return".Length).TrimStart();
@@ -2625,8 +2627,8 @@ internal static class ExpressionHelper {
             returnReplaced = true;
             return;
         }
-        if (blockType == ControlBlockType.WhileBlock) {
-            CodeBlockHelper.AddMissingBraces(lines, index);
+        if (blockType == BlockType.WhileBlock) {
+            BlockHelper.AddMissingBraces(lines, index);
             int blockEnd;
             bool isDoWhile;
             blockEnd = BlockFinder.FindWhileBlockEnd(lines, index, out isDoWhile);
@@ -2637,23 +2639,23 @@ internal static class ExpressionHelper {
                 lines.Insert(blockEnd + 1, statement);
                 return;
             }
-        } else if (blockType == ControlBlockType.ForBlock) {
-            CodeBlockHelper.AddMissingBraces(lines, index);
-            int blockEnd = CodeBlockHelper.FindBlockEnd(lines, index);
+        } else if (blockType == BlockType.ForBlock) {
+            BlockHelper.AddMissingBraces(lines, index);
+            int blockEnd = BlockFinder.FindForBlockEnd(lines, index);
             if (blockEnd > -1) {
                 statement = StringHelper.RemoveIndentation(statement, CodeFormat.Indent.Length);
                 lines.Insert(blockEnd + 1, statement);
                 return;
             }
-        } else if (blockType == ControlBlockType.IfBlock || blockType == ControlBlockType.ElseIfBlock) {
-            CodeBlockHelper.AddMissingBraces(lines, index);
+        } else if (blockType == BlockType.IfBlock || blockType == BlockType.ElseIfBlock) {
+            BlockHelper.AddMissingBraces(lines, index);
             int blockEnd = BlockFinder.FindIfBlockEnd(lines, index);
             if (blockEnd > -1) {
                 bool inserted = false;
                 for (int n = index + 1; n < blockEnd; n++) {
                     string current = lines[n].Trim();
                     string comment;
-                    CommentHelper.Remove(ref current, out comment);
+                    CommentHelper.SplitTrailingComment(ref current, out comment);
                     // Nested if blocks are skipped whole so their else parts are not taken as this
                     // block's.
                     if (BlockFinder.IsIfStatement(current)) {
@@ -2672,7 +2674,7 @@ internal static class ExpressionHelper {
                             break;
                         }
                         if (handleElse && current == "else") {
-                            CodeBlockHelper.AddMissingBraces(lines, n);
+                            BlockHelper.AddMissingBraces(lines, n);
                             int braceLine = NextCodeLine(lines, n + 1, true);
                             if (braceLine > -1) {
                                 if (StringHelper.StartsWithWord(lines[braceLine], 0, '{', true)) {
@@ -2776,7 +2778,7 @@ internal static class ExpressionHelper {
                                     break;
                                 }
                             }
-                            if (!IdentifierHelper.IsIdentifierLetter(ch)) {
+                            if (!IdentifierHelper.IsLetter(ch)) {
                                 break;
                             }
                             char beforeZero;
@@ -2787,7 +2789,7 @@ internal static class ExpressionHelper {
                                             isHex = true;
                                         } else {
                                             beforeZero = text[k - 2];
-                                            if (!IdentifierHelper.IsIdentifierLetter(beforeZero) && beforeZero != '_' && !char.IsDigit(beforeZero)) {
+                                            if (!IdentifierHelper.IsLetter(beforeZero) && beforeZero != '_' && !char.IsDigit(beforeZero)) {
                                                 isHex = true;
                                             }
                                         }
@@ -2806,7 +2808,7 @@ internal static class ExpressionHelper {
                                         isBinary = true;
                                     } else {
                                         char beforeBinaryZero = text[k - 2];
-                                        if (!IdentifierHelper.IsIdentifierLetter(beforeBinaryZero) && beforeBinaryZero != '_' && !char.IsDigit(beforeBinaryZero)) {
+                                        if (!IdentifierHelper.IsLetter(beforeBinaryZero) && beforeBinaryZero != '_' && !char.IsDigit(beforeBinaryZero)) {
                                             isBinary = true;
                                         }
                                     }
@@ -2830,7 +2832,7 @@ internal static class ExpressionHelper {
                     for (int k = index + 1; k < text.Length; k++) {
                         char ch = text[k];
                         if (ch != separator) {
-                            if (IdentifierHelper.IsIdentifierLetter(ch)) {
+                            if (IdentifierHelper.IsLetter(ch)) {
                                 // f, d and m suffixes end only a non-hex literal; l and u end
                                 // either kind. d and m count only where the language allows them.
                                 if (!isHex && (ch == 'f' || ch == 'F' || LanguageSettings.AllowsDoubleSuffix && (ch == 'd' || ch == 'D')) || (ch == 'l' || ch == 'L' || ch == 'u' || ch == 'U') || LanguageSettings.AllowsDecimalSuffix && !isHex && (ch == 'm' || ch == 'M')) {
@@ -2867,7 +2869,7 @@ internal static class ExpressionHelper {
                 if (!isNumber || !replace) {
                     do {
                         index++;
-                    } while (index != text.Length && (IdentifierHelper.IsIdentifierLetter(text[index]) || (char.IsDigit(text[index]) || (text[index] == '.' || text[index] == '_'))));
+                    } while (index != text.Length && (IdentifierHelper.IsLetter(text[index]) || (char.IsDigit(text[index]) || (text[index] == '.' || text[index] == '_'))));
                 }
             }
         }
@@ -2896,6 +2898,21 @@ internal static class ExpressionHelper {
     /// Matches a type name written either in full or by its last segment. requiresFullName turns
     /// off the short form.
     /// </summary>
+    // The names JavaConversion calls these members by.
+    public static string ExpressionAfter(string text, int position, OperatorPrecedence precedence) => GetRightOperand(text, position, precedence);
+    public static string ExpressionBefore(string text, int position, OperatorPrecedence precedence) => GetLeftOperand(text, position, precedence);
+    public static int NextCodeLineIndex(System.Collections.Generic.IReadOnlyList<string> lines, int startIndex, bool skipAlternateBranches = true) => NextCodeLine(lines, startIndex, skipAlternateBranches);
+    public static int NextJavaCodeLineIndex(System.Collections.Generic.IReadOnlyList<string> lines, int startIndex) => NextNonCommentLine(lines, startIndex);
+    public static bool IsLocalDeclaration(string line, out bool isTupleDeclaration) => IsVariableDeclaration(line, out isTupleDeclaration);
+    public static bool IsJavaLocalDeclaration(string line) => IsJavaVariableDeclaration(line);
+    public static bool FindLineStartingWith(System.Collections.Generic.IReadOnlyList<string> lines, string text, int startIndex, int maxLines, bool exactMatch, bool startsWith, out int foundIndex) => FindLineWithin(lines, text, startIndex, maxLines, exactMatch, startsWith, out foundIndex);
+    public static string RemoveRedundantParentheses(string text) => RemoveOuterParentheses(text);
+    public static bool NeedsParentheses(string text) => IsComplexExpression(text);
+    public static string TypeNameWithoutGenerics(string typeName) => GetSimpleTypeName(typeName);
+    // The names CustomReplacementHelper calls these members by (TypeNameUtility).
+    public static void SplitTypeNameWithSuffix(string typeName, out string baseName, out string typeArguments, out string arraySuffix) => SplitTypeName(typeName, out baseName, out typeArguments, out arraySuffix);
+    public static void SplitTypeName(string typeName, out string baseName, out string typeArguments) => SplitGenericType(typeName, out baseName, out typeArguments);
+    public static string GetUnqualifiedName(string typeName) => GetSimpleTypeName(typeName);
     private sealed class TypeNameMatcher {
         private readonly string fullName;
         private readonly string simpleName;

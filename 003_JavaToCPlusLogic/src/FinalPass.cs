@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using JavaToCPlusLogic;
-using JavaToCPlusTranslator;
+using CastConversion = JavaToCPlusLogic.OtherReplacements;
+using CommentHandling = CommentHelper;
 
 public static class FinalPass
 {
@@ -81,13 +82,13 @@ public static class FinalPass
                         // Duplicate commented-out statements are dropped. A commented
                         // static_assert is converted as code: "//static_assert(x);" becomes
                         // "static_assert(x);". Any other comment is treated as a comment line.
-                        if (conversionIsComplete == false && TextUtility.StartsWithCode(conditionalStatement, 0, CommentHelper.CommentHeaderStart, true, true))
+                        if (conversionIsComplete == false && TextUtility.StartsWithCode(conditionalStatement, 0, CommentHandling.CommentPrefix, true, true))
                         {
                             if (SpecialMiddlePassCaseHandling.IsDuplicateCommentedStatement(blockStatements, conditionalStatement, i))
                             {
                                 continue;
                             }
-                            if (TextUtility.StartsWithCode(conditionalStatement, 0, CommentHelper.CommentHeaderStart + "static_assert", true, true))
+                            if (TextUtility.StartsWithCode(conditionalStatement, 0, CommentHandling.CommentPrefix + "static_assert", true, true))
                             {
                                 conditionalStatement = TextUtility.GetLeadingWhiteSpace(conditionalStatement) + conditionalStatement.TrimStart().TrimStart('/');
                             }
@@ -133,7 +134,7 @@ public static class FinalPass
                             // The trailing comment is taken off before conversion so it is not
                             // rewritten. It is written back after the statement as the conversion
                             // indicator.
-                            CommentHelper.Remove(ref conditionalStatement, out conversionIndicator);
+                            CommentHandling.ExtractTrailingComment(ref conditionalStatement, out conversionIndicator);
                             ConversionSettings.CurrentStatement = conditionalStatement;
                             if (conversionIndicator.Length > 0)
                             {
@@ -142,7 +143,7 @@ public static class FinalPass
 
                             // A namespace line that holds its brace is written without conversion
                             // or formatting.
-                            if (OrdinalText.StartsWith(conditionalStatement, Keywords.NamespaceKeyword + " ") && conditionalStatement.IndexOf('{') > -1)
+                            if (OrdinalText.StartsWith(conditionalStatement, LanguageConstant.NamespaceKeyword + " ") && conditionalStatement.IndexOf('{') > -1)
                             {
                                 isBlockOpeningLine = true;
                                 conversionIsComplete = true;
@@ -161,15 +162,15 @@ public static class FinalPass
                                 if (conversionIndicator.Contains("Dorbevo note: chained constructor call")) // deal with constructor chain calls
                                 {
                                     conversionIndicator = conversionIndicator.Replace("Dorbevo note: chained constructor call", ""); // we don't want this to appear in comment
-                                    int nextNonBlankLine = ExpressionHelper.NextNonBlankLine(blockStatements, i + 1);
+                                    int nextNonBlankLine = BlockStatementHelpers.NextNonBlankStatementIndex(blockStatements, i + 1);
                                     if (nextNonBlankLine > -1 && TextUtility.StartsWithCode(blockStatements[nextNonBlankLine], 0, '{', true))
                                     {
-                                        int nextNextNonBlankLine = ExpressionHelper.NextNonBlankLine(blockStatements, nextNonBlankLine + 1);
+                                        int nextNextNonBlankLine = BlockStatementHelpers.NextNonBlankStatementIndex(blockStatements, nextNonBlankLine + 1);
                                         if (nextNextNonBlankLine > -1)
                                         {
                                             string follower = blockStatements[nextNextNonBlankLine].Trim();
                                             string followerComment;
-                                            CommentHelper.Remove(ref follower, out followerComment);
+                                            CommentHandling.ExtractTrailingComment(ref follower, out followerComment);
                                             if (followerComment.Length > 0)
                                             {
                                                 if (string.IsNullOrWhiteSpace(conversionIndicator))
@@ -185,17 +186,17 @@ public static class FinalPass
                                             if (follower.EndsWith(';') == false && TextUtility.IndexOfCode(follower, "[&]", 0, true) > -1)
                                             {
                                                 int leftParenthesisIndex = follower.IndexOf('(');
-                                                int rightParenthesisIndex = BracketHelper.FindClosingBracket(follower, leftParenthesisIndex);
+                                                int rightParenthesisIndex = ParenthesisMatcher.FindMatchingRightParenthesis(follower, leftParenthesisIndex);
                                                 if (rightParenthesisIndex == -1) // then get all to the right parentheses
                                                 {
                                                     for (int expressionContinuationLineNumber = nextNextNonBlankLine + 1; expressionContinuationLineNumber < blockStatements.Count; expressionContinuationLineNumber++)
                                                     {
                                                         string expressionContinuationTrimmedLine = blockStatements[expressionContinuationLineNumber].Trim();
                                                         string expressionContinuationComment;
-                                                        CommentHelper.Remove(ref expressionContinuationTrimmedLine, out expressionContinuationComment);
+                                                        CommentHandling.ExtractTrailingComment(ref expressionContinuationTrimmedLine, out expressionContinuationComment);
                                                         follower += expressionContinuationTrimmedLine;
                                                         blockStatements[expressionContinuationLineNumber] = "ignore";
-                                                        rightParenthesisIndex = BracketHelper.FindClosingBracket(follower, leftParenthesisIndex);
+                                                        rightParenthesisIndex = ParenthesisMatcher.FindMatchingRightParenthesis(follower, leftParenthesisIndex);
                                                         if (rightParenthesisIndex > -1)
                                                         {
                                                             if (rightParenthesisIndex + 1 < follower.Length)
@@ -262,10 +263,10 @@ public static class FinalPass
                                 {
                                     ConversionHelpers.ConvertAccessModifiers(ref conditionalStatement);
                                 }
-                                OtherReplacements.ConvertCasts(ref conditionalStatement);
+                                CastConversion.ConvertCasts(ref conditionalStatement);
                                 // Java digit separators become C++ ones: 1_000_000 becomes
                                 // 1'000'000.
-                                ExpressionHelper.ReplaceDigitSeparators(ref conditionalStatement, '_', '\'');
+                                BlockStatementHelpers.ReplaceNumericSeparators(ref conditionalStatement, '_', '\'');
                                 StatisticsCollector.StatisticsCollector.CollectStatementResults(result);
                             }
                         }
@@ -351,7 +352,7 @@ public static class FinalPass
                 // there is no indicator, and it is cleared once written.
                 if (conversionIndicator.Length > 0)
                 {
-                    result.Append(" " + Options.Formatting.FormatComment(CommentHelper.CommentHeaderStart + conversionIndicator));
+                    result.Append(" " + Options.Formatting.FormatComment(CommentHandling.CommentPrefix + conversionIndicator));
                 }
                 else if (convertedLine.Length > 0)
                 {
@@ -428,7 +429,7 @@ public static class FinalPass
             }
             else
             {
-                convertedUnit = JavaConversion.AddHeaderGuard(convertedUnit, className);
+                convertedUnit = ConversionHelpers.AddIncludeGuards(convertedUnit, className);
             }
         }
 

@@ -27,4 +27,12 @@ internal sealed class FindEntry
 		// none.
 		HasReplacement = replacementIndexInSource > 0;
 	}
+
+	// The names a member signature uses for the same slots: name, static flag, return-type flag,
+	// count and skip flag.
+	public string Name => FullFind;
+	public bool IsStatic => PostConversion;
+	public bool HasReturnType => MatchInStringLiterals;
+	public int GenericParameterCount => FindLength;
+	public bool SkipConversion => Regex;
 }

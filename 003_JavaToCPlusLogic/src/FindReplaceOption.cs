@@ -33,4 +33,5 @@ public sealed class FindReplaceOption
 		_regex = regex;
 	}
 
+	public bool _postConversion => PostConversion;
 }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Copyright.LorriVik.JavaToCPlusLogic;
-using LorriVik;
 
 /// <summary>
 /// This class rewrites calls in a single converted line. Each method takes the line by ref and
@@ -13,7 +11,7 @@ internal static class FunctionReplacement
 
 	public static bool ReplaceMethodNameAt(ref string line, int position, string methodName, string replacement)
 	{
-		if (position < line.Length && _g1542._g1558(line, position, '.' + methodName, false, true))
+		if (position < line.Length && StringHelper.StartsWithAt(line, position, '.' + methodName, false, true))
 		{
 			// position + 1 skips the '.' that the match pattern includes, so only the method name
 			// is replaced.
@@ -26,7 +24,7 @@ internal static class FunctionReplacement
 
 	public static bool ReplaceMethodNameWithArgumentCountAt(ref string line, int position, string methodName, string replacement, int argumentCount)
 	{
-		if (line.IndexOf('(') > -1 && position < line.Length && _g1542._g1558(line, position, '.' + methodName + '(', false, true))
+		if (line.IndexOf('(') > -1 && position < line.Length && StringHelper.StartsWithAt(line, position, '.' + methodName + '(', false, true))
 		{
 			int beginParenPos = line.IndexOf('(', position);
 			string arguments = BracketHelper.GetBracketContents(line, beginParenPos);
@@ -38,7 +36,7 @@ internal static class FunctionReplacement
 
 			// A single argument yields a split count of 1. An empty argument list matches only a
 			// count of 0, which the two early returns above enforce.
-			if (arguments.Length == 0 && argumentCount == 0 || (arguments.Length > 0 && _g1542._g1578(arguments, ',', false).Count == argumentCount))
+			if (arguments.Length == 0 && argumentCount == 0 || (arguments.Length > 0 && StringHelper.SplitTopLevel(arguments, ',', false).Count == argumentCount))
 			{
 				line = StringExtensions.ReplaceAt(line, position + 1, methodName.Length, replacement);
 				return true;
@@ -54,11 +52,11 @@ internal static class FunctionReplacement
 
 		// The search starts at -1 so the first pass begins at index 0. Each later pass starts one
 		// past the previous match.
-		while ((searchBeginPos = _g1542._g1584(line, functionName, searchBeginPos + 1, true)) > -1)
+		while ((searchBeginPos = StringHelper.IndexOfWord(line, functionName, searchBeginPos + 1, true)) > -1)
 		{
 			// Checked on every iteration. The loop can stop with only some calls in the line
 			// rewritten.
-			if (AppCore._g43)
+			if (AppCore.CancellationRequested)
 				return;
 
 			int posOfType = ExpressionHelper.FindCallParenthesis(line, searchBeginPos, functionName, out string variableName);
@@ -74,7 +72,7 @@ internal static class FunctionReplacement
 
 					if (arguments.Length > 0)
 					{
-						List<string> parameters = _g1542._g1578(arguments, ',', false);
+						List<string> parameters = StringHelper.SplitTopLevel(arguments, ',', false);
 						if (parameters.Count == 1)
 						{
 							// Arguments that pass IdentifierHelper.IsIdentifier are used as they are. Any other
@@ -91,13 +89,13 @@ internal static class FunctionReplacement
 		}
 	}
 
-	public static void ReplaceFunctionWithMethod(ref string line, string functionName, string methodName, PrimitiveType argumentType, string wrapper)
+	public static void ReplaceFunctionWithMethod(ref string line, string functionName, string methodName, _g152 argumentType, string wrapper)
 	{
 		int searchBeginPos = -1;
 
-		while ((searchBeginPos = _g1542._g1584(line, functionName, searchBeginPos + 1, true)) > -1)
+		while ((searchBeginPos = StringHelper.IndexOfWord(line, functionName, searchBeginPos + 1, true)) > -1)
 		{
-			if (AppCore._g43)
+			if (AppCore.CancellationRequested)
 				return;
 
 			int posOfType = ExpressionHelper.FindCallParenthesis(line, searchBeginPos, functionName, out string variableName);
@@ -113,7 +111,7 @@ internal static class FunctionReplacement
 
 					if (arguments.Length > 0)
 					{
-						List<string> parameters = _g1542._g1578(arguments, ',', false);
+						List<string> parameters = StringHelper.SplitTopLevel(arguments, ',', false);
 						if (parameters.Count == 1)
 						{
 							// Checks are made in order: the IsIdentifier test, then a matching argument
@@ -121,7 +119,7 @@ internal static class FunctionReplacement
 							// parentheses.
 							if (IdentifierHelper.IsIdentifier(arguments))
 								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + methodName + "()");
-							else if (_g1945.Copyright_LorriVik_g2016(arguments) == argumentType)
+							else if (TypeLookup.GetExpressionPrimitiveType(arguments) == argumentType)
 								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + methodName + "()");
 							else if (wrapper.Length > 0)
 								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, wrapper + '(' + arguments + ")." + methodName + "()");
@@ -134,13 +132,13 @@ internal static class FunctionReplacement
 		}
 	}
 
-	public static void ReplaceFunctionWithMember(ref string line, string functionName, string memberName, PrimitiveType argumentType, string wrapper)
+	public static void ReplaceFunctionWithMember(ref string line, string functionName, string memberName, _g152 argumentType, string wrapper)
 	{
 		int searchBeginPos = -1;
 
-		while ((searchBeginPos = _g1542._g1584(line, functionName, searchBeginPos + 1, true)) > -1)
+		while ((searchBeginPos = StringHelper.IndexOfWord(line, functionName, searchBeginPos + 1, true)) > -1)
 		{
-			if (AppCore._g43)
+			if (AppCore.CancellationRequested)
 				return;
 
 			int posOfType = ExpressionHelper.FindCallParenthesis(line, searchBeginPos, functionName, out string variableName);
@@ -156,12 +154,12 @@ internal static class FunctionReplacement
 
 					if (arguments.Length > 0)
 					{
-						List<string> parameters = _g1542._g1578(arguments, ',', false);
+						List<string> parameters = StringHelper.SplitTopLevel(arguments, ',', false);
 						if (parameters.Count == 1)
 						{
 							if (IdentifierHelper.IsIdentifier(arguments))
 								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + memberName);
-							else if (_g1945.Copyright_LorriVik_g2016(arguments) == argumentType)
+							else if (TypeLookup.GetExpressionPrimitiveType(arguments) == argumentType)
 								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments + '.' + memberName);
 							else if (wrapper.Length > 0)
 								line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, wrapper + '(' + arguments + ")." + memberName);
@@ -181,9 +179,9 @@ internal static class FunctionReplacement
 
 		bool foundFunction = false;
 		int searchBeginPos = -1;
-		while ((searchBeginPos = _g1542._g1584(line, functionName, searchBeginPos + 1, true)) > -1)
+		while ((searchBeginPos = StringHelper.IndexOfWord(line, functionName, searchBeginPos + 1, true)) > -1)
 		{
-			if (AppCore._g43)
+			if (AppCore.CancellationRequested)
 				return false;
 
 			int posOfType = ExpressionHelper.FindCallParenthesis(line, searchBeginPos, functionName, out string variableName);
@@ -197,7 +195,7 @@ internal static class FunctionReplacement
 				if (arguments.Length > 0 && argumentCount == 0)
 					continue;
 
-				if (arguments.Length == 0 && argumentCount == 0 || (arguments.Length > 0 && _g1542._g1578(arguments, ',', false).Count == argumentCount))
+				if (arguments.Length == 0 && argumentCount == 0 || (arguments.Length > 0 && StringHelper.SplitTopLevel(arguments, ',', false).Count == argumentCount))
 				{
 					// This returns false as soon as the name fails this check. Any replacements
 					// already made earlier in this call stay in the line.
@@ -222,9 +220,9 @@ internal static class FunctionReplacement
 		int searchBeginPos = -1;
 
 		// Calls made through '.' are handled first, then a second pass handles '->'.
-		while ((searchBeginPos = _g1542.Copyright_LorriVik_g1581(line, '.' + methodName + "()", searchBeginPos + 1, true)) > -1)
+		while ((searchBeginPos = StringHelper.IndexOfCode(line, '.' + methodName + "()", searchBeginPos + 1, true)) > -1)
 		{
-			if (AppCore._g43)
+			if (AppCore.CancellationRequested)
 				return false;
 
 			string qualifier = ExpressionHelper.GetLeftOperand(line, searchBeginPos, OperatorPrecedence.None).Trim();
@@ -243,9 +241,9 @@ internal static class FunctionReplacement
 
 		searchBeginPos = -1;
 
-		while ((searchBeginPos = _g1542.Copyright_LorriVik_g1581(line, "->" + methodName + "()", searchBeginPos + 1, true)) > -1)
+		while ((searchBeginPos = StringHelper.IndexOfCode(line, "->" + methodName + "()", searchBeginPos + 1, true)) > -1)
 		{
-			if (AppCore._g43)
+			if (AppCore.CancellationRequested)
 				return false;
 
 			string qualifier = ExpressionHelper.GetLeftOperand(line, searchBeginPos, OperatorPrecedence.None).Trim();
@@ -266,9 +264,9 @@ internal static class FunctionReplacement
 		bool foundFunction = false;
 		int searchBeginPos = -1;
 
-		while ((searchBeginPos = _g1542._g1584(line, functionName, searchBeginPos + 1, true)) > -1)
+		while ((searchBeginPos = StringHelper.IndexOfWord(line, functionName, searchBeginPos + 1, true)) > -1)
 		{
-			if (AppCore._g43)
+			if (AppCore.CancellationRequested)
 				return false;
 
 			int posOfType = ExpressionHelper.FindCallParenthesis(line, searchBeginPos, functionName, out string variableName);
@@ -299,7 +297,7 @@ internal static class FunctionReplacement
 
 	public static bool ReplaceGetMethodWithIndexer(ref string line, string variableName, int position, string methodName)
 	{
-		if (_g1542._g1558(line, position, variableName + '.' + methodName + '(', false, true))
+		if (StringHelper.StartsWithAt(line, position, variableName + '.' + methodName + '(', false, true))
 		{
 			int beginParenPos = line.IndexOf('(', position + variableName.Length + 1 + methodName.Length);
 
@@ -311,7 +309,7 @@ internal static class FunctionReplacement
 				string arguments = BracketHelper.GetBracketContents(line, beginParenPos, endParen);
 				if (arguments.Length > 0)
 				{
-					List<string> args = _g1542._g1578(arguments, ',', false);
+					List<string> args = StringHelper.SplitTopLevel(arguments, ',', false);
 					if (args.Count == 1)
 						line = StringExtensions.ReplaceAt(line, position, 1 + endParen - position, variableName + '[' + args[0].Trim() + ']');
 				}
@@ -327,7 +325,7 @@ internal static class FunctionReplacement
 
 	public static bool ReplaceSetterWithAssignment(ref string line, string qualifierName, string methodName, string propertyName)
 	{
-		int methodPos = _g1542.Copyright_LorriVik_g1581(line, qualifierName + '.' + methodName + "(", 0, true);
+		int methodPos = StringHelper.IndexOfCode(line, qualifierName + '.' + methodName + "(", 0, true);
 		bool hasQualifier;
 		// The unqualified form is tried only when no qualifier was requested and the qualified
 		// pattern was not found.
@@ -335,22 +333,22 @@ internal static class FunctionReplacement
 		{
 			// We didn't find the method with its qualifier, so now try it without the qualifier.
 
-			if (!_g1542._g1558(line, 0, methodName + '(', true, false))
+			if (!StringHelper.StartsWithAt(line, 0, methodName + '(', true, false))
 				return false;
-			methodPos = _g1542.Copyright_LorriVik_g1581(line, methodName + '(', 0, true);
+			methodPos = StringHelper.IndexOfCode(line, methodName + '(', 0, true);
 			hasQualifier = false;
 		}
 		else
 		{
 			if (qualifierName.Length > 0)
 			{
-				if (!_g1542._g1558(line, 0, qualifierName + '.' + methodName + '(', true, false))
+				if (!StringHelper.StartsWithAt(line, 0, qualifierName + '.' + methodName + '(', true, false))
 					return false;
 			}
 			else
 			{
 				string qualifier = ExpressionHelper.GetLeftOperand(line, methodPos, OperatorPrecedence.None);
-				if (qualifier.Length > 0 && !_g1542._g1558(line, 0, qualifier + '.' + methodName + '(', true, false))
+				if (qualifier.Length > 0 && !StringHelper.StartsWithAt(line, 0, qualifier + '.' + methodName + '(', true, false))
 					return false;
 			}
 			hasQualifier = true;
@@ -371,7 +369,7 @@ internal static class FunctionReplacement
 			{
 				// Get the arguments.
 				string arguments = BracketHelper.GetBracketContents(line, beginParenPos, endParen);
-				if (arguments.Length > 0 && _g1542._g1578(arguments, ',', false).Count == 1)
+				if (arguments.Length > 0 && StringHelper.SplitTopLevel(arguments, ',', false).Count == 1)
 				{
 					bool getMethod = false;
 					// The rewrite happens only when exactly one character follows the closing
@@ -400,7 +398,7 @@ internal static class FunctionReplacement
 		if (line.IndexOf('.') == -1)
 			return false;
 
-		int methodPos = _g1542.Copyright_LorriVik_g1581(line, variableName + '.' + methodName + '(', 0, true);
+		int methodPos = StringHelper.IndexOfCode(line, variableName + '.' + methodName + '(', 0, true);
 		if (methodPos > -1)
 		{
 			int beginParenPos = line.IndexOf('(', methodPos + variableName.Length + 1 + methodName.Length);
@@ -412,7 +410,7 @@ internal static class FunctionReplacement
 				string arguments = BracketHelper.GetBracketContents(line, beginParenPos, endParen);
 				if (arguments.Length > 0)
 				{
-					List<string> args = _g1542._g1578(arguments, ',', false);
+					List<string> args = StringHelper.SplitTopLevel(arguments, ',', false);
 					if (args.Count == 2)
 					{
 						bool setMethod = false;
@@ -440,15 +438,15 @@ internal static class FunctionReplacement
 		if (line.IndexOf('(') > -1)
 		{
 			int searchBeginPos = -1;
-			while ((searchBeginPos = _g1542._g1584(line, functionName, searchBeginPos + 1, exactMatch)) > -1)
+			while ((searchBeginPos = StringHelper.IndexOfWord(line, functionName, searchBeginPos + 1, exactMatch)) > -1)
 			{
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 					return;
 
 				int nextPos = searchBeginPos + functionName.Length;
 				// The call is rewritten only when _g1597 gives '(' at the position right after the
 				// name.
-				if (nextPos < line.Length && _g1542._g1597(line, nextPos) == '(')
+				if (nextPos < line.Length && StringHelper.NextNonSpaceChar(line, nextPos) == '(')
 				{
 					int posOfType = line.IndexOf('(', searchBeginPos);
 					// Find the end of the method arguments.
@@ -457,7 +455,7 @@ internal static class FunctionReplacement
 					{
 						// Get the arguments.
 						string arguments = BracketHelper.GetBracketContents(line, posOfType, endParen);
-						if (arguments.Length == 0 && argumentCount == 0 || (arguments.Length > 0 && _g1542._g1578(arguments, ',', false).Count == argumentCount))
+						if (arguments.Length == 0 && argumentCount == 0 || (arguments.Length > 0 && StringHelper.SplitTopLevel(arguments, ',', false).Count == argumentCount))
 							line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, arguments);
 					}
 				}
@@ -472,12 +470,12 @@ internal static class FunctionReplacement
 			// The search runs backwards from the end of the line. Each rewrite only changes text
 			// at or after the match, so matches earlier in the line keep their positions.
 			int searchBeginPos = line.Length;
-			while (searchBeginPos > 0 && (searchBeginPos = _g1542.Copyright_LorriVik_g1586(line, functionName, searchBeginPos - 1, exactMatch)) > -1)
+			while (searchBeginPos > 0 && (searchBeginPos = StringHelper.LastIndexOfCode(line, functionName, searchBeginPos - 1, exactMatch)) > -1)
 			{
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 					return;
 
-				if (_g1542._g1597(line, searchBeginPos + functionName.Length) == '(')
+				if (StringHelper.NextNonSpaceChar(line, searchBeginPos + functionName.Length) == '(')
 				{
 					int posOfType = line.IndexOf('(', searchBeginPos);
 					// Find the end of the method arguments.
@@ -507,12 +505,12 @@ internal static class FunctionReplacement
 		if (line.IndexOf('(') > -1)
 		{
 			int searchBeginPos = -1;
-			while ((searchBeginPos = _g1542._g1584(line, functionName, searchBeginPos + 1, true)) > -1)
+			while ((searchBeginPos = StringHelper.IndexOfWord(line, functionName, searchBeginPos + 1, true)) > -1)
 			{
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 					return;
 
-				if (_g1542._g1597(line, searchBeginPos + functionName.Length) == '(')
+				if (StringHelper.NextNonSpaceChar(line, searchBeginPos + functionName.Length) == '(')
 				{
 					int posOfType = line.IndexOf('(', searchBeginPos);
 					// Find the end of the method arguments.
@@ -522,7 +520,7 @@ internal static class FunctionReplacement
 						string arguments = BracketHelper.GetBracketContents(line, posOfType, endParen);
 						// A count of 0 or less accepts an empty argument list. f(a) becomes (new
 						// T(a)).m.
-						if (arguments.Length == 0 && argumentCount <= 0 || (arguments.Length > 0 && _g1542._g1578(arguments, ',', false).Count == argumentCount))
+						if (arguments.Length == 0 && argumentCount <= 0 || (arguments.Length > 0 && StringHelper.SplitTopLevel(arguments, ',', false).Count == argumentCount))
 							line = StringExtensions.ReplaceAt(line, searchBeginPos, 1 + endParen - searchBeginPos, "(new " + typeName + '(' + arguments + "))." + methodName);
 					}
 				}
@@ -535,9 +533,9 @@ internal static class FunctionReplacement
 		if (line.IndexOf('(') > -1)
 		{
 			int searchBeginPos = -1;
-			while ((searchBeginPos = _g1542._g1584(line, Keywords.NewKeyword + " " + typeName + '(', searchBeginPos + 1, !LanguageSettings.IsCaseInsensitive)) > -1)
+			while ((searchBeginPos = StringHelper.IndexOfWord(line, Keywords.NewKeyword + " " + typeName + '(', searchBeginPos + 1, !LanguageSettings.IsCaseInsensitive)) > -1)
 			{
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 					return;
 
 				int posOfType = line.IndexOf('(', searchBeginPos);
@@ -549,9 +547,9 @@ internal static class FunctionReplacement
 					// Two forms are accepted. In the first, the construction is directly followed
 					// by ".method". In the second, it is wrapped in parentheses, and the rewrite
 					// then starts at the nearest '(' at or before the match.
-					if (_g1542._g1558(line, endParen + 1, '.' + methodName, false, true))
+					if (StringHelper.StartsWithAt(line, endParen + 1, '.' + methodName, false, true))
 						startPos = searchBeginPos;
-					else if (_g1542._g1558(line, endParen + 1, ")." + methodName, false, true) && _g1542._g1599(line, searchBeginPos - 1) == '(')
+					else if (StringHelper.StartsWithAt(line, endParen + 1, ")." + methodName, false, true) && StringHelper.PreviousNonSpaceChar(line, searchBeginPos - 1) == '(')
 						startPos = line.LastIndexOf('(', searchBeginPos);
 					else
 						continue;
@@ -561,10 +559,19 @@ internal static class FunctionReplacement
 					int posAfterLastQualifier = StringExtensions.IndexOfOrdinal(line, methodName, endParen) + methodName.Length;
 
 					string arguments = BracketHelper.GetBracketContents(line, posOfType, endParen);
-					if (arguments.Length == 0 && argumentCount <= 0 || (arguments.Length > 0 && _g1542._g1578(arguments, ',', false).Count == argumentCount))
+					if (arguments.Length == 0 && argumentCount <= 0 || (arguments.Length > 0 && StringHelper.SplitTopLevel(arguments, ',', false).Count == argumentCount))
 						line = StringExtensions.ReplaceAt(line, startPos, posAfterLastQualifier - startPos, functionName + '(' + arguments + ')');
 				}
 			}
 		}
 	}
+
+	// Names the other converter files use for the members above.
+	public static bool ReplaceMethod(ref string line, int position, string methodName, string replacement) => ReplaceMethodNameAt(ref line, position, methodName, replacement);
+	public static bool ReplaceMethodWithArgCount(ref string line, int position, string methodName, string replacement, int argumentCount) => ReplaceMethodNameWithArgumentCountAt(ref line, position, methodName, replacement, argumentCount);
+	public static bool ReplaceGetterWithIndexer(ref string line, string variableName, int position, string methodName) => ReplaceGetMethodWithIndexer(ref line, variableName, position, methodName);
+	public static bool ReplaceSetterWithIndexer(ref string line, string variableName, string methodName) => ReplaceSetMethodWithIndexer(ref line, variableName, methodName);
+	public static bool ReplaceStaticMethod(ref string line, string functionName, string replacement, int argumentCount) => ReplaceFunctionName(ref line, functionName, replacement, argumentCount);
+	public static void ReplaceInstanceMethodWithStatic(ref string line, string functionName, string methodName, string typeName, int argumentCount) => ReplaceFunctionWithConstructedMethod(ref line, functionName, methodName, typeName, argumentCount);
+	public static bool ReplaceStaticCall(ref string line, string methodName, string functionName) => ReplaceMethodWithFunction(ref line, methodName, functionName);
 }

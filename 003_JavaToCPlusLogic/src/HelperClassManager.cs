@@ -1,5 +1,3 @@
-using JavaToCPlusTranslator;
-
 /// <summary>
 /// All state is static and shared by every conversion in the process. A request stays until it is
 /// written or cleared.
@@ -38,6 +36,8 @@ public static class HelperClassManager
         HelperClassTypes.TryAdd(HelperClassEnum.StringBuilderHelper, new(HelperClasses.StringBuilderHelperClassName, HelperClasses.StringBuilderHelperClassFileName, ""));
         HelperClassTypes.TryAdd(HelperClassEnum.StringHelper, new(HelperClasses.StringHelperClassName, HelperClasses.StringHelperClassFileName, ""));
         HelperClassTypes.TryAdd(HelperClassEnum.VectorHelper, new(HelperClasses.VectorHelperClassName, HelperClasses.VectorHelperClassFileName, HelperClasses.VectorHelperClassText));
+        // Its text depends on the element types registered, so it is taken at write time.
+        HelperClassTypes.TryAdd(HelperClassEnum.RectangularVectors, new(RectangularVectors.ClassName, RectangularVectors.FileName, ""));
     }
 
 
@@ -106,70 +106,70 @@ public static class HelperClassManager
             {
                 // Assigning rather than appending discards any text left from an earlier write or
                 // from AddedHelperClasses.
-                HelperClassTypes[e].OutputText = "\r\n\r\n" + CommentHelper.CommentHeaderStart + " Helper class added by " + AppCore.CurrentProductName + ":";
+                HelperClassTypes[e].OutputText = "\r\n\r\n" + CommentSyntax.LineCommentPrefix + " Helper class added by " + AppCore.CurrentProductName + ":";
 
                 if (e == HelperClassEnum.ExceptionHelper)
-                    HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + Exceptions.NewCPlusExceptionClass;
+                    HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + ExceptionHelper.ExceptionHelperClassText;
 
                 else if (e == HelperClassEnum.StringHelper)
                 {
                     // A string type option outside these five leaves only the comment line, with
                     // no helper text.
-                    if (Options.Current.StringTypeOption == StringTypeOption.StdWString)
+                    if (Options.CPlusOptions.StringType == StringTypeOption.StdWString)
                         HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.StringHelperClassTextForWideStringOption;
-                    else if (Options.Current.StringTypeOption == StringTypeOption.StdString)
+                    else if (Options.CPlusOptions.StringType == StringTypeOption.StdString)
                         HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.StringHelperClassTextForNarrowStringOption;
-                    else if (Options.Current.StringTypeOption == StringTypeOption.StdU8String)
+                    else if (Options.CPlusOptions.StringType == StringTypeOption.StdU8String)
                         HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.StringHelperClassTextForU8StringOption;
-                    else if (Options.Current.StringTypeOption == StringTypeOption.StdU16String)
+                    else if (Options.CPlusOptions.StringType == StringTypeOption.StdU16String)
                         HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.StringHelperClassTextForU16StringOption;
-                    else if (Options.Current.StringTypeOption == StringTypeOption.StdU32String)
+                    else if (Options.CPlusOptions.StringType == StringTypeOption.StdU32String)
                         HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.StringHelperClassTextForU32StringOption;
                 }
 
                 else if (e == HelperClassEnum.StringBuilderHelper)
                 {
-                    if (Options.Current.UseSmartPointers)
+                    if (Options.CPlusOptions.UseSmartPointers)
                     {
-                        if (Options.Current.StringTypeOption == StringTypeOption.StdWString)
+                        if (Options.CPlusOptions.StringType == StringTypeOption.StdWString)
                             HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.StringBuilderHelperClassTextForWideStringOptionSmartPointerVersion;
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdString)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdString)
                             HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.StringBuilderHelperClassTextForNarrowStringOptionSmartPointerVersion;
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdU8String)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdU8String)
                             HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.StringBuilderHelperClassTextForU8StringOptionSmartPointerVersion;
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdU16String)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdU16String)
                             HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.StringBuilderHelperClassTextForU16StringOptionSmartPointerVersion;
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdU32String)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdU32String)
                             HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.StringBuilderHelperClassTextForU32StringOptionSmartPointerVersion;
                     }
                     else
                     {
                         // Only the smart pointer texts are kept. The raw pointer form is derived
                         // from them.
-                        if (Options.Current.StringTypeOption == StringTypeOption.StdWString)
+                        if (Options.CPlusOptions.StringType == StringTypeOption.StdWString)
                             HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperTextUtilities.ConvertToRawPointerVersion(HelperClasses.StringBuilderHelperClassTextForWideStringOptionSmartPointerVersion);
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdString)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdString)
                             HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperTextUtilities.ConvertToRawPointerVersion(HelperClasses.StringBuilderHelperClassTextForNarrowStringOptionSmartPointerVersion);
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdU8String)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdU8String)
                             HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperTextUtilities.ConvertToRawPointerVersion(HelperClasses.StringBuilderHelperClassTextForU8StringOptionSmartPointerVersion);
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdU16String)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdU16String)
                             HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperTextUtilities.ConvertToRawPointerVersion(HelperClasses.StringBuilderHelperClassTextForU16StringOptionSmartPointerVersion);
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdU32String)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdU32String)
                             HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperTextUtilities.ConvertToRawPointerVersion(HelperClasses.StringBuilderHelperClassTextForU32StringOptionSmartPointerVersion);
                     }
                 }
 
                 else if (e == HelperClassEnum.FileSystem)
                 {
-                    if (Options.Current.StringTypeOption == StringTypeOption.StdWString)
+                    if (Options.CPlusOptions.StringType == StringTypeOption.StdWString)
                         HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.FileSystemHelperClassTextForWideStringOption;
-                    else if (Options.Current.StringTypeOption == StringTypeOption.StdString)
+                    else if (Options.CPlusOptions.StringType == StringTypeOption.StdString)
                         HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.FileSystemHelperClassTextForNarrowStringOption;
-                    else if (Options.Current.StringTypeOption == StringTypeOption.StdU8String)
+                    else if (Options.CPlusOptions.StringType == StringTypeOption.StdU8String)
                         HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.FileSystemHelperClassTextForU8StringOption;
-                    else if (Options.Current.StringTypeOption == StringTypeOption.StdU16String)
+                    else if (Options.CPlusOptions.StringType == StringTypeOption.StdU16String)
                         HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.FileSystemHelperClassTextForU16StringOption;
-                    else if (Options.Current.StringTypeOption == StringTypeOption.StdU32String)
+                    else if (Options.CPlusOptions.StringType == StringTypeOption.StdU32String)
                         HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + HelperClasses.FileSystemHelperClassTextForU32StringOption;
                 }
 
@@ -181,6 +181,9 @@ public static class HelperClassManager
 
                 else if (e == HelperClassEnum.Scanner)
                     HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + Scanner.SourceText;
+
+                else if (e == HelperClassEnum.RectangularVectors)
+                    HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + RectangularVectors.ClassText;
 
                 else if (e == HelperClassEnum.MathTanHelper)
                     HelperClassTypes[e].OutputText = HelperClassTypes[e].OutputText + "\r\n\r\n" + MathTanHelper.SourceFileText;
@@ -219,63 +222,63 @@ public static class HelperClassManager
                     // Unlike WriteAddedHelperClasses, no "Helper class added by" comment line is
                     // put in front, since each text becomes its own file.
                     if (i == HelperClassEnum.ExceptionHelper)
-                        HelperClassTypes[i].OutputText = Exceptions.NewCPlusExceptionClass;
+                        HelperClassTypes[i].OutputText = ExceptionHelper.ExceptionHelperClassText;
 
                     else if (i == HelperClassEnum.StringHelper)
                     {
-                        if (Options.Current.StringTypeOption == StringTypeOption.StdWString)
+                        if (Options.CPlusOptions.StringType == StringTypeOption.StdWString)
                             HelperClassTypes[i].OutputText = HelperClasses.StringHelperClassTextForWideStringOption;
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdString)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdString)
                             HelperClassTypes[i].OutputText = HelperClasses.StringHelperClassTextForNarrowStringOption;
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdU8String)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdU8String)
                             HelperClassTypes[i].OutputText = HelperClasses.StringHelperClassTextForU8StringOption;
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdU16String)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdU16String)
                             HelperClassTypes[i].OutputText = HelperClasses.StringHelperClassTextForU16StringOption;
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdU32String)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdU32String)
                             HelperClassTypes[i].OutputText = HelperClasses.StringHelperClassTextForU32StringOption;
                     }
 
                     else if (i == HelperClassEnum.StringBuilderHelper)
                     {
-                        if (Options.Current.UseSmartPointers)
+                        if (Options.CPlusOptions.UseSmartPointers)
                         {
-                            if (Options.Current.StringTypeOption == StringTypeOption.StdWString)
+                            if (Options.CPlusOptions.StringType == StringTypeOption.StdWString)
                                 HelperClassTypes[i].OutputText = HelperClasses.StringBuilderHelperClassTextForWideStringOptionSmartPointerVersion;
-                            else if (Options.Current.StringTypeOption == StringTypeOption.StdString)
+                            else if (Options.CPlusOptions.StringType == StringTypeOption.StdString)
                                 HelperClassTypes[i].OutputText = HelperClasses.StringBuilderHelperClassTextForNarrowStringOptionSmartPointerVersion;
-                            else if (Options.Current.StringTypeOption == StringTypeOption.StdU8String)
+                            else if (Options.CPlusOptions.StringType == StringTypeOption.StdU8String)
                                 HelperClassTypes[i].OutputText = HelperClasses.StringBuilderHelperClassTextForU8StringOptionSmartPointerVersion;
-                            else if (Options.Current.StringTypeOption == StringTypeOption.StdU16String)
+                            else if (Options.CPlusOptions.StringType == StringTypeOption.StdU16String)
                                 HelperClassTypes[i].OutputText = HelperClasses.StringBuilderHelperClassTextForU16StringOptionSmartPointerVersion;
-                            else if (Options.Current.StringTypeOption == StringTypeOption.StdU32String)
+                            else if (Options.CPlusOptions.StringType == StringTypeOption.StdU32String)
                                 HelperClassTypes[i].OutputText = HelperClasses.StringBuilderHelperClassTextForU32StringOptionSmartPointerVersion;
                         }
                         else
                         {
-                            if (Options.Current.StringTypeOption == StringTypeOption.StdWString)
+                            if (Options.CPlusOptions.StringType == StringTypeOption.StdWString)
                                 HelperClassTypes[i].OutputText = HelperTextUtilities.ConvertToRawPointerVersion(HelperClasses.StringBuilderHelperClassTextForWideStringOptionSmartPointerVersion);
-                            else if (Options.Current.StringTypeOption == StringTypeOption.StdString)
+                            else if (Options.CPlusOptions.StringType == StringTypeOption.StdString)
                                 HelperClassTypes[i].OutputText = HelperTextUtilities.ConvertToRawPointerVersion(HelperClasses.StringBuilderHelperClassTextForNarrowStringOptionSmartPointerVersion);
-                            else if (Options.Current.StringTypeOption == StringTypeOption.StdU8String)
+                            else if (Options.CPlusOptions.StringType == StringTypeOption.StdU8String)
                                 HelperClassTypes[i].OutputText = HelperTextUtilities.ConvertToRawPointerVersion(HelperClasses.StringBuilderHelperClassTextForU8StringOptionSmartPointerVersion);
-                            else if (Options.Current.StringTypeOption == StringTypeOption.StdU16String)
+                            else if (Options.CPlusOptions.StringType == StringTypeOption.StdU16String)
                                 HelperClassTypes[i].OutputText = HelperTextUtilities.ConvertToRawPointerVersion(HelperClasses.StringBuilderHelperClassTextForU16StringOptionSmartPointerVersion);
-                            else if (Options.Current.StringTypeOption == StringTypeOption.StdU32String)
+                            else if (Options.CPlusOptions.StringType == StringTypeOption.StdU32String)
                                 HelperClassTypes[i].OutputText = HelperTextUtilities.ConvertToRawPointerVersion(HelperClasses.StringBuilderHelperClassTextForU32StringOptionSmartPointerVersion);
                         }
                     }
 
                     else if (i == HelperClassEnum.FileSystem)
                     {
-                        if (Options.Current.StringTypeOption == StringTypeOption.StdWString)
+                        if (Options.CPlusOptions.StringType == StringTypeOption.StdWString)
                             HelperClassTypes[i].OutputText = HelperClasses.FileSystemHelperClassTextForWideStringOption;
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdString)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdString)
                             HelperClassTypes[i].OutputText = HelperClasses.FileSystemHelperClassTextForNarrowStringOption;
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdU8String)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdU8String)
                             HelperClassTypes[i].OutputText = HelperClasses.FileSystemHelperClassTextForU8StringOption;
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdU16String)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdU16String)
                             HelperClassTypes[i].OutputText = HelperClasses.FileSystemHelperClassTextForU16StringOption;
-                        else if (Options.Current.StringTypeOption == StringTypeOption.StdU32String)
+                        else if (Options.CPlusOptions.StringType == StringTypeOption.StdU32String)
                             HelperClassTypes[i].OutputText = HelperClasses.FileSystemHelperClassTextForU32StringOption;
                     }
 
@@ -288,6 +291,9 @@ public static class HelperClassManager
                     else if (i == HelperClassEnum.Scanner)
                         HelperClassTypes[i].OutputText = Scanner.SourceText;
 
+                    else if (i == HelperClassEnum.RectangularVectors)
+                        HelperClassTypes[i].OutputText = RectangularVectors.ClassText;
+
                     else if (i == HelperClassEnum.MathTanHelper)
                         HelperClassTypes[i].OutputText = MathTanHelper.SourceFileText;
 
@@ -296,10 +302,10 @@ public static class HelperClassManager
 
                     if (ConversionSettings.PutHelperClassesInNamespace)
                         HelperClassTypes[i].OutputText = HelperTextUtilities.WrapInNamespace(HelperClassTypes[i].OutputText, HelperClassTypes[i].ConvertedClassFilePath);
-                    else if (Options.Current.UsePragmaOnce)
+                    else if (Options.CPlusOptions.UsePragmaOnce)
                         HelperClassTypes[i].OutputText = "#pragma once\r\n\r\n" + HelperClassTypes[i].OutputText;
                     else
-                        HelperClassTypes[i].OutputText = JavaConversion.AddHeaderGuard(HelperClassTypes[i].OutputText, HelperClassTypes[i].HelperClassFileName);//Add ifndef statements
+                        HelperClassTypes[i].OutputText = IncludeGuards.AddIncludeGuards(HelperClassTypes[i].OutputText, HelperClassTypes[i].HelperClassFileName);//Add ifndef statements
 
                     // In order to output newly added helper classes the HelperClassTypes[i].HelperClassAdded is cleared at
                     // the end of WriteAddedHelperClasses().  This allows them to be found and written after the
@@ -372,7 +378,7 @@ public static class HelperClassManager
                 // configured header extension.
                 ConvertedClassFilePath = ProjectPaths.GetNewConvertedClassFilePath(HelperClassFileName);
                 // For example, with a header extension of ".hpp", "Foo.h" becomes "Foo.hpp".
-                HelperClassFileName = HelperClassFileName.Replace(".h", Options.Current.HeaderFileExtension);
+                HelperClassFileName = HelperClassFileName.Replace(".h", Options.CPlusOptions.HeaderFileExtension);
             }
         }
 
@@ -385,4 +391,10 @@ public static class HelperClassManager
             RequestingConverters.Add(ConverterContext.Current.ConverterName);
         }
     }
+
+    // Type.cs requests helper classes as HelperUsage.Add.
+    internal static void Add(HelperClassEnum helperClass) => AddHelperClass(helperClass);
+
+    // ConversionLifecycle asks whether a helper class is requested as HelperClassUsage.IsRequired.
+    internal static bool IsRequired(HelperClassEnum helperClass) => IsHelperClassAdded(helperClass);
 }

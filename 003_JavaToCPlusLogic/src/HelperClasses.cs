@@ -1685,4 +1685,15 @@ internal static class HelperClasses
                    "};";
         }
     }
+
+    /// <summary>
+    /// Requests a helper class for the current conversion (HelperClassManager.AddHelperClass).
+    /// </summary>
+    public static void Require(LorriVik.HelperClass helperClass) => HelperClassManager.AddHelperClass(helperClass);
+
+    /// <summary>
+    /// A method mangler rule that rewrites a Java library call into a call of the C++ StringHelper
+    /// requests that helper class.
+    /// </summary>
+    public static void FlagRequired() => HelperClassManager.AddHelperClass(LorriVik.HelperClass.StringHelper);
 }

@@ -1,3 +1,4 @@
+global using ImportResolver = ImportManager;
 using System;
 using System.Collections.Generic;
 
@@ -60,7 +61,7 @@ internal static class ImportManager
     {
         string fullName = (packageName.Length > 0 ? packageName + "." : "") + typeName;
         MiscellaneousStatements typeInfo = ElvaLin_g2456._g2420.FindDataTypeExact(fullName);
-        if (typeInfo != null && typeInfo._g494(out List<string> assemblyFiles))
+        if (typeInfo != null && typeInfo.TryGetVariableNames(out List<string> assemblyFiles))
         {
             return assemblyFiles;
         }
@@ -88,13 +89,13 @@ internal static class ImportManager
                 string simpleName = typeName.Substring(lastDotPos + 1);
                 if (package.ContainsTypeName(simpleName))
                 {
-                    int genericArgCount = genericArgs.Length > 0 ? _g944._g953(genericArgs) : 0;
+                    int genericArgCount = genericArgs.Length > 0 ? TypeArgumentLogic.CountArguments(genericArgs) : 0;
                     string fullName = (candidatePackage.Length > 0 ? candidatePackage + "." : "") + simpleName;
                     List<NestedTypeReference>? typeMembers;
                     MiscellaneousStatements typeInfo = ElvaLin_g2456._g2420.FindDataTypeExact(fullName, genericArgCount);
                     if (typeInfo != null)
                     {
-                        typeMembers = typeInfo._g363;
+                        typeMembers = typeInfo.AccessSpecifiers;
                     }
                     else
                     {
@@ -113,18 +114,18 @@ internal static class ImportManager
         }
         // A known package that lacks the type ends in false with no global lookup. Names matched
         // by the "System" check are skipped as well.
-        if (!packageFound && !Copyright_LorriVik_g501._g508(typeName, "System"))
+        if (!packageFound && !StringExtensions.StartsWithOrdinal(typeName, "System"))
         {
-            int genericArgCount = genericArgs.Length > 0 ? _g944._g953(genericArgs) : 0;
+            int genericArgCount = genericArgs.Length > 0 ? TypeArgumentLogic.CountArguments(genericArgs) : 0;
             bool nameFound = ElvaLin_g2456._g2420.IsDataType(typeName, genericArgCount, out MiscellaneousStatements typeInfo);
             // A non-generic name can also pass the second check when the lookup failed, leaving
             // typeInfo null.
-            if (nameFound || (genericArgCount == 0 && _g1945.Copyright_LorriVik_g2006(typeName)))
+            if (nameFound || (genericArgCount == 0 && TypeLookup.IsBuiltInType(typeName)))
             {
                 List<NestedTypeReference>? typeMembers;
                 if (typeInfo != null)
                 {
-                    typeMembers = typeInfo._g363;
+                    typeMembers = typeInfo.AccessSpecifiers;
                 }
                 else
                 {
@@ -242,5 +243,59 @@ internal static class ImportManager
         {
             return importedNames;
         }
+    }
+
+    // The names the conversion lifecycle uses for the members above.
+    internal static void Initialize() => Reset();
+
+    internal static void Release() => ClearImports();
+
+    /// <summary>
+    /// True when the type was imported by its name, or by a qualified import ending in "." + name.
+    /// </summary>
+    internal static bool IsKnownType(string typeName) => GetImport(typeName).Length > 0 || importedNames.Contains(typeName);
+
+    /// <summary>
+    /// The qualified import that ends in "." + typeName, "" when there is none.
+    /// </summary>
+    internal static string GetImport(string typeName)
+    {
+        foreach (string importName in importedNames)
+        {
+            if (importName.EndsWith("." + typeName, StringComparison.Ordinal))
+                return importName;
+        }
+        return "";
+    }
+
+    /// <summary>
+    /// True when the type fullName, whose simple name is name, was imported by itself or through
+    /// an import of its whole package.
+    /// </summary>
+    internal static bool IsImported(string name, string fullName)
+    {
+        if (importedNames.Contains(fullName))
+            return true;
+        int dot = fullName.Length - name.Length - 1;
+        return dot > 0 && fullName[dot] == '.' && importedNames.Contains(fullName.Substring(0, dot));
+    }
+
+    /// <summary>
+    /// True when the name at index is qualified: a '.' or "::" comes right before it (spaces
+    /// allowed), or, with includeFollowing, right after it.
+    /// </summary>
+    internal static bool IsQualified(string text, int index, string name, bool includeFollowing)
+    {
+        int before = index - 1;
+        while (before >= 0 && char.IsWhiteSpace(text[before]))
+            before--;
+        if (before >= 0 && (text[before] == '.' || (text[before] == ':' && before > 0 && text[before - 1] == ':')))
+            return true;
+        if (!includeFollowing)
+            return false;
+        int after = index + name.Length;
+        while (after < text.Length && char.IsWhiteSpace(text[after]))
+            after++;
+        return after < text.Length && (text[after] == '.' || (text[after] == ':' && after + 1 < text.Length && text[after + 1] == ':'));
     }
 }

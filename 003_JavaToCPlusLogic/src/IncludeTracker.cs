@@ -134,4 +134,22 @@ internal sealed class IncludeTracker
 		Add("<stdexcept>");
 		Add("<utility>");
 	}
+
+	/// <summary>
+	/// Appends an include line for each collected header, in the order they were collected.
+	/// </summary>
+	public void AddIncludes(ref string includes)
+	{
+		foreach (string header in headers)
+			includes += "#include " + header + "\r\n";
+	}
+
+	/// <summary>
+	/// A method converted to a template checks its type arguments with static_assert and
+	/// std::is_base_of, which need the type traits.
+	/// </summary>
+	public void MarkTemplatesUsed()
+	{
+		Add("<type_traits>");
+	}
 }

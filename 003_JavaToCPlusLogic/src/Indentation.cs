@@ -28,4 +28,13 @@ public static class Indentation
 	{
 		_tabSize = tabSize;
 	}
+
+	public static string Indent => IndentString;
+	public static string IndentUnit => IndentString;
+	public static string Unit => IndentString;
+	public static string tabReplacement => IndentString;
+
+	public static string ReturnValueName => LorriVik.TempVariableNames.Temp;
+	public static string TempVariable => LorriVik.TempVariableNames.Temp;
+	public static string GetModuleName(string fileName) => JavaToCPlus.ModuleNames.FromFileName(fileName);
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using JavaToCPlusLogic.ConvertMainlyMethodBodyMisc;
 
 internal static class JavaToCPlusMessages
 {
@@ -8,59 +9,59 @@ internal static class JavaToCPlusMessages
 	/// Dictionary.Add throws on a duplicate key, so every key added here must differ from every key
 	/// the three registries above have already added.
 	/// </summary>
-	public static void AddMessages(Dictionary<ConversionIssue, ConvertComment> messages)
+	public static void AddMessages(Dictionary<Copyright_LorriVik_g186, _g187> messages)
 	{
-		Copyright_LorriVik_g1316._g1324(messages);
-		_g640.Copyright_LorriVik_g641(messages);
-		_g1167.Copyright_LorriVik_g641(messages);
+		ConversionNotes.RegisterMessages(messages);
+		JavaConversionMessages.AddMessages(messages);
+		LanguageFeatureMessages.AddMessages(messages);
 
-		messages.Add(ConversionIssue.NotAllowedToSpecifyArgumentIndexInFormatSpecifiers, new ConvertComment("Unlike Java, C++ does not allow you to specify the argument index (e.g., ...) in format specifiers:", _g1315.Task, false));
-		messages.Add(ConversionIssue.EnumMemberValueSpecificClassBody, new ConvertComment("Enum value-specific class bodies are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(ConversionIssue.EnumMemberLambdaInConstructorCall, new ConvertComment("Enum value constructions containing lambdas are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(ConversionIssue.StaticInitializerButNoClass, new ConvertComment("This static initializer block is converted to a static constructor, but there is no current class:", _g1315.Note, false));
-		messages.Add(ConversionIssue.RecordsNotConverted, new ConvertComment("Java 'records' are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(ConversionIssue.MembersCannotBeNamedSameAsEnclosingType, new ConvertComment("Members cannot have the same name as their enclosing type:", _g1315.Note, false));
-		messages.Add(ConversionIssue.FieldCannotBeNamedSameAsMethod, new ConvertComment("Field name conflicts with a method name of the current type:", _g1315.Note, false));
-		messages.Add(ConversionIssue.MethodNameConflictsWithOtherMethodName, new ConvertComment("Method name conflicts with another method's changed name:", _g1315.Note, false));
-		messages.Add(ConversionIssue.StringIdentityNotConverted, new ConvertComment("Cannot test for object identity between 2 string objects in C++:", _g1315.Task, false));
-		messages.Add(ConversionIssue.WildcardGenericsInConstructorParametersSimplified, new ConvertComment("Wildcard generics in method parameters are not converted:", _g1315.Task, true));
-		messages.Add(ConversionIssue.MethodReferenceConstructorSyntax, new ConvertComment("Method reference constructor syntax is not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(ConversionIssue.MethodReferenceArbitraryObjectSyntax, new ConvertComment("Method reference arbitrary object instance method syntax is not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(ConversionIssue.RectangularArrayInitialization, new ConvertComment("The following call to the '" + _g1168._g1173 + "' helper class reproduces the rectangular array initialization that is automatic in Java:", _g1315.Note, true));
-		messages.Add(ConversionIssue.IteratorContext, new ConvertComment("Java iterators are only converted within the context of 'while' and 'for' loops:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NotAllowedToSpecifyArgumentIndexInFormatSpecifiers, new _g187("Unlike Java, C++ does not allow you to specify the argument index (e.g., ...) in format specifiers:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.EnumMemberValueSpecificClassBody, new _g187("Enum value-specific class bodies are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.EnumMemberLambdaInConstructorCall, new _g187("Enum value constructions containing lambdas are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.StaticInitializerButNoClass, new _g187("This static initializer block is converted to a static constructor, but there is no current class:", _g1315.Note, false));
+		messages.Add(Copyright_LorriVik_g186.RecordsNotConverted, new _g187("Java 'records' are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.MembersCannotBeNamedSameAsEnclosingType, new _g187("Members cannot have the same name as their enclosing type:", _g1315.Note, false));
+		messages.Add(Copyright_LorriVik_g186.FieldCannotBeNamedSameAsMethod, new _g187("Field name conflicts with a method name of the current type:", _g1315.Note, false));
+		messages.Add(Copyright_LorriVik_g186.MethodNameConflictsWithOtherMethodName, new _g187("Method name conflicts with another method's changed name:", _g1315.Note, false));
+		messages.Add(Copyright_LorriVik_g186.StringIdentityNotConverted, new _g187("Cannot test for object identity between 2 string objects in C++:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.WildcardGenericsInConstructorParametersSimplified, new _g187("Wildcard generics in method parameters are not converted:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.MethodReferenceConstructorSyntax, new _g187("Method reference constructor syntax is not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.MethodReferenceArbitraryObjectSyntax, new _g187("Method reference arbitrary object instance method syntax is not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.RectangularArrayInitialization, new _g187("The following call to the '" + RectangularVectors.ClassName + "' helper class reproduces the rectangular array initialization that is automatic in Java:", _g1315.Note, true));
+		messages.Add(Copyright_LorriVik_g186.IteratorContext, new _g187("Java iterators are only converted within the context of 'while' and 'for' loops:", _g1315.Task, false));
 		// Registered here because ProcessSwitchLine reports this note whenever it rewrites a
 		// switch on a string.
-		messages.Add(ConversionIssue.SwitchOnString, new ConvertComment("The following 'switch' operated on a string and was converted to C++ 'if-else' logic:", _g1315.Note, false));
-		messages.Add(ConversionIssue.MultiCatch, new ConvertComment("There is no equivalent in C++ to Java 'multi-catch' syntax:", _g1315.Task, false));
-		messages.Add(ConversionIssue.WildcardGenerics, new ConvertComment("Java wildcard generics are not converted to C++:", _g1315.Task, true));
-		messages.Add(ConversionIssue.MostJavaAnnotationsWillNotHaveDirectEquivalents, new ConvertComment("Most Java annotations will not have direct C++ equivalents:", _g1315.Task, true));
-		messages.Add(ConversionIssue.SwitchExpressionNotConverted, new ConvertComment("The following 'switch expression' was not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(ConversionIssue.AnnotationDefinitions, new ConvertComment("Annotation types are not converted:", _g1315.Task, false));
-		messages.Add(ConversionIssue.NoEquivalentToThisGenericConstraint, new ConvertComment("There is no C++ template equivalent to this generic constraint:", _g1315.Task, true));
-		messages.Add(ConversionIssue.NoEquivalentToCompareParameterOfSort, new ConvertComment("The 'Compare' parameter of std::sort produces a boolean value, while the Java Comparator parameter produces a tri-state result:", _g1315.Task, true));
-		messages.Add(ConversionIssue.ReadOnlyCollection, new ConvertComment("C++ has no equivalent to a 'final' collection which allows modification of internal state:", _g1315.Warning, true));
-		messages.Add(ConversionIssue.EnumField, new ConvertComment("Enum fields are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(ConversionIssue.EnumMethod, new ConvertComment("Enum methods are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(ConversionIssue.NonOrdinalEnumValueConstruction, new ConvertComment("Non-ordinal enum value constructions are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(ConversionIssue.MultithreadLocking, new ConvertComment("Multithread locking is not converted to C++ unless you choose one of the options on the 'Standard Library Options' dialog:", _g1315.Task, false));
-		messages.Add(ConversionIssue.JavaFormatSpecifierCannotBeConverted, new ConvertComment("The following line has a Java format specifier which cannot be directly translated to C++:", _g1315.Task, false));
-		messages.Add(ConversionIssue.NoEquivalentToClassMethod, new ConvertComment("There is no C++ equivalent to the Java 'class' method:", _g1315.Task, false));
-		messages.Add(ConversionIssue.StringCaseInsensitiveMethodsNotConverted, new ConvertComment("The following Java case-insensitive String method call is not converted:", _g1315.Task, false));
-		messages.Add(ConversionIssue.OnlySingleArgumentParseAndValueOfMethodsConverted, new ConvertComment("Only single-argument parse and valueOf methods are converted:", _g1315.Task, true));
-		messages.Add(ConversionIssue.JavaCollectionRemoveObjectMethodNotConverted, new ConvertComment("The Java Collection 'remove(Object)' method is not converted:", _g1315.Task, false));
-		messages.Add(ConversionIssue.NoEquivalentToVolatileVariables, new ConvertComment("'volatile' has a different meaning in C++:", _g1315.Task, true));
-		messages.Add(ConversionIssue.TryWithResourcesBlockReplaced, new ConvertComment("The following 'try with resources' block is replaced by its C++ equivalent:", _g1315.Note, true));
-		messages.Add(ConversionIssue.ConstructorOutsideOfClass, new ConvertComment("The following constructor is declared outside of its associated class:", _g1315.Warning, true));
-		messages.Add(ConversionIssue.DestructorOutsideOfClass, new ConvertComment("This method is a C++ destructor, but the class cannot be determined:", _g1315.Task, false));
-		messages.Add(ConversionIssue.NoEquivalentForToString, new ConvertComment("There is no C++ equivalent to 'toString':", _g1315.Task, false));
-		messages.Add(ConversionIssue.NoEquivalentForStringInsertUnlessAssigningToString, new ConvertComment("There is no C++ equivalent to the Java String 'insert' method unless assigning to the string instance:", _g1315.Task, false));
-		messages.Add(ConversionIssue.NoEquivalentToJavaStringMethod, new ConvertComment("There is no direct C++ equivalent to this Java String method:", _g1315.Task, false));
-		messages.Add(ConversionIssue.JavaNativeDeclarationConvertedViaDeclspec, new ConvertComment("The following Java 'native' declaration was converted using the Microsoft-specific __declspec(dllimport):", _g1315.Note, false));
-		messages.Add(ConversionIssue.ReplaceUnknownWithDllName, new ConvertComment("Replace 'unknown' with the appropriate dll name:", _g1315.Task, false));
-		messages.Add(ConversionIssue.ImportStaticCannotBeConverted, new ConvertComment("The Java 'import static' statement cannot be converted to C++:", _g1315.Task, false));
-		messages.Add(ConversionIssue.LocalClasses, new ConvertComment("Local classes are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(ConversionIssue.NoCurrentClassCanBeDetermined, new ConvertComment("No current class can be determined:", _g1315.Task, false));
-		messages.Add(ConversionIssue.NoBaseClassCanBeDetermined, new ConvertComment("No base class can be determined:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.SwitchOnString, new _g187("The following 'switch' operated on a string and was converted to C++ 'if-else' logic:", _g1315.Note, false));
+		messages.Add(Copyright_LorriVik_g186.MultiCatch, new _g187("There is no equivalent in C++ to Java 'multi-catch' syntax:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.WildcardGenerics, new _g187("Java wildcard generics are not converted to C++:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.MostJavaAnnotationsWillNotHaveDirectEquivalents, new _g187("Most Java annotations will not have direct C++ equivalents:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.SwitchExpressionNotConverted, new _g187("The following 'switch expression' was not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.AnnotationDefinitions, new _g187("Annotation types are not converted:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentToThisGenericConstraint, new _g187("There is no C++ template equivalent to this generic constraint:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentToCompareParameterOfSort, new _g187("The 'Compare' parameter of std::sort produces a boolean value, while the Java Comparator parameter produces a tri-state result:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.ReadOnlyCollection, new _g187("C++ has no equivalent to a 'final' collection which allows modification of internal state:", _g1315.Warning, true));
+		messages.Add(Copyright_LorriVik_g186.EnumField, new _g187("Enum fields are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.EnumMethod, new _g187("Enum methods are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NonOrdinalEnumValueConstruction, new _g187("Non-ordinal enum value constructions are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.MultithreadLocking, new _g187("Multithread locking is not converted to C++ unless you choose one of the options on the 'Standard Library Options' dialog:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.JavaFormatSpecifierCannotBeConverted, new _g187("The following line has a Java format specifier which cannot be directly translated to C++:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentToClassMethod, new _g187("There is no C++ equivalent to the Java 'class' method:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.StringCaseInsensitiveMethodsNotConverted, new _g187("The following Java case-insensitive String method call is not converted:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.OnlySingleArgumentParseAndValueOfMethodsConverted, new _g187("Only single-argument parse and valueOf methods are converted:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.JavaCollectionRemoveObjectMethodNotConverted, new _g187("The Java Collection 'remove(Object)' method is not converted:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentToVolatileVariables, new _g187("'volatile' has a different meaning in C++:", _g1315.Task, true));
+		messages.Add(Copyright_LorriVik_g186.TryWithResourcesBlockReplaced, new _g187("The following 'try with resources' block is replaced by its C++ equivalent:", _g1315.Note, true));
+		messages.Add(Copyright_LorriVik_g186.ConstructorOutsideOfClass, new _g187("The following constructor is declared outside of its associated class:", _g1315.Warning, true));
+		messages.Add(Copyright_LorriVik_g186.DestructorOutsideOfClass, new _g187("This method is a C++ destructor, but the class cannot be determined:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentForToString, new _g187("There is no C++ equivalent to 'toString':", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentForStringInsertUnlessAssigningToString, new _g187("There is no C++ equivalent to the Java String 'insert' method unless assigning to the string instance:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoEquivalentToJavaStringMethod, new _g187("There is no direct C++ equivalent to this Java String method:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.JavaNativeDeclarationConvertedViaDeclspec, new _g187("The following Java 'native' declaration was converted using the Microsoft-specific __declspec(dllimport):", _g1315.Note, false));
+		messages.Add(Copyright_LorriVik_g186.ReplaceUnknownWithDllName, new _g187("Replace 'unknown' with the appropriate dll name:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.ImportStaticCannotBeConverted, new _g187("The Java 'import static' statement cannot be converted to C++:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.LocalClasses, new _g187("Local classes are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoCurrentClassCanBeDetermined, new _g187("No current class can be determined:", _g1315.Task, false));
+		messages.Add(Copyright_LorriVik_g186.NoBaseClassCanBeDetermined, new _g187("No base class can be determined:", _g1315.Task, false));
 	}
 }
 
@@ -85,14 +86,14 @@ internal static class JavaToCPlusTypes
 	{
 		foreach (KeyValuePair<string, string> kvp in _clrTypes)
 		{
-			typeName = _g1542._g1577(typeName, kvp.Key, kvp.Value, true, true);
+			typeName = StringHelper.ReplaceWord(typeName, kvp.Key, kvp.Value, true, true);
 		}
 		return typeName;
 	}
 
 	public static bool IsValueType(string typeName)
 	{
-		if (_g845._g848(typeName))
+		if (_g845.IsStackAllocatedType(typeName))
 		{
 			return true;
 		}
@@ -113,25 +114,25 @@ internal static class JavaToCPlusTypes
 		{
 			return true;
 		}
-		if (Copyright_LorriVik_g501._g508(typeName, "std."))
+		if (StringExtensions.StartsWithOrdinal(typeName, "std."))
 		{
 			return true;
 		}
 
-		if (typeName == _g643._g719 || Copyright_LorriVik_g501._g510(typeName, "." + _g643._g719))
+		if (typeName == _g643.StaticConstructorClassName || StringExtensions.EndsWithOrdinal(typeName, "." + _g643.StaticConstructorClassName))
 		{
 			return true;
 		}
 
 		// Strings and objects are reference types. Names with no category pass only the checks
 		// listed under None. Every other category falls through to true.
-		switch (_g1945._g2008(typeName))
+		switch (TypeLookup.GetPrimitiveType(typeName))
 		{
-			case PrimitiveType.String:
+			case _g152.String:
 				return false;
-			case PrimitiveType.Object:
+			case _g152.Object:
 				return false;
-			case PrimitiveType.None:
+			case _g152.None:
 				if (EnclosingTypes.Instance.IsAnyClassTypeParameter(typeName) || EnclosingTypes.Instance.IsMethodTypeParameter(typeName))
 				{
 					return true;
@@ -164,7 +165,7 @@ internal static class JavaToCPlusTypes
 		explicitArraySize = "";
 		remainder = "";
 		genericArguments = "";
-		typeName = _g962._g972(typeNameConversion, 0);
+		typeName = IdentifierHelper.GetQualifiedIdentifierForwards(typeNameConversion, 0);
 		if (typeName.Length == 0)
 		{
 			return false;
@@ -173,9 +174,9 @@ internal static class JavaToCPlusTypes
 		// The remainder keeps its leading separator, which the space test below depends on.
 		remainder = typeNameConversion.Substring(typeName.Length);
 
-		if (_g1542._g1558(remainder, 0, '<', true))
+		if (StringHelper.StartsWithAt(remainder, 0, '<', true))
 		{
-			int openAngle = _g1542.Copyright_LorriVik_g1581(remainder, '<', 0);
+			int openAngle = StringHelper.IndexOfCode(remainder, '<', 0);
 
 			if (openAngle > -1)
 			{
@@ -189,7 +190,7 @@ internal static class JavaToCPlusTypes
 				// Handle nested types...
 				if (remainder.Length > closeAngle + 1 && remainder[closeAngle + 1] == '.')
 				{
-					string nested = ExpressionHelper.GetRightOperand(remainder, closeAngle + 1, _g1705.UnaryOps);
+					string nested = ExpressionHelper.GetRightOperand(remainder, closeAngle + 1, OperatorPrecedence.UnaryOps);
 					dotNetGenericArguments += "." + nested;
 					genericArguments += "." + nested;
 					// The dot and the nested name are removed before the generic span is removed,
@@ -202,7 +203,7 @@ internal static class JavaToCPlusTypes
 			}
 		}
 
-		if (_g1542._g1558(remainder, 0, '[', true))
+		if (StringHelper.StartsWithAt(remainder, 0, '[', true))
 		{
 			int openCurly = remainder.IndexOf('[');
 			int closeCurly = BracketHelper.FindClosingSquareBracket(remainder, openCurly);
@@ -244,7 +245,7 @@ internal static class JavaToCPlusTypes
 		if (typeName.IndexOf('.') == -1 && ElvaLin_g2456._g2420.IsMethod(typeName))
 		{
 			bool caseDiffers;
-			string fullName = _g643.Copyright_LorriVik_g271(typeName, out caseDiffers);
+			string fullName = _g643.ResolveOuterType(typeName, out caseDiffers);
 			// An unqualified name is qualified only when a full name exists and its case differs.
 			// For example, "Foo" with the full name "ns" becomes "ns::Foo".
 			if (caseDiffers && fullName.Length > 0)
@@ -275,16 +276,16 @@ internal sealed class BlockState
 	private string _enumTypeName = "";
 	private bool _firstCase;
 
-	public BlockType State { get; private set; }
-	public TypeParseState Status { get; private set; }
+	public _g2148 State { get; private set; }
+	public _g850 Status { get; private set; }
 	public bool IsSwitchOnString { get; private set; }
 
 	public string IndentString { get; } = "";
 
-	public BlockState(BlockType state, _g2265 methodList, string normalIndentString)
+	public BlockState(_g2148 state, _g2265 methodList, string normalIndentString)
 	{
 		State = state;
-		Status = TypeParseState.HeaderState;
+		Status = _g850.HeaderState;
 		IndentString = normalIndentString;
 		// With no method list, the dll name stays empty and no dll lines are written.
 		if (methodList != null)
@@ -295,12 +296,12 @@ internal sealed class BlockState
 		}
 	}
 
-	public BlockState(BlockType state, string multilineComments, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
+	public BlockState(_g2148 state, string multilineComments, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
 	{
 		_multilineComments = multilineComments;
 	}
 
-	public BlockState(BlockType state, TypeParseState kind, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
+	public BlockState(_g2148 state, _g850 kind, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
 	{
 		Status = kind;
 	}
@@ -312,14 +313,14 @@ internal sealed class BlockState
 
 	public void WaitForClosingBrace()
 	{
-		Status = TypeParseState.WaitingForClosingBrace;
+		Status = _g850.WaitingForClosingBrace;
 	}
 
 	public void ChangeElseIfToElse()
 	{
-		if (State == BlockType.ElseIfBlock)
+		if (State == _g2148.ElseIfBlock)
 		{
-			State = BlockType.ElseBlock;
+			State = _g2148.ElseBlock;
 		}
 	}
 
@@ -334,14 +335,14 @@ internal sealed class BlockState
 
 		if (IsDefinitionState(State) && _dllName.Length > 0)
 		{
-			AppendLine(@out, Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + _dllName + _g1090.Copyright_LorriVik_g1131 + ":", true, lines, idx);
+			AppendLine(@out, Indentation.IndentString + _dllName + _g1090.ContinueLabelSuffix + ":", true, lines, idx);
 		}
 
 		@out.Append("\r\n" + openingBrace);
 
 		if (_dllName.Length > 0)
 		{
-			AppendLine(@out, _dllName + _g1090._g1132 + ":", false, lines, idx);
+			AppendLine(@out, _dllName + _g1090.BreakLabelSuffix + ":", false, lines, idx);
 		}
 
 		if (suffix.Length > 0)
@@ -365,7 +366,7 @@ internal sealed class BlockState
 			string methodName;
 			// An enum-typed expression makes its case labels qualified instead of turning the
 			// switch into if-else. A string type marks a string switch directly.
-			if (_g1945._g1649(_switchExpression, out typeName, out scope, out methodName, false, false))
+			if (TypeLookup.TryGetExpressionType(_switchExpression, out typeName, out scope, out methodName, false, false))
 			{
 				if (ElvaLin_g2456._g2420.IsEnumType(typeName))
 				{
@@ -373,7 +374,7 @@ internal sealed class BlockState
 				}
 				else
 				{
-					squareEmpty = _g1945._g2008(typeName) == PrimitiveType.String;
+					squareEmpty = TypeLookup.GetPrimitiveType(typeName) == PrimitiveType.String;
 				}
 			}
 
@@ -386,17 +387,17 @@ internal sealed class BlockState
 				{
 					IsSwitchOnString = true;
 					_firstCase = true;
-					Copyright_LorriVik_g1316._g1338(ConversionIssue.SwitchOnString);
+					ConversionNotes.Add(ConversionIssue.SwitchOnString);
 					// The switch header is replaced because each comparison moves into the
 					// generated if-else chain.
-					line = CommentHelper.ReplaceWithEmptyMultiLineComment(_g5._g7);
+					line = CommentHelper.ReplaceWithEmptyMultiLineComment(ConversionSettings.CurrentSourceLine);
 					int i;
 					if (CodeBlockHelper.FindInBlock(lines, "{", idx + 1, true, false, out i, "", false))
 					{
 						// The switch's own opening brace is dropped. The block then waits for its
 						// closing brace.
 						lines[i] = "ignore";
-						Status = TypeParseState.WaitingForClosingBrace;
+						Status = _g850.WaitingForClosingBrace;
 					}
 				}
 			}
@@ -407,18 +408,18 @@ internal sealed class BlockState
 	{
 		if (_enumTypeName.Length > 0)
 		{
-			string newLine = _g962._g969(line.TrimEnd(':', ' '), -1);
+			string newLine = IdentifierHelper.GetQualifiedIdentifierBackwards(line.TrimEnd(':', ' '), -1);
 			// Only unqualified labels are rewritten. For an enum Color, the label RED becomes
 			// Color::RED, and a label that already contains a dot is left unchanged.
 			if (newLine.Length > 0 && newLine.IndexOf('.') == -1)
 			{
-				line = _g1542._g1553(line) + Keywords.Case + " " + _enumTypeName + "::" + newLine + ":";
+				line = StringHelper.GetLeadingWhitespace(line) + Keywords.Case + " " + _enumTypeName + "::" + newLine + ":";
 				return;
 			}
 		}
 		else if (IsSwitchOnString)
 		{
-			Copyright_LorriVik_g1316._g1344();
+			ConversionNotes.ClearStatementNotes();
 
 			string prefix;
 			// The first case opens the chain. Every later case first closes the previous branch
@@ -434,7 +435,7 @@ internal sealed class BlockState
 				prefix = Keywords.ElseIf;
 			}
 
-			int index = Copyright_LorriVik_g501._g512(line, Keywords.Case);
+			int index = StringExtensions.IndexOfOrdinal(line, Keywords.Case);
 			string compareTo = line.Substring(index + Keywords.Case.Length).Trim().TrimEnd(':', ' ');
 
 			line = IndentString + prefix + " (" + _switchExpression + " == " + compareTo;
@@ -449,9 +450,9 @@ internal sealed class BlockState
 				searchIndex = ExpressionHelper.NextNonCommentLine(lines, searchIndex + 1);
 				if (searchIndex > -1)
 				{
-					if (_g1542._g1558(lines[searchIndex], 0, Keywords.Case, true, true))
+					if (StringHelper.StartsWithAt(lines[searchIndex], 0, Keywords.Case, true, true))
 					{
-						int caseIndex = Copyright_LorriVik_g501._g512(lines[searchIndex], Keywords.Case);
+						int caseIndex = StringExtensions.IndexOfOrdinal(lines[searchIndex], Keywords.Case);
 						string otherCompareTo = lines[searchIndex].Substring(caseIndex + Keywords.Case.Length).Trim();
 						CommentHelper.Remove(ref otherCompareTo, out string ignored);
 						otherCompareTo = otherCompareTo.TrimEnd(':', ' ');
@@ -471,7 +472,7 @@ internal sealed class BlockState
 					atLeastOneOtherSwitchCase = false;
 				}
 
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 				{
 					return;
 				}
@@ -485,7 +486,7 @@ internal sealed class BlockState
 
 			// Remove the braces directly following the case label...
 			int idx2 = ExpressionHelper.NextNonCommentLine(lines, idx + 1);
-			if (idx2 > -1 && _g1542._g1558(lines[idx2], 0, '{', true))
+			if (idx2 > -1 && StringHelper.StartsWithAt(lines[idx2], 0, '{', true))
 			{
 				int closeCurly = CodeBlockHelper.FindBlockEnd(lines, idx2);
 				if (closeCurly > -1)
@@ -518,9 +519,9 @@ internal sealed class BlockState
 		}
 	}
 
-	private static bool IsDefinitionState(BlockType state)
+	private static bool IsDefinitionState(_g2148 state)
 	{
-		if (state == BlockType.FieldDefinitions || state == BlockType.MethodDefinitions || state == BlockType.TopOfTreeMethodDefinitions)
+		if (state == _g2148.FieldDefinitions || state == _g2148.MethodDefinitions || state == _g2148.TopOfTreeMethodDefinitions)
 		{
 			return true;
 		}
@@ -548,7 +549,7 @@ internal sealed class BlockState
 				}
 				else
 				{
-					if (_g1542._g1558(@out[l], 0, '}', true))
+					if (StringHelper.StartsWithAt(@out[l], 0, '}', true))
 					{
 						addSemiColon = true;
 					}

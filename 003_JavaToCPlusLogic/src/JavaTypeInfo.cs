@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using WelveTor.Logic.Code;
 
 /// <summary>
 /// Type facts about Java library types that the conversion uses: known method return types,
@@ -17,7 +18,7 @@ public static class JavaTypeInfo
 		private readonly string declaringType;
 		private readonly string returnType;
 		private readonly FindEntry methodSignature;
-		private readonly Copyright_LorriVik.Type typeReplacement;
+		private readonly _g2344 typeReplacement;
 		/// <summary>
 		/// The argument count is used as both the minimum and the maximum, so only calls with
 		/// exactly that many arguments are matched.
@@ -27,30 +28,30 @@ public static class JavaTypeInfo
 			this.declaringType = declaringType;
 			this.returnType = returnType;
 			methodSignature = new FindEntry(methodName, true, false, false, parameterCount, parameterCount, false, isStatic, false);
-			string returnTypeText = _g2142._g2147(this.returnType);
-			typeReplacement = new Copyright_LorriVik.Type(this.returnType, returnTypeText, "", "", false, false, false, false, false);
+			string returnTypeText = JavaToCPlusTypes.ConvertTypeName(this.returnType);
+			typeReplacement = new _g2344(this.returnType, returnTypeText, "", "", false, false, false, false, false);
 			// Static methods with a declaring type also get a second entry under the name with
 			// "DorbevoNameManglePostfix" appended. An empty declaring type never gets this extra
 			// entry.
 			if (isStatic && this.declaringType.Length > 0)
 			{
-				_g1272 typeDetails = _g1300._g1305(this.declaringType, methodSignature.ReplacementIndexInSource, methodSignature.FullFind);
+				MethodMangler typeDetails = MethodManglers.GetMethodMangler(this.declaringType, methodSignature.ReplacementIndexInSource, methodSignature.FullFind);
 				if (!(typeDetails is null))
 				{
 					int argumentCount;
 					// An empty list gives zero arguments. Otherwise the count is the number of
 					// comma-separated items.
-					if (typeDetails._g1285.Length == 0)
+					if (typeDetails.NewArguments.Length == 0)
 						argumentCount = 0;
 					else
-						argumentCount = _g1542._g1578(typeDetails._g1285, ',', false).Count;
+						argumentCount = StringHelper.SplitTopLevel(typeDetails.NewArguments, ',', false).Count;
 					// When _g1279 is set, the extra entry is an instance method on the same
 					// declaring type. Otherwise it is static on _g1282, and that constructor
 					// repeats this lookup for the new entry.
-					if (typeDetails._g1279)
-						JavaTypeInfo.knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType(typeDetails._g1278 + "DorbevoNameManglePostfix", this.declaringType, false, argumentCount, this.returnType));
+					if (typeDetails.NewIsInstance)
+						JavaTypeInfo.knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType(typeDetails.NewName + "DorbevoNameManglePostfix", this.declaringType, false, argumentCount, this.returnType));
 					else
-						JavaTypeInfo.knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType(typeDetails._g1278 + "DorbevoNameManglePostfix", typeDetails._g1282, true, argumentCount, this.returnType));
+						JavaTypeInfo.knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType(typeDetails.NewName + "DorbevoNameManglePostfix", typeDetails.NewQualifier, true, argumentCount, this.returnType));
 				}
 			}
 		}
@@ -61,10 +62,10 @@ public static class JavaTypeInfo
 		public void Apply(ref string code, string scope, bool option)
 		{
 			int position=-1;
-			while ((position = _g1542.Copyright_LorriVik_g1581(code, methodSignature.FullFind, position + 1, true)) > -1)
+			while ((position = StringHelper.IndexOfCode(code, methodSignature.FullFind, position + 1, true)) > -1)
 			{
 				// Stops at once when _g43 is set, leaving any rewrites already made in code.
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 					return;
 				string match;
 				int start;
@@ -145,10 +146,10 @@ public static class JavaTypeInfo
 		// Each of the four patterns contains a '.', so code without one can skip these scans.
 		if (LanguageSettings.TargetIsCSharp && code.IndexOf('.') > -1)
 		{
-			code = _g1542._g1577(code, Keywords.NewKeyword + " java.sql.Timestamp(Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
-			code = _g1542._g1577(code, Keywords.NewKeyword + " java.sql.Timestamp(java.util.Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
-			code = _g1542._g1577(code, Keywords.NewKeyword + " Timestamp(Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
-			code = _g1542._g1577(code, Keywords.NewKeyword + " Timestamp(java.util.Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
+			code = StringHelper.ReplaceWord(code, Keywords.NewKeyword + " java.sql.Timestamp(Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
+			code = StringHelper.ReplaceWord(code, Keywords.NewKeyword + " java.sql.Timestamp(java.util.Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
+			code = StringHelper.ReplaceWord(code, Keywords.NewKeyword + " Timestamp(Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
+			code = StringHelper.ReplaceWord(code, Keywords.NewKeyword + " Timestamp(java.util.Calendar.getInstance().getTime().getTime())", "System.DateTime.Now", true, true);
 		}
 	}
 	private static readonly List<JavaTypeInfo.KnownMethodReturnType> knownMethods;
@@ -215,7 +216,7 @@ public static class JavaTypeInfo
 				// Any other type is looked up through FindDataType. An unknown type gives false.
 				MiscellaneousStatements interfaceInfo = ElvaLin_g2456._g2420.FindDataType(typeName);
 				if (!(interfaceInfo is null))
-					return interfaceInfo._g497(out methodName, out returnType, out parameters);
+					return interfaceInfo.TryGetDefaultConstructor(out methodName, out returnType, out parameters);
 				break;
 		}
 
@@ -344,7 +345,7 @@ public static class JavaTypeInfo
 				// are removed from format, which the caller sees through ref, so "%2$-5.3f"
 				// becomes "%-5.3f". Without a '$', nothing is removed and the digits are read
 				// again below as the width.
-				argumentIndex = _g1392._g1419(format.Substring(percentIndex + 1, index - percentIndex - 1));
+				argumentIndex = LiteralHelper.ToInt(format.Substring(percentIndex + 1, index - percentIndex - 1));
 				format = format.Remove(percentIndex + 1, index - percentIndex);
 				break;
 			}
@@ -409,4 +410,11 @@ public static class JavaTypeInfo
 			}
 		}
 	}
+
+	// The names other passes use for the members above.
+	public static void Initialize() => Reset();
+
+	public static bool IsIteratorType(string typeName) => IsIterator(typeName);
+
+	public static void ProcessSpecifier(ref string format, int percentIndex, int defaultArgumentIndex, out int conversionIndex, out bool leftJustify, out int argumentIndex, out string width, out string precision, out bool zeroPad, out char conversion) => ParseFormatSpecifier(ref format, percentIndex, defaultArgumentIndex, out conversionIndex, out leftJustify, out argumentIndex, out width, out precision, out zeroPad, out conversion);
 }

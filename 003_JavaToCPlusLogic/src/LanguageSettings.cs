@@ -1,4 +1,6 @@
 global using SourceLanguage = LanguageSettings;
+global using Conversion = LanguageSettings;
+global using TargetLanguage = LanguageSettings.Target;
 
 /// <summary>
 /// Source and target language switches. This converter reads Java and writes C++; the other
@@ -41,4 +43,21 @@ public static class LanguageSettings
     public static bool IsCSharpToCPlusPlus => IsCSharp && TargetIsCPlusPlus;
     public static bool IsCSharpToJava => IsCSharp && TargetIsJava;
     public static bool IsCSharpToPython => IsCSharp && TargetIsPython;
+
+    // Other names callers use for the members above.
+    public static bool TargetIsCpp => TargetIsCPlusPlus;
+    public static bool TargetIsVB => TargetIsVisualBasic;
+    public static bool SourceIsJava => IsJava;
+    public static bool SourceIsCSharp => IsCSharp;
+    public static bool SourceIsVB => IsVisualBasic;
+
+    /// <summary>
+    /// The target switches read without the "Target" prefix.
+    /// </summary>
+    public static class Target
+    {
+        public static bool IsCPlusPlus => TargetIsCPlusPlus;
+        public static bool IsPython => TargetIsPython;
+        public static bool IsVisualBasic => TargetIsVisualBasic;
+    }
 }

@@ -1,3 +1,5 @@
+global using DorbevoLogger = Logger;
+
 using System;
 using System.Text;
 
@@ -36,13 +38,18 @@ public static class Logger
 		}
 	}
 
-	public static void LogStatement(string statement, string method, string className, bool isSourceFile)
+	public static void LogStatement(string statement, string pass, string fileName, bool isSubLine)
 	{
-		Log($"  {method} [{className}{(isSourceFile ? ".cpp" : ".h")}]: {statement}");
+		Log($"{(isSubLine ? "    " : "  ")}{pass} [{fileName}]: {statement}");
 	}
 
 	public static void LogTiming(string className, int milliseconds, string pass)
 	{
 		Log($"  {pass} {className}: {milliseconds} ms");
 	}
+
+	// The same members under the names the main pass reads them by.
+	public static bool TimeSubmodules => DetailedLoggingProcessOutputMode;
+	public static void Mark(string statement, string pass, string fileName, bool isSubLine) => LogStatement(statement, pass, fileName, isSubLine);
+	public static void Report(string className, int milliseconds, string pass) => LogTiming(className, milliseconds, pass);
 }

@@ -40,7 +40,7 @@ internal static class LambdaConverter
 
 				int curlyOpenPosition = text.IndexOf('{', end);
 
-				int curlyClosingPosition = BracketHelper.FindClosingBracket(text, curlyOpenPosition);
+				int curlyClosingPosition = Brackets.FindClosing(text, curlyOpenPosition);
 				if (curlyClosingPosition > -1)
 				{
 					tokenCount++;
@@ -94,7 +94,7 @@ internal static class LambdaConverter
 							int tempstrLength = tempstr.Length;
 							tempstr += line;
 							int curlyOpenPos = tempstr.IndexOf('{');
-							int curlyCPos = BracketHelper.FindClosingBracket(tempstr, curlyOpenPos);
+							int curlyCPos = Brackets.FindClosing(tempstr, curlyOpenPos);
 							if (curlyCPos > -1)
 							{
 								tokenCount++;
@@ -239,10 +239,10 @@ internal static class LambdaConverter
 			if (cPrev == ')')
 			{
 				int pOpPos = text.LastIndexOf(')');
-				int pClPos = BracketHelper.FindOpeningBracket(text, pOpPos);
+				int pClPos = Brackets.FindOpening(text, pOpPos);
 				if (pClPos > -1)
 				{
-					string parameterList = BracketHelper.GetBracketContents(text, pClPos);
+					string parameterList = Brackets.GetInside(text, pClPos);
 					string replacement = "";
 					string outParams;
 					outParams = ParameterConverter.ConvertParameters(parameterList, out int count, false, false, "", ref replacement, true, true, context.Lambdas.Count, false, null);
@@ -258,7 +258,7 @@ internal static class LambdaConverter
 
 				// A single untyped parameter gets a placeholder type. It may be replaced below if
 				// the target delegate's types are known.
-				if (Options.General.UseStdAny)
+				if (Options.CPlusOptions.UseStdAny)
 					text = text.Substring(0, pClPos) + "[&] (std::any " + id + ")";
 				else
 					text = text.Substring(0, pClPos) + "[&] (void" + Transformations.PointerSuffix("*") + id + ")";
@@ -287,10 +287,10 @@ internal static class LambdaConverter
 								if (brack2Pos + 1 < text.Length && StringUtil.CharAt(text, brack2Pos + 1) == '(')
 								{
 									int pOpPos = text.IndexOf('(', brack2Pos + 1);
-									int pClPos = BracketHelper.FindClosingBracket(text, pOpPos);
+									int pClPos = Brackets.FindClosing(text, pOpPos);
 									if (pClPos > -1)
 									{
-										string oldparams = BracketHelper.GetBracketContents(text, pOpPos, pClPos);
+										string oldparams = Brackets.GetInside(text, pOpPos, pClPos);
 										if (oldparams.Length > 0)
 										{
 											List<string> types2 = new List<string>();
@@ -301,13 +301,13 @@ internal static class LambdaConverter
 											newDeclaredInBlock = tag.Item.IsDeclaredInBlock;
 
 											//get cast types back from the lambda head ex. Action<object*, long*>
-											string tStr = BracketHelper.GetBracketContents(nameStr, 0, nameStr.Length - 1);
+											string tStr = Brackets.GetInside(nameStr, 0, nameStr.Length - 1);
 											if (tStr.EndsWith(')'))
 											{
-												int pOpPos2 = BracketHelper.FindOpeningBracket(tStr, tStr.Length - 1);
+												int pOpPos2 = Brackets.FindOpening(tStr, tStr.Length - 1);
 												if (pOpPos2 > -1)
 												{
-													string tStr2 = BracketHelper.GetBracketContents(tStr, pOpPos2, tStr.Length - 1);
+													string tStr2 = Brackets.GetInside(tStr, pOpPos2, tStr.Length - 1);
 													if (tStr2.Length > 0)
 													{
 														List<string> types3 = StringUtil.SplitAtPrimaryDelimiter(tStr2, ',', false);
@@ -397,6 +397,8 @@ internal static class LambdaConverter
 		lines.Clear();
 		lines.AddRange(StringUtil.SplitLines(tempstr));
 	}
+
+	public static void Release() => Reset();
 }
 internal sealed class PackageImport
 {

@@ -1,6 +1,6 @@
 /// <summary>
-/// Helper class for Java's Math.tan. The C++ result for an odd multiple of pi/2 differs by
-/// rounding from Java's, so the helper returns the exact infinities Java code tests for.
+/// Helper class for Java's Math.tan: converted calls go through MathTanHelper::tan. A NaN or
+/// infinite angle gives NaN, as in Java.
 /// </summary>
 internal static class MathTanHelper
 {
@@ -18,16 +18,14 @@ internal static class MathTanHelper
     {
         get
         {
-            return "#include <cmath>\r" +
-                   "#include <limits>\r\r" +
+            return "#include <cmath>\r\r" +
                    "class " + ClassName + "\r" +
                    "{\r" +
                    "public:\r" +
                    "\tstatic double tan(double angle)\r" +
                    "\t{\r" +
-                   "\t\tdouble cosine = std::cos(angle);\r" +
-                   "\t\tif (cosine == 0.0)\r" +
-                   "\t\t\treturn std::sin(angle) > 0 ? std::numeric_limits<double>::infinity() : -std::numeric_limits<double>::infinity();\r\r" +
+                   "\t\tif (std::isnan(angle) || std::isinf(angle))\r" +
+                   "\t\t\treturn std::nan(\"\");\r\r" +
                    "\t\treturn std::tan(angle);\r" +
                    "\t}\r" +
                    "};";

@@ -18,7 +18,7 @@ static class MemberNameConflicts
             return false;
         }
 
-        IdiomaticNaming._g1015(clsFullName, out string nmspace);
+        IdiomaticNaming.TryConvertTypeName(clsFullName, out string nmspace);
 
         // When the value split off into nmspace is non-empty, only that value is compared; the
         // whole full name is used only when it is empty.
@@ -26,11 +26,11 @@ static class MemberNameConflicts
         if (nmspace.Length == 0 && name.TrimStart('@') == clsFullName.TrimStart('@')) { return true; }
 
         // Each outer enclosing name is tested with the same two rules, and the first match wins.
-        if (ElvaLin_g2456._g2420.CurrentDataType is MiscellaneousStatements outerEncType && outerEncType._g494(out var outerEncFullNamesList))
+        if (ElvaLin_g2456._g2420.CurrentDataType is MiscellaneousStatements outerEncType && outerEncType.TryGetVariableNames(out var outerEncFullNamesList))
         {
             foreach (string outerEncFullName in outerEncFullNamesList)
             {
-                IdiomaticNaming._g1015(outerEncFullName, out string outerEncNmspace);
+                IdiomaticNaming.TryConvertTypeName(outerEncFullName, out string outerEncNmspace);
                 if (outerEncNmspace.Length > 0 && name.TrimStart('@') == outerEncNmspace.TrimStart('@')) { return true; }
                 if (outerEncNmspace.Length == 0 && name.TrimStart('@') == outerEncFullName.TrimStart('@')) { return true; }
             }
@@ -57,7 +57,7 @@ static class MemberNameConflicts
         {
             if (ElvaLin_g2456._g2420.FindDataType(EnclosingTypes.Instance.ScopeParentName) is MiscellaneousStatements enclosingOrThisType)
             {
-                if (ElvaLin_g2456._g2420.GetMethods(enclosingOrThisType._g478) is IReadOnlyList<ClassesInterfacesAnd_Enums> list)
+                if (ElvaLin_g2456._g2420.GetMethods(enclosingOrThisType.TypeName) is IReadOnlyList<ClassesInterfacesAnd_Enums> list)
                 {
                     foreach (var methodInfo in list)
                     {
@@ -71,12 +71,12 @@ static class MemberNameConflicts
         }
 
         // Filled by CollectBaseTypesExact; the set means each interface is searched at most once.
-        HashSet<_g179> prevInterfaceFullNames = new();
+        HashSet<TypeReference> prevInterfaceFullNames = new();
         ElvaLin_g2456._g2420.CollectBaseTypesExact(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount, prevInterfaceFullNames);
 
         foreach (var interfaceFullName in prevInterfaceFullNames)
         {
-            if (ElvaLin_g2456._g2420.GetInterfaceMethodSignatures(interfaceFullName._g182) is IReadOnlyList<ClassesInterfacesAnd_Enums> list)
+            if (ElvaLin_g2456._g2420.GetInterfaceMethodSignatures(interfaceFullName.Name) is IReadOnlyList<ClassesInterfacesAnd_Enums> list)
             {
                 foreach (var methodInfo in list)
                 {

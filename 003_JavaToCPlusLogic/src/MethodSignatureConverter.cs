@@ -48,7 +48,7 @@ internal static class MethodSignatureConverter
             string typeWithoutArrays = "";
             if (typePart.EndsWith(']'))
             {
-                int arrayStart = BracketHelper.FindOpeningBracket(typePart, typePart.Length - 1);
+                int arrayStart = Brackets.FindOpening(typePart, typePart.Length - 1);
                 string arrays = typePart.Substring(arrayStart);
                 typeWithoutArrays = typePart.Substring(0, arrayStart).TrimEnd();
                 // Varargs adds one array level to any declared ones, so "int[]... xs" gets "[][]".
@@ -65,7 +65,7 @@ internal static class MethodSignatureConverter
                 // For generic varargs, the raw type is the text before '<', and the type arguments
                 // are the bracketed list.
                 rawType = typePart.Substring(0, angleIndex).TrimEnd();
-                int closingIndex = BracketHelper.FindClosingAngleBracket(typePart, angleIndex);
+                int closingIndex = Brackets.FindClosingAngle(typePart, angleIndex);
                 if (closingIndex > -1)
                 {
                     typeArguments = typePart.Substring(angleIndex, 1 + closingIndex - angleIndex);
@@ -91,7 +91,7 @@ internal static class MethodSignatureConverter
         if (StringSearch.NextNonSpaceIs(afterName, 0, '[', true))
         {
             afterName = afterName.TrimStart();
-            int closingIndex = BracketHelper.FindClosingBracket(afterName, 0);
+            int closingIndex = Brackets.FindClosing(afterName, 0);
             if (closingIndex > -1)
             {
                 arraySuffix = afterName.Substring(0, closingIndex + 1);
@@ -175,7 +175,7 @@ internal static class MethodSignatureConverter
         // step below finds them there. This happens only when nothing but modifiers precedes '<'.
         if (angleIndex > -1 && angleIndex < parenIndex)
         {
-            int closingIndex = BracketHelper.FindClosingAngleBracket(line, angleIndex);
+            int closingIndex = Brackets.FindClosingAngle(line, angleIndex);
             if (closingIndex > -1 && Modifiers.AreAllModifiers(line.Substring(0, angleIndex).Trim()))
             {
                 // When '<' opens the line or follows a non-space, drop the space after '>' so the
@@ -218,7 +218,7 @@ internal static class MethodSignatureConverter
         {
             // Step outwards while this '<' sits inside another angle pair, so the outermost list
             // is taken. For example, "foo<A<B>>(" yields "<A<B>>" rather than "<B>".
-            while (BracketHelper.IsInsideBrackets(line, typeParameterIndex, BracketKind.Angle))
+            while (Brackets.IsInside(line, typeParameterIndex, BracketKind.Angle))
             {
                 if (AppCore.CancelRequested)
                 {
@@ -234,7 +234,7 @@ internal static class MethodSignatureConverter
         }
         if (typeParameterIndex > -1)
         {
-            int closingIndex = BracketHelper.FindClosingAngleBracket(line, typeParameterIndex);
+            int closingIndex = Brackets.FindClosingAngle(line, typeParameterIndex);
             if (closingIndex > -1)
             {
                 // The list counts as method type parameters only when it ends a line without '('
@@ -262,7 +262,7 @@ internal static class MethodSignatureConverter
         if (line.IndexOf('<') > 0)
         {
             int firstAngle = line.IndexOf('<');
-            int firstClosing = BracketHelper.FindClosingAngleBracket(line, firstAngle);
+            int firstClosing = Brackets.FindClosingAngle(line, firstAngle);
             // Separate a generic return type from the name, so "List<T>foo(" becomes "List<T>
             // foo(". A following '.' is left alone so that names like "Outer<T>.Inner" stay
             // joined.
@@ -271,7 +271,7 @@ internal static class MethodSignatureConverter
                 line = line.Insert(firstClosing + 1, " ");
             }
         }
-        if (Options.Output.FinalizeToDestructor)
+        if (Options.CPlusOptions.FinalizeToDestructor)
         {
             if (isFinalizer)
             {
@@ -353,7 +353,7 @@ internal static class MethodSignatureConverter
             {
                 modifiers = Keywords.Public;
             }
-            string parameterText = BracketHelper.GetBracketContents(line, openParen);
+            string parameterText = Brackets.GetParenthesizedContents(line, openParen);
             string convertedParameters = "";
             if (parameterText.Length > 0)
             {
@@ -412,7 +412,7 @@ internal static class MethodSignatureConverter
                     // Dots in qualified names become "::", so "Map.Entry" becomes "Map::Entry".
                     // With shared pointers enabled, the type is wrapped in std::shared_ptr instead
                     // of getting a pointer symbol.
-                    cppReturnType = ((!Options.Settings.UseSharedPtr(pointerSymbol)) ? (fullType.Replace(".", "::") + TypeMapping.FormatSymbol(pointerSymbol)) : ("std::shared_ptr<" + fullType.Replace(".", "::") + "> "));
+                    cppReturnType = ((!Options.CPlusOptions.UseSharedPtrFor(pointerSymbol)) ? (fullType.Replace(".", "::") + TypeMapping.FormatSymbol(pointerSymbol)) : ("std::shared_ptr<" + fullType.Replace(".", "::") + "> "));
                 }
                 if (templateDeclaration.Length > 0)
                 {
@@ -439,7 +439,7 @@ internal static class MethodSignatureConverter
             }
             // noexcept(false) appears only when a throws clause survived and the option asks for
             // it.
-            if (exceptionSpec.Length > 0 && Options.Output.NoexceptMode == Options.NoexceptOption.noexcept_FALSE)
+            if (exceptionSpec.Length > 0 && Options.JavaToCSharpConversionOptions.ThrowsConversion == LorriVik.ExceptionSpecificationHandling.NoExcept)
             {
                 line += " noexcept(false)";
             }
@@ -600,9 +600,9 @@ internal static class MethodSignatureConverter
                     {
                         type = Wrappers.ToPrimitive(type);
                     }
-                    if (Options.Settings.VarargsAsVector)
+                    if (Options.CPlusOptions.VarargsAsVector)
                     {
-                        int depth = BracketHelper.BracketGroupCount(arraySuffix, BracketKind.Square);
+                        int depth = Brackets.Count(arraySuffix, BracketKind.Square);
                         // Each square-bracket pair adds one vector level, and the vector is passed
                         // by reference. For example, "int... xs" gives "std::vector<int> &xs".
                         result = result + StringSearch.Repeat(depth, "std::vector<") + type + convertedTypeArguments + StringSearch.Repeat(depth, ">") + " &" + name;
@@ -647,7 +647,7 @@ internal static class MethodSignatureConverter
                             else
                             {
                                 int templateAngle = templateDeclaration.IndexOf('<');
-                                int templateClosing = BracketHelper.FindClosingAngleBracket(templateDeclaration, templateAngle);
+                                int templateClosing = Brackets.FindClosingAngle(templateDeclaration, templateAngle);
                                 // Extend the existing template list just before its closing '>'.
                                 // Any where clause of the wildcard's own template is appended
                                 // after it.
@@ -688,11 +688,11 @@ internal static class MethodSignatureConverter
                 {
                     pointerSymbol = "&";
                 }
-                else if (isString && Options.Settings.PassStringsByReference)
+                else if (isString && Options.CPlusOptions.PassStringsByConstReference)
                 {
                     pointerSymbol = "&";
                 }
-                else if (CollectionTypes.IsCollectionType(type) && Options.Settings.PassCollectionsByReference)
+                else if (CollectionTypes.IsCollectionType(type) && Options.CPlusOptions.PassCollectionsByReference)
                 {
                     pointerSymbol = "&";
                 }
@@ -707,7 +707,7 @@ internal static class MethodSignatureConverter
                     parameter += TypeMapping.GetArrayType(type, arraySuffix, convertedTypeArguments, pointerSymbol);
                     // Arrays are passed as pointers, and final makes the pointer const. Unnamed
                     // prototypes get no symbol spacing.
-                    if ((isDeclarationOnly | isAbstract) && !Options.Settings.ParameterNamesInPrototypes)
+                    if ((isDeclarationOnly | isAbstract) && !Options.CPlusOptions.ParameterNamesInPrototypes)
                     {
                         parameter = parameter + "*" + (isFinal ? "const" : "");
                     }
@@ -722,7 +722,7 @@ internal static class MethodSignatureConverter
                     {
                         Notes.Add(NoteKind.ReadOnlyCollection);
                     }
-                    if (Options.Settings.UseSharedPtrFor(pointerSymbol, type))
+                    if (Options.CPlusOptions.UseSharedPtrFor(pointerSymbol, type))
                     {
                         parameter = "std::shared_ptr<" + type.Replace(".", "::") + convertedTypeArguments + "> " + name;
                     }
@@ -737,7 +737,7 @@ internal static class MethodSignatureConverter
                             parameter = parameter + Keywords.Const + " ";
                         }
                         parameter = parameter + type.Replace(".", "::") + convertedTypeArguments;
-                        if ((isDeclarationOnly | isAbstract) && !Options.Settings.ParameterNamesInPrototypes)
+                        if ((isDeclarationOnly | isAbstract) && !Options.CPlusOptions.ParameterNamesInPrototypes)
                         {
                             if (byReference)
                             {
@@ -794,4 +794,6 @@ internal static class MethodSignatureConverter
         }
         return result;
     }
+
+    public static string ConvertParameters(string parameterList, out int parameterCount, bool isAbstract, bool isDeclarationOnly, string className, ref string templateDeclaration, bool registerParameters, bool useScopeLevel, int scopeLevel, bool isConstructor, List<string> parameterTypes) => ConvertParameterList(parameterList, out parameterCount, isAbstract, isDeclarationOnly, className, ref templateDeclaration, registerParameters, useScopeLevel, scopeLevel, isConstructor, parameterTypes);
 }

@@ -39,16 +39,16 @@ internal sealed class NestedTypeReference
     public void Qualify(ref string text, string prefix, string qualifier, bool option)
     {
         int position = -1;
-        while ((position = _g1542._g1584(text, Name, position + 1, true)) > -1)
+        while ((position = StringHelper.IndexOfWord(text, Name, position + 1, true)) > -1)
         {
-            if (AppCore._g43)
+            if (AppCore.CancellationRequested)
                 return;
             if (!Copyright_LorriVik_g1241._g1262(text, position, Name, "", skipMatcher, option, context, VariableScope.Global, matcher, null, false, false, false, false))
             {
                 // Stops the whole pass for these names, leaving later occurrences unqualified.
                 if (ElvaLin_g2456._g2420.IsMethod(Name) || ElvaLin_g2456._g2420.IsVariableReference(Name))
                     break;
-                text = Copyright_LorriVik_g501.Copyright_LorriVik_g506(text, position, Name.Length, prefix + qualifier + "." + Name);
+                text = StringExtensions.ReplaceAt(text, position, Name.Length, prefix + qualifier + "." + Name);
                 position += prefix.Length + qualifier.Length + 1;
             }
         }
@@ -63,11 +63,11 @@ internal sealed class NestedTypeReference
         if (text.IndexOf('.') == -1)
             return;
         int position = -1;
-        while ((position = _g1542._g1584(text, prefix + qualifier + "." + Name, position + 1, true)) > -1)
+        while ((position = StringHelper.IndexOfWord(text, prefix + qualifier + "." + Name, position + 1, true)) > -1)
         {
-            if (AppCore._g43)
+            if (AppCore.CancellationRequested)
                 return;
-            text = Copyright_LorriVik_g501.Copyright_LorriVik_g506(text, position, prefix.Length + qualifier.Length + 1 + Name.Length, Name);
+            text = StringExtensions.ReplaceAt(text, position, prefix.Length + qualifier.Length + 1 + Name.Length, Name);
         }
     }
 }

@@ -130,7 +130,7 @@ static class OverloadResolution
     /// </summary>
     static bool ArgumentMatchesParameter(string argument, Identifier parameter)
     {
-        if (argument.Length == 0 || parameter.ElvaLin_g156.Length == 0)
+        if (argument.Length == 0 || parameter.TypeName.Length == 0)
         {
             return false;
         }
@@ -139,7 +139,7 @@ static class OverloadResolution
         // known kind, and is Boolean, Char, IntPtr, UIntPtr, Date or a kind accepted by _g2003.
         if (argument == Keywords.Null)
         {
-            if (parameter._g2375.Length == 0 && parameter._g178.Length == 0 && parameter.TypeInfo.Primitive != PrimitiveType.None)
+            if (parameter.TemplateArguments.Length == 0 && parameter.Postfix.Length == 0 && parameter.TypeInfo.Primitive != PrimitiveType.None)
             {
                 if (parameter.TypeInfo.Primitive == PrimitiveType.Boolean)
                 {
@@ -161,7 +161,7 @@ static class OverloadResolution
                 {
                     return false;
                 }
-                if (_g1945._g2003(parameter.TypeInfo.Primitive))
+                if (TypeLookup.IsNumericType(parameter.TypeInfo.Primitive))
                 {
                     return false;
                 }
@@ -170,7 +170,7 @@ static class OverloadResolution
             return true;
         }
 
-        _g1945._g1649(argument, out var leftNameNoNamespaces, out string leftNamespace, out var firstArgNoNamespaces, false, false);
+        TypeLookup.TryGetExpressionType(argument, out var leftNameNoNamespaces, out string leftNamespace, out var firstArgNoNamespaces, false, false);
 
         // An argument that leaves no name part can only go to an Object parameter.
         if (leftNameNoNamespaces.Length == 0)
@@ -184,52 +184,52 @@ static class OverloadResolution
 
         // The argument and the parameter must agree on whether each extra part is present. IsFinal
         // lets a parameter with _g178 accept an argument lacking it.
-        if (firstArgNoNamespaces.Length == 0 && parameter._g178.Length > 0 && !parameter.IsFinal)
+        if (firstArgNoNamespaces.Length == 0 && parameter.Postfix.Length > 0 && !parameter.IsFinal)
         {
             return false;
         }
-        if (firstArgNoNamespaces.Length > 0 && parameter._g178.Length == 0)
+        if (firstArgNoNamespaces.Length > 0 && parameter.Postfix.Length == 0)
         {
             return false;
         }
 
-        if (leftNamespace.Length == 0 && parameter._g2375.Length > 0)
+        if (leftNamespace.Length == 0 && parameter.TemplateArguments.Length > 0)
         {
             return false;
         }
-        if (leftNamespace.Length > 0 && parameter._g2375.Length == 0)
+        if (leftNamespace.Length > 0 && parameter.TemplateArguments.Length == 0)
         {
             return false;
         }
 
         var firstType = parameter.TypeInfo.Primitive;
 
-        PrimitiveType secondType;
+        _g152 secondType;
 
         // A built-in kind is looked up only for a plain name. Anything carrying either extra part
         // stays None and is matched by name below.
         if (firstArgNoNamespaces.Length > 0 || leftNamespace.Length > 0)
         {
-            secondType = PrimitiveType.None;
+            secondType = _g152.None;
         }
         else
         {
-            secondType = _g1945._g2008(leftNameNoNamespaces);
+            secondType = TypeLookup.GetPrimitiveType(leftNameNoNamespaces);
         }
 
         // Each wider target defers to narrower candidates in PossibleTypes, in the order integral, Float,
         // Double, Object. For example, an int argument to a double parameter is refused when
         // another overload takes float.
-        if (secondType != PrimitiveType.None && firstType != PrimitiveType.None)
+        if (secondType != _g152.None && firstType != _g152.None)
         {
             if (secondType == firstType)
             {
                 return true;
             }
 
-            if (_g1945._g1999(firstType))
+            if (TypeLookup.IsIntegralType(firstType))
             {
-                if (_g1945._g1999(secondType))
+                if (TypeLookup.IsIntegralType(secondType))
                 {
                     return IsBestIntegralConversion(secondType, firstType, parameter.PossibleTypes);
                 }
@@ -241,9 +241,9 @@ static class OverloadResolution
                     return true;
                 }
             }
-            else if (firstType == PrimitiveType.Float)
+            else if (firstType == _g152.Float)
             {
-                if (_g1945._g1999(secondType))
+                if (TypeLookup.IsIntegralType(secondType))
                 {
                     if (!ContainsIntegralWidening(secondType, parameter.PossibleTypes))
                     {
@@ -255,16 +255,16 @@ static class OverloadResolution
                     return true;
                 }
             }
-            else if (firstType == PrimitiveType.Double)
+            else if (firstType == _g152.Double)
             {
-                if (_g1945._g1999(secondType))
+                if (TypeLookup.IsIntegralType(secondType))
                 {
                     if (!ContainsIntegralWidening(secondType, parameter.PossibleTypes) && !ContainsType(PrimitiveType.Float, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
-                else if (secondType == PrimitiveType.Float)
+                else if (secondType == _g152.Float)
                 {
                     if (!ContainsType(PrimitiveType.Float, parameter.PossibleTypes))
                     {
@@ -276,30 +276,30 @@ static class OverloadResolution
                     return true;
                 }
             }
-            else if (firstType == PrimitiveType.Object)
+            else if (firstType == _g152.Object)
             {
-                if (_g1945._g1999(secondType))
+                if (TypeLookup.IsIntegralType(secondType))
                 {
                     if (!ContainsIntegralWidening(secondType, parameter.PossibleTypes) && !ContainsType(PrimitiveType.Float, parameter.PossibleTypes) && !ContainsType(PrimitiveType.Double, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
-                else if (secondType == PrimitiveType.Float)
+                else if (secondType == _g152.Float)
                 {
                     if (!ContainsType(PrimitiveType.Float, parameter.PossibleTypes) && !ContainsType(PrimitiveType.Double, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
-                else if (secondType == PrimitiveType.Double)
+                else if (secondType == _g152.Double)
                 {
                     if (!ContainsType(PrimitiveType.Double, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
-                else if (secondType == PrimitiveType.Char)
+                else if (secondType == _g152.Char)
                 {
                     if (!ContainsType(PrimitiveType.Char, parameter.PossibleTypes) && !ContainsCharWideningType(parameter.PossibleTypes) && !ContainsType(PrimitiveType.Float, parameter.PossibleTypes) && !ContainsType(PrimitiveType.Double, parameter.PossibleTypes))
                     {
@@ -312,39 +312,39 @@ static class OverloadResolution
                 }
             }
         }
-        else if (secondType == PrimitiveType.None)
+        else if (secondType == _g152.None)
         {
-            if (firstType == PrimitiveType.Object)
+            if (firstType == _g152.Object)
             {
                 return true;
             }
-            if (firstType == PrimitiveType.None)
+            if (firstType == _g152.None)
             {
-                if (leftNameNoNamespaces.Length == parameter.ElvaLin_g156.Length)
+                if (leftNameNoNamespaces.Length == parameter.TypeName.Length)
                 {
-                    if (leftNameNoNamespaces == parameter.ElvaLin_g156)
+                    if (leftNameNoNamespaces == parameter.TypeName)
                     {
                         return true;
                     }
                 }
-                else if (leftNameNoNamespaces.Length < parameter.ElvaLin_g156.Length)
+                else if (leftNameNoNamespaces.Length < parameter.TypeName.Length)
                 {
-                    if (_g1945._g2048(leftNameNoNamespaces, parameter.ElvaLin_g156))
+                    if (TypeLookup.NamesMatch(leftNameNoNamespaces, parameter.TypeName))
                     {
                         return true;
                     }
-                    if (parameter.ElvaLin_g156.IndexOf('.') > -1 && ExpressionHelper.GetSimpleTypeName(parameter.ElvaLin_g156) == leftNameNoNamespaces)
+                    if (parameter.TypeName.IndexOf('.') > -1 && ExpressionHelper.GetSimpleTypeName(parameter.TypeName) == leftNameNoNamespaces)
                     {
                         return true;
                     }
                 }
-                else if (leftNameNoNamespaces.Length > parameter.ElvaLin_g156.Length)
+                else if (leftNameNoNamespaces.Length > parameter.TypeName.Length)
                 {
-                    if (_g1945._g2048(parameter.ElvaLin_g156, leftNameNoNamespaces))
+                    if (TypeLookup.NamesMatch(parameter.TypeName, leftNameNoNamespaces))
                     {
                         return true;
                     }
-                    if (leftNameNoNamespaces.IndexOf('.') > -1 && ExpressionHelper.GetSimpleTypeName(leftNameNoNamespaces) == parameter.ElvaLin_g156)
+                    if (leftNameNoNamespaces.IndexOf('.') > -1 && ExpressionHelper.GetSimpleTypeName(leftNameNoNamespaces) == parameter.TypeName)
                     {
                         return true;
                     }
@@ -352,31 +352,31 @@ static class OverloadResolution
 
                 // Arity comes from the extra parts and is 0 when they are absent, so a generic and
                 // a non-generic type with the same name resolve separately.
-                int leftArity = leftNamespace.Length > 0 ? _g944._g953(leftNamespace) : 0;
-                int firstIdentArity = parameter._g2375.Length > 0 ? _g944._g953(parameter._g2375) : 0;
+                int leftArity = leftNamespace.Length > 0 ? TypeArgumentLogic.CountArguments(leftNamespace) : 0;
+                int firstIdentArity = parameter.TemplateArguments.Length > 0 ? TypeArgumentLogic.CountArguments(parameter.TemplateArguments) : 0;
 
                 if (ElvaLin_g2456._g2420.FindDataType(leftNameNoNamespaces, leftArity) is MiscellaneousStatements leftType)
                 {
-                    if (ElvaLin_g2456._g2420.FindDataType(parameter.ElvaLin_g156, firstIdentArity) is MiscellaneousStatements firstIdentType)
+                    if (ElvaLin_g2456._g2420.FindDataType(parameter.TypeName, firstIdentArity) is MiscellaneousStatements firstIdentType)
                     {
-                        if (leftType._g478 == firstIdentType._g478)
+                        if (leftType.TypeName == firstIdentType.TypeName)
                         {
                             return true;
                         }
 
                         // Only the direct base and that base's own interfaces are checked, not
                         // further ancestors.
-                        if (leftType.ElvaLin_g491 != null)
+                        if (leftType.BaseType != null)
                         {
-                            if (leftType.ElvaLin_g491._g182 == firstIdentType._g478)
+                            if (leftType.BaseType.Name == firstIdentType.TypeName)
                             {
                                 return true;
                             }
-                            else if (ElvaLin_g2456._g2420.FindDataType(leftType.ElvaLin_g491._g182, leftType.ElvaLin_g491._g184) is MiscellaneousStatements leftBaseType && leftBaseType._g490 != null)
+                            else if (ElvaLin_g2456._g2420.FindDataType(leftType.BaseType.Name, leftType.BaseType.GenericCount) is MiscellaneousStatements leftBaseType && leftBaseType.ConstructorArguments != null)
                             {
-                                foreach (var interfaceInfo in leftBaseType._g490)
+                                foreach (var interfaceInfo in leftBaseType.ConstructorArguments)
                                 {
-                                    if (interfaceInfo._g182 == firstIdentType._g478)
+                                    if (interfaceInfo.Name == firstIdentType.TypeName)
                                     {
                                         return true;
                                     }
@@ -384,11 +384,11 @@ static class OverloadResolution
                             }
                         }
 
-                        if (leftType._g490 != null)
+                        if (leftType.ConstructorArguments != null)
                         {
-                            foreach (var interfaceInfo in leftType._g490)
+                            foreach (var interfaceInfo in leftType.ConstructorArguments)
                             {
-                                if (interfaceInfo._g182 == firstIdentType._g478)
+                                if (interfaceInfo.Name == firstIdentType.TypeName)
                                 {
                                     return true;
                                 }
@@ -404,7 +404,7 @@ static class OverloadResolution
         return false;
     }
 
-    static bool ContainsType(PrimitiveType typeToFind, HashSet<PrimitiveType> types)
+    static bool ContainsType(_g152 typeToFind, HashSet<_g152> types)
     {
         if (types != null)
         {
@@ -424,13 +424,13 @@ static class OverloadResolution
     /// These are the integral types char converts to implicitly in C#. Float and double are checked
     /// separately by the callers.
     /// </summary>
-    static bool ContainsCharWideningType(HashSet<PrimitiveType> types)
+    static bool ContainsCharWideningType(HashSet<_g152> types)
     {
         if (types != null)
         {
             foreach (var type in types)
             {
-                if (type == PrimitiveType.UnsignedShort || type == PrimitiveType.Int || type == PrimitiveType.UnsignedInt || type == PrimitiveType.Long || type == PrimitiveType.UnsignedLong)
+                if (type == _g152.UnsignedShort || type == _g152.Int || type == _g152.UnsignedInt || type == _g152.Long || type == _g152.UnsignedLong)
                 {
                     return true;
                 }
@@ -444,13 +444,13 @@ static class OverloadResolution
     /// True when another overload's integral type also receives sourceType through _g2039, which
     /// makes the current target a weaker choice.
     /// </summary>
-    static bool ContainsIntegralWidening(PrimitiveType sourceType, HashSet<PrimitiveType> types)
+    static bool ContainsIntegralWidening(_g152 sourceType, HashSet<_g152> types)
     {
         if (types != null)
         {
             foreach (var type in types)
             {
-                if (_g1945._g1999(type) && _g1945._g2039(sourceType, type))
+                if (TypeLookup.IsIntegralType(type) && TypeLookup.IsWideningConversion(sourceType, type))
                 {
                     return true;
                 }
@@ -465,15 +465,15 @@ static class OverloadResolution
     /// if another integral type in otherTypes also receives sourceType and _g1996 of that type and
     /// targetType yields targetType.
     /// </summary>
-    static bool IsBestIntegralConversion(PrimitiveType sourceType, PrimitiveType targetType, HashSet<PrimitiveType> otherTypes)
+    static bool IsBestIntegralConversion(_g152 sourceType, _g152 targetType, HashSet<_g152> otherTypes)
     {
-        if (_g1945._g2039(sourceType, targetType))
+        if (TypeLookup.IsWideningConversion(sourceType, targetType))
         {
             if (otherTypes != null)
             {
                 foreach (var type in otherTypes)
                 {
-                    if (_g1945._g1999(type) && _g1945.ElvaLin_g1996(type, targetType) == targetType && _g1945._g2039(sourceType, type))
+                    if (TypeLookup.IsIntegralType(type) && TypeLookup.GetWiderType(type, targetType) == targetType && TypeLookup.IsWideningConversion(sourceType, type))
                     {
                         return false;
                     }
@@ -498,20 +498,20 @@ static class OverloadResolution
         // With _g172 set there is no upper bound on the count. Arguments from position _g170 on
         // are not checked, so with g171 = 1, _g170 = 2 and 5 arguments, only the first 2 are
         // compared.
-        if (signature._g172)
+        if (signature.MatchInStringLiterals)
         {
-            if (count < signature.ElvaLin_g171)
+            if (count < signature.FindLength)
             {
                 return true;
             }
         }
         else
         {
-            if (count > signature._g170)
+            if (count > signature.ReplacementIndexInSource)
             {
                 return true;
             }
-            if (count < signature.ElvaLin_g171)
+            if (count < signature.FindLength)
             {
                 return true;
             }
@@ -519,7 +519,7 @@ static class OverloadResolution
 
         for (int arg = 0; arg < count; arg++)
         {
-            if (signature._g172 && arg >= signature._g170)
+            if (signature.MatchInStringLiterals && arg >= signature.ReplacementIndexInSource)
             {
                 break;
             }

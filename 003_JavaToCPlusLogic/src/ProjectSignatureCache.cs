@@ -1,11 +1,12 @@
 using System.Collections.Generic;
+using TypeMap = TypeLookup;
 
 /// <summary>
 /// Project-level signature store. It adds lookups by type name and a set of registered nested type
 /// names, renames and reverts type names in a line, and rewrites inner-class creation and
 /// outer-instance references. The rewriting methods edit the line passed by ref in place.
 /// </summary>
-internal abstract class ProjectSignatureCache : SymbolTableBase
+internal abstract class ProjectSignatureCache : TypeSignatureCache
 {
     private readonly HashSet<string> registeredTypeNames = new HashSet<string>();
 
@@ -385,7 +386,7 @@ internal abstract class ProjectSignatureCache : SymbolTableBase
                 if (nextChar == '<')
                 {
                     int leftAngle = line.IndexOf('<', afterTypeIndex);
-                    int rightAngle = BracketHelper.FindClosingAngleBracket(line, leftAngle);
+                    int rightAngle = Brackets.FindClosingAngle(line, leftAngle);
                     if (rightAngle > -1 && TextSearch.NextNonBlank(line, rightAngle + 1) == '(')
                         openIndex = line.IndexOf('(', rightAngle + 1);
                 }
@@ -396,7 +397,7 @@ internal abstract class ProjectSignatureCache : SymbolTableBase
 
                 if (openIndex > -1)
                 {
-                    int closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
+                    int closeIndex = Brackets.FindClosingParenthesis(line, openIndex);
                     if (closeIndex > -1)
                     {
                         // The outer object becomes the first constructor argument, and an empty
@@ -404,7 +405,7 @@ internal abstract class ProjectSignatureCache : SymbolTableBase
                         // prefix is added, so typeStartIndex is still valid below. Example: "o.new
                         // Inner(x)" with o declared as Outer becomes "new Outer.Inner(o, x)", or
                         // "new Outer::Inner(o, x)" for scope-resolution targets.
-                        if (BracketHelper.GetBracketContents(line, openIndex, closeIndex).Length == 0)
+                        if (Brackets.GetContents(line, openIndex, closeIndex).Length == 0)
                             line = line.Insert(openIndex + 1, objectName);
                         else
                             line = line.Insert(openIndex + 1, objectName + ", ");
@@ -451,7 +452,7 @@ internal abstract class ProjectSignatureCache : SymbolTableBase
                     if (nextChar == '<')
                     {
                         int leftAngle = line.IndexOf('<', afterTypeIndex);
-                        int rightAngle = BracketHelper.FindClosingAngleBracket(line, leftAngle);
+                        int rightAngle = Brackets.FindClosingAngle(line, leftAngle);
                         // An unclosed type-argument list, or one that ends the line, also stops
                         // the search for this inner type.
                         if (rightAngle == -1 || rightAngle == line.Length - 1)
@@ -489,7 +490,7 @@ internal abstract class ProjectSignatureCache : SymbolTableBase
                                     newFirstArgument = TextSearch.Repeat(nestingLevel - 1, "outerInstance.").TrimEnd('.');
                             }
 
-                            if (BracketHelper.GetBracketContents(line, openIndex).Length == 0)
+                            if (Brackets.GetContents(line, openIndex).Length == 0)
                                 line = line.Insert(openIndex + 1, newFirstArgument);
                             else
                                 line = line.Insert(openIndex + 1, newFirstArgument + ", ");
@@ -531,7 +532,7 @@ internal abstract class ProjectSignatureCache : SymbolTableBase
                     if (nextChar == '<')
                     {
                         int leftAngle = line.IndexOf('<', afterTypeIndex);
-                        int rightAngle = BracketHelper.FindClosingAngleBracket(line, leftAngle);
+                        int rightAngle = Brackets.FindClosingAngle(line, leftAngle);
                         if (rightAngle == -1 || rightAngle == line.Length - 1)
                             break;
 
@@ -570,7 +571,7 @@ internal abstract class ProjectSignatureCache : SymbolTableBase
                 if (nextChar == '<')
                 {
                     int leftAngle = line.IndexOf('<', afterTypeIndex);
-                    int rightAngle = BracketHelper.FindClosingAngleBracket(line, leftAngle);
+                    int rightAngle = Brackets.FindClosingAngle(line, leftAngle);
                     if (rightAngle > -1 && TextSearch.NextNonBlank(line, rightAngle + 1) == '(')
                         openIndex = line.IndexOf('(', rightAngle + 1);
                 }
@@ -579,7 +580,7 @@ internal abstract class ProjectSignatureCache : SymbolTableBase
                     openIndex = line.IndexOf('(', afterTypeIndex);
                 }
 
-                if (openIndex > -1 && BracketHelper.FindClosingBracket(line, openIndex) > -1)
+                if (openIndex > -1 && Brackets.FindClosingParenthesis(line, openIndex) > -1)
                     return true;
             }
         }
@@ -632,7 +633,7 @@ internal abstract class ProjectSignatureCache : SymbolTableBase
                             // its matching '<'. Requiring rightAngle > 0 leaves at least one
                             // character before the '<' to read a word from.
                             int leftAngle = s.LastIndexOf('>', index - 1);
-                            int rightAngle = BracketHelper.FindOpeningAngleBracket(s, leftAngle);
+                            int rightAngle = Brackets.FindOpeningAngle(s, leftAngle);
                             if (rightAngle > 0)
                             {
                                 string previousWord = NameReader.ReadWord(s.Substring(0, rightAngle), -1);
@@ -678,7 +679,7 @@ internal abstract class ProjectSignatureCache : SymbolTableBase
         // A ParameterStart token inside angle brackets is ignored. The rest of the line is split
         // on commas outside brackets, and each piece becomes a local of the current type with a
         // default value derived from its mapped type.
-        if (index > -1 && !BracketHelper.IsInsideBrackets(line, index, BracketType.Angle))
+        if (index > -1 && !Brackets.IsWithin(line, index, BracketType.Angle))
         {
             // We match param declarations such as "int x" but also class declarations such as "Inner inner".
             foreach (var parameterDeclaration in TextSearch.SplitOutsideBrackets(line.Substring((index + DeclarationTokens.ParameterStart.Length)).Trim(), ',', false))
@@ -850,6 +851,168 @@ internal abstract class ProjectSignatureCache : SymbolTableBase
                     }
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// Every constructor signature in the store, in key order.
+    /// </summary>
+    public IEnumerable<ConstructorSignature> TrackedConstructors
+    {
+        get
+        {
+            foreach (var key in this.ConstructorSignatures.Keys)
+                foreach (var constructorSignature in this.ConstructorSignatures[key])
+                    yield return constructorSignature;
+        }
+    }
+
+    /// <summary>
+    /// The first constructor signature, stubs left out, stored under a name matching typeName, or
+    /// null. The store records constructors only in their declared form, so neither flag is set.
+    /// </summary>
+    public ConstructorSignature FindConstructor(string typeName, out bool minDelegateWithDifferentParamCount, out bool convertedToLambda)
+    {
+        minDelegateWithDifferentParamCount = false;
+        convertedToLambda = false;
+
+        string name = typeName.IndexOf('<') > -1 ? NameReader.ReadTypeName(typeName, 0) : typeName;
+        foreach (var key in this.ConstructorSignatures.Keys)
+        {
+            if (TypeMatching.NamesMatch(name, key))
+                foreach (var constructorSignature in this.ConstructorSignatures[key])
+                    if (!constructorSignature.IsStub)
+                        return constructorSignature;
+        }
+
+        return null;
+    }
+
+    /// <summary>
+    /// Copies into the current type the members the named class gets from each of its base types,
+    /// so names in a class body that extends it resolve against them. fileName is the file being
+    /// converted; the members are found by type name whatever file declared them.
+    /// </summary>
+    public void RegisterBaseClassMembers(string className, string qualifiedName, IReadOnlyList<string> typeParameters, IReadOnlyList<TypeReference> baseTypes, string packageName, string fileName)
+    {
+        int dot = qualifiedName.LastIndexOf('.');
+        string outerClassName = dot > -1 ? qualifiedName.Substring(0, dot) : "";
+        foreach (var baseType in baseTypes)
+        {
+            var typeArguments = baseType.TypeArguments.Length > 0 ? TypeArgumentLogic.GetTypeArguments(baseType.TypeArguments) : null;
+            this.InheritMembers(baseType.Name, typeArguments, className, EnclosingTypes.Instance.ClassDepth, outerClassName, packageName);
+        }
+    }
+
+    /// <summary>
+    /// Collects the locals in scope whose type is an interface and that the class body from
+    /// firstIndex on refers to; the nested class made from the body receives them as fields. True
+    /// when any was found.
+    /// </summary>
+    public bool CollectInnerInterfaces(List<string> body, int firstIndex, List<InnerInterfaceInfo> innerInterfaces)
+    {
+        foreach (var local in this.LocalVariables)
+        {
+            if (local.Type == null || innerInterfaces.Exists(found => found.Name == local.Name))
+                continue;
+
+            bool isInterface = local.Type.IsFunctionalInterface || (this.TryGetType(local.Type.JavaTypeName, out TypeSignature typeSignature) && typeSignature.Kind == TypeKind.InterfaceType);
+            if (!isInterface)
+                continue;
+
+            for (int i = firstIndex; i < body.Count; i++)
+            {
+                if (StringHelper.FindIdentifier(body[i], local.Name, 0, true) > -1)
+                {
+                    innerInterfaces.Add(new InnerInterfaceInfo(local.Name, local.Type.JavaTypeName, local.Type.JavaTypeArguments, local.Type.ArraySuffix, local.Type.ConvertedType));
+                    break;
+                }
+            }
+        }
+
+        return innerInterfaces.Count > 0;
+    }
+
+    /// <summary>
+    /// The field a "Type.member" name refers to, looked up in every registered type whose name
+    /// matches. ambiguous reports fields of that name in more than one type; inherited reports a
+    /// field copied into its type from a base type. A name without a dot is a field of the current
+    /// type.
+    /// </summary>
+    public Local_ FindField(string name, out bool ambiguous, out bool inherited)
+    {
+        ambiguous = false;
+        Local_ found = null;
+        int dot = name.LastIndexOf('.');
+        if (dot < 1)
+        {
+            found = this.FindField(name);
+        }
+        else
+        {
+            string typeName = name.Substring(0, dot);
+            string memberName = name.Substring(dot + 1);
+            foreach (var key in this.Fields.Keys)
+            {
+                if (!TypeMatching.NamesMatch(typeName, key))
+                    continue;
+                foreach (var field in this.Fields[key])
+                {
+                    if (field.Name != memberName)
+                        continue;
+                    if (found == null)
+                        found = field;
+                    else if (found != field)
+                        ambiguous = true;
+                }
+            }
+        }
+
+        inherited = found != null && found.DerivedClassNames.Count > 0;
+        return found;
+    }
+
+    /// <summary>
+    /// The method a call expression refers to, as FindMethodCall finds it. ambiguous reports more
+    /// than one method of that name and parameter count in the method's type; inherited reports a
+    /// method copied into its type from a base type.
+    /// </summary>
+    public MethodSignature FindMethod(string expression, bool matchArgumentCount, out bool ambiguous, out bool inherited)
+    {
+        ambiguous = false;
+        inherited = false;
+        var method = this.FindMethodCall(expression, matchArgumentCount);
+        if (method == null)
+            return null;
+
+        inherited = method.DerivedClassNames.Count > 0;
+        if (this.Methods.TryGetValue(method.ClassFullName, out List<MethodSignature> methods))
+        {
+            int count = 0;
+            foreach (var candidate in methods)
+            {
+                if (candidate.Name == method.Name && candidate.ParameterCount == method.ParameterCount)
+                    count++;
+            }
+            ambiguous = count > 1;
+        }
+        return method;
+    }
+
+    /// <summary>
+    /// Prepares the tables for converting one file: the locals and the lookup caches left by the
+    /// previous file are dropped, and the registered types and members too when clearTypes is set.
+    /// The tables are keyed by type name, so the file path selects nothing here.
+    /// </summary>
+    public void Initialize(bool clearTypes, string filePath)
+    {
+        this.ClearLocalVariables();
+        this.ClearMemberCaches();
+        this.ClearResolutionCaches();
+        if (clearTypes)
+        {
+            this.registeredTypeNames.Clear();
+            this.ClearTypeInformation();
         }
     }
 }

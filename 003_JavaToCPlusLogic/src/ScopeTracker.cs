@@ -50,7 +50,7 @@ internal abstract class ScopeTracker
             {
                 if (existing == bound)
                     return true;
-                if (_g1945._g2048(existing, bound))
+                if (TypeLookup.NamesMatch(existing, bound))
                     return true;
             }
         }
@@ -85,7 +85,7 @@ internal abstract class ScopeTracker
         {
             foreach (string parameter in methodTypeParameters)
             {
-                if (_g1542._g1584(text, parameter, 0, true) > -1)
+                if (StringHelper.IndexOfWord(text, parameter, 0, true) > -1)
                     return true;
             }
         }
@@ -95,7 +95,7 @@ internal abstract class ScopeTracker
         {
             foreach (string parameter in classParameters)
             {
-                if (_g1542._g1584(text, parameter, 0, true) > -1)
+                if (StringHelper.IndexOfWord(text, parameter, 0, true) > -1)
                     return true;
             }
         }
@@ -149,7 +149,7 @@ internal abstract class ScopeTracker
 
     public bool TryLocateMethodTypeParameter(string text, string name, out int start, out int end)
     {
-        if (_g944.Copyright_LorriVik_g951(methodTypeParameters, text, name, out start, out end))
+        if (TypeArgumentLogic.TryLocateTypeParameter(methodTypeParameters, text, name, out start, out end))
             return true;
         return false;
     }
@@ -173,7 +173,7 @@ internal abstract class ScopeTracker
     {
         start = -1;
         end = -1;
-        if (ClassStack != null && ClassStack.Count > 0 && ClassStack.Peek().TypeParameters != null && _g944.Copyright_LorriVik_g951(ClassStack.Peek().TypeParameters, text, name, out start, out end))
+        if (ClassStack != null && ClassStack.Count > 0 && ClassStack.Peek().TypeParameters != null && TypeArgumentLogic.TryLocateTypeParameter(ClassStack.Peek().TypeParameters, text, name, out start, out end))
             return true;
         return false;
     }
@@ -437,7 +437,7 @@ internal abstract class ScopeTracker
     {
         List<string> parameters;
         Dictionary<string, List<string>> bounds;
-        _g1090.Copyright_LorriVik_g1141(declaration, out parameters, out bounds);
+        _g1090.ParseParameters(declaration, out parameters, out bounds);
         methodTypeParameters = parameters;
         if (bounds == null)
         {
@@ -495,4 +495,21 @@ internal abstract class ScopeTracker
             TypeParameterBounds = typeParameterBounds;
         }
     }
+
+    // Names the enclosing-types tracker uses for the members above.
+    protected Stack<ClassScope> TypeStack => ClassStack;
+
+    protected void RefreshLookups() => RebuildClassPaths();
+
+    protected void RefreshGenericParameters() => RebuildQualifiedNames();
+
+    public bool SkipBaseTypeMembers => Flag;
+
+    // Names the method signature conversion uses through ClassScope.Current.
+    public void AddTypeParameter(string typeParameter) => AddMethodTypeParameter(typeParameter);
+
+    /// <summary>
+    /// True when the declaration line already carries the override specifier.
+    /// </summary>
+    public bool IsOverrideDeclared(string line) => StringHelper.FindIdentifier(line, Keywords.Override, 0, true) > -1;
 }

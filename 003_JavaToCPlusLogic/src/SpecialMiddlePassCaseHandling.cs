@@ -13,8 +13,8 @@ internal static class SpecialMiddlePassCaseHandling
     /// <summary>
     /// A statement that is a kept block-comment line is restored and complete. A kept comment that
     /// follows code on the statement is split off into convertedLine, written after the converted
-    /// statement. A complete one-line block comment ("/* x */") is followed on the same line by
-    /// the next statement, as it stood in front of that code.
+    /// statement. A kept comment line that ends in a line splice ('\') is joined to the next
+    /// statement, and the splice character is dropped.
     /// </summary>
     public static void HandleSpecialCase(ref string statement, out string convertedLine, out bool conversionIsComplete, out bool appendNextStatementToThisLine)
     {
@@ -30,10 +30,14 @@ internal static class SpecialMiddlePassCaseHandling
         string comment = statement.Substring(markerIndex + PreserveMarker.Length).Replace(PreserveMarker, "");
         if (statement.Substring(0, markerIndex).Trim().Length == 0)
         {
+            comment = comment.TrimEnd();
+            appendNextStatementToThisLine = comment.EndsWith('\\');
+            if (appendNextStatementToThisLine)
+            {
+                comment = comment.Substring(0, comment.Length - 1);
+            }
             statement = statement.Substring(0, markerIndex) + comment;
             conversionIsComplete = true;
-            string trimmed = comment.Trim();
-            appendNextStatementToThisLine = trimmed.StartsWith("/*", StringComparison.Ordinal) && trimmed.EndsWith("*/", StringComparison.Ordinal) && trimmed.Length > 3;
         }
         else
         {

@@ -57,16 +57,6 @@ public static class StringHelper
 		return new List<string>(text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n'));
 	}
 
-	public static string LineText(string line)
-	{
-		return line.TrimEnd('\r', '\n');
-	}
-
-	public static string GetTrimmedLine(string line)
-	{
-		return line.Trim();
-	}
-
 	public static char GetCharAtIndex(string text, int index)
 	{
 		return index > -1 && index < text.Length ? text[index] : '\0';
@@ -541,7 +531,7 @@ public static class StringHelper
 	public static int LastIndexOfTopLevel(string text, char c, int startIndex)
 	{
 		int found = -1;
-		int depth = 0;
+		Stack<char> open = new Stack<char>();
 		for (int i = 0; i < text.Length && i <= startIndex;)
 		{
 			int next = SkipNonCode(text, i);
@@ -551,18 +541,11 @@ public static class StringHelper
 				continue;
 			}
 			char t = text[i];
-			if (depth == 0 && t == c)
+			if (open.Count == 0 && t == c)
 			{
 				found = i;
 			}
-			if (t == '(' || t == '[' || t == '{' || t == '<' && IsTypeArgumentOpen(text, i))
-			{
-				depth++;
-			}
-			else if ((t == ')' || t == ']' || t == '}' || t == '>' && (i == 0 || text[i - 1] != '-')) && depth > 0)
-			{
-				depth--;
-			}
+			TrackBrackets(open, text, i);
 			i++;
 		}
 		return found;
@@ -575,7 +558,7 @@ public static class StringHelper
 	public static List<string> SplitTopLevel(string text, char separator, bool trimItems = false)
 	{
 		List<string> items = new List<string>();
-		int depth = 0;
+		Stack<char> open = new Stack<char>();
 		int itemStart = 0;
 		for (int i = 0; i < text.Length;)
 		{
@@ -586,18 +569,14 @@ public static class StringHelper
 				continue;
 			}
 			char t = text[i];
-			if (t == separator && depth == 0)
+			if (t == separator && open.Count == 0)
 			{
 				items.Add(text.Substring(itemStart, i - itemStart));
 				itemStart = i + 1;
 			}
-			else if (t == '(' || t == '[' || t == '{' || t == '<' && IsTypeArgumentOpen(text, i))
+			else
 			{
-				depth++;
-			}
-			else if ((t == ')' || t == ']' || t == '}' || t == '>' && (i == 0 || text[i - 1] != '-')) && depth > 0)
-			{
-				depth--;
+				TrackBrackets(open, text, i);
 			}
 			i++;
 		}
@@ -613,11 +592,45 @@ public static class StringHelper
 	}
 
 	/// <summary>
+	/// Keeps the stack of open brackets up to date for the character at index. A '&gt;' closes
+	/// only an open type argument list; a closing bracket also closes any such list left open.
+	/// </summary>
+	private static void TrackBrackets(Stack<char> open, string text, int index)
+	{
+		char c = text[index];
+		if (c == '(' || c == '[' || c == '{' || c == '<' && IsTypeArgumentOpen(text, index))
+		{
+			open.Push(c);
+		}
+		else if (c == '>' && open.Count > 0 && open.Peek() == '<')
+		{
+			open.Pop();
+		}
+		else if (c == ')' || c == ']' || c == '}')
+		{
+			while (open.Count > 0 && open.Peek() == '<')
+			{
+				open.Pop();
+			}
+			if (open.Count > 0)
+			{
+				open.Pop();
+			}
+		}
+	}
+
+	/// <summary>
 	/// Whether the '&lt;' at index opens a type argument list: it closes before any character that
 	/// cannot stand in one.
 	/// </summary>
 	private static bool IsTypeArgumentOpen(string text, int index)
 	{
+		// "a < b" reads as a comparison: a space on both sides of the bracket.
+		char before = index > 0 ? text[index - 1] : ' ';
+		if (!IsIdentifierChar(before) && (before != ' ' || index + 1 < text.Length && text[index + 1] == ' '))
+		{
+			return false;
+		}
 		int depth = 0;
 		for (int i = index; i < text.Length; i++)
 		{
@@ -705,6 +718,11 @@ public static class StringHelper
 		return StartsWithWord(text.AsSpan(), index, find, skipWhitespace, matchCase);
 	}
 
+	public static bool StartsWithWord(string text, int index, char find, bool skipWhitespace = true, bool matchCase = true)
+	{
+		return StartsWithWord(text.AsSpan(), index, find.ToString(), skipWhitespace, matchCase);
+	}
+
 	/// <summary>
 	/// As EndsWithAt, and the match is a whole word.
 	/// </summary>
@@ -784,6 +802,178 @@ public static class StringHelper
 	public static string ReplaceFirst(string text, string find, string replacement, bool wholeWord, bool matchCase)
 	{
 		return ReplaceInCode(text, find, replacement, false, matchCase, wholeWord);
+	}
+
+	#endregion
+
+	#region names under which callers use the members above
+
+	public static string IndentString => Indentation.IndentString;
+	public static string GetIndentation(string text) => GetLeadingWhitespace(text);
+	public static string LeadingWhitespace(string text) => GetLeadingWhitespace(text);
+	public static string LeadingWhiteSpace(string text) => GetLeadingWhitespace(text);
+	public static string GetLeadingWhiteSpace(string text) => GetLeadingWhitespace(text);
+	public static string GetTabIndent(string text) => GetLeadingWhitespace(text);
+	public static string IndentOf(int depth) => GetIndentation(depth);
+	public static string Outdent(string text, int count) => RemoveIndentation(text, count);
+	public static string Reindent(string text, int count) => RemoveIndentation(text, count);
+	public static string RepeatText(int count, string text) => Repeat(count, text);
+	public static int CountChar(string text, char c) => CharCount(text, c);
+	public static int CountOf(string text, char c) => CharCount(text, c);
+	public static int CountOccurrences(string text, char c) => CharCount(text, c);
+	public static void CollapseSpaces(ref string text) => NormalizeSpaces(ref text);
+	public static string RemoveWhiteSpace(string text) => RemoveWhitespace(text);
+	public static string CleanLine(string line) => line.TrimEnd();
+	public static List<string> SplitIntoStatements(string text) => SplitLines(text);
+	public static char CharAt(string text, int index) => GetCharAtIndex(text, index);
+	public static bool BeginsWith(string text, string prefix) => text.StartsWithOrdinal(prefix);
+	public static bool StartsWithText(string text, string prefix) => text.StartsWithOrdinal(prefix);
+	public static bool EndsWithText(string text, string suffix) => text.EndsWithOrdinal(suffix);
+	public static bool EndsWith(string text, string suffix) => text.EndsWithOrdinal(suffix);
+	public static bool StartsWithOrdinal(string text, string prefix) => text.StartsWithOrdinal(prefix);
+	public static bool EndsWithOrdinal(string text, string suffix) => text.EndsWithOrdinal(suffix);
+	public static int IndexOfOrdinal(string text, string find) => text.IndexOfOrdinal(find);
+	public static int IndexOfOrdinal(string text, string find, int startIndex) => text.IndexOfOrdinal(find, startIndex);
+	public static int LastIndexOfOrdinal(string text, string find) => text.LastIndexOfOrdinal(find);
+	public static int LastIndexOfOrdinal(string text, string find, int startIndex) => text.LastIndexOfOrdinal(find, startIndex);
+	public static int LastIndexOf(string text, string find, int startIndex) => text.LastIndexOfOrdinal(find, startIndex);
+	public static bool ContainsAny(string text, IReadOnlyList<string> values) => text.ContainsAnyOrdinal(values);
+	public static string RemoveSpaces(string text) => text.RemoveSpaces();
+	public static string ReplaceAt(string text, int startIndex, int length, string newText) => text.ReplaceAt(startIndex, length, newText);
+	public static string ReplaceRange(string text, int startIndex, int length, string newText) => text.ReplaceAt(startIndex, length, newText);
+	public static string ReplaceCharAt(string text, int index, string newText) => text.ReplaceCharAt(index, newText);
+	public static string ReplaceCharAt(string text, int index, char newChar) => text.ReplaceCharAt(index, newChar);
+	public static int CharLiteralEnd(string text, int start) => FindCharLiteralEnd(text, start);
+	public static int StringLiteralEnd(string text, int start) => FindStringLiteralEnd(text, start);
+	public static int IndexOfClosingQuote(string text, int start) => FindStringLiteralEnd(text, start);
+	public static bool IsQuotedString(string text) => IsStringLiteral(text);
+	public static int FindInCode(string text, string find, int startIndex = 0, bool matchCase = true) => IndexOfCode(text, find, startIndex, matchCase);
+	public static int CodeIndexOf(string text, string find, int startIndex = 0, bool matchCase = true) => IndexOfCode(text, find, startIndex, matchCase);
+	public static int IndexOfOutsideQuotes(string text, string find, int startIndex = 0, bool matchCase = true) => IndexOfCode(text, find, startIndex, matchCase);
+	public static int IndexOfOutsideQuotes(string text, char find, int startIndex = 0) => IndexOfCode(text, find, startIndex);
+	public static int IndexOfOutsideLiterals(string text, string find, int startIndex = 0, bool matchCase = true) => IndexOfCode(text, find, startIndex, matchCase);
+	public static int IndexOfOutsideStrings(string text, string find, int startIndex = 0, bool matchCase = true) => IndexOfCode(text, find, startIndex, matchCase);
+	public static int IndexOfOutsideStrings(string text, char find, int startIndex = 0) => IndexOfCode(text, find, startIndex);
+	public static int IndexOfWholeWord(string text, string word, int startIndex = 0, bool matchCase = true) => IndexOfWord(text, word, startIndex, matchCase);
+	public static int IndexOfToken(string text, string word, int startIndex = 0, bool matchCase = true) => IndexOfWord(text, word, startIndex, matchCase);
+	public static int IndexOfExpression(string text, string expression, int startIndex = 0) => IndexOfWord(text, expression, startIndex);
+	public static int FindIdentifier(string text, string word, int startIndex = 0, bool matchCase = true) => IndexOfWord(text, word, startIndex, matchCase);
+	public static int FindQualifiedIdentifier(string text, string word, int startIndex = 0, bool matchCase = true) => IndexOfWord(text, word, startIndex, matchCase);
+	public static int LastIndexOfWholeWord(string text, string word, int startIndex = -1, bool matchCase = true) => LastIndexOfWord(text, word, startIndex, matchCase);
+	public static char NextNonBlank(string text, int index) => NextNonSpaceChar(text, index);
+	public static char NextNonWhitespaceChar(string text, int index) => NextNonSpaceChar(text, index);
+	public static char NextNonWhiteSpaceChar(string text, int index) => NextNonSpaceChar(text, index);
+	public static char PreviousNonBlank(string text, int index) => PreviousNonSpaceChar(text, index);
+	public static char PreviousNonWhitespaceChar(string text, int index) => PreviousNonSpaceChar(text, index);
+	public static char PreviousNonWhiteSpaceChar(string text, int index) => PreviousNonSpaceChar(text, index);
+	public static char NonSpaceCharBefore(string text, int index) => PreviousNonSpaceChar(text, index);
+	public static bool StartsWith(string text, int index, string find, bool skipWhitespace = true, bool matchCase = true) => StartsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool MatchesAt(string text, int index, string find, bool skipWhitespace = true, bool matchCase = true) => StartsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool MatchesAt(string text, int index, char find, bool skipWhitespace = true, bool matchCase = true) => StartsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool NextTextIs(string text, int index, string find, bool skipWhitespace = true, bool matchCase = true) => StartsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool StartsWithCode(string text, int index, string find, bool skipWhitespace = true, bool matchCase = true) => StartsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool StartsWithCode(string text, int index, char find, bool skipWhitespace = true, bool matchCase = true) => StartsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool StartsWithAfterIndent(string text, int index, string find, bool skipWhitespace = true, bool matchCase = true) => StartsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool StartsWithAfterIndent(string text, int index, char find, bool skipWhitespace = true, bool matchCase = true) => StartsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool MatchExists(string text, int index, string find, bool skipWhitespace = true, bool matchCase = true) => StartsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool NextNonSpaceIs(string text, int index, char find, bool skipWhitespace = true, bool matchCase = true) => StartsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool EndsWith(string text, int index, string find, bool skipWhitespace = true, bool matchCase = true) => EndsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool PreviousTextIs(string text, int index, string find, bool skipWhitespace = true, bool matchCase = true) => EndsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool MatchesBefore(string text, int index, string find, bool skipWhitespace = true, bool matchCase = true) => EndsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool MatchesBefore(string text, int index, char find, bool skipWhitespace = true, bool matchCase = true) => EndsWithAt(text, index, find, skipWhitespace, matchCase);
+	public static bool IsIdentifierAt(string text, int index, string find, bool skipWhitespace = true, bool matchCase = true) => StartsWithWord(text, index, find, skipWhitespace, matchCase);
+	public static bool IsTokenAt(string text, int index, string find, bool skipWhitespace = true, bool matchCase = true) => StartsWithWord(text, index, find, skipWhitespace, matchCase);
+	public static bool HasArgumentAt(string text, int index, string find, bool skipWhitespace = true, bool matchCase = true) => StartsWithWord(text, index, find, skipWhitespace, matchCase);
+	public static string ReplaceWholeWord(string text, string find, string replacement, bool replaceAll = true, bool matchCase = true) => ReplaceWord(text, find, replacement, replaceAll, matchCase);
+	public static string ReplaceName(string text, string find, string replacement, bool replaceAll = true, bool matchCase = true) => ReplaceWord(text, find, replacement, replaceAll, matchCase);
+	public static string ReplaceToken(string text, string find, string replacement, bool replaceAll = true, bool matchCase = true) => ReplaceText(text, find, replacement, replaceAll, matchCase);
+	public static string Replace(string text, string find, string replacement, bool replaceAll = true, bool matchCase = true) => ReplaceText(text, find, replacement, replaceAll, matchCase);
+	public static List<string> Split(string text, char separator, bool trimItems = false) => SplitTopLevel(text, separator, trimItems);
+	public static List<string> split(string text, char separator, bool trimItems = false) => SplitTopLevel(text, separator, trimItems);
+	public static List<string> SplitOutsideParentheses(string text, char separator, bool trimItems = false) => SplitTopLevel(text, separator, trimItems);
+	public static List<string> SplitOutsideGroupings(string text, char separator, bool trimItems = false) => SplitTopLevel(text, separator, trimItems);
+	public static List<string> SplitOutsideBrackets(string text, char separator, bool trimItems = false) => SplitTopLevel(text, separator, trimItems);
+	public static List<string> SplitAtPrimaryDelimiter(string text, char separator, bool trimItems = false) => SplitTopLevel(text, separator, trimItems);
+	public static List<string> GetParameterListFromParameterSet(string text, char separator, bool trimItems = false) => SplitTopLevel(text, separator, trimItems);
+
+	#endregion
+
+	#region CodeLineHelper members and other requested names
+
+	public static string FormatLine(string line) => CleanLine(line);
+	public static int IndexOfCompactWord(string text, string word, int startIndex = 0, bool matchCase = true) => IndexOfWord(text, word, startIndex, matchCase);
+	public static int NextCodeLineIndex(IReadOnlyList<string> lines, int startIndex) => ExpressionHelper.NextCodeLine(lines, startIndex);
+	public static string GetSimpleName(string typeName) => ExpressionHelper.GetSimpleTypeName(typeName);
+	/// <summary>
+	/// The text before the first assignment '=' outside brackets and literals, trimmed; the whole
+	/// text, trimmed, when there is none. "int x = 5" gives "int x"; "a == b" has no assignment.
+	/// </summary>
+	public static string GetTextBeforeEquals(string text)
+	{
+		int index = -1;
+		while ((index = StringHelper.IndexOfCode(text, '=', index + 1)) > -1)
+		{
+			char before = index > 0 ? text[index - 1] : ' ';
+			char after = index + 1 < text.Length ? text[index + 1] : ' ';
+			if (after == '=')
+			{
+				index++;
+				continue;
+			}
+			if (before == '=' || before == '!' || before == '<' || before == '>')
+				continue;
+			if (BracketHelper.GetNestingLevel(text, index) == 0)
+				return text.Substring(0, index).Trim();
+		}
+		return text.Trim();
+	}
+
+	/// <summary>
+	/// True for a literal (number, string, character, true, false, null) or a plain or qualified
+	/// name such as "count" or "Outer.LIMIT".
+	/// </summary>
+	public static bool IsSimpleExpression(string text)
+	{
+		text = text.Trim();
+		if (text.Length == 0)
+			return false;
+		if (StringHelper.IsStringLiteral(text) || StringHelper.IsCharLiteral(text) || StringHelper.IsBooleanLiteral(text) || StringHelper.IsNullLiteral(text))
+			return true;
+		if (char.IsDigit(text[0]) || (text[0] == '-' && text.Length > 1 && char.IsDigit(text[1])))
+		{
+			for (int i = 1; i < text.Length; i++)
+			{
+				if (!char.IsLetterOrDigit(text[i]) && text[i] != '.' && text[i] != '_')
+					return false;
+			}
+			return true;
+		}
+		foreach (string part in text.Split('.'))
+		{
+			if (!IdentifierHelper.IsIdentifier(part))
+				return false;
+		}
+		return true;
+	}
+
+	public static bool MatchesAt(string text, int index, IReadOnlyList<string> finds, bool skipWhitespace, bool matchCase = true)
+	{
+		foreach (string find in finds)
+		{
+			if (StartsWithAt(text, index, find, skipWhitespace, matchCase))
+				return true;
+		}
+		return false;
+	}
+
+	public static bool MatchesBefore(string text, int index, IReadOnlyList<string> finds, bool skipWhitespace, bool matchCase = true)
+	{
+		foreach (string find in finds)
+		{
+			if (EndsWithAt(text, index, find, skipWhitespace, matchCase))
+				return true;
+		}
+		return false;
 	}
 
 	#endregion

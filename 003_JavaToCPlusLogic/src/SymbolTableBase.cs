@@ -95,7 +95,7 @@ abstract class SymbolTableBase
         // The key is the type's name followed by its argument count, for example "Map" with 2
         // gives "Map2". FindDataTypeExact and CurrentDataType build the same key. TryAdd keeps the
         // first type stored under a key, while the list in DataTypes keeps every type.
-        var typeKey = dataType._g478 + dataType._g184;
+        var typeKey = dataType.TypeName + dataType.GenericCount;
         dataTypesByKey.TryAdd(typeKey, dataType);
     }
 
@@ -124,9 +124,9 @@ abstract class SymbolTableBase
         string key = ExpressionHelper.GetSimpleTypeName(typeName);
         List<MiscellaneousStatements> dataTypes;
         if (DataTypes.TryGetValue(key, out dataTypes)) {
-            var dataType = _g1945._g2044(typeName, typeArgumentCount, dataTypes);
+            var dataType = TypeLookup.SelectDataType(typeName, typeArgumentCount, dataTypes);
             if (dataType != null) {
-                nameSpace = dataType._g478;
+                nameSpace = dataType.TypeName;
                 return dataType;
             }
         }
@@ -152,8 +152,8 @@ abstract class SymbolTableBase
             List<MiscellaneousStatements> dataTypes;
             if (DataTypes.TryGetValue(key, out dataTypes)) {
                 foreach (var dataType in dataTypes) {
-                    if ((typeArgumentCount == -1 || dataType._g184 == typeArgumentCount) &&
-                        dataType._g478 == typeName) {
+                    if ((typeArgumentCount == -1 || dataType.GenericCount == typeArgumentCount) &&
+                        dataType.TypeName == typeName) {
                         return dataType;
                     }
                 }
@@ -197,11 +197,11 @@ abstract class SymbolTableBase
     /// <summary>
     /// Null when the type is unknown.
     /// </summary>
-    public IReadOnlyList<_g179> GetInterfaces(string typeName, int typeArgumentCount)
+    public IReadOnlyList<TypeReference> GetInterfaces(string typeName, int typeArgumentCount)
     {
         var dataType = FindDataType(typeName, typeArgumentCount);
         if (dataType != null) {
-            return dataType._g490;
+            return dataType.ConstructorArguments;
         }
         return null;
     }
@@ -211,24 +211,24 @@ abstract class SymbolTableBase
     /// already in names, which stops the walk on cycles. Unresolved interfaces add their raw name
     /// and are not walked. names must not be null.
     /// </summary>
-    public void CollectInterfaceNames(List<_g179> interfaces, List<string> names)
+    public void CollectInterfaceNames(List<TypeReference> interfaces, List<string> names)
     {
         if (interfaces == null) {
             return;
         }
         foreach (var dataTypeFrom in interfaces) {
-            var dataType = FindDataType(dataTypeFrom.Copyright_LorriVik_g181, dataTypeFrom._g184, out var nameSpace);
+            var dataType = FindDataType(dataTypeFrom.DeclaredName, dataTypeFrom.GenericCount, out var nameSpace);
             if (dataType != null) {
                 if (!names.Contains(nameSpace)) {
                     names.Add(nameSpace);
-                    // When AppCore._g43 is set the walk stops at once, and names keeps whatever
+                    // When AppCore.CancellationRequested is set the walk stops at once, and names keeps whatever
                     // was gathered so far.
-                    if (AppCore._g43) return;
-                    CollectInterfaceNames(dataType._g490, names);
+                    if (AppCore.CancellationRequested) return;
+                    CollectInterfaceNames(dataType.ConstructorArguments, names);
                 }
             }
             else {
-                names.Add(dataTypeFrom.Copyright_LorriVik_g181);
+                names.Add(dataTypeFrom.DeclaredName);
             }
         }
     }
@@ -245,26 +245,26 @@ abstract class SymbolTableBase
         }
         var dataType = FindDataType(typeName, typeArgumentCount);
         if (dataType != null) {
-            if (dataType._g490 != null) {
-                foreach (var dataTypeFrom in dataType._g490) {
-                    if (_g1945._g2048(otherTypeName, dataTypeFrom._g182) || _g1945._g2048(dataTypeFrom._g182, otherTypeName)) {
+            if (dataType.ConstructorArguments != null) {
+                foreach (var dataTypeFrom in dataType.ConstructorArguments) {
+                    if (TypeLookup.NamesMatch(otherTypeName, dataTypeFrom.Name) || TypeLookup.NamesMatch(dataTypeFrom.Name, otherTypeName)) {
                         return true;
                     }
-                    else if (dataTypeFrom.Copyright_LorriVik_g181 != typeName) {
-                        if (AppCore._g43) return false;
+                    else if (dataTypeFrom.DeclaredName != typeName) {
+                        if (AppCore.CancellationRequested) return false;
                         // Recursion is skipped when the entry's _g180 equals the type's _g257. It
                         // is also skipped when an interface carries the type's own name.
-                        if (dataTypeFrom._g180 != dataType._g257) {
-                            if (ImplementsType(dataTypeFrom._g182, dataTypeFrom._g184, otherTypeName))
+                        if (dataTypeFrom.SimpleName != dataType.FullName) {
+                            if (ImplementsType(dataTypeFrom.Name, dataTypeFrom.GenericCount, otherTypeName))
                                 return true;
                         }
                     }
                 }
             }
-            if (dataType.Copyright_LorriVik_g491 != null) {
-                if (AppCore._g43) return false;
-                if (dataType.Copyright_LorriVik_g491._g180 != dataType._g257) {
-                    if (ImplementsType(dataType.Copyright_LorriVik_g491._g182, dataType.Copyright_LorriVik_g491._g184, otherTypeName))
+            if (dataType.BaseType != null) {
+                if (AppCore.CancellationRequested) return false;
+                if (dataType.BaseType.SimpleName != dataType.FullName) {
+                    if (ImplementsType(dataType.BaseType.Name, dataType.BaseType.GenericCount, otherTypeName))
                         return true;
                 }
             }
@@ -277,23 +277,23 @@ abstract class SymbolTableBase
     /// are added before recursing, so baseTypes fills in depth-first order. The base reference is
     /// walked but never added itself.
     /// </summary>
-    public void CollectBaseTypes(string typeName, int typeArgumentCount, HashSet<_g179> baseTypes)
+    public void CollectBaseTypes(string typeName, int typeArgumentCount, HashSet<TypeReference> baseTypes)
     {
         var dataType = FindDataType(typeName, typeArgumentCount);
         if (dataType != null) {
-            if (dataType._g490 != null) {
-                foreach (var dataTypeFrom in dataType._g490) {
+            if (dataType.ConstructorArguments != null) {
+                foreach (var dataTypeFrom in dataType.ConstructorArguments) {
                     baseTypes.Add(dataTypeFrom);
-                    if (AppCore._g43) return;
-                    if (dataTypeFrom._g180 != dataType._g257) {
-                        CollectBaseTypes(dataTypeFrom._g182, dataTypeFrom._g184, baseTypes);
+                    if (AppCore.CancellationRequested) return;
+                    if (dataTypeFrom.SimpleName != dataType.FullName) {
+                        CollectBaseTypes(dataTypeFrom.Name, dataTypeFrom.GenericCount, baseTypes);
                     }
                 }
             }
-            if (dataType.Copyright_LorriVik_g491 != null) {
-                if (AppCore._g43) return;
-                if (dataType.Copyright_LorriVik_g491._g180 != dataType._g257) {
-                    CollectBaseTypes(dataType.Copyright_LorriVik_g491._g182, dataType.Copyright_LorriVik_g491._g184, baseTypes);
+            if (dataType.BaseType != null) {
+                if (AppCore.CancellationRequested) return;
+                if (dataType.BaseType.SimpleName != dataType.FullName) {
+                    CollectBaseTypes(dataType.BaseType.Name, dataType.BaseType.GenericCount, baseTypes);
                 }
             }
         }
@@ -302,23 +302,23 @@ abstract class SymbolTableBase
     /// <summary>
     /// Same walk as CollectBaseTypes, but every step uses FindDataTypeExact.
     /// </summary>
-    public void CollectBaseTypesExact(string typeName, int typeArgumentCount, HashSet<_g179> baseTypes)
+    public void CollectBaseTypesExact(string typeName, int typeArgumentCount, HashSet<TypeReference> baseTypes)
     {
         var dataType = FindDataTypeExact(typeName, typeArgumentCount);
         if (dataType != null) {
-            if (dataType._g490 != null) {
-                foreach (var dataTypeFrom in dataType._g490) {
+            if (dataType.ConstructorArguments != null) {
+                foreach (var dataTypeFrom in dataType.ConstructorArguments) {
                     baseTypes.Add(dataTypeFrom);
-                    if (AppCore._g43) return;
-                    if (dataTypeFrom._g180 != dataType._g257) {
-                        CollectBaseTypesExact(dataTypeFrom._g182, dataTypeFrom._g184, baseTypes);
+                    if (AppCore.CancellationRequested) return;
+                    if (dataTypeFrom.SimpleName != dataType.FullName) {
+                        CollectBaseTypesExact(dataTypeFrom.Name, dataTypeFrom.GenericCount, baseTypes);
                     }
                 }
             }
-            if (dataType.Copyright_LorriVik_g491 != null) {
-                if (AppCore._g43) return;
-                if (dataType.Copyright_LorriVik_g491._g180 != dataType._g257) {
-                    CollectBaseTypesExact(dataType.Copyright_LorriVik_g491._g182, dataType.Copyright_LorriVik_g491._g184, baseTypes);
+            if (dataType.BaseType != null) {
+                if (AppCore.CancellationRequested) return;
+                if (dataType.BaseType.SimpleName != dataType.FullName) {
+                    CollectBaseTypesExact(dataType.BaseType.Name, dataType.BaseType.GenericCount, baseTypes);
                 }
             }
         }
@@ -335,13 +335,13 @@ abstract class SymbolTableBase
             return false;
         }
         var dataType = FindDataType(typeName, typeArgumentCount);
-        if (dataType != null && dataType.Copyright_LorriVik_g491 != null && dataType._g184 == typeArgumentCount && dataType.Copyright_LorriVik_g491._g184 == baseTypeArgumentCount) {
-            if (_g1945._g2048(baseTypeName, dataType.Copyright_LorriVik_g491._g182) || _g1945._g2048(dataType.Copyright_LorriVik_g491._g182, baseTypeName)) {
+        if (dataType != null && dataType.BaseType != null && dataType.GenericCount == typeArgumentCount && dataType.BaseType.GenericCount == baseTypeArgumentCount) {
+            if (TypeLookup.NamesMatch(baseTypeName, dataType.BaseType.Name) || TypeLookup.NamesMatch(dataType.BaseType.Name, baseTypeName)) {
                 return true;
             }
-            else if (dataType.Copyright_LorriVik_g491.Copyright_LorriVik_g181 != typeName) {
-                if (AppCore._g43) return false;
-                return InheritsFromExact(dataType.Copyright_LorriVik_g491._g182, dataType.Copyright_LorriVik_g491._g184, baseTypeName, baseTypeArgumentCount);
+            else if (dataType.BaseType.DeclaredName != typeName) {
+                if (AppCore.CancellationRequested) return false;
+                return InheritsFromExact(dataType.BaseType.Name, dataType.BaseType.GenericCount, baseTypeName, baseTypeArgumentCount);
             }
         }
         return false;
@@ -356,13 +356,13 @@ abstract class SymbolTableBase
             return false;
         }
         var dataType = FindDataTypeExact(typeName, typeArgumentCount);
-        if (dataType != null && dataType.Copyright_LorriVik_g491 != null && dataType._g184 == typeArgumentCount && dataType.Copyright_LorriVik_g491._g184 == baseTypeArgumentCount) {
-            if (_g1945._g2048(baseTypeName, dataType.Copyright_LorriVik_g491._g182) || _g1945._g2048(dataType.Copyright_LorriVik_g491._g182, baseTypeName)) {
+        if (dataType != null && dataType.BaseType != null && dataType.GenericCount == typeArgumentCount && dataType.BaseType.GenericCount == baseTypeArgumentCount) {
+            if (TypeLookup.NamesMatch(baseTypeName, dataType.BaseType.Name) || TypeLookup.NamesMatch(dataType.BaseType.Name, baseTypeName)) {
                 return true;
             }
-            else if (dataType.Copyright_LorriVik_g491.Copyright_LorriVik_g181 != typeName) {
-                if (AppCore._g43) return false;
-                return InheritsFromExact(dataType.Copyright_LorriVik_g491._g182, dataType.Copyright_LorriVik_g491._g184, baseTypeName, baseTypeArgumentCount);
+            else if (dataType.BaseType.DeclaredName != typeName) {
+                if (AppCore.CancellationRequested) return false;
+                return InheritsFromExact(dataType.BaseType.Name, dataType.BaseType.GenericCount, baseTypeName, baseTypeArgumentCount);
             }
         }
         return false;
@@ -386,17 +386,17 @@ abstract class SymbolTableBase
         if (parameters1.Count == parameters2.Count) {
             if (parameters1.Count > 0) {
                 for (int index = 0; index < parameters1.Count; index++) {
-                    if (parameters1[index]._g178 != parameters2[index]._g178) {
+                    if (parameters1[index].Postfix != parameters2[index].Postfix) {
                         return false;
                     }
-                    if (parameters1[index]._g2375 != parameters2[index]._g2375) {
-                        if (parameters1[index]._g2375.Length == 0 || parameters2[index]._g2375.Length == 0) {
+                    if (parameters1[index].TemplateArguments != parameters2[index].TemplateArguments) {
+                        if (parameters1[index].TemplateArguments.Length == 0 || parameters2[index].TemplateArguments.Length == 0) {
                             return false;
                         }
-                        string typeArguments1 = _g944._g960(parameters1[index]._g2375);
-                        string typeArguments2 = _g944._g960(parameters2[index]._g2375);
-                        var typeArgumentList1 = _g1542._g1578(typeArguments1, ',');
-                        var typeArgumentList2 = _g1542._g1578(typeArguments2, ',');
+                        string typeArguments1 = TypeArgumentLogic.StripBrackets(parameters1[index].TemplateArguments);
+                        string typeArguments2 = TypeArgumentLogic.StripBrackets(parameters2[index].TemplateArguments);
+                        var typeArgumentList1 = StringHelper.SplitTopLevel(typeArguments1, ',');
+                        var typeArgumentList2 = StringHelper.SplitTopLevel(typeArguments2, ',');
                         if (typeArgumentList1.Count != typeArgumentList2.Count) {
                             return false;
                         }
@@ -406,17 +406,17 @@ abstract class SymbolTableBase
                             }
                         }
                     }
-                    if (parameters1[index].Copyright_LorriVik_g156 != parameters2[index].Copyright_LorriVik_g156) {
+                    if (parameters1[index].TypeName != parameters2[index].TypeName) {
                         // Example: for "Foo" against "a.Foo" the longer is "a.Foo", so
                         // _g1945._g2048("Foo", "a.Foo") decides. Two different names of the same
                         // length are rejected.
-                        if (parameters1[index].Copyright_LorriVik_g156.Length > parameters2[index].Copyright_LorriVik_g156.Length) {
-                            if (!_g1945._g2048(parameters2[index].Copyright_LorriVik_g156, parameters1[index].Copyright_LorriVik_g156)) {
+                        if (parameters1[index].TypeName.Length > parameters2[index].TypeName.Length) {
+                            if (!TypeLookup.NamesMatch(parameters2[index].TypeName, parameters1[index].TypeName)) {
                                 return false;
                             }
                         }
-                        else if (parameters2[index].Copyright_LorriVik_g156.Length > parameters1[index].Copyright_LorriVik_g156.Length) {
-                            if (!_g1945._g2048(parameters1[index].Copyright_LorriVik_g156, parameters2[index].Copyright_LorriVik_g156)) {
+                        else if (parameters2[index].TypeName.Length > parameters1[index].TypeName.Length) {
+                            if (!TypeLookup.NamesMatch(parameters1[index].TypeName, parameters2[index].TypeName)) {
                                 return false;
                             }
                         }
@@ -449,10 +449,10 @@ abstract class SymbolTableBase
             if (typeArguments1.Length == 0 || typeArguments2.Length == 0) {
                 return false;
             }
-            string args1 = _g944._g960(typeArguments1);
-            string args2 = _g944._g960(typeArguments2);
-            var argList1 = _g1542._g1578(args1, ',');
-            var argList2 = _g1542._g1578(args2, ',');
+            string args1 = TypeArgumentLogic.StripBrackets(typeArguments1);
+            string args2 = TypeArgumentLogic.StripBrackets(typeArguments2);
+            var argList1 = StringHelper.SplitTopLevel(args1, ',');
+            var argList2 = StringHelper.SplitTopLevel(args2, ',');
             if (argList1.Count != argList2.Count) {
                 return false;
             }
@@ -464,12 +464,12 @@ abstract class SymbolTableBase
         }
         if (nameOnly1 != nameOnly2) {
             if (nameOnly1.Length > nameOnly2.Length) {
-                if (!_g1945._g2048(nameOnly2, nameOnly1)) {
+                if (!TypeLookup.NamesMatch(nameOnly2, nameOnly1)) {
                     return false;
                 }
             }
             else if (nameOnly2.Length > nameOnly1.Length) {
-                if (!_g1945._g2048(nameOnly1, nameOnly2)) {
+                if (!TypeLookup.NamesMatch(nameOnly1, nameOnly2)) {
                     return false;
                 }
             }
@@ -480,18 +480,18 @@ abstract class SymbolTableBase
     /// <summary>
     /// Null when the type is unknown or has no base reference.
     /// </summary>
-    public _g179 GetBaseType(string typeName, int typeArgumentCount)
+    public TypeReference GetBaseType(string typeName, int typeArgumentCount)
     {
         var dataType = FindDataType(typeName, typeArgumentCount);
         if (dataType != null) {
-            return dataType.Copyright_LorriVik_g491;
+            return dataType.BaseType;
         }
         return null;
     }
 
     public bool IsEnumType(string typeName)
     {
-        return IsDataType(typeName, out var dataType) && dataType.Copyright_LorriVik_g476 == TypeKind.EnumType;
+        return IsDataType(typeName, out var dataType) && dataType.Kind == TypeKind.EnumType;
     }
 
     /// <summary>
@@ -499,8 +499,8 @@ abstract class SymbolTableBase
     /// </summary>
     public bool IsEnumType(string typeName, out string nameSpace)
     {
-        if (IsDataType(typeName, out var dataType) && dataType.Copyright_LorriVik_g476 == TypeKind.EnumType) {
-            nameSpace = dataType._g478;
+        if (IsDataType(typeName, out var dataType) && dataType.Kind == TypeKind.EnumType) {
+            nameSpace = dataType.TypeName;
             return true;
         }
         nameSpace = "";
@@ -541,11 +541,11 @@ abstract class SymbolTableBase
             return true;
         }
         if (expression.IndexOf('.') > -1) {
-            if (expression.Length > "java.lang.".Length && Copyright_LorriVik_g501._g508(expression, "java.lang.")) {
+            if (expression.Length > "java.lang.".Length && StringExtensions.StartsWithOrdinal(expression, "java.lang.")) {
                 libraryReferences.Add(expression);
                 return true;
             }
-            else if (expression.Length > "java.util.".Length && Copyright_LorriVik_g501._g508(expression, "java.util.")) {
+            else if (expression.Length > "java.util.".Length && StringExtensions.StartsWithOrdinal(expression, "java.util.")) {
                 libraryReferences.Add(expression);
                 return true;
             }
@@ -598,7 +598,7 @@ abstract class SymbolTableBase
 
     /// <summary>
     /// Counts as a call when the text ends in ')' and BracketHelper.FindOpeningBracket finds the matching '('. The
-    /// exception is when _g1542._g1559 matches ".get" at the position before that '('. Such text
+    /// exception is when StringHelper.EndsWithAt matches ".get" at the position before that '('. Such text
     /// still goes through variable lookup.
     /// </summary>
     private bool IsMethodCallExpression(string expression)
@@ -606,7 +606,7 @@ abstract class SymbolTableBase
         if (expression.EndsWith(')')) {
             int startingParenPosition = BracketHelper.FindOpeningBracket(expression, expression.Length - 1);
             if (startingParenPosition > -1) {
-                if (!_g1542._g1559(expression, startingParenPosition - 1, ".get", false, true))
+                if (!StringHelper.EndsWithAt(expression, startingParenPosition - 1, ".get", false, true))
                     return true;
             }
         }
@@ -615,7 +615,7 @@ abstract class SymbolTableBase
 
     private Local_ FindLocalVariable(string name)
     {
-        if (LocalVariables.Count > 0 && _g962._g967(name)) {
+        if (LocalVariables.Count > 0 && IdentifierHelper.IsIdentifier(name)) {
             for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
                 if (LocalVariables[variableIndex].Name.TrimStart('@') == name.TrimStart('@') ||
                     LocalVariables[variableIndex].ReplacementName.TrimStart('@') == name.TrimStart('@')) {
@@ -642,7 +642,7 @@ abstract class SymbolTableBase
         var variable = FindLocalVariable(name);
         // Type._g178 is what TryGetVariableType reports as arrayRanks. Non-empty means the local
         // has array ranks.
-        return variable != null && variable.Type._g178.Length > 0;
+        return variable != null && variable.Type.ArraySuffix.Length > 0;
     }
 
     /// <summary>
@@ -650,7 +650,7 @@ abstract class SymbolTableBase
     /// </summary>
     public bool IsLocalVariableWithoutAlias(string name)
     {
-        if (LocalVariables.Count > 0 && _g962._g967(name)) {
+        if (LocalVariables.Count > 0 && IdentifierHelper.IsIdentifier(name)) {
             for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
                 if (LocalVariables[variableIndex].ReplacementName.Length == 0 &&
                     LocalVariables[variableIndex].Name.TrimStart('@') == name.TrimStart('@')) {
@@ -663,7 +663,7 @@ abstract class SymbolTableBase
 
     public bool IsLocalVariableAlias(string alias)
     {
-        if (LocalVariables.Count > 0 && _g962._g967(alias)) {
+        if (LocalVariables.Count > 0 && IdentifierHelper.IsIdentifier(alias)) {
             for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
                 if (LocalVariables[variableIndex].ReplacementName.TrimStart('@') == alias.TrimStart('@')) {
                     return true;
@@ -678,7 +678,7 @@ abstract class SymbolTableBase
     /// </summary>
     public bool IsAliasOfOtherLocalVariable(string name, string alias)
     {
-        if (LocalVariables.Count > 0 && _g962._g967(alias)) {
+        if (LocalVariables.Count > 0 && IdentifierHelper.IsIdentifier(alias)) {
             for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
                 if (LocalVariables[variableIndex].ReplacementName.TrimStart('@') == alias.TrimStart('@') &&
                     LocalVariables[variableIndex].Name.TrimStart('@') != name.TrimStart('@')) {
@@ -700,17 +700,17 @@ abstract class SymbolTableBase
         if (!EnclosingTypes.Instance.Flag && fieldCache.TryGetValue(name, out variable)) {
             return variable;
         }
-        if (Fields.Count > 0 && _g962._g967(name)) {
+        if (Fields.Count > 0 && IdentifierHelper.IsIdentifier(name)) {
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 string compareVariableName;
                 // Drops one of the two qualifier words and its dot. ResolveQualifier maps these
                 // words to the current type and to ScopeShortName. With such a word Q, "Q.count" is
                 // compared as "count", while the cache key keeps "Q.count".
-                if (Copyright_LorriVik_g501._g508(name, Keywords.ThisKeyword + ".")) {
+                if (StringExtensions.StartsWithOrdinal(name, Keywords.ThisKeyword + ".")) {
                     compareVariableName = name.Substring(Keywords.ThisKeyword.Length + 1);
                 }
-                else if (Copyright_LorriVik_g501._g508(name, Keywords.BaseName + ".")) {
+                else if (StringExtensions.StartsWithOrdinal(name, Keywords.BaseName + ".")) {
                     compareVariableName = name.Substring(Keywords.BaseName.Length + 1);
                 }
                 else {
@@ -773,7 +773,7 @@ abstract class SymbolTableBase
 
     public bool IsFieldAlias(string alias)
     {
-        if (Fields.Count > 0 && _g962._g967(alias)) {
+        if (Fields.Count > 0 && IdentifierHelper.IsIdentifier(alias)) {
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
@@ -788,7 +788,7 @@ abstract class SymbolTableBase
 
     public bool IsFieldAlias(string alias, out Local_ field)
     {
-        if (Fields.Count > 0 && _g962._g967(alias)) {
+        if (Fields.Count > 0 && IdentifierHelper.IsIdentifier(alias)) {
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
@@ -805,7 +805,7 @@ abstract class SymbolTableBase
 
     public bool IsFieldWithoutAlias(string name)
     {
-        if (Fields.Count > 0 && _g962._g967(name)) {
+        if (Fields.Count > 0 && IdentifierHelper.IsIdentifier(name)) {
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
@@ -821,7 +821,7 @@ abstract class SymbolTableBase
 
     public bool IsFieldWithoutAlias(string name, out Local_ field)
     {
-        if (Fields.Count > 0 && _g962._g967(name)) {
+        if (Fields.Count > 0 && IdentifierHelper.IsIdentifier(name)) {
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Fields.TryGetValue(namespaceName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
@@ -843,7 +843,7 @@ abstract class SymbolTableBase
     /// </summary>
     public bool IsStaticFieldAlias(string typeName, string alias)
     {
-        if (Fields.Count > 0 && _g962._g967(alias)) {
+        if (Fields.Count > 0 && IdentifierHelper.IsIdentifier(alias)) {
             if (Fields.TryGetValue(typeName, out var variables)) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
                     if (variables[variableIndex].IsStatic && variables[variableIndex].ReplacementName.TrimStart('@') == alias.TrimStart('@')) {
@@ -866,7 +866,7 @@ abstract class SymbolTableBase
     /// </summary>
     private Local_ FindFieldInEnclosingTypes(string name)
     {
-        if (Fields.Count > 0 && _g962._g967(name)) {
+        if (Fields.Count > 0 && IdentifierHelper.IsIdentifier(name)) {
             foreach (string namespaceName in EnclosingTypes.Instance.OuterClassCandidates) {
                 if (Fields.TryGetValue(namespaceName, out var variables)) {
                     for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
@@ -882,7 +882,7 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
-    /// Returns the first method of the current type whose NamespaceName equals _g5._g8 after trimming. An
+    /// Returns the first method of the current type whose NamespaceName equals ConversionSettings.CurrentStatement after trimming. An
     /// empty NamespaceName never matches.
     /// </summary>
     public ClassesInterfacesAnd_Enums CurrentMethod
@@ -894,7 +894,7 @@ abstract class SymbolTableBase
                 if (Methods.TryGetValue(namespaceName, out var methods)) {
                     for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
                         if (methods[methodIndex].NamespaceName.Length > 0 &&
-                            methods[methodIndex].NamespaceName == _g5._g8.Trim()) {
+                            methods[methodIndex].NamespaceName == ConversionSettings.CurrentStatement.Trim()) {
                             return methods[methodIndex];
                         }
                     }
@@ -920,7 +920,7 @@ abstract class SymbolTableBase
         }
     }
 
-    public bool TryGetCurrentMethodAlias(out string alias, out NameConflictKind aliasKind)
+    public bool TryGetCurrentMethodAlias(out string alias, out _g2455 aliasKind)
     {
         var method = CurrentMethod;
         if (method != null && method.ReplacementName.Length > 0) {
@@ -930,7 +930,7 @@ abstract class SymbolTableBase
         }
         else {
             alias = "";
-            aliasKind = NameConflictKind.None;
+            aliasKind = _g2455.None;
             return false;
         }
     }
@@ -938,7 +938,7 @@ abstract class SymbolTableBase
     /// <summary>
     /// aliasKind is reported even when the alias is empty and false is returned.
     /// </summary>
-    public bool TryGetFieldAlias(string name, out string alias, out NameConflictKind aliasKind)
+    public bool TryGetFieldAlias(string name, out string alias, out _g2455 aliasKind)
     {
         var variable = FindField(name);
         if (variable != null) {
@@ -947,7 +947,7 @@ abstract class SymbolTableBase
             return alias.Length > 0;
         }
         else {
-            aliasKind = NameConflictKind.None;
+            aliasKind = _g2455.None;
             alias = "";
             return false;
         }
@@ -955,7 +955,7 @@ abstract class SymbolTableBase
 
     public bool IsStaticMethodAlias(string typeName, string alias)
     {
-        if (Methods.Count > 0 && _g962._g967(alias)) {
+        if (Methods.Count > 0 && IdentifierHelper.IsIdentifier(alias)) {
             if (Methods.TryGetValue(typeName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
                     if (methods[methodIndex].Signature.PostConversion && methods[methodIndex].ReplacementName.TrimStart('@') == alias.TrimStart('@')) {
@@ -999,14 +999,14 @@ abstract class SymbolTableBase
         if (!EnclosingTypes.Instance.Flag && methodCache.TryGetValue(name, out method)) {
             return method;
         }
-        if (Methods.Count > 0 && _g962._g967(name)) {
+        if (Methods.Count > 0 && IdentifierHelper.IsIdentifier(name)) {
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 string compareMethodName;
-                if (Copyright_LorriVik_g501._g508(name, Keywords.ThisKeyword + ".")) {
+                if (StringExtensions.StartsWithOrdinal(name, Keywords.ThisKeyword + ".")) {
                     compareMethodName = name.Substring(Keywords.ThisKeyword.Length + 1);
                 }
-                else if (Copyright_LorriVik_g501._g508(name, Keywords.BaseName + ".")) {
+                else if (StringExtensions.StartsWithOrdinal(name, Keywords.BaseName + ".")) {
                     compareMethodName = name.Substring(Keywords.BaseName.Length + 1);
                 }
                 else {
@@ -1038,7 +1038,7 @@ abstract class SymbolTableBase
 
     public bool IsMethodWithoutAlias(string name)
     {
-        if (Methods.Count > 0 && _g962._g967(name)) {
+        if (Methods.Count > 0 && IdentifierHelper.IsIdentifier(name)) {
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
@@ -1054,7 +1054,7 @@ abstract class SymbolTableBase
 
     public bool IsMethodWithoutAlias(string name, out ClassesInterfacesAnd_Enums method)
     {
-        if (Methods.Count > 0 && _g962._g967(name)) {
+        if (Methods.Count > 0 && IdentifierHelper.IsIdentifier(name)) {
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
@@ -1072,7 +1072,7 @@ abstract class SymbolTableBase
 
     public bool IsMethodAlias(string alias)
     {
-        if (Methods.Count > 0 && _g962._g967(alias)) {
+        if (Methods.Count > 0 && IdentifierHelper.IsIdentifier(alias)) {
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
@@ -1087,7 +1087,7 @@ abstract class SymbolTableBase
 
     public bool IsMethodAlias(string alias, out ClassesInterfacesAnd_Enums method)
     {
-        if (Methods.Count > 0 && _g962._g967(alias)) {
+        if (Methods.Count > 0 && IdentifierHelper.IsIdentifier(alias)) {
             string namespaceName = EnclosingTypes.Instance.QualifiedClassName;
             if (Methods.TryGetValue(namespaceName, out var methods)) {
                 for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
@@ -1113,7 +1113,7 @@ abstract class SymbolTableBase
     /// </summary>
     private ClassesInterfacesAnd_Enums FindMethodInEnclosingTypes(string name)
     {
-        if (Methods.Count > 0 && _g962._g967(name)) {
+        if (Methods.Count > 0 && IdentifierHelper.IsIdentifier(name)) {
             foreach (string namespaceName in EnclosingTypes.Instance.OuterClassCandidates) {
                 if (Methods.TryGetValue(namespaceName, out var methods)) {
                     for (int methodIndex = 0; methodIndex < methods.Count; methodIndex++) {
@@ -1249,7 +1249,7 @@ abstract class SymbolTableBase
         string typeName, typeArguments, arrayRanks;
         // Variable first, then method return type. The first success supplies the type arguments.
         if (TryGetVariableType(expression, out typeName, out typeArguments, out arrayRanks) || TryGetMethodReturnType(expression, out typeName, out typeArguments, out arrayRanks)) {
-            return _g944._g950(typeArguments, index);
+            return TypeArgumentLogic.GetTypeArgument(typeArguments, index);
         }
         return "";
     }
@@ -1267,7 +1267,7 @@ abstract class SymbolTableBase
         }
         string typeName, typeArguments, arrayRanks;
         if (TryGetTargetVariableType(expression, out typeName, out typeArguments, out arrayRanks) || TryGetTargetMethodReturnType(expression, out typeName, out typeArguments, out arrayRanks)) {
-            return _g944._g950(typeArguments, index);
+            return TypeArgumentLogic.GetTypeArgument(typeArguments, index);
         }
         return "";
     }
@@ -1299,19 +1299,19 @@ abstract class SymbolTableBase
         if (method != null && method.HasReturnType) {
             if (isArrayAccess || isIndexerAccess) {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g455(method.ReturnType, expression, isIndexerAccess, out d1, out d2, out d3, false))
+                if (TypeReplacementLookup.TryGetPreviousReplacement(method.ReturnType, expression, isIndexerAccess, out d1, out d2, out d3, false))
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
-                else { typeName = method.ReturnType.Copyright_LorriVik_g156; typeArguments = method.ReturnType._g2375; arrayRanks = method.ReturnType._g178; }
+                else { typeName = method.ReturnType.ConvertedType; typeArguments = method.ReturnType.TypeArguments; arrayRanks = method.ReturnType.ArraySuffix; }
             }
             else {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g454(method.ReturnType, expression, out d1, out d2, out d3, false))
+                if (TypeReplacementLookup.TryGetImportedReplacement(method.ReturnType, expression, out d1, out d2, out d3, false))
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
-                else { typeName = method.ReturnType.Copyright_LorriVik_g156; typeArguments = method.ReturnType._g2375; arrayRanks = method.ReturnType._g178; }
+                else { typeName = method.ReturnType.ConvertedType; typeArguments = method.ReturnType.TypeArguments; arrayRanks = method.ReturnType.ArraySuffix; }
             }
             return true;
         }
@@ -1328,19 +1328,19 @@ abstract class SymbolTableBase
         if (method != null && method.HasReturnType) {
             if (isArrayAccess || isIndexerAccess) {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g455(method.ReturnType, expression, isIndexerAccess, out d1, out d2, out d3, true))
+                if (TypeReplacementLookup.TryGetPreviousReplacement(method.ReturnType, expression, isIndexerAccess, out d1, out d2, out d3, true))
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
-                else { typeName = method.ReturnType.Copyright_LorriVik_g156; typeArguments = method.ReturnType._g2375; arrayRanks = method.ReturnType._g178; }
+                else { typeName = method.ReturnType.ConvertedType; typeArguments = method.ReturnType.TypeArguments; arrayRanks = method.ReturnType.ArraySuffix; }
             }
             else {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g454(method.ReturnType, expression, out d1, out d2, out d3, true))
+                if (TypeReplacementLookup.TryGetImportedReplacement(method.ReturnType, expression, out d1, out d2, out d3, true))
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
-                else { typeName = method.ReturnType._g2374; typeArguments = method.ReturnType.Copyright_LorriVik_g2376; arrayRanks = method.ReturnType._g178; }
+                else { typeName = method.ReturnType.JavaTypeName; typeArguments = method.ReturnType.JavaTypeArguments; arrayRanks = method.ReturnType.ArraySuffix; }
             }
             return true;
         }
@@ -1361,19 +1361,19 @@ abstract class SymbolTableBase
         if (variable != null) {
             if (isArrayAccess || isIndexerAccess) {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g455(variable.Type, expression, isIndexerAccess, out d1, out d2, out d3, false))
+                if (TypeReplacementLookup.TryGetPreviousReplacement(variable.Type, expression, isIndexerAccess, out d1, out d2, out d3, false))
                     { typeName = d1; typeArguments = d2; arrayRanks = d3; }
                 else
                 {
-                    typeName = variable.Type.Copyright_LorriVik_g156; typeArguments = variable.Type._g2375; arrayRanks = variable.Type._g178;
+                    typeName = variable.Type.ConvertedType; typeArguments = variable.Type.TypeArguments; arrayRanks = variable.Type.ArraySuffix;
                     AdjustIndexedStringType(ref typeName, arrayRanks, expression, isIndexerAccess);
                 }
             }
             else {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g454(variable.Type, expression, out d1, out d2, out d3, false))
+                if (TypeReplacementLookup.TryGetImportedReplacement(variable.Type, expression, out d1, out d2, out d3, false))
                     { typeName = d1; typeArguments = d2; arrayRanks = d3; }
-                else { typeName = variable.Type.Copyright_LorriVik_g156; typeArguments = variable.Type._g2375; arrayRanks = variable.Type._g178; }
+                else { typeName = variable.Type.ConvertedType; typeArguments = variable.Type.TypeArguments; arrayRanks = variable.Type.ArraySuffix; }
             }
             return true;
         }
@@ -1390,19 +1390,19 @@ abstract class SymbolTableBase
         if (variable != null) {
             if (isArrayAccess || isIndexerAccess) {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g455(variable.Type, expression, isIndexerAccess, out d1, out d2, out d3, true))
+                if (TypeReplacementLookup.TryGetPreviousReplacement(variable.Type, expression, isIndexerAccess, out d1, out d2, out d3, true))
                     { typeName = d1; typeArguments = d2; arrayRanks = d3; }
                 else
                 {
-                    typeName = variable.Type._g2374; typeArguments = variable.Type.Copyright_LorriVik_g2376; arrayRanks = variable.Type._g178;
+                    typeName = variable.Type.JavaTypeName; typeArguments = variable.Type.JavaTypeArguments; arrayRanks = variable.Type.ArraySuffix;
                     AdjustIndexedStringType(ref typeName, arrayRanks, expression, isIndexerAccess, targetType: true);
                 }
             }
             else {
                 string d1, d2, d3;
-                if (TypeReplacementLookup._g454(variable.Type, expression, out d1, out d2, out d3, true))
+                if (TypeReplacementLookup.TryGetImportedReplacement(variable.Type, expression, out d1, out d2, out d3, true))
                     { typeName = d1; typeArguments = d2; arrayRanks = d3; }
-                else { typeName = variable.Type._g2374; typeArguments = variable.Type.Copyright_LorriVik_g2376; arrayRanks = variable.Type._g178; }
+                else { typeName = variable.Type.JavaTypeName; typeArguments = variable.Type.JavaTypeArguments; arrayRanks = variable.Type.ArraySuffix; }
             }
             return true;
         }
@@ -1411,17 +1411,17 @@ abstract class SymbolTableBase
 
     /// <summary>
     /// Indexing a non-array string yields a character. The target form gets the literal "char", and
-    /// the source form gets what _g1945._g2012 returns for PrimitiveType.Char. Other types are left as they
+    /// the source form gets what _g1945._g2012 returns for _g152.Char. Other types are left as they
     /// are. This runs only when the helper lookup has failed.
     /// </summary>
     private void AdjustIndexedStringType(ref string typeName, string arrayRanks, string expression, bool isIndexerAccess, bool targetType = false)
     {
-        if (isIndexerAccess && arrayRanks.Length == 0 && _g1945._g2008(typeName) == PrimitiveType.String) {
+        if (isIndexerAccess && arrayRanks.Length == 0 && TypeLookup.GetPrimitiveType(typeName) == PrimitiveType.String) {
             if (targetType) {
                 typeName = "char";
                 return;
             }
-            typeName = _g1945._g2012(PrimitiveType.Char);
+            typeName = TypeLookup.CppTypeName(PrimitiveType.Char);
         }
     }
 
@@ -1507,13 +1507,13 @@ abstract class SymbolTableBase
     /// </summary>
     public bool IsEnumExpression(string expression)
     {
-        string operand = ExpressionHelper.GetRightOperand(expression, -1, _g1705.None).Trim();
+        string operand = ExpressionHelper.GetRightOperand(expression, -1, OperatorPrecedence.None).Trim();
         if (operand.Length == 0) {
             return false;
         }
         if (operand.Length < expression.Length) {
             int nidx = operand.Length;
-            char NEXTc = _g1542._g1597(expression, nidx);
+            char NEXTc = StringHelper.NextNonSpaceChar(expression, nidx);
             if (NEXTc != '|' && NEXTc != '&' && NEXTc != '^') {
                 return false;
             }
@@ -1524,7 +1524,7 @@ abstract class SymbolTableBase
             int endingParenIndex = BracketHelper.FindClosingBracket(operand, 0);
             if (endingParenIndex > -1 && endingParenIndex != operand.Length - 1) {
                 string castExpression = BracketHelper.GetBracketContents(operand, 0, endingParenIndex);
-                if (_g962._g967(castExpression) && IsEnumType(castExpression)) {
+                if (IdentifierHelper.IsIdentifier(castExpression) && IsEnumType(castExpression)) {
                     return true;
                 }
             }
@@ -1534,16 +1534,16 @@ abstract class SymbolTableBase
         if (variable != null) {
             // For an element access, the element flag _g2384 decides, otherwise _g2370.
             if (isArrayAccess) {
-                return variable.Type._g2384;
+                return variable.Type.HasEnumElements;
             }
-            return variable.Type._g2370;
+            return variable.Type.IsEnum;
         }
         var method = FindMethodCall(operand, true, out isArrayAccess, out isIndexerAccess);
         if (method != null && method.HasReturnType) {
             if (isArrayAccess) {
-                return method.ReturnType._g2384;
+                return method.ReturnType.HasEnumElements;
             }
-            return method.ReturnType._g2370;
+            return method.ReturnType.IsEnum;
         }
         return false;
     }
@@ -1574,7 +1574,7 @@ abstract class SymbolTableBase
         }
         string dataType1, dataType2;
         int numberOfTypeArguments;
-        // Example: "Map<K, V>" splits at the first '<' into "Map" and "<K, V>", and _g944._g953
+        // Example: "Map<K, V>" splits at the first '<' into "Map" and "<K, V>", and TypeArgumentLogic.CountArguments
         // counts the type arguments from the second part. A trailing '>' with no '<' leaves every
         // output at its default.
         if (qualifier.EndsWith('>')) {
@@ -1584,7 +1584,7 @@ abstract class SymbolTableBase
             }
             dataType1 = qualifier.Substring(0, lengthToOpenAngle).TrimEnd();
             dataType2 = qualifier.Substring(lengthToOpenAngle);
-            numberOfTypeArguments = _g944._g953(dataType2);
+            numberOfTypeArguments = TypeArgumentLogic.CountArguments(dataType2);
         }
         else {
             dataType1 = qualifier;
@@ -1608,7 +1608,7 @@ abstract class SymbolTableBase
         // carried on for the generic check in FindMethodCall.
         if (IsDataType(dataType1, numberOfTypeArguments, out var dataType)) {
             isTypeName = true;
-            classType = dataType._g478;
+            classType = dataType.TypeName;
             typeArguments = dataType2;
             return;
         }
@@ -1616,9 +1616,9 @@ abstract class SymbolTableBase
         // its type argument count. If the result is neither the current type nor one that encloses
         // it, classType stays set but useMember stays false. Lookup then goes to classType's own
         // bucket, and instance members are included.
-        if (_g1945._g1649(qualifier, out classType, out typeArguments, out arrayRanks, false, false)) {
-            int numTypeArgs = _g944._g953(typeArguments);
-            classType = _g1945._g2043(classType, numTypeArgs);
+        if (TypeLookup.TryGetExpressionType(qualifier, out classType, out typeArguments, out arrayRanks, false, false)) {
+            int numTypeArgs = TypeArgumentLogic.CountArguments(typeArguments);
+            classType = TypeLookup.ResolveTypeName(classType, numTypeArgs);
             string currNameSpace = EnclosingTypes.Instance.QualifiedClassName;
             if (classType == currNameSpace) {
                 useMember = true;
@@ -1627,7 +1627,7 @@ abstract class SymbolTableBase
             // Covers an enclosing type. With a current type "Outer.Inner", the qualifier "Outer"
             // is tested as the prefix "Outer." and its members are searched as unqualified.
             if (currNameSpace.IndexOf('.') > -1) {
-                if (Copyright_LorriVik_g501._g508(currNameSpace, classType + ".")) {
+                if (StringExtensions.StartsWithOrdinal(currNameSpace, classType + ".")) {
                     useMember = true;
                     return;
                 }
@@ -1640,13 +1640,13 @@ abstract class SymbolTableBase
         string currentTypeName = EnclosingTypes.Instance.QualifiedClassName;
         // Example: a current type "Ns.Widget" matches "Widget" through the "." + typeName suffix
         // test. A current type without a dot only matches exactly.
-        return typeName == currentTypeName || currentTypeName.IndexOf('.') > -1 && Copyright_LorriVik_g501._g510(currentTypeName, "." + typeName);
+        return typeName == currentTypeName || currentTypeName.IndexOf('.') > -1 && StringExtensions.EndsWithOrdinal(currentTypeName, "." + typeName);
     }
 
     private bool IsCurrentBaseTypeName(string typeName)
     {
         string currentBaseTypeName = EnclosingTypes.Instance.QualifiedOuterClassName;
-        return typeName == currentBaseTypeName || currentBaseTypeName.IndexOf('.') > -1 && Copyright_LorriVik_g501._g510(currentBaseTypeName, "." + typeName);
+        return typeName == currentBaseTypeName || currentBaseTypeName.IndexOf('.') > -1 && StringExtensions.EndsWithOrdinal(currentBaseTypeName, "." + typeName);
     }
 
     public ClassesInterfacesAnd_Enums FindMethodCall(string expression)
@@ -1738,8 +1738,8 @@ abstract class SymbolTableBase
                     // sets isIndexerAccess for the filters below. With it off, isIndexerAccess
                     // keeps the false it was given at entry.
                     if (matchArgumentCount == false || Copyright_LorriVik_g1241._g1267(expression, methods[methodIndex].Signature.ReplacementIndexInSource, methods[methodIndex].Signature.ReplacementIndexInSource, false, out isIndexerAccess)) {
-                        if (isArrayAccess == false || methods[methodIndex].HasReturnType == false || methods[methodIndex].ReturnType._g2377) {
-                            if (isIndexerAccess == false || methods[methodIndex].HasReturnType == false || methods[methodIndex].ReturnType._g2379) {
+                        if (isArrayAccess == false || methods[methodIndex].HasReturnType == false || methods[methodIndex].ReturnType.HasElementType) {
+                            if (isIndexerAccess == false || methods[methodIndex].HasReturnType == false || methods[methodIndex].ReturnType.IsIndexedCollection) {
                                 bool compareMethodName = methods[methodIndex].Signature.FullFind == methodName;
                                 if (!compareMethodName && methods[methodIndex].ReplacementName.Length > 0) {
                                     compareMethodName = methods[methodIndex].ReplacementName == methodName; // e.g. public override string Method() { Method(); base.Method(); }
@@ -1756,14 +1756,14 @@ abstract class SymbolTableBase
                                                     string arguments = BracketHelper.GetBracketContents(expression, openParenIndex);
                                                     if (arguments.Length > 0) {
                                                         if (methods[methodIndex].ParametersComplete) {
-                                                            var argumentList = _g1542._g1578(arguments, ',');
+                                                            var argumentList = StringHelper.SplitTopLevel(arguments, ',');
                                                             // A true result from OverloadResolution._g452 rejects this
                                                             // overload and moves on to the next candidate. Among
                                                             // methods with the same name, the first whose
                                                             // arguments pass wins. The test only runs when the
                                                             // method has parameters, Parameters is set and ParametersComplete is
                                                             // true.
-                                                            if (OverloadResolution._g452(argumentList, methods[methodIndex].Signature, methods[methodIndex].Parameters)) {
+                                                            if (OverloadResolution.ArgumentsMismatch(argumentList, methods[methodIndex].Signature, methods[methodIndex].Parameters)) {
                                                                 continue;
                                                             }
                                                         }
@@ -1794,14 +1794,14 @@ abstract class SymbolTableBase
             foreach (var method in Methods[classType]) {
                 // A qualifier that names a type reaches only static methods.
                 if (isTypeName == false || method.Signature.PostConversion == true) {
-                    if (isArrayAccess == false || method.HasReturnType == false || method.ReturnType._g2377) {
+                    if (isArrayAccess == false || method.HasReturnType == false || method.ReturnType.HasElementType) {
                         bool isMethodNameEqual = methodName == method.Signature.FullFind;
                         if (!isMethodNameEqual && method.ReplacementName.Length > 0) {
                             isMethodNameEqual = method.ReplacementName == methodName; // e.g. public override void Method() { base.Method(); }
                         }
                         if (isMethodNameEqual) {
                             if (matchArgumentCount == false || Copyright_LorriVik_g1241._g1267(expression, method.Signature.ReplacementIndexInSource, method.Signature.ReplacementIndexInSource, false, out isIndexerAccess)) {
-                                if (isIndexerAccess == false || method.HasReturnType == false || method.ReturnType._g2379) {
+                                if (isIndexerAccess == false || method.HasReturnType == false || method.ReturnType.IsIndexedCollection) {
                                     // Non-static methods must agree with the qualifier on
                                     // generics. If ClassLevel is above 0 the qualifier must carry type
                                     // arguments, and if ClassLevel is 0 it must carry none. Static
@@ -1819,8 +1819,8 @@ abstract class SymbolTableBase
                                                 string arguments = BracketHelper.GetBracketContents(expression, openParenIndex);
                                                 if (arguments.Length > 0) {
                                                     if (method.ParametersComplete) {
-                                                        var argumentList = _g1542._g1578(arguments, ',');
-                                                        if (OverloadResolution._g452(argumentList, method.Signature, method.Parameters)) {
+                                                        var argumentList = StringHelper.SplitTopLevel(arguments, ',');
+                                                        if (OverloadResolution.ArgumentsMismatch(argumentList, method.Signature, method.Parameters)) {
                                                             continue;
                                                         }
                                                     }
@@ -1873,6 +1873,20 @@ abstract class SymbolTableBase
         return null;
     }
 
+    public bool IsVariable(string expression)
+    {
+        return FindVariable(expression) != null;
+    }
+
+    /// <summary>
+    /// True when the expression names a local or field declared as a constant.
+    /// </summary>
+    public bool IsConstant(string expression)
+    {
+        var variable = FindVariable(expression);
+        return variable != null && variable.IsConstant;
+    }
+
     public Local_? FindVariable(string expression, out bool isArrayAccess, out bool isIndexerAccess)
     {
         isArrayAccess = false;
@@ -1909,8 +1923,8 @@ abstract class SymbolTableBase
         if (!typeIdentifierParsed) {
             if (LocalVariables != null) {
                 for (int variableIndex = 0; variableIndex < LocalVariables.Count; variableIndex++) {
-                    if (isArrayAccess == false || LocalVariables[variableIndex].Type._g2377) {
-                        if (isIndexerAccess == false || LocalVariables[variableIndex].Type._g2379) {
+                    if (isArrayAccess == false || LocalVariables[variableIndex].Type.HasElementType) {
+                        if (isIndexerAccess == false || LocalVariables[variableIndex].Type.IsIndexedCollection) {
                             if (LocalVariables[variableIndex].Name == variableName || LocalVariables[variableIndex].ReplacementName == variableName) { // if field and parameter have the same name, the parameter gets precedence. e.g. public X(string loc) { loc = loc; }
                                 variableResolutionCache.TryAdd(variableIdentifierForCaching, new VariableLookupResult(LocalVariables[variableIndex], isArrayAccess, isIndexerAccess));
                                 return LocalVariables[variableIndex];
@@ -1958,8 +1972,8 @@ abstract class SymbolTableBase
             }
             if (variables != null) {
                 for (int variableIndex = 0; variableIndex < variables.Count; variableIndex++) {
-                    if (isArrayAccess == false || variables[variableIndex].Type._g2377) {
-                        if (isIndexerAccess == false || variables[variableIndex].Type._g2379) {
+                    if (isArrayAccess == false || variables[variableIndex].Type.HasElementType) {
+                        if (isIndexerAccess == false || variables[variableIndex].Type.IsIndexedCollection) {
                             if (variables[variableIndex].Name == variableName || variables[variableIndex].ReplacementName == variableName) {
                                 if (foundVariable == false || variables[variableIndex].IsStatic == true) {
                                     // Instance fields without IsField match whatever the qualifier.
@@ -1992,8 +2006,8 @@ abstract class SymbolTableBase
             // whose name or alias matches wins.
             foreach (var variable in Fields[classType]) {
                 if (isTypeName == false || variable.IsStatic == true) {
-                    if (isArrayAccess == false || variable.Type._g2377) {
-                        if (isIndexerAccess == false || variable.Type._g2379) {
+                    if (isArrayAccess == false || variable.Type.HasElementType) {
+                        if (isIndexerAccess == false || variable.Type.IsIndexedCollection) {
                             if (variableName == variable.Name || variableName == variable.ReplacementName) {
                                 variableResolutionCache.TryAdd(variableIdentifierForCaching, new VariableLookupResult(variable, isArrayAccess, isIndexerAccess));
                                 return variable;
@@ -2013,7 +2027,7 @@ abstract class SymbolTableBase
     /// <summary>
     /// Walks the single base chain with exact lookups and returns the bases nearest first, without
     /// dataType itself. Example: for C : B : A with all three registered, C gives [B, A]. The walk
-    /// stops at a type naming itself as base, at an unregistered base, or when AppCore._g43 is set.
+    /// stops at a type naming itself as base, at an unregistered base, or when AppCore.CancellationRequested is set.
     /// A null input gives an empty list, not null.
     /// </summary>
     public IReadOnlyList<MiscellaneousStatements> GetBaseTypes(MiscellaneousStatements dataType)
@@ -2023,12 +2037,12 @@ abstract class SymbolTableBase
             return baseTypes;
         }
         MiscellaneousStatements baseType = dataType;
-        while (baseType.Copyright_LorriVik_g491 != null) {
-            if (AppCore._g43) return baseTypes;
-            if (baseType._g478 == baseType.Copyright_LorriVik_g491._g182) {
+        while (baseType.BaseType != null) {
+            if (AppCore.CancellationRequested) return baseTypes;
+            if (baseType.TypeName == baseType.BaseType.Name) {
                 return baseTypes;
             }
-            baseType = FindDataTypeExact(baseType.Copyright_LorriVik_g491._g182, baseType.Copyright_LorriVik_g491._g184);
+            baseType = FindDataTypeExact(baseType.BaseType.Name, baseType.BaseType.GenericCount);
             if (baseType == null) {
                 break;
             }
@@ -2105,4 +2119,122 @@ abstract class SymbolTableBase
     }
 
     private readonly Dictionary<string, MethodLookupResult> methodResolutionCache = new Dictionary<string, MethodLookupResult>();
+
+    // The names other passes use for the members above.
+    protected Dictionary<string, List<ClassesInterfacesAnd_Enums>> MethodSignatures => Methods;
+
+    protected Dictionary<string, List<MethodCallContext>> ConstructorSignatures => ExtraMembers;
+
+    protected Dictionary<string, List<Local_>> MethodReferences => Fields;
+
+    public MiscellaneousStatements CurrentType => CurrentDataType;
+
+    public MiscellaneousStatements FindType(string typeName) => FindDataType(typeName);
+
+    public bool IsKnownType(string typeName) => IsDataType(typeName);
+
+    public bool TryGetType(string typeName, out MiscellaneousStatements dataType) => IsDataType(typeName, out dataType);
+
+    public bool TryGetType(string typeName, int typeArgumentCount) => IsDataType(typeName, typeArgumentCount);
+
+    public bool TryGetType(string typeName, int typeArgumentCount, out MiscellaneousStatements dataType) => IsDataType(typeName, typeArgumentCount, out dataType);
+
+    public bool TryGetClass(string typeName, int typeArgumentCount, out MiscellaneousStatements dataType) => IsDataType(typeName, typeArgumentCount, out dataType);
+
+    public IReadOnlyList<ClassesInterfacesAnd_Enums> GetMembers(string typeName) => GetMethods(typeName);
+
+    public IReadOnlyList<MiscellaneousStatements> GetBaseTypeSignatures(MiscellaneousStatements dataType) => GetBaseTypes(dataType);
+
+    public void CollectInterfaces(string typeName, int typeArgumentCount, HashSet<TypeReference> interfaces) => CollectBaseTypes(typeName, typeArgumentCount, interfaces);
+
+    public void CollectSuperTypes(string typeName, int typeArgumentCount, HashSet<TypeReference> superTypes) => CollectBaseTypesExact(typeName, typeArgumentCount, superTypes);
+
+    public string GetExpressionType(string expression) => GetExpressionTypeName(expression);
+
+    public IReadOnlyList<MiscellaneousStatements> Types => AllDataTypes;
+
+    // Questions the member records ask about the names in scope.
+    public bool IsParameter(string name)
+    {
+        foreach (var local in LocalVariables) {
+            if (local.Name == name && local.IsParameter)
+                return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// True when a local of that name holds a function (its type is a functional interface), so a
+    /// call by that name does not reach a method.
+    /// </summary>
+    public bool IsLocalFunction(string name)
+    {
+        foreach (var local in LocalVariables) {
+            if (local.Name == name && local.Type != null && local.Type.IsFunctionalInterface)
+                return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// True when the name is reserved in C++, so a member renamed to it needs a qualifier.
+    /// </summary>
+    public bool IsReservedName(string name) => Keywords.IsCppKeyword(name);
+
+    /// <summary>
+    /// True when a local or parameter named like the member's new name hides the renamed member.
+    /// </summary>
+    public bool IsHiddenBy(string name, string replacementName) => name != replacementName && IsLocalVariable(replacementName);
+
+    /// <summary>
+    /// True when a local or parameter of the same name hides the field, so this-> or Class:: must
+    /// qualify it.
+    /// </summary>
+    public bool RequiresQualifier(string name) => IsLocalVariable(name);
+
+    /// <summary>
+    /// Inside a non-static nested class, a member of another (enclosing) class named without a
+    /// qualifier is reached through the outer instance, so "outerInstance->" goes in front of it.
+    /// </summary>
+    public void QualifyWithOuterInstance(ref string text, int position, string qualifier, bool isStatement)
+    {
+        if (!EnclosingTypes.Instance.IsNestedNonStaticType || qualifier.Length == 0)
+            return;
+        string currentClass = EnclosingTypes.Instance.QualifiedClassName;
+        if (currentClass == qualifier || currentClass.EndsWith("." + qualifier, StringComparison.Ordinal))
+            return;
+        text = text.Insert(position, "outerInstance->");
+    }
+
+    public MiscellaneousStatements FindClass(string typeName) => FindDataType(typeName);
+
+    public void AddClass(string key, MiscellaneousStatements dataType) => AddDataType(key, dataType);
+
+    public MiscellaneousStatements FindTypeByName(string typeName) => FindDataTypeExact(typeName);
+
+    /// <summary>
+    /// True for "Type.CONSTANT" where Type is a registered enum and CONSTANT one of its constants.
+    /// </summary>
+    public bool IsEnumConstant(string expression)
+    {
+        int dot = expression.LastIndexOf('.');
+        if (dot < 1 || !IsEnumType(expression.Substring(0, dot), out string enumTypeName))
+            return false;
+        string constantName = expression.Substring(dot + 1);
+        return Fields.TryGetValue(enumTypeName, out var constants) && constants.Exists(constant => constant.Name == constantName && constant.IsConstant);
+    }
+
+    /// <summary>
+    /// The names of the locals and parameters in scope whose type is a string type.
+    /// </summary>
+    public IEnumerable<string> StringVariableNames
+    {
+        get
+        {
+            foreach (var local in LocalVariables) {
+                if (local.Type != null && (TypeLookup.GetPrimitiveType(local.Type.ConvertedType) == PrimitiveType.String || TypeLookup.GetPrimitiveType(local.Type.JavaTypeName) == PrimitiveType.String))
+                    yield return local.Name;
+            }
+        }
+    }
 }

@@ -1,3 +1,7 @@
+global using Templates = TypeArgumentLogic;
+global using GenericUtility = TypeArgumentLogic;
+global using TypeArguments = TypeArgumentLogic;
+
 using System.Collections.Generic;
 using JavaToCPlusLogic;
 
@@ -21,13 +25,14 @@ internal static class TypeArgumentLogic
     }
 
     /// <summary>
-    /// Replaces name and typeArguments by the custom type replacement found for startName, or for
-    /// endingName when startName is empty. False when there is none.
+    /// Looks up the custom type replacement for startName, or for endingName when startName is
+    /// empty. On a match name becomes the replacement name and arrangedName the replacement name
+    /// with its type arguments; suffix is kept. False when there is no replacement.
     /// </summary>
-    public static bool TryGetTypeReplacement(string startName, TypeUsage usage, string endingName, ref string name, ref string typeArguments, ref string suffix, bool isPost)
+    public static bool TryGetTypeReplacement(string startName, TypeUsage usage, string endingName, ref string name, ref string arrangedName, ref string suffix, bool isPost)
     {
         string typeName = startName.Length > 0 ? startName : endingName;
-        if (typeName.Length == 0 || !CustomReplacementHelper.TryReplaceType(typeName, typeArguments, out string newName, out string newArguments))
+        if (typeName.Length == 0 || !CustomReplacementHelper.TryReplaceType(typeName, "", out string newName, out string newArguments))
         {
             return false;
         }
@@ -36,10 +41,7 @@ internal static class TypeArgumentLogic
         {
             name = newName;
         }
-        if (newArguments.Length > 0)
-        {
-            typeArguments = newArguments;
-        }
+        arrangedName = name + newArguments;
         return true;
     }
 
@@ -149,6 +151,11 @@ internal static class TypeArgumentLogic
     {
         return StringHelper.StartsWithWord(templateDeclaration, 0, "template", true, true);
     }
+
+    // Other names callers use for the members above.
+    public static int Count(string typeArguments) => CountArguments(typeArguments);
+    public static string Inner(string typeArguments) => StripBrackets(typeArguments);
+    public static string GetFirstArgument(string typeArguments) => GetTypeArgument(typeArguments, 0);
 
     private static string FirstGroupContents(string text)
     {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using JavaToCPlus;
 
 internal static class TypeHeaderConverter
 {
@@ -7,24 +8,24 @@ internal static class TypeHeaderConverter
 	{
 		baseClass = "";
 		isPartial = false;
-		isStatic = _g1542._g1584(header, Keywords.Static, 0, true) > -1;
+		isStatic = StringHelper.IndexOfWord(header, Keywords.Static, 0, true) > -1;
 		// strictfp has no C++ counterpart and is dropped without setting a flag.
-		header = _g1542._g1577(header, "strictfp ", "", false, true);
+		header = StringHelper.ReplaceWord(header, "strictfp ", "", false, true);
 		if (isStatic)
 		{
-			header = _g1542._g1577(header, Keywords.Static + " ", "", false, true);
+			header = StringHelper.ReplaceWord(header, Keywords.Static + " ", "", false, true);
 		}
-		if (_g1542._g1584(header, Keywords.Final, 0, true) > -1)
+		if (StringHelper.IndexOfWord(header, Keywords.Final, 0, true) > -1)
 		{
 			isFinal = true;
-			header = _g1542._g1577(header, Keywords.Final + " ", "", false, true);
+			header = StringHelper.ReplaceWord(header, Keywords.Final + " ", "", false, true);
 		}
 		else
 		{
 			isFinal = false;
 		}
 
-		int implementsIndex = _g1542._g1584(header, Keywords.Implements, 0, true);
+		int implementsIndex = StringHelper.IndexOfWord(header, Keywords.Implements, 0, true);
 		int extendsIndex;
 		bool suppressExport;
 		if (implementsIndex > -1)
@@ -35,16 +36,16 @@ internal static class TypeHeaderConverter
 			}
 			else
 			{
-				List<string> interfaceNames = _g1542._g1578(header.Substring(implementsIndex + Keywords.Implements.Length).Trim(), ',', false);
+				List<string> interfaceNames = StringHelper.SplitTopLevel(header.Substring(implementsIndex + Keywords.Implements.Length).Trim(), ',', false);
 
 				for (int index = 0; index < interfaceNames.Count; index++)
 				{
 					string interfaceName = interfaceNames[index].Trim();
 					// && binds tighter than ||, so the java.io check applies only to the short
 					// name "Closeable", not to the qualified one.
-					if (interfaceName == "java.io.Closeable" || interfaceName == "Closeable" && Copyright_LorriVik_g401._g414("java.io"))
+					if (interfaceName == "java.io.Closeable" || interfaceName == "Closeable" && ImportManager.IsKnownPackage("java.io"))
 					{
-						if (Options._g2404._g2408)
+						if (Options.JavaToCSharpConversionOptions.ConvertCloseableCloseToDestructor)
 						{
 							// With this option set, Closeable is dropped completely: it is neither
 							// added to the list nor recorded as a namespace use.
@@ -58,7 +59,7 @@ internal static class TypeHeaderConverter
 
 					string typeName, namespaceName;
 					ExpressionHelper.SplitGenericType(interfaceName, out typeName, out namespaceName);
-					_g817._g824(typeName, _g944._g953(namespaceName));
+					CodeMap.AddHeaderReferencedType(typeName, TypeArgumentLogic.CountArguments(namespaceName));
 
 				}
 
@@ -68,24 +69,24 @@ internal static class TypeHeaderConverter
 
 		// The implements clause was cut off above, so the base class text taken here runs only to
 		// the end of the extends clause and never includes interface names.
-		extendsIndex = _g1542._g1584(header, Keywords.Extends, 0, true);
+		extendsIndex = StringHelper.IndexOfWord(header, Keywords.Extends, 0, true);
 
 		if (extendsIndex > -1)
 		{
 			if (BracketHelper.IsInsideBrackets(header, extendsIndex, BracketType.Angle))
 			{ // the keyword is in a generic type parameter or bound
 				int closingIndex = header.IndexOf('>', extendsIndex);
-				extendsIndex = _g1542._g1584(header, Keywords.Extends, closingIndex, true);
+				extendsIndex = StringHelper.IndexOfWord(header, Keywords.Extends, closingIndex, true);
 			}
 			if (extendsIndex > -1)
 			{
 				string baseClassText = header.Substring(extendsIndex + Keywords.Extends.Length).Trim();
-				baseClass = ExpressionHelper.GetRightOperand(baseClassText, -1, _g1705.None);
+				baseClass = ExpressionHelper.GetRightOperand(baseClassText, -1, OperatorPrecedence.None);
 				header = header.Substring(0, extendsIndex).TrimEnd();
 
 				string baseTypeName, baseNamespaceName;
 				ExpressionHelper.SplitGenericType(baseClass, out baseTypeName, out baseNamespaceName);
-				_g817._g824(baseTypeName, _g944._g953(baseNamespaceName));
+				CodeMap.AddHeaderReferencedType(baseTypeName, TypeArgumentLogic.CountArguments(baseNamespaceName));
 
 			}
 		}
@@ -96,18 +97,18 @@ internal static class TypeHeaderConverter
 
 		OtherReplacements.ConvertToAccessSpecifierFormatting(ref header, isPublicType, out suppressExport);
 
-		isAbstract = _g1542._g1584(header, Keywords.Abstract, 0, true) > -1;
+		isAbstract = StringHelper.IndexOfWord(header, Keywords.Abstract, 0, true) > -1;
 		if (isAbstract)
 		{
-			header = _g1542._g1577(header, Keywords.Abstract + " ", "", false, true);
+			header = StringHelper.ReplaceWord(header, Keywords.Abstract + " ", "", false, true);
 		}
 
 		// Runs after the generic parameters are split off, so those keep their dots.
 		header = header.Replace(".", "::");
 
-		if (_g5.Copyright_LorriVik_g6 && isPublicType && suppressExport == false)
+		if (ConversionSettings.UseModules && isPublicType && suppressExport == false)
 		{
-			header = _g1542._g1553(header) + "export " + header.TrimStart();
+			header = StringHelper.GetLeadingWhitespace(header) + "export " + header.TrimStart();
 		}
 	}
 
@@ -115,10 +116,10 @@ internal static class TypeHeaderConverter
 	{
 		baseInterfaces = "";
 
-		header = _g1542._g1577(header, Keywords.Final + " ", "", false, true);
-		header = _g1542._g1577(header, Keywords.Static + " ", "", false, true);
+		header = StringHelper.ReplaceWord(header, Keywords.Final + " ", "", false, true);
+		header = StringHelper.ReplaceWord(header, Keywords.Static + " ", "", false, true);
 
-		int extendsIndex = _g1542._g1584(header, Keywords.Extends, 0, true);
+		int extendsIndex = StringHelper.IndexOfWord(header, Keywords.Extends, 0, true);
 		bool suppressExport;
 
 		if (extendsIndex > -1)
@@ -126,7 +127,7 @@ internal static class TypeHeaderConverter
 			if (BracketHelper.IsInsideBrackets(header, extendsIndex, BracketType.Angle))
 			{ // the keyword is in a generic type parameter or bound
 				int closingIndex = header.IndexOf('>', extendsIndex);
-				extendsIndex = _g1542._g1584(header, Keywords.Extends, closingIndex, true);
+				extendsIndex = StringHelper.IndexOfWord(header, Keywords.Extends, closingIndex, true);
 			}
 
 			if (extendsIndex > -1)
@@ -140,13 +141,13 @@ internal static class TypeHeaderConverter
 
 		OtherReplacements.ConvertToAccessSpecifierFormatting(ref header, isPublicType, out suppressExport);
 
-		header = _g1542._g1575(header, Keywords.Interface, Keywords.ClassKeyword, false, true);
+		header = StringHelper.ReplaceWord(header, Keywords.Interface, Keywords.ClassKeyword, false, true);
 
 		header = header.Replace(".", "::");
 
-		if (_g5.Copyright_LorriVik_g6 && isPublicType && suppressExport == false)
+		if (ConversionSettings.UseModules && isPublicType && suppressExport == false)
 		{
-			header = _g1542._g1553(header) + "export " + header.TrimStart();
+			header = StringHelper.GetLeadingWhitespace(header) + "export " + header.TrimStart();
 		}
 	}
 

@@ -29,7 +29,7 @@ public static class @__Support
 	/// </summary>
 	public async static System.Threading.Tasks.Task @RetrieveLatestBuildFields()
 	{
-		JavaToCSharpConverter.@Debug("+ RetrieveLatestBuildFields");
+		Logger.Log("+ RetrieveLatestBuildFields");
 
 		try
 		{
@@ -93,7 +93,7 @@ public static class @__Support
 				}
 			}
 
-			JavaToCSharpConverter.@Debug("- RetrieveLatestBuildFields");
+			Logger.Log("- RetrieveLatestBuildFields");
 		}
 		catch
 		{

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Collections;
+using JavaToCPlusLogic.ConvertMainlyMethodBodyMisc;
 
 public static class _g1033
 {
@@ -77,7 +78,7 @@ public static class _g1033
 
     /// <summary>
     /// Runs the cleanup pass over one source text and returns the rewritten code. It returns an
-    /// empty string when AppCore._g43 is set. convertedLineCount is the number of lines minus blank
+    /// empty string when AppCore.CancellationRequested is set. convertedLineCount is the number of lines minus blank
     /// ones.
     /// </summary>
     public static string _g1039(string code, out int convertedLineCount, bool applyLineShortcuts, bool unusedOption, string sourceName, bool skipKeywordEscaping = false)
@@ -86,9 +87,9 @@ public static class _g1033
 
         convertedLineCount = 0;
 
-        _g1529._g1533(ref code);
+        CustomReplacements.ApplyPreConversionMultiLine(ref code);
 
-        List<string> lines = _g1542._g1557(code);
+        List<string> lines = StringHelper.SplitLines(code);
 
         if (DorbevoOptions.StringReplacements.Count > 0)
         {
@@ -97,7 +98,7 @@ public static class _g1033
                 if (lines[i].Length > 0)
                 {
                     string withReplacedTokens = lines[i];
-                    if (_g1529._g1530(ref withReplacedTokens))
+                    if (CustomReplacements.ApplyPreConversionToLine(ref withReplacedTokens))
                     {
                         lines[i] = withReplacedTokens;
                     }
@@ -124,7 +125,7 @@ public static class _g1033
         int ignoreLines = 0;
 
         bool perseverePreBlankLines = CommentHelper.CommentHeaderStart != CommentHelper.MultiLineCommentStart;
-        bool showPerformanceResults = _g924._g935;
+        bool showPerformanceResults = Logger.DetailedLoggingProcessOutputMode;
 
         // The index starts at -1 and is advanced as the first step inside the try, so every
         // continue and every caught exception still moves on to the next line. The bound is read
@@ -132,9 +133,9 @@ public static class _g1033
         // rewrites are visited too.
         for (int i = -1; i < lines.Count - 1;)
         {
-            if (AppCore._g43) { return ""; }
+            if (AppCore.CancellationRequested) { return ""; }
 
-            Copyright_LorriVik_g1316._g1330();
+            ConversionNotes.BeginStatement();
 
             string comment = "";
             try
@@ -156,17 +157,17 @@ public static class _g1033
 
                 // A line ending in ";;" loses one semicolon, unless the check on its last
                 // character holds.
-                if (Copyright_LorriVik_g501._g510(line, ";;") && !_g1542._g1589(line, line.Length - 1))
+                if (StringExtensions.EndsWithOrdinal(line, ";;") && !StringHelper.IsInStringLiteral(line, line.Length - 1))
                 {
                     line = line.Substring(0, line.Length - 1);
                 }
 
                 if (showPerformanceResults)
                 {
-                    _g924._g939(line, "CleanupPass", sourceName, false);
+                    Logger.LogStatement(line, "CleanupPass", sourceName, false);
                 }
 
-                Copyright_LorriVik_g2071.Copyright_LorriVik_g2101(ref line);
+                Copyright_LorriVik_g2071.NormalizeIndentation(ref line);
 
                 bool isIgnoreLine;
                 // ignoreLines is set through the split step further down. While it counts down,
@@ -185,24 +186,24 @@ public static class _g1033
                 // On lines starting with CommentHelper.CommentHeaderStart only the leading tabs become indentation, so
                 // tabs inside that text survive. Elsewhere every tab matched by the helper is
                 // replaced.
-                if (_g1542._g1558(line, 0, CommentHelper.CommentHeaderStart, true, true))
+                if (StringHelper.StartsWithAt(line, 0, CommentHelper.CommentHeaderStart, true, true))
                 {
-                    if (Copyright_LorriVik_g501._g512(line, "\t") > -1)
+                    if (StringExtensions.IndexOfOrdinal(line, "\t") > -1)
                     {
                         int indexOfTrimStart = (line.Length - line.TrimStart().Length);
-                        line = line.Substring(0, indexOfTrimStart).Replace("\t", Copyright_LorriVik_g2071.Copyright_LorriVik_g2086) + line.Substring(indexOfTrimStart);
+                        line = line.Substring(0, indexOfTrimStart).Replace("\t", Indentation.IndentString) + line.Substring(indexOfTrimStart);
                     }
                 }
                 else
                 {
-                    line = _g1542._g1575(line, "\t", Copyright_LorriVik_g2071.Copyright_LorriVik_g2086, true, true);
+                    line = StringHelper.ReplaceWord(line, "\t", Indentation.IndentString, true, true);
                 }
 
-                if (_g1542._g1558(line, 0, CommentHelper.CommentHeaderStart, true, true))
+                if (StringHelper.StartsWithAt(line, 0, CommentHelper.CommentHeaderStart, true, true))
                 {
                     if (perseverePreBlankLines)
                     {
-                        line = _g1542._g1575(line, CommentHelper.CommentHeaderStart, CommentHelper.MultiLineCommentStart, false, true);
+                        line = StringHelper.ReplaceWord(line, CommentHelper.CommentHeaderStart, CommentHelper.MultiLineCommentStart, false, true);
                     }
 
                     // Blank lines met while a join is pending are dropped entirely, so the join
@@ -222,10 +223,10 @@ public static class _g1033
                     // is written back after the line at the end of this pass.
                     CommentHelper.Remove(ref line, out comment);
 
-                    // _g5._g7 holds the text the catch block writes out when conversion of this
+                    // ConversionSettings.CurrentSourceLine holds the text the catch block writes out when conversion of this
                     // line fails, so each later update to it sets what that fallback emits.
-                    _g5._g7 = line;
-                    _g5._g8 = line;
+                    ConversionSettings.CurrentSourceLine = line;
+                    ConversionSettings.CurrentStatement = line;
 
                     bool lineAlreadyConverted = false;
 
@@ -235,7 +236,7 @@ public static class _g1033
 
                         if (!LanguageSettings.TargetIsCPlusPlus)
                         {
-                            _g1392._g1445(ref line);
+                            LiteralHelper.ConvertOctalLiterals(ref line);
                         }
 
                         if (combineNextLine)
@@ -256,12 +257,12 @@ public static class _g1033
 
                         if (line.Trim() == "{;")
                         {
-                            line = _g1542._g1553(line) + "{";
+                            line = StringHelper.GetLeadingWhitespace(line) + "{";
                         }
 
-                        line = _g1542.Copyright_LorriVik_g1576(line, "} ;", "};", true, true);
+                        line = StringHelper.ReplaceText(line, "} ;", "};", true, true);
                         ReorderModifiers(ref line);
-                        _g1542._g1585(ref line);
+                        StringHelper.NormalizeSpaces(ref line);
                         ExpressionHelper.RemoveSpacesAroundDots(ref line);
 
                         if (applyLineShortcuts && ExpressionHelper.CommentOutDotLine(ref line))
@@ -270,7 +271,7 @@ public static class _g1033
                         }
                         else
                         {
-                            _g5._g7 = line;
+                            ConversionSettings.CurrentSourceLine = line;
                         }
                     }
 
@@ -310,7 +311,7 @@ public static class _g1033
                             {
                                 if (line.Trim() != ",")
                                 {
-                                    Copyright_LorriVik_g1316._g1338(ConversionIssue.InvalidSyntax);
+                                    ConversionNotes.Add(ConversionIssue.InvalidSyntax);
                                     line = CommentHelper.ReplaceWithEmptyMultiLineComment(line);
                                     combineThisLineWithNextLine = false;
                                 }
@@ -335,7 +336,7 @@ public static class _g1033
                                         comment = "";
                                     }
 
-                                    Copyright_LorriVik_g1316.Copyright_LorriVik_g1331(convertedCode);
+                                    ConversionNotes.CollectStatementResults(convertedCode);
 
                                     continue;
                                 }
@@ -357,7 +358,7 @@ public static class _g1033
                                 {
                                     perserveEmbeddedConditional = false;
                                 }
-                                else if (line.TrimEnd().EndsWith(';') && !_g1090.Copyright_LorriVik_g1121(line) && !ExpressionHelper.IsJavaVariableDeclaration(line))
+                                else if (line.TrimEnd().EndsWith(';') && !_g1090.IsMethodDeclaration(line) && !ExpressionHelper.IsJavaVariableDeclaration(line))
                                 {
                                     int indexOfLineEnd = line.AsSpan().TrimEnd().Length - 1;
                                     if (!BracketHelper.IsInsideBrackets(line, indexOfLineEnd, BracketType.Curly))
@@ -366,7 +367,7 @@ public static class _g1033
                                     }
                                 }
                             }
-                            else if (_g1090._g1109(line))
+                            else if (_g1090.IsEnumHeader(line))
                             {
                                 if (CodeBlockHelper.HasBlock(line, lines, i))
                                 {
@@ -374,7 +375,7 @@ public static class _g1033
                                 }
                             }
 
-                            _g5._g7 = line;
+                            ConversionSettings.CurrentSourceLine = line;
 
                             // Lone braces are written unchanged.
                             if ((line.Trim() == "{") || (line.Trim() == "}"))
@@ -383,7 +384,7 @@ public static class _g1033
                             }
                             else
                             {
-                                line = _g1542._g1575(line, ".super.", ".this.", true, true);
+                                line = StringHelper.ReplaceWord(line, ".super.", ".this.", true, true);
 
                                 MoveExplicitGenericArguments(ref line);
 
@@ -391,18 +392,18 @@ public static class _g1033
 
                                 // A >>>= compound assignment is spelled out. With left operand x
                                 // and right operand 3, x >>>= 3; becomes x = x >>> 3;.
-                                int rightShiftAssignIndex = _g1542.Copyright_LorriVik_g1581(line, ">>>=", 0, true);
+                                int rightShiftAssignIndex = StringHelper.IndexOfCode(line, ">>>=", 0, true);
                                 if (rightShiftAssignIndex > -1)
                                 {
-                                    string numberVariable = ExpressionHelper.GetLeftOperand(line, rightShiftAssignIndex, _g1705.None).Trim();
-                                    string translationSection = ExpressionHelper.GetRightOperand(line, rightShiftAssignIndex + (">>>=".Length - 1), _g1705.None).Trim();
-                                    int startReplaceIndex = Copyright_LorriVik_g501._g517(line, numberVariable, rightShiftAssignIndex);
-                                    int endReplaceIndex = Copyright_LorriVik_g501._g512(line, translationSection, rightShiftAssignIndex) + translationSection.Length;
-                                    line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, startReplaceIndex, endReplaceIndex - startReplaceIndex, numberVariable + " = " + numberVariable + " >>> " + translationSection);
+                                    string numberVariable = ExpressionHelper.GetLeftOperand(line, rightShiftAssignIndex, OperatorPrecedence.None).Trim();
+                                    string translationSection = ExpressionHelper.GetRightOperand(line, rightShiftAssignIndex + (">>>=".Length - 1), OperatorPrecedence.None).Trim();
+                                    int startReplaceIndex = StringExtensions.LastIndexOfOrdinal(line, numberVariable, rightShiftAssignIndex);
+                                    int endReplaceIndex = StringExtensions.IndexOfOrdinal(line, translationSection, rightShiftAssignIndex) + translationSection.Length;
+                                    line = StringExtensions.ReplaceAt(line, startReplaceIndex, endReplaceIndex - startReplaceIndex, numberVariable + " = " + numberVariable + " >>> " + translationSection);
                                 }
                                 #endregion
 
-                                Copyright_LorriVik_g851._g874(ref line, lines, ref startIndex);
+                                Copyright_LorriVik_g851.MoveArrayBracketsToType(ref line, lines, ref startIndex);
 
                                 // The spacing rules run in this order on purpose. a==true becomes
                                 // a == true. a ==true first becomes a  == true with two spaces,
@@ -411,90 +412,90 @@ public static class _g1033
                                 if (line.IndexOf('=') > -1)
                                 {
                                     #region null comparisons
-                                    line = _g1542._g1575(line, "==true", " == true", true, true);
-                                    line = _g1542._g1575(line, "  == true", " == true", true, true);
-                                    line = _g1542._g1575(line, " ==true", " == true", true, true);
-                                    line = _g1542._g1575(line, "!=true", " != true", true, true);
-                                    line = _g1542._g1575(line, "  != true", " != true", true, true);
-                                    line = _g1542._g1575(line, " !=true", " != true", true, true);
-                                    line = _g1542._g1575(line, "==false", " == false", true, true);
-                                    line = _g1542._g1575(line, "  == false", " == false", true, true);
-                                    line = _g1542._g1575(line, " ==false", " == false", true, true);
-                                    line = _g1542._g1575(line, "!=false", " != false", true, true);
-                                    line = _g1542._g1575(line, "  != false", " != false", true, true);
-                                    line = _g1542._g1575(line, " !=false", " != false", true, true);
+                                    line = StringHelper.ReplaceWord(line, "==true", " == true", true, true);
+                                    line = StringHelper.ReplaceWord(line, "  == true", " == true", true, true);
+                                    line = StringHelper.ReplaceWord(line, " ==true", " == true", true, true);
+                                    line = StringHelper.ReplaceWord(line, "!=true", " != true", true, true);
+                                    line = StringHelper.ReplaceWord(line, "  != true", " != true", true, true);
+                                    line = StringHelper.ReplaceWord(line, " !=true", " != true", true, true);
+                                    line = StringHelper.ReplaceWord(line, "==false", " == false", true, true);
+                                    line = StringHelper.ReplaceWord(line, "  == false", " == false", true, true);
+                                    line = StringHelper.ReplaceWord(line, " ==false", " == false", true, true);
+                                    line = StringHelper.ReplaceWord(line, "!=false", " != false", true, true);
+                                    line = StringHelper.ReplaceWord(line, "  != false", " != false", true, true);
+                                    line = StringHelper.ReplaceWord(line, " !=false", " != false", true, true);
 
-                                    line = _g1542._g1575(line, "==null", " == null", true, true);
-                                    line = _g1542._g1575(line, "  == null", " == null", true, true);
-                                    line = _g1542._g1575(line, " ==null", " == null", true, true);
-                                    line = _g1542._g1575(line, "!=null", " != null", true, true);
-                                    line = _g1542._g1575(line, "  != null", " != null", true, true);
-                                    line = _g1542._g1575(line, " !=null", " != null", true, true);
+                                    line = StringHelper.ReplaceWord(line, "==null", " == null", true, true);
+                                    line = StringHelper.ReplaceWord(line, "  == null", " == null", true, true);
+                                    line = StringHelper.ReplaceWord(line, " ==null", " == null", true, true);
+                                    line = StringHelper.ReplaceWord(line, "!=null", " != null", true, true);
+                                    line = StringHelper.ReplaceWord(line, "  != null", " != null", true, true);
+                                    line = StringHelper.ReplaceWord(line, " !=null", " != null", true, true);
 
-                                    line = _g1542._g1575(line, "size()==0", "size() == 0", true, true);
-                                    line = _g1542._g1575(line, "size() ==0", "size() == 0", true, true);
-                                    line = _g1542._g1575(line, "size()== 0", "size() == 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "size()==0", "size() == 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "size() ==0", "size() == 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "size()== 0", "size() == 0", true, true);
 
-                                    line = _g1542._g1575(line, "size()!=0", "size() != 0", true, true);
-                                    line = _g1542._g1575(line, "size() !=0", "size() != 0", true, true);
-                                    line = _g1542._g1575(line, "size()!= 0", "size() != 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "size()!=0", "size() != 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "size() !=0", "size() != 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "size()!= 0", "size() != 0", true, true);
 
-                                    line = _g1542._g1575(line, "length==0", "length == 0", true, true);
-                                    line = _g1542._g1575(line, "length ==0", "length == 0", true, true);
-                                    line = _g1542._g1575(line, "length== 0", "length == 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "length==0", "length == 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "length ==0", "length == 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "length== 0", "length == 0", true, true);
 
-                                    line = _g1542._g1575(line, "length!=0", "length != 0", true, true);
-                                    line = _g1542._g1575(line, "length !=0", "length != 0", true, true);
-                                    line = _g1542._g1575(line, "length!= 0", "length != 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "length!=0", "length != 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "length !=0", "length != 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "length!= 0", "length != 0", true, true);
                                     #endregion
                                 }
 
                                 if (line.IndexOf('>') > -1)
                                 {
-                                    line = _g1542._g1575(line, "size()>0", "size() > 0", true, true);
-                                    line = _g1542._g1575(line, "size() >0", "size() > 0", true, true);
-                                    line = _g1542._g1575(line, "size()> 0", "size() > 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "size()>0", "size() > 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "size() >0", "size() > 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "size()> 0", "size() > 0", true, true);
 
-                                    line = _g1542._g1575(line, "length>0", "length > 0", true, true);
-                                    line = _g1542._g1575(line, "length >0", "length > 0", true, true);
-                                    line = _g1542._g1575(line, "length> 0", "length > 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "length>0", "length > 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "length >0", "length > 0", true, true);
+                                    line = StringHelper.ReplaceWord(line, "length> 0", "length > 0", true, true);
                                 }
 
                                 if (line.IndexOf('-') > -1)
                                 {
-                                    line = _g1542._g1575(line, ".size()-1", ".size() - 1", true, true);
-                                    line = _g1542._g1575(line, ".size()- 1", ".size() - 1", true, true);
-                                    line = _g1542._g1575(line, ".size() -1", ".size() - 1", true, true);
+                                    line = StringHelper.ReplaceWord(line, ".size()-1", ".size() - 1", true, true);
+                                    line = StringHelper.ReplaceWord(line, ".size()- 1", ".size() - 1", true, true);
+                                    line = StringHelper.ReplaceWord(line, ".size() -1", ".size() - 1", true, true);
                                 }
 
                                 // Existing '@' characters are doubled before keyword escaping adds
                                 // its own '@' prefixes; doubling afterwards would double those
                                 // prefixes as well.
-                                line = _g1542.Copyright_LorriVik_g1576(line, "@", "@@", true, true);
+                                line = StringHelper.ReplaceText(line, "@", "@@", true, true);
 
                                 if (!skipKeywordEscaping)
                                 {
                                     EscapeReservedKeywords(ref line);
                                 }
 
-                                _g1932._g1934(ref line);
+                                IdentifierSpelling.ReplaceDollarSigns(ref line);
 
                                 // The qualified patterns run first; otherwise the bare
                                 // Enumeration< rule would turn java.util.Enumeration< into a
                                 // doubled package prefix.
-                                if (Copyright_LorriVik_g501._g512(line, "Enumeration") > -1)
+                                if (StringExtensions.IndexOfOrdinal(line, "Enumeration") > -1)
                                 {
-                                    line = _g1542._g1577(line, "java.util.Enumeration<", "java.util.Iterator<", true, true);
-                                    line = _g1542._g1577(line, "java.util.Enumeration <", "java.util.Iterator<", true, true);
-                                    line = _g1542._g1577(line, "Enumeration<", "java.util.Iterator<", true, true);
-                                    line = _g1542._g1577(line, "Enumeration <", "java.util.Iterator<", true, true);
+                                    line = StringHelper.ReplaceWord(line, "java.util.Enumeration<", "java.util.Iterator<", true, true);
+                                    line = StringHelper.ReplaceWord(line, "java.util.Enumeration <", "java.util.Iterator<", true, true);
+                                    line = StringHelper.ReplaceWord(line, "Enumeration<", "java.util.Iterator<", true, true);
+                                    line = StringHelper.ReplaceWord(line, "Enumeration <", "java.util.Iterator<", true, true);
                                 }
 
-                                _g643._g662(ref line);
-                                _g643._g663(ref line);
+                                _g643.SpaceAroundAmpersands(ref line);
+                                _g643.SpaceAroundAsterisks(ref line);
 
                                 OtherReplacements.ReplaceThisKeywords(ref line);
-                                _g1542._g1585(ref line);
+                                StringHelper.NormalizeSpaces(ref line);
 
                                 // A step above can turn the line into the ignore marker; such
                                 // lines are dropped here.
@@ -509,25 +510,25 @@ public static class _g1033
                                 // the matching bracket goes too. For example, Class<?> c becomes
                                 // Class c. Only unqualified names or names qualified with
                                 // java.lang are touched.
-                                while ((classIndex = _g1542.Copyright_LorriVik_g1581(line, "Class", classIndex + 1, true)) > -1)
+                                while ((classIndex = StringHelper.IndexOfCode(line, "Class", classIndex + 1, true)) > -1)
                                 {
-                                    if (AppCore._g43) { return ""; }
+                                    if (AppCore.CancellationRequested) { return ""; }
 
-                                    if (!_g962._g970(line, classIndex) || Copyright_LorriVik_g1241.Copyright_LorriVik_g1251(line, classIndex) == "java.lang")
+                                    if (!IdentifierHelper.IsPrecededByScopeResolution(line, classIndex) || Copyright_LorriVik_g1241.Copyright_LorriVik_g1251(line, classIndex) == "java.lang")
                                     {
                                         int startResult = classIndex + "Class".Length;
-                                        if (_g1542._g1597(line, startResult) == '<')
+                                        if (StringHelper.NextNonSpaceChar(line, startResult) == '<')
                                         {
                                             int startIndexOfGeneric = line.IndexOf('<', startResult);
-                                            if (_g1542._g1597(line, startIndexOfGeneric + 1) == '?')
+                                            if (StringHelper.NextNonSpaceChar(line, startIndexOfGeneric + 1) == '?')
                                             {
                                                 int idxOfQuestionMark = line.IndexOf('?', startIndexOfGeneric + 1);
                                                 int endIndexOfGeneric;
-                                                if (_g1542._g1597(line, idxOfQuestionMark + 1) == '>')
+                                                if (StringHelper.NextNonSpaceChar(line, idxOfQuestionMark + 1) == '>')
                                                 {
                                                     endIndexOfGeneric = line.IndexOf('>', idxOfQuestionMark + 1);
                                                 }
-                                                else if (_g1542._g1558(line, idxOfQuestionMark + 1, Keywords.Extends, true, true))
+                                                else if (StringHelper.StartsWithAt(line, idxOfQuestionMark + 1, Keywords.Extends, true, true))
                                                 {
                                                     endIndexOfGeneric = BracketHelper.FindClosingAngleBracket(line, startIndexOfGeneric);
                                                 }
@@ -539,7 +540,7 @@ public static class _g1033
                                                 if (endIndexOfGeneric > -1)
                                                 {
                                                     line = line.Remove(startIndexOfGeneric, 1 + endIndexOfGeneric - startIndexOfGeneric);
-                                                    _g1542._g1585(ref line);
+                                                    StringHelper.NormalizeSpaces(ref line);
                                                 }
                                             }
                                         }
@@ -555,9 +556,9 @@ public static class _g1033
                                     // Imports of java.lang types are dropped before the qualifier
                                     // is stripped; the other order would leave lines such as
                                     // import Math;.
-                                    if (Copyright_LorriVik_g501._g512(line, "java.lang.") > -1)
+                                    if (StringExtensions.IndexOfOrdinal(line, "java.lang.") > -1)
                                     {
-                                        if (Copyright_LorriVik_g501._g508(line.TrimStart(), "import java.lang.*"))
+                                        if (StringExtensions.StartsWithOrdinal(line.TrimStart(), "import java.lang.*"))
                                         {
                                             continue;
                                         }
@@ -565,26 +566,26 @@ public static class _g1033
                                         {
                                             continue;
                                         }
-                                        line = _g1542._g1577(line, "java.lang.Math", "Math", true, true);
+                                        line = StringHelper.ReplaceWord(line, "java.lang.Math", "Math", true, true);
 
                                         if (line.Trim() == "import java.lang.StrictMath;")
                                         {
                                             continue;
                                         }
-                                        line = _g1542._g1577(line, "java.lang.StrictMath", "Math", true, true);
-                                        line = _g1542._g1577(line, "StrictMath.", "Math.", true, true);
+                                        line = StringHelper.ReplaceWord(line, "java.lang.StrictMath", "Math", true, true);
+                                        line = StringHelper.ReplaceWord(line, "StrictMath.", "Math.", true, true);
 
                                         if (line.Trim() == "import java.lang.System;")
                                         {
                                             continue;
                                         }
-                                        line = _g1542._g1577(line, "java.lang.System", "System", true, true);
+                                        line = StringHelper.ReplaceWord(line, "java.lang.System", "System", true, true);
 
                                         if (line.Trim() == "import java.lang.Thread;")
                                         {
                                             continue;
                                         }
-                                        line = _g1542._g1577(line, "java.lang.Thread", "Thread", true, true);
+                                        line = StringHelper.ReplaceWord(line, "java.lang.Thread", "Thread", true, true);
 
                                         if (line.Trim() == "import java.lang.Class;")
                                         {
@@ -593,7 +594,7 @@ public static class _g1033
 
                                         if (LanguageSettings.TargetIsCSharp)
                                         {
-                                            line = _g1542._g1577(line, "java.lang.Class", "Class", true, true);
+                                            line = StringHelper.ReplaceWord(line, "java.lang.Class", "Class", true, true);
                                         }
                                     }
                                     else if (line.Trim() == "import module java.@base;")
@@ -605,7 +606,7 @@ public static class _g1033
                                         continue;
                                     }
                                 }
-                                if (Copyright_LorriVik_g501._g510(line, " ;") && line.Trim() != ";")
+                                if (StringExtensions.EndsWithOrdinal(line, " ;") && line.Trim() != ";")
                                 {
                                     line = line.Substring(0, line.Length - 2) + ";";
                                 }
@@ -623,15 +624,15 @@ public static class _g1033
                                 }
                                 else if (isNonBlockLine)
                                 {
-                                    if (_g1090.Copyright_LorriVik_g1106(line))
+                                    if (_g1090.IsClassHeader(line))
                                     {
                                         headerImportsAdded = true;
                                     }
-                                    else if (_g1090._g1107(line))
+                                    else if (_g1090.IsInterfaceHeader(line))
                                     {
                                         headerImportsAdded = true;
                                     }
-                                    else if (_g1090._g1109(line))
+                                    else if (_g1090.IsEnumHeader(line))
                                     {
                                         headerImportsAdded = true;
                                     }
@@ -645,7 +646,7 @@ public static class _g1033
                     }
                 }
 
-                Copyright_LorriVik_g1316.Copyright_LorriVik_g1331(convertedCode);
+                ConversionNotes.CollectStatementResults(convertedCode);
 
                 // Lines are separated by CRLF, with no leading break before the first line.
                 if (convertedCode.Length == 0)
@@ -666,10 +667,10 @@ public static class _g1033
             catch
             {
                 // A line that throws is written as the error marker plus the text last stored in
-                // _g5._g7, so no source line disappears from the output.
-                Copyright_LorriVik_g1316._g1339(convertedCode, ConversionIssue.LineCouldNotBeConverted);
+                // ConversionSettings.CurrentSourceLine, so no source line disappears from the output.
+                ConversionNotes.Write(convertedCode, ConversionIssue.LineCouldNotBeConverted);
 
-                convertedCode.Append("\r\n" + _g5._g7);
+                convertedCode.Append("\r\n" + ConversionSettings.CurrentSourceLine);
             }
 
         }
@@ -690,7 +691,7 @@ public static class _g1033
                     convertedHeaderCode.Append("\r\n" + "class Implicit");
                     convertedHeaderCode.Append("\r\n" + "{");
                     
-                    List<string> holder = _g1542._g1557(convertedCode.ToString());
+                    List<string> holder = StringHelper.SplitLines(convertedCode.ToString());
                     // Each import is placed in front of the header text, which reverses the order
                     // in which they appear in holder. The implicit imports sit reversed in holder,
                     // so they come out in the order InsertImplicitImports lists them; imports
@@ -700,14 +701,14 @@ public static class _g1033
                     for (int j = 0; j < holder.Count; j++)
                     {
                         string line = holder[j];
-                        if (_g1542._g1558(line, 0, tStart, true, true) && line.EndsWith(';'))
+                        if (StringHelper.StartsWithAt(line, 0, tStart, true, true) && line.EndsWith(';'))
                         {
                             convertedHeaderCode.Insert(0, "\r\n");
                             convertedHeaderCode.Insert(0, line.TrimStart());
                         }
                         else
                         {
-                            string commentAndIndent = _g1542._g1553(line);
+                            string commentAndIndent = StringHelper.GetLeadingWhitespace(line);
                             // main gets a full signature. When it has no indentation, its body
                             // lines up to the index from CodeBlockHelper.FindBlockEnd are indented here. Those
                             // lines then carry indentation when they are reached, so the branch
@@ -715,29 +716,29 @@ public static class _g1033
                             if (line.Trim() == "void main()")
                             {
                                 bool noIndent = (commentAndIndent.Length == 0);
-                                line = (noIndent ? Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 : commentAndIndent) + "public static void main(String[] args)";
+                                line = (noIndent ? Indentation.IndentString : commentAndIndent) + "public static void main(String[] args)";
                                 int endForBracket = CodeBlockHelper.FindBlockEnd(holder, j);
                                 if (noIndent)
                                 {
                                     for (int k = j + 1; k <= endForBracket; k++)
                                     {
-                                        holder[k] = Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + holder[k];
+                                        holder[k] = Indentation.IndentString + holder[k];
                                     }
                                 }
                             }
                             else
                             {
                                 bool isClassStatement;
-                                if (_g1090._g1112(line, "", out isClassStatement))
+                                if (_g1090.IsTypeHeader(line, "", out isClassStatement))
                                 {
                                     bool noIndent = (commentAndIndent.Length == 0);
-                                    line = (noIndent ? Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 : commentAndIndent) + line;
+                                    line = (noIndent ? Indentation.IndentString : commentAndIndent) + line;
                                     int endForBracket = CodeBlockHelper.FindBlockEnd(holder, j);
                                     if (noIndent)
                                     {
                                         for (int k = j + 1; k <= endForBracket; k++)
                                         {
-                                            holder[k] = Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + holder[k];
+                                            holder[k] = Indentation.IndentString + holder[k];
                                         }
                                     }
                                 }
@@ -747,11 +748,11 @@ public static class _g1033
                                     // print calls are mapped to System.out.
                                     if (commentAndIndent.Length == 0)
                                     {
-                                        line = Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + line;
+                                        line = Indentation.IndentString + line;
                                     }
-                                    line = _g1542._g1577(line, "IO.println", "System.out.println", false, true);
-                                    line = _g1542._g1577(line, "IO.print", "System.out.print", false, true);
-                                    line = _g1542._g1577(line, "IO.readln", "System.out.readln", false, true);
+                                    line = StringHelper.ReplaceWord(line, "IO.println", "System.out.println", false, true);
+                                    line = StringHelper.ReplaceWord(line, "IO.print", "System.out.print", false, true);
+                                    line = StringHelper.ReplaceWord(line, "IO.readln", "System.out.readln", false, true);
                                 }
                             }
                             convertedHeaderCode.Append("\r\n" + line);
@@ -767,11 +768,11 @@ public static class _g1033
             }
         }
 
-        _g5._g8 = "";
+        ConversionSettings.CurrentStatement = "";
 
         if (showPerformanceResults)
         {
-            _g924._g938(sourceName, Environment.TickCount - executionTime, "CP");
+            Logger.LogTiming(sourceName, Environment.TickCount - executionTime, "CP");
         }
 
         return convertedCode.ToString();
@@ -785,7 +786,7 @@ public static class _g1033
     /// </summary>
     internal static void Copyright_LorriVik_g1041(string line, List<string> lines, int lineIndex)
     {
-        if (_g1542._g1558(line, 0, Keywords.Switch, true, true))
+        if (StringHelper.StartsWithAt(line, 0, Keywords.Switch, true, true))
         {
             int nextLineIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
 
@@ -805,13 +806,13 @@ public static class _g1033
                     bool conversionPossible = true;
 
                     // Rebuilt lines take the switch line's indentation, plus one level for bodies.
-                    string tab = _g1542._g1553(line);
+                    string tab = StringHelper.GetLeadingWhitespace(line);
 
                     for (int i = lineIndex + 1; i < nextBracketsIndexEnd; i++)
                     {
                         string caseLine = lines[i].Trim();
 
-                        if (!_g1542._g1558(caseLine, 0, CommentHelper.CurrentCommentStart, true, true))
+                        if (!StringHelper.StartsWithAt(caseLine, 0, CommentHelper.CurrentCommentStart, true, true))
                         {
                             string commentForCaseLine;
                             CommentHelper.Remove(ref caseLine, out commentForCaseLine);
@@ -821,20 +822,20 @@ public static class _g1033
 
                             int caseStartIndex = -1;
 
-                            if (_g1542._g1558(caseLine, 0, Keywords.Case, true, true))
+                            if (StringHelper.StartsWithAt(caseLine, 0, Keywords.Case, true, true))
                             {
                                 lineIsCase = true;
-                                caseStartIndex = Copyright_LorriVik_g501._g512(caseLine, Keywords.Case) + Keywords.Case.Length;
+                                caseStartIndex = StringExtensions.IndexOfOrdinal(caseLine, Keywords.Case) + Keywords.Case.Length;
                             }
-                            else if (_g1542._g1558(caseLine, 0, Keywords.Default, true, true))
+                            else if (StringHelper.StartsWithAt(caseLine, 0, Keywords.Default, true, true))
                             {
                                 lineIsDefault = true;
-                                caseStartIndex = Copyright_LorriVik_g501._g512(caseLine, Keywords.Default) + Keywords.Default.Length;
+                                caseStartIndex = StringExtensions.IndexOfOrdinal(caseLine, Keywords.Default) + Keywords.Default.Length;
                             }
 
                             if (lineIsCase | lineIsDefault)
                             {
-                                int startIdxOfArrow = _g1542.Copyright_LorriVik_g1581(caseLine, arrow, 0, true);
+                                int startIdxOfArrow = StringHelper.IndexOfCode(caseLine, arrow, 0, true);
 
                                 if (startIdxOfArrow > -1)
                                 {
@@ -867,14 +868,14 @@ public static class _g1033
 
                                         if (lineIsCase)
                                         {
-                                            caseLines[caseLines.Count - 1].Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + valueAfterArrow);
-                                            caseLines[caseLines.Count - 1].Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Keywords.Break + ";");
+                                            caseLines[caseLines.Count - 1].Add(tab + Indentation.IndentString + valueAfterArrow);
+                                            caseLines[caseLines.Count - 1].Add(tab + Indentation.IndentString + Keywords.Break + ";");
                                             continue;
                                         }
                                         else
                                         {
-                                            defaultLines.Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + valueAfterArrow);
-                                            defaultLines.Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Keywords.Break + ";");
+                                            defaultLines.Add(tab + Indentation.IndentString + valueAfterArrow);
+                                            defaultLines.Add(tab + Indentation.IndentString + Keywords.Break + ";");
                                             continue;
                                         }
                                     }
@@ -900,7 +901,7 @@ public static class _g1033
 
                                             if (lambdaLineCount == lambdaIndexStart || lambdaLineCount == lambdaIndexStartEnd)
                                             {
-                                                lambdaLine = tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + lambdaLine.TrimStart();
+                                                lambdaLine = tab + Indentation.IndentString + lambdaLine.TrimStart();
                                             }
 
                                             if (lineIsCase)
@@ -920,12 +921,12 @@ public static class _g1033
                                                 if (lineIsCase)
                                                 {
                                                     caseLines[caseLines.Count - 1].Add(string.Empty);
-                                                    caseLines[caseLines.Count - 1].Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Keywords.Break + ";");
+                                                    caseLines[caseLines.Count - 1].Add(tab + Indentation.IndentString + Indentation.IndentString + Keywords.Break + ";");
                                                 }
                                                 else
                                                 {
                                                     defaultLines.Add(string.Empty);
-                                                    defaultLines.Add(tab + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Keywords.Break + ";");
+                                                    defaultLines.Add(tab + Indentation.IndentString + Indentation.IndentString + Keywords.Break + ";");
                                                 }
                                             }
                                         }
@@ -963,7 +964,7 @@ public static class _g1033
                             {
                                 // A multi-value case A, B -> x; yields one label per value, case
                                 // A: and case B:, followed by the shared body.
-                                foreach (string singleCaseValue in _g1542._g1578(caseCheckValues[i], ',', false))
+                                foreach (string singleCaseValue in StringHelper.SplitTopLevel(caseCheckValues[i], ',', false))
                                 {
                                     lineInsertIndex++;
                                     lines.Insert(lineInsertIndex, tab + Keywords.Case + " " + singleCaseValue.Trim() + ":");
@@ -998,20 +999,20 @@ public static class _g1033
     {
         foreach (string keyword in EscapableKeywords)
         {
-            line = _g1542._g1575(line, keyword, "@" + keyword, true, true);
+            line = StringHelper.ReplaceWord(line, keyword, "@" + keyword, true, true);
         }
 
         if (line.IndexOf('@') > -1)
         {
-            line = _g1542._g1575(line, "System.@in", "System.in", true, true);
+            line = StringHelper.ReplaceWord(line, "System.@in", "System.in", true, true);
 
             if (LanguageSettings.TargetIsCSharp)
             {
-                line = _g1542._g1575(line, "System.@out", "System.out", true, true);
+                line = StringHelper.ReplaceWord(line, "System.@out", "System.out", true, true);
             }
             else if (LanguageSettings.TargetIsCPlusPlus)
             {
-                line = _g1542._g1575(line, "@delete", "delete", true, true);
+                line = StringHelper.ReplaceWord(line, "@delete", "delete", true, true);
             }
         }
     }
@@ -1029,13 +1030,13 @@ public static class _g1033
 
         while (repeat)
         {
-            if (AppCore._g43) { return; }
+            if (AppCore.CancellationRequested) { return; }
 
             foreach (string modifier in MovableModifiers)
             {
                 foreach (string codeType in ModifierPrecedingKeywords)
                 {
-                    line = _g1542._g1577(line, codeType + " " + modifier, modifier + " " + codeType, false, true);
+                    line = StringHelper.ReplaceWord(line, codeType + " " + modifier, modifier + " " + codeType, false, true);
                 }
             }
 
@@ -1071,7 +1072,7 @@ public static class _g1033
         // A lone opening brace only records its indentation; there is nothing to split.
         if (lineTrimStart == "{")
         {
-            indentStack.Push(_g1542._g1553(line));
+            indentStack.Push(StringHelper.GetLeadingWhitespace(line));
             return;
         }
         else if (lineTrimStart == "}" || lineTrimStart == "};")
@@ -1085,7 +1086,7 @@ public static class _g1033
         }
         else if (lineTrimStart.StartsWith('{'))
         {
-            indentStack.Push(_g1542._g1553(line));
+            indentStack.Push(StringHelper.GetLeadingWhitespace(line));
             splitIndex = line.IndexOf('{');
             return;
         }
@@ -1109,19 +1110,19 @@ public static class _g1033
             }
 
             int indexStart = line.IndexOf('@');
-            string name = _g962.Copyright_LorriVik_g971(line, indexStart + 1);
+            string name = IdentifierHelper.GetIdentifierForwards(line, indexStart + 1);
             int indexEnd = indexStart + name.Length + 1;
 
-            if (_g1542._g1597(line, indexEnd) == '(')
+            if (StringHelper.NextNonSpaceChar(line, indexEnd) == '(')
             {
                 int indexOfRoundBracket = -1;
                 int endIndexOfRoundBracket = -1;
                 // Each argument list is walked in turn. An unclosed list, or one that ends the
                 // line, joins the next line. The walk stops at the first list not directly
                 // followed by another annotation.
-                while ((indexOfRoundBracket = _g1542.Copyright_LorriVik_g1581(line, '(', endIndexOfRoundBracket + 1)) > -1)
+                while ((indexOfRoundBracket = StringHelper.IndexOfCode(line, '(', endIndexOfRoundBracket + 1)) > -1)
                 {
-                    if (AppCore._g43) { return; }
+                    if (AppCore.CancellationRequested) { return; }
 
                     endIndexOfRoundBracket = BracketHelper.FindClosingBracket(line, indexOfRoundBracket);
                     
@@ -1138,7 +1139,7 @@ public static class _g1033
                         return;
                     }
 
-                    if (_g1542._g1597(line, endIndexOfRoundBracket + 1) != '@')
+                    if (StringHelper.NextNonSpaceChar(line, endIndexOfRoundBracket + 1) != '@')
                     {
                         break;
                     }
@@ -1158,12 +1159,12 @@ public static class _g1033
             // "} while" stays whole because it closes a do loop.
             if (closeIndex < line.Length - 1)
             {
-                if (_g1542._g1597(lineTrimStart, 1) == ';')
+                if (StringHelper.NextNonSpaceChar(lineTrimStart, 1) == ';')
                 {
                     splitIndex = closeIndex + 1;
                     return;
                 }
-                else if (!_g1542._g1558(line.Substring(closeIndex + 1).TrimStart(), 0, "while", false, true))
+                else if (!StringHelper.StartsWithAt(line.Substring(closeIndex + 1).TrimStart(), 0, "while", false, true))
                 {
                     splitIndex = closeIndex;
                     return;
@@ -1176,7 +1177,7 @@ public static class _g1033
             // Inside an embedded block, a line ending in an arrow absorbs the following lines,
             // marking each ignore, until the combined text ends in ',' or ';' that passes both
             // bracket checks.
-            if (Copyright_LorriVik_g501._g510(line, "->"))
+            if (StringExtensions.EndsWithOrdinal(line, "->"))
             {
                 string combinedLine = line;
                 for (int i = lineIndex + 1; i < lines.Count; i++)
@@ -1216,13 +1217,13 @@ public static class _g1033
                 }
             }
 
-            if (_g1542._g1558(nextLine, 0, '{', true))
+            if (StringHelper.StartsWithAt(nextLine, 0, '{', true))
             {
                 combineWithNextLine = true;
                 return;
             }
 
-            int closeBracketBraceIndex = _g1542.Copyright_LorriVik_g1581(line, '}', 0);
+            int closeBracketBraceIndex = StringHelper.IndexOfCode(line, '}', 0);
             // A '}' that closes nothing earlier on this line is cut off and placed in front of the
             // next code line after its indentation. With no next code line it is added as a new
             // last line.
@@ -1232,7 +1233,7 @@ public static class _g1033
                 line = line.Substring(0, closeBracketBraceIndex).TrimEnd();
                 if (nextLineIndex > -1)
                 {
-                    lines[nextLineIndex] = _g1542._g1553(lines[nextLineIndex]) + afterBracketBrace + lines[nextLineIndex].TrimStart();
+                    lines[nextLineIndex] = StringHelper.GetLeadingWhitespace(lines[nextLineIndex]) + afterBracketBrace + lines[nextLineIndex].TrimStart();
                 }
                 else
                 {
@@ -1240,7 +1241,7 @@ public static class _g1033
                 }
             }
 
-            List<string> caseLabels = _g1542._g1578(line, ',', false);
+            List<string> caseLabels = StringHelper.SplitTopLevel(line, ',', false);
 
             if (caseLabels.Count > 1)
             {
@@ -1260,12 +1261,12 @@ public static class _g1033
             }
         }
 
-        if (Copyright_LorriVik_g501._g508(nextLine, Keywords.Throws + " "))
+        if (StringExtensions.StartsWithOrdinal(nextLine, Keywords.Throws + " "))
         {
             if (nextLine.EndsWith(';'))
             {
                 bool isClassStatement;
-                if (_g1090._g1112(line, "", out isClassStatement))
+                if (_g1090.IsTypeHeader(line, "", out isClassStatement))
                 {
                     combineWithNextLine = true;
                     return;
@@ -1283,7 +1284,7 @@ public static class _g1033
         // Classifies the leading keyword. startStatusPreLength is the length of a prefix after
         // which the rest is split off. endsWithRound means the statement has a parenthesised
         // header that ends at its matching ')'.
-        string ifForWhileDoStartStatus = _g962._g972(lineTrimStart, 0);
+        string ifForWhileDoStartStatus = IdentifierHelper.GetQualifiedIdentifierForwards(lineTrimStart, 0);
         if (ifForWhileDoStartStatus == Keywords.Do)
         {
             startStatusPreLength = Keywords.Do.Length;
@@ -1292,7 +1293,7 @@ public static class _g1033
         {
             // A keyword written directly against '(' is treated as having a header; otherwise only
             // the keyword itself is split off.
-            if (Copyright_LorriVik_g501._g508(Copyright_LorriVik_g501._g505(line), Keywords.Try + "("))
+            if (StringExtensions.StartsWithOrdinal(StringExtensions.RemoveSpaces(line), Keywords.Try + "("))
             {
                 endsWithRound = true;
             }
@@ -1307,7 +1308,7 @@ public static class _g1033
         }
         else if (ifForWhileDoStartStatus == Keywords.Else)
         {
-            if (_g1542._g1558(lineTrimStart, Keywords.Else.Length, Keywords.If, true, true))
+            if (StringHelper.StartsWithAt(lineTrimStart, Keywords.Else.Length, Keywords.If, true, true))
             {
                 endsWithRound = true;
             }
@@ -1328,21 +1329,21 @@ public static class _g1033
         {
             // synchronized counts as a statement header only when '(' directly follows the
             // keyword. A modifier use such as synchronized void f() falls through.
-            int indexOfSynchronized = Copyright_LorriVik_g501._g512(line, "synchronized") + "synchronized".Length;
+            int indexOfSynchronized = StringExtensions.IndexOfOrdinal(line, "synchronized") + "synchronized".Length;
 
             if (indexOfSynchronized < line.Length)
             {
-                if (_g1542._g1597(line, indexOfSynchronized) == '(')
+                if (StringHelper.NextNonSpaceChar(line, indexOfSynchronized) == '(')
                 {
                     endsWithRound = true;
                 }
             }
         }
-        else if (_g1542._g1558(lineTrimStart, 0, Keywords.Case, false, true)) //case statement
+        else if (StringHelper.StartsWithAt(lineTrimStart, 0, Keywords.Case, false, true)) //case statement
         {
             // For a case label the prefix runs through the first ':' found by the helper. In "
             // case 1: x++;" it is "case 1:", length 7.
-            int indexOfSwitchCaseOperatorFix = _g1542.Copyright_LorriVik_g1581(line, ':', 0);
+            int indexOfSwitchCaseOperatorFix = StringHelper.IndexOfCode(line, ':', 0);
             if (indexOfSwitchCaseOperatorFix > -1)
             {
                 startStatusPreLength = line.Substring(0, indexOfSwitchCaseOperatorFix + 1).AsSpan().Trim().Length;
@@ -1353,7 +1354,7 @@ public static class _g1033
             // A label such as outer: is recognised only when no '?' comes before the colon, which
             // rules out a conditional expression, and when the colon is not the start of "::". For
             // outer: for (...) the prefix length is 6.
-            int conditionalMandOperator = _g1542.Copyright_LorriVik_g1581(lineTrimStart, ':', 0);
+            int conditionalMandOperator = StringHelper.IndexOfCode(lineTrimStart, ':', 0);
             if (conditionalMandOperator > -1)
             {
                 int indexNullConditionalOperator = lineTrimStart.IndexOf('?');
@@ -1361,7 +1362,7 @@ public static class _g1033
                 {
                     if (conditionalMandOperator == lineTrimStart.Length - 1 || (lineTrimStart[conditionalMandOperator + 1] != ':'))
                     {
-                        if (_g962._g967(lineTrimStart.Substring(0, conditionalMandOperator).TrimEnd()))
+                        if (IdentifierHelper.IsIdentifier(lineTrimStart.Substring(0, conditionalMandOperator).TrimEnd()))
                         {
                             startStatusPreLength = conditionalMandOperator + 1;
                         }
@@ -1406,12 +1407,12 @@ public static class _g1033
 
                         if (closeRoundBracket > -1)
                         {
-                            string name = _g962._g969(line, closeRoundBracket - 1);
+                            string name = IdentifierHelper.GetQualifiedIdentifierBackwards(line, closeRoundBracket - 1);
                             if (name.Length > 0)
                             {
-                                int idxOfName = Copyright_LorriVik_g501._g517(line, name, closeRoundBracket);
+                                int idxOfName = StringExtensions.LastIndexOfOrdinal(line, name, closeRoundBracket);
 
-                                if (_g1542._g1559(line, idxOfName - 1, Keywords.NewKeyword, true, true))
+                                if (StringHelper.EndsWithAt(line, idxOfName - 1, Keywords.NewKeyword, true, true))
                                 {
                                     if (!runUntilBrace)
                                     {
@@ -1442,7 +1443,7 @@ public static class _g1033
             // line holding only the prefix is not split.
             if (lineTrimStart.Length > startStatusPreLength)
             {
-                splitIndex = (_g1542._g1553(line).Length + startStatusPreLength - 1);
+                splitIndex = (StringHelper.GetLeadingWhitespace(line).Length + startStatusPreLength - 1);
             }
 
             return;
@@ -1456,11 +1457,11 @@ public static class _g1033
         int indexCheck = -1;
         while (indexCheck < line.Length - 1 && (indexCheck = line.IndexOfAny(StatementStopChars, indexCheck + 1)) > -1)
         {
-            if (AppCore._g43) { return; }
+            if (AppCore.CancellationRequested) { return; }
 
             if (line[indexCheck] == '"')
             {
-                indexCheck = _g1542._g1573(line, indexCheck);
+                indexCheck = StringHelper.FindStringLiteralEnd(line, indexCheck);
                 if (indexCheck == -1)
                 {
                     combineWithNextLine = true;
@@ -1469,7 +1470,7 @@ public static class _g1033
             }
             else if (line[indexCheck] == '\'')
             {
-                indexCheck = _g1542._g1593(line, indexCheck);
+                indexCheck = StringHelper.FindCharLiteralEnd(line, indexCheck);
                 if (indexCheck == -1)
                 {
                     combineWithNextLine = true;
@@ -1490,7 +1491,7 @@ public static class _g1033
             {
                 // A '}' followed by anything other than the keyword checked here splits just
                 // before the brace.
-                if (indexCheck < line.Length - 1 && !_g1542._g1558(line, indexCheck + 1, Keywords.While, true, true))
+                if (indexCheck < line.Length - 1 && !StringHelper.StartsWithAt(line, indexCheck + 1, Keywords.While, true, true))
                 {
                     splitIndex = (indexCheck - 1);
                     return;
@@ -1502,7 +1503,7 @@ public static class _g1033
                 // just before itself. In f(){ the split falls on the ')'.
                 if (!inEmbeddedBlock)
                 {
-                    char prevChar = _g1542._g1599(line, indexCheck - 1);
+                    char prevChar = StringHelper.PreviousNonSpaceChar(line, indexCheck - 1);
                     if (prevChar != '=' && prevChar != ']') //Array init.
                     {
                         splitIndex = indexCheck - 1;
@@ -1518,14 +1519,14 @@ public static class _g1033
                     // anonymous class body such as new Foo() { or new Foo<>() {. The angle-bracket
                     // step skips back over type arguments before reading the name before the
                     // parenthesis.
-                    if (line.EndsWith(')') || Copyright_LorriVik_g501._g510(line, "){") || Copyright_LorriVik_g501._g510(line, ") {"))
+                    if (line.EndsWith(')') || StringExtensions.EndsWithOrdinal(line, "){") || StringExtensions.EndsWithOrdinal(line, ") {"))
                     {
                         int generickLessOpenRound = line.LastIndexOf(')');
                         int generickLessCloseRound = BracketHelper.FindOpeningBracket(line, generickLessOpenRound);
                         if (generickLessCloseRound > -1)
                         {
                             string lambdaLineSegment;
-                            if (_g1542._g1559(line, generickLessCloseRound - 1, '>', true))
+                            if (StringHelper.EndsWithAt(line, generickLessCloseRound - 1, '>', true))
                             {
                                 int idxOpenCaret = line.LastIndexOf('>', generickLessCloseRound - 1);
                                 int idxCloseCaret = BracketHelper.FindOpeningBracket(line, idxOpenCaret);
@@ -1545,14 +1546,14 @@ public static class _g1033
 
                             if (lambdaLineSegment.Length > 0 && !nextLine.StartsWith('}'))
                             {
-                                string endName = _g962._g969(lambdaLineSegment, -1);
+                                string endName = IdentifierHelper.GetQualifiedIdentifierBackwards(lambdaLineSegment, -1);
                                 if (endName.Length > 0)
                                 {
                                     int lastWhiteSpace = (lambdaLineSegment.Length - endName.Length);
                                     // The word before the type name must be new. The line is then
                                     // split before " {" when the brace is on this line, or left
                                     // alone when it is on the next line.
-                                    if (Copyright_LorriVik_g501._g510(lambdaLineSegment.Substring(0, lastWhiteSpace).TrimEnd(), "new"))
+                                    if (StringExtensions.EndsWithOrdinal(lambdaLineSegment.Substring(0, lastWhiteSpace).TrimEnd(), "new"))
                                     {
                                         if (line.EndsWith('{'))
                                         {
@@ -1592,9 +1593,9 @@ public static class _g1033
                     // line, is a lambda header and stays as it is.
                     if (nextLine.StartsWith('{'))
                     {
-                        if (Copyright_LorriVik_g501._g510(line, "->"))
+                        if (StringExtensions.EndsWithOrdinal(line, "->"))
                         {
-                            int arrowIndex = Copyright_LorriVik_g501._g512(line, "->", prevIndexCheck);
+                            int arrowIndex = StringExtensions.IndexOfOrdinal(line, "->", prevIndexCheck);
                             if (arrowIndex == line.Length - "->".Length)
                             {
                                 return;
@@ -1605,17 +1606,17 @@ public static class _g1033
                     {
                         // A next line starting with switch continues an unclosed call as a switch
                         // expression, so the lines are joined.
-                        if (_g1542._g1558(nextLine, 0, "switch", false, true))
+                        if (StringHelper.StartsWithAt(nextLine, 0, "switch", false, true))
                         {
                             combineWithNextLine = true;
                             return;
                         }
                         else if (line.EndsWith('{'))
                         {
-                            if (Copyright_LorriVik_g501._g510(line, "-> {") || Copyright_LorriVik_g501._g510(line, "->{"))
+                            if (StringExtensions.EndsWithOrdinal(line, "-> {") || StringExtensions.EndsWithOrdinal(line, "->{"))
                             {
-                                int indexOfArrow = Copyright_LorriVik_g501._g512(line, "->", prevIndexCheck);
-                                int lastIndexOfArrow = Copyright_LorriVik_g501._g517(line, "->");
+                                int indexOfArrow = StringExtensions.IndexOfOrdinal(line, "->", prevIndexCheck);
+                                int lastIndexOfArrow = StringExtensions.LastIndexOfOrdinal(line, "->");
                                 // Only when the arrow right after the open parenthesis is also the
                                 // last arrow on the line is the split placed before " {".
                                 if (indexOfArrow == lastIndexOfArrow)
@@ -1627,7 +1628,7 @@ public static class _g1033
                         }
                     }
 
-                    if (line.EndsWith(')') || Copyright_LorriVik_g501._g510(line, "){") || Copyright_LorriVik_g501._g510(line, ") {"))
+                    if (line.EndsWith(')') || StringExtensions.EndsWithOrdinal(line, "){") || StringExtensions.EndsWithOrdinal(line, ") {"))
                     {
                         if (line.EndsWith('{') || nextLine.StartsWith('{'))
                         {
@@ -1639,7 +1640,7 @@ public static class _g1033
 
                                 // A switch header ending in a brace is split before " {"; one
                                 // whose brace is on the next line stays as is.
-                                if (_g1542._g1559(preBracketStringSegment, preBracketStringSegment.Length - 1, "switch", true, true))
+                                if (StringHelper.EndsWithAt(preBracketStringSegment, preBracketStringSegment.Length - 1, "switch", true, true))
                                 {
                                     if (line.EndsWith('{'))
                                     {
@@ -1649,7 +1650,7 @@ public static class _g1033
                                 }
 
                                 string lambdaLineSegment;
-                                if (_g1542._g1559(line, closeRoundBracket - 1, '>', true))
+                                if (StringHelper.EndsWithAt(line, closeRoundBracket - 1, '>', true))
                                 {
                                     int idxOpenCaret = line.LastIndexOf('>', closeRoundBracket - 1);
                                     int idxCloseCaret = BracketHelper.FindOpeningBracket(line, idxOpenCaret);
@@ -1669,13 +1670,13 @@ public static class _g1033
 
                                 if (lambdaLineSegment.Length > 0 && !nextLine.StartsWith('}'))
                                 {
-                                    string endName = _g962._g969(lambdaLineSegment, -1);
+                                    string endName = IdentifierHelper.GetQualifiedIdentifierBackwards(lambdaLineSegment, -1);
 
                                     if (endName.Length > 0)
                                     {
                                         int lastWhiteSpace = (lambdaLineSegment.Length - endName.Length);
 
-                                        if (Copyright_LorriVik_g501._g510(lambdaLineSegment.Substring(0, lastWhiteSpace).TrimEnd(), "new"))
+                                        if (StringExtensions.EndsWithOrdinal(lambdaLineSegment.Substring(0, lastWhiteSpace).TrimEnd(), "new"))
                                         {
                                             // For an anonymous class opened inside a call, the
                                             // split only happens when the line's closing brace is
@@ -1684,7 +1685,7 @@ public static class _g1033
                                             if (BracketHelper.IsInsideBrackets(lambdaLineSegment, lastWhiteSpace, BracketType.Curly))
                                             {
                                                 int idxArrowIfEndsWtCurly = BracketHelper.EnclosingOpeningIndex(line, line.Length - 1, BracketType.Curly);
-                                                if (idxArrowIfEndsWtCurly > -1 && !_g1542._g1559(line, idxArrowIfEndsWtCurly - 1, "->", true, true))
+                                                if (idxArrowIfEndsWtCurly > -1 && !StringHelper.EndsWithAt(line, idxArrowIfEndsWtCurly - 1, "->", true, true))
                                                 {
                                                     if (line.EndsWith('{'))
                                                     {
@@ -1718,12 +1719,12 @@ public static class _g1033
                     // With the round brackets closed on this line, a lambda body opening right
                     // after them, as in ->(...){ or ->{, is split off before its brace.
                     int indexOfArrow = prevIndexCheck;
-                    while ((indexOfArrow = _g1542.Copyright_LorriVik_g1581(line, @lambdaArrow, indexOfArrow + 1, true)) > -1 && indexOfArrow < indexCheck)
+                    while ((indexOfArrow = StringHelper.IndexOfCode(line, @lambdaArrow, indexOfArrow + 1, true)) > -1 && indexOfArrow < indexCheck)
                     {
-                        if (AppCore._g43) { return; }
+                        if (AppCore.CancellationRequested) { return; }
 
                         int indexOfCharAfterArrow = (indexOfArrow + @lambdaArrow.Length);
-                        char charAfterArrow = _g1542._g1597(line, indexOfCharAfterArrow);
+                        char charAfterArrow = StringHelper.NextNonSpaceChar(line, indexOfCharAfterArrow);
                         if (charAfterArrow == '(')
                         {
                             int indexOflambdaOpen = line.IndexOf('(', indexOfArrow);
@@ -1731,7 +1732,7 @@ public static class _g1033
 
                             if (endIndexOflambdaOpen > -1)
                             {
-                                if (_g1542._g1597(line, endIndexOflambdaOpen + 1) == '{')
+                                if (StringHelper.NextNonSpaceChar(line, endIndexOflambdaOpen + 1) == '{')
                                 {
                                     splitIndex = (endIndexOflambdaOpen);
                                     return;
@@ -1747,13 +1748,13 @@ public static class _g1033
                     }
 
                     int idxObjectInstanceCheck = prevIndexCheck;
-                    while ((idxObjectInstanceCheck = _g1542.Copyright_LorriVik_g1581(line, "{", idxObjectInstanceCheck + 1, true)) > -1 && idxObjectInstanceCheck < indexCheck)
+                    while ((idxObjectInstanceCheck = StringHelper.IndexOfCode(line, "{", idxObjectInstanceCheck + 1, true)) > -1 && idxObjectInstanceCheck < indexCheck)
                     {
-                        if (AppCore._g43) { return; }
+                        if (AppCore.CancellationRequested) { return; }
 
                         // A '{' directly after ')' inside the scanned range opens a body; the line
                         // splits on the ')'.
-                        if (idxObjectInstanceCheck > 0 && _g1542._g1599(line, idxObjectInstanceCheck - 1) == ')')
+                        if (idxObjectInstanceCheck > 0 && StringHelper.PreviousNonSpaceChar(line, idxObjectInstanceCheck - 1) == ')')
                         {
                             splitIndex = idxObjectInstanceCheck - 1;
                             return;
@@ -1803,66 +1804,66 @@ public static class _g1033
     {
         if (line.IndexOf('.') > -1)
         {
-            if (Copyright_LorriVik_g501._g512(line, "java.lang.") > -1)
+            if (StringExtensions.IndexOfOrdinal(line, "java.lang.") > -1)
             {
-                line = _g1542._g1577(line, "java.lang.Boolean", "Boolean", true, true);
-                line = _g1542._g1577(line, "java.lang.Double", "Double", true, true);
-                line = _g1542._g1577(line, "java.lang.Integer", "Integer", true, true);
-                line = _g1542._g1577(line, "java.lang.Long", "Long", true, true);
-                line = _g1542._g1577(line, "java.lang.Short", "Short", true, true);
-                line = _g1542._g1577(line, "java.lang.Character", "Character", true, true);
-                line = _g1542._g1577(line, "java.lang.Float", "Float", true, true);
-                line = _g1542._g1577(line, "java.lang.Byte", "Byte", true, true);
+                line = StringHelper.ReplaceWord(line, "java.lang.Boolean", "Boolean", true, true);
+                line = StringHelper.ReplaceWord(line, "java.lang.Double", "Double", true, true);
+                line = StringHelper.ReplaceWord(line, "java.lang.Integer", "Integer", true, true);
+                line = StringHelper.ReplaceWord(line, "java.lang.Long", "Long", true, true);
+                line = StringHelper.ReplaceWord(line, "java.lang.Short", "Short", true, true);
+                line = StringHelper.ReplaceWord(line, "java.lang.Character", "Character", true, true);
+                line = StringHelper.ReplaceWord(line, "java.lang.Float", "Float", true, true);
+                line = StringHelper.ReplaceWord(line, "java.lang.Byte", "Byte", true, true);
             }
         }
 
         if (line.IndexOf('.') > -1)
         {
-            line = _g1542._g1577(line, "Boolean.TRUE", "true", true, true);
-            line = _g1542._g1577(line, "Boolean.FALSE", "false", true, true);
+            line = StringHelper.ReplaceWord(line, "Boolean.TRUE", "true", true, true);
+            line = StringHelper.ReplaceWord(line, "Boolean.FALSE", "false", true, true);
         }
 
         if (LanguageSettings.TargetIsCSharp)
         {
             if (line.IndexOf('.') > -1)
             {
-                line = _g1542._g1577(line, "Boolean.parseBoolean", "bool.Parse", true, true);
-                line = _g1542._g1577(line, "Double.parseDouble", "double.Parse", true, true);
-                line = _g1542._g1577(line, "Float.parseFloat", "float.Parse", true, true);
+                line = StringHelper.ReplaceWord(line, "Boolean.parseBoolean", "bool.Parse", true, true);
+                line = StringHelper.ReplaceWord(line, "Double.parseDouble", "double.Parse", true, true);
+                line = StringHelper.ReplaceWord(line, "Float.parseFloat", "float.Parse", true, true);
 
-                line = _g1542._g1577(line, "Boolean.toString", "System.Convert.ToString", true, true);
-                line = _g1542._g1577(line, "Boolean.valueOf", "System.Convert.ToBoolean", true, true);
-                line = _g1542._g1577(line, "Byte.toString", "System.Convert.ToString", true, true);
-                line = _g1542._g1577(line, "Byte.valueOf", "System.Convert.ToSByte", true, true);
-                line = _g1542._g1577(line, "Character.toString", "System.Convert.ToString", true, true);
-                line = _g1542._g1577(line, "Character.valueOf", "System.Convert.ToChar", true, true);
-                line = _g1542._g1577(line, "Double.toString", "System.Convert.ToString", true, true);
-                line = _g1542._g1577(line, "Double.valueOf", "System.Convert.ToDouble", true, true);
-                line = _g1542._g1577(line, "Float.toString", "System.Convert.ToString", true, true);
-                line = _g1542._g1577(line, "Float.valueOf", "System.Convert.ToSingle", true, true);
-                line = _g1542._g1577(line, "Integer.toString", "System.Convert.ToString", true, true);
-                line = _g1542._g1577(line, "Integer.valueOf", "System.Convert.ToInt32", true, true);
-                line = _g1542._g1577(line, "Long.toString", "System.Convert.ToString", true, true);
-                line = _g1542._g1577(line, "Long.valueOf", "System.Convert.ToInt64", true, true);
-                line = _g1542._g1577(line, "Short.toString", "System.Convert.ToString", true, true);
-                line = _g1542._g1577(line, "Short.valueOf", "System.Convert.ToInt16", true, true);
+                line = StringHelper.ReplaceWord(line, "Boolean.toString", "System.Convert.ToString", true, true);
+                line = StringHelper.ReplaceWord(line, "Boolean.valueOf", "System.Convert.ToBoolean", true, true);
+                line = StringHelper.ReplaceWord(line, "Byte.toString", "System.Convert.ToString", true, true);
+                line = StringHelper.ReplaceWord(line, "Byte.valueOf", "System.Convert.ToSByte", true, true);
+                line = StringHelper.ReplaceWord(line, "Character.toString", "System.Convert.ToString", true, true);
+                line = StringHelper.ReplaceWord(line, "Character.valueOf", "System.Convert.ToChar", true, true);
+                line = StringHelper.ReplaceWord(line, "Double.toString", "System.Convert.ToString", true, true);
+                line = StringHelper.ReplaceWord(line, "Double.valueOf", "System.Convert.ToDouble", true, true);
+                line = StringHelper.ReplaceWord(line, "Float.toString", "System.Convert.ToString", true, true);
+                line = StringHelper.ReplaceWord(line, "Float.valueOf", "System.Convert.ToSingle", true, true);
+                line = StringHelper.ReplaceWord(line, "Integer.toString", "System.Convert.ToString", true, true);
+                line = StringHelper.ReplaceWord(line, "Integer.valueOf", "System.Convert.ToInt32", true, true);
+                line = StringHelper.ReplaceWord(line, "Long.toString", "System.Convert.ToString", true, true);
+                line = StringHelper.ReplaceWord(line, "Long.valueOf", "System.Convert.ToInt64", true, true);
+                line = StringHelper.ReplaceWord(line, "Short.toString", "System.Convert.ToString", true, true);
+                line = StringHelper.ReplaceWord(line, "Short.valueOf", "System.Convert.ToInt16", true, true);
             }
 
             foreach (string key in ParseMethodReplacements.Keys)
             {
                 int keyIndex = -1;
-                while ((keyIndex = _g1542._g1584(line, key + "(", keyIndex + 1, true)) > -1)
+                while ((keyIndex = StringHelper.IndexOfWord(line, key + "(", keyIndex + 1, true)) > -1)
                 {
-                    if (AppCore._g43) { return; }
+                    if (AppCore.CancellationRequested) { return; }
 
                     int openBraceFirst = line.IndexOf('(', keyIndex);
                     int closeBracketLast = BracketHelper.FindClosingBracket(line, openBraceFirst);
                     if (closeBracketLast > -1)
                     {
-                        List<string> parameters = _g1542._g1578(BracketHelper.GetBracketContents(line, openBraceFirst, closeBracketLast), ',', false);
+                        List<string> parameters = StringHelper.SplitTopLevel(BracketHelper.GetBracketContents(line, openBraceFirst, closeBracketLast), ',', false);
                         if (parameters.Count == 1)
                         {
-                            line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, keyIndex, key.Length, ParseMethodReplacements[key]);
+                            line = StringExtensions.ReplaceAt(line, keyIndex, key.Length, ParseMethodReplacements[key]);
                         }
                         else if (parameters.Count == 2)
                         {
@@ -1894,7 +1895,7 @@ public static class _g1033
 
                                 if (replaceMethod.Length > 0)
                                 {
-                                    line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, keyIndex, key.Length, "System.Convert." + replaceMethod);
+                                    line = StringExtensions.ReplaceAt(line, keyIndex, key.Length, "System.Convert." + replaceMethod);
                                 }
                             }
                         }
@@ -1904,18 +1905,18 @@ public static class _g1033
 
         }
 
-        if (Options._g2404.Copyright_LorriVik_g2406)
+        if (Options.JavaToCSharpConversionOptions.UseStdOptionalForWrapperTypes)
         {
 
 
             foreach (string typeStatement in BoxedTypeReplacements.Keys)
             {
                 int typeIndex = -1;
-                while ((typeIndex = _g1542._g1584(line, typeStatement, typeIndex + 1, true)) > -1)
+                while ((typeIndex = StringHelper.IndexOfWord(line, typeStatement, typeIndex + 1, true)) > -1)
                 {
-                    if (AppCore._g43) { return; }
+                    if (AppCore.CancellationRequested) { return; }
 
-                    if (!Options._g2404.Copyright_LorriVik_g2406)
+                    if (!Options.JavaToCSharpConversionOptions.UseStdOptionalForWrapperTypes)
                     {
                         break;
                     }
@@ -1923,30 +1924,30 @@ public static class _g1033
                     string optionalType = "std::" + BoxedTypeReplacements[typeStatement];
 
                     // A method reference such as Integer::parseInt is rewritten to the type from
-                    // _g1054._g1070 followed by '.'.
-                    if (_g1542._g1597(line, typeIndex + typeStatement.Length) == ':' && _g1542._g1558(line, typeIndex + typeStatement.Length, "::", false, true))
+                    // JavaTypeInfo.GetPrimitiveType followed by '.'.
+                    if (StringHelper.NextNonSpaceChar(line, typeIndex + typeStatement.Length) == ':' && StringHelper.StartsWithAt(line, typeIndex + typeStatement.Length, "::", false, true))
                     {
-                        string retrunArrayType = _g1054._g1070(typeStatement);
-                        line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, typeIndex, typeStatement.Length + "::".Length, retrunArrayType + ".");
+                        string retrunArrayType = JavaTypeInfo.GetPrimitiveType(typeStatement);
+                        line = StringExtensions.ReplaceAt(line, typeIndex, typeStatement.Length + "::".Length, retrunArrayType + ".");
                     }
-                    else if (!_g1945._g2062(line, typeIndex, typeStatement, false))
+                    else if (!TypeLookup.IsQualifiedNameAt(line, typeIndex, typeStatement, false))
                     {
                         int wordEndIndex = typeIndex + typeStatement.Length;
 
                         // A name followed by '.', such as Integer.MAX_VALUE, is left as is. A name
                         // at the end of the line, or followed by ... as in Integer... args, is
                         // replaced, so Integer becomes std::optional<int>.
-                        if (wordEndIndex == line.Length || _g1542._g1558(line, wordEndIndex, "...", false, true) || line[wordEndIndex] != '.') //method/class exception for static variables starting with these keywords.
+                        if (wordEndIndex == line.Length || StringHelper.StartsWithAt(line, wordEndIndex, "...", false, true) || line[wordEndIndex] != '.') //method/class exception for static variables starting with these keywords.
                         {
                             // Inside angle brackets, with the option checked here on, the type
-                            // from _g1054._g1070 is used instead of the optional form.
-                            if (Options._g1142._g1144 && BracketHelper.IsInsideBrackets(line, typeIndex, BracketType.Angle))
+                            // from JavaTypeInfo.GetPrimitiveType is used instead of the optional form.
+                            if (Options.ConversionOptions.UsePrimitivesForGenericTypeArgs && BracketHelper.IsInsideBrackets(line, typeIndex, BracketType.Angle))
                             {
-                                line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, typeIndex, typeStatement.Length, _g1054._g1070(typeStatement));
+                                line = StringExtensions.ReplaceAt(line, typeIndex, typeStatement.Length, JavaTypeInfo.GetPrimitiveType(typeStatement));
                             }
                             else
                             {
-                                line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, typeIndex, typeStatement.Length, optionalType);
+                                line = StringExtensions.ReplaceAt(line, typeIndex, typeStatement.Length, optionalType);
                             }
                         }
                     }
@@ -1964,7 +1965,7 @@ public static class _g1033
     /// </summary>
     private static void ConvertTextBlock(ref string line, List<string> lines, int lineIndex)
     {
-        if (Copyright_LorriVik_g501._g510(line.TrimEnd(), TextBlockDelimiter))
+        if (StringExtensions.EndsWithOrdinal(line.TrimEnd(), TextBlockDelimiter))
         {
             int minScopeCount = 2;
 
@@ -1979,7 +1980,7 @@ public static class _g1033
             {
                 string contentLine = (lines[r].TrimEnd());
 
-                string whiteSpaceStart = _g1542._g1553(contentLine);
+                string whiteSpaceStart = StringHelper.GetLeadingWhitespace(contentLine);
 
                 // scopeStart ends as the smallest leading-whitespace width among the scanned
                 // lines, the closing line included. Example: content lines indented 12 and 16 with
@@ -1997,7 +1998,7 @@ public static class _g1033
                 }
 
                 int idxOfBlock = -1;
-                while ((idxOfBlock = Copyright_LorriVik_g501._g512(contentLine, TextBlockDelimiter, idxOfBlock + 1)) > -1)
+                while ((idxOfBlock = StringExtensions.IndexOfOrdinal(contentLine, TextBlockDelimiter, idxOfBlock + 1)) > -1)
                 {
                     if (!IsEscaped(contentLine, idxOfBlock))
                     {
@@ -2087,7 +2088,7 @@ public static class _g1033
                     if (iCount > minScopeCount)
                     {
                         minScopeCount = iCount;
-                        _g1542._g1603(iCount + 1, "\"");
+                        StringHelper.Repeat(iCount + 1, "\"");
                     }
                 }
 
@@ -2103,7 +2104,7 @@ public static class _g1033
 
             // The opening delimiter is the last one on this line, since the method only runs when
             // the trimmed line ends with it.
-            int index = Copyright_LorriVik_g501._g517(line, TextBlockDelimiter);
+            int index = StringExtensions.LastIndexOfOrdinal(line, TextBlockDelimiter);
             // Tokens are numbered by the count of blocks stored so far, so the first block gets
             // suffix 0 and the next 1. TextBlocks is emptied only by the reset method, so
             // numbering continues across calls until that runs.
@@ -2111,7 +2112,7 @@ public static class _g1033
             TextBlocks.TryAdd(token, new List<string>());
             // The delimiter is replaced by the token. The literal text stays in TextBlocks until
             // _g1050 expands the token again.
-            line = Copyright_LorriVik_g501.Copyright_LorriVik_g506(line, index, TextBlockDelimiter.Length, token);
+            line = StringExtensions.ReplaceAt(line, index, TextBlockDelimiter.Length, token);
 
             for (int i = lineIndex + 1; i <= keywordLineIndex; i++)
             {
@@ -2119,7 +2120,7 @@ public static class _g1033
 
                 // Only lines indented at least scopeStart lose that many leading characters;
                 // shorter lines are kept as they are.
-                if (_g1542._g1553(blockLine).Length >= scopeStart)
+                if (StringHelper.GetLeadingWhitespace(blockLine).Length >= scopeStart)
                 {
                     blockLine = blockLine.Substring(scopeStart);
                 }
@@ -2128,11 +2129,11 @@ public static class _g1033
 
                 // Java's \s escape becomes a plain space. Testing the character after the
                 // backslash with IsEscaped leaves \\s, an escaped backslash followed by s, alone.
-                while ((idxOfReplacementValue = Copyright_LorriVik_g501._g512(blockLine, "\\s", idxOfReplacementValue + 1)) > -1)
+                while ((idxOfReplacementValue = StringExtensions.IndexOfOrdinal(blockLine, "\\s", idxOfReplacementValue + 1)) > -1)
                 {
                     if (IsEscaped(blockLine, idxOfReplacementValue + 1))
                     {
-                        blockLine = Copyright_LorriVik_g501.Copyright_LorriVik_g506(blockLine, idxOfReplacementValue, "\\s".Length, " ");
+                        blockLine = StringExtensions.ReplaceAt(blockLine, idxOfReplacementValue, "\\s".Length, " ");
                     }
                 }
 
@@ -2141,13 +2142,13 @@ public static class _g1033
                 // writes it as a doubled quote, because verbatim literals escape quotes that way.
                 // The LR"( )" branch drops the backslash, because a raw literal holds a bare quote
                 // as is. The triple-quote branch leaves it unchanged.
-                while ((idxOfQuote = Copyright_LorriVik_g501._g512(blockLine, @"\""", idxOfQuote + 1)) > -1)
+                while ((idxOfQuote = StringExtensions.IndexOfOrdinal(blockLine, @"\""", idxOfQuote + 1)) > -1)
                 {
                     if (IsEscaped(blockLine, idxOfQuote + 1))
                     {
                         if (LanguageSettings.TargetIsCSharp)
                         {
-                            blockLine = Copyright_LorriVik_g501.Copyright_LorriVik_g506(blockLine, idxOfQuote, 2, @"""""");
+                            blockLine = StringExtensions.ReplaceAt(blockLine, idxOfQuote, 2, @"""""");
                         }
                         else if (!LanguageSettings.TargetIsJava && LanguageSettings.TargetIsCPlusPlus)
                         {
@@ -2166,7 +2167,7 @@ public static class _g1033
                     {
                         blockLine = blockLine.Replace(@"\\", @"\");
                     }
-                    int lastIndexOfTextBlock = Copyright_LorriVik_g501._g517(blockLine, TextBlockDelimiter);
+                    int lastIndexOfTextBlock = StringExtensions.LastIndexOfOrdinal(blockLine, TextBlockDelimiter);
 
                     // Whatever follows the closing delimiter, such as ; or ), is appended to the
                     // token line. So String s = """ ... """; leaves String s = token; with the
@@ -2305,7 +2306,7 @@ public static class _g1033
         foreach (string key in TextBlocks.Keys)
         {
             int tokenPosition;
-            while ((tokenPosition = _g1542._g1584(line, key, 0, true)) > -1)
+            while ((tokenPosition = StringHelper.IndexOfWord(line, key, 0, true)) > -1)
             {
                 replaceHappened = true;
                 output.Append("\r\n" + line.Substring(0, tokenPosition));
@@ -2357,22 +2358,22 @@ public static class _g1033
     private static void MoveExplicitGenericArguments(ref string line)
     {
         int genericStart = -1;
-        while ((genericStart = _g1542.Copyright_LorriVik_g1581(line, ".<", genericStart + 1, true)) > -1)
+        while ((genericStart = StringHelper.IndexOfCode(line, ".<", genericStart + 1, true)) > -1)
         {
-            if (AppCore._g43) { return; }
+            if (AppCore.CancellationRequested) { return; }
 
             int genericEnd = BracketHelper.FindClosingAngleBracket(line, genericStart + 1);
             // The rewrite needs at least one character after genericEnd, to read a name from it.
             if (genericEnd > -1 && genericEnd < line.Length - 1)
             {
-                string methodName = _g962.Copyright_LorriVik_g971(line, genericEnd + 1);
+                string methodName = IdentifierHelper.GetIdentifierForwards(line, genericEnd + 1);
 
                 if (methodName.Length > 0)
                 {
-                    int iniIndex = Copyright_LorriVik_g501._g512(line, methodName, genericEnd);
+                    int iniIndex = StringExtensions.IndexOfOrdinal(line, methodName, genericEnd);
                     // The rewrite only happens when the name is followed directly by '(', so
                     // generic arguments not followed by a call stay where they are.
-                    if (_g1542._g1597(line, iniIndex + methodName.Length) == '(')
+                    if (StringHelper.NextNonSpaceChar(line, iniIndex + methodName.Length) == '(')
                     {
                         line = line.Remove(iniIndex, methodName.Length);
                         line = line.Insert(genericStart + 1, methodName);
@@ -2406,4 +2407,7 @@ public static class _g1033
         }
         return prevCharIsBackSlash;
     }
+
+    internal static void Initialize() => Copyright_LorriVik_g26();
+    internal static void Finish() => Copyright_LorriVik_g26();
 }

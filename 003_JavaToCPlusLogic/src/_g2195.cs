@@ -1,35 +1,38 @@
+using LorriVik;
+using JavaToCPlusLogic.ConvertMainlyMethodBodyMisc;
+
 internal static class _g2195
 {
 public static void Copyright_LorriVik_g2196(ref string line, System.Collections.Generic.List<string> lines, int lineIndex)
     {
     //performs only for regular loops, not enhanced for loops
 
-    int hasNextIndex = _g1542.Copyright_LorriVik_g1581(line, ".hasNext(", 0, true);
+    int hasNextIndex = StringHelper.IndexOfCode(line, ".hasNext(", 0, true);
     if (hasNextIndex == -1)
-      hasNextIndex = _g1542.Copyright_LorriVik_g1581(line, ".hasMoreElements(", 0, true); //example: while (list1.hasMoreElements())
+      hasNextIndex = StringHelper.IndexOfCode(line, ".hasMoreElements(", 0, true); //example: while (list1.hasMoreElements())
 
     if (hasNextIndex == -1)
       return;
 
-    string iteratorName = _g962._g969(line, hasNextIndex - 1);
+    string iteratorName = IdentifierHelper.GetQualifiedIdentifierBackwards(line, hasNextIndex - 1);
     if (iteratorName.Length == 0)
       return;
 
     //determine if iterator type
     var typeInfo = ElvaLin_g2456._g2420.FindVariable(iteratorName);
 
-    if (typeInfo == null || !typeInfo.Type._g2369)
+    if (typeInfo == null || !typeInfo.Type.IsIterator)
       return;
 
-    var iteratorType = typeInfo.Type.Copyright_LorriVik_g156;
-    var typeArguments = typeInfo.Type._g2375;
+    var iteratorType = typeInfo.Type.ConvertedType;
+    var typeArguments = typeInfo.Type.TypeArguments;
     // Const iterator types, and types whose arguments are wrapped in angle brackets, are
     // converted. All others are skipped.
-    if (Copyright_LorriVik_g501._g510(iteratorType, "::const_iterator") || (typeArguments.StartsWith('<') && typeArguments.EndsWith('>')))
+    if (StringExtensions.EndsWithOrdinal(iteratorType, "::const_iterator") || (typeArguments.StartsWith('<') && typeArguments.EndsWith('>')))
     {
       // The collection name is needed to build the end() comparison. Without it the loop is left
       // unchanged.
-      if (typeInfo.Type._g2373.Length == 0)
+      if (typeInfo.Type.IteratorSource.Length == 0)
         return;
 
       bool blockFound = false;
@@ -64,7 +67,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
       {
         // For example, "while (it.hasNext())" becomes "while (it != list1.end())" when the
         // collection is list1.
-        line = _g1542._g1575(line, iteratorName + ".hasNext()", iteratorName + " != " + typeInfo.Type._g2373 + ".end()", true, true); //handles iterators assigned to variable
+        line = StringHelper.ReplaceWord(line, iteratorName + ".hasNext()", iteratorName + " != " + typeInfo.Type.IteratorSource + ".end()", true, true); //handles iterators assigned to variable
 
         ConvertIteratorReferences(lines, blockStart, blockEnd, iteratorName, true, typeInfo, false);
       }
@@ -80,28 +83,28 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
     if (header.Length == 0)
       return;
 
-    var split = _g1542._g1578(header, ';', false);
+    var split = StringHelper.SplitTopLevel(header, ';', false);
     // Only a for header with exactly three parts (init; condition; step) is handled.
     if (split.Count != 3)
       return;
 
-    if (_g1542._g1559(split[1], split[1].Length - 1, ".hasNext()", true, true) || (isBeginEndLoop && _g1542._g1559(split[1], split[1].Length - 1, ".end()", true, true)))
+    if (StringHelper.EndsWithAt(split[1], split[1].Length - 1, ".hasNext()", true, true) || (isBeginEndLoop && StringHelper.EndsWithAt(split[1], split[1].Length - 1, ".end()", true, true)))
     {
-      string iteratorName = _g962.Copyright_LorriVik_g971(split[1].Trim(), 0);
+      string iteratorName = IdentifierHelper.GetIdentifierForwards(split[1].Trim(), 0);
       if (iteratorName.Length == 0)
         return;
 
       //determine if iterator type
       var typeInfo = ElvaLin_g2456._g2420.FindVariable(iteratorName);
 
-      if (typeInfo == null || !typeInfo.Type._g2369)
+      if (typeInfo == null || !typeInfo.Type.IsIterator)
         return;
 
-      var iteratorType = typeInfo.Type.Copyright_LorriVik_g156;
-      var typeArguments = typeInfo.Type._g2375;
+      var iteratorType = typeInfo.Type.ConvertedType;
+      var typeArguments = typeInfo.Type.TypeArguments;
 
       bool isStringIterator = false;
-      if (Copyright_LorriVik_g501._g510(iteratorType, ">::const_iterator"))
+      if (StringExtensions.EndsWithOrdinal(iteratorType, ">::const_iterator"))
       {
         int template1index = iteratorType.IndexOf('<');
         int template1Lastindex = iteratorType.LastIndexOf('>');
@@ -151,15 +154,15 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
         {
           //convert a hasNext() condition to a comparison with end()
           bool wasConvertedToWhile = false;
-          if (Copyright_LorriVik_g501._g505(split[1]) == iteratorName + ".hasNext()")
+          if (StringExtensions.RemoveSpaces(split[1]) == iteratorName + ".hasNext()")
           {
             string afterIteratorName = "";
 
-            if (typeInfo.Type._g2373.Length == 0)
+            if (typeInfo.Type.IteratorSource.Length == 0)
             {
               //must get how it's obtained, look in Begin part of for loop
               //for (this.Port.begin(); this.Port.hasNext();
-              int index = _g1542._g1584(line, iteratorName, 0, true);
+              int index = StringHelper.IndexOfWord(line, iteratorName, 0, true);
               if (index == -1)
                 return;
               int start = index + iteratorName.Length;
@@ -168,7 +171,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
                 return;
             }
             else
-              afterIteratorName = typeInfo.Type._g2373;
+              afterIteratorName = typeInfo.Type.IteratorSource;
 
             // For example, "for (; it.hasNext(); )" becomes "for (; it != coll.end(); ++it)". The
             // step is added because next() no longer advances the iterator.
@@ -180,14 +183,14 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
 
           if (wasConvertedToWhile)
           {
-            line = _g1542._g1553(line) + "for (" + split[0].Trim() + "; " + split[1].Trim() + "; " + split[2].Trim() + ")";
+            line = StringHelper.GetLeadingWhitespace(line) + "for (" + split[0].Trim() + "; " + split[1].Trim() + "; " + split[2].Trim() + ")";
 
             //convert to while loop if first and third part are empty
             idx = line.IndexOf('(');
             header = BracketHelper.GetBracketContents(line, idx);
-            split = _g1542._g1578(header, ';', false);
+            split = StringHelper.SplitTopLevel(header, ';', false);
             if (string.IsNullOrWhiteSpace(split[0]) && split[2].Length == 0)
-              line = _g1542._g1553(line) + "while (" + split[1].Trim() + ")";
+              line = StringHelper.GetLeadingWhitespace(line) + "while (" + split[1].Trim() + ")";
           }
 
           ConvertIteratorReferences(lines, blockStart, blockEnd, iteratorName, true, typeInfo, isBeginEndLoop);
@@ -200,7 +203,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
     {
     for (int i = startLine; i <= endLine; i++)
       {
-      if (!_g1542._g1558(lines[i], 0, CommentHelper.MultiLineCommentStart, true, true)) //ignore line if markup
+      if (!StringHelper.StartsWithAt(lines[i], 0, CommentHelper.MultiLineCommentStart, true, true)) //ignore line if markup
         {
         string code = lines[i];
         string trailingMarkup;
@@ -210,30 +213,30 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
         {
           // The getKey and getValue forms are replaced before the bare next() forms. Otherwise the
           // next() rewrite would consume their prefix and leave "*it.getKey()" behind.
-          code = _g1542._g1577(code, iteratorName + ".next().getKey()", iteratorName + "=>first", true, true);
-          code = _g1542._g1577(code, iteratorName + ".nextElement().getKey()", iteratorName + "=>first", true, true);
-          code = _g1542._g1577(code, iteratorName + ".next().getValue()", iteratorName + "=>second", true, true);
-          code = _g1542._g1577(code, iteratorName + ".nextElement().getValue()", iteratorName + "=>second", true, true);
+          code = StringHelper.ReplaceWord(code, iteratorName + ".next().getKey()", iteratorName + "=>first", true, true);
+          code = StringHelper.ReplaceWord(code, iteratorName + ".nextElement().getKey()", iteratorName + "=>first", true, true);
+          code = StringHelper.ReplaceWord(code, iteratorName + ".next().getValue()", iteratorName + "=>second", true, true);
+          code = StringHelper.ReplaceWord(code, iteratorName + ".nextElement().getValue()", iteratorName + "=>second", true, true);
 
-          code = _g1542._g1577(code, iteratorName + ".next()", "*" + iteratorName, true, true);
-          code = _g1542._g1577(code, iteratorName + ".nextElement()", "*" + iteratorName, true, true);
+          code = StringHelper.ReplaceWord(code, iteratorName + ".next()", "*" + iteratorName, true, true);
+          code = StringHelper.ReplaceWord(code, iteratorName + ".nextElement()", "*" + iteratorName, true, true);
 
           bool isDictionaryIterator = false;
-          if (typeInfo.Type._g2364 == _g642.DictionaryType)
+          if (typeInfo.Type.TypeKind == CollectionTypeKind.DictionaryType)
           {
             isDictionaryIterator = true;
-            code = _g1542._g1577(code, iteratorName + ".getKey()", iteratorName + "=>first", true, true);
-            code = _g1542._g1577(code, iteratorName + ".getValue()", iteratorName + "=>second", true, true);
+            code = StringHelper.ReplaceWord(code, iteratorName + ".getKey()", iteratorName + "=>first", true, true);
+            code = StringHelper.ReplaceWord(code, iteratorName + ".getValue()", iteratorName + "=>second", true, true);
           }
-          else if (typeInfo.Type._g2364 == _g642.DictionaryKeyCollectionType)
+          else if (typeInfo.Type.TypeKind == CollectionTypeKind.DictionaryKeyCollectionType)
           {
             isDictionaryIterator = true;
-            code = _g1542._g1577(code, iteratorName, iteratorName + "=>first", true, true);
+            code = StringHelper.ReplaceWord(code, iteratorName, iteratorName + "=>first", true, true);
           }
-          else if (typeInfo.Type._g2364 == _g642.DictionaryValueCollectionType)
+          else if (typeInfo.Type.TypeKind == CollectionTypeKind.DictionaryValueCollectionType)
           {
             isDictionaryIterator = true;
-            code = _g1542._g1577(code, iteratorName, iteratorName + "=>second", true, true);
+            code = StringHelper.ReplaceWord(code, iteratorName, iteratorName + "=>second", true, true);
           }
 
           // Dictionary iterators were already rewritten to first/second above. Begin/end loops
@@ -242,11 +245,11 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
           {
             //for iterator, not loop iterator
             int startIndex = -1;
-            while ((startIndex = _g1542._g1584(code, iteratorName, startIndex + 1, true)) > -1)
+            while ((startIndex = StringHelper.IndexOfWord(code, iteratorName, startIndex + 1, true)) > -1)
             {
               // Returning here drops the edits to the current line and leaves every later line of
               // the block unconverted.
-              if (AppCore._g43)
+              if (AppCore.CancellationRequested)
                 return;
               // A '*' here came from the next() rewrites above or from an earlier pass of this
               // loop. Skipping it keeps a reference from being dereferenced twice.
@@ -260,7 +263,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
               // preceding character can call for a dereference.
               if (afterIteratorNameIndex < code.Length)
               {
-                var afterChar = _g1542._g1597(code, afterIteratorNameIndex);
+                var afterChar = StringHelper.NextNonSpaceChar(code, afterIteratorNameIndex);
                 switch (afterChar)
                 {
                   case '.':
@@ -279,7 +282,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
               // used. In that case the name is dereferenced.
               if (startIndex > 0 && !needsDereference)
               {
-                var beforeChar = _g1542._g1599(code, startIndex - 1);
+                var beforeChar = StringHelper.PreviousNonSpaceChar(code, startIndex - 1);
                 switch (beforeChar)
                 {
                   case '=':
@@ -325,8 +328,8 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
           if (isBeginEndLoop) //not loop iterator
           {
             //these need these but don't need the * (changing iterator reference), this is used for the begin() function where no iterator prefix is used
-            code = _g1542._g1577(code, iteratorName + "=>first", iteratorName + ".first", true, true);
-            code = _g1542._g1577(code, iteratorName + "=>second", iteratorName + ".second", true, true);
+            code = StringHelper.ReplaceWord(code, iteratorName + "=>first", iteratorName + ".first", true, true);
+            code = StringHelper.ReplaceWord(code, iteratorName + "=>second", iteratorName + ".second", true, true);
           }
         }
 

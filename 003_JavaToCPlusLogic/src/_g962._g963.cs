@@ -381,4 +381,50 @@ public static class IdentifierHelper
         }
         return result;
     }
+
+    // The names ExpressionHelper and EnumConverter call these checks by.
+    internal static bool IsLetter(char c) => IsIdentifierLetter(c);
+    internal static bool IsIdentifierStart(char c) => IsIdentifierStartChar(c);
+    public static string GetWordAt(string s, int startIndex) => GetIdentifierForwards(s, startIndex);
+    public static string GetIdentifierAt(string s, int startIndex) => GetIdentifierForwards(s, startIndex);
+    public static string GetWordBefore(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
+    public static string GetLastWord(string s, int startIndex) => GetQualifiedIdentifierBackwards(s, startIndex);
+    public static string GetLastIdentifier(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
+    public static string GetLastEntireWordBeforeIndex(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
+    public static string GetFirstEntireWordFromIndex(string s, int startIndex) => GetIdentifierForwards(s, startIndex);
+    public static string GetName(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
+    public static string IdentifierBefore(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
+    public static string LastIdentifier(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
+    public static string IdentifierAt(string s, int startIndex) => GetIdentifierForwards(s, startIndex);
+    public static string QualifiedIdentifierAt(string s, int startIndex) => GetQualifiedIdentifierForwards(s, startIndex);
+    public static string ReadWord(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
+    public static bool IsQualified(string s) => s.IndexOf('.') > -1;
+
+    /// <summary>
+    /// The qualified name at startIndex (after spaces and tabs) with the type argument list that
+    /// directly follows it. "  java.util.Map<K, List<V>> m" gives "java.util.Map<K, List<V>>".
+    /// </summary>
+    public static string ReadTypeName(string s, int startIndex)
+    {
+        string name = GetQualifiedIdentifierForwards(s, startIndex);
+        if (name.Length == 0)
+            return "";
+
+        int end = s.IndexOf(name, startIndex, StringComparison.Ordinal) + name.Length;
+        if (end < s.Length && s[end] == '<')
+        {
+            int depth = 0;
+            for (int i = end; i < s.Length; i++)
+            {
+                if (s[i] == '<')
+                    depth++;
+                else if (s[i] == '>' && --depth == 0)
+                    return name + s.Substring(end, 1 + i - end);
+            }
+        }
+        return name;
+    }
+    public static string GetIdentifierBefore(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
+    public static string ReadLastIdentifier(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
+    public static string ReadIdentifier(string s, int startIndex) => GetIdentifierForwards(s, startIndex);
 }

@@ -21,11 +21,11 @@ public static class IdiomaticNaming
     get
     {
       // Python targets get true as the fallback passed to Settings, and other targets get false.
-      return DorbevoOptions.GetOption(UseLeadingUnderscoreForPrivateFieldsKey, LanguageSettings.TargetIsPython);
+      return Settings.GetBool(UseLeadingUnderscoreForPrivateFieldsKey, Conversion.TargetIsPython);
     }
     set
     {
-      DorbevoOptions.SetOption(UseLeadingUnderscoreForPrivateFieldsKey, value);
+      Settings.SetBool(UseLeadingUnderscoreForPrivateFieldsKey, value);
     }
   }
 
@@ -35,11 +35,11 @@ public static class IdiomaticNaming
   {
     get
     {
-      return DorbevoOptions.GetOption(UseLeadingUnderscoreForPrivateClassConstantsKey, false);
+      return Settings.GetBool(UseLeadingUnderscoreForPrivateClassConstantsKey, false);
     }
     set
     {
-      DorbevoOptions.SetOption(UseLeadingUnderscoreForPrivateClassConstantsKey, value);
+      Settings.SetBool(UseLeadingUnderscoreForPrivateClassConstantsKey, value);
     }
   }
 
@@ -48,7 +48,7 @@ public static class IdiomaticNaming
     // Except for Java sources, every segment and dotted tail is registered recursively. "A.B.C"
     // adds "A", "B", "C", "B.C", then "A.B.C". Only names whose conversion changes them are
     // stored.
-    if (!LanguageSettings.IsJava)
+    if (!Conversion.SourceIsJava)
     {
       int index = name.IndexOf('.');
       if (index > -1)
@@ -115,7 +115,7 @@ public static class IdiomaticNaming
           // language, or when the next non-blank character is '.'. C++ also accepts a following
           // '::'. Python treats lines starting with "class " or "from " as declarations.
           bool isNamespace = false;
-          if (LanguageSettings.TargetIsVisualBasic)
+          if (Conversion.TargetIsVB)
           {
             if (WordSearch.StartsWithWord(line, 0, "Namespace ", true, true) || WordSearch.StartsWithWord(line, 0, "Imports ", true, true))
               isNamespace = true;
@@ -125,7 +125,7 @@ public static class IdiomaticNaming
             if (isNamespace)
               line = StringOps.ReplaceAt(line, index, type.Length, ConvertNamespaceName(type));
           }
-          else if (LanguageSettings.TargetIsCSharp)
+          else if (Conversion.TargetIsCSharp)
           {
             if (WordSearch.StartsWithWord(line, 0, "namespace ", true, true) || line.EndsWith(';') && WordSearch.StartsWithWord(line, 0, "using ", true, true))
               isNamespace = true;
@@ -135,7 +135,7 @@ public static class IdiomaticNaming
             if (isNamespace)
               line = StringOps.ReplaceAt(line, index, type.Length, ConvertNamespaceName(type));
           }
-          else if (LanguageSettings.TargetIsCPlusPlus)
+          else if (Conversion.TargetIsCPlusPlus)
           {
             if (WordSearch.StartsWithWord(line, 0, "namespace ", true, true) || line.EndsWith(';') && WordSearch.StartsWithWord(line, 0, "using ", true, true))
               isNamespace = true;
@@ -147,7 +147,7 @@ public static class IdiomaticNaming
             if (isNamespace)
               line = StringOps.ReplaceAt(line, index, type.Length, ConvertNamespaceName(type));
           }
-          else if (LanguageSettings.TargetIsPython)
+          else if (Conversion.TargetIsPython)
           {
             if (WordSearch.StartsWithWord(line, 0, "class ", true, true) || WordSearch.StartsWithWord(line, 0, "from ", true, true))
               isNamespace = true;
@@ -169,11 +169,11 @@ public static class IdiomaticNaming
   {
     get
     {
-      return DorbevoOptions.GetOption<NamingConvention>(NamespaceNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+      return Settings.GetEnum<NamingConvention>(NamespaceNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      DorbevoOptions.SetOption<NamingConvention>(NamespaceNamingKey, value);
+      Settings.SetEnum<NamingConvention>(NamespaceNamingKey, value);
     }
   }
 
@@ -183,11 +183,11 @@ public static class IdiomaticNaming
   {
     get
     {
-      return DorbevoOptions.GetOption<NamingConvention>(MethodNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+      return Settings.GetEnum<NamingConvention>(MethodNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      DorbevoOptions.SetOption<NamingConvention>( MethodNamingKey, value);
+      Settings.SetEnum<NamingConvention>( MethodNamingKey, value);
     }
   }
 
@@ -202,11 +202,11 @@ public static class IdiomaticNaming
   {
     get
     {
-      return DorbevoOptions.GetOption<NamingConvention>(FieldNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+      return Settings.GetEnum<NamingConvention>(FieldNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      DorbevoOptions.SetOption<NamingConvention>(FieldNamingKey, value);
+      Settings.SetEnum<NamingConvention>(FieldNamingKey, value);
     }
   }
 
@@ -216,11 +216,11 @@ public static class IdiomaticNaming
   {
     get
     {
-      return DorbevoOptions.GetOption<NamingConvention>(LocalNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+      return Settings.GetEnum<NamingConvention>(LocalNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      DorbevoOptions.SetOption<NamingConvention>(LocalNamingKey, value);
+      Settings.SetEnum<NamingConvention>(LocalNamingKey, value);
     }
   }
 
@@ -232,14 +232,14 @@ public static class IdiomaticNaming
     {
       // Python targets fall back to AllCaps for class constants, local constants and enum values.
       // Other targets fall back to None.
-      if (LanguageSettings.TargetIsPython)
-        return DorbevoOptions.GetOption<NamingConvention>(ClassConstantNamingKey, nameof(NamingConvention.AllCaps), NamingConventionNames);
+      if (Conversion.TargetIsPython)
+        return Settings.GetEnum<NamingConvention>(ClassConstantNamingKey, nameof(NamingConvention.AllCaps), NamingConventionNames);
       else
-        return DorbevoOptions.GetOption<NamingConvention>(ClassConstantNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+        return Settings.GetEnum<NamingConvention>(ClassConstantNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      DorbevoOptions.SetOption<NamingConvention>(ClassConstantNamingKey, value);
+      Settings.SetEnum<NamingConvention>(ClassConstantNamingKey, value);
     }
   }
 
@@ -253,14 +253,14 @@ public static class IdiomaticNaming
   {
     get
     {
-      if (LanguageSettings.TargetIsPython)
-        return DorbevoOptions.GetOption<NamingConvention>(LocalConstantNamingKey, nameof(NamingConvention.AllCaps), NamingConventionNames);
+      if (Conversion.TargetIsPython)
+        return Settings.GetEnum<NamingConvention>(LocalConstantNamingKey, nameof(NamingConvention.AllCaps), NamingConventionNames);
       else
-        return DorbevoOptions.GetOption<NamingConvention>(LocalConstantNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+        return Settings.GetEnum<NamingConvention>(LocalConstantNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      DorbevoOptions.SetOption<NamingConvention>(LocalConstantNamingKey, value);
+      Settings.SetEnum<NamingConvention>(LocalConstantNamingKey, value);
     }
   }
 
@@ -270,14 +270,14 @@ public static class IdiomaticNaming
   {
     get
     {
-      if (LanguageSettings.TargetIsPython)
-        return DorbevoOptions.GetOption<NamingConvention>(EnumValueNamingKey, nameof(NamingConvention.AllCaps), NamingConventionNames);
+      if (Conversion.TargetIsPython)
+        return Settings.GetEnum<NamingConvention>(EnumValueNamingKey, nameof(NamingConvention.AllCaps), NamingConventionNames);
       else
-        return DorbevoOptions.GetOption<NamingConvention>(EnumValueNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+        return Settings.GetEnum<NamingConvention>(EnumValueNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      DorbevoOptions.SetOption<NamingConvention>( EnumValueNamingKey, value);
+      Settings.SetEnum<NamingConvention>( EnumValueNamingKey, value);
     }
   }
 
@@ -287,11 +287,11 @@ public static class IdiomaticNaming
   {
     get
     {
-      return DorbevoOptions.GetOption<NamingConvention>(TypeNamingKey, nameof(NamingConvention.None), NamingConventionNames);
+      return Settings.GetEnum<NamingConvention>(TypeNamingKey, nameof(NamingConvention.None), NamingConventionNames);
     }
     set
     {
-      DorbevoOptions.SetOption<NamingConvention>(TypeNamingKey, value);
+      Settings.SetEnum<NamingConvention>(TypeNamingKey, value);
     }
   }
 
@@ -304,7 +304,7 @@ public static class IdiomaticNaming
   {
     // For C++ targets, a name containing '::' is normalized to '.', converted part by part and
     // rejoined with '::'. Any '.' in it therefore also becomes '::'.
-    if (LanguageSettings.TargetIsCPlusPlus)
+    if (Conversion.TargetIsCPlusPlus)
     {
       if (StringOps.IndexOfOrdinal(name, "::") > -1)
       {
@@ -399,11 +399,11 @@ public static class IdiomaticNaming
   public static string ConvertFieldName(string name, bool isConstant, bool isPrivate)
   {
     string result;
-    // Names equal to Keywords.ThisKeyword or Keywords.BaseName are never renamed. An empty result
+    // Names equal to Keywords.SelfName or Keywords.BaseName are never renamed. An empty result
     // means the name stays.
     if (isConstant)
       TryConvertClassConstantName(name, isPrivate, out result);
-    else if (name != Keywords.ThisKeyword && name != Keywords.BaseName)
+    else if (name != Keywords.SelfName && name != Keywords.BaseName)
       TryConvertFieldName(name, isPrivate, out result);
     else
       result = "";
@@ -432,17 +432,17 @@ public static class IdiomaticNaming
   {
     // These cleanup method names are never renamed for their source language, and "" means the
     // name stays.
-    if (LanguageSettings.IsJava)
+    if (Conversion.SourceIsJava)
     {
       if (name == "finalize" || name == "close")
         return "";
     }
-    else if (LanguageSettings.IsVisualBasic)
+    else if (Conversion.SourceIsVB)
     {
       if (name == "Finalize" || name == "Dispose")
         return "";
     }
-    else if (LanguageSettings.IsCSharp)
+    else if (Conversion.SourceIsCSharp)
     {
       if (name == "Dispose")
         return "";
@@ -763,4 +763,16 @@ public static class IdiomaticNaming
       }
     }
   }
+
+  // The names other passes use for the members above.
+  public static void Release() => Reset();
+
+  public static bool TryRenameMethod(string name, bool isPrivate, out string newName) => TryConvertMethodName(name, isPrivate, out newName);
+
+  public static bool TryRenameLocal(string name, out string newName) => TryConvertLocalName(name, out newName);
+
+  /// <summary>
+  /// Type names take no scope flag, so scopeFlag does not change the result.
+  /// </summary>
+  public static bool TryRenameType(string name, bool scopeFlag, out string newName) => TryConvertTypeName(name, out newName);
 }

@@ -64,7 +64,7 @@ namespace Dorbevo
 
 		public void SetConvertedCode(string code)
 		{
-			if (Options.Current.ConvertUsingLFRatherThanCRLF)
+			if (Options.ConverterOptions.SlashNLineEndings)
 			{
 				// LF mode rewrites every CRLF as LF. Either way exactly one line ending of the
 				// chosen style is appended.

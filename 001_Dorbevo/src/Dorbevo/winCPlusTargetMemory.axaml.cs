@@ -14,7 +14,7 @@ namespace Dorbevo
 
 			this.Title = "Memory Management";
 
-			if (Options.Default.ConvertToSharedPtr)
+			if (Options.CPlusOptions.UseSmartPointers)
 				optStdSharedPtr.IsChecked = true;
 			else
 				optRawPointers.IsChecked = true;
@@ -32,7 +32,7 @@ namespace Dorbevo
 		}
 
 		private void cmdOK_Click(object sender, RoutedEventArgs e) {
-			Options.Default.ConvertToSharedPtr = optStdSharedPtr.IsChecked.Value;
+			Options.CPlusOptions.UseSmartPointers = optStdSharedPtr.IsChecked.Value;
 			Options.Default.AddDestructorDeleteForClassMembers = chkDestructorDeleteForClassMembers.IsChecked.Value;
 			Options.Default.AddDeleteForLocalVars = chkAddDeleteForLocalVars.IsChecked.Value;
 

@@ -1,5 +1,8 @@
 namespace Copyright_LorriVik;
 
+// The kind of collection a type iterates over (the values are those of CollectionTypeKind).
+using TypeKind = LorriVik.CollectionTypeKind;
+
 /// <summary>
 /// Describes one declared Java type and its C++ form, and rewrites later uses of a variable of that
 /// type. The constructor fixes the kind flags; IteratorSource changes with each iterator use.
@@ -101,7 +104,7 @@ internal sealed class Type
         else
             baseType = null;
 
-        if (Options.Conversion.ConvertFunctionalInterfaces)
+        if (Options.JavaToCSharpConversionOptions.FunctionalInterfacesToFunctionPointers)
             IsFunctionalInterface = FunctionalInterfaces.IsFunctionalInterface(ConvertedType, out functionalMethodName);
 
         isLibraryType = StringFunctions.StartsWith(ConvertedType, "java.") || StringFunctions.StartsWith(ConvertedType, "std::");
@@ -109,7 +112,7 @@ internal sealed class Type
 
         // With arrays turned into vectors, the type is reshaped as a one-argument vector with rank
         // 0 and counted as a library type, so the base-type walk below is skipped for it.
-        if (ArraySuffix.Length > 0 && Options.Arrays.ArraysToVectors)
+        if (ArraySuffix.Length > 0 && Options.CPlusOptions.UseVectorsForArrays)
         {
             Usage.MarkAsVector();
             isVectorArray = true;
@@ -391,7 +394,7 @@ internal sealed class Type
                 if (afterBracket != ']' && afterBracket != ',' && afterBracket != '[')
                 {
                     int indexCount;
-                    int accessEnd = BracketHelper.FindArrayAccessEnd(source, openBracket, arrayRank, out indexCount);
+                    int accessEnd = Brackets.FindArrayAccessEnd(source, openBracket, arrayRank, out indexCount);
                     if (accessEnd > -1)
                     {
                         end = accessEnd + 1;
@@ -422,7 +425,7 @@ internal sealed class Type
                 if (CodeScanner.NextNonSpaceChar(source, end) == '[')
                 {
                     int openBracket = source.IndexOf('[', end);
-                    int closeBracket = BracketHelper.FindClosingBracket(source, openBracket);
+                    int closeBracket = Brackets.FindClosing(source, openBracket);
                     if (closeBracket > -1)
                     {
                         // Both "[k]" and ".get(k)" are appended to variable, from end through the
@@ -436,7 +439,7 @@ internal sealed class Type
                 else if (CodeScanner.NextTextIs(source, end, ".get(", true, true))
                 {
                     int openParenthesis = source.IndexOf('(', end);
-                    int closeParenthesis = BracketHelper.FindClosingBracket(source, openParenthesis);
+                    int closeParenthesis = Brackets.FindClosing(source, openParenthesis);
                     if (closeParenthesis > -1)
                     {
                         variable = variable + source.Substring(end, 1 + closeParenthesis - end);
@@ -600,10 +603,10 @@ internal sealed class Type
                     if (end < source.Length && CodeScanner.NextTextIs(source, end, ".push_back(", false, true))
                     {
                         int openParenthesis = source.IndexOf('(', end);
-                        int closeParenthesis = BracketHelper.FindClosingBracket(source, openParenthesis);
+                        int closeParenthesis = Brackets.FindClosing(source, openParenthesis);
                         if (closeParenthesis > -1)
                         {
-                            string argument = BracketHelper.GetBracketContents(source, openParenthesis, closeParenthesis);
+                            string argument = Brackets.Inner(source, openParenthesis, closeParenthesis);
                             if (argument.Length > 0 && CodeScanner.SplitOutsideParentheses(argument, ',', false).Count == 1 && type.collectionElementType != null)
                             {
                                 string convertedArgument = argument;
@@ -632,7 +635,7 @@ internal sealed class Type
                 }
                 else if (type.isCloseable)
                     VariableUsageConverter.ConvertCloseable(ref source, variable, ref start, ref end);
-                else if (type.IsFunctionalInterface && Options.Conversion.ConvertFunctionalInterfaces && end < source.Length)
+                else if (type.IsFunctionalInterface && Options.JavaToCSharpConversionOptions.FunctionalInterfacesToFunctionPointers && end < source.Length)
                 {
                     // Dropping "." plus the method name leaves the call on the variable itself,
                     // e.g. "f.apply(x)" becomes "f(x)".
@@ -743,9 +746,9 @@ internal sealed class Type
             // An equality test against the null keyword becomes a negated variable. The
             // comparison, with its leading spaces, is removed, and the inserted '!' shifts start
             // and end by one.
-            if (CodeScanner.NextTextIs(source, end, "== " + Keywords.NullPointer, true, true))
+            if (CodeScanner.NextTextIs(source, end, "== " + CPlusKeywords.Null, true, true))
             {
-                int comparisonEnd = StringFunctions.IndexOf(source, "== " + Keywords.NullPointer, end) + "== ".Length + Keywords.NullPointer.Length;
+                int comparisonEnd = StringFunctions.IndexOf(source, "== " + CPlusKeywords.Null, end) + "== ".Length + CPlusKeywords.Null.Length;
                 source = source.Remove(end, comparisonEnd - end);
                 source = source.Insert(start, "!");
                 start = start + 1;
@@ -755,9 +758,9 @@ internal sealed class Type
 
             // An inequality test against the null keyword is removed, leaving the optional itself
             // to be tested as a condition.
-            if (CodeScanner.NextTextIs(source, end, "!= " + Keywords.NullPointer, true, true))
+            if (CodeScanner.NextTextIs(source, end, "!= " + CPlusKeywords.Null, true, true))
             {
-                int comparisonEnd = StringFunctions.IndexOf(source, "!= " + Keywords.NullPointer, end) + "!= ".Length + Keywords.NullPointer.Length;
+                int comparisonEnd = StringFunctions.IndexOf(source, "!= " + CPlusKeywords.Null, end) + "!= ".Length + CPlusKeywords.Null.Length;
                 source = source.Remove(end, comparisonEnd - end);
                 return;
             }
@@ -825,7 +828,7 @@ internal sealed class Type
                 if (CodeScanner.NextTextIs(source, end, ".equals(", false, true))
                 {
                     int openParenthesis = source.IndexOf('(', end);
-                    int closeParenthesis = BracketHelper.FindClosingBracket(source, openParenthesis);
+                    int closeParenthesis = Brackets.FindClosing(source, openParenthesis);
                     if (closeParenthesis > -1)
                     {
                         source = source.Remove(closeParenthesis, 1);
@@ -899,4 +902,29 @@ internal sealed class Type
     /// Java wrapper unboxing calls, removed or turned into ".value()" by the rewrites above.
     /// </summary>
     private static readonly IReadOnlyList<string> unboxingMethods = ["intValue", "longValue", "shortValue", "byteValue", "booleanValue", "charValue", "doubleValue", "floatValue"];
+
+    // Names HardCodedSolutions (VariableConverter) and the symbol records (TypeDescriptor) use for ConvertUsage.
+    public static void ConvertVariable(Type type, ref string source, ref int start, ref int end) => ConvertUsage(type, ref source, ref start, ref end);
+    public static void ReplaceInText(Type type, ref string source, ref int start, ref int end) => ConvertUsage(type, ref source, ref start, ref end);
+
+    // Names the symbol records (TypeDescriptor) and JavaConversion use for the parts of the type.
+    public string TypeName => ConvertedType;
+    public string TypeModifier => JavaTypeArguments;
+    public string TypeSuffix => ArraySuffix;
+    public string ArrayRank => ArraySuffix;
+    public string GenericArguments => TypeArguments;
+    public bool IsPointer => RequiresPointer;
+
+    private TypeReference typeParameter;
+
+    /// <summary>
+    /// The type parameter of the enclosing class this type names, read the first time it is asked
+    /// for (TypeReference.Index is -1 when the type is no type parameter).
+    /// </summary>
+    public TypeReference TypeParameter => typeParameter ??= new TypeReference(JavaTypeName, JavaTypeArguments);
+
+    /// <summary>
+    /// A C++ reference type, as "Foo&amp;".
+    /// </summary>
+    public bool IsReference => ConvertedType.EndsWith('&');
 }

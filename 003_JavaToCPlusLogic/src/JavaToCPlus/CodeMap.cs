@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using JavaToCPlusTranslator;
+using JavaToCPlusLogic;
+using TypeMap = JavaToCPlusLogic.TypeHeaderInfo;
+using HeaderFile = IncludeTracker;
 
 namespace JavaToCPlus
 {
@@ -49,7 +52,7 @@ namespace JavaToCPlus
             if (TypeResolver.Instance.IsDeclaredLocally(typeName, position))
                 return;
 
-            string className = ExpressionHelper.GetSimpleTypeName(typeName);
+            string className = TypeNameHelper.GetClassName(typeName);
             if (className.Length == 0)
                 return;
 
@@ -87,7 +90,7 @@ namespace JavaToCPlus
             if (StringHelper.StartsWith(typeName, "DorbevoCoreTemp") || StringHelper.StartsWith(typeName, "unknown::") || StringHelper.StartsWith(typeName, "std::"))
                 return;
 
-            string className = ExpressionHelper.GetSimpleTypeName(typeName);
+            string className = TypeNameHelper.GetClassName(typeName);
             if (className.Length == 0)
                 return;
 
@@ -163,7 +166,7 @@ namespace JavaToCPlus
             headerFile.AddIncludes(ref includes);
 
             AppendHelperInclude(ref includes, HelperClassType.ArrayHelper, ArrayHelper.FileName, currentFolder);
-            AppendHelperInclude(ref includes, HelperClassType.ExceptionHelper, HelperClasses.ExceptionHelperFileName, currentFolder);
+            AppendHelperInclude(ref includes, HelperClassType.ExceptionHelper, ExceptionHelper.FileName, currentFolder);
             AppendHelperInclude(ref includes, HelperClassType.BankersRounding, HelperClasses.BankersRoundingHelperClassFileName, currentFolder);
             AppendHelperInclude(ref includes, HelperClassType.StringHelper, HelperClasses.StringHelperClassFileName, currentFolder);
             AppendHelperInclude(ref includes, HelperClassType.StringBuilderHelper, HelperClasses.StringBuilderHelperClassFileName, currentFolder);
@@ -178,7 +181,7 @@ namespace JavaToCPlus
 
         private static void AppendHelperInclude(ref string includes, HelperClassType helperClass, string fileName, string currentFolder)
         {
-            if (!HelperClassManager.IsHelperClassAdded(helperClass))
+            if (!HelperClassUsage.IsRequired(helperClass))
                 return;
 
             if (ConversionSettings.UseModules)
@@ -294,7 +297,7 @@ namespace JavaToCPlus
                 foreach (string className in AllReferencedTypesAndLocations[headerFileName].Keys)
                 {
                     foreach (string qualifier in AllReferencedTypesAndLocations[headerFileName][className])
-                        declarations += JavaConversion.ForwardDeclaration(qualifier, className, "", false) + "\r\n";
+                        declarations += TypeMaps.GetForwardDeclaration(qualifier, className, "", false) + "\r\n";
                 }
             }
 
@@ -309,5 +312,14 @@ namespace JavaToCPlus
             }
             return declarations;
         }
+
+        public static void Initialize() => ClearAllReferencedTypesAndLocations();
+
+        // The names MainPass (MPass.cs) calls these by.
+        public static string BuildDeclarations(string currentFolder, HeaderFile headerFile, bool usesMathConstants, bool skipReferencedTypes) => GetHeaderIncludes(currentFolder, headerFile, usesMathConstants, skipReferencedTypes);
+
+        public static string BuildHeader(bool includeReferencedTypes) => GetForwardDeclarations(includeReferencedTypes);
+
+        public static string BuildCallbackHeader(string currentFolder) => GetSourceFileIncludes(currentFolder);
     }
 }

@@ -40,7 +40,7 @@ public static class CodeBlockHelper
             string line = lines[index].Trim();
             if (line.Length > 0 && !TextHelper.BeginsWith(line, CommentHelper.IgnoredLineMarkers))
             {
-                CommentHelper.Remove(ref line, out var comment);
+                CommentHelper.SplitTrailingComment(ref line, out var comment);
 
                 if (counter.ProcessLine(line, out var blockEnded))
                 {
@@ -63,7 +63,7 @@ public static class CodeBlockHelper
                     }
                 }
 
-                lines[index] = CodeLineHelper.Reindent(lines[index], Options.Formatting.IndentSize);
+                lines[index] = StringHelper.RemoveIndentation(lines[index], Options.ConverterOptions.TabSize);
             }
         } //end with the current code block
     }
@@ -72,7 +72,7 @@ public static class CodeBlockHelper
         List<string> lines,
         int headerIndex)
     {
-        headerLine = CommentHelper.ReplaceWithEmptyCommentHeader(headerLine);
+        headerLine = CommentHelper.CommentOut(headerLine);
         //Go through all code within the following inner code block.
         CommentOutBlockBody(lines, headerIndex);
     }
@@ -92,24 +92,24 @@ public static class CodeBlockHelper
                 if (line == "ignore")
                     continue;
 
-                CommentHelper.Remove(ref line, out var comment);
+                CommentHelper.SplitTrailingComment(ref line, out var comment);
 
                 if (counter.ProcessLine(line, out var blockEnded))
                 {
                     if (blockEnded)
                     {
-                        lines[index] = CommentHelper.ReplaceWithEmptyCommentHeader(lines[index]); //Signifies the end of the current internal code block.
+                        lines[index] = CommentHelper.CommentOut(lines[index]); //Signifies the end of the current internal code block.
                         return;
                     }
                 }
                 else if (counter.Depth == 0)
                 {
-                    lines[index] = CommentHelper.ReplaceWithEmptyCommentHeader(lines[index]); //Signifies the end of the current internal code block.
+                    lines[index] = CommentHelper.CommentOut(lines[index]); //Signifies the end of the current internal code block.
                     return;
                 }
             }
             // Empty and marker lines inside the body are also commented out.
-            lines[index] = CommentHelper.ReplaceWithEmptyCommentHeader(lines[index]);
+            lines[index] = CommentHelper.CommentOut(lines[index]);
         } //end with the current code block
     }
 
@@ -179,7 +179,7 @@ public static class CodeBlockHelper
             if (line.Length == 0 || TextHelper.BeginsWith(line, CommentHelper.IgnoredLineMarkers))
                 continue;
 
-            CommentHelper.Remove(ref line, out var comment);
+            CommentHelper.SplitTrailingComment(ref line, out var comment);
 
             if (counter.ProcessLine(line, out var blockEnded))
             {
@@ -237,7 +237,7 @@ public static class CodeBlockHelper
             // With startsWithMatch the trailing comment is kept, since a prefix match at 0 is not
             // affected by it. exactMatch is checked first when both flags are set.
             if (!startsWithMatch)
-                CommentHelper.Remove(ref line, out comment);
+                CommentHelper.SplitTrailingComment(ref line, out comment);
 
             if (exactMatch)
             {
@@ -335,7 +335,7 @@ public static class CodeBlockHelper
             string comment;
 
             if (!startsWithMatch)
-                CommentHelper.Remove(ref line, out comment);
+                CommentHelper.SplitTrailingComment(ref line, out comment);
 
             if (exactMatch)
             {
@@ -418,7 +418,7 @@ public static class CodeBlockHelper
                 continue;
 
             if (!startsWithMatch)
-                CommentHelper.Remove(ref line, out _);
+                CommentHelper.SplitTrailingComment(ref line, out _);
 
             // Unlike FindInBlock, the brace count runs before the match, so the closing line is
             // never collected. The original, untrimmed line is added.
@@ -470,7 +470,7 @@ public static class CodeBlockHelper
                 continue;
 
             if (!startsWithMatch)
-                CommentHelper.Remove(ref line, out _);
+                CommentHelper.SplitTrailingComment(ref line, out _);
 
             if (counter.ProcessLine(line, out var blockEnded))
                 if (blockEnded)
@@ -540,7 +540,7 @@ public static class CodeBlockHelper
                 continue;
 
             if (!startsWithMatch)
-                CommentHelper.Remove(ref line, out _);
+                CommentHelper.SplitTrailingComment(ref line, out _);
 
             // The trimmed length is only a lower bound for the whitespace-free length, so this
             // test only filters out lines that are too short. The first-character test is a cheap
@@ -640,7 +640,7 @@ public static class CodeBlockHelper
                 continue;
 
             if (!startsWithMatch)
-                CommentHelper.Remove(ref line, out _);
+                CommentHelper.SplitTrailingComment(ref line, out _);
 
             for (int textIndex = 0; textIndex < searchTexts.Count; textIndex++)
             {
@@ -715,7 +715,7 @@ public static class CodeBlockHelper
             string line = lines[index].Trim();
             if (line.Length > 0 && !TextHelper.BeginsWith(line, CommentHelper.IgnoredLineMarkers))
             {
-                CommentHelper.Remove(ref line, out var comment);
+                CommentHelper.SplitTrailingComment(ref line, out var comment);
 
                 if (counter.ProcessLine(line, out var blockEnded))
                 {
@@ -752,7 +752,7 @@ public static class CodeBlockHelper
             string line = lines[index].Trim();
             if (line.Length > 0 && !TextHelper.BeginsWith(line, CommentHelper.IgnoredLineMarkers))
             {
-                CommentHelper.Remove(ref line, out var comment);
+                CommentHelper.SplitTrailingComment(ref line, out var comment);
 
                 if (counter.ProcessLine(line, out var blockEnded))
                 {
@@ -798,7 +798,7 @@ public static class CodeBlockHelper
             string line = lines[index].Trim();
             if (line.Length > 0 && !TextHelper.BeginsWith(line, CommentHelper.IgnoredLineMarkers))
             {
-                CommentHelper.Remove(ref line, out var comment);
+                CommentHelper.SplitTrailingComment(ref line, out var comment);
 
                 if (counter.ProcessLine(line, out var blockEnded))
                 {
@@ -851,7 +851,7 @@ public static class CodeBlockHelper
             string line = lines[index].Trim();
             if (line.Length > 0 && !TextHelper.BeginsWith(line, CommentHelper.IgnoredLineMarkers))
             {
-                CommentHelper.Remove(ref line, out var comment);
+                CommentHelper.SplitTrailingComment(ref line, out var comment);
 
                 if (counter.ProcessLine(line, out var blockEnded))
                 {
@@ -952,12 +952,12 @@ public static class CodeBlockHelper
                     if (whileIndex <= -1 || !CodeLineHelper.MatchesAt(lines[whileIndex], 0, "while", true, true))
                         break;
                     blockEndLine = lines[currentIndex].TrimEnd();
-                    CommentHelper.Remove(ref blockEndLine, out blockEndComment);
+                    CommentHelper.SplitTrailingComment(ref blockEndLine, out blockEndComment);
                     // The separate "while (...);" line is joined onto the do block's closing line,
                     // and the comment split from that brace line is put back at the end with
                     // CommentPrefix. The while line becomes "ignore" rather than being removed, so
                     // later indices do not move.
-                    lines[currentIndex] = blockEndLine + " " + lines[whileIndex].Trim() + (blockEndComment.Length > 0 ? " " + CommentHelper.CommentHeaderStart + blockEndComment : "");
+                    lines[currentIndex] = blockEndLine + " " + lines[whileIndex].Trim() + (blockEndComment.Length > 0 ? " " + CommentHelper.CommentPrefix + blockEndComment : "");
                     lines[whileIndex] = "ignore";
                 }
                 else
@@ -1002,7 +1002,7 @@ public static class CodeBlockHelper
             }
 
             string comment;
-            CommentHelper.Remove(ref line, out comment);
+            CommentHelper.SplitTrailingComment(ref line, out comment);
 
             bool isLambda = false;
             if (TextHelper.ContainsOutsideLiterals(line, "=>"))
@@ -1043,7 +1043,7 @@ public static class CodeBlockHelper
                         {
                             string candidate = lines[index];
                             string candidateComment;
-                            CommentHelper.Remove(ref candidate, out candidateComment);  //in case there's a comment at the end of a statement statement.
+                            CommentHelper.SplitTrailingComment(ref candidate, out candidateComment);  //in case there's a comment at the end of a statement statement.
                             if (CodeLineHelper.MatchesBefore(candidate, candidate.Length - 1, ';', true))
                             {
                                 statementEnd = index;
@@ -1120,7 +1120,7 @@ public static class CodeBlockHelper
                     string whileLine;
                     whileLine = lines[whileLineIndex].Trim();
                     string whileComment;
-                    CommentHelper.Remove(ref whileLine, out whileComment);
+                    CommentHelper.SplitTrailingComment(ref whileLine, out whileComment);
                     // The closing brace of a nested do must come after its "while (...);" line.
                     // Moving currentIndex onto that line makes the later insert land after it.
                     if (CodeLineHelper.MatchesAt(whileLine, 0, "while", false, true) && whileLine.EndsWith(';'))
@@ -1180,7 +1180,7 @@ public static class CodeBlockHelper
                 {
                     string whileLine = lines[whileLineIndex];
                     string whileComment;
-                    CommentHelper.Remove(ref whileLine, out whileComment);
+                    CommentHelper.SplitTrailingComment(ref whileLine, out whileComment);
                     //While
                     if (CodeLineHelper.MatchesAt(whileLine, 0, "while", true, true))
                         if (CodeLineHelper.MatchesBefore(whileLine, whileLine.Length - 1, ';', true))
@@ -1189,7 +1189,7 @@ public static class CodeBlockHelper
                             // put in front of the while clause, and any split comment is put back
                             // at the end.
                             whileLine = CodeLineHelper.GetIndentation(whileLine) + "} " + whileLine.TrimStart(); //Close the do block in front of its while clause.
-                            lines[whileLineIndex] = whileLine + (whileComment.Length > 0 ? " " + CommentHelper.CommentHeaderStart + whileComment : "");
+                            lines[whileLineIndex] = whileLine + (whileComment.Length > 0 ? " " + CommentHelper.CommentPrefix + whileComment : "");
                         }
                 }
             }
@@ -1245,4 +1245,8 @@ public static class CodeBlockHelper
             } while (repeat);
         }
     }
+
+    internal static void ExtractClass(ref string headerLine, List<string> lines, int headerIndex, List<string> extractedLines) => ExtractBlock(ref headerLine, lines, headerIndex, extractedLines);
+
+    internal static void ExtractBody(List<string> lines, int headerIndex, List<string> extractedLines) => ExtractBlockBody(lines, headerIndex, extractedLines);
 }

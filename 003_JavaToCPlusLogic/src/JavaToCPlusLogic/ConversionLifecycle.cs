@@ -1,7 +1,26 @@
 using System.Text;
 
+using JavaToCPlus;
+using JavaToCPlusTranslator;
+
 namespace JavaToCPlusLogic
 {
+	// The components whose state a conversion starts, resets and releases, under the names the
+	// steps below call them by.
+	using Members = JavaTypeInfo;
+	using TypeDependencyAnalysis = ImportManager;
+	using CodeRef = CodeMap;
+	using VB = JavaConversion;
+	using History = AnonymousInnerClassConverter;
+	using InputCode = _g1033;
+	using Paths = HelperClassManager;
+	using Comments = ConversionNotes;
+	using NameReplacer = IdiomaticNaming;
+	using Linq = LambdaConverter;
+	using CSyntaxUtility = Copyright_LorriVik_g1241;
+	using EntitySymbolTable = SymbolTable;
+	using ExpressionTree = LambdaConverter;
+
 	/// <summary>
 	/// Startup, reset and output steps for a conversion.
 	/// </summary>

@@ -6,7 +6,7 @@ namespace JavaToCPlusLogic
 
 	/// <summary>
 	/// Helpers for user-defined type and member replacements. Type rules live in
-	/// DorbevoOptions.TypeReplacements as original text mapped to replacement text, where an
+	/// CustomReplacements.TypeReplacements as original text mapped to replacement text, where an
 	/// empty replacement means the entry has no type replacement.
 	/// </summary>
 	public static class CustomReplacementHelper
@@ -68,7 +68,7 @@ namespace JavaToCPlusLogic
 		/// </summary>
 		public static bool IsOutsideTypeArguments(string code, int position)
 		{
-			return (code.IndexOf('<') <= -1 || !BracketHelper.IsInsideBrackets(code, position, BracketType.Angle));
+			return (code.IndexOf('<') <= -1 || !BracketUtility.IsInsideBrackets(code, position, BracketType.Angle));
 		}
 
 		/// <summary>
@@ -183,7 +183,7 @@ namespace JavaToCPlusLogic
 			get
 			{
 				List<string> originalTypes = new List<string>();
-				foreach (string originalType in DorbevoOptions.TypeReplacements.Keys)
+				foreach (string originalType in CustomReplacements.TypeReplacements.Keys)
 				{
 					originalTypes.Add(originalType);
 				}
@@ -196,9 +196,9 @@ namespace JavaToCPlusLogic
 		/// </summary>
 		public static bool IsReplacementType(string type)
 		{
-			foreach (string originalType in DorbevoOptions.TypeReplacements.Keys)
+			foreach (string originalType in CustomReplacements.TypeReplacements.Keys)
 			{
-				if (DorbevoOptions.TypeReplacements[originalType] == type)
+				if (CustomReplacements.TypeReplacements[originalType] == type)
 				{
 					return true;
 				}
@@ -211,9 +211,9 @@ namespace JavaToCPlusLogic
 		/// </summary>
 		public static string GetReplacementType(string originalType)
 		{
-			if (DorbevoOptions.TypeReplacements.ContainsKey(originalType))
+			if (CustomReplacements.TypeReplacements.ContainsKey(originalType))
 			{
-				return DorbevoOptions.TypeReplacements[originalType];
+				return CustomReplacements.TypeReplacements[originalType];
 			}
 			return "";
 		}
@@ -261,7 +261,7 @@ namespace JavaToCPlusLogic
 			if (replacedName != typeName)
 			{
 				string splitArguments, splitSuffix;
-				ExpressionHelper.SplitTypeName(replacedName, out newTypeName, out splitArguments, out splitSuffix);
+				TypeNameUtility.SplitTypeNameWithSuffix(replacedName, out newTypeName, out splitArguments, out splitSuffix);
 				// Arguments carried by the replacement name are used only when no argument was
 				// rewritten.
 				if (splitArguments.Length > 0 && newTypeArguments.Length == 0)
@@ -278,7 +278,7 @@ namespace JavaToCPlusLogic
 				if (StringUtility.Normalize(replacedType) != StringUtility.Normalize(fullType))
 				{
 					string suffix;
-					ExpressionHelper.SplitTypeName(replacedType, out newTypeName, out newTypeArguments, out suffix);
+					TypeNameUtility.SplitTypeNameWithSuffix(replacedType, out newTypeName, out newTypeArguments, out suffix);
 					replaced = true;
 				}
 				else
@@ -302,9 +302,9 @@ namespace JavaToCPlusLogic
 		{
 			List<string> originalTypes = new List<string>();
 			List<string> arguments = SplitTypeArgumentList(typeArguments);
-			foreach (string originalType in DorbevoOptions.TypeReplacements.Keys)
+			foreach (string originalType in CustomReplacements.TypeReplacements.Keys)
 			{
-				string replacementType = DorbevoOptions.TypeReplacements[originalType];
+				string replacementType = CustomReplacements.TypeReplacements[originalType];
 				if (replacementType.Length == 0)
 				{
 					continue;
@@ -343,13 +343,13 @@ namespace JavaToCPlusLogic
 				return;
 			}
 			HashSet<string> appliedReplacements = new HashSet<string>();
-			foreach (string originalType in DorbevoOptions.TypeReplacements.Keys)
+			foreach (string originalType in CustomReplacements.TypeReplacements.Keys)
 			{
-				if (DorbevoOptions.TypeReplacements[originalType].Length == 0)
+				if (CustomReplacements.TypeReplacements[originalType].Length == 0)
 				{
 					continue;
 				}
-				string replacementType = DorbevoOptions.TypeReplacements[originalType].Replace(".", "::");
+				string replacementType = CustomReplacements.TypeReplacements[originalType].Replace(".", "::");
 				string originalName, originalArgumentText;
 				List<string> originalArguments;
 				SplitGenericType(originalType, out originalName, out originalArgumentText, out originalArguments);
@@ -466,7 +466,7 @@ namespace JavaToCPlusLogic
 
 				if (originalName.IndexOf('.') > -1 || LanguageSettings.IsCpp && originalName.Contains("::"))
 				{
-					string shortName = ExpressionHelper.GetSimpleTypeName(originalName);
+					string shortName = TypeNameUtility.GetUnqualifiedName(originalName);
 					if (ASTUtility.ShortNameResolvesTo(shortName, originalName))
 					{
 						position = -1;
@@ -522,7 +522,7 @@ namespace JavaToCPlusLogic
 							// unqualified replacement name is written.
 							if (hasTypeDeclaration)
 							{
-								code = StringUtility.ReplaceRange(code, position, shortName.Length, ExpressionHelper.GetSimpleTypeName(replacementName));
+								code = StringUtility.ReplaceRange(code, position, shortName.Length, TypeNameUtility.GetUnqualifiedName(replacementName));
 							}
 							else
 							{
@@ -578,7 +578,7 @@ namespace JavaToCPlusLogic
 			{
 				name = type.Substring(0, index).TrimEnd();
 				typeArgumentText = type.Substring(index);
-				string contents = BracketHelper.GetBracketContents(type, index);
+				string contents = BracketUtility.GetContents(type, index);
 				if (contents.Length > 0)
 				{
 					arguments = ParseUtility.Split(contents, ',', false);
@@ -596,7 +596,7 @@ namespace JavaToCPlusLogic
 				{
 					name = type.Substring(0, index).TrimEnd();
 					typeArgumentText = type.Substring(index);
-					string contents = BracketHelper.GetBracketContents(type, index).Substring("Of ".Length).Trim();
+					string contents = BracketUtility.GetContents(type, index).Substring("Of ".Length).Trim();
 					if (contents.Length > 0)
 					{
 						arguments = ParseUtility.Split(contents, ',', false);
@@ -638,23 +638,23 @@ namespace JavaToCPlusLogic
 			if (position < code.Length && ParseUtility.NextNonSpaceChar(code, position) == '<')
 			{
 				argumentsStart = code.IndexOf('<', position);
-				argumentsEnd = BracketHelper.FindClosingAngleBracket(code, argumentsStart);
+				argumentsEnd = BracketUtility.FindClosingAngle(code, argumentsStart);
 				if (argumentsEnd <= -1)
 				{
 					return false;
 				}
-				string contents = BracketHelper.GetBracketContents(code, argumentsStart, argumentsEnd);
+				string contents = BracketUtility.GetContents(code, argumentsStart, argumentsEnd);
 				codeArguments = contents.Length > 0 ? ParseUtility.Split(contents, ',', false) : new List<string> { "" };
 			}
 			else if (position < code.Length && ParseUtility.StartsWithAt(code, position, "(Of ", true, true))
 			{
 				argumentsStart = code.IndexOf('(', position);
-				argumentsEnd = BracketHelper.FindClosingBracket(code, argumentsStart);
+				argumentsEnd = BracketUtility.FindClosingParenthesis(code, argumentsStart);
 				if (argumentsEnd <= -1)
 				{
 					return false;
 				}
-				codeArguments = ParseUtility.Split(BracketHelper.GetBracketContents(code, argumentsStart, argumentsEnd).Substring("Of ".Length).Trim(), ',', false);
+				codeArguments = ParseUtility.Split(BracketUtility.GetContents(code, argumentsStart, argumentsEnd).Substring("Of ".Length).Trim(), ',', false);
 			}
 
 			if ((originalArguments == null) != (codeArguments == null))
@@ -761,7 +761,7 @@ namespace JavaToCPlusLogic
 			foreach (string type in types)
 			{
 				string typeName, typeArguments;
-				ExpressionHelper.SplitGenericType(type, out typeName, out typeArguments);
+				TypeNameUtility.SplitTypeName(type, out typeName, out typeArguments);
 				LoadMemberReplacements(typeName, typeArguments);
 			}
 		}
@@ -784,5 +784,9 @@ namespace JavaToCPlusLogic
 				}
 			}
 		}
+
+		public static bool IsMappedType(string type) => IsReplacementType(type);
+
+		public static string GetReplacement(string originalType) => GetReplacementType(originalType);
 	}
 }

@@ -15,7 +15,7 @@ public static class DorbevoOptions
 	private sealed class StaticFields
 	{
 		public Dictionary<string, string> _simpleOptions;
-		public List<FindReplaceOption> _stringReplacements;
+		public List<StringReplacement> _stringReplacements;
 		public List<string> _bypassConversionTypesIn;
 		public Dictionary<string, string> _typeReplacementsIn;
 		public Dictionary<string, List<TypeMemberConversion>> _typeMemberReplacementsIn;
@@ -66,7 +66,7 @@ public static class DorbevoOptions
 	public static bool ImportFromXml(string projectOptionsXml, out bool cleanUp)
 	{
 		cleanUp = false;
-		Logger.Log("+ DorbevoOptions.ImportFromXml");
+		DorbevoLogger.Log("+ DorbevoOptions.ImportFromXml");
 
 		try
 		{
@@ -74,7 +74,7 @@ public static class DorbevoOptions
 			{
 				cleanUp = true;
 
-				Logger.Log("- DorbevoOptions.ImportFromXml - bad format");
+				DorbevoLogger.Log("- DorbevoOptions.ImportFromXml - bad format");
 				return false;
 			}
 			else
@@ -88,13 +88,13 @@ public static class DorbevoOptions
 				ImportStringReplacements(projectOptionsXml);
 				ImportTypeReplacements(projectOptionsXml);
 
-				Logger.Log("- DorbevoOptions.ImportFromXml");
+				DorbevoLogger.Log("- DorbevoOptions.ImportFromXml");
 				return true;
 			}
 		}
 		catch (Exception e)
 		{
-			Logger.Log($"- DorbevoOptions.ImportFromXml - exception: {e.Message}");
+			DorbevoLogger.Log($"- DorbevoOptions.ImportFromXml - exception: {e.Message}");
 		}
 
 		return false;
@@ -322,7 +322,7 @@ public static class DorbevoOptions
 					bool matchInComments = bigString.GetValue("match_in_comments", i, endOfSection) == "true";
 					bool matchWholeWord = bigString.GetValue("match_whole_word", i, endOfSection) == "true";
 					bool postConversion = bigString.GetValue("post_conversion", i, endOfSection) == "true";
-					_staticFields._stringReplacements.Add(new FindReplaceOption(find, replace, active, postConversion, matchCase, matchWholeWord, matchInComments, matchInStringLiterals, regex));
+					_staticFields._stringReplacements.Add(new StringReplacement(find, replace, active, postConversion, matchCase, matchWholeWord, matchInComments, matchInStringLiterals, regex));
 					// Continues after this entry's closing tag so the next <replacement> search
 					// cannot land inside it.
 					i = endOfSection;
@@ -340,7 +340,7 @@ public static class DorbevoOptions
 			// The flag places a blank line between entries but not before the first one.
 			bool first = true;
 
-			foreach (FindReplaceOption repl in _staticFields._stringReplacements)
+			foreach (StringReplacement repl in _staticFields._stringReplacements)
 			{
 				if (!first)
 				{
@@ -377,7 +377,7 @@ public static class DorbevoOptions
 		}
 	}
 
-	public static IReadOnlyList<FindReplaceOption> StringReplacements
+	public static IReadOnlyList<StringReplacement> StringReplacements
 	{
 		get { return _staticFields._stringReplacements; }
 	}
@@ -387,7 +387,7 @@ public static class DorbevoOptions
 	/// then all single-line ones, each group in its given order. Example: [a, b\nc, d] becomes
 	/// [b\nc, a, d].
 	/// </summary>
-	public static void SetStringReplacements(List<FindReplaceOption> value)
+	public static void SetStringReplacements(List<StringReplacement> value)
 	{
 		// The existing list is refilled, so references returned earlier by StringReplacements see
 		// the new entries.
@@ -755,4 +755,20 @@ public static class DorbevoOptions
 	{
 		get { return _staticFields._stackAllocatedTypes; }
 	}
+
+	// The same accessors under the names the option classes call them by.
+	public static string GetString(string option, string defaultValue) => GetOption(option, defaultValue);
+	public static bool GetBool(string option, bool defaultValue) => GetOption(option, defaultValue);
+	public static int GetInt(string option, int defaultValue) => GetOption(option, defaultValue);
+	public static T GetEnum<T>(string option, string defaultValueText, IReadOnlyDictionary<string, T> valuesDictionary) where T : struct => GetOption(option, defaultValueText, valuesDictionary);
+	public static void SetString(string option, string value) => SetOption(option, value);
+	public static void SetBool(string option, bool value) => SetOption(option, value);
+	public static void SetInt(string option, int value) => SetOption(option, value);
+	public static void SetEnum<T>(string option, T value) => SetOption(option, value);
+	public static bool YesNoOption(string option, bool defaultValue) => GetOption(option, defaultValue);
+	public static string TextOption(string option, string defaultValue) => GetOption(option, defaultValue);
+	public static T ListOption<T>(string option, string defaultValueText, IReadOnlyDictionary<string, T> valuesDictionary) where T : struct => GetOption(option, defaultValueText, valuesDictionary);
+	public static void SetYesNoOption(string option, bool value) => SetOption(option, value);
+	public static void SetTextOption(string option, string value) => SetOption(option, value);
+	public static void SetListOption<T>(string option, T value) => SetOption(option, value);
 }

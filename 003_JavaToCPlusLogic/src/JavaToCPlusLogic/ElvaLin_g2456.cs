@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using JavaToCPlusTranslator;
 using PridaLin;
 
 namespace JavaToCPlusLogic;
@@ -59,12 +60,12 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 
 		string convertedName;
-		IdiomaticNaming._g1025(name, out convertedName);
+		IdiomaticNaming.TryConvertEnumValueName(name, out convertedName);
 
 		var scope = FindDataTypeExact(typeName, 0);
 		if (scope != null)
 		{
-			scope._g482(name, false, CodeOrigin.UserCode, false);
+			scope.AddImplementedSpecifier(name, false, CodeOrigin.UserCode, false);
 		}
 
 		var member = new Local_(name, false, text, typeName, typeName, NameConflictKind.None,
@@ -94,22 +95,22 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 
 		if (track)
 		{
-			_g643._g669(name);
+			JavaConversion.AddUsingAlias(name);
 		}
 
-		var convertedName = IdiomaticNaming.ElvaLin_g1016(name, isStatic);
+		var convertedName = IdiomaticNaming.ConvertLocalName(name, isStatic);
 
-		MemberNameConflicts.ElvaLin_g441(name, convertedName, out var conflict, out var clearName);
+		MemberNameConflicts.CheckRenameConflict(name, convertedName, out var conflict, out var clearName);
 		// When the conflict check asks for it, the converted name is blanked before mapping.
 		if (clearName)
 		{
 			convertedName = "";
 		}
 
-		string mappedName = Options._g542._g580(name, convertedName, conflict != NameConflictKind.None);
+		string mappedName = Options.ConverterOptions.GetLocalRename(name, convertedName, conflict != NameConflictKind.None);
 
 		// A conflict is reported, but the member is still recorded with its conflict value.
-		if (conflict != NameConflictKind.None)
+		if (conflict != _g2455.None)
 		{
 			_g2483(name, conflict);
 		}
@@ -132,15 +133,15 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 		string currentType = EnclosingTypes.Instance.QualifiedClassName;
 
-		string convertedName = IdiomaticNaming._g1017(name, isStatic, option1);
+		string convertedName = IdiomaticNaming.ConvertFieldName(name, isStatic, option1);
 
-		MemberNameConflicts._g443(name, convertedName, option1, out var conflict, out bool clearName);
+		MemberNameConflicts.CheckFieldRenameConflict(name, convertedName, option1, out var conflict, out bool clearName);
 		if (clearName)
 		{
 			convertedName = "";
 		}
 
-		string mappedName = Options._g542.ElvaLin_g581(name, convertedName, option1, conflict != NameConflictKind.None);
+		string mappedName = Options.ConverterOptions.GetFieldRename(name, convertedName, option1, conflict != NameConflictKind.None);
 
 		var member = new Local_(name, option1, text, currentType, declaredType, conflict, 0, isStatic, option2, option3, prefix, suffix, option4, declaration, false, false, false, mappedName, false, true, false);
 		if (Fields.TryGetValue(currentType, out var members))
@@ -161,30 +162,30 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 			return;
 		}
 
-		string name = _g1090._g1127(declaration);
+		string name = _g1090.GetMethodName(declaration);
 
-		bool chainsConstructor = _g1542._g1584(declaration, Keywords.Void, 0, true) > -1; //constructor chaining
+		bool chainsConstructor = StringHelper.IndexOfWord(declaration, Keywords.Void, 0, true) > -1; //constructor chaining
 
 		ElvaLin_g2466(declaration, out var parameterCount, out var requiredCount, out var hasVarArgs, out var parameters);
 
 		// Void and nullable tests apply only to plain methods. A nullable method must also be
 		// non-void.
-		bool isVoid = !option1 && !isConstructor && !option2 && _g1542._g1584(declaration, Keywords.Final, 0, true) == -1; //method voids
-		bool isNullable = !option1 && !isConstructor && !option2 && !isVoid && _g1542._g1584(declaration, Keywords.Abstract, 0, true) > -1; //nullable method
+		bool isVoid = !option1 && !isConstructor && !option2 && StringHelper.IndexOfWord(declaration, Keywords.Final, 0, true) == -1; //method voids
+		bool isNullable = !option1 && !isConstructor && !option2 && !isVoid && StringHelper.IndexOfWord(declaration, Keywords.Abstract, 0, true) > -1; //nullable method
 
 
-		bool matchesBase = !isConstructor && !isVoid && MemberNameConflicts._g440(name, parameters, option2);
+		bool matchesBase = !isConstructor && !isVoid && MemberNameConflicts.HasMatchingInheritedMethod(name, parameters, option2);
 
 
-		string convertedName = IdiomaticNaming._g1019(name, isConstructor);
+		string convertedName = IdiomaticNaming.ConvertMethodName(name, isConstructor);
 
-		MemberNameConflicts._g442(name, convertedName, isConstructor, matchesBase, isVoid, isNullable, option3, parameters, out var conflict, out var clearName);
+		MemberNameConflicts.CheckMethodRenameConflict(name, convertedName, isConstructor, matchesBase, isVoid, isNullable, option3, parameters, out var conflict, out var clearName);
 		if (clearName)
 		{
 			convertedName = "";
 		}
 
-		string mappedName = Options._g542._g579(name, convertedName, isConstructor, conflict != NameConflictKind.None);
+		string mappedName = Options.ConverterOptions.GetMethodRename(name, convertedName, isConstructor, conflict != NameConflictKind.None);
 
 		// Chaining constructor declarations carry no return type to parse.
 		bool includeReturnType = !chainsConstructor;
@@ -195,7 +196,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		string arrayPart = "";
 		if (includeReturnType)
 		{
-			string fullReturnType = _g1090.ElvaLin_g1101(declaration);
+			string fullReturnType = _g1090.GetReturnType(declaration);
 			if (fullReturnType.Length > 0)
 			{
 				// The array suffix is split off before the generic part, because the brackets
@@ -231,7 +232,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 					}
 				}
 
-				convertedReturnType = _g2142._g2147(returnType);
+				convertedReturnType = JavaToCPlusTypes.ConvertTypeName(returnType);
 			}
 		}
 
@@ -240,7 +241,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 			hasVarArgs, returnType, mappedName, matchesBase, isVoid, isNullable, option4);
 
 		// Called before the method is added, so it only sees methods registered earlier.
-		OverloadResolution._g445(method, Methods, "");
+		OverloadResolution.MarkMethodParameterChanges(method, Methods, "");
 
 		var typeKey = EnclosingTypes.Instance.QualifiedClassName;
 		// TryAdd creates the list only on the type's first method.
@@ -261,7 +262,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		var constructor = new MethodCallContext(name, currentType, option, parameterCount, requiredCount, parameters);
 
 		// Called before the constructor is added, so it only sees constructors registered earlier.
-		OverloadResolution.ElvaLin_g446(constructor, ExtraMembers);
+		OverloadResolution.MarkSignatureParameterChanges(constructor, ExtraMembers);
 
 		if (ExtraMembers.TryGetValue(currentType, out var constructors))
 		{
@@ -295,7 +296,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 
 			if (parameterList.Length > 0)
 			{
-				List<string> parameterTexts = _g1542._g1578(parameterList, ',', false);
+				List<string> parameterTexts = StringHelper.SplitTopLevel(parameterList, ',', false);
 
 				parameterCount = parameterTexts.Count;
 				requiredCount = parameterCount;
@@ -323,7 +324,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 
 	private static void _g2325Parts(ref string parameterText, out string part1, out string part2, out string typeName, out string tupleType, out bool isVarArgs)
 	{
-		_g2324._g2325(ref parameterText, out part1, out part2, out typeName, out _, out tupleType, out _, out isVarArgs, out _);
+		MethodSignatureConverter.ParseParameter(ref parameterText, out part1, out part2, out typeName, out _, out tupleType, out _, out isVarArgs, out _);
 	}
 
 	public override void Reset()
@@ -344,7 +345,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 	{
 		foreach (string nameKey in names.Keys)
 		{
-			if (_g1542._g1584(line, names[nameKey], 0, true) > -1)
+			if (StringHelper.IndexOfWord(line, names[nameKey], 0, true) > -1)
 			{
 				// Values are grouped under key. The same value can appear more than once if
 				// several names map to it.
@@ -368,13 +369,13 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 
 		var baseTypes = new List<string>();
 
-		int keywordPosition = _g1542._g1584(declaration, Keywords.Extends, 0, true);
+		int keywordPosition = StringHelper.IndexOfWord(declaration, Keywords.Extends, 0, true);
 		if (keywordPosition > -1)
 		{
 			// A keyword found inside angle brackets does not start a base type list.
 			if (!BracketHelper.IsInsideBrackets(declaration, keywordPosition, BracketType.Angle))
 			{
-				var baseTypeTexts = _g1542._g1578(declaration.Substring(keywordPosition + Keywords.Extends.Length).Trim(), ',', false);
+				var baseTypeTexts = StringHelper.SplitTopLevel(declaration.Substring(keywordPosition + Keywords.Extends.Length).Trim(), ',', false);
 				for (int index = 0; index < baseTypeTexts.Count; index++)
 				{
 					baseTypes.Add(ExpressionHelper.GetSimpleTypeName(baseTypeTexts[index].Trim()));
@@ -393,7 +394,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		{
 			GetParameterSignature(declaration, out var parameterCount, out var parameterTypes);
 
-			_g1090._g1128(declaration, out var methodName, out var returnType, out var isTuple);
+			_g1090.SplitMethodHeader(declaration, out var methodName, out var returnType, out var isTuple);
 			if (isTuple)
 			{
 				// A backtick marks a tuple return type, so it gets a different key from a plain
@@ -428,7 +429,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 
 			if (parameterList.Length > 0)
 			{
-				List<string> parameterTexts = _g1542._g1578(parameterList, ',', false);
+				List<string> parameterTexts = StringHelper.SplitTopLevel(parameterList, ',', false);
 
 				parameterCount = parameterTexts.Count;
 
@@ -436,7 +437,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 				{
 					string parameterText = parameterTexts[index].Trim();
 
-					_g2324._g2325(ref parameterText, out _, out _, out var typeName, out _, out var tupleType, out var typePrefix, out _, out _);
+					MethodSignatureConverter.ParseParameter(ref parameterText, out _, out _, out var typeName, out _, out var tupleType, out var typePrefix, out _, out _);
 
 					string parameterType = typePrefix + typeName;
 
@@ -460,7 +461,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		{
 			foreach (TypeEntry entry in _typeEntries[key])
 			{
-				if (typeName == entry.Name || _g1945._g2048(typeName, entry.Name))
+				if (typeName == entry.Name || TypeLookup.NamesMatch(typeName, entry.Name))
 				{
 					return true;
 				}
@@ -479,7 +480,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		{
 			foreach (TypeEntry entry in _typeEntries[key])
 			{
-				if (arity == entry.Arity && (typeName == entry.Name || _g1945._g2048(typeName, entry.Name)))
+				if (arity == entry.Arity && (typeName == entry.Name || TypeLookup.NamesMatch(typeName, entry.Name)))
 				{
 					// Must match the key format used by TypeEntry.AddSignature exactly.
 					if (entry.Signatures.Contains(methodName + parameterCount + parameterTypes + returnType))
@@ -506,15 +507,15 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		return false;
 	}
 
-	public IReadOnlyList<string> _g702 => _g643._g702(Fields);
-	public IReadOnlyList<string> _g703 => _g643._g703(Fields);
+	public IReadOnlyList<string> _g702 => JavaConversion.GetInitializedInstanceFields(Fields);
+	public IReadOnlyList<string> _g703 => JavaConversion.GetInstanceFields(Fields);
 
 	public void _g660(int indent, StringBuilder builder, bool option1, string text, bool option2)
 	{
-		_g643._g660(LocalVariables, indent, builder, option1, text, option2);
+		JavaConversion.WriteProperties(LocalVariables, indent, builder, option1, text, option2);
 	}
 
-	public IReadOnlyList<string> ElvaLin_g661 => _g643.ElvaLin_g661(Fields);
+	public IReadOnlyList<string> ElvaLin_g661 => JavaConversion.GetFieldDeletions(Fields);
 
 	public void _g2474(ref string line, string context, bool option)
 	{
@@ -568,7 +569,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		{
 			// "this(" is resolved only against the current type's constructors, and the first that
 			// handles it wins.
-			int thisPosition = _g1542._g1584(line, "this(", 0, true);
+			int thisPosition = StringHelper.IndexOfWord(line, "this(", 0, true);
 			if (thisPosition > -1 && ExtraMembers.TryGetValue(EnclosingTypes.Instance.QualifiedClassName, out var ownConstructors))
 			{
 				foreach (MethodCallContext constructor in ownConstructors)
@@ -585,7 +586,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		// current context.
 		if (line.IndexOf('(') > -1 && ExtraMembers.TryGetValue(EnclosingTypes.Instance.ScopeShortName, out var baseConstructors))
 		{
-			int basePosition = _g1542._g1584(line, "base(", 0, true);
+			int basePosition = StringHelper.IndexOfWord(line, "base(", 0, true);
 			if (basePosition > -1)
 			{
 				foreach (MethodCallContext constructor in baseConstructors)
@@ -599,24 +600,24 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 
 		int position = -1;
-		while ((position = _g1542._g1584(line, Keywords.NewKeyword, position + 1, true)) > -1)
+		while ((position = StringHelper.IndexOfWord(line, Keywords.NewKeyword, position + 1, true)) > -1)
 		{
 			// When set, the line is left as rewritten so far.
-			if (AppCore._g43)
+			if (AppCore.CancellationRequested)
 			{
 				return;
 			}
 
 			int typeStart = position + Keywords.NewKeyword.Length;
 
-			string typeText = _g962._g972(line, typeStart);
+			string typeText = IdentifierHelper.GetQualifiedIdentifierForwards(line, typeStart);
 			if (typeText.Length > 0)
 			{
 				string baseName = null;
 
 				foreach (string typeKey in ExtraMembers.Keys)
 				{
-					if (ElvaLin_g501._g510(typeKey, typeText))
+					if (StringExtensions.EndsWithOrdinal(typeKey, typeText))
 					{
 						bool? typeMatches = null;
 
@@ -641,7 +642,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 							{
 								// Evaluated at most once per type key. A mismatch skips that key's
 								// remaining constructors.
-								typeMatches ??= _g1945._g2048(typeText, typeKey);
+								typeMatches ??= TypeLookup.NamesMatch(typeText, typeKey);
 								if (!typeMatches.Value)
 								{
 									break;
@@ -670,29 +671,29 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 	public void _g2477(ref string line, string context, bool option)
 	{
 		int dotPosition = -1;
-		while ((dotPosition = _g1542.ElvaLin_g1581(line, '.', dotPosition + 1)) > -1)
+		while ((dotPosition = StringHelper.IndexOfCode(line, '.', dotPosition + 1)) > -1)
 		{
-			if (AppCore._g43)
+			if (AppCore.CancellationRequested)
 			{
 				return;
 			}
 
 			int memberStart = dotPosition + 1;
 
-			string memberName = _g962.ElvaLin_g971(line, memberStart);
+			string memberName = IdentifierHelper.GetIdentifierForwards(line, memberStart);
 			if (memberName.Length == 0)
 			{
 				continue;
 			}
 
-			string qualifier = ExpressionHelper.GetLeftOperand(line, dotPosition, _g1705.None);
+			string qualifier = ExpressionHelper.GetLeftOperand(line, dotPosition, OperatorPrecedence.None);
 			if (qualifier.Length == 0)
 			{
 				continue;
 			}
 
-			var qualifierType = ElvaLin_g1241._g1252(qualifier, out bool isTypeName);
-			if (qualifierType != null && qualifierType.ElvaLin_g156 != EnclosingTypes.Instance.QualifiedClassName && Methods.TryGetValue(qualifierType.ElvaLin_g156, out var methods))
+			var qualifierType = Copyright_LorriVik_g1241._g1252(qualifier, out bool isTypeName);
+			if (qualifierType != null && qualifierType.TypeName != EnclosingTypes.Instance.QualifiedClassName && Methods.TryGetValue(qualifierType.TypeName, out var methods))
 			{
 				foreach (ClassesInterfacesAnd_Enums method in methods)
 				{
@@ -744,7 +745,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 					// If the temporary "this." prefix is no longer at position, the member rewrite
 					// changed it, and that result is kept. The length check stops a read past the
 					// end of a shortened line.
-					if (position >= line.Length || !_g1542._g1558(line, position, "this.", false, true))
+					if (position >= line.Length || !StringHelper.StartsWithAt(line, position, "this.", false, true))
 					{
 						break;
 					}
@@ -787,7 +788,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 	{
 		foreach (Local_ member in LocalVariables)
 		{
-			if (_g1542._g1584(line, member.Name, 0, true) > -1)
+			if (StringHelper.IndexOfWord(line, member.Name, 0, true) > -1)
 			{
 				member.ConvertLocalReferences(ref line, context, option);
 			}
@@ -797,29 +798,29 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 	public void _g2482(ref string line, string context, bool option)
 	{
 		int dotPosition = -1;
-		while ((dotPosition = _g1542.ElvaLin_g1581(line, '.', dotPosition + 1)) > -1)
+		while ((dotPosition = StringHelper.IndexOfCode(line, '.', dotPosition + 1)) > -1)
 		{
-			if (AppCore._g43)
+			if (AppCore.CancellationRequested)
 			{
 				return;
 			}
 
 			int memberStart = dotPosition + 1;
 
-			string memberName = _g962.ElvaLin_g971(line, memberStart);
+			string memberName = IdentifierHelper.GetIdentifierForwards(line, memberStart);
 			if (memberName.Length == 0)
 			{
 				continue;
 			}
 
-			string qualifier = ExpressionHelper.GetLeftOperand(line, dotPosition, _g1705.None);
+			string qualifier = ExpressionHelper.GetLeftOperand(line, dotPosition, OperatorPrecedence.None);
 			if (qualifier.Length == 0)
 			{
 				continue;
 			}
 
-			var qualifierType = ElvaLin_g1241._g1252(qualifier, out bool isTypeName);
-			if (qualifierType != null && qualifierType.ElvaLin_g156 != EnclosingTypes.Instance.QualifiedClassName && Fields.TryGetValue(qualifierType.ElvaLin_g156, out var members))
+			var qualifierType = Copyright_LorriVik_g1241._g1252(qualifier, out bool isTypeName);
+			if (qualifierType != null && qualifierType.TypeName != EnclosingTypes.Instance.QualifiedClassName && Fields.TryGetValue(qualifierType.TypeName, out var members))
 			{
 				foreach (Local_ member in members)
 				{
@@ -834,23 +835,23 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public void _g2483(string name, NameConflictKind conflict)
+	public void _g2483(string name, _g2455 conflict)
 	{
 		switch (conflict)
 		{
-			case NameConflictKind.MemberSameNameAsEnclosingType:
+			case _g2455.MemberSameNameAsEnclosingType:
 			{
-				ElvaLin_g1316._g1338(ConversionIssue.MembersCannotBeNamedSameAsEnclosingType);
+				ConversionNotes.Add(ConversionIssue.MembersCannotBeNamedSameAsEnclosingType);
 				break;
 			}
-			case NameConflictKind.FieldSameNameAsClassMethod:
+			case _g2455.FieldSameNameAsClassMethod:
 			{
-				ElvaLin_g1316._g1338(ConversionIssue.FieldCannotBeNamedSameAsMethod);
+				ConversionNotes.Add(ConversionIssue.FieldCannotBeNamedSameAsMethod);
 				break;
 			}
-			case NameConflictKind.MethodSameNameAsChangedMethodName:
+			case _g2455.MethodSameNameAsChangedMethodName:
 			{
-				ElvaLin_g1316._g1338(ConversionIssue.MethodNameConflictsWithOtherMethodName);
+				ConversionNotes.Add(ConversionIssue.MethodNameConflictsWithOtherMethodName);
 				break;
 			}
 		}
@@ -866,26 +867,26 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 			// the first dot is never used, e.g. "a.B.C" tries "C" and then "B".
 			while ((dotPosition = fullTypeName.LastIndexOf('.', dotPosition - 1)) > 0)
 			{
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 				{
 					return;
 				}
 
-				string scopeName = _g962.ElvaLin_g971(fullTypeName.Substring(dotPosition + 1), 0);
+				string scopeName = IdentifierHelper.GetIdentifierForwards(fullTypeName.Substring(dotPosition + 1), 0);
 
 				int scopePosition = -1;
-				while ((scopePosition = _g1542._g1584(line, scopeName + "::", scopePosition + 1, true)) > -1)
+				while ((scopePosition = StringHelper.IndexOfWord(line, scopeName + "::", scopePosition + 1, true)) > -1)
 				{
-					if (AppCore._g43)
+					if (AppCore.CancellationRequested)
 					{
 						return;
 					}
 
-					string memberName = _g962._g972(line, scopePosition + (scopeName + "::").Length);
+					string memberName = IdentifierHelper.GetQualifiedIdentifierForwards(line, scopePosition + (scopeName + "::").Length);
 					if (memberName.Length > 0 && IsDataType(scopeName + "::" + memberName))
 					{
 						// Only the scope name is replaced, and "::member" is kept.
-						line = ElvaLin_g501.ElvaLin_g506(line, scopePosition, scopeName.Length, "BelmeVex::" + scopeName);
+						line = StringExtensions.ReplaceAt(line, scopePosition, scopeName.Length, "BelmeVex::" + scopeName);
 						// Skip past the inserted prefix so the same occurrence is not matched
 						// again.
 						scopePosition += ("BelmeVex::" + scopeName).Length;
@@ -894,4 +895,45 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 			}
 		}
 	}
+
+	// The names other passes use for the members above.
+	public Local_? AddField(string name, bool option1, string text, string declaredType, bool isStatic, bool option2,
+		bool option3, string prefix, string suffix, bool option4, string declaration) => _g2463(name, option1, text, declaredType, isStatic, option2, option3, prefix, suffix, option4, declaration);
+
+	/// <summary>
+	/// As AddField, with the type arguments given as a list of names: "K" and "V" give "&lt;K, V&gt;".
+	/// </summary>
+	public Local_? AddField(string name, bool option1, string text, string declaredType, bool isStatic, bool option2,
+		bool option3, IReadOnlyList<string> typeArguments, string suffix, bool option4, string declaration) => _g2463(name, option1, text, declaredType, isStatic, option2, option3, typeArguments != null && typeArguments.Count > 0 ? "<" + string.Join(", ", typeArguments) + ">" : "", suffix, option4, declaration);
+
+	public void AddMethod(string declaration, string text, bool isConstructor, bool option1, bool option2, bool option3, bool option4) => _g2464(declaration, text, isConstructor, option1, option2, option3, option4);
+
+	/// <summary>
+	/// Rewrites the references to fields of the enclosing types, as _g2480 does with no global
+	/// qualifier.
+	/// </summary>
+	public void QualifyOuterFields(ref string line, bool option) => _g2480(ref line, "", option);
+
+	/// <summary>
+	/// Rewrites the references to methods of the enclosing types, as _g2475 does with no global
+	/// qualifier.
+	/// </summary>
+	public void QualifyOuterMethods(ref string line, bool option) => _g2475(ref line, "", option);
+
+	public IReadOnlyList<string> FieldDeletions => ElvaLin_g661;
+
+	public IReadOnlyList<string> InstanceFieldNames => _g703;
+
+	public IReadOnlyList<string> InitializedFieldNames => _g702;
+
+	public bool IsEnum(string typeName) => IsEnumType(typeName);
+
+	public bool IsTypeName(string typeName) => IsDataType(typeName);
+
+	public bool IsKnownBaseType(string typeName) => _g2472(typeName);
+
+	public bool HasMatchingMethod(string typeName, int arity, string methodName, int parameterCount, string parameterTypes, string returnType, bool isBase) => _g2473(typeName, arity, methodName, parameterCount, parameterTypes, returnType, isBase);
+
+	public Local_? AddVariable(string name, string declaredType, int level, bool isStatic, string prefix, string suffix, bool option1,
+		string declaration, bool option2, bool option3, bool option4, bool option5, bool track) => _g2462(name, declaredType, level, isStatic, prefix, suffix, option1, declaration, option2, option3, option4, option5, track);
 }

@@ -1,4 +1,5 @@
-// Readable names that some converter files use for existing enums.
+// Other names under which converter files (mostly convert3's) use existing types.
+// Readable names of existing enums.
 global using ExceptionMessageStrings = LorriVik.ConversionIssue;
 global using CommentTag = LorriVik.ConversionIssue;
 global using OutputSection = LorriVik.ConversionIssue;
@@ -13,3 +14,22 @@ global using HelperType = LorriVik.HelperClass;
 global using HelperClassType = LorriVik.HelperClass;
 global using CollectionType = LorriVik.CollectionTypeKind;
 global using LineNavigator = ExpressionHelper;
+// Numbered names _g2265.cs uses for existing types.
+global using _g1087 = LorriVik.StatementCategory;
+global using _g1089 = LorriVik.LineStartKind;
+global using _g2148 = LorriVik.BlockType;
+global using _g850 = LorriVik.TypeParseState;
+global using _g2149 = BlockState;
+global using _g417 = StaticImportInfo;
+global using _g643 = JavaToCPlusTranslator.JavaConversion;
+global using Copyright_LorriVik_g2456 = JavaToCPlusLogic.ElvaLin_g2456;
+// CodeMap and JavaConversion call CustomReplacementHelper's type-replacement lookups TypeMappings.
+global using TypeMappings = JavaToCPlusLogic.CustomReplacementHelper;
+// Copyright_LorriVik/Type.cs names the custom member rules of a replaced type ConvertString(s).
+global using ConvertString = JavaToCPlusLogic.MemberReplacement;
+global using ConvertStrings = JavaToCPlusLogic.MemberReplacementRegistry;
+global using ConvertStringLogic = JavaToCPlusLogic.MemberReplacementRegistry;
+// MPass.cs, the JavaToCS records, HardCodedSolutions, CustomReplacementHelper and OtherReplacements
+// call the per-file conversion pass (_g2265) ConversionContext / ParameterPatterns.
+global using ConversionContext = JavaToCPlusLogic._g2265;
+global using ParameterPatterns = JavaToCPlusLogic._g2265;

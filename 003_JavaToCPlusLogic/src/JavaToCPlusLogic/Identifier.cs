@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using JavaToCPlusTranslator;
 using LorriVik;
+using Parameters = IdentifierHelper;
 
 namespace JavaToCPlusLogic;
 internal sealed class IdentifierType
@@ -84,7 +85,7 @@ internal sealed class IdentifierType
 
             // ReturnType and the lambda strings are set only here, so they stay null unless the
             // type is a functional interface and the option is on.
-            if (Options.Lambdas.ConvertFunctionalInterfaces && JavaTypeInfo.IsFunctionalInterface(
+            if (Options.JavaToCSharpConversionOptions.FunctionalInterfacesToFunctionPointers && JavaTypeInfo.IsFunctionalInterface(
                     _typeName, out _, out var returnType, out var parameterList))
             {
                 _isFunctionalInterface = true;
@@ -144,7 +145,7 @@ internal sealed class IdentifierType
 
             if (_isString)
             {
-                expression = JavaConversion.GetDefaultValue(PrimitiveType.String);
+                expression = TypeMapper.GetDefaultValue(PrimitiveType.String);
                 return true;
             }
 
@@ -195,7 +196,7 @@ internal sealed class IdentifierType
         {
             expression = TextUtils.Replace(expression, _typeName + " <>", _typeName + "<>", true, true);
             var startIndex = TextUtils.IndexOfToken(expression, "<>", 0, true);
-            if (startIndex > -1 && !BracketHelper.IsInsideBrackets(expression, startIndex, BracketType.Round))
+            if (startIndex > -1 && !Brackets.IsInside(expression, startIndex, BracketType.Round))
             {
                 expression = TextUtils.Replace(expression, "<>", _templateArguments, true, true);
                 TemplateSpacing.Normalize(ref expression);
@@ -205,14 +206,14 @@ internal sealed class IdentifierType
 
         if (_isVector)
         {
-            if (CollectionInitializerConverter.ConvertListInitializer(ref expression, _typeName, _templateArguments))
+            if (CollectionInitializers.ConvertVector(ref expression, _typeName, _templateArguments))
             {
                 return true;
             }
         }
         else if (_isMap)
         {
-            if (CollectionInitializerConverter.ConvertMapInitializer(ref expression, _typeName, _templateArguments))
+            if (CollectionInitializers.ConvertMap(ref expression, _typeName, _templateArguments))
             {
                 return true;
             }
@@ -297,7 +298,7 @@ internal sealed class IdentifierType
                 // The expression is searched from this point so that an identical text earlier in
                 // the line is not replaced.
                 var equalsSignIndex = StringSearch.IndexOf(line, variableType, endIndex) + variableType.Length;
-                var expression = ExpressionHelper.GetRightOperand(line, equalsSignIndex - 1, ExpressionStop.None).Trim();
+                var expression = ExpressionParser.GetExpressionAfter(line, equalsSignIndex - 1, ExpressionStop.None).Trim();
                 var expressionLength = expression.Length;
                 if (expressionLength == 0)
                 {
@@ -369,7 +370,7 @@ internal sealed class IdentifierType
                 {
                     // Compound expressions are wrapped first, e.g. "a + b" becomes "(a +
                     // b).value()".
-                    if (ExpressionHelper.IsComplexExpression(expression))
+                    if (ExpressionParser.NeedsParentheses(expression))
                     {
                         expression = "(" + expression + ").value()";
                     }
@@ -383,7 +384,7 @@ internal sealed class IdentifierType
             }
             else if (TypeClassifier.GetPrimitiveType(optionalValueType) == targetType)
             {
-                if (ExpressionHelper.IsComplexExpression(expression))
+                if (ExpressionParser.NeedsParentheses(expression))
                 {
                     expression = "(" + expression + ").value()";
                 }
@@ -434,6 +435,7 @@ internal sealed class Identifier
         }
 
         Postfix = postfix;
+        declaredPostfix = postfix;
         TemplateArguments = templateArguments;
         DeclaredType = new TypeReference(typeName, templateArguments);
         Name = name;
@@ -475,7 +477,7 @@ internal sealed class Identifier
             if (refVariable.Length > 0)
             {
                 DeclaredType.ClearGenericParameter();
-                ExpressionHelper.SplitTypeName(refVariable, out var type, out var templateArg,
+                ExpressionParser.SplitTypeName(refVariable, out var type, out var templateArg,
                     out var postfixName);
                 TypeName = type;
                 TemplateArguments = templateArg;
@@ -493,16 +495,37 @@ internal sealed class Identifier
         var types = TypeName;
         var template = TemplateArguments;
 
-        if (Options.Arrays.UseVectors)
+        if (Options.CPlusOptions.UseVectorsForArrays)
         {
             if (postfixToHandle.Length > 0)
             {
-                JavaConversion.ConvertArrayToVector(ref postfixToHandle, ref types,
+                TypeMapper.ConvertArrayPostfix(ref postfixToHandle, ref types,
                     ref template);
             }
         }
 
         TypeInfo = new IdentifierType(types, template, postfixToHandle);
+    }
+
+    public Identifier ClonedCopy => Clone;
+
+    private string declaredPostfix;
+
+    /// <summary>
+    /// Undoes ResolveGenericType: the declared type, type arguments and postfix come back. A type
+    /// parameter is no registered type, so its TypeName was its written name.
+    /// </summary>
+    public void Reset()
+    {
+        if (!DeclaredType.RestoreGenericParameter())
+        {
+            return;
+        }
+
+        TypeName = DeclaredType.Name;
+        TemplateArguments = DeclaredType.TypeArguments;
+        Postfix = declaredPostfix;
+        UpdateTypeInfo();
     }
 }
 
@@ -610,7 +633,7 @@ internal sealed class EnclosingTypes : TypeScopeStack
                             var templateStart = enclosingTypes[i].TemplateDeclaration.IndexOf('<');
                             if (templateStart > -1)
                             {
-                                var templateEnd = BracketHelper.FindClosingAngleBracket(enclosingTypes[i].TemplateDeclaration, templateStart);
+                                var templateEnd = Brackets.FindClosingAngle(enclosingTypes[i].TemplateDeclaration, templateStart);
                                 if (templateEnd > -1)
                                 {
                                     var templateArgs = enclosingTypes[i].TemplateDeclaration.Substring(templateStart, 1 + templateEnd - templateStart);
@@ -805,9 +828,9 @@ internal sealed class MethodCallContext
 
     public bool ConvertThisCall(ref string line, int index, bool isStaticContext)
     {
-        return UpcastResolver.TryResolve(line, Keywords.ThisKeyword, index, out var upcastClass,
+        return UpcastResolver.TryResolve(line, Keywords.This, index, out var upcastClass,
                    out var beforeIndex, out var afterIndex, isStaticContext, Method, Variables, _inConstructor, false) &&
-               ConvertParentCall(ref line, Keywords.ThisKeyword, upcastClass, index);
+               ConvertParentCall(ref line, Keywords.This, upcastClass, index);
     }
 
     public bool ConvertBaseCall(ref string line, string qualifier, bool isStaticContext, int index)
@@ -842,7 +865,7 @@ internal sealed class MethodCallContext
                 return false;
             }
 
-            var argList = BracketHelper.GetBracketContents(line, dotIndex);
+            var argList = Brackets.GetArguments(line, dotIndex);
 
             if (argList.Length > 0)
             {
@@ -850,7 +873,7 @@ internal sealed class MethodCallContext
                     out var called);
                 if (called)
                 {
-                    var rParenIndex = BracketHelper.FindClosingBracket(line, dotIndex);
+                    var rParenIndex = Brackets.FindClosingParen(line, dotIndex);
                     if (rParenIndex > -1)
                     {
                         // The text between the dot and the closing parenthesis, both excluded, is
@@ -863,4 +886,25 @@ internal sealed class MethodCallContext
 
         return true;
     }
+
+    public string Name => Method.Name;
+
+    /// <summary>
+    /// A context without a parameter list only holds a place.
+    /// </summary>
+    public bool IsStub => Variables == null;
+
+    public bool IsInherited { get; private set; }
+
+    public void MarkInherited()
+    {
+        IsInherited = true;
+    }
+
+    /// <summary>
+    /// source as inherited by className (a constructor is named after its class), with the same
+    /// static flag, parameter counts (total, required) and parameters. lineIndex and
+    /// classFullName are not kept.
+    /// </summary>
+    public static MethodCallContext CreateInherited(MethodCallContext source, string className, int lineIndex, string classFullName, string baseClassName) => new MethodCallContext(className, baseClassName, source.IsStatic, source.Method.ReplacementIndexInSource, source.Method.FindLength, source.Variables);
 }

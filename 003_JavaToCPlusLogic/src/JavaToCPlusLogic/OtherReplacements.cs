@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using JavaToCPlusTranslator;
+using Replacements = Options.Replacements;
 
 namespace JavaToCPlusLogic;
 
@@ -71,7 +72,7 @@ internal static class OtherReplacements
 
                 if (arrayHandlerUsed)
                 {
-                    returnValue += Options.Current.UseStdVector
+                    returnValue += Options.CPlusOptions.UseVectorsForArrays
                         ? $"std::vector<{parameterPatterns![j].CPlusName}> {{ "
                         : $"{Keywords.InitializerList} {parameterPatterns![j].CPlusName}[] {{";
 
@@ -117,7 +118,7 @@ internal static class OtherReplacements
                     parameterPatterns[j].JavaName, className, ref replacementCPlusName,
                     ref replacementCPlusOriginal, ref defaultValue, false))
             {
-                if (Options.Current.UseStdVector && defaultValue.Length > 0)
+                if (Options.CPlusOptions.UseVectorsForArrays && defaultValue.Length > 0)
                 {
                     PointerTypeHelper.ConvertToSmartPointer(ref defaultValue, ref replacementCPlusName,
                         ref replacementCPlusOriginal);
@@ -162,7 +163,7 @@ internal static class OtherReplacements
                 continue;
             }
 
-            var previousWord = IdentifierHelper.GetIdentifierBackwards(returnValue, index - 1);
+            var previousWord = WordHelper.GetLastEntireWordBeforeIndex(returnValue, index - 1);
             // Casts keep their angle-bracket text, because ConvertCasts already produced it from a
             // converted type.
             if (previousWord == "array" || previousWord == "dynamic_cast" || previousWord == "static_cast")
@@ -170,12 +171,12 @@ internal static class OtherReplacements
                 continue;
             }
 
-            if (Options.Current.UseSharedPointers && previousWord == "std::shared_ptr")
+            if (Options.CPlusOptions.UseSmartPointers && previousWord == "std::shared_ptr")
             {
                 continue;
             }
 
-            var closingIndex = BracketHelper.FindClosingAngleBracket(returnValue, index);
+            var closingIndex = BracketHelper.GetClosingAngleBracketIndex(returnValue, index);
             if (closingIndex > -1)
             {
                 var length = 1 + closingIndex - index;
@@ -202,8 +203,8 @@ internal static class OtherReplacements
             return typeArguments;
         }
 
-        var closingIndex = BracketHelper.FindClosingAngleBracket(typeArguments, 0);
-        var contents = BracketHelper.GetBracketContents(typeArguments, 0, closingIndex);
+        var closingIndex = BracketHelper.GetClosingAngleBracketIndex(typeArguments, 0);
+        var contents = BracketHelper.GetContents(typeArguments, 0, closingIndex);
         if (contents.Length == 0)
         {
             return "<>";
@@ -253,7 +254,7 @@ internal static class OtherReplacements
 
     public static string ConvertTypeParameters(string typeParameters, List<string>? lines, int lineIndex)
     {
-        var closingIndex = BracketHelper.FindClosingAngleBracket(typeParameters, 0);
+        var closingIndex = BracketHelper.GetClosingAngleBracketIndex(typeParameters, 0);
         // Returns an empty string when the "<" at position 0 has no matching ">".
         if (closingIndex == -1)
         {
@@ -268,7 +269,7 @@ internal static class OtherReplacements
 
         for (var i = 0; i < typeList.Count; i++)
         {
-            var word = IdentifierHelper.GetIdentifierForwards(typeList[i], 0);
+            var word = WordHelper.GetFirstEntireWordFromIndex(typeList[i], 0);
             // A "super" bound arrives here already rewritten to "base", because
             // ReplacementsDictionary maps super to base. It has no C++ counterpart, so it is
             // dropped and tagged.
@@ -286,7 +287,7 @@ internal static class OtherReplacements
                     // A bracketed parameter is accepted only when its bracket closes at the end.
                     // Otherwise processing stops, and only the parameters collected so far are
                     // returned.
-                    if (BracketHelper.FindClosingBracket(typeList[i], bracketIndex) != typeList[i].AsSpan().TrimEnd().Length - 1)
+                    if (BracketHelper.GetClosingIndex(typeList[i], bracketIndex) != typeList[i].AsSpan().TrimEnd().Length - 1)
                     {
                         break;
                     }
@@ -301,7 +302,7 @@ internal static class OtherReplacements
                     // extends A & B>" gives "template<typename T> requires (std::derived_from<T,
                     // A> && std::derived_from<T, B>)", with A and B passed through
                     // ConvertTypeName.
-                    if (Options.Current.UseConcepts)
+                    if (Options.CPlusOptions.UseConcepts)
                     {
                         for (var r = 0; r < restrictionsList.Count; r++)
                         {
@@ -324,7 +325,7 @@ internal static class OtherReplacements
                             int insertIndex;
                             // The assert goes just below a "{" found within the next few lines.
                             // Failing that, it goes below the declaration line itself.
-                            if (ExpressionHelper.FindLineWithin(lines, "{", lineIndex + 1, 3, true, false, out var bodyStartIndex))
+                            if (ExpressionParser.FindLineStartingWith(lines, "{", lineIndex + 1, 3, true, false, out var bodyStartIndex))
                             {
                                 insertIndex = bodyStartIndex;
                             }
@@ -441,7 +442,7 @@ internal static class OtherReplacements
 
             var endIndex = index + "instanceof".Length;
 
-            var type = ExpressionHelper.GetRightOperand(returnValue, endIndex, ExpressionOptions.None);
+            var type = ExpressionParser.GetNextExpression(returnValue, endIndex, ExpressionOptions.None);
             if (type.Length == 0)
             {
                 continue;
@@ -449,7 +450,7 @@ internal static class OtherReplacements
 
             var after = TextHelper.IndexOf(returnValue, type, endIndex);
 
-            var instanceExpression = ExpressionHelper.GetLeftOperand(returnValue, index, ExpressionOptions.None);
+            var instanceExpression = ExpressionParser.GetPreviousExpression(returnValue, index, ExpressionOptions.None);
             var instanceObject = VariableTypes.Instance.GetExpressionType(instanceExpression.Trim());
 
             var typeCPlusOriginal = PointerTypeHelper.ConvertType(type.Trim());
@@ -467,13 +468,13 @@ internal static class OtherReplacements
                 {
                     prefix = "static_cast";
                 }
-                else if (!Options.Current.UseStdAny && TypeHelper.GetTypeCategory(instanceObject) == TypeCategory.Object)
+                else if (!Options.CPlusOptions.UseStdAny && TypeLookup.GetExpressionPrimitiveType(instanceObject) == TypeCategory.Object)
                 {
                     prefix = "static_cast";
                 }
-                else if (Options.Current.UseStdAny && TypeHelper.GetTypeCategory(instanceObject) == TypeCategory.Object)
+                else if (Options.CPlusOptions.UseStdAny && TypeLookup.GetExpressionPrimitiveType(instanceObject) == TypeCategory.Object)
                 {
-                    if (Options.Current.UseSharedPointers)
+                    if (Options.CPlusOptions.UseSmartPointers)
                     {
                         suffix = instanceExpression.Trim() + ".type() == typeid(std::shared_ptr<" + type.Trim() + ">)";
                     }
@@ -503,14 +504,14 @@ internal static class OtherReplacements
                 }
                 else
                 {
-                    var nextWordPatternVariable = IdentifierHelper.GetIdentifierForwards(returnValue, afterPatternVariable);
-                    if (nextWordPatternVariable.Length > 0 && !Keywords.IsKeyword(nextWordPatternVariable))
+                    var nextWordPatternVariable = WordHelper.GetFirstEntireWordFromIndex(returnValue, afterPatternVariable);
+                    if (nextWordPatternVariable.Length > 0 && !ReservedWords.IsReserved(nextWordPatternVariable))
                     {
                         // Java pattern variables, as in "if (x instanceof Foo f)", need parameter
                         // context, a non-empty left operand and a line not starting with else. A
                         // declaration "Foo f = dynamic_cast<...>(x);" is inserted before the
                         // statement, and the test becomes "f != nullptr".
-                        if (parameterPatterns != null && parameterList != null && parameterIndex > -1 && ExpressionHelper.GetLeftOperand(returnValue, index, ExpressionOptions.None).Trim().Length > 0 && !StringUtilities.MatchesAt(returnValue, 0, Keywords.Else, true, true))
+                        if (parameterPatterns != null && parameterList != null && parameterIndex > -1 && ExpressionParser.GetPreviousExpression(returnValue, index, ExpressionOptions.None).Trim().Length > 0 && !StringUtilities.MatchesAt(returnValue, 0, Keywords.Else, true, true))
                         {
                             var split = ExpressionParser.SplitStatement(returnValue);
                             var newLine = VariableAssignmentHelper.ReplaceAssignmentExpression($"{type} {nextWordPatternVariable} = dynamic_cast<{typeCPlusOriginal}>({instanceExpression.Trim()});", true, parameterPatterns, false);
@@ -576,7 +577,7 @@ internal static class OtherReplacements
     {
         hadNoAccessModifier = false;
 
-        var accessModifier = JavaConversion.GetAccessModifier(value);
+        var accessModifier = AccessModifierHelper.GetAccessModifier(value);
         if (removeAccessModifier)
         {
             if (accessModifier.Length > 0)
@@ -620,7 +621,7 @@ internal static class OtherReplacements
 
                 // static_cast supplies its own parentheses, so outer ones on the operand would be
                 // doubled.
-                expression = ExpressionHelper.RemoveOuterParentheses(expression);
+                expression = ExpressionParser.StripOuterParentheses(expression);
 
                 var convertedType = PointerTypeHelper.ConvertType(castType);
 
@@ -679,7 +680,7 @@ internal static class OtherReplacements
             var line = lines[startIndex];
             if (inIgnoreBlock)
             {
-                if (StringUtilities.MatchesAt(line, 0, CommentHelper.CommentHeaderStart, true, true) &&
+                if (StringUtilities.MatchesAt(line, 0, CommentHelper.LineCommentMarker, true, true) &&
                     StringUtilities.IndexOfCode(line, ignoreCloseTag, 0, true) > -1)
                 {
                     inIgnoreBlock = false;
@@ -691,7 +692,7 @@ internal static class OtherReplacements
             }
             else if (inPassThroughBlock)
             {
-                if (StringUtilities.MatchesAt(line, 0, CommentHelper.CommentHeaderStart, true, true) &&
+                if (StringUtilities.MatchesAt(line, 0, CommentHelper.LineCommentMarker, true, true) &&
                     StringUtilities.IndexOfCode(line, passThroughCloseTag, 0, true) > -1)
                 {
                     inPassThroughBlock = false;
@@ -705,7 +706,7 @@ internal static class OtherReplacements
             }
             else
             {
-                if (StringUtilities.MatchesAt(line, 0, CommentHelper.CommentHeaderStart, true, true))
+                if (StringUtilities.MatchesAt(line, 0, CommentHelper.LineCommentMarker, true, true))
                 {
                     if (Options.CommentTags.IgnoreTag.Length > 0 &&
                         StringUtilities.IndexOfCode(line, ignoreOpenTag, 0, true) > -1)
@@ -720,8 +721,8 @@ internal static class OtherReplacements
                     if (Options.CommentTags.PassThroughTag.Length > 0 && !inBlockComment &&
                         StringUtilities.IndexOfCode(line, passThroughOpenTag, 0, true) > -1)
                     {
-                        var markerIndex = TextHelper.IndexOf(line, CommentHelper.CommentHeaderStart);
-                        if (StringUtilities.MatchesAt(line, markerIndex + CommentHelper.CommentHeaderStart.Length,
+                        var markerIndex = TextHelper.IndexOf(line, CommentHelper.LineCommentMarker);
+                        if (StringUtilities.MatchesAt(line, markerIndex + CommentHelper.LineCommentMarker.Length,
                                 passThroughOpenTag, true, true))
                         {
                             inPassThroughBlock = true;
@@ -733,7 +734,7 @@ internal static class OtherReplacements
 
                 if (!inBlockComment)
                 {
-                    if (StringUtilities.MatchesAt(line, 0, CommentHelper.CommentHeaderStart, true, true))
+                    if (StringUtilities.MatchesAt(line, 0, CommentHelper.LineCommentMarker, true, true))
                     {
                         continue;
                     }
@@ -767,7 +768,7 @@ internal static class OtherReplacements
             startIndex += 1;
             var i = startIndex;
             var line = lines[startIndex];
-            if (StringUtilities.MatchesAt(line, 0, CommentHelper.CommentHeaderStart, true, true))
+            if (StringUtilities.MatchesAt(line, 0, CommentHelper.LineCommentMarker, true, true))
             {
                 Options.CommentTags.ProcessTagComment(line, lines, startIndex, ref i, ref tagState);
             }
@@ -825,7 +826,7 @@ internal static class OtherReplacements
         if (StringUtilities.IndexOfCode(line, "/*", 0, true) > -1)
         {
             blockCommentIndentation = "";
-            var lineCommentIndex = CommentHelper.IndexOfComment(line);
+            var lineCommentIndex = CommentHelper.GetLineCommentIndex(line);
             var index = -1;
             while ((index = StringUtilities.IndexOfCode(line, "/*", index + 1, true)) > -1)
             {
@@ -875,8 +876,8 @@ internal static class OtherReplacements
                             // A comment starting with a line-comment tag is emitted as "//" lines
                             // for its whole length.
                             if (commentText.Length > 0 && commentText[0] == '<' &&
-                                (TextHelper.StartsWith(commentText, "<" + Options.CommentTags.LineCommentTag + ">") ||
-                                 TextHelper.StartsWith(commentText, "<" + Options.CommentTags.AltLineCommentTag + ">")))
+                                (TextHelper.StartsWithOrdinal(commentText, "<" + Options.CommentTags.LineCommentTag + ">") ||
+                                 TextHelper.StartsWithOrdinal(commentText, "<" + Options.CommentTags.AltLineCommentTag + ">")))
                             {
                                 line = "//" + line.Remove(index, 2);
                                 asLineComments = true;
@@ -981,14 +982,14 @@ internal static class OtherReplacements
                 break;
             }
 
-            var name = IdentifierHelper.GetIdentifierForwards(line, annotationIndex + "@@".Length);
+            var name = WordHelper.GetFirstEntireWordFromIndex(line, annotationIndex + "@@".Length);
             var nameIndex = TextHelper.IndexOf(line, name, annotationIndex);
             // An annotation with arguments is always counted as unconverted, and scanning
             // continues after its closing parenthesis.
             if (StringUtilities.NextNonWhitespaceChar(line, nameIndex + name.Length) == '(')
             {
                 var openIndex = StringUtilities.IndexOfCode(line, '(', nameIndex);
-                var closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
+                var closeIndex = BracketHelper.GetClosingIndex(line, openIndex);
                 hasUnconvertedAnnotation = true;
                 index = closeIndex + 1;
             }

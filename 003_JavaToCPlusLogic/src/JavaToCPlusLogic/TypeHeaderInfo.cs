@@ -87,7 +87,7 @@ internal sealed class TypeHeaderInfo
 		{
 			bool isQualified;
 			int qualifierEnd;
-			isQualified = IdentifierHelper.IsPrecededByScopeResolution(line, typeIndex, out qualifierEnd);
+			isQualified = ScopeResolution.IsQualified(line, typeIndex, out qualifierEnd);
 			string qualifier;
 			if (isQualified)
 			{
@@ -280,7 +280,7 @@ internal sealed class TypeHeaderInfo
 		get
 		{
 			// Built from the namespace only, without enclosing types.
-			return JavaConversion.ForwardDeclaration(_namespaceName, _typeName, _templatePrefix, true);
+			return ForwardDeclarations.Build(_namespaceName, _typeName, _templatePrefix, true);
 		}
 	}
 
@@ -306,7 +306,7 @@ internal sealed class TypeHeaderInfo
 
 		if (typeIndex > -1)
 		{
-			bool isQualified = IdentifierHelper.IsPrecededByScopeResolution(qualifiedTypeName, typeIndex);
+			bool isQualified = ScopeResolution.IsQualified(qualifiedTypeName, typeIndex);
 			string qualifier;
 
 			if (isQualified)
@@ -345,6 +345,8 @@ internal sealed class TypeHeaderInfo
 
 		return "";
 	}
+
+	public void CollectIncludes(string line, string currentHeaderFileName, bool inHeaderDeclaration, bool inImplementation, System.Collections.Generic.List<string> handledTypes, bool treatAsPointer, System.Collections.Generic.HashSet<string> headerIncludes, System.Collections.Generic.HashSet<string> sourceIncludes, System.Collections.Generic.Dictionary<string, TypeHeaderInfo> forwardDeclarations) => AddRequiredHeader(line, currentHeaderFileName, inHeaderDeclaration, inImplementation, handledTypes, treatAsPointer, headerIncludes, sourceIncludes, forwardDeclarations);
 }
 
 }

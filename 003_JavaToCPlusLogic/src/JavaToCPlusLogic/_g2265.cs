@@ -7,6 +7,7 @@ using Copyright.LorriVik.JavaToCPlusLogic;
 using JavaToCPlusLogic.ConvertMainlyMethodBodyMisc;
 using WelveTor.Logic.Code;
 using JavaToCSharpConverter;
+using JavaToCPlus;
 
 namespace JavaToCPlusLogic
 {
@@ -21,7 +22,7 @@ namespace JavaToCPlusLogic
 		private int catchCounter = 0;
 		private string currentAccessModifier = "";
 		private bool isStaticMember = false;
-		private EnumConverter enumConverter = new EnumConverter();
+		private _g2167 enumConverter = new _g2167();
 		private string pendingLabel = "";
 		private bool hasOverrideAnnotation = false;
 		private IdentifierType returnType = null;
@@ -34,8 +35,8 @@ namespace JavaToCPlusLogic
 		public Dictionary<string, string> _g2280 {get; private set;} = new Dictionary<string, string>();
 		public Dictionary<string, string> Copyright_LorriVik_g2281 {get; private set;} = new Dictionary<string, string>();
 		public StringBuilder _g2282 {get; private set;}
-		public Stack<BlockState> _g2283 {get; private set;} = new Stack<BlockState>();
-		public IncludeTracker _g2284 {get; private set;} = new IncludeTracker();
+		public Stack<_g2149> _g2283 {get; private set;} = new Stack<_g2149>();
+		public _g200 _g2284 {get; private set;} = new _g200();
 		public string _g2285 {get; private set;} = "";
 		public bool Copyright_LorriVik_g2286 {get; private set;} = false;
 
@@ -56,10 +57,10 @@ namespace JavaToCPlusLogic
 		/// builder, stay shared, because MemberwiseClone copies only references.
 		/// </summary>
 		public _g2265 _g350 => new Func<_g2265>(() => {var clone = (_g2265) this.MemberwiseClone();
-			clone._g2283 = Copyright_LorriVik_g541._g350<BlockState>(this._g2283, c => c.Copy);
-			clone._g2280 = Copyright_LorriVik_g541._g350<string, string>(this._g2280);
-			clone.Copyright_LorriVik_g2281 = Copyright_LorriVik_g541._g350<string, string>(this.Copyright_LorriVik_g2281);
-			clone._g2279 = Copyright_LorriVik_g541._g350<string>(this._g2279, null);
+			clone._g2283 = CollectionHelper.DeepCopy<BlockState>(this._g2283, c => c.Copy);
+			clone._g2280 = CollectionHelper.DeepCopy<string, string>(this._g2280);
+			clone.Copyright_LorriVik_g2281 = CollectionHelper.DeepCopy<string, string>(this.Copyright_LorriVik_g2281);
+			clone._g2279 = CollectionHelper.DeepCopy<string>(this._g2279, null);
 			clone.enumConverter = this.enumConverter.DeepCopy;
 			return clone;
 		}) ();
@@ -68,27 +69,29 @@ namespace JavaToCPlusLogic
 		/// Converts one line and appends the result to _g2282. line, lineIndex and
 		/// splitHeaderAndSource are passed by ref because steps may rewrite the line, reposition
 		/// within lines, or change whether the current member is split. With isSubLine set, the
-		/// steps tied to a top-level line are skipped: recording its text, the _g1316._g1331 calls,
+		/// steps tied to a top-level line are skipped: recording its text, the ConversionNotes.CollectStatementResults calls,
 		/// closing at end of input, and writing the source definition.
 		/// </summary>
 		public void _g2289(ref string line, List<string> lines, ref int lineIndex, bool isSubLine, bool updateIndentation, StringBuilder sourceBuilder, StringBuilder headerBuilder, ref bool splitHeaderAndSource, bool splitByDefault, string fileName)
 		{
+			current = this;
+			this.FileName = fileName;
 			// Helpers that take currentIndex by ref may move it forward. lineIndex keeps pointing
 			// at the line being converted, for lookups into lines.
 			var currentIndex = lineIndex;
 
 			if (!isSubLine)
 			{
-				Copyright_LorriVik_g1316._g1330();
-				_g5._g7 = line;
-				// _g5._g8 keeps the untouched line for OverridesBaseMethod. _g5._g7 is refreshed
+				ConversionNotes.BeginStatement();
+				ConversionSettings.CurrentSourceLine = line;
+				// ConversionSettings.CurrentStatement keeps the untouched line for OverridesBaseMethod. ConversionSettings.CurrentSourceLine is refreshed
 				// below after each rewrite.
-				_g5._g8 = line;
+				ConversionSettings.CurrentStatement = line;
 			}
 
 			if (!isSubLine || updateIndentation)
 			{
-				_g1542.Copyright_LorriVik_g1556 = _g1542._g1553(line);
+				StringHelper.CurrentIndentation = StringHelper.GetLeadingWhitespace(line);
 			}
 
 			string trailingComment = "";
@@ -100,7 +103,7 @@ namespace JavaToCPlusLogic
 			string templateDeclaration = "";
 			var openCaseBrace = false;
 			var closeDoWhile = false;
-			var lineType = StatementCategory.MethodLogic;
+			var lineType = _g1087.MethodLogic;
 
 			try
 			{
@@ -110,18 +113,18 @@ namespace JavaToCPlusLogic
 					{
 						// Content inside a namespace gets one extra indent unit, the same text
 						// GetNamespaceIndent returns, so it nests under the namespace brace.
-						line = Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + line;
+						line = Indentation.IndentString + line;
 					}
 
 					if (splitHeaderAndSource && this._g2282 == sourceBuilder)
 					{
-						_g643.Copyright_LorriVik_g701(ref line, this._g2285);
+						_g643.Reindent(ref line, this._g2285);
 					}
 				}
 
-				if (!_g1542._g1558(line, 0, CommentHelper.MultiLineCommentStart, true, true) && !string.IsNullOrWhiteSpace(line))
+				if (!StringHelper.StartsWithAt(line, 0, CommentHelper.MultiLineCommentStart, true, true) && !string.IsNullOrWhiteSpace(line))
 				{
-					_g537._g539();
+					ConversionLifecycle.Complete();
 					// The trailing comment is split off so the conversion steps see only code. It
 					// is appended again after the line is written.
 					CommentHelper.Remove(ref line, out trailingComment);
@@ -129,12 +132,12 @@ namespace JavaToCPlusLogic
 					ElvaLin_g2456._g2420.ApplyTypeRenames(ref line, this.Copyright_LorriVik_g2281);
 					if (!isSubLine)
 					{
-						_g5._g7 = line;
+						ConversionSettings.CurrentSourceLine = line;
 					}
 
 					if (_g1073._g1077(ref line, lines, lineIndex))
 					{
-						_g643._g720(line, lines, lineIndex);
+						_g643.InsertStaticConstructorClass(line, lines, lineIndex);
 						return;
 					}
 
@@ -147,14 +150,14 @@ namespace JavaToCPlusLogic
 					_g1073.Copyright_LorriVik_g1081(ref line, isSubLine, this.inEnum, out _, out this.hasOverrideAnnotation, out isAnnotationDefinition, out _);
 					if (isAnnotationDefinition)
 					{
-						Copyright_LorriVik_g1316._g1338(ConversionIssue.AnnotationDefinitions);
+						ConversionNotes.Add(ConversionIssue.AnnotationDefinitions);
 						CodeBlockHelper.CommentOutBlock(ref line, lines, lineIndex);
 					}
 					else
 					{
 						if (!isSubLine)
 						{
-							_g5._g7 = line;
+							ConversionSettings.CurrentSourceLine = line;
 						}
 
 						bool isBlockLine, stopProcessing;
@@ -189,15 +192,15 @@ namespace JavaToCPlusLogic
 								{
 									if (!this.inEnum || this._g2278)
 									{
-										_g643.Copyright_LorriVik_g656(ref line, lines, lineIndex);
+										_g643.ConvertExpressionBodiedLambda(ref line, lines, lineIndex);
 									}
 
-									_g2245._g2249(ref line, lines, lineIndex, ref currentIndex, this);
+									LambdaConverter.ExtractLambdas(ref line, lines, lineIndex, ref currentIndex, this);
 									// From here on, Java's lambda arrow reads as "=>". Any "->"
 									// seen by later steps on this line was produced by a
 									// conversion.
-									line = _g1542._g1575(line, "->", "=>", true, true);
-									if (!_g1542._g1558(line, 0, "import ", true, true))
+									line = StringHelper.ReplaceWord(line, "->", "=>", true, true);
+									if (!StringHelper.StartsWithAt(line, 0, "import ", true, true))
 									{
 										MethodManglers.UnmangleReferences(ref line, lines, lineIndex);
 										MethodManglers.ManglePerfectMethodMatches(ref line);
@@ -216,7 +219,7 @@ namespace JavaToCPlusLogic
 										// type qualifies, and a parameter list can be built from
 										// its body. The line is then cut at the class start and
 										// ends in "[&] (params)".
-										if (Options._g2404._g2413 && JavaTypeInfo.IsFunctionalInterface(anonymousBaseType) && _g1073._g1080(lines, bodyStart, bodyEnd, out lambdaParameters))
+										if (Options.JavaToCSharpConversionOptions.FunctionalInterfacesToFunctionPointers && JavaTypeInfo.IsFunctionalInterface(anonymousBaseType) && _g1073._g1080(lines, bodyStart, bodyEnd, out lambdaParameters))
 										{
 											line = line.Substring(0, anonymousStart) + "[&] (" + lambdaParameters + ")";
 											convertedToLambda = true;
@@ -228,7 +231,7 @@ namespace JavaToCPlusLogic
 										if (!convertedToLambda && !AnonymousInnerClassConverter.ConvertAnonymousClass(ref line, this._g2278, this.isStaticMember, anonymousBaseType, anonymousArguments, lines, lineIndex, anonymousStart, bodyEnd))
 										{
 											CodeBlockHelper.CommentOutBlock(ref line, lines, lineIndex);
-											Copyright_LorriVik_g1316._g1338(ConversionIssue.AnonymousInnerClassCouldNotBeConverted);
+											ConversionNotes.Add(ConversionIssue.AnonymousInnerClassCouldNotBeConverted);
 											goto WriteLine;
 										}
 									}
@@ -253,7 +256,7 @@ namespace JavaToCPlusLogic
 										this.ConvertInterfaceMember(ref line, lines, lineIndex, ref templateDeclaration, out isAbstractMember);
 										if (!isSubLine)
 										{
-											_g817._g825(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, isAbstractMember);
+											CodeMap.CollectTypeMapIncludes(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, isAbstractMember);
 										}
 									}
 
@@ -265,21 +268,21 @@ namespace JavaToCPlusLogic
 										line = line.TrimEnd();
 										if (this._g2278 || string.IsNullOrWhiteSpace(line))
 										{
-											lineType = StatementCategory.MethodLogic;
+											lineType = _g1087.MethodLogic;
 										}
 										else
 										{
-											lineType = _g1090._g1105(line, CodeBlockHelper.HasBlock(line, lines, lineIndex), EnclosingTypes.Instance.CurrentClassName());
+											lineType = _g1090.GetLineType(line, CodeBlockHelper.HasBlock(line, lines, lineIndex), EnclosingTypes.Instance.CurrentClassName());
 
 											switch (lineType)
 											{
-												case StatementCategory.APIDeclaration:
+												case _g1087.APIDeclaration:
 
 													this.ConvertNativeDeclaration(ref line, lines, lineIndex, ref templateDeclaration);
 													break;
-												case StatementCategory.StandardMethodHeader:
+												case _g1087.StandardMethodHeader:
 
-													if (_g1090._g1110(line))
+													if (_g1090.IsAbstractMethod(line))
 													{
 														this.ConvertAbstractMethodDeclaration(ref line, lines, lineIndex, ref templateDeclaration);
 													}
@@ -289,40 +292,40 @@ namespace JavaToCPlusLogic
 													}
 
 													break;
-												case StatementCategory.ConstructorMethodHeader:
+												case _g1087.ConstructorMethodHeader:
 
 													this.ConvertConstructorHeader(ref line, lines, lineIndex, ref splitHeaderAndSource, splitByDefault, ref isMethodHeader, ref trailingComment, ref templateDeclaration, ref initializerList);
 													break;
-												case StatementCategory.ClassHeader:
+												case _g1087.ClassHeader:
 
 													this.ConvertClassHeader(ref line, lines, lineIndex, splitByDefault, ref splitHeaderAndSource, ref trailingComment);
 													break;
-												case StatementCategory.InterfaceHeader:
+												case _g1087.InterfaceHeader:
 
 													this.ConvertInterfaceHeader(ref line, lines, lineIndex);
 													break;
-												case StatementCategory.RecordHeader:
+												case _g1087.RecordHeader:
 
-													Copyright_LorriVik_g1316._g1338(ConversionIssue.RecordsNotConverted);
+													ConversionNotes.Add(ConversionIssue.RecordsNotConverted);
 													CodeBlockHelper.CommentOutBlock(ref line, lines, lineIndex);
 													goto WriteLine;
-												case StatementCategory.EnumHeader:
+												case _g1087.EnumHeader:
 
 													this.inEnum = true;
 													this.enumConverter.ConvertEnumHeader(ref line, this);
 													break;
-												case StatementCategory.FieldDeclaration:
+												case _g1087.FieldDeclaration:
 
-													if (_g1542._g1584(line, Keywords.Static, 0, true) > -1)
+													if (StringHelper.IndexOfWord(line, Keywords.Static, 0, true) > -1)
 													{
-														_g643._g657(ref line, ref currentIndex, lines);
+														_g643.SplitMultipleDeclarations(ref line, ref currentIndex, lines);
 													}
 
 													ArrayHandling.ConvertFieldDeclaration(ref line, EnclosingTypes.Instance.CurrentClassName(), false, false, out _);
 													isDeclaration = true;
 													AnonymousInnerClassConverter.InsertConvertedClasses(lines, ref currentIndex);
 													break;
-												case StatementCategory.ImportStatement:
+												case _g1087.ImportStatement:
 
 													bool skipImport;
 													this.ConvertImport(ref line, splitHeaderAndSource, sourceBuilder, fileName, out skipImport);
@@ -331,9 +334,9 @@ namespace JavaToCPlusLogic
 														return;
 													}
 
-													ElvaLin_g2456._g2420._g2484(ref line);
+													Copyright_LorriVik_g2456._g2420._g2484(ref line);
 													goto WriteLine;
-												case StatementCategory.PackageStatement:
+												case _g1087.PackageStatement:
 
 													bool packageHandled;
 													this.ConvertPackage(ref line, splitHeaderAndSource, sourceBuilder, isSubLine, ref openNamespaceBrace, out packageHandled);
@@ -346,35 +349,35 @@ namespace JavaToCPlusLogic
 											}
 										}
 
-										if (lineType == StatementCategory.MethodLogic)
+										if (lineType == _g1087.MethodLogic)
 										{
-											if (_g1542._g1558(line, 0, Keywords.ClassKeyword, true, true))
+											if (StringHelper.StartsWithAt(line, 0, Keywords.ClassKeyword, true, true))
 											{
-												Copyright_LorriVik_g1316._g1338(ConversionIssue.LocalClasses);
+												ConversionNotes.Add(ConversionIssue.LocalClasses);
 												CodeBlockHelper.CommentOutBlock(ref line, lines, lineIndex);
 												goto WriteLine;
 											}
 
-											if (_g1542._g1558(line, 0, "assert", true, true))
+											if (StringHelper.StartsWithAt(line, 0, "assert", true, true))
 											{
 												this.ConvertAssert(ref line);
 											}
-											else if (Copyright_LorriVik_g851.Copyright_LorriVik_g866(line))
+											else if (BlockFinder.IsIfStatement(line))
 											{
 												this._g2278 = true;
 												CodeBlockHelper.AddMissingBraces(lines, lineIndex);
 												this.ConvertCondition(ref line);
 
-												BlockState ifBlock = new BlockState(BlockType.IfBlock, this, _g1542._g1553(line));
+												BlockState ifBlock = new BlockState(BlockType.IfBlock, this, StringHelper.GetLeadingWhitespace(line));
 												this._g2283.Push(ifBlock);
 											}
-											else if (Copyright_LorriVik_g851._g867(line))
+											else if (BlockFinder.IsElseIfStatement(line))
 											{
 												this._g2278 = true;
 												this.ConvertCondition(ref line);
-												this._g2283.Push(new BlockState(BlockType.ElseIfBlock, this, _g1542._g1553(line)));
+												this._g2283.Push(new BlockState(BlockType.ElseIfBlock, this, StringHelper.GetLeadingWhitespace(line)));
 											}
-											else if (Copyright_LorriVik_g851._g868(line))
+											else if (Copyright_LorriVik_g851.IsForStatement(line))
 											{
 												CodeBlockHelper.AddMissingBraces(lines, lineIndex);
 												this._g2278 = true;
@@ -382,7 +385,7 @@ namespace JavaToCPlusLogic
 												// three-part loop. Without one, the header is a
 												// for-each.
 												int openParen = line.IndexOf('(');
-												if (_g1542.Copyright_LorriVik_g1581(BracketHelper.GetBracketContents(line, openParen), ';', 0) > -1)
+												if (StringHelper.IndexOfCode(BracketHelper.GetBracketContents(line, openParen), ';', 0) > -1)
 												{
 													this.ConvertForLoop(ref line, lines, lineIndex);
 												}
@@ -391,10 +394,10 @@ namespace JavaToCPlusLogic
 													this.ConvertForEachLoop(ref line, lines, lineIndex);
 												}
 
-												var forBlock = new BlockState(BlockType.ForBlock, this, _g1542._g1553(line));
+												var forBlock = new BlockState(BlockType.ForBlock, this, StringHelper.GetLeadingWhitespace(line));
 												this._g2283.Push(forBlock);
 											}
-											else if (Copyright_LorriVik_g851._g869(line, out bool isWhileLoop, out bool isDoWhileEnd))
+											else if (BlockFinder.IsWhileStatement(line, out bool isWhileLoop, out bool isDoWhileEnd))
 											{
 												this._g2278 = true;
 												if (isWhileLoop)
@@ -406,16 +409,16 @@ namespace JavaToCPlusLogic
 													// gets a body line of its own.
 													if (line.EndsWith(';'))
 													{
-														lines.Insert(lineIndex + 1, _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + ";");
+														lines.Insert(lineIndex + 1, StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString + ";");
 														line = line.TrimEnd(';');
 													}
 
 													CodeBlockHelper.AddMissingBraces(lines, lineIndex);
 
 													string whileCondition;
-													_g643._g744(line, out whileCondition);
+													_g643.GetIteratorIncrement(line, out whileCondition);
 
-													BlockState whileBlock = new BlockState(BlockType.WhileBlock, whileCondition, this, _g1542._g1553(line));
+													BlockState whileBlock = new BlockState(BlockType.WhileBlock, whileCondition, this, StringHelper.GetLeadingWhitespace(line));
 													_g2195.Copyright_LorriVik_g2196(ref line, lines, lineIndex);
 													this._g2283.Push(whileBlock);
 												}
@@ -431,7 +434,7 @@ namespace JavaToCPlusLogic
 													}
 												}
 											}
-											else if (_g1542._g1558(line, 0, Keywords.Return, true, true))
+											else if (StringHelper.StartsWithAt(line, 0, Keywords.Return, true, true))
 											{
 												if (this.returnType != null)
 												{
@@ -445,21 +448,21 @@ namespace JavaToCPlusLogic
 														// as it is.
 														if (this.returnType.ConvertValue(ref returnValue, false))
 														{
-															line = _g1542._g1553(line) + Keywords.Return + " " + returnValue + ";";
+															line = StringHelper.GetLeadingWhitespace(line) + Keywords.Return + " " + returnValue + ";";
 														}
 													}
 												}
 											}
-											else if (_g1542._g1558(line, 0, Keywords.Catch, true, true))
+											else if (StringHelper.StartsWithAt(line, 0, Keywords.Catch, true, true))
 											{
 												this.ConvertCatch(ref line);
 
-												this._g2283.Push(new BlockState(BlockType.CatchBlock, this, _g1542._g1553(line)));
+												this._g2283.Push(new BlockState(BlockType.CatchBlock, this, StringHelper.GetLeadingWhitespace(line)));
 											}
-											else if (_g1542._g1558(line, 0, Keywords.Case, true, true))
+											else if (StringHelper.StartsWithAt(line, 0, Keywords.Case, true, true))
 											{
 												this._g2278 = true;
-												_g643._g658(line, lines, lineIndex, ref currentIndex);
+												_g643.WrapCaseSectionInBraces(line, lines, lineIndex, ref currentIndex);
 												this.CheckCasePattern(ref line);
 
 												if (this._g2283.Count > 0)
@@ -467,10 +470,10 @@ namespace JavaToCPlusLogic
 													this._g2283.Peek().ProcessCaseLine(ref line, this, lines, lineIndex, ref openCaseBrace);
 												}
 											}
-											else if (_g1542._g1558(line, 0, Keywords.Switch, true, true))
+											else if (StringHelper.StartsWithAt(line, 0, Keywords.Switch, true, true))
 											{
 												this._g2278 = true;
-												BlockState switchBlock = new BlockState(BlockType.SwitchBlock, this, _g1542._g1553(line));
+												BlockState switchBlock = new BlockState(BlockType.SwitchBlock, this, StringHelper.GetLeadingWhitespace(line));
 												this._g2283.Push(switchBlock);
 												switchBlock.ProcessSwitchLine(ref line, lines, lineIndex);
 
@@ -501,24 +504,24 @@ namespace JavaToCPlusLogic
 												this.pendingLabel = line.TrimEnd(':').TrimEnd();
 												return;
 											}
-											else if (_g1542._g1558(line, 0, Keywords.Break + " ", true, true))
+											else if (StringHelper.StartsWithAt(line, 0, Keywords.Break + " ", true, true))
 											{
 												// A labelled jump becomes a goto. The keyword is
 												// replaced, and a fixed suffix, different for each
 												// of the two keywords, is appended to the label
 												// before the ';'.
-												line = _g1542._g1575(line, Keywords.Break, "goto", false, true);
-												line = line.TrimEnd(';').TrimEnd() + _g1090._g1132 + ";";
+												line = StringHelper.ReplaceWord(line, Keywords.Break, "goto", false, true);
+												line = line.TrimEnd(';').TrimEnd() + _g1090.BreakLabelSuffix + ";";
 											}
-											else if (_g1542._g1558(line, 0, Keywords.Continue + " ", true, true))
+											else if (StringHelper.StartsWithAt(line, 0, Keywords.Continue + " ", true, true))
 											{
-												line = _g1542._g1575(line, Keywords.Continue, "goto", false, true);
-												line = line.TrimEnd(';').TrimEnd() + _g1090.Copyright_LorriVik_g1131 + ";";
+												line = StringHelper.ReplaceWord(line, Keywords.Continue, "goto", false, true);
+												line = line.TrimEnd(';').TrimEnd() + _g1090.ContinueLabelSuffix + ";";
 											}
-											else if (_g1542._g1558(line, 0, "synchronized", true, true))
+											else if (StringHelper.StartsWithAt(line, 0, "synchronized", true, true))
 											{
 												this._g2278 = true;
-												var lockBlock = new BlockState(BlockType.LockBlock, this, _g1542._g1553(line));
+												var lockBlock = new BlockState(BlockType.LockBlock, this, StringHelper.GetLeadingWhitespace(line));
 												this._g2283.Push(lockBlock);
 
 												// With the option on, a scoped_lock becomes the
@@ -527,10 +530,10 @@ namespace JavaToCPlusLogic
 												// LockBlock pushed above is popped by the matching
 												// '}'. A lock target of this becomes the lock field,
 												// or lock_object when none is known.
-												if (Options._g753.Copyright_LorriVik_g776)
+												if (Options.CPlusOptions._g776)
 												{
 													int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
-													if (braceIndex > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true))
+													if (braceIndex > -1 && StringHelper.StartsWithAt(lines[braceIndex], 0, '{', true))
 													{
 														int openParen = line.IndexOf('(');
 														int closeParen = BracketHelper.FindClosingBracket(line, openParen);
@@ -539,7 +542,7 @@ namespace JavaToCPlusLogic
 															string lockTarget = BracketHelper.GetBracketContents(line, openParen, closeParen);
 															if (lockTarget == Keywords.ThisKeyword)
 															{
-																string lockField = _g643._g668;
+																string lockField = _g643.SingleClassGenericParameter;
 																if (lockField.Length > 0)
 																{
 																	lockTarget = lockField;
@@ -553,11 +556,11 @@ namespace JavaToCPlusLogic
 															string lockIndent;
 															if (splitHeaderAndSource)
 															{
-																lockIndent = _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
+																lockIndent = StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString + Indentation.IndentString;
 															}
 															else
 															{
-																lockIndent = _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
+																lockIndent = StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString;
 															}
 
 															lines.Insert(braceIndex + 1, lockIndent + "std::scoped_lock<std::mutex> lock(" + lockTarget + ");");
@@ -567,17 +570,17 @@ namespace JavaToCPlusLogic
 												}
 												else
 												{
-													Copyright_LorriVik_g1316._g1338(ConversionIssue.MultithreadLocking);
+													ConversionNotes.Add(ConversionIssue.MultithreadLocking);
 												}
 											}
-											else if (_g1542._g1558(line, 0, Keywords.Try, true, true) && StringExtensions.StartsWithOrdinal(StringExtensions.RemoveSpaces(line), Keywords.Try + "("))
+											else if (StringHelper.StartsWithAt(line, 0, Keywords.Try, true, true) && StringExtensions.StartsWithOrdinal(StringExtensions.RemoveSpaces(line), Keywords.Try + "("))
 											{
 												this._g2278 = true;
 												if (CodeBlockHelper.HasBlock(line, lines, lineIndex))
 												{
 													this.ConvertTryWithResources(line, lines, lineIndex, out string resourceCode, out bool _);
 
-													BlockState tryBlock = new BlockState(BlockType.TryWithResourceManagementBlock, this, _g1542._g1553(line));
+													BlockState tryBlock = new BlockState(BlockType.TryWithResourceManagementBlock, this, StringHelper.GetLeadingWhitespace(line));
 													this._g2283.Push(tryBlock);
 													tryBlock.WaitForClosingBrace();
 
@@ -585,7 +588,7 @@ namespace JavaToCPlusLogic
 													// try line itself is never written.
 													// ConvertTryWithResources has already rewritten the
 													// following lines.
-													Copyright_LorriVik_g1316.Copyright_LorriVik_g1331(this._g2282);
+													ConversionNotes.CollectStatementResults(this._g2282);
 													if (resourceCode.Length > 0)
 													{
 														this._g2282.Append(resourceCode);
@@ -611,16 +614,16 @@ namespace JavaToCPlusLogic
 												_g370.Copyright_LorriVik_g371(ref line, usingNamespace);
 											}
 
-											if (_g643._g699(ref line))
+											if (_g643.CommentOutBaseClose(ref line))
 											{
 												goto WriteLine;
 											}
 
-											HardCodedSolutions.ConvertSystemOutPrintf(ref line, this.typeMappings._g418);
+											HardCodedSolutions.ConvertSystemOutPrintf(ref line, this.typeMappings.ImportsSystemAll);
 											this.ConvertGenericCreations(ref line);
 										}
 
-										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
+										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
 										{
 											bool isUnsupportedReference;
 											this.ConvertMethodReferences(ref line, out isUnsupportedReference);
@@ -629,53 +632,53 @@ namespace JavaToCPlusLogic
 												goto WriteLine;
 											}
 
-											HardCodedSolutions.ConvertSystemOutPrint(ref line, this.typeMappings._g418);
-											HardCodedSolutions.ConvertSystemInRead(ref line, this.typeMappings._g418, isDeclaration, this._g2282);
+											HardCodedSolutions.ConvertSystemOutPrint(ref line, this.typeMappings.ImportsSystemAll);
+											HardCodedSolutions.ConvertSystemInRead(ref line, this.typeMappings.ImportsSystemAll, isDeclaration, this._g2282);
 											HardCodedSolutions.ConvertStringFormat(ref line);
-											HardCodedSolutions.ConvertCharacterMethods(ref line, this.typeMappings._g424);
+											HardCodedSolutions.ConvertCharacterMethods(ref line, this.typeMappings.ImportsCharacterAll);
 											// A property cannot be passed by ref, so the flag goes
 											// through a local and is then written back.
 											bool flag = this.Copyright_LorriVik_g2286;
-											HardCodedSolutions.ConvertMathMethods(ref line, this.typeMappings._g422, this._g2284, ref flag);
+											HardCodedSolutions.ConvertMathMethods(ref line, this.typeMappings.ImportsMathAll, this._g2284, ref flag);
 											this.Copyright_LorriVik_g2286 = flag;
 											HardCodedSolutions.ConvertSizeConstantsAndSystemMethods(ref line);
 										}
 
-										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration || lineType == StatementCategory.StandardMethodHeader || lineType == StatementCategory.ConstructorMethodHeader)
+										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration || lineType == _g1087.StandardMethodHeader || lineType == _g1087.ConstructorMethodHeader)
 										{
 											ImportManager.ApplyToLine(ref line, isDeclaration);
 										}
 
-										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
+										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
 										{
 											this.ConvertUnsignedRightShift(ref line);
 											this.ConvertEnumMethods(ref line);
 											HardCodedSolutions.ConvertFileMethods(ref line);
 										}
 
-										_g643._g704(ref line);
+										_g643.ParenthesizeNewExpressions(ref line);
 										if (!isSubLine)
 										{
-											_g817._g825(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, lineType == StatementCategory.StandardMethodHeader || lineType == StatementCategory.ConstructorMethodHeader);
+											CodeMap.CollectTypeMapIncludes(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, lineType == StatementCategory.StandardMethodHeader || lineType == StatementCategory.ConstructorMethodHeader);
 										}
 
-										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
+										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
 										{
 											OtherReplacements.ConvertGenericArguments(ref line);
 											OtherReplacements.ReplaceInstanceOf(ref line, lines, lineIndex, this);
-											if (_g1542.Copyright_LorriVik_g1581(line, ".class", 0, true) > -1)
+											if (StringHelper.IndexOfCode(line, ".class", 0, true) > -1)
 											{
-												Copyright_LorriVik_g1316._g1338(ConversionIssue.NoEquivalentToClassMethod);
+												ConversionNotes.Add(ConversionIssue.NoEquivalentToClassMethod);
 											}
 
 											OtherReplacements.ConvertCasts(ref line);
 											this.ParenthesizeCasts(ref line);
 										}
 
-										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
+										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
 										{
 											string className = EnclosingTypes.Instance.CurrentClassName();
-											ElvaLin_g2456._g2420._g2478(ref line, className, isDeclaration);
+											Copyright_LorriVik_g2456._g2420._g2478(ref line, className, isDeclaration);
 											// Each of these passes may clear the line to show it
 											// has been consumed. Nothing is written then, not even
 											// an empty line.
@@ -684,19 +687,19 @@ namespace JavaToCPlusLogic
 												return;
 											}
 
-											ElvaLin_g2456._g2420._g2480(ref line, className, isDeclaration);
+											Copyright_LorriVik_g2456._g2420._g2480(ref line, className, isDeclaration);
 											if (line.Length == 0)
 											{
 												return;
 											}
 
-											ElvaLin_g2456._g2420._g2482(ref line, className, isDeclaration);
+											Copyright_LorriVik_g2456._g2420._g2482(ref line, className, isDeclaration);
 											if (line.Length == 0)
 											{
 												return;
 											}
 
-											if (lineType == StatementCategory.MethodLogic)
+											if (lineType == _g1087.MethodLogic)
 											{
 												ElvaLin_g2456._g2420.ElvaLin_g2481(ref line, className, isDeclaration);
 												if (line.Length == 0)
@@ -707,24 +710,24 @@ namespace JavaToCPlusLogic
 
 											ElvaLin_g2456._g2420.AddOuterInstanceArguments(ref line, false);
 											ElvaLin_g2456._g2420.ReplaceOuterThis(ref line, false);
-											ElvaLin_g2456._g2420._g2474(ref line, className, isDeclaration);
-											ElvaLin_g2456._g2420._g2475(ref line, className, isDeclaration);
+											Copyright_LorriVik_g2456._g2420._g2474(ref line, className, isDeclaration);
+											Copyright_LorriVik_g2456._g2420._g2475(ref line, className, isDeclaration);
 											ElvaLin_g2456._g2420.ElvaLin_g2476(ref line, isDeclaration);
-											ElvaLin_g2456._g2420._g2477(ref line, className, isDeclaration);
+											Copyright_LorriVik_g2456._g2420._g2477(ref line, className, isDeclaration);
 										}
 
-										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
+										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
 										{
 											HardCodedSolutions.ConvertUtilityMethods(ref line);
 										}
 
 										JavaTypeInfo.ApplyKnownReturnTypes(ref line, isDeclaration);
 										HardCodedSolutions.ConvertStringMethods(ref line);
-										_g643._g693(ref line);
+										_g643.ConvertMemberAccessOperators(ref line);
 									}
 
 									OtherReplacements.ConvertTypeName(ref line);
-									if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
+									if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
 									{
 										_g1073._g1084(ref line);
 										this.ConvertNewExpressions(ref line);
@@ -734,28 +737,28 @@ namespace JavaToCPlusLogic
 									ElvaLin_g2456._g2420.RevertTypeRenames(ref line, this._g2280);
 									HardCodedSolutions.ConvertParseAndValueOf(ref line);
 
-									if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
+									if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
 									{
-										_g643._g678(ref line);
+										_g643.ConvertThisIndexer(ref line);
 										if (!isSubLine)
 										{
-											_g643._g725(ref line, this.inConstructor);
+											_g643.ConvertThisToSharedFromThis(ref line, this.inConstructor);
 										}
 									}
 
 									// Both spellings of a wildcard type argument are caught, with
 									// and without a space after '<'.
-									if (_g1542.Copyright_LorriVik_g1581(line, "<?", 0, true) > -1 || _g1542.Copyright_LorriVik_g1581(line, "< ?", 0, true) > -1)
+									if (StringHelper.IndexOfCode(line, "<?", 0, true) > -1 || StringHelper.IndexOfCode(line, "< ?", 0, true) > -1)
 									{
-										Copyright_LorriVik_g1316._g1338(ConversionIssue.WildcardGenerics);
+										ConversionNotes.Add(ConversionIssue.WildcardGenerics);
 									}
 
 									if (!isSubLine)
 									{
-										_g643._g679(ref line);
+										_g643.ConvertBaseReferences(ref line);
 									}
 
-									ElvaLin_g2456._g2420._g2484(ref line);
+									Copyright_LorriVik_g2456._g2420._g2484(ref line);
 								}
 							}
 						}
@@ -766,18 +769,18 @@ namespace JavaToCPlusLogic
 				// handling but are still appended below.
 				WriteLine: if (line.Trim().Length > 1)
 				{
-					if (_g1542._g1558(line, 0, CommentHelper.MultiLineCommentStart, true, true))
+					if (StringHelper.StartsWithAt(line, 0, CommentHelper.MultiLineCommentStart, true, true))
 					{
-						if (_g1542._g1558(line, 0, CommentHelper.MultiLineCommentStart + "static_assert", true, true))
+						if (StringHelper.StartsWithAt(line, 0, CommentHelper.MultiLineCommentStart + "static_assert", true, true))
 						{
 							this._g2284._g237();
 						}
 					}
 					else
 					{
-						if (Options._g753._g814)
+						if (Options.CPlusOptions.UseSmartPointers)
 						{
-							_g643._g723(ref line, this._g2284);
+							_g643.ConvertPointersToSharedPointers(ref line, this._g2284);
 						}
 						else
 						{
@@ -785,19 +788,19 @@ namespace JavaToCPlusLogic
 						}
 
 						this._g2284.AddIncludesFor(line);
-						bool isTypeHeader = lineType == StatementCategory.ClassHeader || lineType == StatementCategory.InterfaceHeader;
-						_g643._g700(ref line, _g1090._g1122(lineType), isTypeHeader, false, false, false, this._g2282, ref this.currentAccessModifier);
+						bool isTypeHeader = lineType == _g1087.ClassHeader || lineType == _g1087.InterfaceHeader;
+						_g643.ProcessAccessModifier(ref line, _g1090.IsInterfaceType(lineType), isTypeHeader, false, false, false, this._g2282, ref this.currentAccessModifier);
 					}
 				}
 
 				if (!isSubLine)
 				{
-					Copyright_LorriVik_g1316.Copyright_LorriVik_g1331(this._g2282);
+					ConversionNotes.CollectStatementResults(this._g2282);
 				}
 
-				// _g2245._g2250 may write the line itself. Otherwise lines are joined with CRLF,
+				// LambdaConverter.ExpandLambdas may write the line itself. Otherwise lines are joined with CRLF,
 				// and the first line in an empty builder gets no leading break.
-				if (!_g2245._g2250(ref line, this, splitHeaderAndSource))
+				if (!LambdaConverter.ExpandLambdas(ref line, this, splitHeaderAndSource))
 				{
 					if (this._g2282.Length == 0)
 					{
@@ -840,12 +843,12 @@ namespace JavaToCPlusLogic
 				{
 					this.PopBlock(lines, lineIndex, false, out _, out _, out _, out _, out restoreHeaderBuilder);
 
-					ElvaLin_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
+					Copyright_LorriVik_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
 				}
 
-				// When _g5._g14 is set and no further line follows, an open method or constructor
+				// When ConversionSettings.IsSnippetConversion is set and no further line follows, an open method or constructor
 				// that is the only block left is closed here with '}'.
-				if (lineType == StatementCategory.MethodLogic && !isSubLine && _g5._g14 && ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1) == -1)
+				if (lineType == StatementCategory.MethodLogic && !isSubLine && ConversionSettings.IsSnippetConversion && ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1) == -1)
 				{
 					if (this._g2278 && this._g2283.Count == 1 && (this._g2283.Peek().State == BlockType.MethodBlock || this._g2283.Peek().State == BlockType.ConstructorBlock))
 					{
@@ -860,7 +863,7 @@ namespace JavaToCPlusLogic
 			}
 			catch (Exception ex)
 			{
-				Copyright_LorriVik_g1316._g1347(this._g2282, isSubLine, ex);
+				ConversionNotes.WriteException(this._g2282, isSubLine, ex);
 			}
 
 			if (splitHeaderAndSource && isMethodHeader && !isSubLine)
@@ -907,7 +910,7 @@ namespace JavaToCPlusLogic
 			this.hasOverrideAnnotation = false;
 			this.returnType = null;
 			this.inConstructor = false;
-			_g537._g540(this._g2282, this._g2283.Count + 1);
+			ConversionLifecycle.Finish(this._g2282, this._g2283.Count + 1);
 			EnclosingTypes.Instance.ClearMethodTypeParameters();
 			AnonymousInnerClassConverter.InsertConvertedClasses(lines, ref lineIndex);
 		}
@@ -915,7 +918,7 @@ namespace JavaToCPlusLogic
 		private void ConvertMethodHeader(ref string line, List<string> lines, int lineIndex, ref bool splitHeaderAndSource, bool splitByDefault, ref bool isMethodHeader, ref string templateDeclaration)
 		{
 			this._g2278 = true;
-			this.isStaticMember = _g1542._g1584(line, Keywords.Static, 0, true) > -1;
+			this.isStaticMember = StringHelper.IndexOfWord(line, Keywords.Static, 0, true) > -1;
 			this.inConstructor = false;
 			this.catchCounter = 0;
 
@@ -924,15 +927,15 @@ namespace JavaToCPlusLogic
 			// res;" is skipped when "res.close();" is present. insertIndex advances with each
 			// insert, so the statements keep the list's order.
 			bool isCloseMethod = false;
-			if (_g643._g674 && line.Contains("void close()"))
+			if (_g643.DestructorGenerated && line.Contains("void close()"))
 			{
 				isCloseMethod = true;
-				if (_g643._g664 && EnclosingTypes.Instance.ClassDepth > 0)
+				if (_g643.ShouldGenerateDestructor && EnclosingTypes.Instance.ClassDepth > 0)
 				{
 					int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
-					if (braceIndex > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true))
+					if (braceIndex > -1 && StringHelper.StartsWithAt(lines[braceIndex], 0, '{', true))
 					{
-						string bodyIndent = _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
+						string bodyIndent = StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString;
 						int insertIndex = braceIndex;
 
 						IReadOnlyList<string> deleteStatements = ElvaLin_g2456._g2420.ElvaLin_g661;
@@ -963,7 +966,7 @@ namespace JavaToCPlusLogic
 
 			// _g665 is tried only while CurrentTypeFlagged is unset. If it returns false, FlagCurrentType still runs
 			// through the second check.
-			if (!EnclosingTypes.Instance.CurrentTypeFlagged && _g643._g665(this._g2282, ref this.currentAccessModifier, _g1542._g1553(line)))
+			if (!EnclosingTypes.Instance.CurrentTypeFlagged && _g643.AppendDestructor(this._g2282, ref this.currentAccessModifier, StringHelper.GetLeadingWhitespace(line)))
 			{
 				EnclosingTypes.Instance.FlagCurrentType();
 			}
@@ -977,18 +980,18 @@ namespace JavaToCPlusLogic
 			bool isSynchronized;
 			int methodFlags;
 			_g177 returnTypeInfo;
-			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out isSynchronized, out methodFlags, false, out returnTypeInfo, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, isCloseMethod);
+			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out isSynchronized, out methodFlags, false, out returnTypeInfo, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, isCloseMethod);
 
 			// A templated method stays in the header, because C++ needs a template's definition
 			// wherever it is used. Otherwise the option may keep the method in the header, or the
 			// split falls back to splitByDefault.
-			if (Options._g753._g810)
+			if (Options.CPlusOptions.KeepTemplateMethodImplementationsWithinHeaderFiles)
 			{
 				if (templateDeclaration.Length > 0)
 				{
 					splitHeaderAndSource = false;
 				}
-				else if (Options._g753._g808 && EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
+				else if (Options.CPlusOptions.KeepTemplateClassImplementationsWithinHeaderFiles && EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
 				{
 					splitHeaderAndSource = false;
 				}
@@ -998,22 +1001,22 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			string methodName = _g1090._g1127(line);
+			string methodName = _g1090.GetMethodName(line);
 			bool isMainWithArgs = false;
 
 			// Only a single parameter already converted to array<std::wstring> qualifies. With the
 			// option on, main takes std::vector<std::wstring> &args, and _g355._g360 is informed.
-			if (this.isStaticMember && methodName == "main" && _g1542._g1558(line, 0, "public static void main(", true, true))
+			if (this.isStaticMember && methodName == "main" && StringHelper.StartsWithAt(line, 0, "public static void main(", true, true))
 			{
 				int openParen = line.IndexOf('(');
 				int closeParen = BracketHelper.FindClosingBracket(line, openParen);
 				if (closeParen > -1)
 				{
 					string parameters = BracketHelper.GetBracketContents(line, openParen);
-					if (parameters.Length > 0 && _g1542._g1578(parameters, ',', false).Count == 1 && StringExtensions.StartsWithOrdinal(parameters, "array<std::wstring>"))
+					if (parameters.Length > 0 && StringHelper.SplitTopLevel(parameters, ',', false).Count == 1 && StringExtensions.StartsWithOrdinal(parameters, "array<std::wstring>"))
 					{
 						isMainWithArgs = true;
-						if (Options._g753._g759)
+						if (Options.CPlusOptions._g759)
 						{
 							string argsName = IdentifierHelper.GetQualifiedIdentifierBackwards(parameters, -1);
 							string newParameters = "std::vector<std::wstring> &" + argsName;
@@ -1027,21 +1030,21 @@ namespace JavaToCPlusLogic
 			// A main with arguments keeps its name, since C++ starts a program at main.
 			if (!isMainWithArgs && ElvaLin_g2456._g2420.TryGetCurrentMethodAlias(out string newName, out NameConflictKind renameKind))
 			{
-				if (renameKind != default(NameConflictKind))
+				if (renameKind != default(_g2455))
 				{
-					ElvaLin_g2456._g2420._g2483(methodName, renameKind);
+					Copyright_LorriVik_g2456._g2420._g2483(methodName, renameKind);
 				}
 
-				line = _g1542._g1577(line, methodName, newName, false, true);
+				line = StringHelper.ReplaceWord(line, methodName, newName, false, true);
 				methodName = newName;
 			}
 
 			if (returnTypeInfo != null)
 			{
-				string typeText = returnTypeInfo._g178, typeName = returnTypeInfo.Copyright_LorriVik_g156, typeGenerics = returnTypeInfo._g157;
-				if (Options._g753._g804 && typeText.Length > 0)
+				string typeText = returnTypeInfo.ArraySuffix, typeName = returnTypeInfo.TypeName, typeGenerics = returnTypeInfo.TypeArguments;
+				if (Options.CPlusOptions.UseVectorsForArrays && typeText.Length > 0)
 				{
-					_g643.Copyright_LorriVik_g716(ref typeText, ref typeName, ref typeGenerics);
+					_g643.ConvertArrayToVector(ref typeText, ref typeName, ref typeGenerics);
 				}
 
 				this.returnType = new IdentifierType(typeName, typeGenerics, typeText);
@@ -1062,7 +1065,7 @@ namespace JavaToCPlusLogic
 					line = line.Substring(0, line.Length - " override".Length);
 				}
 
-				Copyright_LorriVik_g1316._g1338(ConversionIssue.Finalizer);
+				ConversionNotes.Add(ConversionIssue.Finalizer);
 			}
 			else
 			{
@@ -1072,7 +1075,7 @@ namespace JavaToCPlusLogic
 			// A static member drops final, because C++ accepts final only on virtual members.
 			if (this.isStaticMember)
 			{
-				line = _g1542._g1577(line, Keywords.Final + " ", "", false, true);
+				line = StringHelper.ReplaceWord(line, Keywords.Final + " ", "", false, true);
 			}
 			else if (!isFinalizer && !line.Contains("public ~") && !line.Contains("virtual ~"))
 			{
@@ -1083,7 +1086,7 @@ namespace JavaToCPlusLogic
 			isMethodHeader = true;
 			// The value stored here is passed to _g643 for the lines later written to the source
 			// builder.
-			this._g2285 = _g1542._g1553(line);
+			this._g2285 = StringHelper.GetLeadingWhitespace(line);
 
 			if (isSynchronized)
 			{
@@ -1092,19 +1095,19 @@ namespace JavaToCPlusLogic
 				this.ConvertSynchronizedMethod(lines, lineIndex);
 			}
 
-			var methodBlock = new BlockState(BlockType.MethodBlock, this, _g1542._g1553(line));
+			var methodBlock = new BlockState(BlockType.MethodBlock, this, StringHelper.GetLeadingWhitespace(line));
 			this._g2283.Push(methodBlock);
 		}
 
 		private void ConvertConstructorHeader(ref string line, List<string> lines, int lineIndex, ref bool splitHeaderAndSource, bool splitByDefault, ref bool isMethodHeader, ref string comment, ref string templateDeclaration, ref string initializerList)
 		{
 			this._g2278 = true;
-			this.isStaticMember = _g1542._g1584(line, Keywords.Static, 0, true) > -1;
+			this.isStaticMember = StringHelper.IndexOfWord(line, Keywords.Static, 0, true) > -1;
 			this.inConstructor = true;
 			this.returnType = null;
 			this.catchCounter = 0;
 
-			if (!EnclosingTypes.Instance.CurrentTypeFlagged && _g643._g665(this._g2282, ref this.currentAccessModifier, _g1542._g1553(line)))
+			if (!EnclosingTypes.Instance.CurrentTypeFlagged && _g643.AppendDestructor(this._g2282, ref this.currentAccessModifier, StringHelper.GetLeadingWhitespace(line)))
 			{
 				EnclosingTypes.Instance.FlagCurrentType();
 			}
@@ -1115,15 +1118,15 @@ namespace JavaToCPlusLogic
 			}
 
 			EnclosingTypes.Instance.SetMethodTypeParameters(line);
-			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, true, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
+			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, true, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
 
-			if (Options._g753._g810)
+			if (Options.CPlusOptions.KeepTemplateMethodImplementationsWithinHeaderFiles)
 			{
 				if (templateDeclaration.Length > 0)
 				{
 					splitHeaderAndSource = false;
 				}
-				else if (Options._g753._g808 && EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
+				else if (Options.CPlusOptions.KeepTemplateClassImplementationsWithinHeaderFiles && EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
 				{
 					splitHeaderAndSource = false;
 				}
@@ -1133,19 +1136,19 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			string constructorName = _g1090._g1127(line);
+			string constructorName = _g1090.GetMethodName(line);
 			string baseInitializer = "";
 			bool callsThis = false;
 
-			if (EnclosingTypes.Instance.CurrentClassName() != _g643._g719)
+			if (EnclosingTypes.Instance.CurrentClassName() != _g643.StaticConstructorClassName)
 			{
 				if (IdiomaticNaming.TryConvertTypeName(constructorName, out string newName))
 				{
-					line = _g1542._g1577(line, constructorName, newName, false, true);
+					line = StringHelper.ReplaceWord(line, constructorName, newName, false, true);
 				}
 
 				int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
-				if (braceIndex > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true))
+				if (braceIndex > -1 && StringHelper.StartsWithAt(lines[braceIndex], 0, '{', true))
 				{
 					bool needsOuterInstance = !this.isStaticMember && EnclosingTypes.Instance.IsNestedNonStaticType;
 
@@ -1159,9 +1162,9 @@ namespace JavaToCPlusLogic
 						// so it only gets the FlexibleConstructorBody note.
 						for (int i = firstStatementIndex + 1; i < closingBraceIndex; i++)
 						{
-							if (_g1542._g1558(lines[i], 0, "this(", true, true) || _g1542._g1558(lines[i], 0, "base(", true, true))
+							if (StringHelper.StartsWithAt(lines[i], 0, "this(", true, true) || StringHelper.StartsWithAt(lines[i], 0, "base(", true, true))
 							{
-								Copyright_LorriVik_g1316._g1340(lines, i, ConversionIssue.FlexibleConstructorBody);
+								ConversionNotes.Insert(lines, i, ConversionIssue.FlexibleConstructorBody);
 								break;
 							}
 						}
@@ -1173,11 +1176,11 @@ namespace JavaToCPlusLogic
 					string bodyIndent;
 					if (firstStatement == "}")
 					{
-						bodyIndent = _g1542._g1553(lines[firstStatementIndex]) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
+						bodyIndent = StringHelper.GetLeadingWhitespace(lines[firstStatementIndex]) + Indentation.IndentString;
 					}
 					else
 					{
-						bodyIndent = _g1542._g1553(lines[firstStatementIndex]);
+						bodyIndent = StringHelper.GetLeadingWhitespace(lines[firstStatementIndex]);
 					}
 
 					callsThis = StringExtensions.StartsWithOrdinal(firstStatement, "this(");
@@ -1188,7 +1191,7 @@ namespace JavaToCPlusLogic
 					{
 						insertIndex = firstStatementIndex;
 
-						bool hasLambda = _g1542.Copyright_LorriVik_g1581(firstStatement, "->", 0, true) > -1;
+						bool hasLambda = StringHelper.IndexOfCode(firstStatement, "->", 0, true) > -1;
 						bool hasAnonymousClass = !hasLambda && AnonymousInnerClassConverter.IsAnonymousClassStart(firstStatement, lines, firstStatementIndex, out _, out _, out _, out _, out _);
 						if (hasLambda || hasAnonymousClass)
 						{
@@ -1201,13 +1204,13 @@ namespace JavaToCPlusLogic
 							{
 								if (EnclosingTypes.Instance.CurrentClassName().Length > 0)
 								{
-									firstStatement = _g1542._g1577(firstStatement, Keywords.ThisKeyword, EnclosingTypes.Instance.CurrentClassName(), false, true);
+									firstStatement = StringHelper.ReplaceWord(firstStatement, Keywords.ThisKeyword, EnclosingTypes.Instance.CurrentClassName(), false, true);
 									lines[firstStatementIndex] = firstStatement;
 								}
 							}
 							else if (callsBase && EnclosingTypes.Instance.ScopeFullName.Length > 0)
 							{
-								firstStatement = _g1542._g1577(firstStatement, "base", EnclosingTypes.Instance.ScopeParentName, false, true);
+								firstStatement = StringHelper.ReplaceWord(firstStatement, "base", EnclosingTypes.Instance.ScopeParentName, false, true);
 								lines[firstStatementIndex] = firstStatement;
 							}
 						}
@@ -1231,7 +1234,7 @@ namespace JavaToCPlusLogic
 
 							if (EnclosingTypes.Instance.CurrentClassName().Length == 0)
 							{
-								Copyright_LorriVik_g1316._g1338(ConversionIssue.NoCurrentClassCanBeDetermined);
+								ConversionNotes.Add(ConversionIssue.NoCurrentClassCanBeDetermined);
 								if (comment.Length > 0)
 								{
 									comment = comment + " - " + firstStatement;
@@ -1243,8 +1246,8 @@ namespace JavaToCPlusLogic
 							}
 							else
 							{
-								firstStatement = _g2259._g2263(firstStatement, true, this, false);
-								firstStatement = _g1542._g1577(firstStatement, Keywords.ThisKeyword, EnclosingTypes.Instance.CurrentClassName(), false, true);
+								firstStatement = MainPass.Convert(firstStatement, true, this, false);
+								firstStatement = StringHelper.ReplaceWord(firstStatement, Keywords.ThisKeyword, EnclosingTypes.Instance.CurrentClassName(), false, true);
 								CommentHelper.Remove(ref firstStatement, out string statementComment);
 
 								if (comment.Length > 0)
@@ -1268,25 +1271,25 @@ namespace JavaToCPlusLogic
 						{
 							if (needsOuterInstance)
 							{
-								_g179 outerInfo = ElvaLin_g2456._g2420.GetBaseType(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
+								TypeReference outerInfo = ElvaLin_g2456._g2420.GetBaseType(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
 								if (outerInfo != null)
 								{
 									int openParen = firstStatement.IndexOf('(');
 									string arguments = firstStatement.Substring(openParen);
 
-									if (!_g1542._g1558(arguments, 1, "outerInstance", true, true))
+									if (!StringHelper.StartsWithAt(arguments, 1, "outerInstance", true, true))
 									{
 										// The arguments are wrapped in a throwaway "x = new ..."
 										// expression so the rewrite used for new expressions can
 										// adjust them. Only the text from the first '(' onward is
 										// kept and placed after base.
-										string newExpression = "x = new " + outerInfo._g182 + outerInfo._g183 + arguments;
+										string newExpression = "x = new " + outerInfo.Name + outerInfo.TypeArguments + arguments;
 										ElvaLin_g2456._g2420.AddOuterInstanceArguments(ref newExpression, false);
 										int newExpressionParen = newExpression.IndexOf('(');
 
 										if (newExpressionParen > -1)
 										{
-											firstStatement = _g1542._g1553(firstStatement) + "base" + newExpression.Substring(newExpressionParen);
+											firstStatement = StringHelper.GetLeadingWhitespace(firstStatement) + "base" + newExpression.Substring(newExpressionParen);
 											lines[firstStatementIndex] = firstStatement;
 										}
 									}
@@ -1295,8 +1298,8 @@ namespace JavaToCPlusLogic
 
 							if (EnclosingTypes.Instance.ScopeFullName.Length == 0)
 							{
-								Copyright_LorriVik_g1316._g1338(ConversionIssue.NoBaseClassCanBeDetermined);
-								firstStatement = _g1542._g1577(firstStatement, "base", "super", false, true);
+								ConversionNotes.Add(ConversionIssue.NoBaseClassCanBeDetermined);
+								firstStatement = StringHelper.ReplaceWord(firstStatement, "base", "super", false, true);
 								if (comment.Length > 0)
 								{
 									comment = comment + " - " + firstStatement;
@@ -1308,8 +1311,8 @@ namespace JavaToCPlusLogic
 							}
 							else
 							{
-								firstStatement = _g2259._g2263(firstStatement, true, this, false);
-								firstStatement = _g1542._g1577(firstStatement, "base", EnclosingTypes.Instance.ScopeParentName, false, true);
+								firstStatement = MainPass.Convert(firstStatement, true, this, false);
+								firstStatement = StringHelper.ReplaceWord(firstStatement, "base", EnclosingTypes.Instance.ScopeParentName, false, true);
 								CommentHelper.Remove(ref firstStatement, out string statementComment);
 
 								if (comment.Length > 0)
@@ -1331,14 +1334,14 @@ namespace JavaToCPlusLogic
 					{
 						if (needsOuterInstance)
 						{
-							_g179 outerInfo = ElvaLin_g2456._g2420.GetBaseType(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
+							TypeReference outerInfo = ElvaLin_g2456._g2420.GetBaseType(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
 							if (outerInfo != null)
 							{
-								MiscellaneousStatements baseClassInfo = ElvaLin_g2456._g2420.FindDataTypeExact(outerInfo._g182);
-								if (baseClassInfo != null && baseClassInfo._g488)
+								MiscellaneousStatements baseClassInfo = ElvaLin_g2456._g2420.FindDataTypeExact(outerInfo.Name);
+								if (baseClassInfo != null && baseClassInfo.RequiresQualification)
 								{
-									string baseArguments = _g1073._g1078(outerInfo._g180, EnclosingTypes.Instance.OuterClassPath);
-									initializerList = " : " + outerInfo._g180 + "(" + baseArguments + ")";
+									string baseArguments = _g1073._g1078(outerInfo.SimpleName, EnclosingTypes.Instance.OuterClassPath);
+									initializerList = " : " + outerInfo.SimpleName + "(" + baseArguments + ")";
 								}
 							}
 						}
@@ -1357,14 +1360,14 @@ namespace JavaToCPlusLogic
 							string outerParameter;
 							// The outer-instance parameter is a shared_ptr when the option applies
 							// to '*'. Otherwise it is the outer type in the '*' form given by
-							// _g643._g687.
-							if (Options._g753._g815(pointerKind))
+							// _g643.PointerSpacing.
+							if (Options.CPlusOptions.UseSharedPtrFor(pointerKind))
 							{
 								outerParameter = "std::shared_ptr<" + EnclosingTypes.Instance.OuterClassPath.Replace(".", "::") + outerGenerics + "> outerInstance";
 							}
 							else
 							{
-								outerParameter = EnclosingTypes.Instance.OuterClassPath + outerGenerics + _g643._g687(pointerKind) + "outerInstance";
+								outerParameter = EnclosingTypes.Instance.OuterClassPath + outerGenerics + _g643.PointerSpacing(pointerKind) + "outerInstance";
 							}
 
 							if (parameters.Length == 0)
@@ -1380,14 +1383,14 @@ namespace JavaToCPlusLogic
 							// The assignment goes right after the brace, or after the replaced
 							// chained call. This way the outer instance is set before any other
 							// body statement.
-							lines.Insert(insertIndex, _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "this.outerInstance = outerInstance;");
+							lines.Insert(insertIndex, StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString + "this.outerInstance = outerInstance;");
 
 							ElvaLin_g2456._g2420._g2462("outerInstance", EnclosingTypes.Instance.OuterClassPath, 0, false, outerGenerics, "", false, EnclosingTypes.Instance.OuterClassPath, false, false, false, false, false);
 							MiscellaneousStatements classInfo = ElvaLin_g2456._g2420.CurrentDataType;
 
 							if (classInfo != null)
 							{
-								if (classInfo._g2508 || classInfo._g2509)
+								if (classInfo.HasFieldDeclarations || classInfo.HasInitializers)
 								{
 									insertIndex++;
 
@@ -1405,15 +1408,15 @@ namespace JavaToCPlusLogic
 							// This call is not added when the constructor delegates with
 							// this(...). The delegated-to constructor takes the same path and
 							// inserts the call itself, so adding it here would run it twice.
-							if (!callsThis && constructorInfo._g2508)
+							if (!callsThis && constructorInfo.HasFieldDeclarations)
 							{
 								insertIndex++;
-								lines.Insert(insertIndex, bodyIndent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2091 + "();");
+								lines.Insert(insertIndex, bodyIndent + Copyright_LorriVik_g2071.InitializeInstanceFieldsMethodName + "();");
 							}
 
-							if (constructorInfo._g2509)
+							if (constructorInfo.HasInitializers)
 							{
-								baseInitializer = constructorInfo._g2510;
+								baseInitializer = constructorInfo.InitializersString;
 							}
 						}
 					}
@@ -1429,7 +1432,7 @@ namespace JavaToCPlusLogic
 					// list.
 					if (closingIndex > -1 && !callsThis)
 					{
-						_g643.Copyright_LorriVik_g696(ref line, lines, lineIndex + 1, closingIndex, out string fieldInitializers);
+						_g643.BuildInitializerList(ref line, lines, lineIndex + 1, closingIndex, out string fieldInitializers);
 						if (fieldInitializers.Length > 0)
 						{
 							if (initializerList.Length > 0)
@@ -1447,11 +1450,11 @@ namespace JavaToCPlusLogic
 
 			if (this.isStaticMember)
 			{
-				line = _g1542._g1577(line, Keywords.Final + " ", "", false, true);
+				line = StringHelper.ReplaceWord(line, Keywords.Final + " ", "", false, true);
 			}
 
 			isMethodHeader = true;
-			this._g2285 = _g1542._g1553(line);
+			this._g2285 = StringHelper.GetLeadingWhitespace(line);
 
 			// The base initializer is skipped for a this(...) delegation for the same reason: a
 			// delegating initializer list holds only the delegation.
@@ -1474,7 +1477,7 @@ namespace JavaToCPlusLogic
 				line = line + initializerList;
 			}
 
-			var constructorBlock = new BlockState(BlockType.ConstructorBlock, this, _g1542._g1553(line));
+			var constructorBlock = new BlockState(BlockType.ConstructorBlock, this, StringHelper.GetLeadingWhitespace(line));
 			this._g2283.Push(constructorBlock);
 		}
 
@@ -1483,7 +1486,7 @@ namespace JavaToCPlusLogic
 			this._g2282 = sourceBuilder;
 
 			line = line.TrimStart();
-			_g643._g675(ref line);
+			_g643.RemoveMethodModifiers(ref line);
 			string classQualifier = EnclosingTypes.Instance.QualifiedTypePrefix;
 			if (line.StartsWith('~'))
 			{
@@ -1491,20 +1494,20 @@ namespace JavaToCPlusLogic
 			}
 			else
 			{
-				if (!_g1542._g1558(line, 0, EnclosingTypes.Instance.CurrentClassName() + "(", true, true))
+				if (!StringHelper.StartsWithAt(line, 0, EnclosingTypes.Instance.CurrentClassName() + "(", true, true))
 				{
-					_g643._g684(ref line);
+					_g643.QualifyNestedTypeName(ref line);
 				}
 
 				int openParen = line.IndexOf('(');
 				if (openParen > -1)
 				{
 					string methodName = IdentifierHelper.GetQualifiedIdentifierBackwards(line, openParen - 1);
-					line = _g1542._g1577(line, methodName + "(", classQualifier + methodName + "(", false, true);
+					line = StringHelper.ReplaceWord(line, methodName + "(", classQualifier + methodName + "(", false, true);
 
 					if (initializerList.Length > 0)
 					{
-						_g643._g693(ref initializerList);
+						_g643.ConvertMemberAccessOperators(ref initializerList);
 						line = line + initializerList;
 					}
 				}
@@ -1521,7 +1524,7 @@ namespace JavaToCPlusLogic
 				sourceBuilder.Append("\r\n" + templateDeclaration);
 			}
 
-			Copyright_LorriVik_g1316.Copyright_LorriVik_g1331(sourceBuilder);
+			ConversionNotes.CollectStatementResults(sourceBuilder);
 			sourceBuilder.Append("\r\n" + this.GetNamespaceIndent(this.inNamespace) + line);
 		}
 
@@ -1534,9 +1537,9 @@ namespace JavaToCPlusLogic
 			stopProcessing = false;
 			restoreHeaderBuilder = false;
 
-			var blockLineType = _g1090.Copyright_LorriVik_g1096(line, this.inEnum);
+			var blockLineType = _g1090.GetLineStartKind(line, this.inEnum);
 
-			if (blockLineType == LineStartKind.None)
+			if (blockLineType == _g1089.None)
 			{
 				isBlockLine = false;
 				return;
@@ -1546,16 +1549,16 @@ namespace JavaToCPlusLogic
 
 			line = line.TrimEnd();
 
-			if (blockLineType == LineStartKind.OpeningBrace)
+			if (blockLineType == _g1089.OpeningBrace)
 			{
-				BlockState currentBlock;
+				_g2149 currentBlock;
 				if (this._g2283.Count > 0)
 				{
 					currentBlock = this._g2283.Peek();
 				}
 				else
 				{
-					currentBlock = new BlockState(BlockType.UnknownBlock, this, _g1542._g1553(line));
+					currentBlock = new BlockState(BlockType.UnknownBlock, this, StringHelper.GetLeadingWhitespace(line));
 				}
 
 				// The '{' after a try-with-resources header is not written; only its block state
@@ -1568,10 +1571,10 @@ namespace JavaToCPlusLogic
 				}
 				else if (this._g2283.Count == 0 || currentBlock.Status != default(TypeParseState))
 				{
-					// This brace opens no recorded block. If _g1090._g1115 allows it, lines at
+					// This brace opens no recorded block. If _g1090.IsInitializerBlock allows it, lines at
 					// this position are rewritten and lineIndex steps back one. Otherwise the
 					// brace becomes an UnknownBlock that waits for its '}'.
-					if (_g1090._g1115(lines, lineIndex, this._g2278 || EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType || this.inEnum))
+					if (_g1090.IsInitializerBlock(lines, lineIndex, this._g2278 || EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType || this.inEnum))
 					{
 						if (EnclosingTypes.Instance.CurrentTypeIsAbstract)
 						{
@@ -1589,7 +1592,7 @@ namespace JavaToCPlusLogic
 					}
 					else
 					{
-						this._g2283.Push(new BlockState(BlockType.UnknownBlock, TypeParseState.WaitingForClosingBrace, this, _g1542._g1553(line)));
+						this._g2283.Push(new BlockState(BlockType.UnknownBlock, TypeParseState.WaitingForClosingBrace, this, StringHelper.GetLeadingWhitespace(line)));
 						return;
 					}
 				}
@@ -1601,15 +1604,15 @@ namespace JavaToCPlusLogic
 					return;
 				}
 			}
-			else if (blockLineType == LineStartKind.ClosingBrace)
+			else if (blockLineType == _g1089.ClosingBrace)
 			{
 				if (this._g2283.Count > 0)
 				{
 					// With requireWaitingForClosingBrace set, PopBlock returns null for a block
 					// that was not waiting, so closedBlock may be null below.
-					BlockState closedBlock = this.PopBlock(lines, lineIndex, true, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out restoreHeaderBuilder);
+					_g2149 closedBlock = this.PopBlock(lines, lineIndex, true, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out restoreHeaderBuilder);
 
-					if (closedClass && !EnclosingTypes.Instance.CurrentTypeFlagged && _g643._g665(this._g2282, ref this.currentAccessModifier, _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086))
+					if (closedClass && !EnclosingTypes.Instance.CurrentTypeFlagged && _g643.AppendDestructor(this._g2282, ref this.currentAccessModifier, StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString))
 					{
 						EnclosingTypes.Instance.FlagCurrentType();
 					}
@@ -1618,9 +1621,9 @@ namespace JavaToCPlusLogic
 					{
 						this.EndMethod(lines, ref currentIndex);
 
-						if (Options._g753._g810)
+						if (Options.CPlusOptions.KeepTemplateMethodImplementationsWithinHeaderFiles)
 						{
-							if (Options._g753._g808 && EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
+							if (Options.CPlusOptions.KeepTemplateClassImplementationsWithinHeaderFiles && EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
 							{
 								splitHeaderAndSource = false;
 							}
@@ -1658,54 +1661,54 @@ namespace JavaToCPlusLogic
 
 					if (closedClass)
 					{
-						_g537._g538();
+						ConversionLifecycle.Prepare();
 
 						if (StringExtensions.IndexOfOrdinal(EnclosingTypes.Instance.CurrentClassName(), "AnonymousInnerClass") == -1)
 						{
 							AnonymousInnerClassConverter.ResetNameCounts();
 						}
 
-						if (Options._g753._g814 && EnclosingTypes.Instance.ScopeParentName.Length > 0 && !EnclosingTypes.Instance.CurrentTypeExtendsStdType)
+						if (Options.CPlusOptions.UseSmartPointers && EnclosingTypes.Instance.ScopeParentName.Length > 0 && !EnclosingTypes.Instance.CurrentTypeExtendsStdType)
 						{
-							if (!_g5._g14 || _g2259._g2262)
+							if (!ConversionSettings.IsSnippetConversion || MainPass.HasStatementsOutsideClass)
 							{
 								this._g2284.RequireMemoryHeader();
 								string baseClass = EnclosingTypes.Instance.ScopeParentName;
 								OtherReplacements.ConvertTypeName(ref baseClass);
-								_g643.Copyright_LorriVik_g726(_g1542._g1553(line), this._g2282, EnclosingTypes.Instance.CurrentClassName(), baseClass, lines, lineIndex);
+								_g643.AppendSharedFromThisOverride(StringHelper.GetLeadingWhitespace(line), this._g2282, EnclosingTypes.Instance.CurrentClassName(), baseClass, lines, lineIndex);
 							}
 						}
 
 						MiscellaneousStatements classInfo = ElvaLin_g2456._g2420.CurrentDataType;
 						if (classInfo != null)
 						{
-							classInfo.Copyright_LorriVik_g2511(line, headerBuilder, sourceBuilder, splitHeaderAndSource, this.GetNamespaceIndent(this.inNamespace));
+							classInfo.InsertFieldDeclarations(line, headerBuilder, sourceBuilder, splitHeaderAndSource, this.GetNamespaceIndent(this.inNamespace));
 
 							if (!EnclosingTypes.Instance.CurrentTypeHandled)
 							{
 								// In this case a public no-argument constructor is generated. It
 								// gets an initializer list when _g2509 is set, and a call to the
 								// instance initializer when _g2508 is set.
-								if (classInfo._g2508 || classInfo._g2509)
+								if (classInfo.HasFieldDeclarations || classInfo.HasInitializers)
 								{
-									var classIndent = _g1542._g1553(line);
+									var classIndent = StringHelper.GetLeadingWhitespace(line);
 
 									this._g2282.Append("\r\n\r\npublic:");
-									this._g2282.Append("\r\n" + classIndent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + EnclosingTypes.Instance.CurrentClassName() + "()");
+									this._g2282.Append("\r\n" + classIndent + Indentation.IndentString + EnclosingTypes.Instance.CurrentClassName() + "()");
 
-									if (classInfo._g2509)
+									if (classInfo.HasInitializers)
 									{
-										this._g2282.Append(" : " + classInfo._g2510);
+										this._g2282.Append(" : " + classInfo.InitializersString);
 									}
 
-									this._g2282.Append("\r\n" + classIndent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "{");
+									this._g2282.Append("\r\n" + classIndent + Indentation.IndentString + "{");
 
-									if (classInfo._g2508)
+									if (classInfo.HasFieldDeclarations)
 									{
-										this._g2282.Append("\r\n" + classIndent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2091 + "();");
+										this._g2282.Append("\r\n" + classIndent + Indentation.IndentString + Indentation.IndentString + Copyright_LorriVik_g2071.InitializeInstanceFieldsMethodName + "();");
 									}
 
-									this._g2282.Append("\r\n" + classIndent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "}");
+									this._g2282.Append("\r\n" + classIndent + Indentation.IndentString + "}");
 								}
 							}
 						}
@@ -1713,10 +1716,10 @@ namespace JavaToCPlusLogic
 
 					if (!isSubLine)
 					{
-						Copyright_LorriVik_g1316.Copyright_LorriVik_g1331(this._g2282);
+						ConversionNotes.CollectStatementResults(this._g2282);
 					}
 
-					ElvaLin_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
+					Copyright_LorriVik_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
 
 					if (closedBlock != null)
 					{
@@ -1729,7 +1732,7 @@ namespace JavaToCPlusLogic
 					}
 
 					// The end of a class may change the split mode for the members that follow.
-					if (closedClass && Options._g753._g808)
+					if (closedClass && Options.CPlusOptions.KeepTemplateClassImplementationsWithinHeaderFiles)
 					{
 						if (EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
 						{
@@ -1751,16 +1754,16 @@ namespace JavaToCPlusLogic
 				}
 				else
 				{
-					ElvaLin_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
+					Copyright_LorriVik_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
 				}
 			}
 			else
 			{
 				if (this._g2283.Count > 0)
 				{
-					if (blockLineType == LineStartKind.Break)
+					if (blockLineType == _g1089.Break)
 					{
-						BlockState innermostBlock = null;
+						_g2149 innermostBlock = null;
 
 						// ToArray returns the innermost block first. UnknownBlock entries pushed
 						// for unrecognized braces are passed over, so a break is judged by the
@@ -1785,29 +1788,29 @@ namespace JavaToCPlusLogic
 					}
 				}
 
-				if (blockLineType == LineStartKind.Else)
+				if (blockLineType == _g1089.Else)
 				{
 					// Else, try, finally and do headers only push a block. The caller still writes
 					// the line unchanged.
-					this._g2283.Push(new BlockState(BlockType.ElseBlock, this, _g1542._g1553(line)));
+					this._g2283.Push(new BlockState(BlockType.ElseBlock, this, StringHelper.GetLeadingWhitespace(line)));
 					return;
 				}
-				else if (blockLineType == LineStartKind.Try)
+				else if (blockLineType == _g1089.Try)
 				{
 					this._g2278 = true;
-					this._g2283.Push(new BlockState(BlockType.TryBlock, this, _g1542._g1553(line)));
+					this._g2283.Push(new BlockState(BlockType.TryBlock, this, StringHelper.GetLeadingWhitespace(line)));
 					return;
 				}
-				else if (blockLineType == LineStartKind.Finally)
+				else if (blockLineType == _g1089.Finally)
 				{
-					this._g2283.Push(new BlockState(BlockType.FinallyBlock, this, _g1542._g1553(line)));
+					this._g2283.Push(new BlockState(BlockType.FinallyBlock, this, StringHelper.GetLeadingWhitespace(line)));
 					return;
 				}
-				else if (blockLineType == LineStartKind.Do)
+				else if (blockLineType == _g1089.Do)
 				{
 					this._g2278 = true;
 					CodeBlockHelper.AddMissingBraces(lines, lineIndex);
-					this._g2283.Push(new BlockState(BlockType.DoWhileBlock, this, _g1542._g1553(line)));
+					this._g2283.Push(new BlockState(BlockType.DoWhileBlock, this, StringHelper.GetLeadingWhitespace(line)));
 				}
 			}
 		}
@@ -1816,9 +1819,9 @@ namespace JavaToCPlusLogic
 		{
 			isAbstractMember = false;
 
-			StatementCategory memberType = _g1090._g1105(line, CodeBlockHelper.HasBlock(line, lines, lineIndex), "");
+			StatementCategory memberType = _g1090.GetLineType(line, CodeBlockHelper.HasBlock(line, lines, lineIndex), "");
 
-			if (_g1090._g1135(memberType))
+			if (_g1090.IsTypeHeader(memberType))
 			{
 				return;
 			}
@@ -1827,31 +1830,31 @@ namespace JavaToCPlusLogic
 
 			// Java interface fields are implicitly static and final, so missing keywords are
 			// added.
-			if (memberType == StatementCategory.FieldDeclaration)
+			if (memberType == _g1087.FieldDeclaration)
 			{
-				if (_g1542._g1584(line, Keywords.Final, 0, true) == -1)
+				if (StringHelper.IndexOfWord(line, Keywords.Final, 0, true) == -1)
 				{
-					line = _g1542._g1553(line) + Keywords.Final + " " + line.TrimStart();
+					line = StringHelper.GetLeadingWhitespace(line) + Keywords.Final + " " + line.TrimStart();
 				}
 
-				if (_g1542._g1584(line, Keywords.Static, 0, true) == -1)
+				if (StringHelper.IndexOfWord(line, Keywords.Static, 0, true) == -1)
 				{
-					line = _g1542._g1553(line) + Keywords.Static + " " + line.TrimStart();
+					line = StringHelper.GetLeadingWhitespace(line) + Keywords.Static + " " + line.TrimStart();
 				}
 			}
-			else if (memberType == StatementCategory.StandardMethodHeader)
+			else if (memberType == _g1087.StandardMethodHeader)
 			{
-				if (_g1090._g1120(line).Length == 0)
+				if (_g1090.GetAccessModifier(line).Length == 0)
 				{
-					line = _g1542._g1553(line) + Keywords.Public + " " + line.TrimStart();
+					line = StringHelper.GetLeadingWhitespace(line) + Keywords.Public + " " + line.TrimStart();
 				}
 
-				if (_g1090._g1102(line, lines, lineIndex))
+				if (_g1090.IsDefaultMethod(line, lines, lineIndex))
 				{
-					line = _g1542._g1577(line, Keywords.Default + " ", "", false, true);
+					line = StringHelper.ReplaceWord(line, Keywords.Default + " ", "", false, true);
 				}
 			}
-			else if (memberType == StatementCategory.MethodLogic)
+			else if (memberType == _g1087.MethodLogic)
 			{
 				// A method line without a body is a declaration. It ends in "= 0;", a pure virtual
 				// function, and is prefixed with _g342 unless a template declaration was produced.
@@ -1859,27 +1862,27 @@ namespace JavaToCPlusLogic
 
 				if (line.Contains(Keywords.Public))
 				{
-					line = _g1542._g1577(line, Keywords.Public + " ", "", false, true);
+					line = StringHelper.ReplaceWord(line, Keywords.Public + " ", "", false, true);
 				}
 
 				if (line.Contains(Keywords.Abstract))
 				{
-					line = _g1542._g1577(line, Keywords.Abstract + " ", "", false, true);
+					line = StringHelper.ReplaceWord(line, Keywords.Abstract + " ", "", false, true);
 				}
 
 				EnclosingTypes.Instance.SetMethodTypeParameters(line);
-				_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, "", false, true, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
+				MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, "", false, true, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
 				// State from the signature pass is cleared at once, because no body follows.
 				EnclosingTypes.Instance.ClearMethodTypeParameters();
 				this.hasOverrideAnnotation = false;
 
 				if (templateDeclaration.Length == 0)
 				{
-					line = _g1542._g1553(line) + Keywords.Public + " " + Keywords.Virtual + " " + line.TrimStart().TrimEnd(';');
+					line = StringHelper.GetLeadingWhitespace(line) + Keywords.Public + " " + Keywords.Virtual + " " + line.TrimStart().TrimEnd(';');
 				}
 				else
 				{
-					line = _g1542._g1553(line) + Keywords.Public + " " + line.TrimStart().TrimEnd(';');
+					line = StringHelper.GetLeadingWhitespace(line) + Keywords.Public + " " + line.TrimStart().TrimEnd(';');
 				}
 
 				line = line + " = 0;";
@@ -1890,14 +1893,14 @@ namespace JavaToCPlusLogic
 		{
 			// isHandled is never set to true here, so the caller always writes the namespace line.
 			isHandled = false;
-			if (_g5._g14)
+			if (ConversionSettings.IsSnippetConversion)
 			{
 				ImportManager.ClearImports();
 			}
 
-			string packageName = _g1090.Copyright_LorriVik_g1126(line);
+			string packageName = _g1090.GetPackageName(line);
 			EnclosingTypes.Instance.SetNamespace(packageName);
-			line = _g1542._g1577(line, Keywords.Package, Keywords.NamespaceKeyword, false, true);
+			line = StringHelper.ReplaceWord(line, Keywords.Package, Keywords.NamespaceKeyword, false, true);
 			line = line.TrimStart();
 
 			if (!isSubLine)
@@ -1925,22 +1928,22 @@ namespace JavaToCPlusLogic
 		{
 			this.currentAccessModifier = "";
 
-			int sealedIndex = _g1542._g1584(line, "sealed interface", 0, true);
+			int sealedIndex = StringHelper.IndexOfWord(line, "sealed interface", 0, true);
 			if (sealedIndex > -1)
 			{
-				Copyright_LorriVik_g1316._g1338(ConversionIssue.SealedInterface);
+				ConversionNotes.Add(ConversionIssue.SealedInterface);
 
 				// A sealed interface loses "sealed" and its permits clause, and the note records
 				// the change.
 				line = line.Remove(sealedIndex, "sealed ".Length);
-				int permitsIndex = _g1542._g1584(line, "permits", 0, true);
+				int permitsIndex = StringHelper.IndexOfWord(line, "permits", 0, true);
 				if (permitsIndex > -1)
 				{
 					line = line.Substring(0, permitsIndex).TrimEnd();
 				}
 			}
 
-			string interfaceName = _g1090._g1118(line);
+			string interfaceName = _g1090.GetInterfaceName(line);
 
 			string outerName = EnclosingTypes.Instance.QualifiedClassName;
 
@@ -1955,11 +1958,11 @@ namespace JavaToCPlusLogic
 			}
 
 			bool convertedToFunction = false;
-			if (Options._g2404._g2413 && JavaTypeInfo.IsFunctionalInterface(fullName, out string _, out string functionReturnType, out string functionParameters))
+			if (Options.JavaToCSharpConversionOptions.FunctionalInterfacesToFunctionPointers && JavaTypeInfo.IsFunctionalInterface(fullName, out string _, out string functionReturnType, out string functionParameters))
 			{
 				int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
 
-				if (braceIndex > -1 && lines[braceIndex].IndexOf('{') > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true) && CodeBlockHelper.FindBlockEnd(lines, braceIndex) > -1)
+				if (braceIndex > -1 && lines[braceIndex].IndexOf('{') > -1 && StringHelper.StartsWithAt(lines[braceIndex], 0, '{', true) && CodeBlockHelper.FindBlockEnd(lines, braceIndex) > -1)
 				{
 					CodeBlockHelper.RemoveBlockBody(lines, lineIndex);
 
@@ -1969,13 +1972,13 @@ namespace JavaToCPlusLogic
 						if (genericStart > -1)
 						{
 							string templateLine = OtherReplacements.ConvertTypeParameters(line.Substring(genericStart), lines, lineIndex);
-							this._g2282.Append("\r\n" + _g1542._g1553(line) + templateLine);
+							this._g2282.Append("\r\n" + StringHelper.GetLeadingWhitespace(line) + templateLine);
 						}
 					}
 
 					// For return type int and parameter int, this builds "<_g339> Name =
 					// std::function<int(int)>;". An empty return type falls back to Keywords.Void.
-					line = _g1542._g1553(line) + Keywords.Using + " " + interfaceName + " = std::function<" + (functionReturnType.Length > 0 ? functionReturnType : Keywords.Void) + "(" + functionParameters + ")>;";
+					line = StringHelper.GetLeadingWhitespace(line) + Keywords.Using + " " + interfaceName + " = std::function<" + (functionReturnType.Length > 0 ? functionReturnType : Keywords.Void) + "(" + functionParameters + ")>;";
 					convertedToFunction = true;
 				}
 			}
@@ -1985,24 +1988,24 @@ namespace JavaToCPlusLogic
 
 			if (!convertedToFunction)
 			{
-				_g1090._g1140(lines[lineIndex], out var typeParameters, out var typeConstraints);
+				_g1090.ParseTypeParameters(lines[lineIndex], out var typeParameters, out var typeConstraints);
 
-				bool isTopLevel = EnclosingTypes.Instance.ClassDepth == 0 || (_g5._g14 && EnclosingTypes.Instance.ClassDepth == 1 && EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType);
+				bool isTopLevel = EnclosingTypes.Instance.ClassDepth == 0 || (ConversionSettings.IsSnippetConversion && EnclosingTypes.Instance.ClassDepth == 1 && EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType);
 
-				_g643.Copyright_LorriVik_g676(interfaceName);
+				_g643.CheckIdentifierIsKeyword(interfaceName);
 
 				string genericPart, baseInterfaces;
-				_g2522._g2524(ref line, isTopLevel, out genericPart, out baseInterfaces);
+				TypeHeaderConverter.ConvertInterfaceHeader(ref line, isTopLevel, out genericPart, out baseInterfaces);
 
 				EnclosingTypes.Instance.EnterType(interfaceName, typeParameters, typeConstraints, TypeKind.InterfaceType, "", false, false, false, Array.Empty<string>());
 
 				if (genericPart.Length > 0)
 				{
 					string templateLine = OtherReplacements.ConvertTypeParameters(genericPart, lines, lineIndex);
-					this._g2282.Append("\r\n" + _g1542._g1553(line) + templateLine);
+					this._g2282.Append("\r\n" + StringHelper.GetLeadingWhitespace(line) + templateLine);
 				}
 
-				this._g2283.Push(new BlockState(BlockType.InterfaceBlock, this, _g1542._g1553(line)));
+				this._g2283.Push(new BlockState(BlockType.InterfaceBlock, this, StringHelper.GetLeadingWhitespace(line)));
 
 				if (baseInterfaces.Length > 0)
 				{
@@ -2013,32 +2016,32 @@ namespace JavaToCPlusLogic
 
 			if (IdiomaticNaming.TryConvertTypeName(interfaceName, out string newName))
 			{
-				line = _g1542._g1577(line, interfaceName, newName, false, true);
+				line = StringHelper.ReplaceWord(line, interfaceName, newName, false, true);
 			}
 		}
 
 		private void ConvertClassHeader(ref string line, List<string> lines, int lineIndex, bool splitByDefault, ref bool splitHeaderAndSource, ref string trailingComment)
 		{
-			_g537._g538();
+			ConversionLifecycle.Prepare();
 
-			int nonSealedIndex = _g1542._g1584(line, "non-sealed ", 0, true);
+			int nonSealedIndex = StringHelper.IndexOfWord(line, "non-sealed ", 0, true);
 			if (nonSealedIndex > -1)
 			{
-				Copyright_LorriVik_g1316._g1338(ConversionIssue.NonSealedClass);
+				ConversionNotes.Add(ConversionIssue.NonSealedClass);
 				line = line.Remove(nonSealedIndex, "non-sealed ".Length);
 			}
 
-			_g1090._g1140(lines[lineIndex], out var typeParameters, out var typeConstraints);
+			_g1090.ParseTypeParameters(lines[lineIndex], out var typeParameters, out var typeConstraints);
 
 			this.currentAccessModifier = "";
 
-			string className = _g1090.Copyright_LorriVik_g1116(line);
-			_g643.Copyright_LorriVik_g676(className);
+			string className = _g1090.GetClassName(line);
+			_g643.CheckIdentifierIsKeyword(className);
 
-			bool isTopLevel = EnclosingTypes.Instance.ClassDepth == 0 || (_g5._g14 && EnclosingTypes.Instance.ClassDepth == 1 && EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType);
+			bool isTopLevel = EnclosingTypes.Instance.ClassDepth == 0 || (ConversionSettings.IsSnippetConversion && EnclosingTypes.Instance.ClassDepth == 1 && EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType);
 
 			List<string> interfaces = new List<string>();
-			_g2522._g2523(ref line, isTopLevel, out string baseClass, out string genericPart, interfaces, out bool _, out bool isFinal, out bool _, out bool isStaticClass);
+			TypeHeaderConverter.ConvertClassHeader(ref line, isTopLevel, out string baseClass, out string genericPart, interfaces, out bool _, out bool isFinal, out bool _, out bool isStaticClass);
 
 			string templateLine = "";
 			if (genericPart.Length > 0)
@@ -2046,7 +2049,7 @@ namespace JavaToCPlusLogic
 				templateLine = OtherReplacements.ConvertTypeParameters(genericPart, lines, lineIndex);
 				if (templateLine.Length > 0)
 				{
-					this._g2282.Append("\r\n" + _g1542._g1553(line) + templateLine);
+					this._g2282.Append("\r\n" + StringHelper.GetLeadingWhitespace(line) + templateLine);
 
 					if (HardCodedSolutions.UndefinedRequiresMethodForBase(templateLine))
 					{
@@ -2056,12 +2059,12 @@ namespace JavaToCPlusLogic
 
 				// A generic class is never split while the option is on, because its template
 				// definitions must stay in the header.
-				if (Options._g753._g808)
+				if (Options.CPlusOptions.KeepTemplateClassImplementationsWithinHeaderFiles)
 				{
 					splitHeaderAndSource = false;
 				}
 			}
-			else if (Options._g753._g808)
+			else if (Options.CPlusOptions.KeepTemplateClassImplementationsWithinHeaderFiles)
 			{
 				if (EnclosingTypes.Instance.AnyEnclosingTypeIsTemplate)
 				{
@@ -2073,24 +2076,24 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			this._g2283.Push(new BlockState(BlockType.ClassBlock, this, _g1542._g1553(line)));
+			this._g2283.Push(new BlockState(BlockType.ClassBlock, this, StringHelper.GetLeadingWhitespace(line)));
 
 			EnclosingTypes.Instance.EnterType(className, typeParameters, typeConstraints, TypeKind.ClassType, templateLine, isFinal, isStaticClass, className.Contains("AnonymousInnerClass"), interfaces);
 
 			string baseName, baseGenerics;
 			ExpressionHelper.SplitGenericType(baseClass, out baseName, out baseGenerics);
-			EnclosingTypes.Instance.SetScopeParent(baseName, baseGenerics);
+			EnclosingTypes.Instance.SetBaseType(baseName, baseGenerics);
 
-			EnclosingTypes.Instance.AddReturnType(baseName, _g944._g953(baseGenerics));
+			EnclosingTypes.Instance.AddReturnType(baseName, TypeArgumentLogic.CountArguments(baseGenerics));
 
 			EnclosingTypes.Instance.AddGenericReturnTypes(interfaces);
 
 			if (baseClass.Length > 0 && EnclosingTypes.Instance.OuterClassPath == baseClass)
 			{
-				_g643._g708(ref trailingComment);
+				_g643.MarkInnerClassExtendingOuter(ref trailingComment);
 			}
 
-			CustomReplacementHelper.LoadMemberReplacements(className, _g944._g945(typeParameters));
+			CustomReplacementHelper.LoadMemberReplacements(className, TypeArgumentLogic.FormatTypeArguments(typeParameters));
 
 			if (baseClass.Length > 0)
 			{
@@ -2102,7 +2105,7 @@ namespace JavaToCPlusLogic
 				CustomReplacementHelper.LoadMemberReplacements(interfaces);
 			}
 
-			if (!isTopLevel && !isStaticClass && className != _g643._g719)
+			if (!isTopLevel && !isStaticClass && className != _g643.StaticConstructorClassName)
 			{
 				this.AddOuterInstanceMembers(line, className, lines, lineIndex, baseClass);
 			}
@@ -2117,21 +2120,21 @@ namespace JavaToCPlusLogic
 			}
 
 			// With base Base and interfaces I1 and I2, the result is " : Base, I1, I2". With no
-			// base and Options._g753._g814 set, it is " : std::enable_shared_from_this<Foo>, I1,
+			// base and Options.CPlusOptions.UseSmartPointers set, it is " : std::enable_shared_from_this<Foo>, I1,
 			// I2".
 			string inheritance = "";
 			if (baseClass.Length > 0)
 			{
 				inheritance = inheritance + " : " + baseClass;
-				if (Options._g753._g814 && EnclosingTypes.Instance.CurrentTypeExtendsStdType && (!_g5._g14 || _g2259._g2262))
+				if (Options.CPlusOptions.UseSmartPointers && EnclosingTypes.Instance.CurrentTypeExtendsStdType && (!ConversionSettings.IsSnippetConversion || MainPass.HasStatementsOutsideClass))
 				{
 					inheritance = inheritance + ", std::enable_shared_from_this<" + className + genericPart + ">";
 					this._g2284.RequireMemoryHeader();
 				}
 			}
-			else if (Options._g753._g814)
+			else if (Options.CPlusOptions.UseSmartPointers)
 			{
-				if (!_g5._g14 || _g2259._g2262)
+				if (!ConversionSettings.IsSnippetConversion || MainPass.HasStatementsOutsideClass)
 				{
 					inheritance = inheritance + " : std::enable_shared_from_this<" + className + genericPart + ">";
 					this._g2284.RequireMemoryHeader();
@@ -2173,14 +2176,14 @@ namespace JavaToCPlusLogic
 
 			if (IdiomaticNaming.TryConvertTypeName(className, out string newName))
 			{
-				line = _g1542._g1577(line, className, newName, false, true);
+				line = StringHelper.ReplaceWord(line, className, newName, false, true);
 			}
 
 			var classInfo = ElvaLin_g2456._g2420.CurrentDataType;
-			if (classInfo != null && classInfo.Copyright_LorriVik_g2506)
+			if (classInfo != null && classInfo.ContainsNonParameterSynchronized)
 			{
 				int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
-				if (braceIndex > -1 && _g1542._g1558(lines[braceIndex], 0, '{', true) && _g643._g668.Length == 0)
+				if (braceIndex > -1 && StringHelper.StartsWithAt(lines[braceIndex], 0, '{', true) && _g643.SingleClassGenericParameter.Length == 0)
 				{
 					if (ExpressionHelper.NextNonCommentLine(lines, braceIndex + 1) > -1)
 					{
@@ -2190,9 +2193,9 @@ namespace JavaToCPlusLogic
 						lines.Insert(braceIndex + 1, "");
 					}
 
-					if (Options._g753.Copyright_LorriVik_g776)
+					if (Options.CPlusOptions._g776)
 					{
-						lines.Insert(braceIndex + 1, _g1542._g1553(line) + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "private std::mutex lock_object;");
+						lines.Insert(braceIndex + 1, StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString + "private std::mutex lock_object;");
 					}
 				}
 			}
@@ -2204,17 +2207,17 @@ namespace JavaToCPlusLogic
 			// removed, and the declaration is marked __declspec(dllimport) with a note.
 			line = line.TrimEnd(';', ' ');
 
-			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, "", false, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
+			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, "", false, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
 
 			this.hasOverrideAnnotation = false;
 
 			line = line + ";";
 
-			line = _g1542._g1577(line, "native ", "", false, true);
+			line = StringHelper.ReplaceWord(line, "native ", "", false, true);
 
-			Copyright_LorriVik_g1316._g1339(this._g2282, ConversionIssue.JavaNativeDeclarationConvertedViaDeclspec);
-			this._g2282.Append("\r\n" + CommentHelper.ReplaceWithEmptyMultiLineComment(_g5._g7));
-			line = _g1542._g1553(line) + "__declspec(dllimport) " + line.TrimStart();
+			ConversionNotes.Write(this._g2282, ConversionIssue.JavaNativeDeclarationConvertedViaDeclspec);
+			this._g2282.Append("\r\n" + CommentHelper.ReplaceWithEmptyMultiLineComment(ConversionSettings.CurrentSourceLine));
+			line = StringHelper.GetLeadingWhitespace(line) + "__declspec(dllimport) " + line.TrimStart();
 		}
 
 		/// <summary>
@@ -2225,17 +2228,17 @@ namespace JavaToCPlusLogic
 		{
 			EnclosingTypes.Instance.SetMethodTypeParameters(line);
 
-			_g2324.Copyright_LorriVik_g2326(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), true, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
+			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), true, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
 			this.hasOverrideAnnotation = false;
 
-			string methodName = _g1090._g1127(line);
+			string methodName = _g1090.GetMethodName(line);
 
 			this.AddVirtualOrOverride(ref line, methodName, true);
 
 			EnclosingTypes.Instance.ClearMethodTypeParameters();
 			if (ElvaLin_g2456._g2420.TryGetCurrentMethodAlias(out string newName))
 			{
-				line = _g1542._g1577(line, methodName + "(", newName + "(", false, true);
+				line = StringHelper.ReplaceWord(line, methodName + "(", newName + "(", false, true);
 			}
 		}
 
@@ -2248,9 +2251,9 @@ namespace JavaToCPlusLogic
 				int parameterCount;
 				List<Identifier> parameterTypes;
 
-				// Parameter types are read from _g5._g8, the raw line stored at the start of
+				// Parameter types are read from ConversionSettings.CurrentStatement, the raw line stored at the start of
 				// _g2289, not from the partly converted header.
-				ElvaLin_g2456._g2420.ElvaLin_g2466(_g5._g8, out parameterCount, out int _, out bool _, out parameterTypes);
+				ElvaLin_g2456._g2420.ElvaLin_g2466(ConversionSettings.CurrentStatement, out parameterCount, out int _, out bool _, out parameterTypes);
 
 				foreach (ClassesInterfacesAnd_Enums baseMethod in baseMethods)
 				{
@@ -2279,7 +2282,7 @@ namespace JavaToCPlusLogic
 				overridesBase = true;
 			}
 
-			if (!isDeclarationOnly && _g1542._g1584(line, Keywords.Final, 0, true) > -1)
+			if (!isDeclarationOnly && StringHelper.IndexOfWord(line, Keywords.Final, 0, true) > -1)
 			{
 				if (overridesBase)
 				{
@@ -2290,12 +2293,12 @@ namespace JavaToCPlusLogic
 
 					if (EnclosingTypes.Instance.MethodTypeParameterCount == 0)
 					{
-						line = _g1542._g1553(line) + Keywords.Virtual + " " + line.TrimStart();
+						line = StringHelper.GetLeadingWhitespace(line) + Keywords.Virtual + " " + line.TrimStart();
 					}
 				}
 				else
 				{
-					line = _g1542._g1577(line, " " + Keywords.Final, "", false, true);
+					line = StringHelper.ReplaceWord(line, " " + Keywords.Final, "", false, true);
 				}
 			}
 			else if (overridesBase)
@@ -2314,12 +2317,12 @@ namespace JavaToCPlusLogic
 
 				if (!isDeclarationOnly && EnclosingTypes.Instance.MethodTypeParameterCount == 0)
 				{
-					line = _g1542._g1553(line) + Keywords.Virtual + " " + line.TrimStart();
+					line = StringHelper.GetLeadingWhitespace(line) + Keywords.Virtual + " " + line.TrimStart();
 				}
 			}
-			else if (!EnclosingTypes.Instance.CurrentTypeIsAbstract && !isDeclarationOnly && _g1542._g1584(line, Keywords.Private, 0, true) == -1 && !EnclosingTypes.Instance.CurrentTypeIsInterface && EnclosingTypes.Instance.MethodTypeParameterCount == 0)
+			else if (!EnclosingTypes.Instance.CurrentTypeIsAbstract && !isDeclarationOnly && StringHelper.IndexOfWord(line, Keywords.Private, 0, true) == -1 && !EnclosingTypes.Instance.CurrentTypeIsInterface && EnclosingTypes.Instance.MethodTypeParameterCount == 0)
 			{
-				line = _g1542._g1553(line) + Keywords.Virtual + " " + line.TrimStart();
+				line = StringHelper.GetLeadingWhitespace(line) + Keywords.Virtual + " " + line.TrimStart();
 			}
 		}
 
@@ -2333,32 +2336,32 @@ namespace JavaToCPlusLogic
 
 			if (statement == "return")
 			{
-				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, "", false);
+				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !MainPass.IsLambdaBodyPass, "", false);
 				return;
 			}
-			else if (_g1542._g1558(statement, 0, "return", false, true))
+			else if (StringHelper.StartsWithAt(statement, 0, "return", false, true))
 			{
 				string returnValue = statement.Substring("return".Length).TrimStart();
-				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, returnValue, false);
+				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !MainPass.IsLambdaBodyPass, returnValue, false);
 				return;
 			}
 			else if (statement == Keywords.Throw)
 			{
-				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, "", false);
+				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !MainPass.IsLambdaBodyPass, "", false);
 				return;
 			}
-			else if (_g1542._g1558(statement, 0, Keywords.Throw, false, true))
+			else if (StringHelper.StartsWithAt(statement, 0, Keywords.Throw, false, true))
 			{
 				string thrownValue = statement.Substring(Keywords.Throw.Length).TrimStart();
-				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !_g2259.Copyright_LorriVik_g2261, thrownValue, false);
+				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !MainPass.IsLambdaBodyPass, thrownValue, false);
 				return;
 			}
 			else if (statement == Keywords.Break || statement == Keywords.Continue)
 			{
-				BlockState[] blocks = this._g2283.ToArray();
+				_g2149[] blocks = this._g2283.ToArray();
 				for (int i = 0; i < blocks.Length; i++)
 				{
-					BlockState block = blocks[i];
+					_g2149 block = blocks[i];
 
 					if (block.State == BlockType.DoWhileBlock || block.State == BlockType.ForBlock || block.State == BlockType.WhileBlock)
 					{
@@ -2367,7 +2370,7 @@ namespace JavaToCPlusLogic
 						// 1, and loopDepth is 3 - 1 = 2.
 						int loopDepth = this._g2283.Count - i;
 
-						ElvaLin_g2456._g2420._g660(loopDepth, this._g2282, false, "", true);
+						Copyright_LorriVik_g2456._g2420._g660(loopDepth, this._g2282, false, "", true);
 
 						return;
 					}
@@ -2396,7 +2399,7 @@ namespace JavaToCPlusLogic
 		{
 			if (inNamespace)
 			{
-				return Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
+				return Indentation.IndentString;
 			}
 
 			return "";
@@ -2404,7 +2407,7 @@ namespace JavaToCPlusLogic
 
 		private void ConvertAssert(ref string line)
 		{
-			int colonIndex = _g1542.Copyright_LorriVik_g1581(line, ':', 0);
+			int colonIndex = StringHelper.IndexOfCode(line, ':', 0);
 
 			if (colonIndex == -1)
 			{
@@ -2412,7 +2415,7 @@ namespace JavaToCPlusLogic
 				// "assert x > 0;" becomes "assert(x > 0);", and "assert x > 0 : "bad";" becomes
 				// "assert((x > 0, "bad"));". The doubled parentheses make the assert macro see a
 				// single argument despite the comma.
-				line = _g1542._g1553(line) + "assert(" + condition + ");";
+				line = StringHelper.GetLeadingWhitespace(line) + "assert(" + condition + ");";
 			}
 			else
 			{
@@ -2421,7 +2424,7 @@ namespace JavaToCPlusLogic
 				string condition = line.Substring(conditionStart, colonIndex - conditionStart).Trim();
 				string message = line.Substring(colonIndex + 1).Trim().TrimEnd(';');
 
-				line = _g1542._g1553(line) + "assert((" + condition + ", " + message + "));";
+				line = StringHelper.GetLeadingWhitespace(line) + "assert((" + condition + ", " + message + "));";
 			}
 		}
 
@@ -2434,9 +2437,9 @@ namespace JavaToCPlusLogic
 			isUnsupported = false;
 
 			int position = -1;
-			while ((position = _g1542._g1583(line, "::", position + 1, true)) > -1)
+			while ((position = StringHelper.IndexOfText(line, "::", position + 1, true)) > -1)
 			{
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 				{
 					return;
 				}
@@ -2448,7 +2451,7 @@ namespace JavaToCPlusLogic
 				{
 					if (memberName == Keywords.NewKeyword)
 					{
-						Copyright_LorriVik_g1316._g1338(ConversionIssue.MethodReferenceConstructorSyntax);
+						ConversionNotes.Add(ConversionIssue.MethodReferenceConstructorSyntax);
 						isUnsupported = true;
 					}
 					else
@@ -2456,7 +2459,7 @@ namespace JavaToCPlusLogic
 						if (position > 0)
 						{
 							// A "::" preceded by '>' is left as it is.
-							if (_g1542._g1599(line, position - 1) == '>')
+							if (StringHelper.PreviousNonSpaceChar(line, position - 1) == '>')
 							{
 								continue;
 							}
@@ -2473,13 +2476,13 @@ namespace JavaToCPlusLogic
 
 							if (ElvaLin_g2456._g2420.IsDataType(qualifier, out MiscellaneousStatements typeInfo))
 							{
-								IReadOnlyList<string> methodNames = ElvaLin_g2456._g2420.GetInstanceMethodNames(typeInfo._g478);
+								IReadOnlyList<string> methodNames = ElvaLin_g2456._g2420.GetInstanceMethodNames(typeInfo.TypeName);
 
 								// Type::method, where the type itself has that method, is the
 								// arbitrary-object form. It is reported and left unchanged.
 								if (methodNames != null && methodNames.Contains(memberName))
 								{
-									Copyright_LorriVik_g1316._g1338(ConversionIssue.MethodReferenceArbitraryObjectSyntax);
+									ConversionNotes.Add(ConversionIssue.MethodReferenceArbitraryObjectSyntax);
 									isUnsupported = true;
 									continue;
 								}
@@ -2512,19 +2515,19 @@ namespace JavaToCPlusLogic
 
 				if (typeName.EndsWith(')'))
 				{
-					Copyright_LorriVik_g1316._g1338(ConversionIssue.CasePatternVariable);
+					ConversionNotes.Add(ConversionIssue.CasePatternVariable);
 
 					return;
 				}
-				else if (_g1542._g1584(line, "when", 0, true) > -1)
+				else if (StringHelper.IndexOfWord(line, "when", 0, true) > -1)
 				{
-					Copyright_LorriVik_g1316._g1338(ConversionIssue.CasePatternVariable);
+					ConversionNotes.Add(ConversionIssue.CasePatternVariable);
 
 					return;
 				}
 				else if (ExpressionHelper.IsJavaVariableDeclaration(caseLabel + ";") && typeName.Length > 0 && caseLabel.Substring(typeName.Length).TrimStart().Length > 0)
 				{
-					Copyright_LorriVik_g1316._g1338(ConversionIssue.CasePatternVariable);
+					ConversionNotes.Add(ConversionIssue.CasePatternVariable);
 					return;
 				}
 			}
@@ -2548,9 +2551,9 @@ namespace JavaToCPlusLogic
 					lockTarget = className + ".class";
 				}
 			}
-			else if (Options._g753.Copyright_LorriVik_g776)
+			else if (Options.CPlusOptions._g776)
 			{
-				string lockField = _g643._g668;
+				string lockField = _g643.SingleClassGenericParameter;
 
 				if (lockField.Length > 0)
 				{
@@ -2570,9 +2573,9 @@ namespace JavaToCPlusLogic
 
 			if (braceIndex > -1)
 			{
-				if (Options._g753.Copyright_LorriVik_g776)
+				if (Options.CPlusOptions._g776)
 				{
-					lines.Insert(braceIndex + 1, _g1542.Copyright_LorriVik_g1556 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "std::scoped_lock<std::mutex> lock(" + lockTarget + ");");
+					lines.Insert(braceIndex + 1, StringHelper.CurrentIndentation + Indentation.IndentString + "std::scoped_lock<std::mutex> lock(" + lockTarget + ");");
 				}
 				else
 				{
@@ -2584,10 +2587,10 @@ namespace JavaToCPlusLogic
 						{
 							// The body moves one unit deeper, because it will sit inside the added
 							// synchronized block.
-							lines[i] = Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + lines[i];
+							lines[i] = Indentation.IndentString + lines[i];
 						}
 
-						string bodyIndent = _g1542.Copyright_LorriVik_g1556 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086;
+						string bodyIndent = StringHelper.CurrentIndentation + Indentation.IndentString;
 
 						// The closing brace is inserted first, at the higher index, so braceIndex
 						// stays valid. Both later inserts use braceIndex + 1, and the second lands
@@ -2604,9 +2607,9 @@ namespace JavaToCPlusLogic
 		private void ConvertUnsignedRightShift(ref string line)
 		{
 			int position = -1;
-			while ((position = _g1542.Copyright_LorriVik_g1581(line, ">>>", position + 1, true)) > -1)
+			while ((position = StringHelper.IndexOfCode(line, ">>>", position + 1, true)) > -1)
 			{
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 				{
 					return;
 				}
@@ -2617,7 +2620,7 @@ namespace JavaToCPlusLogic
 				}
 
 				string leftOperand = ExpressionHelper.GetLeftOperand(line, position, OperatorPrecedence.None).Trim();
-				string operandType = _g1945._g1647(leftOperand, false);
+				string operandType = TypeLookup.GetExpressionTypeName(leftOperand, false);
 
 				int leftStart = StringExtensions.LastIndexOfOrdinal(line, leftOperand, position);
 
@@ -2665,9 +2668,9 @@ namespace JavaToCPlusLogic
 
 		private void ConvertForLoop(ref string line, List<string> lines, int lineIndex)
 		{
-			Copyright_LorriVik_g851.Copyright_LorriVik_g861(line, out string initializer, out string _, out string _);
+			Copyright_LorriVik_g851.SplitForStatement(line, out string initializer, out string _, out string _);
 
-			Copyright_LorriVik_g851._g863(initializer, out string variableName, out string declaredType);
+			Copyright_LorriVik_g851.SplitVariableDeclaration(initializer, out string variableName, out string declaredType);
 
 			if (declaredType.Length > 0 && !(ElvaLin_g2456._g2420.IsLocalVariable(variableName)))
 			{
@@ -2681,7 +2684,7 @@ namespace JavaToCPlusLogic
 					int equalsIndex = initializer.IndexOf('=');
 					if (equalsIndex > -1)
 					{
-						if (_g1945._g1649(initializer.Substring(equalsIndex + 1).Trim(), out string inferredType, out string inferredGenerics, out string inferredRank, false, true))
+						if (TypeLookup.TryGetExpressionType(initializer.Substring(equalsIndex + 1).Trim(), out string inferredType, out string inferredGenerics, out string inferredRank, false, true))
 						{
 							typeName = inferredType;
 
@@ -2717,7 +2720,7 @@ namespace JavaToCPlusLogic
 				}
 
 				// The loop variable is registered one level deeper than the current block depth.
-				ElvaLin_g2456._g2420._g2462(variableName, cppType, this._g2283.Count + 1, false, generics, "", false, typeName, false, false, false, false, false);
+				Copyright_LorriVik_g2456._g2420._g2462(variableName, cppType, this._g2283.Count + 1, false, generics, "", false, typeName, false, false, false, false, false);
 
 				if (isVar)
 				{
@@ -2725,19 +2728,19 @@ namespace JavaToCPlusLogic
 				}
 				else
 				{
-					string pointerKind = _g643._g688(cppType, false);
+					string pointerKind = _g643.PointerSuffix(cppType, false);
 
-					if (Options._g753._g815(pointerKind))
+					if (Options.CPlusOptions.UseSharedPtrFor(pointerKind))
 					{
 						declaration = "std::shared_ptr<" + cppType.Replace(".", "::") + generics + "> ";
 					}
 					else
 					{
-						declaration = cppType + generics + _g643._g687(pointerKind);
+						declaration = cppType + generics + _g643.PointerSpacing(pointerKind);
 					}
 				}
 
-				line = _g1542._g1577(line, declaredType + " ", declaration, false, true);
+				line = StringHelper.ReplaceWord(line, declaredType + " ", declaration, false, true);
 			}
 
 			_g2195._g2197(ref line, lines, lineIndex, false);
@@ -2745,13 +2748,13 @@ namespace JavaToCPlusLogic
 
 		private void ConvertForEachLoop(ref string line, List<string> lines, int lineIndex)
 		{
-			line = _g1542._g1577(line, Keywords.Final + " ", "", false, true);
+			line = StringHelper.ReplaceWord(line, Keywords.Final + " ", "", false, true);
 
-			int colonIndex = _g1542.Copyright_LorriVik_g1581(line, Keywords.For, 0, true);
+			int colonIndex = StringHelper.IndexOfCode(line, Keywords.For, 0, true);
 			// Colons that belong to a "::" pair are stepped over so the for-each separator is
 			// found. In "for (std::wstring s : names)" the colon after std is followed by another
 			// colon and is skipped. The search then lands on the lone ':'.
-			while ((colonIndex = _g1542.Copyright_LorriVik_g1581(line, ':', colonIndex + 1)) > -1)
+			while ((colonIndex = StringHelper.IndexOfCode(line, ':', colonIndex + 1)) > -1)
 			{
 				if (line[colonIndex + 1] != ':')
 				{
@@ -2770,7 +2773,7 @@ namespace JavaToCPlusLogic
 			// A declaration ending in ')' is a record pattern. It is reported and left unchanged.
 			if (declaration.EndsWith(')'))
 			{
-				Copyright_LorriVik_g1316._g1338(ConversionIssue.ForLoopPatternVariable);
+				ConversionNotes.Add(ConversionIssue.ForLoopPatternVariable);
 				return;
 			}
 
@@ -2811,7 +2814,7 @@ namespace JavaToCPlusLogic
 			{
 				useAuto = true;
 			}
-			else if (canUseVar && elementArrayRank.Length == 0 && _g1945._g2008(elementType) == PrimitiveType.Object && !Options._g753._g778)
+			else if (canUseVar && elementArrayRank.Length == 0 && TypeLookup.GetPrimitiveType(elementType) == PrimitiveType.Object && !Options.CPlusOptions._g778)
 			{
 				elementType = "var";
 				useAuto = true;
@@ -2821,7 +2824,7 @@ namespace JavaToCPlusLogic
 			if (hasTypeSuffix)
 			{
 				pointerKind = "*";
-				line = _g1542._g1575(line, elementType + " " + typeSuffix, elementType + typeSuffix, false, true);
+				line = StringHelper.ReplaceWord(line, elementType + " " + typeSuffix, elementType + typeSuffix, false, true);
 			}
 			else if (isImplicitlyTyped && (useAuto || elementType == "var"))
 			{
@@ -2829,7 +2832,7 @@ namespace JavaToCPlusLogic
 			}
 			else
 			{
-				pointerKind = _g643._g688(elementType, false);
+				pointerKind = _g643.PointerSuffix(elementType, false);
 			}
 
 			string foundType, foundGenerics, foundRank;
@@ -2844,7 +2847,7 @@ namespace JavaToCPlusLogic
 			{
 				string mapExpression = collection.Substring(0, collection.Length - ".keySet()".Length);
 
-				if (_g1945._g1649(mapExpression, out foundType, out foundGenerics, out foundRank, false, true))
+				if (TypeLookup.TryGetExpressionType(mapExpression, out foundType, out foundGenerics, out foundRank, false, true))
 				{
 					collectionType = foundType;
 					collectionGenerics = foundGenerics;
@@ -2853,7 +2856,7 @@ namespace JavaToCPlusLogic
 
 					if (isImplicitlyTyped && foundGenerics.Length > 0)
 					{
-						javaElementType = _g944._g950(foundGenerics, 0);
+						javaElementType = TypeArgumentLogic.GetTypeArgument(foundGenerics, 0);
 						elementType = JavaToCPlusTypes.ConvertTypeName(javaElementType);
 					}
 				}
@@ -2862,7 +2865,7 @@ namespace JavaToCPlusLogic
 			{
 				string mapExpression = collection.Substring(0, collection.Length - ".values()".Length);
 
-				if (_g1945._g1649(mapExpression, out foundType, out foundGenerics, out foundRank, false, true))
+				if (TypeLookup.TryGetExpressionType(mapExpression, out foundType, out foundGenerics, out foundRank, false, true))
 				{
 					collectionType = foundType;
 					collectionGenerics = foundGenerics;
@@ -2871,7 +2874,7 @@ namespace JavaToCPlusLogic
 
 					if (isImplicitlyTyped && foundGenerics.Length > 0)
 					{
-						javaElementType = _g944._g950(foundGenerics, 1);
+						javaElementType = TypeArgumentLogic.GetTypeArgument(foundGenerics, 1);
 						elementType = JavaToCPlusTypes.ConvertTypeName(javaElementType);
 					}
 				}
@@ -2880,7 +2883,7 @@ namespace JavaToCPlusLogic
 			{
 				string mapExpression = collection.Substring(0, collection.Length - ".entrySet()".Length);
 
-				if (_g1945._g1649(mapExpression, out foundType, out foundGenerics, out foundRank, false, true))
+				if (TypeLookup.TryGetExpressionType(mapExpression, out foundType, out foundGenerics, out foundRank, false, true))
 				{
 					collectionType = foundType;
 					collectionGenerics = foundGenerics;
@@ -2896,7 +2899,7 @@ namespace JavaToCPlusLogic
 
 			if (collectionType.Length == 0)
 			{
-				if (_g1945._g1649(collection, out foundType, out foundGenerics, out foundRank, false, true))
+				if (TypeLookup.TryGetExpressionType(collection, out foundType, out foundGenerics, out foundRank, false, true))
 				{
 					collectionType = foundType;
 					collectionGenerics = foundGenerics;
@@ -2909,7 +2912,7 @@ namespace JavaToCPlusLogic
 							elementType = JavaToCPlusTypes.ConvertTypeName(javaElementType);
 							elementGenerics = foundGenerics;
 						}
-						else if (foundGenerics.Length == 0 && _g1945._g2008(collectionType) == PrimitiveType.String)
+						else if (foundGenerics.Length == 0 && TypeLookup.GetPrimitiveType(collectionType) == PrimitiveType.String)
 						{
 							// A String with no generics iterates as char.
 							javaElementType = "char";
@@ -2917,17 +2920,17 @@ namespace JavaToCPlusLogic
 						}
 						else
 						{
-							if (_g1945._g1649(collection, out collectionType, out collectionGenerics, out _, false, true))
+							if (TypeLookup.TryGetExpressionType(collection, out collectionType, out collectionGenerics, out _, false, true))
 							{
 								if (collectionGenerics.Length > 0 && (collectionType == "Iterable" || collectionType == "java.lang.Iterable"))
 								{
-									ExpressionHelper.SplitTypeName(_g944._g959(collectionGenerics), out foundType, out foundGenerics, out foundRank);
+									ExpressionHelper.SplitTypeName(TypeArgumentLogic.StripBrackets(collectionGenerics), out foundType, out foundGenerics, out foundRank);
 									javaElementType = foundType;
 									elementType = JavaToCPlusTypes.ConvertTypeName(javaElementType);
 									typeSuffix = foundGenerics;
 									elementArrayRank = foundRank;
 								}
-								else if (_g1945._g1649(collection + "[0]", out foundType, out foundGenerics, out foundRank, false, true))
+								else if (TypeLookup.TryGetExpressionType(collection + "[0]", out foundType, out foundGenerics, out foundRank, false, true))
 								{
 									javaElementType = foundType;
 									elementType = JavaToCPlusTypes.ConvertTypeName(javaElementType);
@@ -2945,50 +2948,50 @@ namespace JavaToCPlusLogic
 			}
 
 			string dereference = "";
-			if (!Options._g753._g814)
+			if (!Options.CPlusOptions.UseSmartPointers)
 			{
 				string rootName = IdentifierHelper.GetIdentifierForwards(collection, 0);
 				if (rootName.Length > 0)
 				{
 					Local_ variableInfo = ElvaLin_g2456._g2420.FindVariable(rootName);
-					if (variableInfo != null && variableInfo.Type.Copyright_LorriVik_g2366)
+					if (variableInfo != null && variableInfo.Type.RequiresPointer)
 					{
 						dereference = "*";
 					}
 				}
 			}
 
-			ElvaLin_g2456._g2420._g2462(variableName, elementType, this._g2283.Count + 1, false, elementGenerics, elementArrayRank, false, javaElementType, true, iteratesKeys, iteratesValues, false, false);
+			Copyright_LorriVik_g2456._g2420._g2462(variableName, elementType, this._g2283.Count + 1, false, elementGenerics, elementArrayRank, false, javaElementType, true, iteratesKeys, iteratesValues, false, false);
 
 			string iteratorType = collectionType + collectionGenerics + "::const_iterator";
 
-			string iteratorLoop = _g1542._g1553(line) + Keywords.For + " (" + iteratorType + " " + variableName + " = " + collection + ".begin(); " + variableName + " != " + collection + ".end(); ++" + variableName + ")";
+			string iteratorLoop = StringHelper.GetLeadingWhitespace(line) + Keywords.For + " (" + iteratorType + " " + variableName + " = " + collection + ".begin(); " + variableName + " != " + collection + ".end(); ++" + variableName + ")";
 			_g2195._g2197(ref iteratorLoop, lines, lineIndex, true);
 
 			// Only an unresolved collection keeps an explicit element type; a known one always
 			// uses auto.
 			if (collectionType == "unknown")
 			{
-				if (Options._g753._g815(pointerKind))
+				if (Options.CPlusOptions.UseSharedPtrFor(pointerKind))
 				{
-					line = _g1542._g1553(line) + Keywords.For + " (std::shared_ptr<" + elementType.Replace(".", "::") + typeSuffix + "> " + variableName + " : " + collection + ")";
+					line = StringHelper.GetLeadingWhitespace(line) + Keywords.For + " (std::shared_ptr<" + elementType.Replace(".", "::") + typeSuffix + "> " + variableName + " : " + collection + ")";
 				}
 				else
 				{
 					if (useAuto)
 					{
-						line = _g1542._g1553(line) + Keywords.For + " (auto " + variableName + " : " + dereference + collection + ")";
+						line = StringHelper.GetLeadingWhitespace(line) + Keywords.For + " (auto " + variableName + " : " + dereference + collection + ")";
 					}
 					else
 					{
-						string elementDeclaration = elementType + typeSuffix + elementArrayRank + _g643._g687(pointerKind);
-						line = _g1542._g1553(line) + Keywords.For + " (" + elementDeclaration + variableName + " : " + dereference + collection + ")";
+						string elementDeclaration = elementType + typeSuffix + elementArrayRank + _g643.PointerSpacing(pointerKind);
+						line = StringHelper.GetLeadingWhitespace(line) + Keywords.For + " (" + elementDeclaration + variableName + " : " + dereference + collection + ")";
 					}
 				}
 			}
 			else
 			{
-				line = _g1542._g1553(line) + Keywords.For + " (auto " + variableName + " : " + dereference + collection + ")";
+				line = StringHelper.GetLeadingWhitespace(line) + Keywords.For + " (auto " + variableName + " : " + dereference + collection + ")";
 			}
 		}
 
@@ -3000,9 +3003,9 @@ namespace JavaToCPlusLogic
 			}
 
 			int position = -1;
-			while ((position = _g1542._g1584(line, Keywords.NewKeyword, position + 1, true)) > -1)
+			while ((position = StringHelper.IndexOfWord(line, Keywords.NewKeyword, position + 1, true)) > -1)
 			{
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 				{
 					return;
 				}
@@ -3013,7 +3016,7 @@ namespace JavaToCPlusLogic
 					continue;
 				}
 
-				char nextChar = _g1542._g1597(line, afterKeyword);
+				char nextChar = StringHelper.NextNonSpaceChar(line, afterKeyword);
 				switch (nextChar)
 				{
 					case '(':
@@ -3040,14 +3043,14 @@ namespace JavaToCPlusLogic
 
 				string typeArguments;
 				int argumentsStart;
-				char charAfterType = _g1542._g1597(line, typeEnd);
+				char charAfterType = StringHelper.NextNonSpaceChar(line, typeEnd);
 
 				if (charAfterType == '<')
 				{
 					int genericStart = line.IndexOf('<', typeEnd);
 					int genericEnd = BracketHelper.FindClosingAngleBracket(line, genericStart);
 					// Only a generic type immediately followed by '(' is converted.
-					if (_g1542._g1597(line, genericEnd + 1) != '(')
+					if (StringHelper.NextNonSpaceChar(line, genericEnd + 1) != '(')
 					{
 						continue;
 					}
@@ -3073,7 +3076,7 @@ namespace JavaToCPlusLogic
 				}
 
 				string cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
-				Copyright_LorriVik.Type creation = new Copyright_LorriVik.Type(typeName, cppType, typeArguments, "", false, false, false, false, false);
+				_g2344 creation = new _g2344(typeName, cppType, typeArguments, "", false, false, false, false, false);
 
 				int expressionEnd = argumentsEnd + 1;
 				Copyright_LorriVik.Type.ConvertUsage(creation, ref line, ref expressionStart, ref expressionEnd);
@@ -3083,9 +3086,9 @@ namespace JavaToCPlusLogic
 		private void ConvertEnumMethods(ref string line)
 		{
 			int valuesIndex = -1;
-			while ((valuesIndex = _g1542.Copyright_LorriVik_g1581(line, "values()", valuesIndex + 1, true)) > -1)
+			while ((valuesIndex = StringHelper.IndexOfCode(line, "values()", valuesIndex + 1, true)) > -1)
 			{
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 				{
 					return;
 				}
@@ -3106,7 +3109,7 @@ namespace JavaToCPlusLogic
 			}
 
 			int valueOfIndex = -1;
-			while ((valueOfIndex = _g1542.Copyright_LorriVik_g1581(line, "valueOf(", valueOfIndex + 1, true)) > -1)
+			while ((valueOfIndex = StringHelper.IndexOfCode(line, "valueOf(", valueOfIndex + 1, true)) > -1)
 			{
 				if (IdentifierHelper.IsPrecededByScopeResolution(line, valueOfIndex))
 				{
@@ -3118,7 +3121,7 @@ namespace JavaToCPlusLogic
 						string argument = BracketHelper.GetBracketContents(line, openParen, closeParen);
 
 						// Only a valueOf with exactly one argument maps to enumFromString.
-						if (argument.Length > 0 && _g1542._g1578(argument, ',', false).Count == 1)
+						if (argument.Length > 0 && StringHelper.SplitTopLevel(argument, ',', false).Count == 1)
 						{
 							string enumName = Copyright_LorriVik_g1241.Copyright_LorriVik_g1251(line, valueOfIndex);
 
@@ -3153,11 +3156,11 @@ namespace JavaToCPlusLogic
 			int braceIndex, closingBraceIndex;
 			bool hasCatch, hasFinally;
 
-			_g1090._g1130(lines, lineIndex, out braceIndex, out int _, out closingBraceIndex, out hasCatch, out hasFinally);
+			_g1090.FindTryBlock(lines, lineIndex, out braceIndex, out int _, out closingBraceIndex, out hasCatch, out hasFinally);
 
-			string indent = _g1542._g1553(line);
+			string indent = StringHelper.GetLeadingWhitespace(line);
 
-			Copyright_LorriVik_g1316._g1338(ConversionIssue.TryWithResourcesBlockReplaced);
+			ConversionNotes.Add(ConversionIssue.TryWithResourcesBlockReplaced);
 			if (hasCatch || hasFinally)
 			{
 				wrapInTry = true;
@@ -3172,7 +3175,7 @@ namespace JavaToCPlusLogic
 
 			resourceCode = "\r\n" + indent + "{";
 
-			var resources = _g1542._g1578(BracketHelper.GetBracketContents(line, openParen), ';', false);
+			var resources = StringHelper.SplitTopLevel(BracketHelper.GetBracketContents(line, openParen), ';', false);
 
 			for (var i = 0; i < resources.Count; i++)
 			{
@@ -3191,13 +3194,13 @@ namespace JavaToCPlusLogic
 					if (StringExtensions.StartsWithOrdinal(StringExtensions.RemoveSpaces(resource), firstWord + "="))
 					{
 						resourceName = firstWord;
-						_g643._g669(resourceName);
+						_g643.AddUsingAlias(resourceName);
 
-						IReadOnlyList<string> convertedLines = _g1542._g1557(_g2259._g2263(indent + resource + ";", true, null, false));
+						IReadOnlyList<string> convertedLines = StringHelper.SplitLines(MainPass.Convert(indent + resource + ";", true, null, false));
 
 						foreach (string convertedLine in convertedLines)
 						{
-							resourceCode = resourceCode + "\r\n" + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + convertedLine;
+							resourceCode = resourceCode + "\r\n" + Indentation.IndentString + convertedLine;
 						}
 					}
 					else
@@ -3206,10 +3209,10 @@ namespace JavaToCPlusLogic
 
 						// An unnamed "new Foo(...)" resource gets the generated name, so the code
 						// becomes "Foo <name> = new Foo(...);".
-						if (_g1542._g1558(resource, 0, Keywords.NewKeyword, false, true))
+						if (StringHelper.StartsWithAt(resource, 0, Keywords.NewKeyword, false, true))
 						{
 							firstWord = IdentifierHelper.GetQualifiedIdentifierForwards(resource.Substring(Keywords.NewKeyword.Length), 0);
-							resourceName = Copyright_LorriVik_g2071._g2099;
+							resourceName = Copyright_LorriVik_g2071.GeneratedResourceName;
 							resourceDeclaration = indent + firstWord + " " + resourceName + " = " + resource + ";";
 						}
 						else
@@ -3218,12 +3221,12 @@ namespace JavaToCPlusLogic
 							resourceDeclaration = indent + resource + ";";
 						}
 
-						_g643._g669(resourceName);
+						_g643.AddUsingAlias(resourceName);
 
-						IReadOnlyList<string> convertedLines = _g1542._g1557(_g2259._g2263(resourceDeclaration, true, this, false));
+						IReadOnlyList<string> convertedLines = StringHelper.SplitLines(MainPass.Convert(resourceDeclaration, true, this, false));
 						foreach (string convertedLine in convertedLines)
 						{
-							resourceCode = resourceCode + "\r\n" + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + convertedLine;
+							resourceCode = resourceCode + "\r\n" + Indentation.IndentString + convertedLine;
 						}
 					}
 				}
@@ -3234,13 +3237,13 @@ namespace JavaToCPlusLogic
 				// With a catch or finally, a try goes inside the new scope. A '}' for the scope is
 				// inserted after the original closing brace. The lines from the try through that
 				// brace move one unit deeper.
-				resourceCode = resourceCode + "\r\n" + indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Keywords.Try;
+				resourceCode = resourceCode + "\r\n" + indent + Indentation.IndentString + Keywords.Try;
 
 				lines.Insert(closingBraceIndex + 1, indent + "}");
 
 				for (var i = lineIndex; i <= closingBraceIndex; i++)
 				{
-					string indentedLine = Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + lines[i];
+					string indentedLine = Indentation.IndentString + lines[i];
 					lines[i] = indentedLine;
 				}
 			}
@@ -3257,7 +3260,7 @@ namespace JavaToCPlusLogic
 				//Handle multi-catch (Java 7).
 				if (parameter.IndexOf('|') > -1)
 				{
-					Copyright_LorriVik_g1316._g1338(ConversionIssue.MultiCatch);
+					ConversionNotes.Add(ConversionIssue.MultiCatch);
 				}
 				else
 				{
@@ -3266,8 +3269,8 @@ namespace JavaToCPlusLogic
 					{
 						parameter = parameter.Substring(Keywords.Final.Length + 1);
 
-						line = _g1542._g1575(line, "(final ", "(", false, true);
-						Copyright_LorriVik_g1316._g1338(ConversionIssue.FinalCatchParameter);
+						line = StringHelper.ReplaceWord(line, "(final ", "(", false, true);
+						ConversionNotes.Add(ConversionIssue.FinalCatchParameter);
 					}
 
 					int spaceIndex = parameter.IndexOf(' ');
@@ -3285,7 +3288,7 @@ namespace JavaToCPlusLogic
 
 						// Unnamed catch parameters become e1, e2, and so on within a member,
 						// because each method or constructor header resets the counter.
-						string newParameter = Keywords.Const + " " + cppType + generics + arrayRank + _g643._g687("&") + "e" + this.catchCounter.ToString();
+						string newParameter = Keywords.Const + " " + cppType + generics + arrayRank + _g643.PointerSpacing("&") + "e" + this.catchCounter.ToString();
 
 						line = StringExtensions.ReplaceAt(line, openParen + 1, parameter.Length, newParameter);
 						Exceptions.AddIfSystemOrCustomException(ref line, cppType, this._g2284, "");
@@ -3299,13 +3302,13 @@ namespace JavaToCPlusLogic
 
 						string cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
 
-						string newType = Keywords.Const + " " + cppType + generics + arrayRank + _g643._g687("&");
+						string newType = Keywords.Const + " " + cppType + generics + arrayRank + _g643.PointerSpacing("&");
 						string exceptionName = parameter.Substring(spaceIndex + 1);
 
-						line = _g1542._g1575(line, typeText + " " + exceptionName, newType + exceptionName, false, true);
+						line = StringHelper.ReplaceWord(line, typeText + " " + exceptionName, newType + exceptionName, false, true);
 
 						Exceptions.AddIfSystemOrCustomException(ref line, cppType, this._g2284, "");
-						ElvaLin_g2456._g2420._g2462(exceptionName, cppType, this._g2283.Count + 1, false, generics, arrayRank, false, typeName, false, false, false, false, false);
+						Copyright_LorriVik_g2456._g2420._g2462(exceptionName, cppType, this._g2283.Count + 1, false, generics, arrayRank, false, typeName, false, false, false, false, false);
 					}
 				}
 			}
@@ -3323,15 +3326,15 @@ namespace JavaToCPlusLogic
 			skipLine = false;
 
 			bool suppressOriginal = false;
-			if (_g1542._g1584(line, Keywords.Static, 0, true) > -1)
+			if (StringHelper.IndexOfWord(line, Keywords.Static, 0, true) > -1)
 			{
 				//It's a static import, so write a comment to denote it.
-				if (this.typeMappings.Copyright_LorriVik_g426(line))
+				if (this.typeMappings.ProcessStaticImport(line))
 				{
 					skipLine = true;
 					return;
 				}
-				else if (Options._g1142._g1164(line))
+				else if (Options.ConversionOptions.IsIgnoredImport(line))
 				{
 					skipLine = true;
 					return;
@@ -3341,7 +3344,7 @@ namespace JavaToCPlusLogic
 					string namespaceName;
 					if (ImportManager.TryRegisterType(IdentifierHelper.GetQualifiedIdentifierBackwards(line.TrimEnd(';', '.', '*'), -1), out namespaceName) && namespaceName.Length > 0 && !ImportManager.IsKnownPackage(namespaceName))
 					{
-						string usingDirective = _g1542._g1553(line) + "using namespace " + namespaceName.Replace(".", "::") + ";";
+						string usingDirective = StringHelper.GetLeadingWhitespace(line) + "using namespace " + namespaceName.Replace(".", "::") + ";";
 						this._g2282.Append("\r\n" + usingDirective);
 						if (splitHeaderAndSource)
 						{
@@ -3351,7 +3354,7 @@ namespace JavaToCPlusLogic
 						ImportManager.AddImport(namespaceName);
 					}
 
-					Copyright_LorriVik_g1316._g1338(ConversionIssue.ImportStaticCannotBeConverted);
+					ConversionNotes.Add(ConversionIssue.ImportStaticCannotBeConverted);
 
 					line = CommentHelper.ReplaceWithEmptyMultiLineComment(line);
 				}
@@ -3360,7 +3363,7 @@ namespace JavaToCPlusLogic
 			{
 				if (line.Contains(".*"))
 				{
-					line = _g1542._g1575(line, ".*", "", false, true);
+					line = StringHelper.ReplaceWord(line, ".*", "", false, true);
 					string packageName = IdentifierHelper.GetQualifiedIdentifierBackwards(line.TrimEnd(';'), -1);
 
 					if (ImportManager.IsKnownPackage(packageName))
@@ -3371,7 +3374,7 @@ namespace JavaToCPlusLogic
 
 					ImportManager.AddImport(packageName, out bool alreadyImported);
 
-					if (Options._g1142._g1164(line))
+					if (Options.ConversionOptions.IsIgnoredImport(line))
 					{
 						skipLine = true;
 						return;
@@ -3386,7 +3389,7 @@ namespace JavaToCPlusLogic
 
 						// Each package is written once. Repeats and packages that _g414 or the
 						// option reject are dropped.
-						line = _g1542._g1577(line, "import", Keywords.Using + " " + Keywords.NamespaceKeyword, false, true);
+						line = StringHelper.ReplaceWord(line, "import", Keywords.Using + " " + Keywords.NamespaceKeyword, false, true);
 					}
 				}
 				else
@@ -3408,7 +3411,7 @@ namespace JavaToCPlusLogic
 						{
 							string importedName = IdentifierHelper.GetQualifiedIdentifierBackwards(line.TrimEnd(';', ' '), -1);
 
-							if (!ElvaLin_g2456._g2420._g2468(importedName, fileName))
+							if (!Copyright_LorriVik_g2456._g2420._g2468(importedName, fileName))
 							{
 								suppressOriginal = true;
 							}
@@ -3416,18 +3419,18 @@ namespace JavaToCPlusLogic
 
 						qualifiedName = IdentifierHelper.GetQualifiedIdentifierBackwards(line.TrimEnd(';'), -1);
 
-						_g817._g825(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, false);
+						CodeMap.CollectTypeMapIncludes(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, false);
 
 						typeParameterCount = 0;
-						_g817._g824(qualifiedName, typeParameterCount);
+						CodeMap.AddHeaderReferencedType(qualifiedName, typeParameterCount);
 						alias = ExpressionHelper.GetSimpleTypeName(qualifiedName);
 
 						// A single-type import becomes an alias, as in "import a.b.Foo;" turning
 						// into "<_g339> <alias> = a::b::Foo;". The alias comes from ExpressionHelper.GetSimpleTypeName.
-						line = _g1542._g1553(line) + Keywords.Using + " " + alias + " = " + qualifiedName.Replace(".", "::") + ";";
+						line = StringHelper.GetLeadingWhitespace(line) + Keywords.Using + " " + alias + " = " + qualifiedName.Replace(".", "::") + ";";
 					}
 
-					line = _g1542._g1577(line, "import", Keywords.Using, false, true);
+					line = StringHelper.ReplaceWord(line, "import", Keywords.Using, false, true);
 				}
 
 				line = line.Replace(".", "::");
@@ -3465,9 +3468,9 @@ namespace JavaToCPlusLogic
 			// First pass: a cast followed directly by '.' or "->" is wrapped in parentheses, so
 			// "static_cast<T>(x).f" becomes "(static_cast<T>(x)).f". position++ keeps the search
 			// past the inserted '('.
-			while ((staticCastIndex = _g1542.Copyright_LorriVik_g1581(line, "static_cast<", position + 1, true)) > -1 || (dynamicCastIndex = _g1542.Copyright_LorriVik_g1581(line, "dynamic_cast<", position + 1, true)) > -1)
+			while ((staticCastIndex = StringHelper.IndexOfCode(line, "static_cast<", position + 1, true)) > -1 || (dynamicCastIndex = StringHelper.IndexOfCode(line, "dynamic_cast<", position + 1, true)) > -1)
 			{
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 				{
 					return;
 				}
@@ -3487,7 +3490,7 @@ namespace JavaToCPlusLogic
 
 				if (position > 0)
 				{
-					if (_g1542._g1599(line, position - 1) == '(')
+					if (StringHelper.PreviousNonSpaceChar(line, position - 1) == '(')
 					{
 						continue;
 					}
@@ -3498,7 +3501,7 @@ namespace JavaToCPlusLogic
 
 				if (genericEnd > -1)
 				{
-					if (_g1542._g1597(line, genericEnd + 1) == '(')
+					if (StringHelper.NextNonSpaceChar(line, genericEnd + 1) == '(')
 					{
 						int argumentStart = line.IndexOf('(', genericEnd + 1);
 
@@ -3509,7 +3512,7 @@ namespace JavaToCPlusLogic
 							int afterCast = argumentEnd + 1;
 							if (afterCast < line.Length)
 							{
-								if (_g1542._g1597(line, afterCast) == '.' || _g1542._g1558(line, afterCast, "->", false, true))
+								if (StringHelper.NextNonSpaceChar(line, afterCast) == '.' || StringHelper.StartsWithAt(line, afterCast, "->", false, true))
 								{
 									line = line.Insert(afterCast, ")");
 									line = line.Insert(position, "(");
@@ -3523,9 +3526,9 @@ namespace JavaToCPlusLogic
 
 			position = -1;
 
-			while ((staticCastIndex = _g1542.Copyright_LorriVik_g1581(line, "(static_cast<", position + 1, true)) > -1 || (dynamicCastIndex = _g1542.Copyright_LorriVik_g1581(line, "(dynamic_cast<", position + 1, true)) > -1)
+			while ((staticCastIndex = StringHelper.IndexOfCode(line, "(static_cast<", position + 1, true)) > -1 || (dynamicCastIndex = StringHelper.IndexOfCode(line, "(dynamic_cast<", position + 1, true)) > -1)
 			{
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 				{
 					return;
 				}
@@ -3554,11 +3557,11 @@ namespace JavaToCPlusLogic
 				}
 
 				int afterCast = closeIndex + 1;
-				bool isMemberAccess = _g1542._g1597(line, afterCast) == '.';
+				bool isMemberAccess = StringHelper.NextNonSpaceChar(line, afterCast) == '.';
 
 				// A "->" after the wrapped cast becomes '.', so both forms go through
 				// Copyright_LorriVik.Type.ConvertUsage.
-				if (!isMemberAccess && _g1542._g1558(line, afterCast, "->", false, true))
+				if (!isMemberAccess && StringHelper.StartsWithAt(line, afterCast, "->", false, true))
 				{
 					line = StringExtensions.ReplaceAt(line, afterCast, "->".Length, ".");
 					isMemberAccess = true;
@@ -3582,7 +3585,7 @@ namespace JavaToCPlusLogic
 
 					string cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
 
-					Copyright_LorriVik.Type castInfo = new Copyright_LorriVik.Type(typeName, cppType, generics, arrayRank, false, false, false, false, false);
+					_g2344 castInfo = new _g2344(typeName, cppType, generics, arrayRank, false, false, false, false, false);
 
 					Copyright_LorriVik.Type.ConvertUsage(castInfo, ref line, ref position, ref afterCast);
 				}
@@ -3592,9 +3595,9 @@ namespace JavaToCPlusLogic
 		private void ConvertNewExpressions(ref string line)
 		{
 			int position = -1;
-			while ((position = _g1542._g1584(line, Keywords.NewKeyword + " ", position + 1, true)) > -1)
+			while ((position = StringHelper.IndexOfWord(line, Keywords.NewKeyword + " ", position + 1, true)) > -1)
 			{
-				if (AppCore._g43)
+				if (AppCore.CancellationRequested)
 				{
 					return;
 				}
@@ -3607,8 +3610,8 @@ namespace JavaToCPlusLogic
 					continue;
 				}
 
-				int parenIndex = _g1542.Copyright_LorriVik_g1581(line, '(', position);
-				int bracketIndex = _g1542.Copyright_LorriVik_g1581(line, '[', position);
+				int parenIndex = StringHelper.IndexOfCode(line, '(', position);
+				int bracketIndex = StringHelper.IndexOfCode(line, '[', position);
 
 				// A '[' before any '(' marks an array creation; otherwise the expression creates
 				// an object.
@@ -3616,14 +3619,14 @@ namespace JavaToCPlusLogic
 				{
 					//It's a newly initialized full array.
 
-					string pointerKind = _g643._g688(typeName, false);
+					string pointerKind = _g643.PointerSuffix(typeName, false);
 
 					int bracketsEnd = BracketHelper.FindClosingSquareBracket(line, bracketIndex);
 
 					int initializerStart;
-					if (_g1542._g1597(line, bracketsEnd + 1) == '{')
+					if (StringHelper.NextNonSpaceChar(line, bracketsEnd + 1) == '{')
 					{
-						initializerStart = _g1542.Copyright_LorriVik_g1581(line, "{", bracketsEnd + 1, true);
+						initializerStart = StringHelper.IndexOfCode(line, "{", bracketsEnd + 1, true);
 					}
 					else
 					{
@@ -3632,9 +3635,9 @@ namespace JavaToCPlusLogic
 
 					string brackets = line.Substring(bracketIndex, 1 + bracketsEnd - bracketIndex);
 
-					if (brackets == "[]" && initializerStart > -1 && !Options._g753._g804)
+					if (brackets == "[]" && initializerStart > -1 && !Options.CPlusOptions.UseVectorsForArrays)
 					{
-						string sizedBrackets = _g643._g718(line, initializerStart);
+						string sizedBrackets = _g643.InitializerRank(line, initializerStart);
 
 						line = StringExtensions.ReplaceAt(line, bracketIndex, brackets.Length, sizedBrackets);
 						brackets = sizedBrackets;
@@ -3642,7 +3645,7 @@ namespace JavaToCPlusLogic
 						bracketsEnd = BracketHelper.FindClosingSquareBracket(line, bracketIndex);
 					}
 
-					int genericStart = _g1542.Copyright_LorriVik_g1581(line, '<', position);
+					int genericStart = StringHelper.IndexOfCode(line, '<', position);
 
 					string generics;
 					if (genericStart > -1 && genericStart < bracketIndex)
@@ -3667,17 +3670,17 @@ namespace JavaToCPlusLogic
 						hasSecondDimension = false;
 					}
 
-					if (Options._g753._g804 & hasSecondDimension)
+					if (Options.CPlusOptions.UseVectorsForArrays & hasSecondDimension)
 					{
-						_g643._g710(ref line, position, brackets, bracketIndex, bracketsEnd, typeName, generics);
+						_g643.ConvertRectangularArrayCreation(ref line, position, brackets, bracketIndex, bracketsEnd, typeName, generics);
 					}
-					else if (!Options._g753._g804 && !hasSecondDimension)
+					else if (!Options.CPlusOptions.UseVectorsForArrays && !hasSecondDimension)
 					{
-						_g643.Copyright_LorriVik_g711(ref line, position, brackets, bracketIndex, bracketsEnd, typeName, generics);
+						_g643.ConvertJaggedArrayCreation(ref line, position, brackets, bracketIndex, bracketsEnd, typeName, generics);
 					}
 					else
 					{
-						string arrayType = _g643._g692(typeName, brackets, generics, pointerKind);
+						string arrayType = _g643.ArrayTypeName(typeName, brackets, generics, pointerKind);
 						if (dimensions > 1)
 						{
 							int lastClose = brackets.LastIndexOf(']');
@@ -3687,11 +3690,11 @@ namespace JavaToCPlusLogic
 							{
 								if (hasSecondDimension && BracketHelper.GetBracketContents(brackets, lastOpen) != "0")
 								{
-									IReadOnlyList<string> sizes = Copyright_LorriVik_g851._g854(brackets);
+									IReadOnlyList<string> sizes = Copyright_LorriVik_g851.GetArrayDimensions(brackets);
 									ExpressionHelper.SplitTypeName(line.Substring(typeStart, bracketIndex - typeStart).Trim(), out string elementTypeName, out string elementGenerics, out string _);
 									string elementType = JavaToCPlusTypes.ConvertTypeName(elementTypeName);
 
-									string creation = _g1168._g1173 + "::" + _g1168._g1174(elementType) + elementGenerics + "(";
+									string creation = RectangularVectors.ClassName + "::" + RectangularVectors.MethodName(elementType) + elementGenerics + "(";
 									for (int i = 1; i <= sizes.Count; i++)
 									{
 										if (i > 1)
@@ -3705,8 +3708,8 @@ namespace JavaToCPlusLogic
 
 									line = StringExtensions.ReplaceAt(line, position, 1 + bracketsEnd - position, creation);
 
-									_g1168._g1172(elementType, elementGenerics, sizes);
-									Copyright_LorriVik_g1316._g1338(ConversionIssue.RectangularArrayInitialization);
+									RectangularVectors.Register(elementType, elementGenerics, sizes);
+									ConversionNotes.Add(ConversionIssue.RectangularArrayInitialization);
 
 									continue;
 								}
@@ -3765,7 +3768,7 @@ namespace JavaToCPlusLogic
 							// argument.
 							if (hasEmptyInitializer)
 							{
-								if (sizeExpression.Length == 0 || !_g1542._g1567(sizeExpression, ","))
+								if (sizeExpression.Length == 0 || !StringHelper.ConsistsOf(sizeExpression, ","))
 								{
 									//Handle initializations like 'int[] newArray = new int[] {};'
 									newExpression = Keywords.NewKeyword + " " + arrayType;
@@ -3784,7 +3787,7 @@ namespace JavaToCPlusLogic
 						line = StringExtensions.ReplaceAt(line, position, 1 + bracketsEnd - position, newExpression);
 
 						//Fix the bracing code placement if there's an array creation that contains an initialization in curly braces.
-						line = _g1542._g1575(line, "  {", " {", false, true);
+						line = StringHelper.ReplaceWord(line, "  {", " {", false, true);
 					}
 				}
 				else
@@ -3792,7 +3795,7 @@ namespace JavaToCPlusLogic
 					string cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
 					string typeArguments = "";
 
-					if (parenIndex > -1 && _g1542._g1599(line, parenIndex - 1) == '>')
+					if (parenIndex > -1 && StringHelper.PreviousNonSpaceChar(line, parenIndex - 1) == '>')
 					{
 						int genericEnd = line.LastIndexOf('>', parenIndex - 1);
 
@@ -3806,14 +3809,14 @@ namespace JavaToCPlusLogic
 						}
 					}
 
-					_g817._g824(cppType, _g944._g953(typeArguments));
+					CodeMap.AddHeaderReferencedType(cppType, TypeArgumentLogic.CountArguments(typeArguments));
 
 					Exceptions.ConstructorHandled(ref line, cppType, position, ref parenIndex);
 
 					// In a throw statement the new is removed, because C++ throws the object
 					// itself. For types accepted by IsSystemException, a string argument is converted to bytes
 					// according to the selected string type.
-					if (_g1542._g1558(line, 0, Keywords.Throw, true, true))
+					if (StringHelper.StartsWithAt(line, 0, Keywords.Throw, true, true))
 					{
 						int afterNew = position + Keywords.NewKeyword.Length;
 						string createdType = IdentifierHelper.GetQualifiedIdentifierForwards(line, afterNew);
@@ -3826,20 +3829,20 @@ namespace JavaToCPlusLogic
 
 								if (Exceptions.IsSystemException(createdType))
 								{
-									if (!_g1542._g1565(arguments) && _g1945._g1990(arguments))
+									if (!StringHelper.IsStringLiteral(arguments) && TypeLookup.IsStringExpression(arguments))
 									{
 										parenIndex = line.IndexOf('(', afterNew);
 										closeParen = BracketHelper.FindClosingBracket(line, parenIndex);
 
-										if (Options._g753.Copyright_LorriVik_g751 == CppStringType.StdWString)
+										if (Options.CPlusOptions.StringType == CppStringType.StdWString)
 										{
 											line = StringExtensions.ReplaceAt(line, parenIndex + 1, closeParen - parenIndex - 1, "std::wstring_convert<std::codecvt_utf8<wchar_t>, wchar_t>().to_bytes(" + arguments + ")");
 										}
-										else if (Options._g753.Copyright_LorriVik_g751 == CppStringType.StdU16String)
+										else if (Options.CPlusOptions.StringType == CppStringType.StdU16String)
 										{
 											line = StringExtensions.ReplaceAt(line, parenIndex + 1, closeParen - parenIndex - 1, "std::wstring_convert<std::codecvt_utf8_utf16<char16_t>, char16_t>().to_bytes(" + arguments + ")");
 										}
-										else if (Options._g753.Copyright_LorriVik_g751 == CppStringType.StdU32String)
+										else if (Options.CPlusOptions.StringType == CppStringType.StdU32String)
 										{
 											line = StringExtensions.ReplaceAt(line, parenIndex + 1, closeParen - parenIndex - 1, "std::wstring_convert<std::codecvt_utf8<char32_t>, char32_t>().to_bytes(" + arguments + ")");
 										}
@@ -3854,7 +3857,7 @@ namespace JavaToCPlusLogic
 
 						line = line.Remove(position, Keywords.NewKeyword.Length + 1);
 					}
-					else if (_g643.Copyright_LorriVik_g671(line, position))
+					else if (_g643.FollowsUsingAliasAssignment(line, position))
 					{
 						line = line.Remove(position, Keywords.NewKeyword.Length + 1);
 					}
@@ -3863,9 +3866,9 @@ namespace JavaToCPlusLogic
 						//Remove the 'new' keyword when the object type is a value type.
 						line = line.Remove(position, Keywords.NewKeyword.Length + 1);
 					}
-					else if (Options._g753._g814)
+					else if (Options.CPlusOptions.UseSmartPointers)
 					{
-						// With Options._g753._g814, "new Foo<Bar>(x)" becomes
+						// With Options.CPlusOptions.UseSmartPointers, "new Foo<Bar>(x)" becomes
 						// "std::make_shared<Foo<Bar>>(x)". Only the text from new to the end of
 						// the type is replaced. An unclosed '<' ends the whole method, so later
 						// new expressions in the line stay as they are.
@@ -3873,7 +3876,7 @@ namespace JavaToCPlusLogic
 						int typeNameEnd = typeNameStart + typeName.Length;
 
 						int typeEnd;
-						if (typeNameEnd < line.Length && _g1542._g1597(line, typeNameEnd) == '<')
+						if (typeNameEnd < line.Length && StringHelper.NextNonSpaceChar(line, typeNameEnd) == '<')
 						{
 							int genericStart = line.IndexOf('<', typeNameEnd);
 
@@ -3898,19 +3901,19 @@ namespace JavaToCPlusLogic
 
 						line = StringExtensions.ReplaceAt(line, position, 1 + typeEnd - position, "std::make_shared<" + fullType + ">");
 					}
-					else if (this._g2278 && BracketHelper.IsInsideBrackets(line, position, BracketType.Round) && !Options._g753._g814)
+					else if (this._g2278 && BracketHelper.IsInsideBrackets(line, position, BracketType.Round) && !Options.CPlusOptions.UseSmartPointers)
 					{
 						int closeParen = BracketHelper.FindClosingBracket(line, parenIndex);
 
 						if (closeParen > -1 && closeParen + 1 < line.Length)
 						{
-							char followingChar = _g1542._g1597(line, closeParen + 1);
+							char followingChar = StringHelper.NextNonSpaceChar(line, closeParen + 1);
 
 							if (followingChar == ',' || followingChar == ')')
 							{
-								if (!_g1090._g1114(line) || _g1542._g1558(line, 0, Keywords.If, true, true) || _g1542._g1558(line, 0, Keywords.While, true, true))
+								if (!_g1090._g1114(line) || StringHelper.StartsWithAt(line, 0, Keywords.If, true, true) || StringHelper.StartsWithAt(line, 0, Keywords.While, true, true))
 								{
-									_g643._g714(ref line, ref position, cppType, typeArguments, parenIndex, closeParen);
+									_g643.ExtractTemporaryForAddressOf(ref line, ref position, cppType, typeArguments, parenIndex, closeParen);
 								}
 							}
 						}
@@ -3928,46 +3931,46 @@ namespace JavaToCPlusLogic
 		{
 			if (CodeBlockHelper.FindInBlock(lines, "{", lineIndex, true, false, out int braceIndex, "", false))
 			{
-				string indent = _g1542._g1553(line);
-				if (EnclosingTypes.Instance.NamespaceDepth > 0 && indent.Length > Copyright_LorriVik_g2071.Copyright_LorriVik_g2086.Length)
+				string indent = StringHelper.GetLeadingWhitespace(line);
+				if (EnclosingTypes.Instance.NamespaceDepth > 0 && indent.Length > Indentation.IndentString.Length)
 				{
 					// One indent unit is taken off because inserted lines pass through _g2289
 					// later. That method adds the namespace unit again when the same counter is
 					// positive.
-					indent = indent.Substring(Copyright_LorriVik_g2071.Copyright_LorriVik_g2086.Length);
+					indent = indent.Substring(Indentation.IndentString.Length);
 				}
 
 				string outerClass = EnclosingTypes.Instance.OuterClassPath;
 				string outerGenerics = EnclosingTypes.Instance.UsingList;
 
 				int insertIndex = braceIndex + 1;
-				lines.Insert(insertIndex, indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "private " + outerClass + outerGenerics + " outerInstance;");
+				lines.Insert(insertIndex, indent + Indentation.IndentString + "private " + outerClass + outerGenerics + " outerInstance;");
 				insertIndex++;
 				lines.Insert(insertIndex, "");
 
 				MiscellaneousStatements classInfo = ElvaLin_g2456._g2420.CurrentDataType;
-				if (classInfo == null || !(classInfo._g492))
+				if (classInfo == null || !(classInfo.HasContainedMembers))
 				{
 					insertIndex++;
-					lines.Insert(insertIndex, indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "public " + className + "()");
+					lines.Insert(insertIndex, indent + Indentation.IndentString + "public " + className + "()");
 					insertIndex++;
-					lines.Insert(insertIndex, indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "{");
+					lines.Insert(insertIndex, indent + Indentation.IndentString + "{");
 
 					if (baseClass.Length > 0)
 					{
 						MiscellaneousStatements baseClassInfo = ElvaLin_g2456._g2420.FindDataType(baseClass);
 
-						if (baseClassInfo != null && baseClassInfo._g488)
+						if (baseClassInfo != null && baseClassInfo.RequiresQualification)
 						{
 							string baseArguments = _g1073._g1078(baseClass, outerClass);
 
 							insertIndex++;
-							lines.Insert(insertIndex, indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "base(" + baseArguments + ");");
+							lines.Insert(insertIndex, indent + Indentation.IndentString + Indentation.IndentString + "base(" + baseArguments + ");");
 						}
 					}
 
 					insertIndex++;
-					lines.Insert(insertIndex, indent + Copyright_LorriVik_g2071.Copyright_LorriVik_g2086 + "}");
+					lines.Insert(insertIndex, indent + Indentation.IndentString + "}");
 					insertIndex++;
 					lines.Insert(insertIndex, "");
 				}
@@ -3978,11 +3981,11 @@ namespace JavaToCPlusLogic
 		/// A pending label goes to the first block that is not a class, enum, interface, method or
 		/// constructor, and is cleared once handed over.
 		/// </summary>
-		public void _g2322(BlockType blockType, out string label)
+		public void _g2322(_g2148 blockType, out string label)
 		{
 			label = "";
 
-			if (blockType != BlockType.ClassBlock && blockType != BlockType.EnumBlock && blockType != BlockType.InterfaceBlock && blockType != BlockType.MethodBlock && blockType != BlockType.ConstructorBlock)
+			if (blockType != _g2148.ClassBlock && blockType != _g2148.EnumBlock && blockType != _g2148.InterfaceBlock && blockType != _g2148.MethodBlock && blockType != _g2148.ConstructorBlock)
 			{
 				if (this.pendingLabel.Length > 0)
 				{
@@ -3996,7 +3999,7 @@ namespace JavaToCPlusLogic
 		/// Reports which kind of block closed. restoreHeaderBuilder is set only for methods and
 		/// constructors.
 		/// </summary>
-		private BlockState PopBlock(List<string> lines, int lineIndex, bool requireWaitingForClosingBrace, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out bool restoreHeaderBuilder)
+		private _g2149 PopBlock(List<string> lines, int lineIndex, bool requireWaitingForClosingBrace, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out bool restoreHeaderBuilder)
 		{
 			closedClass = false;
 			closedMethod = false;
@@ -4022,52 +4025,182 @@ namespace JavaToCPlusLogic
 
 			switch (block.State)
 			{
-				case BlockType.MethodBlock:
-				case BlockType.ConstructorBlock:
+				case _g2148.MethodBlock:
+				case _g2148.ConstructorBlock:
 
 					closedMethod = true;
 					restoreHeaderBuilder = true;
 					break;
-				case BlockType.EnumBlock:
+				case _g2148.EnumBlock:
 
 					closedEnum = true;
 					break;
-				case BlockType.InterfaceBlock:
+				case _g2148.InterfaceBlock:
 
 					closedInterface = true;
 					break;
-				case BlockType.ClassBlock:
+				case _g2148.ClassBlock:
 
 					closedClass = true;
 					break;
-				case BlockType.UnknownBlock:
+				case _g2148.UnknownBlock:
 
 					// the block wasn't recognized, so do nothing
 					break;
-				case BlockType.LockBlock:
+				case _g2148.LockBlock:
 					break;
-				case BlockType.IfBlock:
+				case _g2148.IfBlock:
 					break;
-				case BlockType.ElseIfBlock:
+				case _g2148.ElseIfBlock:
 					break;
-				case BlockType.ElseBlock:
+				case _g2148.ElseBlock:
 					break;
-				case BlockType.SwitchBlock:
+				case _g2148.SwitchBlock:
 					break;
-				case BlockType.DoWhileBlock:
+				case _g2148.DoWhileBlock:
 					break;
-				case BlockType.WhileBlock:
+				case _g2148.WhileBlock:
 					break;
-				case BlockType.ForBlock:
+				case _g2148.ForBlock:
 					break;
-				case BlockType.TryBlock:
+				case _g2148.TryBlock:
 					break;
-				case BlockType.CatchBlock:
+				case _g2148.CatchBlock:
 
 					break;
 			}
 
 			return block;
 		}
+
+		// Names the block-statement helpers (EnumConverter, ExpressionHelper) use for this state.
+		public Stack<_g2149> BlockStack => this._g2283;
+
+		public Stack<_g2149> Blocks => this._g2283;
+
+		public List<string> EnumNames => this._g2279;
+
+		public StringBuilder Output => this._g2282;
+
+		public bool InsideInnerClass => this._g2278;
+
+		public _g200 EnumHelperClassUsage => this._g2284;
+
+		private static _g2265 current;
+
+		/// <summary>
+		/// The file whose lines _g2289 converts (its fileName argument).
+		/// </summary>
+		public string FileName { get; private set; } = "";
+
+		private List<MemberReplacement> activeMemberReplacements;
+
+		/// <summary>
+		/// The pass whose _g2289 runs, or ran last. ConversionContext.Current/Instance and
+		/// ConversionState.Current read the current type and symbols through it.
+		/// </summary>
+		public static _g2265 Current => current ??= new _g2265();
+
+		public static _g2265 Instance => Current;
+
+		public int ClassLevel => EnclosingTypes.Instance.ClassDepth;
+
+		public int DeclarationLevel => EnclosingTypes.Instance.ClassDepth;
+
+		public int IndentLevel => this._g2283.Count;
+
+		public string ClassFullName => EnclosingTypes.Instance.QualifiedClassName;
+
+		public string CurrentTypeName => EnclosingTypes.Instance.QualifiedClassName;
+
+		public string CurrentClassFullName => EnclosingTypes.Instance.QualifiedClassName;
+
+		public string CurrentTypePath => EnclosingTypes.Instance.ClassPath;
+
+		public string CurrentNamespace => EnclosingTypes.Instance.Namespace;
+
+		public string BaseClassName => EnclosingTypes.Instance.ScopeParentName;
+
+		public string ClassQualifier => EnclosingTypes.Instance.QualifiedTypePrefix;
+
+		public string GetClassName() => EnclosingTypes.Instance.CurrentClassName();
+
+		public string CurrentClassName() => EnclosingTypes.Instance.CurrentClassName();
+
+		public string GetTypeParameterDeclaration(int index) => EnclosingTypes.Instance.GetScopeGeneric(index);
+
+		public bool IsUserClass(string typeName) => ElvaLin_g2456._g2420.IsDataType(typeName);
+
+		public bool IsUserValueType(string typeName) => ElvaLin_g2456._g2420.IsEnumType(typeName);
+
+		public void GetVariableType(string name, out string typeName, out string typeArguments, out string arrayRanks) => ElvaLin_g2456._g2420.TryGetVariableType(name, out typeName, out typeArguments, out arrayRanks);
+
+		/// <summary>
+		/// The member rules of the types the class being converted extends or implements (loaded at
+		/// its header by CustomReplacementHelper.LoadMemberReplacements); null before any.
+		/// </summary>
+		public IReadOnlyList<MemberReplacement> ActiveMemberReplacements => this.activeMemberReplacements;
+
+		public void AddMemberReplacements(IReadOnlyList<MemberReplacement> replacements)
+		{
+			this.activeMemberReplacements ??= new List<MemberReplacement>();
+			this.activeMemberReplacements.AddRange(replacements);
+		}
+
+		// MainPass drives the pass through these names.
+		public void SetOutput(StringBuilder builder) => this._g2288(builder);
+
+		public void ProcessLine(ref string line, List<string> lines, ref int lineIndex, bool isSubLine, bool updateIndentation, StringBuilder sourceBuilder, StringBuilder headerBuilder, ref bool splitHeaderAndSource, bool splitByDefault, string fileName) => this._g2289(ref line, lines, ref lineIndex, isSubLine, updateIndentation, sourceBuilder, headerBuilder, ref splitHeaderAndSource, splitByDefault, fileName);
+
+		public void Finish(bool splitHeaderAndSource, StringBuilder sourceBuilder) => this._g2290(splitHeaderAndSource, sourceBuilder);
+
+		/// <summary>
+		/// The output the statement being converted is written to (_g2282); ReplaceInstanceOf passes
+		/// it on when it puts a declaration before the statement.
+		/// </summary>
+		public StringBuilder FinalValueTypeIndex => this._g2282;
+
+		// MainPass (MPass.cs) reads the pass through these names.
+
+		/// <summary>
+		/// The state a nested pass (lambda body) runs on: a copy (_g350), so resetting it leaves this
+		/// pass's blocks and renames untouched while the output builder stays shared.
+		/// </summary>
+		public _g2265 Root => this._g350;
+
+		/// <summary>
+		/// With reset, the per-file state starts empty: blocks, enum names, renames, the inner-class
+		/// flag, the indentation and the math-constants flag.
+		/// </summary>
+		public void Initialize(bool reset)
+		{
+			if (!reset)
+				return;
+			this._g2283 = new Stack<_g2149>();
+			this._g2279 = new List<string>();
+			this._g2280 = new Dictionary<string, string>();
+			this.Copyright_LorriVik_g2281 = new Dictionary<string, string>();
+			this._g2287(false);
+			this._g2285 = "";
+			this.Copyright_LorriVik_g2286 = false;
+		}
+
+		public string ClassName => EnclosingTypes.Instance.CurrentClassName();
+
+		// The open blocks: their count is the scope level lambda parameters are registered at.
+		public Stack<_g2149> Lambdas => this._g2283;
+
+		public _g200 ImplicitDeclarations => this._g2284;
+
+		// Set when a converted line uses the math constants (CodeMap.GetHeaderIncludes' usesMathConstants).
+		public bool StaticMembers => this.Copyright_LorriVik_g2286;
+
+		public Dictionary<string, string> LocalScope => this._g2280;
+
+		public Dictionary<string, string> ClassScope => this.Copyright_LorriVik_g2281;
+
+		public static bool CStyleOutput { get; set; }
+
+		public static string CurrentScope { get; set; } = "";
 	}
 }

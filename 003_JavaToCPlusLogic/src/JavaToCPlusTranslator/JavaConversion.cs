@@ -216,10 +216,10 @@ namespace JavaToCPlusTranslator
                     return false;
 
                 var line = lines[i].Trim();
-                if (TextHelper.StartsWithOrdinal(line, CommentHelper.CommentHeaderStart))
+                if (TextHelper.StartsWithOrdinal(line, CommentHelper.LineComment))
                     continue;
 
-                CommentHelper.Remove(ref line, out _);
+                CommentHelper.SplitOffComment(ref line, out _);
 
                 var index = -1;
                 while ((index = StringHelper.IndexOfWord(line, "this", index + 1, true)) > -1)
@@ -308,7 +308,7 @@ namespace JavaToCPlusTranslator
                     if (arrowIndex > 0 && StringHelper.PreviousNonSpaceChar(line, arrowIndex - 1) == ')')
                     {
                         var closeParen = line.LastIndexOf(')', arrowIndex - 1);
-                        var openParen = BracketHelper.FindOpeningBracket(line, closeParen);
+                        var openParen = BracketHelper.OpeningBracketIndex(line, closeParen);
                         if ((openParen == 0 || string.IsNullOrWhiteSpace(line.Substring(0, openParen))) && StringHelper.NextNonSpaceChar(line, openParen + 1) == '*')
                             continue;
                     }
@@ -391,13 +391,13 @@ namespace JavaToCPlusTranslator
                         // current was trimmed at the end, so a whitespace-only line has length
                         // zero and TrimStart()[0] is never taken on an empty string. Block comment
                         // starts, '#' lines and lines equal to "ignore" are not joined.
-                        if (foundBrace && current.Length > 0 && !StringHelper.StartsWithAt(current, 0, CommentHelper.MultiLineCommentStart, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                        if (foundBrace && current.Length > 0 && !StringHelper.StartsWithAt(current, 0, CommentHelper.BlockCommentStart, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
                         {
-                            CommentHelper.Remove(ref current, out _);
+                            CommentHelper.SplitOffComment(ref current, out _);
                             joined += current;
 
                             var braceIndex = joined.IndexOf('{');
-                            if (BracketHelper.FindClosingBracket(joined, braceIndex) > -1)
+                            if (BracketHelper.ClosingBracketIndex(joined, braceIndex) > -1)
                             {
                                 var trailing = "";
 
@@ -416,9 +416,9 @@ namespace JavaToCPlusTranslator
                                     while (nextIndex < lines.Count)
                                     {
                                         var nextLine = lines[nextIndex].TrimEnd();
-                                        CommentHelper.Remove(ref nextLine, out var comment);
+                                        CommentHelper.SplitOffComment(ref nextLine, out var comment);
 
-                                        if (nextLine.EndsWith(';') && !StringHelper.StartsWithAt(nextLine, 0, CommentHelper.MultiLineCommentStart, true, true))
+                                        if (nextLine.EndsWith(';') && !StringHelper.StartsWithAt(nextLine, 0, CommentHelper.BlockCommentStart, true, true))
                                         {
                                             var trimmed = nextLine.TrimStart();
                                             var combined = expression + joined + trimmed;
@@ -441,7 +441,7 @@ namespace JavaToCPlusTranslator
                                             lines.RemoveAt(nextIndex);
 
                                             if (comment.Length > 0)
-                                                continuation = continuation + " " + CommentHelper.CommentHeaderStart + comment;
+                                                continuation = continuation + " " + CommentHelper.LineComment + comment;
 
                                             break;
                                         }
@@ -650,7 +650,7 @@ namespace JavaToCPlusTranslator
             if (nextIndex > -1)
             {
                 var nextLine = lines[nextIndex].Trim();
-                CommentHelper.Remove(ref nextLine, out _);
+                CommentHelper.SplitOffComment(ref nextLine, out _);
 
                 if (nextLine != "{" && CaseSectionDeclaresVariables(lines, lineIndex, out var endIndex) && endIndex > -1)
                 {
@@ -677,10 +677,10 @@ namespace JavaToCPlusTranslator
             for (var i = lineIndex + 1; i < lines.Count; i++)
             {
                 var line = lines[i].Trim();
-                if (line.Length == 0 || TextHelper.StartsWithOrdinal(line, CommentHelper.MultiLineCommentStart))
+                if (line.Length == 0 || TextHelper.StartsWithOrdinal(line, CommentHelper.BlockCommentStart))
                     continue;
 
-                CommentHelper.Remove(ref line, out _);
+                CommentHelper.SplitOffComment(ref line, out _);
 
                 if (braces.ProcessLine(line, out var closed))
                 {
@@ -771,7 +771,7 @@ namespace JavaToCPlusTranslator
 
                     if (field.Type.ArrayRank.Length > 0)
                     {
-                        if (!Options.Cpp.UseVectorsForArrays)
+                        if (!Options.CPlusOptions.UseVectorsForArrays)
                         {
                             if (field.ConvertedName.Length > 0)
                                 deletions.Add("delete[] " + field.ConvertedName + ";");
@@ -851,7 +851,7 @@ namespace JavaToCPlusTranslator
         /// </summary>
         public static bool ShouldGenerateDestructor
         {
-            get { return Options.Cpp.GenerateDestructors && !Options.Cpp.UseSmartPointers; }
+            get { return Options.CPlusOptions.GenerateDestructors && !Options.CPlusOptions.UseSmartPointers; }
         }
 
         /// <summary>
@@ -1016,7 +1016,7 @@ namespace JavaToCPlusTranslator
                 if (methodName == "Equals" || methodName == "ToString" || methodName == "GetHashCode")
                 {
                     var openParen = line.IndexOf('(');
-                    var parameters = BracketHelper.GetBracketContents(line, openParen);
+                    var parameters = BracketHelper.BracketContents(line, openParen);
 
                     if (methodName == "Equals")
                     {
@@ -1032,7 +1032,7 @@ namespace JavaToCPlusTranslator
                 if (methodName == "equals" || methodName == "toString" || methodName == "hashCode" || methodName == "clone")
                 {
                     var openParen = line.IndexOf('(');
-                    var parameters = BracketHelper.GetBracketContents(line, openParen);
+                    var parameters = BracketHelper.BracketContents(line, openParen);
 
                     if (methodName == "equals")
                     {
@@ -1060,11 +1060,11 @@ namespace JavaToCPlusTranslator
                     return;
 
                 var openBracket = line.IndexOf('[', index);
-                var closeBracket = BracketHelper.FindClosingBracket(line, openBracket);
+                var closeBracket = BracketHelper.ClosingBracketIndex(line, openBracket);
                 if (closeBracket == -1)
                     return;
 
-                var arguments = BracketHelper.GetBracketContents(line, openBracket, closeBracket);
+                var arguments = BracketHelper.BracketContents(line, openBracket, closeBracket);
                 line = TextHelper.ReplaceAt(line, openBracket, 1 + closeBracket - openBracket, "->operator[](" + arguments + ")");
             }
         }
@@ -1083,11 +1083,11 @@ namespace JavaToCPlusTranslator
                     return;
 
                 var openBracket = line.IndexOf('[', index);
-                var closeBracket = BracketHelper.FindClosingBracket(line, openBracket);
+                var closeBracket = BracketHelper.ClosingBracketIndex(line, openBracket);
                 if (closeBracket == -1)
                     return;
 
-                var arguments = BracketHelper.GetBracketContents(line, openBracket, closeBracket);
+                var arguments = BracketHelper.BracketContents(line, openBracket, closeBracket);
                 line = TextHelper.ReplaceAt(line, index, 1 + closeBracket - index, "this->operator[](" + arguments + ")");
             }
 
@@ -1127,7 +1127,7 @@ namespace JavaToCPlusTranslator
             else
                 baseName = fileName.Substring(0, dotIndex);
 
-            var guard = Options.Cpp.HeaderGuardPrefix + baseName.ToUpper() + Options.Cpp.HeaderGuardSuffix;
+            var guard = Options.CPlusOptions.HeaderGuardPrefix + baseName.ToUpper() + Options.CPlusOptions.HeaderGuardSuffix;
             return "#ifndef " + guard + "\r\n#define " + guard + "\r\n\r\n" + content + "\r\n\r\n#endif\t//#ifndef " + guard + "\r\n";
         }
 
@@ -1277,7 +1277,7 @@ namespace JavaToCPlusTranslator
         /// </summary>
         public static string PointerSpacing(string pointer)
         {
-            if (Options.Cpp.AttachPointerToType)
+            if (Options.CPlusOptions.AttachPointerToType)
                 return pointer + " ";
 
             return " " + pointer;
@@ -1293,7 +1293,7 @@ namespace JavaToCPlusTranslator
         {
             if (type.EndsWith('>'))
             {
-                var openAngle = BracketHelper.FindOpeningBracket(type, type.Length - 1);
+                var openAngle = BracketHelper.OpeningBracketIndex(type, type.Length - 1);
                 if (openAngle > -1)
                     type = type.Substring(0, openAngle).TrimEnd();
             }
@@ -1384,7 +1384,7 @@ namespace JavaToCPlusTranslator
         {
             if (elementType.EndsWith('>'))
             {
-                var openAngle = BracketHelper.FindOpeningBracket(elementType, elementType.Length - 1);
+                var openAngle = BracketHelper.OpeningBracketIndex(elementType, elementType.Length - 1);
                 if (openAngle > -1)
                     elementType = elementType.Substring(0, openAngle).TrimEnd();
             }
@@ -1460,7 +1460,7 @@ namespace JavaToCPlusTranslator
                 // expression being accessed is what gets looked up.
                 if (qualifier[0] == '(')
                 {
-                    var closeParen = BracketHelper.FindClosingBracket(qualifier, 0);
+                    var closeParen = BracketHelper.ClosingBracketIndex(qualifier, 0);
                     if (closeParen > -1 && closeParen < qualifier.Length - 1 && IdentifierHelper.IsIdentifierStartChar(StringHelper.NextNonSpaceChar(qualifier, closeParen + 1)))
                         qualifier = qualifier.Substring(closeParen + 1).TrimStart();
                 }
@@ -1540,7 +1540,7 @@ namespace JavaToCPlusTranslator
                 // qualifier ending in ')' that does not start with '(' is a call result.
                 if (qualifier.EndsWith(']'))
                 {
-                    var openBracket = BracketHelper.FindOpeningSquareBracket(qualifier, qualifier.Length - 1);
+                    var openBracket = BracketHelper.OpeningSquareBracketsIndex(qualifier, qualifier.Length - 1);
                     target = qualifier.Substring(0, openBracket).TrimEnd();
                     isIndexed = true;
                 }
@@ -1612,7 +1612,7 @@ namespace JavaToCPlusTranslator
                     if (afterMember < line.Length && StringHelper.NextNonSpaceChar(line, afterMember) == '(')
                     {
                         var openParen = line.IndexOf('(', afterMember);
-                        var closeParen = BracketHelper.FindClosingBracket(line, openParen);
+                        var closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
                         if (closeParen > -1)
                             signature = member + line.Substring(openParen, 1 + closeParen - openParen);
                     }
@@ -1649,7 +1649,7 @@ namespace JavaToCPlusTranslator
                     // An element taken from a "->Items" collection by index gets "->".
                     if (qualifier.EndsWith(']'))
                     {
-                        var openBracket = BracketHelper.FindOpeningBracket(qualifier, qualifier.Length - 1);
+                        var openBracket = BracketHelper.OpeningBracketIndex(qualifier, qualifier.Length - 1);
                         if (openBracket > -1 && TextHelper.EndsWithOrdinal(qualifier.Substring(0, openBracket).TrimEnd(), "->Items"))
                         {
                             line = TextHelper.ReplaceCharAt(line, dotIndex, "->");
@@ -1738,11 +1738,11 @@ namespace JavaToCPlusTranslator
         {
             initializerList = "";
 
-            if (Options.Cpp.InitializerListMode == InitializerListOption.None)
+            if (Options.CPlusOptions.InitializerListMode == InitializerListOption.None)
                 return;
 
             IReadOnlyList<string> fieldNames;
-            if (Options.Cpp.InitializerListMode == InitializerListOption.AllInstanceFields)
+            if (Options.CPlusOptions.InitializerListMode == InitializerListOption.AllInstanceFields)
                 fieldNames = SymbolTable.Current.InstanceFieldNames;
             else
                 fieldNames = SymbolTable.Current.InitializedFieldNames;
@@ -1763,7 +1763,7 @@ namespace JavaToCPlusTranslator
                     initializerList = initializerList + ", ";
 
                 var assignment = lines[assignmentIndex].Trim();
-                CommentHelper.Remove(ref assignment, out var comment);
+                CommentHelper.SplitOffComment(ref assignment, out var comment);
 
                 var equalsIndex = assignment.IndexOf('=');
                 // For a nullptr value, pointer and array fields get "name(nullptr)" and other
@@ -1910,7 +1910,7 @@ namespace JavaToCPlusTranslator
             if (Options.Notes.Enabled && DestructorGenerated && StringHelper.IndexOfCode(line, "base.close(", 0, true) > -1)
             {
                 ConversionNotes.Add(NoteKind.NoCallToBaseClassDestructor);
-                line = CommentHelper.ReplaceWithEmptyCommentHeader(line);
+                line = CommentHelper.CommentOut(line);
                 return true;
             }
 
@@ -2077,7 +2077,7 @@ namespace JavaToCPlusTranslator
                 if (StringHelper.NextNonSpaceChar(line, afterType) == '<')
                 {
                     var openAngle = line.IndexOf('<', afterType);
-                    var closeAngle = BracketHelper.FindClosingAngleBracket(line, openAngle);
+                    var closeAngle = BracketHelper.ClosingAngleIndex(line, openAngle);
                     if (closeAngle == -1 || closeAngle == line.Length - 1)
                         return;
 
@@ -2089,7 +2089,7 @@ namespace JavaToCPlusTranslator
 
                 if (openParen > -1)
                 {
-                    var closeParen = BracketHelper.FindClosingBracket(line, openParen);
+                    var closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
                     if (closeParen == -1 || closeParen == line.Length - 1)
                         return;
 
@@ -2131,9 +2131,9 @@ namespace JavaToCPlusTranslator
             {
                 if (constCandidate)
                     isConst = true;
-                else if (isString && Options.Cpp.PassStringsByConstReference)
+                else if (isString && Options.CPlusOptions.PassStringsByConstReference)
                     isConst = true;
-                else if (isStruct && Options.Cpp.PassValueTypesByConstReference)
+                else if (isStruct && Options.CPlusOptions.PassValueTypesByConstReference)
                     isConst = true;
                 else if (isStdGeneric & constForStdTypes)
                     isConst = true;
@@ -2141,10 +2141,10 @@ namespace JavaToCPlusTranslator
 
             if (referenceCandidate | isStdGeneric)
                 passByReference = true;
-            else if (isString && Options.Cpp.PassStringsByConstReference)
+            else if (isString && Options.CPlusOptions.PassStringsByConstReference)
                 passByReference = true;
             else
-                passByReference = isStruct && Options.Cpp.PassValueTypesByConstReference;
+                passByReference = isStruct && Options.CPlusOptions.PassValueTypesByConstReference;
         }
 
         public static string MissingClassDefinition
@@ -2214,8 +2214,8 @@ namespace JavaToCPlusTranslator
                 return;
             }
 
-            var openBracket = BracketHelper.FindOpeningBracket(line, bracketEnd);
-            var contents = BracketHelper.GetBracketContents(line, openBracket, bracketEnd);
+            var openBracket = BracketHelper.OpeningBracketIndex(line, bracketEnd);
+            var contents = BracketHelper.BracketContents(line, openBracket, bracketEnd);
 
             // Nothing changes when the line's last bracket pair holds anything but commas, or when
             // a brace initializer follows.
@@ -2236,10 +2236,10 @@ namespace JavaToCPlusTranslator
                 if (AppCore.CancellationPending)
                     return;
 
-                var closeBracket = BracketHelper.FindClosingBracket(brackets, bracketIndex);
+                var closeBracket = BracketHelper.ClosingBracketIndex(brackets, bracketIndex);
                 if (closeBracket > -1)
                 {
-                    var dimension = BracketHelper.GetBracketContents(brackets, bracketIndex);
+                    var dimension = BracketHelper.BracketContents(brackets, bracketIndex);
                     if (dimension == "0")
                     {
                         hasZeroDimension = true;
@@ -2354,7 +2354,7 @@ namespace JavaToCPlusTranslator
         /// </summary>
         public static void ExtractTemporaryForAddressOf(ref string line, ref int index, string typeName, string genericArguments, int argumentsStart, int argumentsEnd)
         {
-            if (Options.Cpp.UseSmartPointers)
+            if (Options.CPlusOptions.UseSmartPointers)
                 return;
 
             if (argumentsStart == -1 || argumentsEnd == -1)
@@ -2398,7 +2398,7 @@ namespace JavaToCPlusTranslator
                 case PrimitiveType.Boolean:
                     return "false";
                 case PrimitiveType.Object:
-                    if (Options.Cpp.UseStdAny)
+                    if (Options.CPlusOptions.UseStdAny)
                         return "std::any()";
                     return "nullptr";
                 case PrimitiveType.Char:
@@ -2530,10 +2530,10 @@ namespace JavaToCPlusTranslator
         /// </summary>
         public static string InitializerRank(string line, int braceIndex)
         {
-            var closeBrace = BracketHelper.FindClosingBracket(line, braceIndex);
+            var closeBrace = BracketHelper.ClosingBracketIndex(line, braceIndex);
             if (closeBrace > -1)
             {
-                var contents = BracketHelper.GetBracketContents(line, braceIndex, closeBrace);
+                var contents = BracketHelper.BracketContents(line, braceIndex, closeBrace);
                 if (contents.Length > 0)
                     return "[" + StringHelper.SplitTopLevel(contents, ',', false).Count.ToString() + "]";
             }
@@ -2589,7 +2589,7 @@ namespace JavaToCPlusTranslator
         /// </summary>
         public static void ConvertIntegerTypes(ref string line)
         {
-            if (Options.Cpp.UseFixedWidthIntegers)
+            if (Options.CPlusOptions.UseFixedWidthIntegers)
             {
                 line = StringHelper.ReplaceWord(line, "short", "std::int16_t", true, true);
                 line = StringHelper.ReplaceWord(line, "int", "std::int32_t", true, true);
@@ -2632,9 +2632,9 @@ namespace JavaToCPlusTranslator
         /// "static_cast&lt;Foo*&gt;(p)" gives "std::static_pointer_cast&lt;Foo&gt;(p)". A '*' as
         /// the last character of the line ends the scan.
         /// </summary>
-        public static void ConvertPointersToSharedPointers(ref string line, IncludeTracker requirements)
+        public static void ConvertPointersToSharedPointers(ref string line, HeaderRequirements requirements)
         {
-            if (!Options.Cpp.UseSmartPointers)
+            if (!Options.CPlusOptions.UseSmartPointers)
                 return;
 
             var starIndex = -1;
@@ -2649,16 +2649,16 @@ namespace JavaToCPlusTranslator
                 if (next == '>')
                 {
                     var angleIndex = line.IndexOf('>', starIndex + 1);
-                    openingAngle = BracketHelper.FindOpeningAngleBracket(line, angleIndex);
+                    openingAngle = BracketHelper.OpeningAngleIndex(line, angleIndex);
                 }
                 else if (next == '(')
                 {
                     var openParen = line.IndexOf('(', starIndex + 1);
-                    var closeParen = BracketHelper.FindClosingBracket(line, openParen);
+                    var closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
                     if (closeParen > -1 && StringHelper.NextNonSpaceChar(line, closeParen + 1) == '>')
                     {
                         var angleIndex = line.IndexOf('>', closeParen + 1);
-                        openingAngle = BracketHelper.FindOpeningAngleBracket(line, angleIndex);
+                        openingAngle = BracketHelper.OpeningAngleIndex(line, angleIndex);
                     }
                 }
                 else if (next == ',' && line.IndexOf('>', starIndex + 1) > starIndex)
@@ -2713,7 +2713,7 @@ namespace JavaToCPlusTranslator
         /// </summary>
         public static void ConvertObjectPointers(ref string line)
         {
-            if (Options.Cpp.UseStdAny)
+            if (Options.CPlusOptions.UseStdAny)
             {
                 line = StringHelper.ReplaceWord(line, "Object *", "std::any ", true, true);
                 line = StringHelper.ReplaceWord(line, "Object*", "std::any", true, true);
@@ -2726,7 +2726,7 @@ namespace JavaToCPlusTranslator
 
             if (SourceLanguage.IsCSharp)
             {
-                if (Options.Cpp.UseStdAny)
+                if (Options.CPlusOptions.UseStdAny)
                 {
                     line = StringHelper.ReplaceWord(line, "object *", "std::any ", true, true);
                     line = StringHelper.ReplaceWord(line, "object*", "std::any", true, true);
@@ -2747,7 +2747,7 @@ namespace JavaToCPlusTranslator
         /// </summary>
         public static void ConvertThisToSharedFromThis(ref string line, bool inConstructor)
         {
-            if (!Options.Cpp.UseSmartPointers)
+            if (!Options.CPlusOptions.UseSmartPointers)
                 return;
 
             var index = -1;
@@ -2771,7 +2771,7 @@ namespace JavaToCPlusTranslator
         /// </summary>
         public static void AppendSharedFromThisOverride(string indentation, StringBuilder output, string className, string baseClassName, List<string> lines, int lineIndex)
         {
-            if (!Options.Cpp.UseSmartPointers)
+            if (!Options.CPlusOptions.UseSmartPointers)
                 return;
 
             if (baseClassName.Length == 0)
@@ -2799,7 +2799,7 @@ namespace JavaToCPlusTranslator
         /// </summary>
         private static void PrefixCharLiterals(ref string line)
         {
-            if (Options.Cpp.StringType == StringTypeOption.StdString)
+            if (Options.CPlusOptions.StringType == StringTypeOption.StdString)
                 return;
 
             var index = -1;
@@ -2812,18 +2812,18 @@ namespace JavaToCPlusTranslator
                 if (end == -1)
                     return;
 
-                if (Options.Cpp.StringType == StringTypeOption.StdU8String)
+                if (Options.CPlusOptions.StringType == StringTypeOption.StdU8String)
                 {
                     line = line.Insert(index, "u8");
                     index = end + 2;
                 }
                 else
                 {
-                    if (Options.Cpp.StringType == StringTypeOption.StdWString)
+                    if (Options.CPlusOptions.StringType == StringTypeOption.StdWString)
                         line = line.Insert(index, "L");
-                    else if (Options.Cpp.StringType == StringTypeOption.StdU16String)
+                    else if (Options.CPlusOptions.StringType == StringTypeOption.StdU16String)
                         line = line.Insert(index, "u");
-                    else if (Options.Cpp.StringType == StringTypeOption.StdU32String)
+                    else if (Options.CPlusOptions.StringType == StringTypeOption.StdU32String)
                         line = line.Insert(index, "U");
 
                     index = end + 1;
@@ -2880,8 +2880,8 @@ namespace JavaToCPlusTranslator
                     var operandIndex = TextHelper.LastIndexOfOrdinal(line, operand, plusIndex);
                     var operandType = TypeLookup.GetExpressionPrimitiveType(operand);
 
-                    if (TypeLookup.IsNumericType(operandType) && Options.Cpp.StringType != StringTypeOption.StdU8String &&
-                        Options.Cpp.StringType != StringTypeOption.StdU16String && Options.Cpp.StringType != StringTypeOption.StdU32String)
+                    if (TypeLookup.IsNumericType(operandType) && Options.CPlusOptions.StringType != StringTypeOption.StdU8String &&
+                        Options.CPlusOptions.StringType != StringTypeOption.StdU16String && Options.CPlusOptions.StringType != StringTypeOption.StdU32String)
                     {
                         var originalLength = operand.Length;
                         operand = ExpressionHelper.RemoveRedundantParentheses(operand);
@@ -2939,8 +2939,8 @@ namespace JavaToCPlusTranslator
                     var afterOperand = operandIndex + operand.Length;
                     var operandType = TypeLookup.GetExpressionPrimitiveType(operand);
 
-                    if (TypeLookup.IsNumericType(operandType) && Options.Cpp.StringType != StringTypeOption.StdU8String &&
-                        Options.Cpp.StringType != StringTypeOption.StdU16String && Options.Cpp.StringType != StringTypeOption.StdU32String)
+                    if (TypeLookup.IsNumericType(operandType) && Options.CPlusOptions.StringType != StringTypeOption.StdU8String &&
+                        Options.CPlusOptions.StringType != StringTypeOption.StdU16String && Options.CPlusOptions.StringType != StringTypeOption.StdU32String)
                     {
                         var originalLength = operand.Length;
                         operand = ExpressionHelper.RemoveRedundantParentheses(operand);
@@ -2980,7 +2980,7 @@ namespace JavaToCPlusTranslator
         /// </summary>
         private static void PrefixStringLiterals(ref string line)
         {
-            if (Options.Cpp.StringType == StringTypeOption.StdString)
+            if (Options.CPlusOptions.StringType == StringTypeOption.StdString)
                 return;
 
             if (SourceLanguage.IsJava)
@@ -3014,7 +3014,7 @@ namespace JavaToCPlusTranslator
 
                             if (FormatMethods.IsFormatMethod(methodName))
                             {
-                                var closeParen = BracketHelper.FindClosingBracket(line, openParen);
+                                var closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
                                 if (closeParen <= -1)
                                     continue;
 
@@ -3033,13 +3033,13 @@ namespace JavaToCPlusTranslator
                     }
                 }
 
-                if (Options.Cpp.StringType == StringTypeOption.StdWString)
+                if (Options.CPlusOptions.StringType == StringTypeOption.StdWString)
                     line = line.Insert(index, "L");
-                else if (Options.Cpp.StringType == StringTypeOption.StdU8String)
+                else if (Options.CPlusOptions.StringType == StringTypeOption.StdU8String)
                     line = line.Insert(index, "u8");
-                else if (Options.Cpp.StringType == StringTypeOption.StdU16String)
+                else if (Options.CPlusOptions.StringType == StringTypeOption.StdU16String)
                     line = line.Insert(index, "u");
-                else if (Options.Cpp.StringType == StringTypeOption.StdU32String)
+                else if (Options.CPlusOptions.StringType == StringTypeOption.StdU32String)
                     line = line.Insert(index, "U");
 
                 index = end + 1;
@@ -3075,16 +3075,16 @@ namespace JavaToCPlusTranslator
         /// </summary>
         public static void ConvertStringTypes(ref string line, ref bool suffixAdded)
         {
-            if (Options.Cpp.UseStringLiteralSuffix)
+            if (Options.CPlusOptions.UseStringLiteralSuffix)
                 AppendStringLiteralSuffixes(ref line, ref suffixAdded);
 
-            if (Options.Cpp.StringType != StringTypeOption.StdString)
+            if (Options.CPlusOptions.StringType != StringTypeOption.StdString)
             {
                 PrefixStringLiterals(ref line);
                 PrefixCharLiterals(ref line);
             }
 
-            if (Options.Cpp.StringType == StringTypeOption.StdString)
+            if (Options.CPlusOptions.StringType == StringTypeOption.StdString)
             {
                 line = StringHelper.ReplaceWord(line, "std::wstring", "std::string", true, true);
                 line = StringHelper.ReplaceWord(line, "wchar_t", "char", true, true);
@@ -3096,7 +3096,7 @@ namespace JavaToCPlusTranslator
                 return;
             }
 
-            if (Options.Cpp.StringType == StringTypeOption.StdU8String)
+            if (Options.CPlusOptions.StringType == StringTypeOption.StdU8String)
             {
                 line = StringHelper.ReplaceWord(line, "std::wstring", "std::u8string", true, true);
                 line = StringHelper.ReplaceWord(line, "wchar_t", "char8_t", true, true);
@@ -3104,7 +3104,7 @@ namespace JavaToCPlusTranslator
                 return;
             }
 
-            if (Options.Cpp.StringType == StringTypeOption.StdU16String)
+            if (Options.CPlusOptions.StringType == StringTypeOption.StdU16String)
             {
                 line = StringHelper.ReplaceWord(line, "std::wstring", "std::u16string", true, true);
                 line = StringHelper.ReplaceWord(line, "wchar_t", "char16_t", true, true);
@@ -3112,7 +3112,7 @@ namespace JavaToCPlusTranslator
                 return;
             }
 
-            if (Options.Cpp.StringType == StringTypeOption.StdU32String)
+            if (Options.CPlusOptions.StringType == StringTypeOption.StdU32String)
             {
                 line = StringHelper.ReplaceWord(line, "std::wstring", "std::u32string", true, true);
                 line = StringHelper.ReplaceWord(line, "wchar_t", "char32_t", true, true);
@@ -3258,13 +3258,13 @@ namespace JavaToCPlusTranslator
                     continue;
 
                 var declarationOpen = declaration.IndexOf('<', 0);
-                var declarationClose = BracketHelper.FindClosingAngleBracket(declaration, declarationOpen);
+                var declarationClose = BracketHelper.ClosingAngleIndex(declaration, declarationOpen);
                 if (declarationClose <= -1 || !IdentifierHelper.IsIdentifier(declaration.Substring(declarationClose + 1).Trim()))
                     continue;
 
                 var valueOpen = line.IndexOf('<', assignmentIndex);
-                var valueClose = BracketHelper.FindClosingAngleBracket(line, valueOpen);
-                if (valueClose <= -1 || BracketHelper.GetBracketContents(declaration, declarationOpen, declarationClose) != BracketHelper.GetBracketContents(line, valueOpen, valueClose))
+                var valueClose = BracketHelper.ClosingAngleIndex(line, valueOpen);
+                if (valueClose <= -1 || BracketHelper.BracketContents(declaration, declarationOpen, declarationClose) != BracketHelper.BracketContents(line, valueOpen, valueClose))
                     continue;
 
                 if (endsWithCall)
@@ -3313,11 +3313,11 @@ namespace JavaToCPlusTranslator
                     return;
 
                 var openAngle = arrayIndex + "array".Length;
-                var arguments = StringHelper.SplitTopLevel(BracketHelper.GetBracketContents(line, openAngle), ',', false);
+                var arguments = StringHelper.SplitTopLevel(BracketHelper.BracketContents(line, openAngle), ',', false);
 
-                if (Options.Cpp.UseVectorsForArrays && arguments.Count <= 2)
+                if (Options.CPlusOptions.UseVectorsForArrays && arguments.Count <= 2)
                 {
-                    var closeAngle = BracketHelper.FindClosingAngleBracket(line, openAngle);
+                    var closeAngle = BracketHelper.ClosingAngleIndex(line, openAngle);
                     if (closeAngle == -1)
                         return;
 
@@ -3416,7 +3416,7 @@ namespace JavaToCPlusTranslator
 
                         if (elementType.EndsWith(']'))
                         {
-                            var bracketStart = BracketHelper.FindOpeningSquareBracket(elementType, elementType.Length - 1);
+                            var bracketStart = BracketHelper.OpeningSquareBracketsIndex(elementType, elementType.Length - 1);
                             if (bracketStart > -1)
                             {
                                 nestedRank = 1;
@@ -3432,7 +3432,7 @@ namespace JavaToCPlusTranslator
                         rank++;
 
                     var isReference = false;
-                    var closeAngle = BracketHelper.FindClosingAngleBracket(line, openAngle);
+                    var closeAngle = BracketHelper.ClosingAngleIndex(line, openAngle);
                     var rest = line.Substring(closeAngle + 1).TrimStart('*', ' ');
 
                     if (!string.IsNullOrWhiteSpace(rest))
@@ -3527,11 +3527,11 @@ namespace JavaToCPlusTranslator
                     continue;
 
                 var openAngle = line.IndexOf('<', afterKeyword);
-                var closeAngle = BracketHelper.FindClosingAngleBracket(line, openAngle);
+                var closeAngle = BracketHelper.ClosingAngleIndex(line, openAngle);
                 if (closeAngle == -1)
                     return;
 
-                var typeArguments = BracketHelper.GetBracketContents(line, openAngle, closeAngle);
+                var typeArguments = BracketHelper.BracketContents(line, openAngle, closeAngle);
                 if (typeArguments.Length == 0)
                     return;
 
@@ -3539,7 +3539,7 @@ namespace JavaToCPlusTranslator
                 if (arguments.Count > 2)
                     continue;
 
-                if (Options.Cpp.UseVectorsForArrays)
+                if (Options.CPlusOptions.UseVectorsForArrays)
                 {
                     if (closeAngle + 1 < line.Length)
                     {
@@ -3547,14 +3547,14 @@ namespace JavaToCPlusTranslator
                         if (nextChar == '{')
                         {
                             var openBrace = line.IndexOf('{', closeAngle + 1);
-                            var closeBrace = BracketHelper.FindClosingBracket(line, openBrace);
-                            if (closeBrace > -1 && !StringHelper.ConsistsOf(BracketHelper.GetBracketContents(line, openBrace, closeBrace), "{},"))
+                            var closeBrace = BracketHelper.ClosingBracketIndex(line, openBrace);
+                            if (closeBrace > -1 && !StringHelper.ConsistsOf(BracketHelper.BracketContents(line, openBrace, closeBrace), "{},"))
                                 line = TextHelper.ReplaceAt(line, openBrace, 1 + closeBrace - openBrace, "()");
                         }
                         else if (nextChar == '(')
                         {
                             var openParen = line.IndexOf('(', closeAngle + 1);
-                            var closeParen = BracketHelper.FindClosingBracket(line, openParen);
+                            var closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
 
                             if (closeParen + 1 == line.Length)
                             {
@@ -3588,10 +3588,10 @@ namespace JavaToCPlusTranslator
                                 // "(n) {}" loses its empty braces and becomes a plain vector
                                 // creation. "(n) {a, b}" keeps only the brace list.
                                 var openBrace = line.IndexOf('{', closeParen + 1);
-                                var closeBrace = BracketHelper.FindClosingBracket(line, openBrace);
+                                var closeBrace = BracketHelper.ClosingBracketIndex(line, openBrace);
                                 if (closeBrace > -1)
                                 {
-                                    if (BracketHelper.GetBracketContents(line, openBrace, closeBrace).Length == 0)
+                                    if (BracketHelper.BracketContents(line, openBrace, closeBrace).Length == 0)
                                     {
                                         line = line.Remove(openBrace, 1 + closeBrace - openBrace);
                                         if (openBrace > 0 && line[openBrace - 1] == ' ')
@@ -3627,7 +3627,7 @@ namespace JavaToCPlusTranslator
                     if (closeAngle + 1 < line.Length && StringHelper.NextNonSpaceChar(line, closeAngle + 1) == '(')
                     {
                         var openParen = StringHelper.IndexOfCode(line, '(', closeAngle);
-                        var sizes = StringHelper.SplitTopLevel(BracketHelper.GetBracketContents(line, openParen), ',', false);
+                        var sizes = StringHelper.SplitTopLevel(BracketHelper.BracketContents(line, openParen), ',', false);
 
                         dimensions = "[";
                         for (var i = 0; i < sizes.Count; i++)
@@ -3639,7 +3639,7 @@ namespace JavaToCPlusTranslator
                         }
 
                         dimensions += "]";
-                        endIndex = BracketHelper.FindClosingBracket(line, openParen);
+                        endIndex = BracketHelper.ClosingBracketIndex(line, openParen);
                     }
                     else
                     {
@@ -3661,7 +3661,7 @@ namespace JavaToCPlusTranslator
                     if (StringHelper.NextNonSpaceChar(line, endIndex + 1) == '[')
                     {
                         var openBracket = line.IndexOf('[', endIndex + 1);
-                        var closeBracket = BracketHelper.FindClosingSquareBracket(line, openBracket);
+                        var closeBracket = BracketHelper.ClosingSquareBracketsIndex(line, openBracket);
                         line = line.Insert(closeBracket + 1, dimensions);
                         line = TextHelper.ReplaceAt(line, newIndex, 1 + endIndex - newIndex, "new " + elementType);
                     }
@@ -3680,13 +3680,13 @@ namespace JavaToCPlusTranslator
         public static void ConvertIndexOfComparison(ref string line, ref int expressionStart, ref int methodIndex)
         {
             var openParen = line.IndexOf('(', methodIndex);
-            var closeParen = BracketHelper.FindClosingBracket(line, openParen);
+            var closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
 
             if (closeParen > -1 && closeParen <= line.Length - 1)
             {
                 if (SourceLanguage.IsCSharp)
                 {
-                    var arguments = StringHelper.SplitTopLevel(BracketHelper.GetBracketContents(line, openParen, closeParen), ',', false);
+                    var arguments = StringHelper.SplitTopLevel(BracketHelper.BracketContents(line, openParen, closeParen), ',', false);
                     if (arguments.Count == 2)
                     {
                         // C++ find compares ordinally already, so a trailing
@@ -3694,7 +3694,7 @@ namespace JavaToCPlusTranslator
                         if (arguments[1].Trim() == "StringComparison.Ordinal" || arguments[1].Trim() == "System.StringComparison.Ordinal")
                         {
                             line = TextHelper.ReplaceAt(line, openParen + 1, closeParen - openParen - 1, arguments[0].Trim());
-                            closeParen = BracketHelper.FindClosingBracket(line, openParen);
+                            closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
                         }
                     }
                     else if (arguments.Count == 3)
@@ -3702,7 +3702,7 @@ namespace JavaToCPlusTranslator
                         if (arguments[2].Trim() == "StringComparison.Ordinal" || arguments[2].Trim() == "System.StringComparison.Ordinal")
                         {
                             line = TextHelper.ReplaceAt(line, openParen + 1, closeParen - openParen - 1, arguments[0].Trim() + ", " + arguments[1].Trim());
-                            closeParen = BracketHelper.FindClosingBracket(line, openParen);
+                            closeParen = BracketHelper.ClosingBracketIndex(line, openParen);
                         }
                     }
                 }
@@ -3850,7 +3850,7 @@ namespace JavaToCPlusTranslator
                         var operandEnd = TextHelper.IndexOfOrdinal(line, operand, operandStart) + operand.Length;
                         var fullType = typeName + genericPart + arrayPart;
 
-                        if (Options.Cpp.UseSmartPointers)
+                        if (Options.CPlusOptions.UseSmartPointers)
                             line = TextHelper.ReplaceAt(line, expressionStart, operandEnd - expressionStart, "obj.type() == typeid(std::shared_ptr<" + fullType + ">) && std::any_cast<std::shared_ptr<" + fullType + ">>(obj) == " + operand);
                         else
                             line = TextHelper.ReplaceAt(line, expressionStart, operandEnd - expressionStart, "obj.type() == typeid(" + fullType + ") && std::any_cast<" + fullType + ">(obj) == " + operand);
@@ -3877,7 +3877,7 @@ namespace JavaToCPlusTranslator
                         var operandEnd = TextHelper.IndexOfOrdinal(line, operand, operandStart) + operand.Length;
                         var fullType = typeName + genericPart + arrayPart;
 
-                        if (Options.Cpp.UseSmartPointers)
+                        if (Options.CPlusOptions.UseSmartPointers)
                             line = TextHelper.ReplaceAt(line, expressionStart, operandEnd - expressionStart, "obj.type() != typeid(std::shared_ptr<" + fullType + ">) || std::any_cast<std::shared_ptr<" + fullType + ">>(obj) != " + operand);
                         else
                             line = TextHelper.ReplaceAt(line, expressionStart, operandEnd - expressionStart, "obj.type() != typeid(" + fullType + ") || std::any_cast<" + fullType + ">(obj) != " + operand);
@@ -3896,7 +3896,7 @@ namespace JavaToCPlusTranslator
         {
             if (hasGenericArguments && TextHelper.StartsWithOrdinal(typeName, "std::"))
             {
-                if (!Options.Cpp.UseSmartPointers || !TextHelper.StartsWithOrdinal(typeName, "std::shared_ptr"))
+                if (!Options.CPlusOptions.UseSmartPointers || !TextHelper.StartsWithOrdinal(typeName, "std::shared_ptr"))
                     return true;
             }
 
@@ -3918,7 +3918,7 @@ namespace JavaToCPlusTranslator
 
             GetParameterQualifiers(type, isString, isStdGeneric, false, false, true, false, out var isConst, out var byReference);
 
-            if (isReferenceType && Options.Cpp.UseSmartPointers)
+            if (isReferenceType && Options.CPlusOptions.UseSmartPointers)
                 return (isConst ? "const " : "") + "std::shared_ptr<" + type + ">";
 
             return (isConst ? "const " : "") + type + (byReference ? "&" : isReferenceType ? "*" : "");
@@ -3939,5 +3939,14 @@ namespace JavaToCPlusTranslator
                     return false;
             }
         }
+
+        public static void Initialize() => Reset();
+        public static void Release() => JavaToCPlus.CodeMap.Clear();
+        public static string GetPointerSymbol(string type, bool isOutParameter) => PointerSuffix(type, isOutParameter);
+        public static string FormatSymbol(string pointer) => PointerSpacing(pointer);
+        public static string GetArrayType(string elementType, string brackets, string genericArguments, string pointer) => ArrayTypeName(elementType, brackets, genericArguments, pointer);
+        public static bool SkipsOverride(string line, string methodName) => IsObjectMethodOverride(line, methodName);
+        public static bool IsPassedByReference(string typeName, bool hasGenericArguments) => IsStdGenericType(typeName, hasGenericArguments);
+        public static void GetParameterPassing(string type, bool isString, bool isStdGeneric, bool unused, bool isModified, bool constForStdTypes, bool forceConstReference, out bool isConst, out bool passByReference) => GetParameterQualifiers(type, isString, isStdGeneric, unused, isModified, constForStdTypes, forceConstReference, out isConst, out passByReference);
     }
 }

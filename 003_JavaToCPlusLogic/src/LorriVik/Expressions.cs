@@ -10,5 +10,5 @@ namespace LorriVik
     /// <summary>
     /// None is last, so the default value is Field.
     /// </summary>
-    internal enum IdentifierKind { Field, Method, Local, None }
+    internal enum IdentifierKind { Field, Method, Local, None, Type }
 }

@@ -55,6 +55,7 @@ namespace LorriVik
         MainFunction,
         OptionalHelper,
         RectangularVectors,
+        ArrayHelper = RectangularVectors,
         StringBuilderHelper,
         StringHelper,
         VectorHelper,
@@ -84,6 +85,9 @@ namespace LorriVik
         TryBlock,
         CatchBlock,
         FinallyBlock,
+        FieldDefinitions,
+        MethodDefinitions,
+        TopOfTreeMethodDefinitions,
         TryWithResourceManagementBlock
     }
 
@@ -161,6 +165,8 @@ namespace LorriVik
 
     internal enum StatementCategory
     {
+        // No category: a statement the enum-body parser does not recognise.
+        None = -1,
         MethodLogic,
         ConstructorMethodHeader,
         StandardMethodHeader,
@@ -172,8 +178,7 @@ namespace LorriVik
         FieldDeclaration,
         APIDeclaration,
         ImportStatement,
-        PackageStatement,
-        None
+        PackageStatement
     }
 
     /// <summary>

@@ -187,7 +187,7 @@ namespace Options
                 {
                     // The dot is appended so an entry matches only as a whole package name:
                     // "java." is not found in "javax.swing".
-                    if (_g1542._g1584(importName, ignoreImport + ".", 0, true) > -1)
+                    if (StringHelper.IndexOfWord(importName, ignoreImport + ".", 0, true) > -1)
                         return true;
                 }
             }
@@ -207,11 +207,11 @@ namespace Options
             if (ConvertAndUncommentCodeInCommentsTag.Length > 0)
             {
                 var tag = "<" + ConvertAndUncommentCodeInCommentsTag + ">";
-                var tagIndex = _g1542.Copyright_LorriVik_g1581(line, tag, 0, true);
+                var tagIndex = StringHelper.IndexOfCode(line, tag, 0, true);
                 if (tagIndex > -1)
                 {
-                    var commentIndex = Copyright_LorriVik_g501._g512(line, CommentHelper.CommentHeaderStart);
-                    if (_g1542._g1558(line, commentIndex + CommentHelper.CommentHeaderStart.Length, tag, true, true))
+                    var commentIndex = StringExtensions.IndexOfOrdinal(line, CommentHelper.CommentHeaderStart);
+                    if (StringHelper.StartsWithAt(line, commentIndex + CommentHelper.CommentHeaderStart.Length, tag, true, true))
                     {
                         insideTag = true;
 
@@ -237,11 +237,11 @@ namespace Options
                 {
                     var closingTag = "</" + ConvertAndUncommentCodeInCommentsTag + ">";
                     var closingTagIndex =
-                        _g1542.Copyright_LorriVik_g1581(line, closingTag, 0, true);
+                        StringHelper.IndexOfCode(line, closingTag, 0, true);
                     if (closingTagIndex > -1)
                     {
-                        var commentIndex = Copyright_LorriVik_g501._g512(line, CommentHelper.CommentHeaderStart);
-                        if (_g1542._g1558(line, commentIndex + CommentHelper.CommentHeaderStart.Length, closingTag, true, true))
+                        var commentIndex = StringExtensions.IndexOfOrdinal(line, CommentHelper.CommentHeaderStart);
+                        if (StringHelper.StartsWithAt(line, commentIndex + CommentHelper.CommentHeaderStart.Length, closingTag, true, true))
                         {
                             insideTag = false;
                             lines[lineIndex] = "ignore";
@@ -254,7 +254,7 @@ namespace Options
                         // comment marker and the tag.
                         insertIndex = insertIndex + 1;
                         lines.Insert(insertIndex,
-                            _g1542._g1553(line) + CommentHelper.CommentHeaderStart + line.Substring(closingTagIndex));
+                            StringHelper.GetLeadingWhitespace(line) + CommentHelper.CommentHeaderStart + line.Substring(closingTagIndex));
 
                         line = line.Substring(0, closingTagIndex).TrimEnd();
                         line = line.Substring(commentIndex + CommentHelper.CommentHeaderStart.Length);
@@ -266,8 +266,8 @@ namespace Options
                     {
                         // open comment tag but no closing tag, so uncomment all of the following code
 
-                        var commentIndex = Copyright_LorriVik_g501._g512(line, CommentHelper.CommentHeaderStart);
-                        line = _g1542._g1553(line) + line.Substring(commentIndex + CommentHelper.CommentHeaderStart.Length);
+                        var commentIndex = StringExtensions.IndexOfOrdinal(line, CommentHelper.CommentHeaderStart);
+                        line = StringHelper.GetLeadingWhitespace(line) + line.Substring(commentIndex + CommentHelper.CommentHeaderStart.Length);
                         lines[lineIndex] = line;
                     }
                 }
@@ -288,13 +288,13 @@ namespace Options
             if (UncommentCodeInCommentsWithoutConversionTag.Length > 0)
             {
                 var tag = "<" + UncommentCodeInCommentsWithoutConversionTag + ">";
-                var tagIndex = _g1542.Copyright_LorriVik_g1581(line, tag, 0, true);
+                var tagIndex = StringHelper.IndexOfCode(line, tag, 0, true);
                 if (tagIndex > -1)
                 {
                     var afterTagIndex = tagIndex + tag.Length;
                     if (afterTagIndex < line.Length && line.Substring(afterTagIndex).Trim().Length > 0)
                     {
-                        var firstSlashesIndex = Copyright_LorriVik_g501._g512(line,
+                        var firstSlashesIndex = StringExtensions.IndexOfOrdinal(line,
                             CommentHelper.MultiLineCommentStart);
                         // Keeps the text before the first marker and drops the marker and the tag.
                         output.Append("\r\n" + line.Substring(0, firstSlashesIndex) +
@@ -304,20 +304,20 @@ namespace Options
                     for (var i = lineIndex + 1; i < lines.Count; i++)
                     {
                         var nextString = lines[i];
-                        if (_g1542._g1558(nextString, 0, CommentHelper.MultiLineCommentStart, true, true))
+                        if (StringHelper.StartsWithAt(nextString, 0, CommentHelper.MultiLineCommentStart, true, true))
                         {
                             // uncomment code without conversion
 
-                            nextString = _g1542.Copyright_LorriVik_g1606(nextString);
+                            nextString = StringHelper._g1606(nextString);
 
                             var closingTag = "</" + UncommentCodeInCommentsWithoutConversionTag + ">";
                             var closingTagIndex =
-                                _g1542.Copyright_LorriVik_g1581(nextString, closingTag, 0, true);
+                                StringHelper.IndexOfCode(nextString, closingTag, 0, true);
                             if (closingTagIndex > -1)
                                 nextString = nextString.Substring(0, closingTagIndex);
 
                             var firstSlashesIndex =
-                                Copyright_LorriVik_g501._g512(nextString, CommentHelper.MultiLineCommentStart);
+                                StringExtensions.IndexOfOrdinal(nextString, CommentHelper.MultiLineCommentStart);
                             if (closingTagIndex > -1)
                             {
                                 // On the closing line, code before the tag is written only if it

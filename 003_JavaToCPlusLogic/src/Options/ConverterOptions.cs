@@ -1,6 +1,14 @@
 using System;
 using System.Collections.Generic;
 
+using RenameKind = LorriVik.IdentifierKind;
+// The helpers this file calls under other names.
+using Converter = Options.CPlusOptions;
+using Renamer = IdiomaticNaming;
+using CodeParser = IdentifierHelper;
+using Identifier = StringHelper;
+using TypeConverter = BracketHelper;
+
 namespace Options;
 
 /// <summary>
@@ -21,16 +29,16 @@ public static class ConverterOptions
 
     public static string HeaderFilesTopText
     {
-        get => DorbevoOptions.GetOption(HeaderFilesTopKey, "");
+        get => AppSettings.GetString(HeaderFilesTopKey, "");
         set
         {
             // Non-empty text is stored ending in "\r\n", so whatever follows it starts on a new
             // line; "// generated" is stored as "// generated\r\n". Empty text stays empty. Text
             // that ends only in "\n" gets "\r\n" added after it.
             if (value.Length == 0 || StringUtils.EndsWithOrdinal(value, "\r\n"))
-                DorbevoOptions.SetOption(HeaderFilesTopKey, value);
+                AppSettings.SetString(HeaderFilesTopKey, value);
             else
-                DorbevoOptions.SetOption(HeaderFilesTopKey, value + "\r\n");
+                AppSettings.SetString(HeaderFilesTopKey, value + "\r\n");
         }
     }
 
@@ -38,13 +46,13 @@ public static class ConverterOptions
 
     public static string CppFilesTopText
     {
-        get => DorbevoOptions.GetOption(CppFilesTopKey, "");
+        get => AppSettings.GetString(CppFilesTopKey, "");
         set
         {
             if (value.Length == 0 || StringUtils.EndsWithOrdinal(value, "\r\n"))
-                DorbevoOptions.SetOption(CppFilesTopKey, value);
+                AppSettings.SetString(CppFilesTopKey, value);
             else
-                DorbevoOptions.SetOption(CppFilesTopKey, value + "\r\n");
+                AppSettings.SetString(CppFilesTopKey, value + "\r\n");
         }
     }
 
@@ -52,38 +60,50 @@ public static class ConverterOptions
 
     public static bool KeepConsoleOpen
     {
-        get => DorbevoOptions.GetOption(KeepConsoleOpenKey, true);
-        set => DorbevoOptions.SetOption(KeepConsoleOpenKey, value);
+        get => AppSettings.GetBool(KeepConsoleOpenKey, true);
+        set => AppSettings.SetBool(KeepConsoleOpenKey, value);
     }
 
     private const string SlashNLineEndingsKey = "slash_n_line_endings";
 
     public static bool SlashNLineEndings
     {
-        get => DorbevoOptions.GetOption(SlashNLineEndingsKey, false);
-        set => DorbevoOptions.SetOption(SlashNLineEndingsKey, value);
+        get => AppSettings.GetBool(SlashNLineEndingsKey, false);
+        set => AppSettings.SetBool(SlashNLineEndingsKey, value);
     }
 
     private const string CopyNonCodeFilesKey = "copy_non_code_files_in_folder_conversion";
 
     public static bool CopyNonCodeFiles
     {
-        get => DorbevoOptions.GetOption(CopyNonCodeFilesKey, false);
-        set => DorbevoOptions.SetOption(CopyNonCodeFilesKey, value);
+        get => AppSettings.GetBool(CopyNonCodeFilesKey, false);
+        set => AppSettings.SetBool(CopyNonCodeFilesKey, value);
+    }
+
+    private const string UseIncludeNamesKey = "use_include_names";
+
+    /// <summary>
+    /// A type used through a pointer is included in the source file as well as declared ahead in
+    /// the header.
+    /// </summary>
+    public static bool UseIncludeNames
+    {
+        get => DorbevoOptions.GetOption(UseIncludeNamesKey, true);
+        set => DorbevoOptions.SetOption(UseIncludeNamesKey, value);
     }
 
     private const string NoteMessageKey = "note_message";
 
     public static string NoteMessage
     {
-        get => DorbevoOptions.GetOption(NoteMessageKey, NoteMarkerDefault);
+        get => AppSettings.GetString(NoteMessageKey, NoteMarkerDefault);
         set
         {
             // An empty marker is never stored; it resets to the default instead.
             if (value.Length > 0)
-                DorbevoOptions.SetOption(NoteMessageKey, value);
+                AppSettings.SetString(NoteMessageKey, value);
             else
-                DorbevoOptions.SetOption(NoteMessageKey, NoteMarkerDefault);
+                AppSettings.SetString(NoteMessageKey, NoteMarkerDefault);
         }
     }
 
@@ -91,13 +111,13 @@ public static class ConverterOptions
 
     public static string WarningMessage
     {
-        get => DorbevoOptions.GetOption(WarningMessageKey, WarningMarkerDefault);
+        get => AppSettings.GetString(WarningMessageKey, WarningMarkerDefault);
         set
         {
             if (value.Length > 0)
-                DorbevoOptions.SetOption(WarningMessageKey, value);
+                AppSettings.SetString(WarningMessageKey, value);
             else
-                DorbevoOptions.SetOption(WarningMessageKey, WarningMarkerDefault);
+                AppSettings.SetString(WarningMessageKey, WarningMarkerDefault);
         }
     }
 
@@ -105,13 +125,13 @@ public static class ConverterOptions
 
     public static string TaskMessage
     {
-        get => DorbevoOptions.GetOption(TaskMessageKey, TaskMarkerDefault);
+        get => AppSettings.GetString(TaskMessageKey, TaskMarkerDefault);
         set
         {
             if (value.Length > 0)
-                DorbevoOptions.SetOption(TaskMessageKey, value);
+                AppSettings.SetString(TaskMessageKey, value);
             else
-                DorbevoOptions.SetOption(TaskMessageKey, TaskMarkerDefault);
+                AppSettings.SetString(TaskMessageKey, TaskMarkerDefault);
         }
     }
 
@@ -119,12 +139,12 @@ public static class ConverterOptions
 
     public static int TabSize
     {
-        get => DorbevoOptions.GetOption(TabSizeKey, 4);
+        get => AppSettings.GetInt(TabSizeKey, 4);
         set
         {
             // Indentation is updated as well, so IndentString, which every breaker uses, follows
             // the new size at once. The getter reads only the stored value.
-            DorbevoOptions.SetOption(TabSizeKey, value);
+            AppSettings.SetInt(TabSizeKey, value);
             Indentation.SetTabSize(value);
         }
     }
@@ -137,12 +157,12 @@ public static class ConverterOptions
         {
             // The default depends on the target language at the moment of reading. A stored value
             // takes precedence for every language.
-            if (LanguageSettings.TargetIsPython)
-                return DorbevoOptions.GetOption(LeadingWhiteSpaceTabsKey, false);
+            if (TargetLanguage.IsPython)
+                return AppSettings.GetBool(LeadingWhiteSpaceTabsKey, false);
             else
-                return DorbevoOptions.GetOption(LeadingWhiteSpaceTabsKey, true);
+                return AppSettings.GetBool(LeadingWhiteSpaceTabsKey, true);
         }
-        set => DorbevoOptions.SetOption(LeadingWhiteSpaceTabsKey, value);
+        set => AppSettings.SetBool(LeadingWhiteSpaceTabsKey, value);
     }
 
     public static bool IsValidRenamingToken(string token)
@@ -204,7 +224,7 @@ public static class ConverterOptions
 
     public static string RenamingToken
     {
-        get => DorbevoOptions.GetOption(RenamingTokenKey, DefaultRenamingToken);
+        get => AppSettings.GetString(RenamingTokenKey, DefaultRenamingToken);
         set
         {
             // An empty token falls back to "_Conflict"; any other value is stored as given.
@@ -212,7 +232,7 @@ public static class ConverterOptions
             if (token.Length == 0)
                 token = DefaultRenamingToken;
 
-            DorbevoOptions.SetOption(RenamingTokenKey, token);
+            AppSettings.SetString(RenamingTokenKey, token);
         }
     }
 
@@ -220,8 +240,8 @@ public static class ConverterOptions
 
     public static bool RenamingAsSuffix
     {
-        get => DorbevoOptions.GetOption(RenamingSuffixKey, true);
-        set => DorbevoOptions.SetOption(RenamingSuffixKey, value);
+        get => AppSettings.GetBool(RenamingSuffixKey, true);
+        set => AppSettings.SetBool(RenamingSuffixKey, value);
     }
 
     public static string GetMethodRename(string name, string replacement, bool scopeFlag, bool rename)
@@ -275,32 +295,32 @@ public static class ConverterOptions
 
     public static bool BreakStringConcatenation
     {
-        get => DorbevoOptions.GetOption(BreakStringConcatenationKey, false);
-        set => DorbevoOptions.SetOption(BreakStringConcatenationKey, value);
+        get => AppSettings.GetBool(BreakStringConcatenationKey, false);
+        set => AppSettings.SetBool(BreakStringConcatenationKey, value);
     }
 
     private const string BreakStringConcatenationOperatorAtStartKey = "break_string_concatenation_with_operator_at_start";
 
     public static bool BreakStringConcatenationOperatorAtStart
     {
-        get => DorbevoOptions.GetOption(BreakStringConcatenationOperatorAtStartKey, true);
-        set => DorbevoOptions.SetOption(BreakStringConcatenationOperatorAtStartKey, value);
+        get => AppSettings.GetBool(BreakStringConcatenationOperatorAtStartKey, true);
+        set => AppSettings.SetBool(BreakStringConcatenationOperatorAtStartKey, value);
     }
 
     private const string BreakStringConcatenationMinimumLineLengthKey = "break_string_concatenation_minimum_line_length";
 
     public static int BreakStringConcatenationMinimumLineLength
     {
-        get => DorbevoOptions.GetOption(BreakStringConcatenationMinimumLineLengthKey, 30);
-        set => DorbevoOptions.SetOption(BreakStringConcatenationMinimumLineLengthKey, value);
+        get => AppSettings.GetInt(BreakStringConcatenationMinimumLineLengthKey, 30);
+        set => AppSettings.SetInt(BreakStringConcatenationMinimumLineLengthKey, value);
     }
 
     public static string PreviewStringConcatenation(bool breakLines, bool operatorAtStart, int minimumLineLength)
     {
         string line;
-        if (LanguageSettings.TargetIsVisualBasic)
+        if (TargetLanguage.IsVisualBasic)
             line = "test = \"literal1\" & \"literal2\" & \"literal3\" & \"literal4\" & \"literal5\"";
-        else if (LanguageSettings.TargetIsPython)
+        else if (TargetLanguage.IsPython)
             line = "test = \"literal1\" + \"literal2\" + \"literal3\" + \"literal4\" + \"literal5\"";
         else
             line = "test = \"literal1\" + \"literal2\" + \"literal3\" + \"literal4\" + \"literal5\";";
@@ -335,64 +355,64 @@ public static class ConverterOptions
 
     public static bool BreakControlStructures
     {
-        get => DorbevoOptions.GetOption(BreakControlStructuresKey, false);
-        set => DorbevoOptions.SetOption(BreakControlStructuresKey, value);
+        get => AppSettings.GetBool(BreakControlStructuresKey, false);
+        set => AppSettings.SetBool(BreakControlStructuresKey, value);
     }
 
     private const string BreakControlStructuresLogicalOpsAtStartKey = "break_control_structures_logical_ops_at_start";
 
     public static bool BreakControlStructuresLogicalOpsAtStart
     {
-        get => DorbevoOptions.GetOption(BreakControlStructuresLogicalOpsAtStartKey, true);
-        set => DorbevoOptions.SetOption(BreakControlStructuresLogicalOpsAtStartKey, value);
+        get => AppSettings.GetBool(BreakControlStructuresLogicalOpsAtStartKey, true);
+        set => AppSettings.SetBool(BreakControlStructuresLogicalOpsAtStartKey, value);
     }
 
     private const string BreakControlStructuresFirstConditionOnNewLineKey = "break_control_structures_first_condition_on_new_line";
 
     public static bool BreakControlStructuresFirstConditionOnNewLine
     {
-        get => DorbevoOptions.GetOption(BreakControlStructuresFirstConditionOnNewLineKey, false);
-        set => DorbevoOptions.SetOption(BreakControlStructuresFirstConditionOnNewLineKey, value);
+        get => AppSettings.GetBool(BreakControlStructuresFirstConditionOnNewLineKey, false);
+        set => AppSettings.SetBool(BreakControlStructuresFirstConditionOnNewLineKey, value);
     }
 
     private const string BreakControlStructuresClosingParenthesisOnNewLineKey = "break_control_structures_closing_parenthesis_on_new_line";
 
     public static bool BreakControlStructuresClosingParenthesisOnNewLine
     {
-        get => DorbevoOptions.GetOption(BreakControlStructuresClosingParenthesisOnNewLineKey, false);
-        set => DorbevoOptions.SetOption(BreakControlStructuresClosingParenthesisOnNewLineKey, value);
+        get => AppSettings.GetBool(BreakControlStructuresClosingParenthesisOnNewLineKey, false);
+        set => AppSettings.SetBool(BreakControlStructuresClosingParenthesisOnNewLineKey, value);
     }
 
     private const string BreakControlStructuresIndentClosingParenthesisKey = "break_control_structures_indent_closing_parenthesis";
 
     public static bool BreakControlStructuresIndentClosingParenthesis
     {
-        get => DorbevoOptions.GetOption(BreakControlStructuresIndentClosingParenthesisKey, true);
-        set => DorbevoOptions.SetOption(BreakControlStructuresIndentClosingParenthesisKey, value);
+        get => AppSettings.GetBool(BreakControlStructuresIndentClosingParenthesisKey, true);
+        set => AppSettings.SetBool(BreakControlStructuresIndentClosingParenthesisKey, value);
     }
 
     private const string BreakControlStructuresMinimumConditionsKey = "break_control_structures_minimum_conditions";
 
     public static int BreakControlStructuresMinimumConditions
     {
-        get => DorbevoOptions.GetOption(BreakControlStructuresMinimumConditionsKey, 2);
-        set => DorbevoOptions.SetOption(BreakControlStructuresMinimumConditionsKey, value);
+        get => AppSettings.GetInt(BreakControlStructuresMinimumConditionsKey, 2);
+        set => AppSettings.SetInt(BreakControlStructuresMinimumConditionsKey, value);
     }
 
     private const string BreakControlStructuresMinimumLineLengthKey = "break_control_structures_minimum_line_length";
 
     public static int BreakControlStructuresMinimumLineLength
     {
-        get => DorbevoOptions.GetOption(BreakControlStructuresMinimumLineLengthKey, 20);
-        set => DorbevoOptions.SetOption(BreakControlStructuresMinimumLineLengthKey, value);
+        get => AppSettings.GetInt(BreakControlStructuresMinimumLineLengthKey, 20);
+        set => AppSettings.SetInt(BreakControlStructuresMinimumLineLengthKey, value);
     }
 
     private const string BreakControlStructuresRequireBothConditionsKey = "break_control_structures_require_both_conditions";
 
     public static bool BreakControlStructuresRequireBothConditions
     {
-        get => DorbevoOptions.GetOption(BreakControlStructuresRequireBothConditionsKey, true);
-        set => DorbevoOptions.SetOption(BreakControlStructuresRequireBothConditionsKey, value);
+        get => AppSettings.GetBool(BreakControlStructuresRequireBothConditionsKey, true);
+        set => AppSettings.SetBool(BreakControlStructuresRequireBothConditionsKey, value);
     }
 
     public static string PreviewVisualBasicControlStructure(bool breakLines, bool logicalOpsAtStart, int minimumConditions, int minimumLineLength)
@@ -495,32 +515,32 @@ public static class ConverterOptions
 
     public static bool BreakMethodDeclarations
     {
-        get => DorbevoOptions.GetOption(BreakMethodDeclarationsKey, false);
-        set => DorbevoOptions.SetOption(BreakMethodDeclarationsKey, value);
+        get => AppSettings.GetBool(BreakMethodDeclarationsKey, false);
+        set => AppSettings.SetBool(BreakMethodDeclarationsKey, value);
     }
 
     private const string BreakMethodDeclarationsFirstItemOnNewLineKey = "break_method_declarations_first_item_on_new_line";
 
     public static bool BreakMethodDeclarationsFirstItemOnNewLine
     {
-        get => DorbevoOptions.GetOption(BreakMethodDeclarationsFirstItemOnNewLineKey, false);
-        set => DorbevoOptions.SetOption(BreakMethodDeclarationsFirstItemOnNewLineKey, value);
+        get => AppSettings.GetBool(BreakMethodDeclarationsFirstItemOnNewLineKey, false);
+        set => AppSettings.SetBool(BreakMethodDeclarationsFirstItemOnNewLineKey, value);
     }
 
     private const string BreakMethodDeclarationsClosingParenthesisOnNewLineKey = "break_method_declarations_closing_parenthesis_on_new_line";
 
     public static bool BreakMethodDeclarationsClosingParenthesisOnNewLine
     {
-        get => DorbevoOptions.GetOption(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, false);
-        set => DorbevoOptions.SetOption(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, value);
+        get => AppSettings.GetBool(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, false);
+        set => AppSettings.SetBool(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, value);
     }
 
     private const string BreakMethodDeclarationsIndentClosingParenthesisKey = "break_method_declarations_indent_closing_parenthesis";
 
     public static bool BreakMethodDeclarationsIndentClosingParenthesis
     {
-        get => DorbevoOptions.GetOption(BreakMethodDeclarationsIndentClosingParenthesisKey, true);
-        set => DorbevoOptions.SetOption(BreakMethodDeclarationsIndentClosingParenthesisKey, value);
+        get => AppSettings.GetBool(BreakMethodDeclarationsIndentClosingParenthesisKey, true);
+        set => AppSettings.SetBool(BreakMethodDeclarationsIndentClosingParenthesisKey, value);
     }
 
     private const string BreakMethodDeclarationsMaximumCharactersPerLineKey = "break_method_declarations_maximum_characters_per_line";
@@ -530,28 +550,28 @@ public static class ConverterOptions
         get
         {
             // Same pattern as above: Python defaults to 20 characters, other targets to 30.
-            if (LanguageSettings.TargetIsPython)
-                return DorbevoOptions.GetOption(BreakMethodDeclarationsMaximumCharactersPerLineKey, 20);
+            if (TargetLanguage.IsPython)
+                return AppSettings.GetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, 20);
             else
-                return DorbevoOptions.GetOption(BreakMethodDeclarationsMaximumCharactersPerLineKey, 30);
+                return AppSettings.GetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, 30);
         }
-        set => DorbevoOptions.SetOption(BreakMethodDeclarationsMaximumCharactersPerLineKey, value);
+        set => AppSettings.SetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, value);
     }
 
     private const string BreakMethodDeclarationsMinimumItemsKey = "break_method_declarations_minimum_items";
 
     public static int BreakMethodDeclarationsMinimumItems
     {
-        get => DorbevoOptions.GetOption(BreakMethodDeclarationsMinimumItemsKey, 2);
-        set => DorbevoOptions.SetOption(BreakMethodDeclarationsMinimumItemsKey, value);
+        get => AppSettings.GetInt(BreakMethodDeclarationsMinimumItemsKey, 2);
+        set => AppSettings.SetInt(BreakMethodDeclarationsMinimumItemsKey, value);
     }
 
     public static string PreviewMethodDeclaration(bool breakLines, bool firstItemOnNewLine, bool closingParenthesisOnNewLine, bool indentClosingParenthesis, int minimumItems, int maximumCharactersPerLine)
     {
         string line;
-        if (LanguageSettings.TargetIsVisualBasic)
+        if (TargetLanguage.IsVisualBasic)
             line = "Sub method(parameterOne As Foo, parameterTwo As Bar)";
-        else if (LanguageSettings.TargetIsPython)
+        else if (TargetLanguage.IsPython)
             line = "def method(parameterOne, parameterTwo):";
         else
             line = "void method(Foo parameterOne, Bar parameterTwo)";
@@ -589,54 +609,54 @@ public static class ConverterOptions
 
     public static bool BreakMethodCalls
     {
-        get => DorbevoOptions.GetOption(BreakMethodCallsKey, false);
-        set => DorbevoOptions.SetOption(BreakMethodCallsKey, value);
+        get => AppSettings.GetBool(BreakMethodCallsKey, false);
+        set => AppSettings.SetBool(BreakMethodCallsKey, value);
     }
 
     private const string BreakMethodCallsFirstItemOnNewLineKey = "break_method_calls_first_item_on_new_line";
 
     public static bool BreakMethodCallsFirstItemOnNewLine
     {
-        get => DorbevoOptions.GetOption(BreakMethodCallsFirstItemOnNewLineKey, false);
-        set => DorbevoOptions.SetOption(BreakMethodCallsFirstItemOnNewLineKey, value);
+        get => AppSettings.GetBool(BreakMethodCallsFirstItemOnNewLineKey, false);
+        set => AppSettings.SetBool(BreakMethodCallsFirstItemOnNewLineKey, value);
     }
 
     private const string BreakMethodCallsClosingParenthesisOnNewLineKey = "break_method_calls_closing_parenthesis_on_new_line";
 
     public static bool BreakMethodCallsClosingParenthesisOnNewLine
     {
-        get => DorbevoOptions.GetOption(BreakMethodCallsClosingParenthesisOnNewLineKey, false);
-        set => DorbevoOptions.SetOption(BreakMethodCallsClosingParenthesisOnNewLineKey, value);
+        get => AppSettings.GetBool(BreakMethodCallsClosingParenthesisOnNewLineKey, false);
+        set => AppSettings.SetBool(BreakMethodCallsClosingParenthesisOnNewLineKey, value);
     }
 
     private const string BreakMethodCallsIndentClosingParenthesisKey = "break_method_calls_indent_closing_parenthesis";
 
     public static bool BreakMethodCallsIndentClosingParenthesis
     {
-        get => DorbevoOptions.GetOption(BreakMethodCallsIndentClosingParenthesisKey, true);
-        set => DorbevoOptions.SetOption(BreakMethodCallsIndentClosingParenthesisKey, value);
+        get => AppSettings.GetBool(BreakMethodCallsIndentClosingParenthesisKey, true);
+        set => AppSettings.SetBool(BreakMethodCallsIndentClosingParenthesisKey, value);
     }
 
     private const string BreakMethodCallsMaximumCharactersPerLineKey = "break_method_calls_maximum_characters_per_line";
 
     public static int BreakMethodCallsMaximumCharactersPerLine
     {
-        get => DorbevoOptions.GetOption(BreakMethodCallsMaximumCharactersPerLineKey, 30);
-        set => DorbevoOptions.SetOption(BreakMethodCallsMaximumCharactersPerLineKey, value);
+        get => AppSettings.GetInt(BreakMethodCallsMaximumCharactersPerLineKey, 30);
+        set => AppSettings.SetInt(BreakMethodCallsMaximumCharactersPerLineKey, value);
     }
 
     private const string BreakMethodCallsMinimumItemsKey = "break_method_calls_minimum_items";
 
     public static int BreakMethodCallsMinimumItems
     {
-        get => DorbevoOptions.GetOption(BreakMethodCallsMinimumItemsKey, 2);
-        set => DorbevoOptions.SetOption(BreakMethodCallsMinimumItemsKey, value);
+        get => AppSettings.GetInt(BreakMethodCallsMinimumItemsKey, 2);
+        set => AppSettings.SetInt(BreakMethodCallsMinimumItemsKey, value);
     }
 
     public static string PreviewMethodCall(bool breakLines, bool firstItemOnNewLine, bool closingParenthesisOnNewLine, bool indentClosingParenthesis, int minimumItems, int maximumCharactersPerLine)
     {
         string line;
-        if (LanguageSettings.TargetIsVisualBasic || LanguageSettings.TargetIsPython)
+        if (TargetLanguage.IsVisualBasic || TargetLanguage.IsPython)
             line = "method(methodArgumentOne, methodArgumentTwo)";
         else
             line = "method(methodArgumentOne, methodArgumentTwo);";
@@ -673,7 +693,7 @@ public static class ConverterOptions
     internal static void BreakLongLine(ref string line, List<string> lines, int lineIndex)
     {
         // This is taken from the line as given, before any breaker shortens it.
-        bool isPythonDef = LanguageSettings.TargetIsPython && StringUtils.StartsWithOrdinal(line.TrimStart(), "def ");
+        bool isPythonDef = TargetLanguage.IsPython && StringUtils.StartsWithOrdinal(line.TrimStart(), "def ");
         // Order matters. Each breaker works on whatever is left of line after the one before it,
         // and each inserts its extra lines directly after lineIndex. That puts them ahead of lines
         // an earlier breaker inserted, which is where they belong, since they continue the first
@@ -706,7 +726,7 @@ public static class ConverterOptions
                         // The first '(' on the line is taken as the condition's. A line whose
                         // parenthesis has no match is left as it is.
                         int openParenthesis = line.IndexOf('(');
-                        if (BracketHelper.FindClosingBracket(line, openParenthesis) == -1)
+                        if (TypeConverter.FindClosingParenthesis(line, openParenthesis) == -1)
                             return;
 
                         bool isDoWhile = StringUtils.StartsWithOrdinal(compact, "}while(");
@@ -739,7 +759,7 @@ public static class ConverterOptions
                                 // nested call or a grouped sub-expression stays within its piece.
                                 // For "} while (" the depth is measured on the trimmed line with
                                 // its leading brace dropped.
-                                if ((!isDoWhile && BracketHelper.GetNestingLevel(line, operatorIndex) == 1) || (isDoWhile && BracketHelper.GetNestingLevel(line.Trim()[1..], operatorIndex) == 1))
+                                if ((!isDoWhile && TypeConverter.GetParenthesisDepth(line, operatorIndex) == 1) || (isDoWhile && TypeConverter.GetParenthesisDepth(line.Trim()[1..], operatorIndex) == 1))
                                 {
                                     conditionCount++;
                                     // The first top-level operator decides the first line. In "if
@@ -876,10 +896,10 @@ public static class ConverterOptions
                 // shortened after a break, the search for further '(' continues on the shortened
                 // text.
                 int insertIndex = lineIndex;
-                int closeParenthesis = BracketHelper.FindClosingBracket(line, openParenthesis);
+                int closeParenthesis = TypeConverter.FindClosingParenthesis(line, openParenthesis);
                 if (closeParenthesis > -1)
                 {
-                    string inside = BracketHelper.GetBracketContents(line, openParenthesis, closeParenthesis);
+                    string inside = TypeConverter.GetTextBetween(line, openParenthesis, closeParenthesis);
                     if (inside.Length > 0)
                     {
                         List<string> items = Identifier.SplitOutsideBrackets(inside, ',', false);
@@ -887,7 +907,7 @@ public static class ConverterOptions
                         // "def", or, for other targets, if its first item looks like "Type name".
                         // BreakMethodCall uses the opposite test, so each pair is handled by at
                         // most one of the two.
-                        if (isPythonDef || (LanguageSettings.TargetIsPython == false && IsParameterDeclaration(items[0])))
+                        if (isPythonDef || (TargetLanguage.IsPython == false && IsParameterDeclaration(items[0])))
                         {
                             if (items.Count > 1 && items.Count >= BreakMethodDeclarationsMinimumItems)
                             {
@@ -922,7 +942,7 @@ public static class ConverterOptions
                                                 {
                                                     // Python parameter lines get two indent levels, one
                                                     // more than the body that follows the ':'.
-                                                    if (LanguageSettings.TargetIsPython)
+                                                    if (TargetLanguage.IsPython)
                                                         lines.Insert(insertIndex, indent + Indentation.IndentString + Indentation.IndentString + current);
                                                     else
                                                         lines.Insert(insertIndex, indent + Indentation.IndentString + current);
@@ -930,7 +950,7 @@ public static class ConverterOptions
                                                     insertIndex++;
                                                     if (BreakMethodDeclarationsIndentClosingParenthesis)
                                                     {
-                                                        if (LanguageSettings.TargetIsPython)
+                                                        if (TargetLanguage.IsPython)
                                                             lines.Insert(insertIndex, indent + Indentation.IndentString + Indentation.IndentString + ")" + rest);
                                                         else
                                                             lines.Insert(insertIndex, indent + Indentation.IndentString + ")" + rest);
@@ -938,14 +958,14 @@ public static class ConverterOptions
                                                     else
                                                         lines.Insert(insertIndex, indent + ")" + rest);
                                                 }
-                                                else if (LanguageSettings.TargetIsPython)
+                                                else if (TargetLanguage.IsPython)
                                                     lines.Insert(insertIndex, indent + Indentation.IndentString + Indentation.IndentString + current + ")" + rest);
                                                 else
                                                     lines.Insert(insertIndex, indent + Indentation.IndentString + current + ")" + rest);
                                             }
                                             else
                                             {
-                                                if (LanguageSettings.TargetIsPython)
+                                                if (TargetLanguage.IsPython)
                                                     lines.Insert(insertIndex, indent + Indentation.IndentString + Indentation.IndentString + current + ",");
                                                 else
                                                     lines.Insert(insertIndex, indent + Indentation.IndentString + current + ",");
@@ -959,7 +979,7 @@ public static class ConverterOptions
                                 else
                                 {
                                     string alignment;
-                                    if (LanguageSettings.TargetIsPython)
+                                    if (TargetLanguage.IsPython)
                                         alignment = Identifier.Repeat((line[..(openParenthesis + 1)]).Length, " ");
                                     else
                                         alignment = "";
@@ -981,7 +1001,7 @@ public static class ConverterOptions
                                             {
                                                 if (BreakMethodDeclarationsClosingParenthesisOnNewLine)
                                                 {
-                                                    if (LanguageSettings.TargetIsPython)
+                                                    if (TargetLanguage.IsPython)
                                                         lines.Insert(insertIndex, alignment + current);
                                                     else
                                                         lines.Insert(insertIndex, indent + Indentation.IndentString + current);
@@ -989,7 +1009,7 @@ public static class ConverterOptions
                                                     insertIndex++;
                                                     if (BreakMethodDeclarationsIndentClosingParenthesis)
                                                     {
-                                                        if (LanguageSettings.TargetIsPython)
+                                                        if (TargetLanguage.IsPython)
                                                             lines.Insert(insertIndex, alignment + ")" + rest);
                                                         else
                                                             lines.Insert(insertIndex, indent + Indentation.IndentString + ")" + rest);
@@ -997,14 +1017,14 @@ public static class ConverterOptions
                                                     else
                                                         lines.Insert(insertIndex, indent + ")" + rest);
                                                 }
-                                                else if (LanguageSettings.TargetIsPython)
+                                                else if (TargetLanguage.IsPython)
                                                     lines.Insert(insertIndex, alignment + current + ")" + rest);
                                                 else
                                                     lines.Insert(insertIndex, indent + Indentation.IndentString + current + ")" + rest);
                                             }
                                             else
                                             {
-                                                if (LanguageSettings.TargetIsPython)
+                                                if (TargetLanguage.IsPython)
                                                     lines.Insert(insertIndex, alignment + current + ",");
                                                 else
                                                     lines.Insert(insertIndex, indent + Indentation.IndentString + current + ",");
@@ -1035,10 +1055,10 @@ public static class ConverterOptions
                     return;
 
                 int insertIndex = lineIndex;
-                int closeParenthesis = BracketHelper.FindClosingBracket(line, openParenthesis);
+                int closeParenthesis = TypeConverter.FindClosingParenthesis(line, openParenthesis);
                 if (closeParenthesis > -1)
                 {
-                    string inside = BracketHelper.GetBracketContents(line, openParenthesis, closeParenthesis);
+                    string inside = TypeConverter.GetTextBetween(line, openParenthesis, closeParenthesis);
                     if (inside.Length > 0)
                     {
                         List<string> items = Identifier.SplitOutsideBrackets(inside, ',', false);
@@ -1046,7 +1066,7 @@ public static class ConverterOptions
                         // "def", and for other targets, pairs whose first item does not look like
                         // "Type name". Call arguments always take one indent level, with no Python
                         // alignment.
-                        if ((LanguageSettings.TargetIsPython && isPythonDef == false) || (LanguageSettings.TargetIsPython == false && IsParameterDeclaration(items[0]) == false))
+                        if ((TargetLanguage.IsPython && isPythonDef == false) || (TargetLanguage.IsPython == false && IsParameterDeclaration(items[0]) == false))
                         {
                             if (items.Count > 1 && items.Count >= BreakMethodCallsMinimumItems)
                             {
@@ -1192,7 +1212,7 @@ public static class ConverterOptions
     {
         // For Visual Basic, an item is treated as a parameter declaration only if it contains " As
         // ".
-        if (LanguageSettings.TargetIsVisualBasic)
+        if (TargetLanguage.IsVisualBasic)
             return StringUtils.IndexOfText(item, " As ") > -1;
         else
         {
@@ -1207,7 +1227,7 @@ public static class ConverterOptions
                 string typeName = item[..nameIndex].TrimEnd();
                 // For C++ output, trailing pointer and reference markers are removed, so "Foo* p"
                 // and "Foo& r" both yield "Foo".
-                if (LanguageSettings.TargetIsCPlusPlus)
+                if (TargetLanguage.IsCPlusPlus)
                     typeName = typeName.TrimEnd('*', '&', ' ');
 
                 // Array and generic suffixes are removed, so "int[] a" yields "int" and
@@ -1215,14 +1235,14 @@ public static class ConverterOptions
                 // remains must be a single identifier.
                 if (typeName.EndsWith(']'))
                 {
-                    int openBracket = BracketHelper.FindOpeningSquareBracket(typeName, typeName.Length - 1);
+                    int openBracket = TypeConverter.FindOpeningSquareBracket(typeName, typeName.Length - 1);
                     if (openBracket > 0)
                         typeName = typeName[..openBracket].TrimEnd();
                 }
 
                 if (typeName.EndsWith('>'))
                 {
-                    int openAngle = BracketHelper.FindOpeningAngleBracket(typeName, typeName.Length - 1);
+                    int openAngle = TypeConverter.FindOpeningAngleBracket(typeName, typeName.Length - 1);
                     if (openAngle > 0)
                         typeName = typeName[..openAngle].TrimEnd();
                 }

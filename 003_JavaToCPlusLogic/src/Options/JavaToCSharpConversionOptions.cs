@@ -1,3 +1,5 @@
+using ThrowsConversion = LorriVik.ExceptionSpecificationHandling;
+
 namespace Options;
 
 /// <summary>
@@ -14,12 +16,12 @@ public static class JavaToCSharpConversionOptions
 	{
 		get
 		{
-			return DorbevoOptions.GetOption(@SettingName_UseStdOptionalForWrapperTypes, true);
+			return AppSettings.@YesNoOption(@SettingName_UseStdOptionalForWrapperTypes, true);
 		}
 
 		set
 		{
-			DorbevoOptions.SetOption(@SettingName_UseStdOptionalForWrapperTypes, value);
+			AppSettings.@SetYesNoOption(@SettingName_UseStdOptionalForWrapperTypes, value);
 		}
 	}
 
@@ -28,12 +30,12 @@ public static class JavaToCSharpConversionOptions
 	{
 		get
 		{
-			return DorbevoOptions.GetOption(@SettingName_ConvertCloseableCloseToDestructor, false);
+			return AppSettings.@YesNoOption(@SettingName_ConvertCloseableCloseToDestructor, false);
 		}
 
 		set
 		{
-			DorbevoOptions.SetOption(@SettingName_ConvertCloseableCloseToDestructor, value);
+			AppSettings.@SetYesNoOption(@SettingName_ConvertCloseableCloseToDestructor, value);
 		}
 	}
 
@@ -51,12 +53,12 @@ public static class JavaToCSharpConversionOptions
 	{
 		get
 		{
-			return DorbevoOptions.GetOption<ThrowsConversion>(@SettingName_ThrowsConversion, "RemoveClause", @availableThrowsConversions);
+			return AppSettings.@ListOption<ThrowsConversion>(@SettingName_ThrowsConversion, "RemoveClause", @availableThrowsConversions);
 		}
 
 		set
 		{
-			DorbevoOptions.SetOption<ThrowsConversion>(@SettingName_ThrowsConversion, value);
+			AppSettings.@SetListOption<ThrowsConversion>(@SettingName_ThrowsConversion, value);
 		}
 	}
 
@@ -65,11 +67,11 @@ public static class JavaToCSharpConversionOptions
 	{
 		get
 		{
-			return DorbevoOptions.GetOption(@SettingName_FunctionalInterfacesToFunctionPointers, true);
+			return AppSettings.@YesNoOption(@SettingName_FunctionalInterfacesToFunctionPointers, true);
 		}
 		set
 		{
-			DorbevoOptions.SetOption(@SettingName_FunctionalInterfacesToFunctionPointers, value);
+			AppSettings.@SetYesNoOption(@SettingName_FunctionalInterfacesToFunctionPointers, value);
 		}
 	}
 }

@@ -8,7 +8,7 @@ public static class VisitorIdentifierName
 	{
 		get
 		{
-			return DorbevoOptions.GetOption(@SettingName_KeywordRenamingToken, @Default_KeywordRenamingToken);
+			return AppSettings.@TextOption(@SettingName_KeywordRenamingToken, @Default_KeywordRenamingToken);
 		}
 
 		set
@@ -21,7 +21,7 @@ public static class VisitorIdentifierName
 				@newValue = @Default_KeywordRenamingToken;
 			}
 
-			DorbevoOptions.SetOption(@SettingName_KeywordRenamingToken, @newValue);
+			AppSettings.@SetTextOption(@SettingName_KeywordRenamingToken, @newValue);
 		}
 	}
 
@@ -30,12 +30,12 @@ public static class VisitorIdentifierName
 	{
 		get
 		{
-			return DorbevoOptions.GetOption(@SettingName_RenameKeywordIdentifiersWithSuffix, true);
+			return AppSettings.@YesNoOption(@SettingName_RenameKeywordIdentifiersWithSuffix, true);
 		}
 
 		set
 		{
-			DorbevoOptions.SetOption(@SettingName_RenameKeywordIdentifiersWithSuffix, value);
+			AppSettings.@SetYesNoOption(@SettingName_RenameKeywordIdentifiersWithSuffix, value);
 		}
 	}
 
@@ -47,7 +47,7 @@ public static class VisitorIdentifierName
 	{
 		@identifierIsSame = false;
 
-		if (@identifier.Length == 0 || ! @Keywords.@IsValidIdentifierOrKeyword(@identifier))
+		if (@identifier.Length == 0 || ! @JavaKeywords.@IsValidIdentifierOrKeyword(@identifier))
 		{
 			return false;
 		}
@@ -63,7 +63,7 @@ public static class VisitorIdentifierName
 
 	public static bool @IsValidIdentifier(string @identifier)
 	{
-		if (@identifier.Length == 0 || ! @Keywords.@IsValidIdentifierOrKeyword(@identifier))
+		if (@identifier.Length == 0 || ! @JavaKeywords.@IsValidIdentifierOrKeyword(@identifier))
 		{
 			return false;
 		}

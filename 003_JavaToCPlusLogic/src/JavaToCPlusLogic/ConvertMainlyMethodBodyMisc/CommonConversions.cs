@@ -29,7 +29,7 @@ internal static class CommonConversions
         if (expression.Length == 0 || expression == "null" || expression == "nullptr")
             return false;
 
-        PrimitiveType type = TypeInference.InferBasicType(expression);
+        PrimitiveType type = TypeLookup.GetExpressionPrimitiveType(expression);
         return type != PrimitiveType.None && type != PrimitiveType.Object;
     }
 
@@ -173,4 +173,8 @@ internal static class CommonConversions
 
         return -1;
     }
+
+    public static string ToParameterType(string type) => JavaToCPlusTranslator.JavaConversion.ParameterTypeName(type);
+
+    public static string GetPointerSuffix(string type, bool isOutParameter) => JavaToCPlusTranslator.JavaConversion.PointerSuffix(type, isOutParameter);
 }

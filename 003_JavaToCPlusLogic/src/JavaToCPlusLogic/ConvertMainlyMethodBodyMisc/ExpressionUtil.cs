@@ -74,4 +74,12 @@ internal static class ExpressionUtil
 
         return inLiteral;
     }
+
+    public static string GetExpressionBefore(string line, int position, OperatorPrecedence precedence) => ExpressionHelper.GetLeftOperand(line, position, precedence);
+
+    public static string GetExpressionAfter(string line, int position, OperatorPrecedence precedence) => ExpressionHelper.GetRightOperand(line, position, precedence);
+
+    public static string RemoveOuterParentheses(string expression) => ExpressionHelper.RemoveOuterParentheses(expression);
+
+    public static bool NeedsParentheses(string expression) => ExpressionHelper.IsComplexExpression(expression);
 }

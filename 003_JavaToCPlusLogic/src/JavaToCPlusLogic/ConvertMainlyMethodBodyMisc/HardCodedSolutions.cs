@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using JavaToCPlusTranslator;
+using TypeConverter = TypeLookup;
 
 //This class supports some hard-coded solutions that are applied within the method body scope.
 internal static class HardCodedSolutions
@@ -71,7 +72,7 @@ internal static class HardCodedSolutions
     private const string StringBuilderToStringName = "stringBuilderToString";
 
     /// <summary>
-    /// The Object entry reads Options.Config.UseStdAny, so its value at first use of this class
+    /// The Object entry reads Options.CPlusOptions.UseStdAny, so its value at first use of this class
     /// decides the entry. A later call to AddObjectEntryToJavaToCHardCodedEntries replaces it.
     /// </summary>
     static HardCodedSolutions()
@@ -85,7 +86,7 @@ internal static class HardCodedSolutions
     /// </summary>
     public static bool UndefinedRequiresMethodForBase(string lineStr)
     {
-        if (Options.Config.UseConcepts && lineStr.Contains("requires"))
+        if (Options.CPlusOptions.UseConcepts && lineStr.Contains("requires"))
         {
             if (Util.IndexOfWholeWord(lineStr, "std::derived_from", 0, true) > -1 || Util.IndexOfWholeWord(lineStr, "std::default_constructible", 0, true) > -1 || Util.IndexOfWholeWord(lineStr, "std::default_initializable", 0, true) > -1)
                 return true;
@@ -163,7 +164,7 @@ internal static class HardCodedSolutions
 
     public static void AddObjectEntryToJavaToCHardCodedEntries()
     {
-        if (Options.Config.UseStdAny)
+        if (Options.CPlusOptions.UseStdAny)
         {
             AddJavaToCHardCodedEntries("java.lang.Object", "std::any");
             return;
@@ -298,7 +299,7 @@ internal static class HardCodedSolutions
             // In a declaration the target is, for example, "String s", and the name is extracted
             // from it. Otherwise the target is the assigned expression itself.
             if (isDeclaration)
-                variableName = IdentifierHelper.GetIdentifierBackwards(target, -1);
+                variableName = IdentifierUtil.GetDeclaredVariableName(target, -1);
             else
                 variableName = target;
 
@@ -335,11 +336,11 @@ internal static class HardCodedSolutions
         {
             int printIndex = StringUtil.IndexOfOrdinal(mStr, "System.out.print");
             int openParenIndex = mStr.IndexOf('(', printIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex == -1)
                 return;
 
-            string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+            string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
             // An empty println() becomes a bare std::endl. An empty print() is left unchanged.
             if (parameters.Length == 0)
             {
@@ -363,7 +364,7 @@ internal static class HardCodedSolutions
                     // For "++", the loop skips past its second '+'.
                     if (plusIndex + 1 < argument.Length && argument[plusIndex + 1] == '+')
                         plusIndex++;
-                    else if (!BracketHelper.IsInsideBrackets(argument, plusIndex, BracketType.Square) && !BracketHelper.IsInsideBrackets(argument, plusIndex, BracketType.Round))
+                    else if (!MiscUtil.IsWithinBrackets(argument, plusIndex, BracketType.Square) && !MiscUtil.IsWithinBrackets(argument, plusIndex, BracketType.Round))
                         argument = StringUtil.ReplaceCharAt(argument, plusIndex, "<<");
                 }
 
@@ -434,7 +435,7 @@ internal static class HardCodedSolutions
             if (Util.NextNonWhiteSpaceChar(mStr, printfIndex + "printf".Length) == '(')
             {
                 int openParenIndex = mStr.IndexOf('(', printfIndex);
-                string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex);
+                string parameters = MiscUtil.GetTextWithinParens(mStr, openParenIndex);
                 if (parameters.Length > 0)
                 {
                     List<string> paramList = Util.GetParameterListFromParameterSet(parameters, ',', false);
@@ -475,11 +476,11 @@ internal static class HardCodedSolutions
                 return;
 
             int openParenIndex = mStr.IndexOf('(', index);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex == -1)
                 return;
 
-            string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+            string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
             if (parameters.Length == 0)
                 continue;
 
@@ -549,7 +550,7 @@ internal static class HardCodedSolutions
                     // converted and this one and all later ones still in Java syntax.
                     string testResultString = resultString;
 
-                    JavaTypeInfo.ParseFormatSpecifier(ref resultString, specifierIndex, formatNum,
+                    ConversionHelper.ProcessSpecifier(ref resultString, specifierIndex, formatNum,
                         out int specifierEndIndex, out bool leftJust, out int argumentIndex, out string width, out string precision, out bool fillWithZeroes, out char conversion);
 
                     char conversion2;
@@ -630,7 +631,7 @@ internal static class HardCodedSolutions
     /// </summary>
     private static void ConvertOptionalGetters(ref string mStr)
     {
-        if (!Options.Experimental.ConvertOptionalGetters)
+        if (!Options.JavaToCSharpConversionOptions.UseStdOptionalForWrapperTypes)
             return;
 
         foreach (string getterName in WrapperTypes.OptionalGetters.Keys)
@@ -641,7 +642,7 @@ internal static class HardCodedSolutions
                 if (AppCore.StopRequested)
                     return;
 
-                string target = ExpressionHelper.GetLeftOperand(mStr, index);
+                string target = ExpressionScanner.GetObjectBefore(mStr, index + 1);
                 if (target.Length > 0 && TypeInference.TryGetVariableType(target, out string targetType, out string targetTypeArguments, out string targetPointer, false, false))
                 {
                     BasicType optionalType = WrapperTypes.OptionalGetters[getterName];
@@ -678,10 +679,10 @@ internal static class HardCodedSolutions
                 return;
 
             int openParenIndex = mStr.IndexOf('(', roundIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                 // The closing ')' for the cast is inserted before the name is replaced. The
                 // insertion point lies after roundIndex, so roundIndex stays valid. Replacing
                 // first would shift closeParenIndex. With a float x, Math.round(x) becomes
@@ -704,10 +705,10 @@ internal static class HardCodedSolutions
                 return;
 
             int openParenIndex = mStr.IndexOf('(', rintIndex);
-            if (BracketHelper.FindClosingBracket(mStr, openParenIndex) > -1)
+            if (MiscUtil.IndexOfEndingParen(mStr, openParenIndex) > -1)
             {
                 mStr = StringUtil.ReplaceRange(mStr, rintIndex, "Math.rint".Length, HelperClasses.BankersRoundingHelperClassName + "::round");
-                HelperClassManager.AddHelperClass(HelperType.BankersRounding);
+                RequiredHelpers.Add(HelperType.BankersRounding);
             }
         }
 
@@ -715,7 +716,7 @@ internal static class HardCodedSolutions
         // relies on them.
         if (Util.IndexOfWholeWord(mStr, "Math.E", 0, true) > -1)
         {
-            if (Options.Config.UseStdNumbers)
+            if (Options.CPlusOptions.UseStdNumbers)
             {
                 mStr = Util.ReplaceWholeWord(mStr, "Math.E", "std::numbers::e", true, true);
             }
@@ -729,7 +730,7 @@ internal static class HardCodedSolutions
 
         if (Util.IndexOfWholeWord(mStr, "Math.PI", 0, true) > -1)
         {
-            if (Options.Config.UseStdNumbers)
+            if (Options.CPlusOptions.UseStdNumbers)
             {
                 mStr = Util.ReplaceWholeWord(mStr, "Math.PI", "std::numbers::pi", true, true);
             }
@@ -770,8 +771,8 @@ internal static class HardCodedSolutions
         mStr = Util.ReplaceWholeWord(mStr, "Integer.SIZE", "sizeof(int)", true, true);
         mStr = Util.ReplaceWholeWord(mStr, "Long.SIZE", "sizeof(CvtCoreTempLong)", true, true);
         mStr = Util.ReplaceWholeWord(mStr, "Short.SIZE", "sizeof(short)", true, true);
-        FunctionReplacement.ReplaceFunctionName(ref mStr, "Thread.sleep", "delay", 1);
-        FunctionReplacement.ReplaceFunctionName(ref mStr, "System.exit", "exit", 1);
+        MethodReplacer.ReplaceStaticMethod(ref mStr, "Thread.sleep", "delay", 1);
+        MethodReplacer.ReplaceStaticMethod(ref mStr, "System.exit", "exit", 1);
     }
 
     public static void ConvertNumericLimits(ref string mStr)
@@ -824,10 +825,10 @@ internal static class HardCodedSolutions
                 return;
 
             int openParenIndex = mStr.IndexOf('(', equalsIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                 if (parameters.Length > 0)
                 {
                     List<string> paramList = Util.GetParameterListFromParameterSet(parameters, ',', false);
@@ -867,7 +868,7 @@ internal static class HardCodedSolutions
         mStr = Util.ReplaceText(mStr, ".listIterator()", ".begin()", true, true);
         ConvertOptionalGetters(ref mStr);
 
-        if (Options.Config.UseVectorForArrays)
+        if (Options.CPlusOptions.UseVectorsForArrays)
         {
             mStr = Util.ReplaceWholeWord(mStr, "java.util.Arrays.copyOfRange", "Arrays.copyOfRange", true, true);
             int copyIndex = -1;
@@ -877,10 +878,10 @@ internal static class HardCodedSolutions
                     return;
 
                 int openParenIndex = mStr.IndexOf('(', copyIndex);
-                int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+                int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
                 if (closeParenIndex > -1)
                 {
-                    string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                    string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                     if (parameters.Length > 0)
                     {
                         List<string> paramList = Util.GetParameterListFromParameterSet(parameters, ',', false);
@@ -914,17 +915,17 @@ internal static class HardCodedSolutions
                 return;
 
             int openParenIndex = mStr.IndexOf('(', newListIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                 if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
                 {
                     int subListIndex = Util.IndexOfOutsideQuotes(argument, ".subList(", 0, true);
                     if (subListIndex > -1)
                     {
                         int subListOpenIndex = argument.IndexOf('(', subListIndex);
-                        int subListCloseIndex = BracketHelper.FindClosingBracket(argument, subListOpenIndex);
+                        int subListCloseIndex = MiscUtil.IndexOfEndingParen(argument, subListOpenIndex);
                         // The argument must be exactly the subList call, meaning its closing paren
                         // ends the argument.
                         if (subListCloseIndex == argument.Length - 1)
@@ -934,7 +935,7 @@ internal static class HardCodedSolutions
                             // iterators. Only the constructor's argument list is rewritten.
                             if (TypeInference.TryGetVariableType(source, out string sourceType, out string sourceTypeArguments, out string sourcePointer, false, false) && sourceType == "std::vector")
                             {
-                                string subListArguments = BracketHelper.GetBracketContents(argument, subListOpenIndex, subListCloseIndex);
+                                string subListArguments = MiscUtil.GetTextWithin(argument, subListOpenIndex, subListCloseIndex);
                                 if (subListArguments.Length > 0)
                                 {
                                     List<string> rangeList = Util.GetParameterListFromParameterSet(subListArguments, ',', false);
@@ -968,20 +969,20 @@ internal static class HardCodedSolutions
                 return;
 
             int openParenIndex = mStr.IndexOf('(', index);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                 if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
                 {
                     if (index > 0 && Util.PreviousNonWhiteSpaceChar(mStr, index - 1) == '!')
                     {
                         int notIndex = mStr.LastIndexOf('!', index - 1);
-                        mStr = StringUtil.ReplaceRange(mStr, notIndex, 1 + closeParenIndex - notIndex, argument + negatedComparison + Keywords.NullPointer);
+                        mStr = StringUtil.ReplaceRange(mStr, notIndex, 1 + closeParenIndex - notIndex, argument + negatedComparison + CPlusKeywords.Null);
                     }
                     else
                     {
-                        mStr = StringUtil.ReplaceRange(mStr, index, 1 + closeParenIndex - index, argument + comparison + Keywords.NullPointer);
+                        mStr = StringUtil.ReplaceRange(mStr, index, 1 + closeParenIndex - index, argument + comparison + CPlusKeywords.Null);
                     }
                 }
             }
@@ -1013,7 +1014,7 @@ internal static class HardCodedSolutions
                 if (AppCore.StopRequested)
                     return;
 
-                string typeName = IdentifierHelper.GetIdentifierBackwards(mStr, index - 1);
+                string typeName = IdentifierUtil.GetIdentifierEndingAt(mStr, index - 1);
                 if (typeName.Length == 0)
                     continue;
 
@@ -1021,11 +1022,11 @@ internal static class HardCodedSolutions
                 if (openParenIndex == -1)
                     continue;
 
-                int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+                int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
                 if (closeParenIndex == -1)
                     continue;
 
-                string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                 if (parameters.Length == 0)
                     continue;
 
@@ -1045,7 +1046,7 @@ internal static class HardCodedSolutions
                             // std::to_wstring yields std::wstring, so it is used only when the
                             // configured string type is not one of the u8, u16 or u32 string
                             // types.
-                            if (TypeInference.IsNumericType(argumentType) && Options.Config.StringType != StringType.StdU8String && Options.Config.StringType != StringType.StdU16String && Options.Config.StringType != StringType.StdU32String)
+                            if (TypeLookup.IsNumericType(argumentType) && Options.CPlusOptions.StringType != StringType.StdU8String && Options.CPlusOptions.StringType != StringType.StdU16String && Options.CPlusOptions.StringType != StringType.StdU32String)
                             {
                                 mStr = StringUtil.ReplaceRange(mStr, typeStartIndex, openParenIndex - typeStartIndex, "std::to_wstring");
                                 continue;
@@ -1055,7 +1056,7 @@ internal static class HardCodedSolutions
                                 continue;
 
                             mStr = StringUtil.ReplaceRange(mStr, typeStartIndex, openParenIndex - typeStartIndex, HelperClasses.StringHelperClassName + "::toString");
-                            HelperClassManager.AddHelperClass(HelperType.StringHelper);
+                            RequiredHelpers.Add(HelperType.StringHelper);
                             continue;
                         }
                     }
@@ -1105,13 +1106,13 @@ internal static class HardCodedSolutions
                             {
                                 convertedFromString = true;
                                 string javaTypeName;
-                                if (JavaTypeInfo.IsWrapperType(typeName))
-                                    javaTypeName = JavaTypeInfo.GetPrimitiveType(typeName);
+                                if (ConversionHelper.IsWrapperType(typeName))
+                                    javaTypeName = ConversionHelper.GetPrimitiveType(typeName);
                                 else
                                     javaTypeName = typeName;
                                 string cPlusTypeName = TypeConverter.ToCPlusType(javaTypeName);
                                 mStr = StringUtil.ReplaceRange(mStr, typeStartIndex, openParenIndex - typeStartIndex, HelperClasses.StringHelperClassName + "::fromString<" + cPlusTypeName + ">");
-                                HelperClassManager.AddHelperClass(HelperType.StringHelper);
+                                RequiredHelpers.Add(HelperType.StringHelper);
                             }
                         }
 
@@ -1144,22 +1145,22 @@ internal static class HardCodedSolutions
 
             if (accessIndex > -1)
             {
-                string target = ExpressionHelper.GetLeftOperand(mStr, accessIndex, ExpressionBoundary.None).Trim();
+                string target = ExpressionUtil.GetExpressionBefore(mStr, accessIndex, ExpressionBoundary.None).Trim();
                 if (target.Length > 0)
                 {
                     int targetStartIndex = StringUtil.LastIndexOfOrdinal(mStr, target, accessIndex);
                     int closeParenIndex = mStr.IndexOf(')', accessIndex);
                     // targetStartIndex was found with the parentheses still on, so the replaced
                     // span covers them. (a + b).toString() becomes std::to_wstring(a + b).
-                    target = ExpressionHelper.RemoveOuterParentheses(target);
-                    if (TypeInference.IsNumericType(TypeInference.InferBasicType(target)) && Options.Config.StringType != StringType.StdU8String && Options.Config.StringType != StringType.StdU16String && Options.Config.StringType != StringType.StdU32String)
+                    target = ExpressionUtil.RemoveOuterParentheses(target);
+                    if (TypeLookup.IsNumericType(TypeLookup.GetExpressionPrimitiveType(target)) && Options.CPlusOptions.StringType != StringType.StdU8String && Options.CPlusOptions.StringType != StringType.StdU16String && Options.CPlusOptions.StringType != StringType.StdU32String)
                     {
                         mStr = StringUtil.ReplaceRange(mStr, targetStartIndex, 1 + closeParenIndex - targetStartIndex, "std::to_wstring(" + target + ")");
                     }
                     else if (CommonConversions.CanUseToStringHelper(target))
                     {
                         mStr = StringUtil.ReplaceRange(mStr, targetStartIndex, 1 + closeParenIndex - targetStartIndex, HelperClasses.StringHelperClassName + "::toString(" + target + ")");
-                        HelperClassManager.AddHelperClass(HelperType.StringHelper);
+                        RequiredHelpers.Add(HelperType.StringHelper);
                     }
                 }
             }
@@ -1172,7 +1173,7 @@ internal static class HardCodedSolutions
             if (AppCore.StopRequested)
                 return;
 
-            string target = ExpressionHelper.GetLeftOperand(mStr, dotToStringIndex, ExpressionBoundary.None);
+            string target = ExpressionUtil.GetExpressionBefore(mStr, dotToStringIndex, ExpressionBoundary.None);
             if (target.Length > 0 && !WrapperTypes.IsWrapperClass(target.Replace("::", ".")))
                 unconvertedToString = true;
         }
@@ -1188,7 +1189,7 @@ internal static class HardCodedSolutions
                 if (AppCore.StopRequested)
                     return;
 
-                string target = ExpressionHelper.GetLeftOperand(mStr, arrowToStringIndex, ExpressionBoundary.None);
+                string target = ExpressionUtil.GetExpressionBefore(mStr, arrowToStringIndex, ExpressionBoundary.None);
                 if (target.Length > 0)
                 {
                     if (WrapperTypes.IsWrapperClass(target.Replace("::", ".")))
@@ -1207,7 +1208,7 @@ internal static class HardCodedSolutions
                 if (AppCore.StopRequested)
                     return;
 
-                if (IdentifierHelper.GetIdentifierBackwards(mStr, staticToStringIndex - 1) != HelperClasses.StringHelperClassName)
+                if (IdentifierUtil.GetIdentifierEndingAt(mStr, staticToStringIndex - 1) != HelperClasses.StringHelperClassName)
                     unconvertedToString = true;
             }
         }
@@ -1245,8 +1246,8 @@ internal static class HardCodedSolutions
             if (IdentifierUtil.IsInstanceMethodCall(mStr, index) && mStr[index - 1] != ':')
             {
                 int openParenIndex = mStr.IndexOf('(', index);
-                int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
-                List<string> paramList = Util.GetParameterListFromParameterSet(BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex), ',', false);
+                int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+                List<string> paramList = Util.GetParameterListFromParameterSet(MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex), ',', false);
                 if (paramList.Count == 1 || paramList.Count == 2)
                     mStr = StringUtil.ReplaceRange(mStr, index, javaMethod.Length, cPlusMethod);
                 else
@@ -1263,7 +1264,7 @@ internal static class HardCodedSolutions
     /// </summary>
     public static void ConvertCloseToDelete(ref string mStr, string variableName, ref int startIndex, ref int endIndex)
     {
-        if (Options.Experimental.ConvertCloseToDelete && mStr.Trim() == variableName + ".close();")
+        if (Options.JavaToCSharpConversionOptions.ConvertCloseableCloseToDestructor && mStr.Trim() == variableName + ".close();")
         {
             mStr = Util.LeadingWhiteSpace(mStr) + "delete " + variableName + ";";
             startIndex = Util.LastIndexOfWholeWord(mStr, variableName, -1, true);
@@ -1274,7 +1275,7 @@ internal static class HardCodedSolutions
     private static void ReplaceWithStringHelperCall(ref string mStr, string variableName, ref int startIndex, ref int endIndex, int closeParenIndex, string helperCall)
     {
         mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, HelperClasses.StringHelperClassName + "::" + helperCall);
-        HelperClassManager.AddHelperClass(HelperType.StringHelper);
+        RequiredHelpers.Add(HelperType.StringHelper);
         // This end index covers only the helper class name. ConvertChainedCall finds the next '('
         // from there, which is the helper call's own parenthesis. Anything chained after the
         // helper call is then converted as a String.
@@ -1297,10 +1298,10 @@ internal static class HardCodedSolutions
             return;
 
         ExpressionUtil.PrepareVariableAccess(ref mStr, variableName);
-        if (FunctionReplacement.ReplaceGetMethodWithIndexer(ref mStr, variableName, startIndex, "charAt"))
+        if (MethodReplacer.ReplaceGetterWithIndexer(ref mStr, variableName, startIndex, "charAt"))
             return;
 
-        if (Options.Config.UseVectorForArrays && Util.StartsWith(mStr, endIndex, ".toCharArray()", false, true))
+        if (Options.CPlusOptions.UseVectorsForArrays && StringHelper.StartsWithAt(mStr, endIndex, ".toCharArray()", false, true))
         {
             int closeParenIndex = mStr.IndexOf(')', endIndex);
             mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, "std::vector<wchar_t>(" + variableName + ".begin(), " + variableName + ".end())");
@@ -1310,16 +1311,16 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".split(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                 if (Util.GetParameterListFromParameterSet(parameters, ',', false).Count == 1 && TypeInference.IsStringArgument(parameters))
                 {
                     mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, HelperClasses.StringHelperClassName + "::split(" + variableName + ", " + parameters + ")");
                     startIndex = Util.IndexOfWholeWord(mStr, variableName, startIndex, true);
                     endIndex = startIndex + variableName.Length;
-                    HelperClassManager.AddHelperClass(HelperType.StringHelper);
+                    RequiredHelpers.Add(HelperType.StringHelper);
                 }
             }
             // The method returns even when not rewritten, so no later pattern acts on ".split(".
@@ -1329,7 +1330,7 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".toLowerCase()", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
                 ReplaceWithStringHelperCall(ref mStr, variableName, ref startIndex, ref endIndex, closeParenIndex, "toLower(" + variableName + ")");
             return;
@@ -1338,7 +1339,7 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".toUpperCase()", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
                 ReplaceWithStringHelperCall(ref mStr, variableName, ref startIndex, ref endIndex, closeParenIndex, "toUpper(" + variableName + ")");
             return;
@@ -1347,19 +1348,19 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".replace(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                string parameters = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                 if (parameters.Length > 0 && Util.GetParameterListFromParameterSet(parameters, ',', false).Count == 2)
                     ReplaceWithStringHelperCall(ref mStr, variableName, ref startIndex, ref endIndex, closeParenIndex, "replace(" + variableName + ", " + parameters + ")");
             }
             return;
         }
 
-        if (Options.Config.UseStartsWith)
+        if (Options.CPlusOptions.UseStartsWith)
         {
-            if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "startsWith", "starts_with", 1))
+            if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "startsWith", "starts_with", 1))
                 return;
         }
         else if (Util.StartsWith(mStr, endIndex, ".startsWith(", false, true))
@@ -1368,9 +1369,9 @@ internal static class HardCodedSolutions
             return;
         }
 
-        if (Options.Config.UseStartsWith)
+        if (Options.CPlusOptions.UseStartsWith)
         {
-            if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "endsWith", "ends_with", 1))
+            if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "endsWith", "ends_with", 1))
                 return;
         }
         else if (Util.StartsWith(mStr, endIndex, ".endsWith(", false, true))
@@ -1403,7 +1404,7 @@ internal static class HardCodedSolutions
             mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, HelperClasses.StringHelperClassName + "::isEmptyOrWhiteSpace(" + variableName + ")");
             startIndex = Util.IndexOfWholeWord(mStr, variableName, startIndex, true);
             endIndex = startIndex + variableName.Length;
-            HelperClassManager.AddHelperClass(HelperType.StringHelper);
+            RequiredHelpers.Add(HelperType.StringHelper);
             return;
         }
 
@@ -1435,8 +1436,8 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".equals(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
-            string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+            string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
             if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
             {
                 if (Util.PreviousNonWhiteSpaceChar(mStr, startIndex - 1) == '!')
@@ -1473,7 +1474,7 @@ internal static class HardCodedSolutions
             if (startIndex == 0 || string.IsNullOrWhiteSpace(mStr.Substring(0, startIndex)) || mStr.Substring(0, startIndex).Trim() == variableName + " =")
             {
                 int openParenIndex = mStr.IndexOf('(', endIndex);
-                int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+                int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
                 if (ExpressionUtil.IsEndOfStatement(mStr, closeParenIndex + 1))
                 {
                     // std::wstring::insert changes the string in place, so the self-assignment
@@ -1489,13 +1490,13 @@ internal static class HardCodedSolutions
                     return;
                 }
 
-                if (IdentifierHelper.IsIdentifier(variableName) && !StringUtil.StartsWithOrdinal(mStr.TrimStart(), variableName + " ="))
+                if (IdentifierUtil.IsSimpleIdentifier(variableName) && !StringUtil.StartsWithOrdinal(mStr.TrimStart(), variableName + " ="))
                 {
                     TranslationRisk.AddComment(ExceptionMessageStrings.NoEquivalentForStringInsertUnlessAssigningToString);
                     return;
                 }
             }
-            else if (IdentifierHelper.IsIdentifier(variableName) && !StringUtil.StartsWithOrdinal(mStr.TrimStart(), variableName + " ="))
+            else if (IdentifierUtil.IsSimpleIdentifier(variableName) && !StringUtil.StartsWithOrdinal(mStr.TrimStart(), variableName + " ="))
             {
                 TranslationRisk.AddComment(ExceptionMessageStrings.NoEquivalentForStringInsertUnlessAssigningToString);
             }
@@ -1505,19 +1506,19 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".substring(", false, true))
             ConvertChainedCall(ref mStr, "java.lang.String", ref startIndex, ref endIndex);
 
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "compareTo", "compare"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "compareTo", "compare"))
             return;
 
         // find and rfind take (value) or (value, position), matching the one- and two-argument
         // Java forms. The comparison that follows is handed to ConvertFindResultComparison because
         // a miss is reported as npos, not -1.
-        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "indexOf", "find", 1) || FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "indexOf", "find", 2) || FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "lastIndexOf", "rfind", 1) || FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "lastIndexOf", "rfind", 2))
+        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "indexOf", "find", 1) || MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "indexOf", "find", 2) || MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "lastIndexOf", "rfind", 1) || MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "lastIndexOf", "rfind", 2))
         {
             CommonConversions.ConvertFindResultComparison(ref mStr, ref startIndex, ref endIndex);
             return;
         }
 
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "iterator()", "begin()"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "iterator()", "begin()"))
             return;
 
         // Java's matches and std::regex_match both require the whole string to match, unlike
@@ -1525,10 +1526,10 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".matches(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string pattern = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                string pattern = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                 mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, "std::regex_match(" + variableName + ", std::regex(" + pattern + "))");
                 startIndex = Util.IndexOfWholeWord(mStr, variableName, startIndex, true);
                 endIndex = startIndex + variableName.Length;
@@ -1538,19 +1539,19 @@ internal static class HardCodedSolutions
 
         // Under this option the method always returns here, so the find-based form below is used
         // only without it.
-        if (Options.Config.UseStringContains)
+        if (Options.CPlusOptions.UseStringContains)
         {
-            FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "contains", "contains", 1);
+            MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "contains", "contains", 1);
             return;
         }
 
         if (Util.StartsWith(mStr, endIndex, ".contains(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                 // !s.contains(x) becomes s.find(x) == std::wstring::npos, with the '!' absorbed
                 // into the comparison.
                 if (startIndex > 0 && Util.PreviousNonWhiteSpaceChar(mStr, startIndex - 1) == '!')
@@ -1572,16 +1573,16 @@ internal static class HardCodedSolutions
     private static void ConvertToStringHelperPredicate(ref string mStr, string variableName, ref int startIndex, ref int endIndex, string helperMethod)
     {
         int openParenIndex = mStr.IndexOf('(', endIndex);
-        int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+        int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
         if (closeParenIndex > -1)
         {
-            string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+            string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
             if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
             {
                 mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, HelperClasses.StringHelperClassName + "::" + helperMethod + "(" + variableName + ", " + argument + ")");
                 startIndex = Util.IndexOfWholeWord(mStr, variableName, startIndex, true);
                 endIndex = startIndex + variableName.Length;
-                HelperClassManager.AddHelperClass(HelperType.StringHelper);
+                RequiredHelpers.Add(HelperType.StringHelper);
             }
         }
     }
@@ -1592,8 +1593,8 @@ internal static class HardCodedSolutions
     private static void ConvertToStringHelperTrim(ref string mStr, string variableName, ref int startIndex, ref int endIndex, string helperMethod)
     {
         int openParenIndex = mStr.IndexOf('(', endIndex);
-        int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
-        if (closeParenIndex > -1 && BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex).Length == 0)
+        int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
+        if (closeParenIndex > -1 && MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex).Length == 0)
             ReplaceWithStringHelperCall(ref mStr, variableName, ref startIndex, ref endIndex, closeParenIndex, helperMethod + "(" + variableName + ")");
     }
 
@@ -1601,41 +1602,41 @@ internal static class HardCodedSolutions
     {
         foreach ((string javaMethod, string helperMethod) in new[] { ("mkdirs()", "createDirectory"), ("mkdir()", "createDirectory"), ("exists()", "pathExists"), ("isFile()", "fileExists"), ("isDirectory()", "directoryExists"), ("getAbsolutePath()", "getFullPath"), ("getName()", "getFileName"), ("getParent()", "getDirectoryName") })
         {
-            FunctionReplacement.ReplaceConstructedMethodWithFunction(ref mStr, javaMethod, HelperClasses.FileSystemHelperClassName + "." + helperMethod, "java.io.File", 1);
-            FunctionReplacement.ReplaceConstructedMethodWithFunction(ref mStr, javaMethod, HelperClasses.FileSystemHelperClassName + "." + helperMethod, "File", 1);
+            MethodReplacer.ReplaceInstanceMethodWithStatic(ref mStr, javaMethod, HelperClasses.FileSystemHelperClassName + "." + helperMethod, "java.io.File", 1);
+            MethodReplacer.ReplaceInstanceMethodWithStatic(ref mStr, javaMethod, HelperClasses.FileSystemHelperClassName + "." + helperMethod, "File", 1);
         }
 
         mStr = Util.ReplaceWholeWord(mStr, "java.io.File.separatorChar", HelperClasses.FileSystemHelperClassName + ".preferredSeparator()", true, true);
         mStr = Util.ReplaceWholeWord(mStr, "File.separatorChar", HelperClasses.FileSystemHelperClassName + ".preferredSeparator()", true, true);
         // The helper is required only when a helper call was produced.
         if (Util.IndexOfWholeWord(mStr, HelperClasses.FileSystemHelperClassName + ".", 0, true) > -1)
-            HelperClassManager.AddHelperClass(HelperType.FileSystem);
+            RequiredHelpers.Add(HelperType.FileSystem);
     }
 
     public static void ConvertMapMethods(ref string mStr, string variableName, ref int startIndex, ref int endIndex)
     {
         if (CommonConversions.ConvertIsEmpty(ref mStr, ref startIndex, ref endIndex, "empty"))
             return;
-        if (FunctionReplacement.ReplaceGetMethodWithIndexer(ref mStr, variableName, startIndex, "get"))
+        if (MethodReplacer.ReplaceGetterWithIndexer(ref mStr, variableName, startIndex, "get"))
             return;
-        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "put", "emplace", 2))
+        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "put", "emplace", 2))
             return;
         // Both putIfAbsent and try_emplace leave an existing value untouched.
-        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "putIfAbsent", "try_emplace", 2))
+        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "putIfAbsent", "try_emplace", 2))
             return;
 
-        if (Options.Config.UseMapContains)
+        if (Options.CPlusOptions.UseMapContains)
         {
-            if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "containsKey", "contains", 1))
+            if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "containsKey", "contains", 1))
                 return;
         }
         else if (endIndex < mStr.Length && Util.StartsWith(mStr, endIndex, ".containsKey(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string key = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                string key = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                 if (startIndex - 1 > 0 && Util.PreviousNonWhiteSpaceChar(mStr, startIndex - 1) == '!')
                 {
                     int notIndex = mStr.LastIndexOf('!', startIndex - 1);
@@ -1652,13 +1653,13 @@ internal static class HardCodedSolutions
             }
         }
 
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "entrySet().iterator()", "begin()"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "entrySet().iterator()", "begin()"))
             return;
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "remove", "erase"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "remove", "erase"))
             return;
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "size() == 0", "empty()"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "size() == 0", "empty()"))
             return;
-        FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "isEmpty()", "empty()");
+        MethodReplacer.ReplaceMethod(ref mStr, endIndex, "isEmpty()", "empty()");
     }
 
     /// <summary>
@@ -1669,9 +1670,9 @@ internal static class HardCodedSolutions
         if (endIndex >= mStr.Length)
             return;
 
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "getMessage()", "what()"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "getMessage()", "what()"))
             return;
-        FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "toString()", "what()");
+        MethodReplacer.ReplaceMethod(ref mStr, endIndex, "toString()", "what()");
     }
 
     /// <summary>
@@ -1683,9 +1684,9 @@ internal static class HardCodedSolutions
             return;
         // "length == 0" is tried before "length", so the comparison becomes empty() rather than
         // size() == 0.
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "length == 0", "empty()"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "length == 0", "empty()"))
             return;
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "length", "size()"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "length", "size()"))
             return;
 
         // This applies only when the variable is the source, the first argument.
@@ -1694,13 +1695,13 @@ internal static class HardCodedSolutions
         if (startIndex > 0 && Util.EndsWith(mStr, startIndex - 1, "System.arraycopy(", false, true))
         {
             int openParenIndex = mStr.LastIndexOf('(', startIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
                 int copyIndex = Util.IndexOfWholeWord(mStr, "System.arraycopy(", 0, true);
                 if (copyIndex > -1)
                 {
-                    List<string> args = Util.GetParameterListFromParameterSet(BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex), ',', false);
+                    List<string> args = Util.GetParameterListFromParameterSet(MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex), ',', false);
                     if (args.Count == 5 && args[0].Trim() == variableName)
                     {
                         string sourceOffset = args[1].Trim() == "0" ? "" : " + " + args[1].Trim();
@@ -1718,11 +1719,11 @@ internal static class HardCodedSolutions
     /// </summary>
     private static bool ConvertCollectionMethods(ref string mStr, string argument, ref int argsStart, ref int argsEnd)
     {
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, argsEnd, "iterator()", "begin()"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, argsEnd, "iterator()", "begin()"))
             return true;
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, argsEnd, "size() == 0", "empty()"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, argsEnd, "size() == 0", "empty()"))
             return true;
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, argsEnd, "isEmpty()", "empty()"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, argsEnd, "isEmpty()", "empty()"))
             return true;
 
         // Only a call whose sole argument is exactly this collection is rewritten. The replacement
@@ -1730,8 +1731,8 @@ internal static class HardCodedSolutions
         if (argsStart > 0 && Util.EndsWith(mStr, argsStart - 1, "Collections.reverse(", false, true))
         {
             int m = mStr.LastIndexOf('(', argsStart);
-            int endingIndex = BracketHelper.FindClosingBracket(mStr, m);
-            if (endingIndex > -1 && BracketHelper.GetBracketContents(mStr, m, endingIndex) == argument)
+            int endingIndex = MiscUtil.IndexOfEndingParen(mStr, m);
+            if (endingIndex > -1 && MiscUtil.GetTextWithin(mStr, m, endingIndex) == argument)
             {
                 int startIndex;
                 if (Util.EndsWith(mStr, argsStart - 1, "java.util.Collections.reverse(", false, true))
@@ -1748,10 +1749,10 @@ internal static class HardCodedSolutions
         if (argsStart > 0 && Util.EndsWith(mStr, argsStart - 1, "Collections.sort(", false, true))
         {
             int m = mStr.LastIndexOf('(', argsStart);
-            int endingIndex = BracketHelper.FindClosingBracket(mStr, m);
+            int endingIndex = MiscUtil.IndexOfEndingParen(mStr, m);
             if (endingIndex > -1)
             {
-                string text = BracketHelper.GetBracketContents(mStr, m, endingIndex);
+                string text = MiscUtil.GetTextWithin(mStr, m, endingIndex);
                 int startIndex;
                 if (Util.EndsWith(mStr, argsStart - 1, "java.util.Collections.sort(", false, true))
                     startIndex = StringUtil.LastIndexOfOrdinal(mStr, "java", argsStart);
@@ -1793,7 +1794,7 @@ internal static class HardCodedSolutions
             int endingParenIndex = mStr.IndexOf(')', argsEnd);
             if (endingParenIndex > -1)
             {
-                string parameters = BracketHelper.GetBracketContents(mStr, m, endingParenIndex);
+                string parameters = MiscUtil.GetTextWithin(mStr, m, endingParenIndex);
                 if (parameters.Length > 0 && Util.GetParameterListFromParameterSet(parameters, ',', false).Count == 1)
                 {
                     // list.contains(x) becomes std::find(list.begin(), list.end(), x) !=
@@ -1817,10 +1818,10 @@ internal static class HardCodedSolutions
     /// </summary>
     public static void ConvertObjectMethods(ref string mStr, string argument, ref int argsStart, ref int argsEnd)
     {
-        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, argsEnd, "getClass", "type", 0))
+        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, argsEnd, "getClass", "type", 0))
             return;
 
-        if (Options.Config.UseStdAny)
+        if (Options.CPlusOptions.UseStdAny)
         {
             if (CommonConversions.ConvertObjectCast(ref mStr, ref argsStart, ref argsEnd))
                 return;
@@ -1831,10 +1832,10 @@ internal static class HardCodedSolutions
                 if (castStart > 0 && Util.PreviousNonWhiteSpaceChar(mStr, castStart - 1) == '>')
                 {
                     int castBlockStart = mStr.LastIndexOf('>', castStart - 1);
-                    int staticCastStart = BracketHelper.FindOpeningAngleBracket(mStr, castBlockStart);
+                    int staticCastStart = MiscUtil.IndexOfStartingAngleBracket(mStr, castBlockStart);
                     if (staticCastStart > 0 && Util.EndsWith(mStr, staticCastStart - 1, "static_cast", true, true))
                     {
-                        string castString = BracketHelper.GetBracketContents(mStr, staticCastStart, castBlockStart);
+                        string castString = MiscUtil.GetTextWithin(mStr, staticCastStart, castBlockStart);
                         if (castString.Length > 0)
                         {
                             int startIndex = StringUtil.LastIndexOfOrdinal(mStr, "static_cast", staticCastStart - 1);
@@ -1849,21 +1850,21 @@ internal static class HardCodedSolutions
 
     public static void ConvertClassMethods(ref string mStr, ref int argsStart, ref int argsEnd)
     {
-        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, argsEnd, "hashCode", "hash_code", 0))
+        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, argsEnd, "hashCode", "hash_code", 0))
             return;
-        FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, argsEnd, "getSimpleName", "name", 0);
+        MethodReplacer.ReplaceMethodWithArgCount(ref mStr, argsEnd, "getSimpleName", "name", 0);
     }
 
     public static void ConvertSetMethods(ref string mStr, string argument, ref int argsStart, ref int argsEnd)
     {
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, argsEnd, "add", "insert"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, argsEnd, "add", "insert"))
             return;
         ConvertCollectionMethods(ref mStr, argument, ref argsStart, ref argsEnd);
     }
 
     public static void ConvertSortedSetMethods(ref string mStr, string argument, ref int argsStart, ref int argsEnd)
     {
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, argsEnd, "add", "insert"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, argsEnd, "add", "insert"))
             return;
         ConvertCollectionMethods(ref mStr, argument, ref argsStart, ref argsEnd);
     }
@@ -1872,10 +1873,10 @@ internal static class HardCodedSolutions
     {
         // The array rules run first without returning. The list rules then work on the possibly
         // changed text.
-        if (Options.Config.UseVectorForArrays)
+        if (Options.CPlusOptions.UseVectorsForArrays)
             ConvertArrayMethods(ref mStr, variableName, startIndex, endIndex);
 
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "add", "push_back"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "add", "push_back"))
             return;
 
         if (endIndex < mStr.Length && Util.StartsWith(mStr, endIndex, ".addAll(", false, true))
@@ -1886,14 +1887,14 @@ internal static class HardCodedSolutions
             if (variableName.IndexOf(')') == -1)
             {
                 int openParenIndex = mStr.IndexOf('(', endIndex);
-                int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+                int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
                 if (closeParenIndex > -1)
                 {
-                    string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                    string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                     if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1 && argument.IndexOf(')') == -1)
                     {
-                        string target = ExpressionHelper.IsComplexExpression(variableName) ? "(" + variableName + ")" : variableName;
-                        string source = ExpressionHelper.IsComplexExpression(argument) ? "(" + argument + ")" : argument;
+                        string target = ExpressionUtil.NeedsParentheses(variableName) ? "(" + variableName + ")" : variableName;
+                        string source = ExpressionUtil.NeedsParentheses(argument) ? "(" + argument + ")" : argument;
                         mStr = StringUtil.ReplaceRange(mStr, endIndex, 1 + closeParenIndex - endIndex, ".insert(" + target + ".end(), " + source + ".begin(), " + source + ".end())");
                     }
                 }
@@ -1921,17 +1922,17 @@ internal static class HardCodedSolutions
         if (endIndex < mStr.Length && Util.StartsWith(mStr, endIndex, ".remove(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                 if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
                 {
                     string eraseAtIndex = ".erase(" + variableName + ".begin() + " + argument + ")";
 
                     // Removing the last element, given as size()-1 on the list or on a get(...)
                     // element of it, becomes pop_back().
-                    if (StringUtil.RemoveWhiteSpace(argument) == variableName + ".size()-1" || StringUtil.StartsWithOrdinal(argument, IdentifierHelper.GetIdentifierForwards(variableName, 0) + ".get(") && StringUtil.EndsWithOrdinal(StringUtil.RemoveWhiteSpace(argument), ").size()-1"))
+                    if (StringUtil.RemoveWhiteSpace(argument) == variableName + ".size()-1" || StringUtil.StartsWithOrdinal(argument, IdentifierUtil.GetIdentifierStartingAt(variableName, 0) + ".get(") && StringUtil.EndsWithOrdinal(StringUtil.RemoveWhiteSpace(argument), ").size()-1"))
                     {
                         mStr = StringUtil.ReplaceRange(mStr, endIndex, 1 + closeParenIndex - endIndex, ".pop_back()");
                         return;
@@ -1956,7 +1957,7 @@ internal static class HardCodedSolutions
                     // pointer is flagged.
                     if (elementType.Length > 0)
                     {
-                        string elementCPlusType = JavaToCPlusTypes.ConvertTypeName(elementType);
+                        string elementCPlusType = TypeMapper.MapJavaType(elementType);
                         if (elementCPlusType == "short" || elementCPlusType == "int" || elementCPlusType == "CvtCoreTempLong")
                         {
                             if (TypeInference.TryGetVariableType(argument, out string argumentType, out string argumentTypeArguments, out string argumentPointer, false, false))
@@ -1994,13 +1995,13 @@ internal static class HardCodedSolutions
 
         if (CommonConversions.ConvertIsEmpty(ref mStr, ref startIndex, ref endIndex, "empty"))
             return;
-        if (FunctionReplacement.ReplaceSetMethodWithIndexer(ref mStr, variableName, "set"))
+        if (MethodReplacer.ReplaceSetterWithIndexer(ref mStr, variableName, "set"))
             return;
-        if (FunctionReplacement.ReplaceGetMethodWithIndexer(ref mStr, variableName, startIndex, "get"))
+        if (MethodReplacer.ReplaceGetterWithIndexer(ref mStr, variableName, startIndex, "get"))
             return;
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "ensureCapacity", "reserve"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "ensureCapacity", "reserve"))
             return;
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "listIterator()", "begin()"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "listIterator()", "begin()"))
             return;
         if (ConvertCollectionMethods(ref mStr, variableName, ref startIndex, ref endIndex))
             return;
@@ -2021,7 +2022,7 @@ internal static class HardCodedSolutions
             }
         }
 
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "addElement", "push_back"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "addElement", "push_back"))
             return;
 
         // setElementAt takes (value, index), while set takes (index, value). Swapping the
@@ -2029,24 +2030,24 @@ internal static class HardCodedSolutions
         if (endIndex < mStr.Length && Util.StartsWith(mStr, endIndex, ".setElementAt(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex);
+            string parameters = MiscUtil.GetTextWithinParens(mStr, openParenIndex);
             if (parameters.Length > 0)
             {
                 List<string> paramList = Util.GetParameterListFromParameterSet(parameters, ',', false);
                 if (paramList.Count == 2)
                 {
                     string swappedParameters = paramList[1].Trim() + ", " + paramList[0].Trim();
-                    int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+                    int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
                     mStr = StringUtil.ReplaceRange(mStr, openParenIndex + 1, closeParenIndex - openParenIndex - 1, swappedParameters);
                 }
             }
         }
 
-        if (FunctionReplacement.ReplaceSetMethodWithIndexer(ref mStr, variableName, "setElementAt"))
+        if (MethodReplacer.ReplaceSetterWithIndexer(ref mStr, variableName, "setElementAt"))
             return;
-        if (FunctionReplacement.ReplaceGetMethodWithIndexer(ref mStr, variableName, startIndex, "elementAt"))
+        if (MethodReplacer.ReplaceGetterWithIndexer(ref mStr, variableName, startIndex, "elementAt"))
             return;
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "removeAllElements", "clear"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "removeAllElements", "clear"))
             return;
 
         // removeElementAt is always positional, so no object check is needed. The last index gives
@@ -2054,10 +2055,10 @@ internal static class HardCodedSolutions
         if (endIndex < mStr.Length && Util.StartsWith(mStr, endIndex, ".removeElementAt(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
-                string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+                string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
                 if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
                 {
                     if (StringUtil.RemoveWhiteSpace(argument) == variableName + ".size()-1")
@@ -2084,13 +2085,13 @@ internal static class HardCodedSolutions
     private static void ConvertToVectorHelperCall(ref string mStr, string variableName, int startIndex, int endIndex, string helperMethod)
     {
         int openParenIndex = mStr.IndexOf('(', endIndex);
-        int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+        int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
         if (closeParenIndex > -1)
         {
-            string argument = BracketHelper.GetBracketContents(mStr, openParenIndex, closeParenIndex);
+            string argument = MiscUtil.GetTextWithin(mStr, openParenIndex, closeParenIndex);
             if (argument.Length > 0 && Util.GetParameterListFromParameterSet(argument, ',', false).Count == 1)
             {
-                HelperClassManager.AddHelperClass(HelperType.VectorHelper);
+                RequiredHelpers.Add(HelperType.VectorHelper);
                 mStr = StringUtil.ReplaceRange(mStr, startIndex, 1 + closeParenIndex - startIndex, HelperClasses.VectorHelperClassName + "::" + helperMethod + "(" + variableName + ", " + argument + ")");
             }
         }
@@ -2128,7 +2129,7 @@ internal static class HardCodedSolutions
 
         foreach ((string javaMethod, string cPlusMethod) in queueMethods)
         {
-            if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, javaMethod, cPlusMethod))
+            if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, javaMethod, cPlusMethod))
                 return;
         }
 
@@ -2136,7 +2137,7 @@ internal static class HardCodedSolutions
         if (Util.StartsWith(mStr, endIndex, ".add(", false, true))
         {
             int openParenIndex = mStr.IndexOf('(', endIndex);
-            string parameters = BracketHelper.GetBracketContents(mStr, openParenIndex);
+            string parameters = MiscUtil.GetTextWithinParens(mStr, openParenIndex);
             if (parameters.Length > 0 && Util.GetParameterListFromParameterSet(parameters, ',', false).Count == 1)
                 mStr = StringUtil.ReplaceRange(mStr, endIndex, ".add".Length, ".push_back");
             return;
@@ -2147,7 +2148,7 @@ internal static class HardCodedSolutions
 
     public static void ConvertStackMethods(ref string mStr, string variableName, ref int startIndex, ref int endIndex)
     {
-        if (FunctionReplacement.ReplaceMethodNameAt(ref mStr, endIndex, "peek()", "top()"))
+        if (MethodReplacer.ReplaceMethod(ref mStr, endIndex, "peek()", "top()"))
             return;
         ConvertCollectionMethods(ref mStr, variableName, ref startIndex, ref endIndex);
     }
@@ -2158,13 +2159,13 @@ internal static class HardCodedSolutions
     /// </summary>
     public static void ConvertStringBuilderMethods(ref string mStr, ref int startIndex, ref int endIndex)
     {
-        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "delete", "remove", 2))
+        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "delete", "remove", 2))
         {
             ConvertChainedCall(ref mStr, "StringBuilder", ref startIndex, ref endIndex);
             return;
         }
 
-        if (FunctionReplacement.ReplaceMethodNameWithArgumentCountAt(ref mStr, endIndex, "toString", StringBuilderToStringName, 0))
+        if (MethodReplacer.ReplaceMethodWithArgCount(ref mStr, endIndex, "toString", StringBuilderToStringName, 0))
             ConvertChainedCall(ref mStr, "java.lang.String", ref startIndex, ref endIndex);
     }
 
@@ -2179,7 +2180,7 @@ internal static class HardCodedSolutions
         if (initializer.Length == 0)
             return;
 
-        if (JavaTypeInfo.IsIterator(typeName))
+        if (ConversionHelper.IsIteratorType(typeName))
         {
             int iteratorIndex = StringUtil.IndexOfOrdinal(initializer, ".iterator()");
             if (iteratorIndex == -1)
@@ -2192,11 +2193,11 @@ internal static class HardCodedSolutions
                 if (StringUtil.EndsWithOrdinal(collectionExpression, ".entrySet()"))
                 {
                     int entrySetIndex = StringUtil.LastIndexOfOrdinal(collectionExpression, ".entrySet()");
-                    collectionName = IdentifierHelper.GetIdentifierBackwards(collectionExpression.Substring(0, entrySetIndex), -1);
+                    collectionName = IdentifierUtil.GetIdentifierEndingAt(collectionExpression.Substring(0, entrySetIndex), -1);
                 }
                 else
                 {
-                    collectionName = IdentifierHelper.GetIdentifierBackwards(collectionExpression, -1);
+                    collectionName = IdentifierUtil.GetIdentifierEndingAt(collectionExpression, -1);
                 }
 
                 if (collectionName.Length > 0)
@@ -2226,7 +2227,7 @@ internal static class HardCodedSolutions
             // "==" is excluded so that a comparison is not taken for an assignment.
             if (mStr[equalsIndex + 1] != '=')
             {
-                string value = ExpressionHelper.GetRightOperand(mStr, equalsIndex, ExpressionBoundary.None).Trim();
+                string value = ExpressionUtil.GetExpressionAfter(mStr, equalsIndex, ExpressionBoundary.None).Trim();
                 if (value.Length > 0)
                 {
                     if (StringUtil.EndsWithOrdinal(value, ".iterator()") || StringUtil.EndsWithOrdinal(value, ".listIterator()") || StringUtil.EndsWithOrdinal(value, ".begin()"))
@@ -2262,7 +2263,7 @@ internal static class HardCodedSolutions
             return;
         }
 
-        if (!Util.StartsWith(mStr, 0, Keywords.For, true, true) && !Util.StartsWith(mStr, 0, Keywords.While, true, true))
+        if (!Util.StartsWith(mStr, 0, JavaKeywords.For, true, true) && !Util.StartsWith(mStr, 0, JavaKeywords.While, true, true))
         {
             if (collectionType == CollectionType.DictionaryType && Util.StartsWith(mStr, endIndex, ".getKey()", false, true))
             {
@@ -2286,7 +2287,7 @@ internal static class HardCodedSolutions
         int openParenIndex = mStr.IndexOf('(', endIndex);
         if (openParenIndex > -1)
         {
-            int closeParenIndex = BracketHelper.FindClosingBracket(mStr, openParenIndex);
+            int closeParenIndex = MiscUtil.IndexOfEndingParen(mStr, openParenIndex);
             if (closeParenIndex > -1)
             {
                 int afterCallIndex = closeParenIndex + 1;
@@ -2306,25 +2307,25 @@ internal static class HardCodedSolutions
     {
         // Bare interface names are rewritten only when java.util.function is imported, or in
         // snippet mode with the matching option. Otherwise only fully qualified names are.
-        bool assumeJavaUtilFunction = ImportManager.IsImported("java.util.function") || ConversionMode.IsSnippet && Options.Snippet.AssumeJavaUtilFunction;
+        bool assumeJavaUtilFunction = ImportManager.IsImported("java.util.function") || ConversionSettings.IsSnippetConversion && Options.ConversionOptions.AssumeJavaUtilFunctionImportForSnippets;
 
         // Each generic conversion returns false only on a stop request, which ends the whole
         // method before includes are added.
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "Consumer", 1, (text, list) => "std::function<void(" + JavaConversion.ParameterTypeName(text) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "Consumer", 1, (text, list) => "std::function<void(" + CommonConversions.ToParameterType(text) + ")>"))
             return;
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "BiConsumer", 2, (text, list) => "std::function<void(" + JoinParameterTypes(list, list.Count) + ")>"))
             return;
         ReplaceFunctionalInterface(ref mStr, assumeJavaUtilFunction, "IntConsumer", "std::function<void(int)>");
         ReplaceFunctionalInterface(ref mStr, assumeJavaUtilFunction, "DoubleConsumer", "std::function<void(double)>");
         ReplaceFunctionalInterface(ref mStr, assumeJavaUtilFunction, "LongConsumer", "std::function<void(long)>");
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ObjIntConsumer", 1, (text, list) => "std::function<void(" + JavaConversion.ParameterTypeName(text) + ", int)>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ObjIntConsumer", 1, (text, list) => "std::function<void(" + CommonConversions.ToParameterType(text) + ", int)>"))
             return;
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ObjDoubleConsumer", 1, (text, list) => "std::function<void(" + JavaConversion.ParameterTypeName(text) + ", double)>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ObjDoubleConsumer", 1, (text, list) => "std::function<void(" + CommonConversions.ToParameterType(text) + ", double)>"))
             return;
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ObjLongConsumer", 1, (text, list) => "std::function<void(" + JavaConversion.ParameterTypeName(text) + ", long)>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ObjLongConsumer", 1, (text, list) => "std::function<void(" + CommonConversions.ToParameterType(text) + ", long)>"))
             return;
 
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "Predicate", 1, (text, list) => "std::function<bool(" + JavaConversion.ParameterTypeName(text) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "Predicate", 1, (text, list) => "std::function<bool(" + CommonConversions.ToParameterType(text) + ")>"))
             return;
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "BiPredicate", 2, (text, list) => "std::function<bool(" + JoinParameterTypes(list, list.Count) + ")>"))
             return;
@@ -2342,11 +2343,11 @@ internal static class HardCodedSolutions
         // BinaryOperator<T> takes two T and returns T.
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "BinaryOperator", 1, (text, list) =>
             {
-                string parameterType = JavaConversion.ParameterTypeName(text);
+                string parameterType = CommonConversions.ToParameterType(text);
                 return "std::function<" + GetFunctionReturnType(text) + "(" + parameterType + ", " + parameterType + ")>";
             }))
             return;
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "UnaryOperator", 1, (text, list) => "std::function<" + GetFunctionReturnType(text) + "(" + JavaConversion.ParameterTypeName(text) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "UnaryOperator", 1, (text, list) => "std::function<" + GetFunctionReturnType(text) + "(" + CommonConversions.ToParameterType(text) + ")>"))
             return;
         ReplaceFunctionalInterface(ref mStr, assumeJavaUtilFunction, "DoubleBinaryOperator", "std::function<double(double, double)>");
         ReplaceFunctionalInterface(ref mStr, assumeJavaUtilFunction, "DoubleUnaryOperator", "std::function<double(double)>");
@@ -2358,7 +2359,7 @@ internal static class HardCodedSolutions
         // The return type comes from the last type argument, and the parameters come from the
         // earlier ones. Function<A, R> becomes std::function<R'(A')>, where the primes mark the
         // converted types.
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "Function", 2, (text, list) => "std::function<" + GetFunctionReturnType(list[1].Trim()) + "(" + JavaConversion.ParameterTypeName(list[0].Trim()) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "Function", 2, (text, list) => "std::function<" + GetFunctionReturnType(list[1].Trim()) + "(" + CommonConversions.ToParameterType(list[0].Trim()) + ")>"))
             return;
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "BiFunction", 3, (text, list) => "std::function<" + GetFunctionReturnType(list[2].Trim()) + "(" + JoinParameterTypes(list, list.Count - 1) + ")>"))
             return;
@@ -2377,15 +2378,15 @@ internal static class HardCodedSolutions
 
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToDoubleBiFunction", 2, (text, list) => "std::function<double(" + JoinParameterTypes(list, list.Count) + ")>"))
             return;
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToDoubleFunction", 1, (text, list) => "std::function<double(" + JavaConversion.ParameterTypeName(text) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToDoubleFunction", 1, (text, list) => "std::function<double(" + CommonConversions.ToParameterType(text) + ")>"))
             return;
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToIntBiFunction", 2, (text, list) => "std::function<int(" + JoinParameterTypes(list, list.Count) + ")>"))
             return;
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToIntFunction", 1, (text, list) => "std::function<int(" + JavaConversion.ParameterTypeName(text) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToIntFunction", 1, (text, list) => "std::function<int(" + CommonConversions.ToParameterType(text) + ")>"))
             return;
         if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToLongBiFunction", 2, (text, list) => "std::function<long(" + JoinParameterTypes(list, list.Count) + ")>"))
             return;
-        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToLongFunction", 1, (text, list) => "std::function<long(" + JavaConversion.ParameterTypeName(text) + ")>"))
+        if (!ConvertGenericFunctionalInterface(ref mStr, assumeJavaUtilFunction, "ToLongFunction", 1, (text, list) => "std::function<long(" + CommonConversions.ToParameterType(text) + ")>"))
             return;
 
         includes.AddIncludesFor(mStr);
@@ -2410,10 +2411,10 @@ internal static class HardCodedSolutions
                 return false;
 
             int openAngleIndex = mStr.IndexOf('<', index);
-            int closeAngleIndex = BracketHelper.FindClosingAngleBracket(mStr, openAngleIndex);
+            int closeAngleIndex = MiscUtil.IndexOfEndingAngleBracket(mStr, openAngleIndex);
             if (closeAngleIndex > -1)
             {
-                string typeArguments = BracketHelper.GetBracketContents(mStr, openAngleIndex, closeAngleIndex);
+                string typeArguments = MiscUtil.GetTextWithin(mStr, openAngleIndex, closeAngleIndex);
                 if (typeArguments.Length > 0)
                 {
                     List<string> typeArgumentList = Util.GetParameterListFromParameterSet(typeArguments, ',', false);
@@ -2447,7 +2448,7 @@ internal static class HardCodedSolutions
         {
             if (i > 0)
                 result += ", ";
-            result += JavaConversion.ParameterTypeName(typeArguments[i].Trim());
+            result += CommonConversions.ToParameterType(typeArguments[i].Trim());
         }
 
         return result;
@@ -2460,7 +2461,7 @@ internal static class HardCodedSolutions
     private static string GetFunctionReturnType(string typeText)
     {
         string returnType = typeText.TrimEnd(new char[] { '*', ' ' });
-        bool isPointer = JavaConversion.PointerSuffix(returnType, false) == "*";
+        bool isPointer = CommonConversions.GetPointerSuffix(returnType, false) == "*";
         return returnType + (isPointer ? "*" : "");
     }
 }

@@ -23,4 +23,12 @@ internal static class IdentifierUtil
 
         return line[i] == '>' && line[i - 1] == '-' && i > 1;
     }
+
+    public static string GetIdentifierEndingAt(string line, int index) => IdentifierHelper.GetIdentifierBackwards(line, index);
+
+    public static string GetDeclaredVariableName(string declaration, int index) => IdentifierHelper.GetIdentifierBackwards(declaration, index);
+
+    public static string GetIdentifierStartingAt(string line, int index) => IdentifierHelper.GetIdentifierForwards(line, index);
+
+    public static bool IsSimpleIdentifier(string text) => IdentifierHelper.IsIdentifier(text);
 }

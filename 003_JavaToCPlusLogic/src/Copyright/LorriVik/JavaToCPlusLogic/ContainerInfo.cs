@@ -87,4 +87,20 @@ internal abstract class ContainerInfo : Copyright_LorriVik_g1936
     {
         AccessSpecifiers.Add(new NestedTypeReference(name, true, false, false, 0, 0, isPrivate, isPackage, isProtected, false));
     }
+
+    public int TypeArgumentCount => GenericCount;
+
+    /// <summary>
+    /// The last part of FullName, without namespace or outer types.
+    /// </summary>
+    public string Name => FullName.Substring(FullName.LastIndexOf('.') + 1);
+
+    /// <summary>
+    /// The part of FullName before its last dot, "" for an unqualified name.
+    /// </summary>
+    public string Namespace => FullName.LastIndexOf('.') > -1 ? FullName.Substring(0, FullName.LastIndexOf('.')) : "";
+
+    public string QualifiedName => TypeName;
+
+    public IReadOnlyList<string> GenericParameters => GenericTypes;
 }

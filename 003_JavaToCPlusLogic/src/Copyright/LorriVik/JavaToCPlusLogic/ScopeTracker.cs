@@ -193,12 +193,12 @@ internal abstract class ScopeTracker : global::ScopeTracker
                 // base type.
                 ExpressionHelper.SplitGenericType(type, out var baseType, out var modifiers);
 
-                var match = ElvaLin_g2456._g2420.FindDataType(baseType, _g944._g953(modifiers), out var resolvedName);
+                var match = ElvaLin_g2456._g2420.FindDataType(baseType, TypeArgumentLogic.CountArguments(modifiers), out var resolvedName);
 
                 if (match != null)
                 {
                     ClassStack.Peek().CollectedNames.Add(resolvedName);
-                    ElvaLin_g2456._g2420.CollectInterfaceNames(match._g490, ClassStack.Peek().CollectedNames);
+                    ElvaLin_g2456._g2420.CollectInterfaceNames(match.ConstructorArguments, ClassStack.Peek().CollectedNames);
                 }
                 else
                 {
@@ -216,7 +216,7 @@ internal abstract class ScopeTracker : global::ScopeTracker
     public void PushScope(string fullname, IReadOnlyList<string> genericTypes, IReadOnlyDictionary<string, System.Collections.Generic.List<string>> strings, TypeKind kind)
     {
         //We could already be in this scope, so don't add it again
-        if (ClassStack.Count > 0 && ClassStack.Peek()._g257 == fullname)
+        if (ClassStack.Count > 0 && ClassStack.Peek().Name == fullname)
         {
             return;
         }
@@ -247,15 +247,15 @@ internal abstract class ScopeTracker : global::ScopeTracker
 
             if (type != null)
             {
-                scopeReturns.Add(type._g478);
+                scopeReturns.Add(type.TypeName);
 
-                ElvaLin_g2456._g2420.CollectInterfaceNames(type._g490, scopeReturns);
+                ElvaLin_g2456._g2420.CollectInterfaceNames(type.ConstructorArguments, scopeReturns);
 
                 foreach (var childType in ElvaLin_g2456._g2420.GetBaseTypes(type))
                 {
-                    scopeReturns.Add(childType._g478);
+                    scopeReturns.Add(childType.TypeName);
 
-                    ElvaLin_g2456._g2420.CollectInterfaceNames(childType._g490, scopeReturns);
+                    ElvaLin_g2456._g2420.CollectInterfaceNames(childType.ConstructorArguments, scopeReturns);
                 }
             }
 
@@ -312,7 +312,7 @@ internal abstract class ScopeTracker : global::ScopeTracker
 
             // Empty genericText leaves Generics null. The generic count is then passed to FindDataType
             // alongside the name.
-            Generics = genericText.Length == 0 ? null : _g944.Copyright_LorriVik_g961(genericText);
+            Generics = genericText.Length == 0 ? null : TypeArgumentLogic.GetTypeArguments(genericText);
 
             var count = Generics != null ? Generics.Count : 0;
 
@@ -320,9 +320,9 @@ internal abstract class ScopeTracker : global::ScopeTracker
 
             if (arrayType != null)
             {
-                FullName = arrayType._g257;
+                FullName = arrayType.FullName;
 
-                ShortName = arrayType._g478;
+                ShortName = arrayType.TypeName;
             }
             else
             {
@@ -332,5 +332,38 @@ internal abstract class ScopeTracker : global::ScopeTracker
                 ShortName = parentName;
             }
         }
+
+        public string BaseTypeName => FullName;
     }
+
+    /// <summary>
+    /// Sets the base type of the current scope. Overrides run before the scope parent is set.
+    /// </summary>
+    public virtual void SetBaseType(string baseType, string templateArguments) => SetScopeParent(baseType, templateArguments);
+
+    public string GetGenericArgument(int index) => GetScopeGeneric(index);
+
+    /// <summary>
+    /// The scope entry under the name the enclosing-types tracker derives from.
+    /// </summary>
+    protected class TypeScope : ScopeEntry
+    {
+        public TypeScope(string fullName, IReadOnlyList<string> genericTypes, TypeKind kind, IReadOnlyDictionary<string, List<string>> strings)
+            : base(fullName, genericTypes, kind, strings)
+        {
+        }
+    }
+
+    // The names the anonymous-class conversion uses for the members above.
+    public void EnterClass(string name, IReadOnlyList<string> genericTypes, IReadOnlyDictionary<string, List<string>> bounds, TypeKind kind) => PushScope(name, genericTypes, bounds, kind);
+
+    public void ExitClass() => PopClass();
+
+    public string CurrentClassPath => ClassPath;
+
+    public string GetOuterClassName() => OuterClassPath;
+
+    public string CurrentPackage => Namespace;
+
+    public string CurrentFile => _g2265.Current.FileName;
 }

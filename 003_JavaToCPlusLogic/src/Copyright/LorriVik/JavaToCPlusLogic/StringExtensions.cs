@@ -322,4 +322,29 @@ public static class StringExtensions
         // The comparison is culture-independent, so results do not vary with the current culture.
         return values.Contains(value, StringComparer.FromComparison(StringComparison.OrdinalIgnoreCase));
     }
+
+    // Names under which callers use the members above (and a few StringHelper members).
+    public static bool StartsWith(string value, string matchString) => value.StartsWithOrdinal(matchString);
+    public static bool StartsWithText(string value, string matchString) => value.StartsWithOrdinal(matchString);
+    public static bool EndsWith(string value, string matchString) => value.EndsWithOrdinal(matchString);
+    public static int IndexOf(string value, string search) => value.IndexOfOrdinal(search);
+    public static int IndexOf(string value, string search, int index) => value.IndexOfOrdinal(search, index);
+    public static int IndexOfFrom(string value, string search, int index) => value.IndexOfOrdinal(search, index);
+    public static int GetStartOfSection(string value, string search) => value.IndexOfOrdinal(search);
+    public static int GetStartOfSection(string value, string search, int index) => value.IndexOfOrdinal(search, index);
+    public static int LastIndexOfText(string value, string search) => value.LastIndexOfOrdinal(search);
+    public static int StartOfBefore(string value, string search, int startIndex) => value.LastIndexOfOrdinal(search, startIndex);
+    public static int FindQualifierStart(string value, string search, int startIndex) => value.LastIndexOfOrdinal(search, startIndex);
+    public static string ReplaceRange(string value, int startIndex, int length, string newVal) => value.ReplaceAt(startIndex, length, newVal);
+    public static string ReplaceSubstring(string value, int startIndex, int length, string newVal) => value.ReplaceAt(startIndex, length, newVal);
+    public static int IndexOfText(string value, string search, int index = 0, bool matchCase = true) => StringHelper.IndexOfText(value, search, index, matchCase);
+    public static string RemoveWhitespace(string value) => StringHelper.RemoveWhitespace(value);
+    public static string RemoveWhiteSpace(string value) => StringHelper.RemoveWhitespace(value);
+    public static string Normalize(string value) => StringHelper.RemoveWhitespace(value);
+    public static bool EndsWithAt(string value, int index, string matchString, bool skipWhitespace = true, bool matchCase = true) => StringHelper.EndsWithAt(value, index, matchString, skipWhitespace, matchCase);
+    public static bool EndsAt(string value, int index, string matchString, bool skipWhitespace = true, bool matchCase = true) => StringHelper.EndsWithAt(value, index, matchString, skipWhitespace, matchCase);
+    public static string Replace(string value, string find, string replacement, bool replaceAll = true, bool matchCase = true) => StringHelper.ReplaceText(value, find, replacement, replaceAll, matchCase);
+    public static int IndexOf__Dorbevo__(this string value, string search) => IndexOfOrdinal(value, search);
+    public static int IndexOf__Dorbevo__(this string value, string search, int index) => IndexOfOrdinal(value, search, index);
+    public static bool StartsWith__Dorbevo__(this string value, string matchString) => StartsWithOrdinal(value, matchString);
 }

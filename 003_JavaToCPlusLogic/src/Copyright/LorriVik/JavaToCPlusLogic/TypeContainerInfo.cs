@@ -16,9 +16,9 @@ internal abstract class TypeContainerInfo : ContainerInfo
     /// <summary>
     /// The arguments taken from the annotation of this container
     /// </summary>
-    public List<_g179> ConstructorArguments { get; private set; }
+    public List<TypeReference> ConstructorArguments { get; private set; }
 
-    public _g179 BaseType { get; private set; }
+    public TypeReference BaseType { get; private set; }
 
     public bool HasContainedMembers { get; private set; }
 
@@ -59,7 +59,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
     /// <summary>
     /// Adds an argument to the constructor arguments
     /// </summary>
-    public void AddConstructorArgument(_g179 argument)
+    public void AddConstructorArgument(TypeReference argument)
     {
         // ConstructorArguments stays null until the first argument arrives.
         ConstructorArguments ??= new();
@@ -74,16 +74,16 @@ internal abstract class TypeContainerInfo : ContainerInfo
     {
         if (BaseType != null)
         {
-            var parentInterfaceJToken = ElvaLin_g2456._g2420.FindDataTypeExact(BaseType._g182, BaseType._g184);
+            var parentInterfaceJToken = ElvaLin_g2456._g2420.FindDataTypeExact(BaseType.Name, BaseType.GenericCount);
             if (parentInterfaceJToken != null)
             {
-                foreach (var managed in parentInterfaceJToken._g363)
+                foreach (var managed in parentInterfaceJToken.AccessSpecifiers)
                 {
                     // Entries with _g1524 set are skipped. The rest are appended without a
                     // duplicate check.
-                    if (!managed._g1524)
+                    if (!managed.IsFlagged)
                     {
-                        AccessSpecifiers.Add(managed._g1525);
+                        AccessSpecifiers.Add(managed.Copy);
                     }
                 }
             }
@@ -157,7 +157,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
                     }
                     else
                     {
-                        defaultConstructorReturn = constructorJToken.ReturnType.Copyright_LorriVik_g156 + constructorJToken.ReturnType._g2375 + constructorJToken.ReturnType._g178;
+                        defaultConstructorReturn = constructorJToken.ReturnType.ConvertedType + constructorJToken.ReturnType.TypeArguments + constructorJToken.ReturnType.ArraySuffix;
                     }
 
                     var parameters = "";
@@ -173,7 +173,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
                                 parameters += ", ";
                             }
 
-                            parameters += constructorJToken.Parameters[j].Copyright_LorriVik_g156 + constructorJToken.Parameters[j]._g2375 + constructorJToken.Parameters[j]._g178 + " " + constructorJToken.Parameters[j].Name;
+                            parameters += constructorJToken.Parameters[j].TypeName + constructorJToken.Parameters[j].TemplateArguments + constructorJToken.Parameters[j].Postfix + " " + constructorJToken.Parameters[j].Name;
                         }
                     }
 
@@ -190,7 +190,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
     {
         // Any of the three checks turns off default-constructor discovery for the rest of this
         // instance's life.
-        if (_g1090._g1102(line, strings, index) || _g1090._g1103(line, strings, index) || _g1090._g1104(line, strings, index))
+        if (_g1090.IsDefaultMethod(line, strings, index) || _g1090.IsStaticInitializer(line, strings, index) || _g1090.IsInstanceInitializer(line, strings, index))
         {
             //Don't set it to a default constructor anymore
             findDefaultConstructor = false;
@@ -209,11 +209,11 @@ internal abstract class TypeContainerInfo : ContainerInfo
         // An empty result keeps the previous BaseType.
         if (result.Length > 0)
         {
-            var type = _g1945._g2043(result, _g944._g953(modifiers));
-            BaseType = new _g179(ExpressionHelper.GetSimpleTypeName(result), result, type, modifiers);
+            var type = TypeLookup.ResolveTypeName(result, TypeArgumentLogic.CountArguments(modifiers));
+            BaseType = new TypeReference(ExpressionHelper.GetSimpleTypeName(result), result, type, modifiers);
         }
 
-        var attributeStart = _g1542._g1584(line, Keywords.Implements, 0, true);
+        var attributeStart = StringHelper.IndexOfWord(line, Keywords.Implements, 0, true);
 
         // A hit from _g119 with Angle cancels the start, so no arguments are parsed.
         if (BracketHelper.IsInsideBrackets(line, attributeStart, BracketType.Angle))
@@ -225,14 +225,54 @@ internal abstract class TypeContainerInfo : ContainerInfo
         {
             // The text after the marker is split on commas. Each trimmed piece becomes a
             // constructor argument, in order.
-            var attributeParameters = _g1542._g1578(line.Substring(attributeStart + Keywords.Implements.Length).Trim(), ',', false);
+            var attributeParameters = StringHelper.SplitTopLevel(line.Substring(attributeStart + Keywords.Implements.Length).Trim(), ',', false);
             for (var j = 0; j < attributeParameters.Count; j++)
             {
                 ExpressionHelper.SplitGenericType(attributeParameters[j].Trim(), out var type, out var kw);
                 var fullName = ExpressionHelper.GetSimpleTypeName(type);
-                var suffix = _g1945._g2043(type, _g944._g953(kw));
-                AddConstructorArgument(new _g179(fullName, type, suffix, kw));
+                var suffix = TypeLookup.ResolveTypeName(type, TypeArgumentLogic.CountArguments(kw));
+                AddConstructorArgument(new TypeReference(fullName, type, suffix, kw));
             }
+        }
+    }
+
+    // Views of this container under the names the signature cache uses.
+    public bool IsNested => RequiresQualification;
+
+    /// <summary>
+    /// The names of the base type and of the implemented interfaces, base type first.
+    /// </summary>
+    public IReadOnlyList<string> BaseTypeNames
+    {
+        get
+        {
+            var names = new List<string>();
+            if (BaseType != null)
+                names.Add(BaseType.Name);
+            if (ConstructorArguments != null)
+            {
+                foreach (var implemented in ConstructorArguments)
+                    names.Add(implemented.Name);
+            }
+            return names;
+        }
+    }
+
+    /// <summary>
+    /// The simple names of the registered types declared directly inside this one.
+    /// </summary>
+    public IReadOnlyList<string> InnerTypeNames
+    {
+        get
+        {
+            var names = new List<string>();
+            string prefix = TypeName + ".";
+            foreach (var dataType in ElvaLin_g2456._g2420.AllDataTypes)
+            {
+                if (dataType.TypeName.StartsWith(prefix, StringComparison.Ordinal) && dataType.TypeName.IndexOf('.', prefix.Length) == -1)
+                    names.Add(dataType.TypeName.Substring(prefix.Length));
+            }
+            return names;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using WelveTor.Logic.Code;
 
 namespace Copyright.LorriVik.JavaToCPlusLogic;
 
@@ -11,11 +12,11 @@ internal static class TypeReplacementLookup
     ///<summary>
     /// Looks up a replacement for the given type name using the converter's replacement settings.
     ///</summary>
-    public static bool TryGetImportedReplacement(Copyright_LorriVik.Type converter, string fullname, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
+    public static bool TryGetImportedReplacement(_g2344 converter, string fullname, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
     {
         // Replacement is only attempted when at least one of the two replacement flags is set.
         // Otherwise all three outputs are empty and the result is false.
-        if (converter.Copyright_LorriVik_g2371._g352 || converter.Copyright_LorriVik_g2371._g353)
+        if (converter.Usage._g352 || converter.Usage._g353)
         {
             var startName = string.Empty;
             var endingName = string.Empty;
@@ -23,13 +24,13 @@ internal static class TypeReplacementLookup
             // At most one of startName and endingName gets filled. A dotted name takes the ending
             // path only when _g353 is set, and otherwise falls back to the start path if _g352 is
             // set.
-            if (converter.Copyright_LorriVik_g2371._g353 && fullname.IndexOf('.') > -1)
+            if (converter.Usage._g353 && fullname.IndexOf('.') > -1)
             {
                 endingName = ExpressionHelper.GetQualifier(fullname);
             }
-            else if (converter.Copyright_LorriVik_g2371._g352)
+            else if (converter.Usage._g352)
             {
-                startName = _g944._g949(fullname);
+                startName = TypeArgumentLogic.GetBaseName(fullname);
             }
 
             string oldName, replacementName, arranged;
@@ -38,20 +39,20 @@ internal static class TypeReplacementLookup
             // both cases.
             if (isPost)
             {
-                oldName = converter._g2374;
-                replacementName = converter.Copyright_LorriVik_g2376;
-                arranged = converter._g178;
+                oldName = converter.JavaTypeName;
+                replacementName = converter.JavaTypeArguments;
+                arranged = converter.ArraySuffix;
             }
             else
             {
-                oldName = converter.Copyright_LorriVik_g156;
-                replacementName = converter._g2375;
-                arranged = converter._g178;
+                oldName = converter.ConvertedType;
+                replacementName = converter.TypeArguments;
+                arranged = converter.ArraySuffix;
             }
 
             // _g948 may overwrite all three values through ref, and on success those overwritten
             // values become the outputs.
-            if (_g944._g948(startName, converter.Copyright_LorriVik_g2371, endingName, ref oldName, ref replacementName, ref arranged, isPost))
+            if (TypeArgumentLogic.TryGetTypeReplacement(startName, converter.Usage, endingName, ref oldName, ref replacementName, ref arranged, isPost))
             {
                 //Find the corresponding replacement tokens
                 renamed = oldName;
@@ -75,7 +76,7 @@ internal static class TypeReplacementLookup
     ///<summary>
     /// If a type is no longer matched, but was already converted before, this finds the converted format again.
     ///</summary>
-    public static bool TryGetPreviousReplacement(Copyright_LorriVik.Type jToken, string fullname, bool reversed, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
+    public static bool TryGetPreviousReplacement(_g2344 jToken, string fullname, bool reversed, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
     {
         //Count how many array dimensions follow this type name
         var arrayCount = 1;
@@ -90,16 +91,16 @@ internal static class TypeReplacementLookup
             {
                 var array = fullname.Substring(firstOfArray);
 
-                arrayCount = 1 + _g1542._g1594(array, "][");
+                arrayCount = 1 + StringHelper.SubstringCount(array, "][");
             }
         }
 
         //Look at the suffix and see if it was ever matched
-        if (jToken._g178.Length > 0)
+        if (jToken.ArraySuffix.Length > 0)
         {
             // Stripping is only tried when the name carries more dimensions than the token's own
             // suffix.
-            var suffixArrayCount = 1 + _g1542._g1594(jToken._g178, "][");
+            var suffixArrayCount = 1 + StringHelper.SubstringCount(jToken.ArraySuffix, "][");
             if (arrayCount > suffixArrayCount)
             {
                 //Take off the array from the name, so we can search for it correctly
@@ -127,7 +128,7 @@ internal static class TypeReplacementLookup
                 }
 
                 //See if this has been converted before with the correct arrays now
-                if (!removedArrays && TryGetPreviousReplacement(jToken._g2372, startName, true, out renamed, out arrangedName, out suffix, isPost))
+                if (!removedArrays && TryGetPreviousReplacement(jToken.ArrayElementType, startName, true, out renamed, out arrangedName, out suffix, isPost))
                 {
                     return true;
                 }
@@ -137,29 +138,29 @@ internal static class TypeReplacementLookup
             // failed, and the suffix output is always empty here.
             if (isPost)
             {
-                renamed = jToken._g2374;
-                arrangedName = jToken.Copyright_LorriVik_g2376;
+                renamed = jToken.JavaTypeName;
+                arrangedName = jToken.JavaTypeArguments;
                 suffix = "";
             }
             else
             {
-                renamed = jToken.Copyright_LorriVik_g156;
-                arrangedName = jToken._g2375;
+                renamed = jToken.ConvertedType;
+                arrangedName = jToken.TypeArguments;
                 suffix = "";
             }
             return true;
         }
-        else if (jToken._g2378 && jToken._g2375.Length > 0)
+        else if (jToken.NeedsUsageConversion && jToken.TypeArguments.Length > 0)
         {
             //The token was already converted, so split its converted name
             string typeName;
             if (isPost)
             {
-                typeName = _g944._g959(jToken.Copyright_LorriVik_g2376);
+                typeName = TypeArgumentLogic.StripBrackets(jToken.JavaTypeArguments);
             }
             else
             {
-                typeName = _g944._g959(jToken._g2375);
+                typeName = TypeArgumentLogic.StripBrackets(jToken.TypeArguments);
             }
             if (typeName.Length > 0)
             {
@@ -198,7 +199,7 @@ internal static class TypeReplacementLookup
                                         break;
                                     }
 
-                                    next = _g944._g959(arrangedName);
+                                    next = TypeArgumentLogic.StripBrackets(arrangedName);
                                 }
                             }
                         }
@@ -232,11 +233,11 @@ internal static class TypeReplacementLookup
     /// <summary>
     /// Names pass straight to _g1307 when Flag is set or when _g528 yields no split results.
     /// </summary>
-    public static IReadOnlyList<_g1272> ResolveGenericTypes(string startName, string endingName, _g179 source)
+    public static IReadOnlyList<MethodMangler> ResolveGenericTypes(string startName, string endingName, TypeReference source)
     {
         if (EnclosingTypes.Instance.Flag)
         {
-            return _g1300._g1307(startName, endingName, source);
+            return MethodManglers.GetMangledMethodNames(startName, endingName, source);
         }
 
         var splitEndingName = CustomReplacementHelper.GetOriginalTypes(startName, endingName);
@@ -244,7 +245,7 @@ internal static class TypeReplacementLookup
         if (splitEndingName.Count > 0)
         {
             //We will only use one of these results
-            IReadOnlyList<_g1272> final = null;
+            IReadOnlyList<MethodMangler> final = null;
 
             // Each entry overwrites final, so the last assigning entry wins. If every entry ends
             // in '>' without a '<', nothing assigns final and null is returned.
@@ -259,18 +260,18 @@ internal static class TypeReplacementLookup
                         var newStart = newEnding.Substring(0, indexOfGeneric).TrimEnd();
                         var generics = newEnding.Substring(indexOfGeneric);
 
-                        final = _g1300._g1307(newStart, generics, source);
+                        final = MethodManglers.GetMangledMethodNames(newStart, generics, source);
                     }
                 }
                 else
                 {
-                    final = _g1300._g1307(newEnding, "", source);
+                    final = MethodManglers.GetMangledMethodNames(newEnding, "", source);
                 }
             }
             return final;
         }
 
-        return _g1300._g1307(startName, endingName, source);
+        return MethodManglers.GetMangledMethodNames(startName, endingName, source);
     }
 
     #endregion

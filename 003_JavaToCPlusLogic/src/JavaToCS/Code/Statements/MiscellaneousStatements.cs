@@ -139,12 +139,12 @@ namespace JavaToCS.Code.Statements
 				}
 
 				Class.Append("\r\n\r\n" + Helpers.GetTabIndent(className) + "private:\r\n"
-					+ declarationIndent + "void " + Keywords.InitializeInstanceFieldsMethodName + "()");
+					+ declarationIndent + "void " + Constants.InitializeInstanceFieldsMethodName + "()");
 
 				if (replacingAbstractMethods)
 				{
 					Class.Append(";");
-					cppClassDeclaration.Append("\r\n\r\n" + blockIndent + "void " + ConversionContext.Current.ClassQualifier + Keywords.InitializeInstanceFieldsMethodName + "()");
+					cppClassDeclaration.Append("\r\n\r\n" + blockIndent + "void " + ConversionContext.Current.ClassQualifier + Constants.InitializeInstanceFieldsMethodName + "()");
 				}
 
 				string methodIndent = blockIndent + Constants.Access;
@@ -198,6 +198,40 @@ namespace JavaToCS.Code.Statements
 			if (!isParameterSynchronized && Helpers.FindIdentifier(text, "synchronized", 0, true) > -1)
 			{
 				this.ContainsNonParameterSynchronized = true;
+			}
+		}
+
+		private readonly List<LocalVariableInfo> localVariables = new List<LocalVariableInfo>();
+
+		/// <summary>
+		/// Records a local of this type's method bodies, such as a parameter; a later local of the
+		/// same name replaces the earlier one.
+		/// </summary>
+		public void AddLocalVariable(LocalVariableInfo localVariable)
+		{
+			this.localVariables.RemoveAll(existing => existing.Name == localVariable.Name);
+			this.localVariables.Add(localVariable);
+		}
+
+		/// <summary>
+		/// The base type and the implemented interfaces, base type first.
+		/// </summary>
+		public IReadOnlyList<TypeReference> BaseTypes
+		{
+			get
+			{
+				var baseTypes = new List<TypeReference>();
+				if (this.BaseType != null)
+				{
+					baseTypes.Add(this.BaseType);
+				}
+
+				if (this.ConstructorArguments != null)
+				{
+					baseTypes.AddRange(this.ConstructorArguments);
+				}
+
+				return baseTypes;
 			}
 		}
 	}

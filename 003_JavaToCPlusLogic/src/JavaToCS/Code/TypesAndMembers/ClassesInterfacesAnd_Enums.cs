@@ -276,14 +276,14 @@ namespace JavaToCS.Code.TypesAndMembers
 					return false;
 				}
 
-				string arguments = BracketHelper.GetBracketContents(text, argumentsStart);
+				string arguments = ParenthesesHelper.GetInnerText(text, argumentsStart);
 				if (arguments.Length > 0)
 				{
 					bool changed;
 					string convertedArguments = ArgumentConverter.Convert(arguments, this.Signature, this.Parameters, qualifier, typeArguments, out changed);
 					if (changed)
 					{
-						int argumentsEnd = BracketHelper.FindClosingBracket(text, argumentsStart);
+						int argumentsEnd = ParenthesesHelper.FindClosingParenthesis(text, argumentsStart);
 						if (argumentsEnd > -1)
 						{
 							// Only the text between the parentheses is replaced; the parentheses
@@ -311,7 +311,7 @@ namespace JavaToCS.Code.TypesAndMembers
 							}
 							else
 							{
-								prefix = Keywords.ThisKeyword;
+								prefix = Keywords.This;
 							}
 						}
 					}
@@ -328,7 +328,7 @@ namespace JavaToCS.Code.TypesAndMembers
 					}
 					else
 					{
-						prefix = Keywords.ThisKeyword;
+						prefix = Keywords.This;
 					}
 				}
 
@@ -382,6 +382,63 @@ namespace JavaToCS.Code.TypesAndMembers
 					this.ReturnType = new TypeDescriptor(typeName, typeNameCorrected, typeModifier, typeSuffix, false, false, false, false, false);
 				}
 			}
+		}
+
+		// The variadic parameter flag and the counts are kept in the signature.
+		public bool HasVarArgs => this.Signature.MatchInStringLiterals;
+
+		public int ParameterCount => this.Signature.ReplacementIndexInSource;
+
+		/// <summary>
+		/// The index of the variadic parameter, which is also the number of required arguments.
+		/// </summary>
+		public int VarArgsIndex => this.Signature.FindLength;
+
+		public ClassesInterfacesAnd_Enums Clone => this.ClonedCopy;
+
+		public static ClassesInterfacesAnd_Enums CreateInherited(ClassesInterfacesAnd_Enums source, string className, int classLevel, string classFullName, string derivedClassName) => CreateForDerivedClass(source, className, classLevel, classFullName, derivedClassName);
+
+		// The names the project signature store uses for this entry.
+		public ClassesInterfacesAnd_Enums Member => this;
+		public MemberSignature Declaration => this.Signature;
+		public string Name => this.Signature.Name;
+		public bool IsPrivate => !this.IsPublic;
+		public string MemberKind => this.Signature.IsStatic ? "static" : "instance";
+		public string TypeName => this.HasReturnType ? this.ReturnType.TypeName : "";
+
+		/// <summary>
+		/// An excluded entry only holds a place; it takes no part in conversion.
+		/// </summary>
+		public bool IsStub => this.Signature.SkipConversion;
+
+		/// <summary>
+		/// The classes this copy was made for.
+		/// </summary>
+		public List<string> Callers => this.DerivedClassNames;
+
+		public bool IsInherited { get; private set; }
+		public bool IsCopied { get; private set; }
+
+		/// <summary>
+		/// True for a copy taken from an imported type, whose links to the classes it was copied for
+		/// were cleared.
+		/// </summary>
+		public bool IsImported { get; private set; }
+
+		public void MarkInherited()
+		{
+			this.IsInherited = true;
+		}
+
+		public void MarkCopied()
+		{
+			this.IsCopied = true;
+		}
+
+		public void ClearReferences()
+		{
+			this.DerivedClassNames = new List<string>();
+			this.IsImported = true;
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace JavaToCS.Code.TypesAndMembers
 	/// A variable, parameter or field entry. It rewrites references to it and can record local
 	/// usage.
 	/// </summary>
-	internal sealed class Local_
+	internal sealed class Local_ : CodeLevelInfoClass
 	{
 		public bool IsFinal { get; }
 		public bool IsParameter { get; }
@@ -33,6 +33,8 @@ namespace JavaToCS.Code.TypesAndMembers
 			this.IsStatic = isStatic;
 			this.IsConstant = isConstant;
 			this.ScopeLevel = scopeLevel;
+			// CodeBlockHelper.RemoveLevelsFrom drops the entry when its level is left.
+			this.Level = scopeLevel;
 			this.IsField = isField;
 			this.IsPublic = isPublic;
 			this.ClassLevel = ConversionContext.Current.ClassLevel;
@@ -47,7 +49,7 @@ namespace JavaToCS.Code.TypesAndMembers
 			// Usage is tracked only for non-reference pointer locals in a nested scope that are
 			// neither fields nor parameters. Both conditions must hold: local tracking is enabled
 			// and keeping local declarations is off.
-			if (!this.IsField && scopeLevel > 0 && !this.IsParameter && Options.Conversion.TrackLocalUsage && !Options.Conversion.KeepLocalDeclarations && !this.Type.IsReference && this.Type.IsPointer)
+			if (!this.IsField && scopeLevel > 0 && !this.IsParameter && Options.CPlusOptions.TrackLocalUsage && !Options.CPlusOptions.KeepLocalDeclarations && !this.Type.IsReference && this.Type.IsPointer)
 			{
 				this.Tracker = new UsageTracker();
 			}
@@ -141,7 +143,7 @@ namespace JavaToCS.Code.TypesAndMembers
 				}
 
 				// this and base are never given a class-level or outer-instance qualifier.
-				if (this.Name != Keywords.ThisKeyword && this.Name != "base" && Helpers.FindIdentifier(text, this.Name, 0, true) > -1)
+				if (this.Name != Keywords.This && this.Name != "base" && Helpers.FindIdentifier(text, this.Name, 0, true) > -1)
 				{
 					this.ReplaceReferences(ref text, ReferenceScope.ClassLevel, classQualifier, isStatement, true, outerLevel);
 				}
@@ -264,7 +266,7 @@ namespace JavaToCS.Code.TypesAndMembers
 							}
 							else
 							{
-								prefix = Keywords.ThisKeyword;
+								prefix = Keywords.This;
 							}
 						}
 					}
@@ -279,7 +281,7 @@ namespace JavaToCS.Code.TypesAndMembers
 					}
 					else
 					{
-						prefix = Keywords.ThisKeyword;
+						prefix = Keywords.This;
 					}
 				}
 
@@ -317,5 +319,35 @@ namespace JavaToCS.Code.TypesAndMembers
 				}
 			}
 		}
+
+		/// <summary>
+		/// The name the entry has in the converted code: its replacement name, or its own name when
+		/// it is not renamed.
+		/// </summary>
+		public string ConvertedName => this.ReplacementName.Length > 0 ? this.ReplacementName : this.Name;
+
+		public string NewName => this.ConvertedName;
+
+		public string TypeName => this.Type.TypeName;
+
+		/// <summary>
+		/// True for a field whose declaration gives it an initial value.
+		/// </summary>
+		public bool HasInitializer => this.IsField && SymbolTable.Current.InitializedFieldNames.Contains(this.Name);
+
+		/// <summary>
+		/// Releases the local at scope exits; null when its usage is not tracked.
+		/// </summary>
+		public UsageTracker PropertyWriter => this.Tracker;
+
+		/// <summary>
+		/// The scope level the entry was declared at, compared with the depth of the scope being left.
+		/// </summary>
+		public int LineIndex => this.ScopeLevel;
+
+		/// <summary>
+		/// Annotations on the declaration; a field that has any is not deleted.
+		/// </summary>
+		public List<string> Attributes { get; } = new List<string>();
 	}
 }

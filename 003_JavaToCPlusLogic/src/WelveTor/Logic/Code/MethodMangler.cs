@@ -145,18 +145,18 @@ namespace WelveTor.Logic.Code
         public void ManglePerfectMethodMatches(ref string _csharp, string _typeName)
         {
             int matchIndex = -1;
-            while ((matchIndex = ConversionSupport.IndexOfText(_csharp, Keywords.NewKeyword + " " + _typeName + "(", matchIndex + 1, true)) > -1)
+            while ((matchIndex = ConversionSupport.IndexOfText(_csharp, JavaKeywords.New + " " + _typeName + "(", matchIndex + 1, true)) > -1)
             {
                 // Cancellation is checked once per hit, so text already rewritten stays rewritten.
                 if (AppCore.Canceling)
                     return;
 
                 int openParenthesisIndex = _csharp.IndexOf('(', matchIndex);
-                int closingParenthesisIndex = BracketHelper.FindClosingBracket(_csharp, openParenthesisIndex);
+                int closingParenthesisIndex = CodeSnippetInfo.GetMatchingDelimiter(_csharp, openParenthesisIndex);
                 // An unbalanced "(" is skipped, and the search moves on.
                 if (closingParenthesisIndex > -1)
                 {
-                    string parameters = BracketHelper.GetBracketContents(_csharp, openParenthesisIndex, closingParenthesisIndex);
+                    string parameters = CodeSnippetInfo.GetTextBetweenDelimiters(_csharp, openParenthesisIndex, closingParenthesisIndex);
                     // An empty argument list counts as zero arguments. Anything else is counted by
                     // splitting on commas.
                     if ((parameters.Length == 0 && Parameters == 0) || (parameters.Length > 0 && ConversionSupport.split(parameters, ',', false).Count == Parameters))
@@ -277,11 +277,11 @@ namespace WelveTor.Logic.Code
                     if (InstanceArgumentIndex < 1)
                         return;
 
-                    int openParenthesisIndex = BracketHelper.FindOpeningBracket(_csharp, _end - 1);
+                    int openParenthesisIndex = CodeSnippetInfo.GetMatchingOpeningDelimiter(_csharp, _end - 1);
                     if (openParenthesisIndex == -1)
                         return;
 
-                    string parameters = BracketHelper.GetBracketContents(_csharp, openParenthesisIndex);
+                    string parameters = CodeSnippetInfo.GetTextBetweenDelimiters(_csharp, openParenthesisIndex);
                     // A call with no arguments has no receiver to promote, so nothing is
                     // rewritten.
                     if (parameters.Length > 0)
@@ -319,7 +319,7 @@ namespace WelveTor.Logic.Code
                     {
                         // Locates the "(" that pairs with the reference's final ")" so the
                         // original arguments can be remapped.
-                        int openParenthesisIndex = BracketHelper.FindOpeningBracket(_csharp, _end - 1);
+                        int openParenthesisIndex = CodeSnippetInfo.GetMatchingOpeningDelimiter(_csharp, _end - 1);
                         if (openParenthesisIndex == -1)
                             return;
 
@@ -328,14 +328,14 @@ namespace WelveTor.Logic.Code
                     }
                     else if (NewIsConstructor)
                     {
-                        int openParenthesisIndex = BracketHelper.FindOpeningBracket(_csharp, _end - 1);
+                        int openParenthesisIndex = CodeSnippetInfo.GetMatchingOpeningDelimiter(_csharp, _end - 1);
                         if (openParenthesisIndex == -1)
                             return;
 
                         string newArguments = BuildNewArguments(_csharp, openParenthesisIndex, "");
                         // A constructor target becomes "new NewQualifier(args)". NewName and the
                         // postfix are not used.
-                        mangled = Keywords.NewKeyword + " " + NewQualifier + newArguments;
+                        mangled = JavaKeywords.New + " " + NewQualifier + newArguments;
                     }
                     else
                     {
@@ -397,7 +397,7 @@ namespace WelveTor.Logic.Code
                 if (ConversionSupport.MatchExists(_csharp, _end, "." + MethodName + "<", false, true))
                 {
                     int openAngleIndex = _csharp.IndexOf('<', _end);
-                    int closingAngleIndex = BracketHelper.FindClosingAngleBracket(_csharp, openAngleIndex);
+                    int closingAngleIndex = CodeSnippetInfo.GetMatchingAngleBracket(_csharp, openAngleIndex);
                     if (closingAngleIndex == -1)
                         return false;
 
@@ -411,7 +411,7 @@ namespace WelveTor.Logic.Code
 
                 // Position of "(" right after ".MethodName".
                 openParenthesisIndex = _end + 1 + MethodName.Length;
-                string parameters = BracketHelper.GetBracketContents(_csharp, openParenthesisIndex);
+                string parameters = CodeSnippetInfo.GetTextBetweenDelimiters(_csharp, openParenthesisIndex);
                 // The argument count must equal Parameters exactly, with an empty list counting as
                 // zero.
                 if (parameters.Length == 0)
@@ -498,7 +498,7 @@ namespace WelveTor.Logic.Code
         /// </summary>
         private void RemoveArguments(ref string _csharp, int _openParenthesisIndex)
         {
-            int closingParenthesisIndex = BracketHelper.FindClosingBracket(_csharp, _openParenthesisIndex);
+            int closingParenthesisIndex = CodeSnippetInfo.GetMatchingDelimiter(_csharp, _openParenthesisIndex);
             if (closingParenthesisIndex > -1)
             {
                 _csharp = _csharp.Remove(_openParenthesisIndex, 1 + closingParenthesisIndex - _openParenthesisIndex);
@@ -507,7 +507,7 @@ namespace WelveTor.Logic.Code
 
         private void ReplaceArguments(ref string _csharp, int _openParenthesisIndex, string _instance)
         {
-            int closingParenthesisIndex = BracketHelper.FindClosingBracket(_csharp, _openParenthesisIndex);
+            int closingParenthesisIndex = CodeSnippetInfo.GetMatchingDelimiter(_csharp, _openParenthesisIndex);
             if (closingParenthesisIndex > -1)
             {
                 string arguments = BuildNewArguments(_csharp, _openParenthesisIndex, _instance);
@@ -531,7 +531,7 @@ namespace WelveTor.Logic.Code
             // Empty NewArguments yields "()", dropping every original argument.
             if (NewArguments.Length > 0)
             {
-                string parameters = BracketHelper.GetBracketContents(_csharp, _openParenthesisIndex);
+                string parameters = CodeSnippetInfo.GetTextBetweenDelimiters(_csharp, _openParenthesisIndex);
                 List<string> originalArguments;
                 if (parameters.Length > 0)
                     originalArguments = ConversionSupport.split(parameters, ',', false);

@@ -1,0 +1,35 @@
+// Readable names under which callers use the string helpers: the ordinal ones are
+// StringExtensions, the code-aware (and mixed) ones StringHelper.
+global using StringExtensions = Copyright.LorriVik.JavaToCPlusLogic.StringExtensions;
+global using TextExtensions = Copyright.LorriVik.JavaToCPlusLogic.StringExtensions;
+global using OrdinalText = Copyright.LorriVik.JavaToCPlusLogic.StringExtensions;
+global using StringOps = Copyright.LorriVik.JavaToCPlusLogic.StringExtensions;
+global using StringUtils = Copyright.LorriVik.JavaToCPlusLogic.StringExtensions;
+global using StringFunctions = Copyright.LorriVik.JavaToCPlusLogic.StringExtensions;
+global using StringUtility = Copyright.LorriVik.JavaToCPlusLogic.StringExtensions;
+global using TextPosition = Copyright.LorriVik.JavaToCPlusLogic.StringExtensions;
+global using DorbevoText = Copyright.LorriVik.JavaToCPlusLogic.StringExtensions;
+global using TextHelper = StringHelper;
+global using StringUtil = StringHelper;
+global using StringEx = StringHelper;
+global using CodeScanner = StringHelper;
+global using TextUtility = StringHelper;
+global using CodeLineHelper = StringHelper;
+global using StringUtilities = StringHelper;
+global using StringSearch = StringHelper;
+global using TextSearch = StringHelper;
+global using WordSearch = StringHelper;
+global using ConversionSupport = StringHelper;
+global using Helpers = StringHelper;
+global using TextUtils = StringHelper;
+global using Util = StringHelper;
+global using ParseUtility = StringHelper;
+global using DorbevoCode = StringHelper;
+global using CollectionsHelper = CollectionHelper;
+global using CollectionCloner = CollectionHelper;
+global using CodeFormat = Indentation;
+global using Formatting = Indentation;
+global using OutputFormat = Indentation;
+global using WordHelper = IdentifierHelper;
+global using NameReader = IdentifierHelper;
+global using Identifiers = IdentifierHelper;
