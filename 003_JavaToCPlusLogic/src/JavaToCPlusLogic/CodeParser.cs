@@ -186,32 +186,7 @@ internal static class CodeParser
         return position;
     }
 
-    private static int FindClosing(string line, int openIndex)
-    {
-        char open = line[openIndex];
-        char close = open == '(' ? ')' : open == '[' ? ']' : open == '<' ? '>' : '}';
-        int depth = 0;
-        char quote = '\0';
-        for (int i = openIndex; i < line.Length; i++)
-        {
-            char c = line[i];
-            if (quote != '\0')
-            {
-                if (c == '\\')
-                    i++;
-                else if (c == quote)
-                    quote = '\0';
-            }
-            else if (c == '"' || c == '\'')
-                quote = c;
-            else if (c == open)
-                depth++;
-            else if (c == close && --depth == 0)
-                return i;
-        }
-
-        return -1;
-    }
+    private static int FindClosing(string line, int openIndex) => BracketHelper.FindClosingBracket(line, openIndex);
 
     /// <summary>
     /// A name in the dotted form used for lookups: trimmed, with "::" and "->" turned into '.',

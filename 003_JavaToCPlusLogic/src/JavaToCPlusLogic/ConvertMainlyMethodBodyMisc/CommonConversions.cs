@@ -149,30 +149,7 @@ internal static class CommonConversions
         return true;
     }
 
-    private static int FindClosingParenthesis(string line, int openParen)
-    {
-        int depth = 0;
-        char quote = '\0';
-        for (int i = openParen; i < line.Length; i++)
-        {
-            char c = line[i];
-            if (quote != '\0')
-            {
-                if (c == '\\')
-                    i++;
-                else if (c == quote)
-                    quote = '\0';
-            }
-            else if (c == '"' || c == '\'')
-                quote = c;
-            else if (c == '(')
-                depth++;
-            else if (c == ')' && --depth == 0)
-                return i;
-        }
-
-        return -1;
-    }
+    private static int FindClosingParenthesis(string line, int openParen) => BracketHelper.FindClosingBracket(line, openParen);
 
     public static string ToParameterType(string type) => JavaToCPlusTranslator.JavaConversion.ParameterTypeName(type);
 

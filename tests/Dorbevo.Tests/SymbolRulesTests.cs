@@ -1,0 +1,49 @@
+using JavaToCPlusLogic;
+using Xunit;
+
+namespace Dorbevo.Tests;
+
+/// <summary>
+/// Symbol lookup and the name-conflict rule that renaming rests on, through the shared symbol table.
+/// </summary>
+public class SymbolRulesTests
+{
+    [Fact]
+    public void RenamingOntoADeclaredLocalIsAConflictAndRegisteringItTwiceIsRefused()
+    {
+        var symbols = ElvaLin_g2456._g2420;
+        symbols.Reset();
+        try
+        {
+            Assert.NotNull(symbols._g2462("count", "int", 1, false, "", "", false, "int count = 0;", false, false, false, false, false));
+            Assert.True(symbols.IsLocalVariable("count"));
+            Assert.Null(symbols._g2462("count", "int", 1, false, "", "", false, "int count = 0;", false, false, false, false, false));
+
+            MemberNameConflicts.CheckRenameConflict("total", "count", out _, out bool conflict);
+            Assert.True(conflict);
+            MemberNameConflicts.CheckRenameConflict("total", "sum", out _, out conflict);
+            Assert.False(conflict);
+        }
+        finally
+        {
+            symbols.Reset();
+        }
+    }
+}
+
+public class OverloadRulesTests
+{
+    [Fact]
+    public void ArgumentCountOutsideTheSignaturesRangeIsAMismatchUnlessItTakesVarArgs()
+    {
+        var parameters = new List<Identifier> { new Identifier("s", "String", "", "", false), new Identifier("n", "int", "", "", false) };
+        var fixedArity = new FindEntry("f", false, false, false, 2, 1, false, false, false);
+
+        Assert.True(OverloadResolution.ArgumentsMismatch(new List<string>(), fixedArity, parameters));
+        Assert.True(OverloadResolution.ArgumentsMismatch(new List<string> { "a", "1", "2" }, fixedArity, parameters));
+        Assert.False(OverloadResolution.ArgumentsMismatch(new List<string> { "" }, fixedArity, parameters));
+
+        var varArgs = new FindEntry("f", false, false, false, 1, 1, true, false, false);
+        Assert.False(OverloadResolution.ArgumentsMismatch(new List<string> { "", "", "" }, varArgs, parameters));
+    }
+}
