@@ -17,30 +17,13 @@ internal static class BlockHelper
     /// </summary>
     public static int NestingDepth(List<string> lines, int bodyStart, int lineIndex)
     {
-        int depth = 0;
+        var counter = new BraceDepthCounter();
         for (int index = bodyStart; index < lineIndex && index < lines.Count; index++)
         {
             string line = lines[index];
             CommentHelper.Remove(ref line, out _);
-            char quote = '\0';
-            for (int i = 0; i < line.Length; i++)
-            {
-                char c = line[i];
-                if (quote != '\0')
-                {
-                    if (c == '\\')
-                        i++;
-                    else if (c == quote)
-                        quote = '\0';
-                }
-                else if (c == '"' || c == '\'')
-                    quote = c;
-                else if (c == '{')
-                    depth++;
-                else if (c == '}')
-                    depth--;
-            }
+            counter.ProcessLine(line, out _);
         }
-        return depth;
+        return counter.Depth;
     }
 }

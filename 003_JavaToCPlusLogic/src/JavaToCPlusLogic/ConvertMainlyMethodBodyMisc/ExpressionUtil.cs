@@ -61,19 +61,7 @@ internal static class ExpressionUtil
         return char.IsLetterOrDigit(c) || c == '_' || c == '$';
     }
 
-    private static bool IsInStringLiteral(string line, int position)
-    {
-        bool inLiteral = false;
-        for (int i = 0; i < position; i++)
-        {
-            if (line[i] == '\\' && inLiteral)
-                i++;
-            else if (line[i] == '"')
-                inLiteral = !inLiteral;
-        }
-
-        return inLiteral;
-    }
+    private static bool IsInStringLiteral(string line, int position) => StringHelper.IsInStringLiteral(line, position);
 
     public static string GetExpressionBefore(string line, int position, OperatorPrecedence precedence) => ExpressionHelper.GetLeftOperand(line, position, precedence);
 

@@ -63,17 +63,5 @@ internal sealed class NodeConvertedExpression
         return char.IsLetterOrDigit(c) || c == '_' || c == '$';
     }
 
-    private static bool IsInStringLiteral(string line, int position)
-    {
-        bool inLiteral = false;
-        for (int i = 0; i < position; i++)
-        {
-            if (line[i] == '\\' && inLiteral)
-                i++;
-            else if (line[i] == '"')
-                inLiteral = !inLiteral;
-        }
-
-        return inLiteral;
-    }
+    private static bool IsInStringLiteral(string line, int position) => StringHelper.IsInStringLiteral(line, position);
 }
