@@ -295,10 +295,10 @@ internal static class MethodSignatureConverter
         {
             bool addVoid;
             // addVoid is true only when GetReturnType finds nothing, except for a constructor
-            // whose line contains the constructor keyword.
+            // whose line names its class.
             if (Modifiers.GetReturnType(line).Length == 0)
             {
-                if (isConstructor && StringSearch.IndexOfWord(line, Keywords.ConstructorKeyword, 0, true) > -1)
+                if (isConstructor && StringSearch.IndexOfWord(line, className, 0, true) > -1)
                 {
                     addVoid = false;
                 }

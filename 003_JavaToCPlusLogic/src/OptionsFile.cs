@@ -3,7 +3,7 @@ using System;
 using System.Text;
 using JavaToCPlusLogic;
 
-internal static class OptionsFile
+public static class OptionsFile
 {
     public static void InitializeOptions()
     {
@@ -11,8 +11,8 @@ internal static class OptionsFile
 
         string optionsFilename = AppCore.CurrentProductName.Replace('/', ' ') + OPTIONS_FILE_EXTENSION;
 
-        OptionsFilePath = $"{Copyright_LorriVik_g2609.Copyright_LorriVik_g2614}{System.IO.Path.DirectorySeparatorChar}{optionsFilename}";
-        TempOptionsFilePath = $"{Copyright_LorriVik_g2609.Copyright_LorriVik_g2614}{System.IO.Path.DirectorySeparatorChar}temp.opt";
+        OptionsFilePath = $"{FileUtility.AppDataDirectoryPath}{System.IO.Path.DirectorySeparatorChar}{optionsFilename}";
+        TempOptionsFilePath = $"{FileUtility.AppDataDirectoryPath}{System.IO.Path.DirectorySeparatorChar}temp.opt";
 
         if (System.IO.File.Exists(OptionsFilePath))
         {
@@ -20,7 +20,7 @@ internal static class OptionsFile
         }
         else
         {
-            Copyright_LorriVik_g1805.Copyright_LorriVik_g1837();
+            DorbevoOptions.ClearOptions();
         }
 
         Logger.Log("- InitializeOptions");
@@ -43,7 +43,7 @@ internal static class OptionsFile
 
     public static bool ImportOptionsFile(string filePath)
     {
-        if (System.IO.File.Exists(filePath) && Copyright_LorriVik_g501.Copyright_LorriVik_g510(filePath.ToLower(), OPTIONS_FILE_EXTENSION))
+        if (System.IO.File.Exists(filePath) && StringHelper.EndsWith(filePath.ToLower(), OPTIONS_FILE_EXTENSION))
         {
             return LoadOptionsFile(filePath, out _);
         }
@@ -53,12 +53,12 @@ internal static class OptionsFile
 
     public static void SaveOptions()
     {
-        Copyright_LorriVik_g2609.Copyright_LorriVik_g2619(OptionsFilePath, Copyright_LorriVik_g1805.Copyright_LorriVik_g1839, Encoding.UTF8);
+        FileUtility.WriteAllText(OptionsFilePath, DorbevoOptions.ExportToXml, Encoding.UTF8);
     }
 
     public static void SaveOptions(string optionsFilePath)
     {
-        Copyright_LorriVik_g2609.Copyright_LorriVik_g2619(optionsFilePath, Copyright_LorriVik_g1805.Copyright_LorriVik_g1839, Encoding.UTF8);
+        FileUtility.WriteAllText(optionsFilePath, DorbevoOptions.ExportToXml, Encoding.UTF8);
     }
 
     public static bool LoadOptionsFile(string filePath, out bool optionsChanged)
@@ -69,9 +69,9 @@ internal static class OptionsFile
         {
             MakeOptionsFileBackup();
 
-            Copyright_LorriVik_g2609.Copyright_LorriVik_g2617(filePath, out var fileContents);
+            FileUtility.ReadTextFromPath(filePath, out var fileContents);
 
-            return Copyright_LorriVik_g1805.Copyright_LorriVik_g1838(fileContents, ref optionsChanged);
+            return DorbevoOptions.ImportFromXml(fileContents, out optionsChanged);
         }
 
         return false;
