@@ -23,7 +23,7 @@ internal class Program {
         Logger.Log("- Main method");
 
         // Start to take input from the user.
-        if (Options.ConverterOptions.KeepConsoleOpen || args.Length == 0)
+        if (Options.Instance.StayInConsole || args.Length == 0)
             await ConsoleCommon.ConsoleLoop();
     }
 
@@ -47,9 +47,9 @@ internal class Program {
                 string sourceFile = Path.GetFullPath(arguments[0].Trim());
                 string targetFile = Path.GetFullPath(arguments[1].Trim());
 
-                ConversionContext.SourceDirectory = Path.GetDirectoryName(sourceFile);
+                ConversionFolders.SourceDirectory = Path.GetDirectoryName(sourceFile);
 
-                FileCommon._FileToStringAndEncoding(sourceFile, out string fileContents);
+                FileUtility._FileToStringAndEncoding(sourceFile, out string fileContents);
 
                 string convertedCode = (await ConversionEngine._ConvertString(fileContents, Path.GetFileName(sourceFile), false)).ConvertedCode;
 
@@ -58,19 +58,19 @@ internal class Program {
 
                     if (AppState.CreateHeaderFiles) {
                         // Create a unified code file.
-                        string relativeHeaderFile = FileCommon.GetRelativeHeaderFile(targetFile);
+                        string relativeHeaderFile = FileUtility.GetRelativeHeaderFile(targetFile);
 
                         //Forcing block commenting in the header file
                         CommentSettings.ForceBlockComments = true;
 
-                        MoveProgramLevelItems mover = new MoveProgramLevelItems(fileContents, false, relativeHeaderFile, "", true);
-                        mover.Execute();
+                        ConversionLogic mover = new ConversionLogic(fileContents, false, relativeHeaderFile, "", true);
+                        mover.ConvertSnippetWithHeaderAndCppFile();
 
                         //Reset force the back to the normal commenting setting.
                         CommentSettings.ForceBlockComments = false;
 
-                        convertedCode2 = mover.ConvertedCode;
-                        programLevelComments = mover.ProgramLevelComments;
+                        convertedCode2 = mover.convertedHeaderCode;
+                        programLevelComments = mover.convertedCppCode;
                     }
                     else {
                         convertedCode2 = convertedCode;

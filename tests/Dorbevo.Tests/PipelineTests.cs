@@ -30,7 +30,7 @@ public class PipelineTests
 
 		string cpp = logic.convertedCppCode;
 		Assert.Contains("#include \"Counter.h\"", cpp);
-		Assert.Contains("Counter::Counter(int start)", cpp);
+		Assert.Matches(@"\n\tCounter::Counter\(int start\)\r?\n\t\{\r?\n\t\tcount = start;", cpp);
 		Assert.Contains("int Counter::next()", cpp);
 		Assert.Contains("for (int i = 0; i < 3; i++)", cpp);
 		Assert.Contains("std::cout << name << std::endl;", cpp);

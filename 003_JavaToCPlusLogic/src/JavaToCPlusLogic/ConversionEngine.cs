@@ -86,7 +86,7 @@ namespace JavaToCPlusLogic
 		{
 			DorbevoStringReplacements.UnstubBypassConversionTypes(ref code);
 			CustomReplacements.ApplyPostConversion(ref code);
-			return code.TrimStart('\n', '\r');
+			return CommentSettings.ApplyTo(code).TrimStart('\n', '\r');
 		}
 
 		/// <summary>

@@ -4107,7 +4107,7 @@ namespace JavaToCPlusLogic
 
 		public int DeclarationLevel => EnclosingTypes.Instance.ClassDepth;
 
-		public int IndentLevel => this._g2283.Count;
+		public int IndentLevel => this.inNamespace ? 1 : 0;
 
 		public string ClassFullName => EnclosingTypes.Instance.QualifiedClassName;
 
