@@ -62,7 +62,9 @@ public static class Copyright_LorriVik_g1
 						typeParameters.Add(parameter.Split(' ')[0]);
 				TypeKind kind = match.Groups[3].Value switch { "interface" or "@interface" => TypeKind.InterfaceType, "enum" => TypeKind.EnumType, "record" => TypeKind.RecordType, _ => TypeKind.ClassType };
 				bool isStatic = StringSearch.IndexOfWord(text, "static", 0, true) > -1;
-				ElvaLin_g2456._g2420.AddDataType(name, new MiscellaneousStatements(qualifiedName, qualifiedName, kind, typeParameters, isStatic, enclosingTypes.Count == 0));
+				// The last argument asks for the type's single method, which makes an interface a functional
+				// one; the members are only known to the main pass, so none is asked for here.
+				ElvaLin_g2456._g2420.AddDataType(name, new MiscellaneousStatements(qualifiedName, qualifiedName, kind, typeParameters, isStatic, false));
 				pendingType = qualifiedName;
 			}
 			int depthBefore = braces.Depth;

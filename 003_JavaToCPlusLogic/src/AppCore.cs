@@ -77,4 +77,32 @@ public static class AppCore
 	public static bool Canceling => CancellationRequested;
 	public static bool SuspendConversionProcess => CancellationRequested;
 	public static bool FinishedWithThisFile => CancellationRequested;
+
+	/// <summary>
+	/// The desktop program names the C++ compiler version it starts with; the converted code does
+	/// not depend on it, so the start is the same as Initialize().
+	/// </summary>
+	public static void Initialize(EnumCPlusCompilerVersion compilerVersion) => Initialize();
+
+	/// <summary>
+	/// The date of this build as the About box shows it; empty when the build date is unknown.
+	/// </summary>
+	public static string VersionDate => BuildDate == DateTime.MinValue ? "" : "Version date: " + BuildDate.ToString("MMMM d, yyyy", System.Globalization.CultureInfo.InvariantCulture);
+
+	/// <summary>
+	/// Removes the program's folder under the system temporary folder, with whatever a run left there.
+	/// </summary>
+	public static void DeleteTemporaryDirectory()
+	{
+		string temporaryDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), CurrentProductName);
+		if (System.IO.Directory.Exists(temporaryDirectory))
+			System.IO.Directory.Delete(temporaryDirectory, true);
+	}
+
+	/// <summary>
+	/// Whether the update server is asked for newer builds, and whether it knows one newer than this
+	/// build.
+	/// </summary>
+	public static bool UpdateCheckingEnabled => UpdateServer.CheckingEnabled;
+	public static bool UpdateAvailable => UpdateCheckingEnabled && UpdateServer.NewerVersionAvailable(CurrentProductName, BuildDate);
 }

@@ -125,4 +125,7 @@ public static class FileUtility
 			File.Copy(filePath, targetPath, true);
 		}
 	}
+
+	// The same step under the name the desktop program calls it by.
+	public static void WriteFileText(string filePath, string text, Encoding encoding) => WriteAllText(filePath, text, encoding);
 }

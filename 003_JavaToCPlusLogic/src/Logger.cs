@@ -52,4 +52,6 @@ public static class Logger
 	public static bool TimeSubmodules => DetailedLoggingProcessOutputMode;
 	public static void Mark(string statement, string pass, string fileName, bool isSubLine) => LogStatement(statement, pass, fileName, isSubLine);
 	public static void Report(string className, int milliseconds, string pass) => LogTiming(className, milliseconds, pass);
+	public static void Write(string text) => Log(text);
+	public static void AddStartupStep(string text) => Log(text);
 }

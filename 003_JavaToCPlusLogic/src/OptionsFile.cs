@@ -96,6 +96,12 @@ public static class OptionsFile
     private static string OptionsFilePath;
 
     private static string TempOptionsFilePath;
+
+    // The same steps under the names the desktop program calls them by. LoadOptionsByName reports a
+    // file that could not be read as options.
+    public static void LoadOptionsByName(string filePath, out bool invalidFile) => invalidFile = !LoadOptionsFile(filePath, out _);
+    public static void NoOptionsFileSaveLoad() => SaveTempOptions();
+    public static void NoOptionsFileSaveLoadReset() => RestoreTempOptions();
 }
 
 #pragma warning restore

@@ -385,7 +385,7 @@ public static class IdentifierHelper
     // The names ExpressionHelper and EnumConverter call these checks by.
     internal static bool IsLetter(char c) => IsIdentifierLetter(c);
     internal static bool IsIdentifierStart(char c) => IsIdentifierStartChar(c);
-    public static string GetWordAt(string s, int startIndex) => GetIdentifierForwards(s, startIndex);
+    public static string GetWordAt(string s, int startIndex) => ReadTypeName(s, startIndex);
     public static string GetIdentifierAt(string s, int startIndex) => GetIdentifierForwards(s, startIndex);
     public static string GetWordBefore(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
     public static string GetLastWord(string s, int startIndex) => GetQualifiedIdentifierBackwards(s, startIndex);

@@ -24,7 +24,7 @@ public class PipelineTests
 		Assert.Contains("#pragma once", header);
 		Assert.Contains("class Counter", header);
 		Assert.Contains("int count;", header);
-		Assert.Contains("std::string name = \"counter\";", header);
+		Assert.Contains("std::wstring name = L\"counter\";", header);
 		Assert.Matches(@"\n\s*Counter\(int start\);", header);
 		Assert.Contains("int next();", header);
 
@@ -33,7 +33,7 @@ public class PipelineTests
 		Assert.Matches(@"\n\tCounter::Counter\(int start\)\r?\n\t\{\r?\n\t\tcount = start;", cpp);
 		Assert.Contains("int Counter::next()", cpp);
 		Assert.Contains("for (int i = 0; i < 3; i++)", cpp);
-		Assert.Contains("std::cout << name << std::endl;", cpp);
+		Assert.Contains("std::wcout << name << std::endl;", cpp);
 	}
 
 	[Fact]

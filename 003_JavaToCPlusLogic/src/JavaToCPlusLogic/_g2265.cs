@@ -3680,7 +3680,7 @@ namespace JavaToCPlusLogic
 					}
 					else
 					{
-						string arrayType = _g643.ArrayTypeName(typeName, brackets, generics, pointerKind);
+						string arrayType = ArrayLogic.VectorTypeName(typeName, brackets, generics, pointerKind);
 						if (dimensions > 1)
 						{
 							int lastClose = brackets.LastIndexOf(']');

@@ -1,6 +1,7 @@
 global using InitializerListOption = LorriVik.InstanceFieldSelection;
 
 using System.Collections.Generic;
+using System.Linq;
 
 using LorriVik;
 
@@ -24,7 +25,7 @@ public static class CPlusOptions
 	private const string StringTypeKey = "string_type";
 	public static CppStringType StringType
 	{
-		get => DorbevoOptions.GetOption(StringTypeKey, nameof(CppStringType.StdString), StringTypes);
+		get => DorbevoOptions.GetOption(StringTypeKey, nameof(CppStringType.StdWString), StringTypes);
 		set => DorbevoOptions.SetOption(StringTypeKey, value);
 	}
 
@@ -51,7 +52,7 @@ public static class CPlusOptions
 	/// </summary>
 	public static bool UseSmartPointers
 	{
-		get => DorbevoOptions.GetOption(UseSmartPointersKey, false);
+		get => DorbevoOptions.GetOption(UseSmartPointersKey, true);
 		set => DorbevoOptions.SetOption(UseSmartPointersKey, value);
 	}
 
@@ -177,7 +178,7 @@ public static class CPlusOptions
 	private const string UseVectorsForArraysKey = "use_std.vector_for_arrays";
 	public static bool UseVectorsForArrays
 	{
-		get => DorbevoOptions.GetOption(UseVectorsForArraysKey, false);
+		get => DorbevoOptions.GetOption(UseVectorsForArraysKey, true);
 		set => DorbevoOptions.SetOption(UseVectorsForArraysKey, value);
 	}
 
@@ -342,4 +343,10 @@ public static class CPlusOptions
 		get => DorbevoOptions.GetOption(NoArrayPointerNotesKey, false);
 		set => DorbevoOptions.SetOption(NoArrayPointerNotesKey, value);
 	}
+
+	/// <summary>
+	/// Orders the types that bypass conversion longest name first, so that a name is marked before a
+	/// shorter name it contains.
+	/// </summary>
+	public static void SetConversionTypePriorities() => DorbevoOptions.SetBypassConversionTypes(DorbevoOptions.BypassConversionTypes.OrderByDescending(type => type.Length).ToList());
 }

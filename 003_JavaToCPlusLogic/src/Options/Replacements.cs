@@ -11,7 +11,7 @@ internal static class Replacements
 
 	/// <summary>
 	/// Maps each Java name in text (a qualified name counts as one) to its C++ name through
-	/// JavaToCPlusTypes.ConvertTypeName, with the remaining dots of a qualified name as "::".
+	/// JavaToCPlusTypes.ConvertTypeName, with the remaining dots of a mapped name as "::".
 	/// String and character literals are left as they are.
 	/// </summary>
 	public static string JavaIdentifiersToCPlus(string text)
@@ -38,7 +38,10 @@ internal static class Replacements
 				string name = text.Substring(i, end - i);
 				// A name right after "::" is already a C++ name.
 				bool qualified = i > 1 && text[i - 1] == ':' && text[i - 2] == ':';
-				result.Append(qualified ? name : JavaToCPlusTypes.ConvertTypeName(name).Replace(".", "::"));
+				string converted = qualified ? name : JavaToCPlusTypes.ConvertTypeName(name);
+				// Only a mapped name changes; the dots of any other name (member access, packages)
+				// were already decided by the member access conversion.
+				result.Append(converted == name ? name : converted.Replace(".", "::"));
 				i = end;
 			}
 			else
