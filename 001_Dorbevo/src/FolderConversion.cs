@@ -10,67 +10,67 @@ internal static class FolderConversion
 {
     public static async Task<bool> ConvertFolderAsync(string sourceFolder, string targetFolder, bool suppressCompletionMessage, bool runSynchronously = false)
     {
-        if (Copyright_LorriVik_g5.Copyright_LorriVik_g13)
+        if (AppState.IsSlowOperation)
         {
-            await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541(Copyright_LorriVik_g2603.Copyright_LorriVik_g2604);
+            await Notification.ShowMessage(Copyright_LorriVik_g2603.Copyright_LorriVik_g2604);
 
             return false;
         }
 
         if (sourceFolder.Length == 0)
         {
-            await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541($"Select a folder for the {LanguageSettings.SourceLanguageName} source files.");
+            await Notification.ShowMessage($"Select a folder for the {LanguageSettings.SourceLanguageName} source files.");
 
-            Copyright_LorriVik_g2535.Copyright_LorriVik_g2539.FocusOnFolderSource();
+            WindowManager.MainWindow.FocusOnFolderSource();
 
             return false;
         }
 
         if (!Directory.Exists(sourceFolder))
         {
-            await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541($"The {LanguageSettings.SourceLanguageName} source folder specified was not found.");
+            await Notification.ShowMessage($"The {LanguageSettings.SourceLanguageName} source folder specified was not found.");
 
-            Copyright_LorriVik_g2535.Copyright_LorriVik_g2539.FocusOnFolderSource();
+            WindowManager.MainWindow.FocusOnFolderSource();
 
             return false;
         }
 
-        var problemCheck = Copyright_LorriVik_g2609.Copyright_LorriVik_g2615(targetFolder, sourceFolder, out var problemMessage);
+        var problemCheck = FileUtility.IsValidTargetFolder(targetFolder, sourceFolder, out var problemMessage);
         if (!problemCheck)
         {
-            await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541(problemMessage);
+            await Notification.ShowMessage(problemMessage);
 
-            Copyright_LorriVik_g2535.Copyright_LorriVik_g2539.FocusOnTarget();
+            WindowManager.MainWindow.FocusOnTarget();
 
             return false;
         }
 
         try
         {
-            Copyright_LorriVik_g2535.Copyright_LorriVik_g2539.FolderConversionEnabled = false;
+            WindowManager.MainWindow.FolderConversionEnabled = false;
 
             var startTime = Environment.TickCount;
 
-            Copyright_LorriVik_g2586.Copyright_LorriVik_g2596 = targetFolder;
-            Copyright_LorriVik_g2586.Copyright_LorriVik_g2594 = sourceFolder;
+            ConversionFolders.TargetDirectory = targetFolder;
+            ConversionFolders.SourceDirectory = sourceFolder;
 
             ConversionNotes.ResetCounts();
 
             ConversionLifecycle.Initialize();
 
             var filePaths = new List<string>();
-            Copyright_LorriVik_g2609.Copyright_LorriVik_g2623(sourceFolder, "*" + LanguageSettings.SourceFileExtension, filePaths);
+            FileUtility.GetFilesMatchingSearchPattern(sourceFolder, "*" + LanguageSettings.SourceFileExtension, filePaths);
             if (filePaths.Count == 0)
             {
-                await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541($"No {LanguageSettings.SourceLanguageName} source files were found in the folder specified.");
+                await Notification.ShowMessage($"No {LanguageSettings.SourceLanguageName} source files were found in the folder specified.");
 
-                Copyright_LorriVik_g2535.Copyright_LorriVik_g2539.FocusOnFolderSource();
+                WindowManager.MainWindow.FocusOnFolderSource();
 
                 return false;
             }
 
             var copyForInstantAssembler = new List<string>();
-            Copyright_LorriVik_g2609.Copyright_LorriVik_g2626(sourceFolder, targetFolder, sourceFolder, targetFolder, copyForInstantAssembler);
+            FileUtility.PrepareTargetFolders(sourceFolder, targetFolder, sourceFolder, targetFolder, copyForInstantAssembler);
 
             var conversionLogic = new FolderConversionLogic(filePaths, sourceFolder, targetFolder);
 
@@ -80,12 +80,12 @@ internal static class FolderConversion
             }
             else
             {
-                await new Dorbevo.winWait("Converting...", "", true, () => Task.Run(async () => await conversionLogic.ConvertFilesAsync())).ShowDialog(Copyright_LorriVik_g2535.Copyright_LorriVik_g2539);
+                await new Dorbevo.winWait("Converting...", "", true, () => Task.Run(async () => await conversionLogic.ConvertFilesAsync())).ShowDialog(WindowManager.MainWindow);
             }
 
             if (AppCore.CancellationRequested)
             {
-                await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541(Copyright_LorriVik_g2603.Copyright_LorriVik_g2605);
+                await Notification.ShowMessage(Copyright_LorriVik_g2603.Copyright_LorriVik_g2605);
 
                 return false;
             }
@@ -94,40 +94,40 @@ internal static class FolderConversion
 
             foreach (HelperClassManager.HelperClassType comment in HelperClassManager.AddedHelperClasses)
             {
-                conversionLogic.MAIN_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(comment.OutputText, new UTF8Encoding(Copyright_LorriVik_g2649.Copyright_LorriVik_g2721), System.IO.Path.Combine(targetFolder, comment.HelperClassFileName)));
+                conversionLogic.MAIN_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(comment.OutputText, new UTF8Encoding(UserSettings.Utf8ByteOrderMark), System.IO.Path.Combine(targetFolder, comment.HelperClassFileName)));
             }
 
             FolderConverter.WriteConvertedFiles(conversionLogic);
 
-            Copyright_LorriVik_g2609.Copyright_LorriVik_g2627(targetFolder, copyForInstantAssembler);
+            FileUtility.RemoveEmptyCreatedFolders(targetFolder, copyForInstantAssembler);
 
-            if (Options.Copyright_LorriVik_g542.Copyright_LorriVik_g557)
+            if (Options.ConverterOptions.CopyNonCodeFiles)
             {
-                Copyright_LorriVik_g2609.Copyright_LorriVik_g2616(sourceFolder, targetFolder, filePaths);
+                FileUtility.CopyNonCodeFiles(sourceFolder, targetFolder, filePaths);
             }
 
             if (!suppressCompletionMessage)
             {
-                await Copyright_LorriVik_g2535.Copyright_LorriVik_g2541(Copyright_LorriVik_g2603.Copyright_LorriVik_g2606(startTime, numberOfLinesConverted));
+                await Notification.ShowMessage(Copyright_LorriVik_g2603.Copyright_LorriVik_g2606(startTime, numberOfLinesConverted));
             }
 
             int numberOfCommentaryWarnings = 0, numberOfProcessingWarnings = 0, numberOfErrors = 0;
             ConversionNotes.GetCounts(ref numberOfCommentaryWarnings, ref numberOfProcessingWarnings, ref numberOfErrors);
 
-            Copyright_LorriVik_g2649.Copyright_LorriVik_g2709(sourceFolder, targetFolder, numberOfCommentaryWarnings, numberOfProcessingWarnings, numberOfErrors);
+            UserSettings.AddConversionToHistory(sourceFolder, targetFolder, numberOfCommentaryWarnings, numberOfProcessingWarnings, numberOfErrors);
 
-            if (numberOfLinesConverted > 0 && Copyright_LorriVik_g5.Copyright_LorriVik_g10 && Copyright_LorriVik_g5.Copyright_LorriVik_g15)
+            if (numberOfLinesConverted > 0 && AppState.IsFreeEdition && AppState.IsFreeEditionNagPending)
             {
-                Copyright_LorriVik_g5.Copyright_LorriVik_g15 = false;
+                AppState.IsFreeEditionNagPending = false;
 
-                await new Dorbevo.winFreeEditionNag().ShowDialog(Copyright_LorriVik_g2535.Copyright_LorriVik_g2539);
+                await new Dorbevo.winFreeEditionNag().ShowDialog(WindowManager.MainWindow);
             }
 
             return numberOfLinesConverted > 0;
         }
         finally
         {
-            Copyright_LorriVik_g2535.Copyright_LorriVik_g2539.FolderConversionEnabled = true;
+            WindowManager.MainWindow.FolderConversionEnabled = true;
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using JavaToCPlusConsole;
+using ConsoleProgram = JavaToCPlusConsole.Program;
 using JavaToCPlusLogic;
 using Xunit;
 
@@ -50,7 +51,7 @@ public class ConsoleTests
 	{
 		string target = Path.Combine(folder, "out", "Counter.h");
 		Directory.CreateDirectory(Path.GetDirectoryName(target));
-		await Program.PerformCommandLineConversion(new[] { WriteJava("Counter.java"), target });
+		await ConsoleProgram.PerformCommandLineConversion(new[] { WriteJava("Counter.java"), target });
 
 		Assert.Contains("class Counter", File.ReadAllText(target));
 		string cpp = File.ReadAllText(Path.ChangeExtension(target, ".cpp"));
@@ -62,7 +63,7 @@ public class ConsoleTests
 	public async Task FolderIsConverted()
 	{
 		WriteJava(Path.Combine("src", "Counter.java"));
-		await Program.PerformCommandLineConversion(new[] { Path.Combine(folder, "src"), Path.Combine(folder, "target") });
+		await ConsoleProgram.PerformCommandLineConversion(new[] { Path.Combine(folder, "src"), Path.Combine(folder, "target") });
 
 		Assert.True(File.Exists(Path.Combine(folder, "target", "Counter.h")));
 		Assert.True(File.Exists(Path.Combine(folder, "target", "Counter.cpp")));
@@ -80,7 +81,7 @@ public class ConsoleTests
 
 		Assert.True(await ConsoleCommon.InitializeConsoleApp(arguments));
 		Assert.True(ConsoleCommon._importedOptions);
-		await Program.PerformCommandLineConversion(arguments);
+		await ConsoleProgram.PerformCommandLineConversion(arguments);
 
 		Assert.Contains("count = start;", File.ReadAllText(target));
 		Assert.False(File.Exists(Path.ChangeExtension(target, ".cpp")));
@@ -118,8 +119,8 @@ public class ConsoleTests
 	[Fact]
 	public async Task WrongArgumentsGetTheUsageMessages()
 	{
-		Assert.Contains("Expected 2 or 3 arguments.", await Output(() => Program.PerformCommandLineConversion(new[] { "one" })));
-		Assert.Contains("The first argument should be a folder or a file.", await Output(() => Program.PerformCommandLineConversion(new[] { Path.Combine(folder, "missing.java"), "x.h" })));
+		Assert.Contains("Expected 2 or 3 arguments.", await Output(() => ConsoleProgram.PerformCommandLineConversion(new[] { "one" })));
+		Assert.Contains("The first argument should be a folder or a file.", await Output(() => ConsoleProgram.PerformCommandLineConversion(new[] { Path.Combine(folder, "missing.java"), "x.h" })));
 	}
 
 	[Fact]

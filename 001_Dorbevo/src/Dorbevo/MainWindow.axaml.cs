@@ -241,8 +241,8 @@ namespace Dorbevo
 			WindowLayout.Save(this, _lastNonMinimizedWindowState, _lastNormalStateWidth, _lastNormalStateHeight);
 			MyPreferences.PutBoolean(SYNC_SNIPPET_CONVERSION_SCROLLING, chkSyncScrolling.IsChecked!.Value);
 			LastMainTab = tabMain.SelectedIndex;
-			await SaveHistory();
-			await SaveCPlusOptions();
+			await SaveUserSettings();
+			await SaveConversionOptions();
 		}
 
 		/// <summary>

@@ -594,16 +594,16 @@ namespace Dorbevo
 		///
 		private async Task<bool> DisplayConvertedAggregateToBox(bool isContextMenuTrigger)
 		{
-			lastConversionDestination = "";
+			_convertedFilesPath = "";
 			ConversionLinksEnabled = false;
 
-			if (await FolderConverter.ConvertSourceFolderPathToTargetFolderPath(
+			if (await FolderConversion.ConvertFolderAsync(
 				                                        this.SpecifiedFolderSource,
 				                                        this.SpecifiedTarget,
 				                                        isContextMenuTrigger,
 				                                        false))
 			{
-				lastConversionDestination = SpecifiedTarget;
+				_convertedFilesPath = SpecifiedTarget;
 				UserSettings.AddConversionToHistory(SpecifiedFolderSource, SpecifiedTarget);
 				PopulateRecentFolders();
 				ConversionLinksEnabled = true;

@@ -133,7 +133,7 @@ namespace Dorbevo
         private MenuItem ctxOutputSave;
         private MenuItem ctxOutputFont;
 
-        public winMain()
+        private void InitializeComponent()
         {
             InitializeLayout();
         }

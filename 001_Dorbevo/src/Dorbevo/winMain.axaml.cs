@@ -52,6 +52,9 @@ internal partial class winMain
 
     private string _lastFewLinesFile;
 
+    // The target of the last folder conversion, opened by the output-folder and messages links.
+    private string _convertedFilesPath = "";
+
     public winMain()
     {
         InitializeComponent();

@@ -18,4 +18,7 @@ public class AdditionalStackAllocationTypesViewModel : ViewModelBase
 		list.Sort((x, y) => x._type.CompareTo(y._type));
 		this._forcedStackAllocationList = new ObservableCollection<StackAllocatedClass>(list);
 	}
+
+	// The grid of winCPlusTargetAdditionalStackAllocationTypes.axaml binds to this name.
+	public ObservableCollection<StackAllocatedClass> ForcedStackAllocationList => _forcedStackAllocationList;
 }

@@ -18,6 +18,9 @@ public class MainWindowHistoryViewModel : ViewModelBase
 			this._historyItemList.Add(historyItem);
 		}
 	}
+
+	// The history grid binds to this name (winMain.3.axaml.cs).
+	public ObservableCollection<HistoryItem> ConversionHistory => _historyItemList;
 }
 
 public class HistoryItem
@@ -34,4 +37,10 @@ public class HistoryItem
 		_dateConverted = dateConverted;
 		_originalMessages = originalMessages;
 	}
+
+	// The history grid's columns bind to these names (winMain.3.axaml.cs).
+	public string OriginalSource => _sourceLocation;
+	public string ConvertedOutput => _targetLocation;
+	public string DateConverted => _dateConverted;
+	public string OriginalMessages => _originalMessages;
 }

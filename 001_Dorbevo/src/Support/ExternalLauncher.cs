@@ -1,0 +1,75 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading.Tasks;
+using LorriVik;
+
+/// <summary>
+/// Opens folders, programs and web pages with the system's launcher: the program associated with
+/// the item opens it (on Windows the shell, on Linux xdg-open, on macOS open).
+/// </summary>
+internal static class ExternalLauncher
+{
+	/// <summary>
+	/// The address of the product's web site, a preference so that it can be pointed elsewhere.
+	/// </summary>
+	public static string WebsiteHomePage => MyPreferences.GetString("website_home_page", "https://www.brightfieldcodeworks.com");
+
+	public static Task ViewDirectory(string folder) => OpenFolder(folder);
+
+	public static Task OpenTargetFolderInWindowsExplorer(string folder) => OpenFolder(folder);
+
+	/// <summary>
+	/// Opens a solution or project file with the program associated with it.
+	/// </summary>
+	public static async Task OpenDotNetSolutionInVisualStudio(string solutionFile)
+	{
+		if (!File.Exists(solutionFile))
+		{
+			await Notification.ShowMessage("The file " + solutionFile + " was not found.");
+			return;
+		}
+		await Launch(solutionFile);
+	}
+
+	/// <summary>
+	/// The product's download page, where the newest build of the product can be had.
+	/// </summary>
+	public static Task OpenUpgradePage(ConverterProduct product) => Launch(WebsiteHomePage.TrimEnd('/') + "/" + Uri.EscapeDataString(ProductKind.ProgramDirectoryName(product).ToLowerInvariant()));
+
+	public static Task GoToWebsiteHomePage(string address) => Launch(address);
+
+	public static void ContactSupport() => _ = Launch(WebsiteHomePage.TrimEnd('/') + "/support");
+
+	/// <summary>
+	/// Starts a program file.
+	/// </summary>
+	public static void RunProgram(string programFile)
+	{
+		Process.Start(new ProcessStartInfo(programFile) { UseShellExecute = true, WorkingDirectory = Path.GetDirectoryName(programFile) ?? "" });
+	}
+
+	private static async Task OpenFolder(string folder)
+	{
+		if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder))
+		{
+			await Notification.ShowMessage("The folder " + folder + " was not found.");
+			return;
+		}
+		await Launch(folder);
+	}
+
+	private static async Task Launch(string target)
+	{
+		try
+		{
+			using (Process.Start(new ProcessStartInfo(target) { UseShellExecute = true }))
+			{
+			}
+		}
+		catch (Exception exception) when (exception is System.ComponentModel.Win32Exception || exception is InvalidOperationException || exception is PlatformNotSupportedException)
+		{
+			await Notification.ShowMessage(AppCore.CurrentProductName + " could not open " + target + ": " + exception.Message);
+		}
+	}
+}
