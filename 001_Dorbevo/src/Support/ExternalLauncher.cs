@@ -6,7 +6,8 @@ using LorriVik;
 
 /// <summary>
 /// Opens folders, programs and web pages with the system's launcher: the program associated with
-/// the item opens it (on Windows the shell, on Linux xdg-open, on macOS open).
+/// the item opens it (on Windows the shell, on Linux xdg-open, on macOS open). A launcher of the
+/// user's choice can take its place (LauncherCommand).
 /// </summary>
 internal static class ExternalLauncher
 {
@@ -14,6 +15,12 @@ internal static class ExternalLauncher
 	/// The address of the product's web site, a preference so that it can be pointed elsewhere.
 	/// </summary>
 	public static string WebsiteHomePage => MyPreferences.GetString("website_home_page", "https://www.brightfieldcodeworks.com");
+
+	/// <summary>
+	/// The program that opens folders, files and web pages in place of the system's launcher, given
+	/// the item as its one argument; a preference, empty (the system's launcher) unless set.
+	/// </summary>
+	public static string LauncherCommand => MyPreferences.GetString("launcher_command", "");
 
 	public static Task ViewDirectory(string folder) => OpenFolder(folder);
 
@@ -63,7 +70,9 @@ internal static class ExternalLauncher
 	{
 		try
 		{
-			using (Process.Start(new ProcessStartInfo(target) { UseShellExecute = true }))
+			string launcher = LauncherCommand;
+			var startInfo = launcher.Length == 0 ? new ProcessStartInfo(target) { UseShellExecute = true } : new ProcessStartInfo(launcher) { ArgumentList = { target } };
+			using (Process.Start(startInfo))
 			{
 			}
 		}
