@@ -16,19 +16,19 @@ namespace Dorbevo {
 
 			this.Title = "Header File Options";
 
-			optPragmaOnce.IsChecked = Options.CPlusOptions.UsePragmaOnce;
-			optUseIfNDef.IsChecked = !Options.CPlusOptions.UsePragmaOnce;
-			if (!Options.CPlusOptions.UsePragmaOnce)
+			optPragmaOnce.IsChecked = Options.Instance.UsePragmaOnce;
+			optUseIfNDef.IsChecked = !Options.Instance.UsePragmaOnce;
+			if (!Options.Instance.UsePragmaOnce)
 			{
-				txtHeaderGuardPrefix.Text = Options.CPlusOptions.HeaderGuardPrefix;
-				txtHeaderGuardSuffix.Text = Options.CPlusOptions.HeaderGuardSuffix;
+				txtHeaderGuardPrefix.Text = Options.Instance.HeaderGuardPrefix;
+				txtHeaderGuardSuffix.Text = Options.Instance.HeaderGuardSuffix;
 			}
 			CustomizeHeaderGuardSection();
 
-			chkKeepTemplateClassImplementationsWithinHeaderFiles.IsChecked = Options.CPlusOptions.KeepTemplateClassImplementationsWithinHeaderFiles;
-			chkKeepTemplateMethodImplementationsWithinHeaderFiles.IsChecked = Options.CPlusOptions.KeepTemplateMethodImplementationsWithinHeaderFiles;
-			chkAddIncludeStatementsForUnknownTypes.IsChecked = Options.CPlusOptions.IncludeReferencedTypes;
-			chkIncludeStdafx.IsChecked = Options.CPlusOptions.UsePrecompiledHeader;
+			chkKeepTemplateClassImplementationsWithinHeaderFiles.IsChecked = Options.Instance.KeepTemplateClassImplementationsWithinHeaderFiles;
+			chkKeepTemplateMethodImplementationsWithinHeaderFiles.IsChecked = Options.Instance.KeepTemplateMethodImplementationsWithinHeaderFiles;
+			chkAddIncludeStatementsForUnknownTypes.IsChecked = Options.Instance.AddIncludeStatementsForUnknownTypes;
+			chkIncludeStdafx.IsChecked = Options.Instance.IncludeStdafx;
 		}
 
 		private void cmdCancel_Click(object? sender, RoutedEventArgs e)
@@ -38,16 +38,16 @@ namespace Dorbevo {
 
 		private void cmdOK_Click(object? sender, RoutedEventArgs e)
 		{
-			Options.CPlusOptions.UsePragmaOnce = optPragmaOnce.IsChecked.Value;
-			if (!Options.CPlusOptions.UsePragmaOnce)
+			Options.Instance.UsePragmaOnce = optPragmaOnce.IsChecked.Value;
+			if (!Options.Instance.UsePragmaOnce)
 			{
-				Options.CPlusOptions.HeaderGuardPrefix = txtHeaderGuardPrefix.Text.Trim();
-				Options.CPlusOptions.HeaderGuardSuffix = txtHeaderGuardSuffix.Text.Trim();
+				Options.Instance.HeaderGuardPrefix = txtHeaderGuardPrefix.Text.Trim();
+				Options.Instance.HeaderGuardSuffix = txtHeaderGuardSuffix.Text.Trim();
 			}
-			Options.CPlusOptions.KeepTemplateClassImplementationsWithinHeaderFiles = chkKeepTemplateClassImplementationsWithinHeaderFiles.IsChecked.Value;
-			Options.CPlusOptions.KeepTemplateMethodImplementationsWithinHeaderFiles = chkKeepTemplateMethodImplementationsWithinHeaderFiles.IsChecked.Value;
-			Options.CPlusOptions.IncludeReferencedTypes = chkAddIncludeStatementsForUnknownTypes.IsChecked.Value;
-			Options.CPlusOptions.UsePrecompiledHeader = chkIncludeStdafx.IsChecked.Value;
+			Options.Instance.KeepTemplateClassImplementationsWithinHeaderFiles = chkKeepTemplateClassImplementationsWithinHeaderFiles.IsChecked.Value;
+			Options.Instance.KeepTemplateMethodImplementationsWithinHeaderFiles = chkKeepTemplateMethodImplementationsWithinHeaderFiles.IsChecked.Value;
+			Options.Instance.AddIncludeStatementsForUnknownTypes = chkAddIncludeStatementsForUnknownTypes.IsChecked.Value;
+			Options.Instance.IncludeStdafx = chkIncludeStdafx.IsChecked.Value;
 
 			this.DialogResult = DialogResult.OK;
 			this.Close();

@@ -14,7 +14,7 @@ namespace Dorbevo
 
 			this.Title = "Memory Management";
 
-			if (Options.CPlusOptions.UseSmartPointers)
+			if (Options.Default.ConvertToSharedPtr)
 				optStdSharedPtr.IsChecked = true;
 			else
 				optRawPointers.IsChecked = true;
@@ -32,7 +32,7 @@ namespace Dorbevo
 		}
 
 		private void cmdOK_Click(object sender, RoutedEventArgs e) {
-			Options.CPlusOptions.UseSmartPointers = optStdSharedPtr.IsChecked.Value;
+			Options.Default.ConvertToSharedPtr = optStdSharedPtr.IsChecked.Value;
 			Options.Default.AddDestructorDeleteForClassMembers = chkDestructorDeleteForClassMembers.IsChecked.Value;
 			Options.Default.AddDeleteForLocalVars = chkAddDeleteForLocalVars.IsChecked.Value;
 

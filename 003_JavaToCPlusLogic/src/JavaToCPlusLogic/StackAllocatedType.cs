@@ -18,4 +18,10 @@ public sealed class StackAllocatedType
 		_parametersAreAlwaysReference = parametersAreAlwaysReference;
 		_localVariablesAreReferenceWherePossible = localVariablesAreReferenceWherePossible;
 	}
+
+	// The same values under the names the additional stack allocation types grid binds.
+	public string FullyQualifiedType => _type;
+	public bool VariablesAreReferences => _localVariablesAreReferenceWherePossible;
+	public bool ParametersAreReferences => _parametersAreAlwaysReference;
+	public bool ParametersAreConst => _byValParametersAreConst;
 }

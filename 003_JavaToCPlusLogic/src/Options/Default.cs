@@ -1,9 +1,9 @@
 namespace Options;
 
 /// <summary>
-/// The raw-pointer choices of the Memory Management dialog, stored by CPlusOptions under its keys:
-/// class destructors delete the pointer fields, and local pointers are tracked so that they can
-/// be deleted.
+/// The choices of the Memory Management dialog, stored by CPlusOptions under its keys: smart or
+/// raw pointers, and with raw pointers, class destructors delete the pointer fields and local
+/// pointers are tracked so that they can be deleted.
 /// </summary>
 public static class Default
 {
@@ -18,4 +18,6 @@ public static class Default
 		get => CPlusOptions.TrackLocalUsage;
 		set => CPlusOptions.TrackLocalUsage = value;
 	}
+
+	public static bool ConvertToSharedPtr { get => CPlusOptions.UseSmartPointers; set => CPlusOptions.UseSmartPointers = value; }
 }

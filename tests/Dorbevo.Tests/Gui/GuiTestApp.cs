@@ -30,7 +30,7 @@ internal static class GuiTestApp
 
 	/// <summary>
 	/// Opens the main window as the program does, with its preferences and options in a folder of
-	/// its own; the first-use licence agreement is accepted through its dialog and the
+	/// its own (read afresh, as at a first start); the first-use licence agreement is accepted through its dialog and the
 	/// file-encoding prompt is closed.
 	/// </summary>
 	public static winMain OpenMainWindow()
@@ -39,6 +39,8 @@ internal static class GuiTestApp
 			window.Close();
 		FileUtility.AppDataDirectoryPath = Directory.CreateTempSubdirectory("dorbevo").FullName;
 		JavaToCPlusLogic.DorbevoOptions.ClearOptions();
+		MyPreferences.Load();
+		UserSettings.Load();
 		var main = new winMain();
 		main.Show();
 		Settle();
