@@ -1040,6 +1040,7 @@ namespace Dorbevo
 				var vSpecificTargetFiles = new List<FilePickerFileType>();
 				vSpecificTargetFiles.Add(new FilePickerFileType("Save Results (to the selected .h file and a similarly named .cpp file)") { Patterns = new string[] { "*.h" } });
 				targetFile = await Utility.GetSaveFile("Save " + AppCore.CurrentProductName + " Results", vSpecificTargetFiles, JavaConverter.SaveSnippetAs, FolderSettings.FolderForConvertedCode, "", this);
+				if (targetFile.Length == 0) return;
 
 				string trimmedFileName = FileUtility.GetFileNameWithoutExtension(targetFile);
 				ConversionLogic snippetConversionLogic = new ConversionLogic(SourceCode, false, trimmedFileName, "", true);
@@ -1070,7 +1071,7 @@ namespace Dorbevo
 			string? cppFile;
 			if (OutputStructure.HeaderAndCPPFiles)
 			{
-				cppFile = targetFile.Substring(0, targetFile.Length - ".h".Length) + ".cpp";
+				cppFile = Path.ChangeExtension(targetFile, ".cpp");
 				bool CPPFileExists = File.Exists(cppFile);
 
 				if (TargetFileExists && CPPFileExists)
