@@ -18,11 +18,17 @@ public static class FileUtility
 	public static string LogFolder => AppDataDirectoryPath;
 
 	/// <summary>
-	/// Reads a file; the encoding is the one its byte order mark gives, else UTF-8.
+	/// The encoding of source files that have no byte order mark; the desktop program's file encoding
+	/// choice sets it.
+	/// </summary>
+	public static Encoding EncodingWithoutByteOrderMark { get; set; } = new UTF8Encoding(false);
+
+	/// <summary>
+	/// Reads a file; the encoding is the one its byte order mark gives, else EncodingWithoutByteOrderMark.
 	/// </summary>
 	public static void _FileToStringAndEncoding(string filePath, out string text, out Encoding encoding)
 	{
-		using var reader = new StreamReader(filePath, new UTF8Encoding(false), true);
+		using var reader = new StreamReader(filePath, EncodingWithoutByteOrderMark, true);
 		text = reader.ReadToEnd();
 		encoding = reader.CurrentEncoding;
 	}

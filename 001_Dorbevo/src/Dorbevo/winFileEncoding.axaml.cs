@@ -90,7 +90,17 @@ namespace Dorbevo
 			}
 			else
 				MyPreferences.PutInteger(FILE_ENCODING, 0);
+			ApplyStoredEncoding();
 			Close();
+		}
+
+		/// <summary>
+		/// Source files without a byte order mark are read in the stored encoding.
+		/// </summary>
+		internal static void ApplyStoredEncoding()
+		{
+			int codePage = MyPreferences.GetInteger(FILE_ENCODING, 0);
+			FileUtility.EncodingWithoutByteOrderMark = codePage == 0 ? new System.Text.UTF8Encoding(false) : System.Text.Encoding.GetEncoding(codePage);
 		}
 
 		private void cmdCancel_Click(object sender, RoutedEventArgs e)

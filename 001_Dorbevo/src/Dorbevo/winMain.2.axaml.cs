@@ -302,7 +302,7 @@ namespace Dorbevo
 				if (item is IStorageFile file)
 				{
 					await using var stream = await file.OpenReadAsync();
-					using var reader = new StreamReader(stream);
+					using var reader = new StreamReader(stream, FileUtility.EncodingWithoutByteOrderMark, true);
 
 					var content = await reader.ReadToEndAsync();
 

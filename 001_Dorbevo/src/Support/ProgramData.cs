@@ -21,6 +21,7 @@ internal static class ProgramData
 	public static Task LoadOtherValues()
 	{
 		UserSettings.Load();
+		Dorbevo.winFileEncoding.ApplyStoredEncoding();
 		return Task.CompletedTask;
 	}
 

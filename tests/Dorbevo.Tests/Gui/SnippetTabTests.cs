@@ -30,6 +30,23 @@ public class SnippetTabTests : IDisposable
 	}
 
 	[AvaloniaFact]
+	public void FileEncodingChoiceReadsFilesWithoutAByteOrderMark()
+	{
+		winMain window = GuiTestApp.OpenMainWindow();
+		GuiTestApp.Click(window, "mnuFileEncoding");
+		winFileEncoding dialog = GuiTestApp.Open<winFileEncoding>();
+		GuiTestApp.Find<RadioButton>(dialog, "optSpecific").IsChecked = true;
+		ListBox encodings = GuiTestApp.Find<ListBox>(dialog, "lstEncodings");
+		encodings.SelectedItem = encodings.ItemsSource.Cast<object>().First(item => item.ToString().Contains("(1252)") || item.GetType().GetProperty("CodePage")?.GetValue(item) is 1252);
+		GuiTestApp.Click(dialog, "cmdOK");
+
+		string file = Path.Combine(FileUtility.AppDataDirectoryPath, "Latin.java");
+		File.WriteAllBytes(file, new byte[] { (byte)'c', (byte)'a', (byte)'f', 0xE9 });
+		FileUtility._FileToStringAndEncoding(file, out string text);
+		Assert.Equal("caf\u00e9", text);
+	}
+
+	[AvaloniaFact]
 	public void ConvertShowsTheCppOfTheJavaSnippet()
 	{
 		winMain window = OpenSnippetTab();
