@@ -233,9 +233,9 @@ public class OptionDialogTests
 		string file = Path.Combine(FileUtility.AppDataDirectoryPath, "exported.opt");
 		Options.CPlusOptions.UseSmartPointers = false;
 
-		PickFile(file, () => GuiTestApp.Click(window, "mnuExportOptions"));
+		FilePickers.WithPickedFile(file, () => GuiTestApp.Click(window, "mnuExportOptions"));
 		Options.CPlusOptions.UseSmartPointers = true;
-		PickFile(file, () => GuiTestApp.Click(window, "mnuImportOptions"));
+		FilePickers.WithPickedFile(file, () => GuiTestApp.Click(window, "mnuImportOptions"));
 		Assert.Equal("The existing options will be overwritten - continue?", CloseMessageBox("OK"));
 
 		Assert.Contains("<use_smart_pointers>false</use_smart_pointers>", File.ReadAllText(file));
@@ -250,7 +250,7 @@ public class OptionDialogTests
 		File.WriteAllText(file, "not options");
 		Options.CPlusOptions.UseSmartPointers = false;
 
-		PickFile(file, () => GuiTestApp.Click(window, "mnuImportOptions"));
+		FilePickers.WithPickedFile(file, () => GuiTestApp.Click(window, "mnuImportOptions"));
 		CloseMessageBox("OK");
 
 		Assert.Equal("The file selected is not in the format expected for Dorbevo options.", CloseMessageBox("OK"));
@@ -264,7 +264,7 @@ public class OptionDialogTests
 		string file = Path.Combine(FileUtility.AppDataDirectoryPath, "backup.opt");
 		Options.CPlusOptions.UseSmartPointers = false;
 
-		PickFile(file, () => GuiTestApp.Click(window, "mnuBackupAndResetOptionsToDefault"));
+		FilePickers.WithPickedFile(file, () => GuiTestApp.Click(window, "mnuBackupAndResetOptionsToDefault"));
 
 		Assert.Contains("<use_smart_pointers>false</use_smart_pointers>", File.ReadAllText(file));
 		Assert.True(Options.CPlusOptions.UseSmartPointers);
@@ -317,59 +317,5 @@ public class OptionDialogTests
 	{
 		for (int i = 0; i < 100 && !condition(); i++)
 			GuiTestApp.Settle();
-	}
-
-	// Runs the action with the platform's file pickers answering the path; afterwards windows made
-	// later get the headless platform's pickers again, which find nothing. The storage provider
-	// factory is Avalonia's hook for a provider of one's own; its registration is not in the
-	// reference assemblies, so it is reached by reflection.
-	private static void PickFile(string path, Action action)
-	{
-		RegisterPickers(new PickerFactory(path));
-		try
-		{
-			action();
-		}
-		finally
-		{
-			RegisterPickers(new PickerFactory(null));
-		}
-	}
-
-	private static void RegisterPickers(IStorageProviderFactory factory)
-	{
-		object locator = typeof(AvaloniaLocator).GetProperty("CurrentMutable", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		object registration = locator.GetType().GetMethod("Bind").MakeGenericMethod(typeof(IStorageProviderFactory)).Invoke(locator, null);
-		registration.GetType().GetMethod("ToConstant").MakeGenericMethod(typeof(IStorageProviderFactory)).Invoke(registration, new object[] { factory });
-	}
-
-	private sealed class PickerFactory(string path) : IStorageProviderFactory
-	{
-		public IStorageProvider CreateProvider(TopLevel topLevel) => path == null ? null : Picked<IStorageProvider>(path);
-	}
-
-	// Avalonia's storage interfaces may not be implemented in code compiled against it; a proxy
-	// made at run time answers for the picker and for the file it gives, of which only the path is
-	// read.
-	private static T Picked<T>(string path)
-	{
-		var picked = (T)DispatchProxy.Create(typeof(T), typeof(PickedPath));
-		((PickedPath)(object)picked).Path = path;
-		return picked;
-	}
-
-	public class PickedPath : DispatchProxy
-	{
-		public string Path;
-
-		protected override object Invoke(MethodInfo method, object[] args) => method.Name switch
-		{
-			"OpenFilePickerAsync" => Task.FromResult<IReadOnlyList<IStorageFile>>(new[] { Picked<IStorageFile>(Path) }),
-			"SaveFilePickerAsync" => Task.FromResult(Picked<IStorageFile>(Path)),
-			"TryGetFolderFromPathAsync" => Task.FromResult<IStorageFolder>(null),
-			"get_Path" => new Uri(Path),
-			"get_Name" => System.IO.Path.GetFileName(Path),
-			_ => method.ReturnType == typeof(bool) ? true : null
-		};
 	}
 }
