@@ -393,7 +393,27 @@ public static class IdentifierHelper
     public static string GetLastEntireWordBeforeIndex(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
     public static string GetFirstEntireWordFromIndex(string s, int startIndex) => GetIdentifierForwards(s, startIndex);
     public static string GetName(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
-    public static string IdentifierBefore(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
+    /// <summary>
+    /// The identifier ending at startIndex (trailing white space skipped) with its C++ "::"
+    /// qualifiers: "std::format" in "std::format(", "std::wstring" in "std::wstring*".
+    /// </summary>
+    public static string IdentifierBefore(string s, int startIndex)
+    {
+        string name = GetIdentifierBackwards(s, startIndex);
+        int end = startIndex == -1 ? s.Length - 1 : startIndex;
+        while (end > -1 && char.IsWhiteSpace(s[end]))
+            end--;
+        int start = end - name.Length + 1;
+        while (name.Length > 0 && start >= 3 && s[start - 1] == ':' && s[start - 2] == ':')
+        {
+            string qualifier = GetIdentifierBackwards(s, start - 3);
+            if (qualifier.Length == 0 || start - 2 - qualifier.Length < 0 || string.CompareOrdinal(s, start - 2 - qualifier.Length, qualifier, 0, qualifier.Length) != 0)
+                break;
+            name = qualifier + "::" + name;
+            start -= 2 + qualifier.Length;
+        }
+        return name;
+    }
     public static string LastIdentifier(string s, int startIndex) => GetIdentifierBackwards(s, startIndex);
     public static string IdentifierAt(string s, int startIndex) => GetIdentifierForwards(s, startIndex);
     public static string QualifiedIdentifierAt(string s, int startIndex) => GetQualifiedIdentifierForwards(s, startIndex);

@@ -54,6 +54,21 @@ public class PipelineTests
 	}
 
 	[Fact]
+	public async Task QualifiedTypeArgumentIsWrappedWhole()
+	{
+		OutputStructure.HeaderFilesOnly = true;
+		try
+		{
+			string converted = (await ConversionEngine._ConvertString("import java.util.*;\npublic class Names {\n    private ArrayList<String> names = new ArrayList<String>();\n}\n", "Names.java", false)).ConvertedCode;
+			Assert.Contains("std::vector<std::shared_ptr<std::wstring>> names", converted);
+		}
+		finally
+		{
+			OutputStructure.HeaderFilesOnly = false;
+		}
+	}
+
+	[Fact]
 	public async Task EmptyInputConvertsToNothing()
 	{
 		Assert.Equal("", (await ConversionEngine._ConvertString("", "", false)).ConvertedCode.Trim());
