@@ -35,9 +35,9 @@ internal static class ConsoleCommon {
     }
 
     private static bool ImportOptionsArgument(string[] arguments) {
-        _importedOptions = arguments.Length > 0 && OptionsFile.ImportOptionsFile(arguments[^1].Trim());
-
         string last = arguments.Length > 0 ? arguments[^1].Trim() : "";
+        _importedOptions = last.Length > 0 && OptionsFile.ImportOptionsFile(last);
+
         if (!_importedOptions && File.Exists(last) && last.ToLower().EndsWith(OptionsFile.OPTIONS_FILE_EXTENSION)) {
             Console.WriteLine("The options file could not be imported: " + last);
             return false;
