@@ -80,7 +80,15 @@ internal static class FolderConversion
             }
             else
             {
-                await new Dorbevo.winWait("Converting...", "", true, () => Task.Run(async () => await conversionLogic.ConvertFilesAsync())).ShowDialog(WindowManager.MainWindow);
+                var wait = new Dorbevo.winWait("Converting...", "", true, () => Task.Run(async () => await conversionLogic.ConvertFilesAsync()));
+                await wait.ShowDialog(WindowManager.MainWindow);
+                // A conversion that failed (one stopped as too long) wrote nothing: no completion, no history.
+                if (wait.Failure != null)
+                {
+                    Logger.Log("folder conversion failed: " + wait.Failure);
+                    await Notification.ShowMessage(wait.Failure.Message);
+                    return false;
+                }
             }
 
             if (AppCore.CancellationRequested)
@@ -92,10 +100,7 @@ internal static class FolderConversion
 
             var numberOfLinesConverted = conversionLogic.NUMBER_OF_LINES_PROCESSED;
 
-            foreach (HelperClassManager.HelperClassType comment in HelperClassManager.AddedHelperClasses)
-            {
-                conversionLogic.MAIN_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(comment.OutputText, new UTF8Encoding(UserSettings.Utf8ByteOrderMark), System.IO.Path.Combine(targetFolder, comment.HelperClassFileName)));
-            }
+            FolderConverter.AddHelperClassFiles(conversionLogic, targetFolder, new UTF8Encoding(UserSettings.Utf8ByteOrderMark));
 
             FolderConverter.WriteConvertedFiles(conversionLogic);
 

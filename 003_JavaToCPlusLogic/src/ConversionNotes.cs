@@ -27,7 +27,7 @@ public static class ConversionNotes
 	private static Dictionary<ConversionIssue, ConvertComment> _messages;
 	private static readonly List<string> _pending = [];
 	private static readonly HashSet<ConversionIssue> _pendingIssues = [];
-	private static readonly Stopwatch _runtime = new Stopwatch();
+	private static long _runtimeStart = Stopwatch.GetTimestamp();
 	private static int _commentaryWarnings;
 	private static int _processingWarnings;
 	private static int _errors;
@@ -76,7 +76,7 @@ public static class ConversionNotes
 	public static void BeginStatement()
 	{
 		ClearPending();
-		_runtime.Restart();
+		_runtimeStart = Stopwatch.GetTimestamp();
 	}
 
 	private static void ClearPending()
@@ -198,12 +198,12 @@ public static class ConversionNotes
 	}
 
 	/// <summary>
-	/// Stops a conversion that has run longer than any statement needs since the last
-	/// BeginStatement, which only a loop that never ends can do.
+	/// Stops a conversion that has run longer than any statement needs since it started or since
+	/// the last BeginStatement, which only a loop that never ends can do.
 	/// </summary>
 	public static void MaxRuntimeInCaseOfInfiniteLoop()
 	{
-		if (_runtime.Elapsed > MaxRuntime)
+		if (Stopwatch.GetElapsedTime(_runtimeStart) > MaxRuntime)
 		{
 			throw new TimeoutException(AppCore.CurrentProductName + " stopped a conversion that ran longer than " + MaxRuntime.TotalMinutes + " minutes.");
 		}
@@ -245,7 +245,12 @@ public static class ConversionNotes
 	// The same steps under the names other callers use.
 	public static void AddTag(ConversionIssue issue) => Add(issue);
 	public static void AddError(ConversionIssue issue) => Add(issue);
-	public static void Initialize() => ResetCounts();
+	// A conversion starts with no notes pending and its runtime guard restarted.
+	public static void Initialize()
+	{
+		ResetCounts();
+		BeginStatement();
+	}
 	public static void Release() => BeginStatement();
 
 	/// <summary>

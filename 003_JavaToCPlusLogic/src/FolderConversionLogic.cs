@@ -42,6 +42,17 @@ public static class FolderConverter
     }
 
     /// <summary>
+    /// Adds a file in the target folder for each helper class the conversion needs. The C++ main has
+    /// no file of its own: it goes with its class's converted file.
+    /// </summary>
+    public static void AddHelperClassFiles(FolderConversionLogic conversionLogic, string targetFolder, Encoding encoding)
+    {
+        foreach (HelperClassManager.HelperClassType helperClass in HelperClassManager.AddedHelperClasses)
+            if (helperClass.HelperClassFileName.Length > 0)
+                conversionLogic.MAIN_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(helperClass.OutputText, encoding, Path.Combine(targetFolder, helperClass.HelperClassFileName)));
+    }
+
+    /// <summary>
     /// Converts every Java file under the source folder into the target folder, keeping the
     /// sub-folders, with its messages written to the console. A console run converts in-line, so
     /// runSynchronously changes nothing here. Returns true when lines were converted.
@@ -85,8 +96,7 @@ public static class FolderConverter
             return false;
         }
 
-        foreach (HelperClassManager.HelperClassType helperClass in HelperClassManager.AddedHelperClasses)
-            conversionLogic.MAIN_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(helperClass.OutputText, new UTF8Encoding(false), Path.Combine(targetFolder, helperClass.HelperClassFileName)));
+        AddHelperClassFiles(conversionLogic, targetFolder, new UTF8Encoding(false));
         WriteConvertedFiles(conversionLogic);
         FileUtility.RemoveEmptyCreatedFolders(targetFolder, createdFolders);
         if (Options.ConverterOptions.CopyNonCodeFiles)
@@ -441,14 +451,18 @@ public sealed class FolderConversionLogic
                 AppState.FileBeingConverted = workingFile.InternalFilePath;
 
                 var normalizedFile = FinalPass.Execute(workingFile.WorkingCode, false, workingFile.OutputFileName, false).TrimStart('\n', '\r');
+                bool separateImplementation = SEPARATE_IMPLEMENTATION_FILES && workingFile.ConvertedImplementationCode.Length > 0;
 
-                MAIN_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(normalizedFile, workingFile.FileEncoding, workingFile.RelativeOutputFilePath));
+                // The C++ main goes at the end of the converted file (the .cpp file, if there is one) of the class whose main it calls.
+                string mainFunction = HelperClassManager.IsHelperClassAdded(HelperClassEnum.MainFunction) && workingFile.InternalFilePath == _g355.MainClassFile ? "\r\n" + HelperTextUtilities.MainFunctionText + "\r\n" : "";
 
-                if (SEPARATE_IMPLEMENTATION_FILES && workingFile.ConvertedImplementationCode.Length > 0)
+                MAIN_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(separateImplementation ? normalizedFile : normalizedFile + mainFunction, workingFile.FileEncoding, workingFile.RelativeOutputFilePath));
+
+                if (separateImplementation)
                 {
                     var normalizedImplementation = FinalPass.Execute(workingFile.ConvertedImplementationCode, true, workingFile.OutputFileName, false).TrimStart('\n', '\r');
 
-                    IMPLEMENTATION_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(normalizedImplementation, workingFile.FileEncoding, workingFile.RelativeOutputImplementationFilePath));
+                    IMPLEMENTATION_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(normalizedImplementation + mainFunction, workingFile.FileEncoding, workingFile.RelativeOutputImplementationFilePath));
                 }
             }
         }

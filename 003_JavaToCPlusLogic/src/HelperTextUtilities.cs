@@ -54,18 +54,18 @@ internal static class HelperTextUtilities
     {
         get
         {
-            return "#include <string>\r" +
-                   "#include <vector>\r\r" +
-                   "int main(int argc, char **argv)\r" +
-                   "{\r" +
-                   "\tstd::vector<std::wstring> args;\r" +
-                   "\tfor (int i = 1; i < argc; i++)\r" +
-                   "\t{\r" +
-                   "\t\tstd::string arg = argv[i];\r" +
-                   "\t\targs.push_back(std::wstring(arg.begin(), arg.end()));\r" +
-                   "\t}\r\r" +
-                   "\tProgram::main(args);\r" +
-                   "\treturn 0;\r" +
+            return "#include <string>\r\n" +
+                   "#include <vector>\r\n\r\n" +
+                   "int main(int argc, char **argv)\r\n" +
+                   "{\r\n" +
+                   "\tstd::vector<std::wstring> args;\r\n" +
+                   "\tfor (int i = 1; i < argc; i++)\r\n" +
+                   "\t{\r\n" +
+                   "\t\tstd::string arg = argv[i];\r\n" +
+                   "\t\targs.push_back(std::wstring(arg.begin(), arg.end()));\r\n" +
+                   "\t}\r\n\r\n" +
+                   "\t" + JavaToCPlusLogic._g355.MainClassName + "::main(args);\r\n" +
+                   "\treturn 0;\r\n" +
                    "}";
         }
     }

@@ -589,6 +589,8 @@ public static class MainPass
 			IsLambdaBodyPass = false;
 			HasStatementsOutsideClass = Transformations.HasStatementsOutsideClass(lines);
 			VariableRegistry.Instance.Initialize(false, filePath);
+			// The enclosing types and the namespace of the previous file are dropped.
+			EnclosingTypes.Instance.SetName(false, filePath);
 
 			NamespaceTracker.Reset();
 			NamespaceTracker.Initialize();

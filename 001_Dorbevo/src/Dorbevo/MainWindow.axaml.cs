@@ -499,6 +499,7 @@ namespace Dorbevo
 					cboProjectSource.SelectedItem = null;
 
 				cboFolderSource.SelectedItem = null;
+				cboFolderSource.Text = "";
 				txtTarget.Text = "";
 				ConversionLinksEnabled = false;
 			}

@@ -17,6 +17,11 @@ namespace Dorbevo
 		private readonly DispatcherTimer _statusTimer;
 		private bool _workDone;
 
+		/// <summary>
+		/// The exception that stopped the work, if one did.
+		/// </summary>
+		public Exception Failure { get; private set; }
+
 		public winWait()
 		{
 			InitializeComponent();
@@ -46,10 +51,13 @@ namespace Dorbevo
 			{
 				await _work();
 			}
+			catch (Exception exception)
+			{
+				// A failure in the work closes the window; the caller reads it from Failure.
+				Failure = exception;
+			}
 			finally
 			{
-				// A failure in the work still closes the window; the exception then goes on to the
-				// program's unhandled-exception handler.
 				_statusTimer.Stop();
 				_workDone = true;
 				Close();

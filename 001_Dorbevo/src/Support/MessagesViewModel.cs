@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 
 /// <summary>
-/// The conversion messages left in converted files: each comment line the converter wrote with a
+/// The conversion messages left in converted files: each comment the converter wrote with a
 /// note, warning or task label, with its file and line number.
 /// </summary>
 public class MessagesViewModel : ViewModelBase
@@ -24,16 +24,13 @@ public class MessagesViewModel : ViewModelBase
 			string[] lines = text.Replace("\r\n", "\n").Split('\n');
 			for (int index = 0; index < lines.Length; index++)
 			{
-				string line = lines[index].Trim();
-				if (!line.StartsWith(CommentHelper.CommentHeaderStart))
-					continue;
-
-				string comment = line.Substring(CommentHelper.CommentHeaderStart.Length);
+				// A message may follow code on its line ("{ //NOTE: ...").
 				foreach (string label in labels)
 				{
-					if (label.Length > 0 && comment.StartsWith(label))
+					int start = label.Length > 0 ? lines[index].IndexOf(CommentHelper.CommentHeaderStart + label) : -1;
+					if (start > -1)
 					{
-						Messages.Add(new RemainingMessage(file, index + 1, comment));
+						Messages.Add(new RemainingMessage(file, index + 1, lines[index].Substring(start + CommentHelper.CommentHeaderStart.Length).Trim()));
 						break;
 					}
 				}

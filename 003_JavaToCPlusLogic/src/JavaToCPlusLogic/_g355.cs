@@ -8,13 +8,26 @@ namespace JavaToCPlusLogic
 	internal static class _g355
 	{
 		/// <summary>
+		/// The class whose main the C++ main calls, qualified with its namespace.
+		/// </summary>
+		internal static string MainClassName { get; private set; } = "";
+
+		/// <summary>
+		/// The Java file that holds that class in a folder conversion; its converted file takes the C++ main.
+		/// </summary>
+		internal static string MainClassFile { get; private set; }
+
+		/// <summary>
 		/// Called when main(String[] args) was rewritten to take std::vector&lt;std::wstring&gt; &amp;args:
-		/// the MainFunction helper then supplies int main(argc, argv), which builds that vector.
+		/// with the "generate a C++ main function" option on, the MainFunction helper then supplies
+		/// int main(argc, argv), which builds that vector and calls the current class's main.
 		/// </summary>
 		public static void _g360(bool mainTakesArguments)
 		{
-			if (mainTakesArguments)
+			if (mainTakesArguments && Options.MiscUtil.GenerateMainFunction)
 			{
+				MainClassName = EnclosingTypes.Instance.QualifiedClassName.Replace(".", "::");
+				MainClassFile = AppState.FileBeingConverted;
 				HelperClassManager.AddHelperClass(HelperClass.MainFunction);
 			}
 		}

@@ -288,7 +288,7 @@ public class FolderTabTests
 	/// Fills in the two folders, clicks Convert and waits for the conversion's message, which is
 	/// closed and its text returned.
 	/// </summary>
-	private static string Convert(winMain window, string source, string target)
+	internal static string Convert(winMain window, string source, string target)
 	{
 		GuiTestApp.Find<ComboBox>(window, "cboFolderSource").Text = source;
 		GuiTestApp.Find<TextBox>(window, "txtTarget").Text = target;
@@ -391,13 +391,13 @@ public class FolderTabTests
 		return text;
 	}
 
-	private static void CloseDialogs(winMain window)
+	internal static void CloseDialogs(winMain window)
 	{
 		foreach (Window dialog in GuiTestApp.OpenWindows.Where(w => w != window))
 			dialog.Close();
 		GuiTestApp.Settle();
 	}
 
-	private static HistoryItem[] HistoryRows(winMain window) =>
+	internal static HistoryItem[] HistoryRows(winMain window) =>
 		(GuiTestApp.Find<DataGrid>(window, "grdHistory").ItemsSource ?? Array.Empty<HistoryItem>()).Cast<HistoryItem>().ToArray();
 }
