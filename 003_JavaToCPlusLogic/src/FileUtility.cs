@@ -13,7 +13,7 @@ public static class FileUtility
 	/// <summary>
 	/// The folder that holds the options file and the logs. The tests point it at a folder of their own.
 	/// </summary>
-	public static string AppDataDirectoryPath { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AppCore.CurrentProductName);
+	public static string AppDataDirectoryPath { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), AppCore.CurrentProductName);
 
 	public static string LogFolder => AppDataDirectoryPath;
 

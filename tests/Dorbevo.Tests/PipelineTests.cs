@@ -109,7 +109,7 @@ public class PipelineTests
 		Options.CPlusOptions.ModuleExtension = ".cppm";
 		OptionsFile.SaveOptions(optionsFile);
 		DorbevoOptions.ClearOptions();
-		Assert.Equal(".ixx", Options.CPlusOptions.ModuleExtension);
+		Assert.Equal(".cpp", Options.CPlusOptions.ModuleExtension);
 
 		Assert.True(OptionsFile.ImportOptionsFile(optionsFile));
 		Assert.Equal(".cppm", Options.CPlusOptions.ModuleExtension);
@@ -118,6 +118,6 @@ public class PipelineTests
 		File.Copy(optionsFile, textFile);
 		DorbevoOptions.ClearOptions();
 		Assert.False(OptionsFile.ImportOptionsFile(textFile));
-		Assert.Equal(".ixx", Options.CPlusOptions.ModuleExtension);
+		Assert.Equal(".cpp", Options.CPlusOptions.ModuleExtension);
 	}
 }

@@ -130,7 +130,7 @@ public static class CPlusOptions
 	private const string ModuleExtensionKey = "module_file_extension";
 	public static string ModuleExtension
 	{
-		get => DorbevoOptions.GetOption(ModuleExtensionKey, ".ixx");
+		get => DorbevoOptions.GetOption(ModuleExtensionKey, ".cpp");
 		set => DorbevoOptions.SetOption(ModuleExtensionKey, value);
 	}
 
@@ -140,7 +140,7 @@ public static class CPlusOptions
 	/// </summary>
 	public static bool IncludeReferencedTypes
 	{
-		get => DorbevoOptions.GetOption(IncludeReferencedTypesKey, true);
+		get => DorbevoOptions.GetOption(IncludeReferencedTypesKey, false);
 		set => DorbevoOptions.SetOption(IncludeReferencedTypesKey, value);
 	}
 

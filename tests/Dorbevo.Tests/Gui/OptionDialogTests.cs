@@ -122,7 +122,7 @@ public class OptionDialogTests
 		GuiTestApp.Click(dialog, "cmdOK");
 
 		Assert.Equal("Enter a C++20 module file extension.", CloseMessageBox("OK"));
-		Assert.Equal(".ixx", Options.MiscUtil.ModuleExtension);
+		Assert.Equal(".cpp", Options.MiscUtil.ModuleExtension);
 		GuiTestApp.Click(dialog, "cmdCancel");
 	}
 
