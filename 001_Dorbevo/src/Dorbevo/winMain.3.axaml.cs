@@ -449,7 +449,7 @@ namespace Dorbevo
             snippetGrid.ColumnDefinitions.Add(new ColumnDefinition(1, GridUnitType.Star) { MinWidth = 150 });
 
             // AcceptsTab makes Tab insert a tab character here instead of moving focus onward.
-            txtSnippetSource = RegisterNamed(new TextBox { TabIndex = 0, Text = "", AcceptsReturn = true, AcceptsTab = true, Watermark = "Enter original code here and click 'Convert'" }, "txtSnippetSource");
+            txtSnippetSource = RegisterNamed(new TextBox { TabIndex = 0, Text = "", AcceptsReturn = true, AcceptsTab = true, ClearSelectionOnLostFocus = false, Watermark = "Enter original code here and click 'Convert'" }, "txtSnippetSource");
             Grid.SetColumn(txtSnippetSource, 0);
             DragDrop.SetAllowDrop(txtSnippetSource, true);
             txtSnippetSource.PointerEntered += txtSnippetSource_PointerEntered;
@@ -485,7 +485,7 @@ namespace Dorbevo
 
             // This box is read-only and lacks AcceptsTab, so Tab moves focus on from here. Its
             // context menu offers no cut, paste or undo.
-            txtSnippetOutput = RegisterNamed(new TextBox { TabIndex = 1, Text = "", AcceptsReturn = true, IsReadOnly = true, Watermark = "Converted code will appear here" }, "txtSnippetOutput");
+            txtSnippetOutput = RegisterNamed(new TextBox { TabIndex = 1, Text = "", AcceptsReturn = true, IsReadOnly = true, ClearSelectionOnLostFocus = false, Watermark = "Converted code will appear here" }, "txtSnippetOutput");
             Grid.SetColumn(txtSnippetOutput, 2);
             txtSnippetOutput.PointerEntered += txtSnippetOutput_PointerEntered;
             txtSnippetOutput.GotFocus += txtSnippetOutput_GotFocus;

@@ -212,6 +212,7 @@ namespace Dorbevo
             // switches it there and makes Find target the source.
             txtSnippetSource.ContextMenu.IsEnabled = true;
             txtSnippetOutput.ContextMenu.IsEnabled = false;
+            txtSnippetOutput.ClearSelection();
         }
         private void txtSnippetSource_PointerEntered(object _p0, Avalonia.Input.PointerEventArgs e)
         {
@@ -229,6 +230,7 @@ namespace Dorbevo
             _lastFocusWasSnippetSource = false;
             txtSnippetOutput.ContextMenu.IsEnabled = true;
             txtSnippetSource.ContextMenu.IsEnabled = false;
+            txtSnippetSource.ClearSelection();
         }
         private void txtSnippetOutput_PointerEntered(object _p0, Avalonia.Input.PointerEventArgs e)
         {
