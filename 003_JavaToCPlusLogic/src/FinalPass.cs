@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using JavaToCPlusLogic;
+using JavaToCPlusTranslator;
 using CastConversion = JavaToCPlusLogic.OtherReplacements;
 using CommentHandling = CommentHelper;
 
@@ -136,6 +137,7 @@ public static class FinalPass
                             // indicator.
                             CommentHandling.ExtractTrailingComment(ref conditionalStatement, out conversionIndicator);
                             ConversionSettings.CurrentStatement = conditionalStatement;
+                            JavaConversion.MoveInnerClassExtendingOuter(ref conditionalStatement, blockStatements, i, ref conversionIndicator);
                             if (conversionIndicator.Length > 0)
                             {
                                 ConversionHelpers.ProcessConversionComment(ref conditionalStatement, blockStatements, i, ref conversionIndicator);
@@ -264,6 +266,11 @@ public static class FinalPass
                                     ConversionHelpers.ConvertAccessModifiers(ref conditionalStatement);
                                 }
                                 CastConversion.ConvertCasts(ref conditionalStatement);
+                                JavaConversion.ConvertObjectPointers(ref conditionalStatement);
+                                JavaConversion.RemoveVirtualFromOverrides(ref conditionalStatement);
+                                JavaConversion.RemoveRedundantContainerConstruction(ref conditionalStatement);
+                                JavaConversion.FixFloatLiterals(ref conditionalStatement);
+                                JavaConversion.FixDoubleLiterals(ref conditionalStatement);
                                 // Java digit separators become C++ ones: 1_000_000 becomes
                                 // 1'000'000.
                                 BlockStatementHelpers.ReplaceNumericSeparators(ref conditionalStatement, '_', '\'');

@@ -592,6 +592,7 @@ public static class MainPass
 
 			NamespaceTracker.Reset();
 			NamespaceTracker.Initialize();
+			JavaToCPlusTranslator.JavaConversion.ClearUsingSection();
 			NamespaceTracker.Attach(l.Output, 0);
 		}
 

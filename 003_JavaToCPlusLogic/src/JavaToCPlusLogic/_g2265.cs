@@ -722,6 +722,7 @@ namespace JavaToCPlusLogic
 										}
 
 										JavaTypeInfo.ApplyKnownReturnTypes(ref line, isDeclaration);
+										HardCodedSolutions.ConvertHardCodedEntries(ref line);
 										HardCodedSolutions.ConvertStringMethods(ref line);
 										_g643.ConvertMemberAccessOperators(ref line);
 									}

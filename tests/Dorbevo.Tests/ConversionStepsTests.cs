@@ -1,0 +1,47 @@
+using System.Threading.Tasks;
+using JavaToCPlusLogic;
+using Xunit;
+
+namespace Dorbevo.Tests;
+
+// The first-commit steps that the final pass and the main pass call, through one text's conversion.
+public class ConversionStepsTests
+{
+	[Theory]
+	[InlineData("class Sample {\n    class Inner extends Sample {\n        void f() { }\n    }\n}\n", "\tclass Inner;\n", "class Sample::Inner : Sample")]
+	[InlineData("class A {\n    void f() { float x = 1F; double y = 2D; }\n}\n", "float x = 1.0F;", "double y = 2.0D;")]
+	[InlineData("class A {\n    void f() { }\n}\nclass B extends A {\n    @Override\n    void f() { }\n}\n", "\tvoid f() override", "\tvirtual void f()")]
+	[InlineData("class C {\n    void f() {\n        java.util.ArrayList<Integer> l = new java.util.ArrayList<Integer>();\n        java.util.HashMap<Integer, Integer> m = new java.util.HashMap<Integer, Integer>();\n    }\n}\n", "std::vector<int> l;", "std::unordered_map<int, int> m;")]
+	public async Task FinalPassStepsRewriteTheirForms(string java, string expected, string alsoExpected)
+	{
+		OutputStructure.HeaderFilesOnly = true;
+		try
+		{
+			string converted = (await ConversionEngine._ConvertString(java, "", false)).ConvertedCode.Replace("\r\n", "\n");
+			Assert.Contains(expected, converted);
+			Assert.Contains(alsoExpected, converted);
+			Assert.DoesNotContain("Dorbevo", converted);
+		}
+		finally
+		{
+			OutputStructure.HeaderFilesOnly = false;
+		}
+	}
+
+	[Fact]
+	public async Task ObjectPointersFollowTheStdAnyOption()
+	{
+		const string java = "class C {\n    Object o;\n    Object get() { return (Object) o; }\n}\n";
+		DorbevoOptions.ClearOptions();
+		Assert.Contains("static_cast<std::any>(o)", (await ConversionEngine._ConvertString(java, "", false)).ConvertedCode);
+		Options.CPlusOptions.UseStdAny = false;
+		try
+		{
+			Assert.Contains("static_cast<void*>(o)", (await ConversionEngine._ConvertString(java, "", false)).ConvertedCode);
+		}
+		finally
+		{
+			DorbevoOptions.ClearOptions();
+		}
+	}
+}
