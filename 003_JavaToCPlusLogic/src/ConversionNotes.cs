@@ -215,7 +215,7 @@ public static class ConversionNotes
 	/// </summary>
 	private static string CommentText(ConversionIssue issue, string detail)
 	{
-		if (!RegisteredMessages.TryGetValue(issue, out ConvertComment comment))
+		if (!RegisteredMessages.TryGetValue(issue, out ConvertComment comment) || !ConverterCommentMessages.MessagesSelectedList(issue))
 		{
 			return "";
 		}

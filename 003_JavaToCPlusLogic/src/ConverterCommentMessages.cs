@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 
+using JavaToCPlusLogic;
 using LorriVik;
 
 /// <summary>
@@ -26,8 +27,10 @@ public static class ConverterCommentMessages
 	}
 
 	/// <summary>
-	/// Whether the message is written into converted code: every message that is registered for an
-	/// issue is written.
+	/// Whether the message is written into converted code: a registered message is, until the user
+	/// turns it off (a simple option per message, so it goes into the options file).
 	/// </summary>
-	public static bool MessagesSelectedList(ConversionIssue issue) => MessagesList.ContainsKey(issue);
+	public static bool MessagesSelectedList(ConversionIssue issue) => MessagesList.ContainsKey(issue) && DorbevoOptions.GetOption("write_message_" + issue, true);
+
+	public static void SelectMessage(ConversionIssue issue, bool selected) => DorbevoOptions.SetOption("write_message_" + issue, selected);
 }

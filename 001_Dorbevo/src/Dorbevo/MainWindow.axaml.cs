@@ -237,6 +237,8 @@ namespace Dorbevo
 		protected override async void OnClosing(WindowClosingEventArgs e)
 		{
 			base.OnClosing(e);
+			if (AppState.IsSlowOperation)
+				await CancelConversion();
 			AppCore.DeleteTemporaryDirectory();
 			WindowLayout.Save(this, _lastNonMinimizedWindowState, _lastNormalStateWidth, _lastNormalStateHeight);
 			MyPreferences.PutBoolean(SYNC_SNIPPET_CONVERSION_SCROLLING, chkSyncScrolling.IsChecked!.Value);

@@ -16,6 +16,8 @@ namespace Dorbevo
 			("Memory Management", () => new winCPlusTargetMemory()),
 			("Miscellaneous Options", () => new winMiscOptions()),
 			("Additional Stack Allocation Types", () => new winAdditionalStackAllocationTypes()),
+			("Custom String Replacements", () => new winCustomStringReplacements()),
+			("Converter Messages", () => new winMessageActivation()),
 		};
 
 		/// <summary>

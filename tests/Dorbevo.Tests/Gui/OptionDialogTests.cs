@@ -296,7 +296,7 @@ public class OptionDialogTests
 	private static string OutputText(winMain window) => GuiTestApp.Find<TextBox>(window, "txtSnippetOutput").Text ?? "";
 
 	// The Conversion Options menu's items have no names; they are found by their captions.
-	private static void OpenOptionDialog(winMain window, string caption)
+	internal static void OpenOptionDialog(winMain window, string caption)
 	{
 		MenuItem item = window.GetLogicalDescendants().OfType<MenuItem>().First(m => (m.Header as string) == caption + "...");
 		item.RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));

@@ -1,0 +1,84 @@
+using System.Linq;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
+using AvaloniaMVVM.ViewModels;
+using Xunit;
+
+namespace Dorbevo.Tests.Gui;
+
+// The Conversion Options dialogs of the string replacements and the converter messages, and closing
+// the main window during a conversion.
+public class ReplacementDialogTests
+{
+	[AvaloniaFact]
+	public void StringReplacementAddedIsStoredOnOkAndADeleteIsDroppedOnCancel()
+	{
+		winMain window = GuiTestApp.OpenMainWindow();
+
+		OptionDialogTests.OpenOptionDialog(window, "Custom String Replacements");
+		winCustomStringReplacements dialog = GuiTestApp.Open<winCustomStringReplacements>();
+		GuiTestApp.Find<TextBox>(dialog, "txtFind").Text = "foo";
+		GuiTestApp.Find<TextBox>(dialog, "txtReplace").Text = "bar";
+		GuiTestApp.Find<CheckBox>(dialog, "chkPostConversion").IsChecked = true;
+		GuiTestApp.Click(dialog, "cmdAdd");
+		GuiTestApp.Click(dialog, "cmdOK");
+
+		FindReplaceOption stored = Assert.Single(JavaToCPlusLogic.DorbevoOptions.StringReplacements);
+		Assert.Equal(("foo", "bar", true), (stored._find, stored._replace, stored._postConversion));
+
+		OptionDialogTests.OpenOptionDialog(window, "Custom String Replacements");
+		dialog = GuiTestApp.Open<winCustomStringReplacements>();
+		DataGrid grid = GuiTestApp.Find<DataGrid>(dialog, "grdStringReplacements");
+		Assert.Contains("foo", grid.GetVisualDescendants().OfType<TextBlock>().Select(t => t.Text));
+		grid.SelectedIndex = 0;
+		GuiTestApp.Click(dialog, "cmdDelete");
+		Assert.Empty(grid.ItemsSource.Cast<object>());
+		GuiTestApp.Click(dialog, "cmdCancel");
+
+		Assert.Equal("foo", Assert.Single(JavaToCPlusLogic.DorbevoOptions.StringReplacements)._find);
+	}
+
+	[AvaloniaFact]
+	public void MessageTurnedOffIsStoredOnOkAndTurnedBackOnlyWithOk()
+	{
+		winMain window = GuiTestApp.OpenMainWindow();
+
+		OptionDialogTests.OpenOptionDialog(window, "Converter Messages");
+		winMessageActivation dialog = GuiTestApp.Open<winMessageActivation>();
+		CheckBox first = GuiTestApp.Find<ListBox>(dialog, "lstMessages").GetVisualDescendants().OfType<CheckBox>().First();
+		var message = (SingleMessage)first.DataContext;
+		Assert.True(first.IsChecked);
+		first.IsChecked = false;
+		GuiTestApp.Click(dialog, "cmdOK");
+
+		Assert.False(ConverterCommentMessages.MessagesSelectedList(message._messageEnum));
+
+		OptionDialogTests.OpenOptionDialog(window, "Converter Messages");
+		dialog = GuiTestApp.Open<winMessageActivation>();
+		first = GuiTestApp.Find<ListBox>(dialog, "lstMessages").GetVisualDescendants().OfType<CheckBox>().First();
+		Assert.False(first.IsChecked);
+		first.IsChecked = true;
+		GuiTestApp.Click(dialog, "cmdCancel");
+
+		Assert.False(ConverterCommentMessages.MessagesSelectedList(message._messageEnum));
+	}
+
+	[AvaloniaFact]
+	public void ClosingTheMainWindowDuringAConversionCancelsIt()
+	{
+		winMain window = GuiTestApp.OpenMainWindow();
+		AppState.IsSlowOperation = true;
+		try
+		{
+			window.Close();
+			GuiTestApp.Settle();
+			Assert.True(AppCore.CancellationRequested);
+		}
+		finally
+		{
+			AppState.IsSlowOperation = false;
+			AppCore.Initialize();
+		}
+	}
+}
