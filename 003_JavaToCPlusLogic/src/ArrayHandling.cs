@@ -358,7 +358,7 @@ internal static class ArrayHandling
                     else if (brackets.Length > 0)
                     {
                         if (Options.CPlusOptions.UseVectorsForArrays)
-                            line = line + ArrayLogic.VectorTypeName(typeName, brackets, generics, pointerSuffix);
+                            line = line + _g643.ArrayTypeName(typeName, brackets, generics, pointerSuffix);
                         else
                         {
                             convertedToPointer = true;
@@ -577,7 +577,7 @@ internal static class ArrayHandling
                         if (Options.CPlusOptions.UseVectorsForArrays)
                         {
                             line = StringHelper.ReplaceWord(line, Keywords.Final, Keywords.Const);
-                            line = line + ArrayLogic.VectorTypeName(typeName, brackets, generics, pointerSuffix);
+                            line = line + _g643.ArrayTypeName(typeName, brackets, generics, pointerSuffix);
                         }
                         else
                         {

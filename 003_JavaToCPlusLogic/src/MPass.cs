@@ -593,6 +593,7 @@ public static class MainPass
 			NamespaceTracker.Reset();
 			NamespaceTracker.Initialize();
 			NamespaceTracker.Attach(l.Output, 0);
+			Preamble.Clear();
 		}
 
 		bool debugTimes = Timing.TimeSubmodules;

@@ -495,6 +495,7 @@ public static class _g1033
                                 _g643.SpaceAroundAsterisks(ref line);
 
                                 OtherReplacements.ReplaceThisKeywords(ref line);
+                                OtherReplacements.ReplaceSuperKeywords(ref line);
                                 StringHelper.NormalizeSpaces(ref line);
 
                                 // A step above can turn the line into the ignore marker; such

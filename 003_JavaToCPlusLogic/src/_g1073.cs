@@ -8,41 +8,33 @@ internal static class _g1073
 	/// Rewrites the brace initializer that opens at openBraceIndex and closes at closeBraceIndex.
 	/// C++ takes no array creation inside a brace list, so an element written as "new int[] {1, 2}"
 	/// becomes "{1, 2}". For an array of rank 2 or more the nested lists of each level are rewritten
-	/// the same way. Text outside the braces and the spacing of untouched elements are kept;
-	/// closeBraceIndex is moved to the closing brace of the rewritten list.
+	/// the same way. The elements are written with ", " between them ("{1,2}" gives "{1, 2}"); text
+	/// outside the braces is kept; closeBraceIndex is moved to the closing brace of the rewritten list.
 	/// </summary>
 	public static void Copyright_LorriVik_g1086(ref string text, string elementType, string genericArguments, CollectionKind kind, int rank, int openBraceIndex, ref int closeBraceIndex)
 	{
 		string contents = text.Substring(openBraceIndex + 1, closeBraceIndex - openBraceIndex - 1);
-		List<(int Start, int End)> elements = SplitElements(contents);
-
-		// From the last element back, so the earlier spans stay valid.
-		for (int i = elements.Count - 1; i > -1; i--)
+		List<string> converted = new List<string>();
+		foreach ((int Start, int End) span in SplitElements(contents))
 		{
-			string element = contents.Substring(elements[i].Start, elements[i].End - elements[i].Start);
-			string converted = element.Trim();
-			if (converted.StartsWith("new ", System.StringComparison.Ordinal))
+			string element = contents.Substring(span.Start, span.End - span.Start).Trim();
+			if (element.StartsWith("new ", System.StringComparison.Ordinal))
 			{
-				int brace = converted.IndexOf('{');
-				int bracket = converted.IndexOf('[');
+				int brace = element.IndexOf('{');
+				int bracket = element.IndexOf('[');
 				if (brace > -1 && bracket > -1 && bracket < brace)
-					converted = converted.Substring(brace);
+					element = element.Substring(brace);
 			}
 
-			if (rank > 1 && converted.StartsWith('{') && converted.EndsWith('}'))
+			if (rank > 1 && element.StartsWith('{') && element.EndsWith('}'))
 			{
-				int innerClose = converted.Length - 1;
-				Copyright_LorriVik_g1086(ref converted, elementType, genericArguments, kind, rank - 1, 0, ref innerClose);
+				int innerClose = element.Length - 1;
+				Copyright_LorriVik_g1086(ref element, elementType, genericArguments, kind, rank - 1, 0, ref innerClose);
 			}
-
-			if (converted != element.Trim())
-			{
-				int leading = element.Length - element.TrimStart().Length;
-				int trailing = element.Length - element.TrimEnd().Length;
-				contents = contents.Substring(0, elements[i].Start + leading) + converted + contents.Substring(elements[i].End - trailing);
-			}
+			converted.Add(element);
 		}
 
+		contents = string.Join(", ", converted).TrimEnd();
 		text = text.Substring(0, openBraceIndex + 1) + contents + text.Substring(closeBraceIndex);
 		closeBraceIndex = openBraceIndex + 1 + contents.Length;
 	}

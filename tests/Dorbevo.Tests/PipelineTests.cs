@@ -23,7 +23,7 @@ public class PipelineTests
 		string header = logic.convertedHeaderCode;
 		Assert.Contains("#pragma once", header);
 		Assert.Contains("class Counter", header);
-		Assert.Contains("int count;", header);
+		Assert.Contains("int count = 0;", header);
 		Assert.Contains("std::wstring name = L\"counter\";", header);
 		Assert.Matches(@"\n\s*Counter\(int start\);", header);
 		Assert.Contains("int next();", header);
@@ -59,8 +59,8 @@ public class PipelineTests
 		OutputStructure.HeaderFilesOnly = true;
 		try
 		{
-			string converted = (await ConversionEngine._ConvertString("import java.util.*;\npublic class Names {\n    private ArrayList<String> names = new ArrayList<String>();\n}\n", "Names.java", false)).ConvertedCode;
-			Assert.Contains("std::vector<std::shared_ptr<std::wstring>> names", converted);
+			string converted = (await ConversionEngine._ConvertString("import java.util.*;\npublic class Names {\n    private ArrayList<Exception> names = new ArrayList<Exception>();\n}\n", "Names.java", false)).ConvertedCode;
+			Assert.Contains("std::vector<std::shared_ptr<std::runtime_error>> names", converted);
 		}
 		finally
 		{

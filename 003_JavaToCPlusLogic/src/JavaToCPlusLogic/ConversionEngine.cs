@@ -47,8 +47,10 @@ namespace JavaToCPlusLogic
 			return Task.Run(() =>
 			{
 				ConvertText(code, fileName, OutputStructure.HeaderAndCPPFiles, isProjectConversion, out string header, out string source);
-				// A text with no code gives no code, though the .cpp text would hold its #include.
-				string converted = header.Trim().Length == 0 ? "" : source.Length > 0 ? "// .h file code:\r\n\r\n" + header.TrimEnd() + "\r\n\r\n// .cpp file code:\r\n\r\n" + source : header;
+				// A text with no code gives no code, though the .cpp text would hold its #include; a .cpp
+				// text that holds only its #include lines is left out, and the header stands alone.
+				bool sourceHasCode = source.Split('\n').Any(l => l.Trim().Length > 0 && !l.TrimStart().StartsWith("#include", StringComparison.Ordinal));
+				string converted = header.Trim().Length == 0 ? "" : sourceHasCode ? "// .h file code:\r\n\r\n" + header.TrimEnd() + "\r\n\r\n// .cpp file code:\r\n\r\n" + source : header;
 				return new ConversionResult { ConvertedCode = converted };
 			});
 		}

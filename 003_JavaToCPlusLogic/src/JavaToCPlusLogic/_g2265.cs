@@ -778,6 +778,7 @@ namespace JavaToCPlusLogic
 					}
 					else
 					{
+						_g643.ConvertArrays(ref line, lines, lineIndex);
 						if (Options.CPlusOptions.UseSmartPointers)
 						{
 							_g643.ConvertPointersToSharedPointers(ref line, this._g2284);
@@ -790,6 +791,10 @@ namespace JavaToCPlusLogic
 						this._g2284.AddIncludesFor(line);
 						bool isTypeHeader = lineType == _g1087.ClassHeader || lineType == _g1087.InterfaceHeader;
 						_g643.ProcessAccessModifier(ref line, _g1090.IsInterfaceType(lineType), isTypeHeader, false, false, false, this._g2282, ref this.currentAccessModifier);
+						if (isTypeHeader)
+						{
+							_g643.MakeBaseClassesPublic(ref line);
+						}
 					}
 				}
 
@@ -3680,7 +3685,7 @@ namespace JavaToCPlusLogic
 					}
 					else
 					{
-						string arrayType = ArrayLogic.VectorTypeName(typeName, brackets, generics, pointerKind);
+						string arrayType = _g643.ArrayTypeName(typeName, brackets, generics, pointerKind);
 						if (dimensions > 1)
 						{
 							int lastClose = brackets.LastIndexOf(']');

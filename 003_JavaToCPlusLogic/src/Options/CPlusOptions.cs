@@ -136,11 +136,12 @@ public static class CPlusOptions
 
 	private const string IncludeReferencedTypesKey = "include_referenced_types";
 	/// <summary>
-	/// Adds include lines for the types a file refers to.
+	/// Adds include lines for the types a file refers to that the converted code does not define
+	/// (off by default, as the option dialog's help says).
 	/// </summary>
 	public static bool IncludeReferencedTypes
 	{
-		get => DorbevoOptions.GetOption(IncludeReferencedTypesKey, true);
+		get => DorbevoOptions.GetOption(IncludeReferencedTypesKey, false);
 		set => DorbevoOptions.SetOption(IncludeReferencedTypesKey, value);
 	}
 

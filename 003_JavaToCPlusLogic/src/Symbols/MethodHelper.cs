@@ -265,7 +265,8 @@ internal static class MethodHelper
             }
         }
 
-        if (!hasBlock && ExpressionHelper.IsJavaVariableDeclaration(trimmed))
+        // A field is read after its modifiers, with the spaces inside its type arguments closed up.
+        if (!hasBlock && ExpressionHelper.IsJavaVariableDeclaration(System.Text.RegularExpressions.Regex.Replace(rest, @"(?<=<[^;=]*)\s+(?=[^;=]*>)", "")))
             return StatementCategory.FieldDeclaration;
         return StatementCategory.MethodLogic;
     }
@@ -610,7 +611,8 @@ internal static class MethodHelper
     /// <summary>
     /// For an import of a type the user maps to another type: records the renames of its simple and
     /// qualified names, which later lines get through ApplyTypeRenames, and sets isMapped so the
-    /// import itself is dropped.
+    /// import itself is dropped. An import of a Java library type the converter maps, or one the
+    /// options ignore, is dropped too.
     /// </summary>
     public static void _g1133(string line, Dictionary<string, string> typeRenames, Dictionary<string, string> qualifiedTypeRenames, out bool isMapped)
     {
@@ -621,7 +623,10 @@ internal static class MethodHelper
 
         string replacement = CustomReplacementHelper.GetReplacementType(qualifiedName);
         if (replacement.Length == 0)
+        {
+            isMapped = JavaToCPlusLogic.ConvertMainlyMethodBodyMisc.HardCodedSolutions.GetConvertedTypeName(qualifiedName).Length > 0 || Options.ConversionOptions.IsIgnoredImport(line);
             return;
+        }
 
         typeRenames[ExpressionHelper.GetSimpleTypeName(qualifiedName)] = replacement;
         qualifiedTypeRenames[qualifiedName] = replacement;

@@ -51,6 +51,7 @@ internal sealed class TypeLookup
             case "Long":
             case "long long":
             case "int64_t":
+            case "DorbevoCoreTempLong":
                 return PrimitiveType.Long;
             case "short":
             case "Short":
@@ -60,6 +61,7 @@ internal sealed class TypeLookup
             case "Byte":
             case "signed char":
             case "int8_t":
+            case "DorbevoCoreTempSignedChar":
                 return PrimitiveType.SByte;
             case "unsigned char":
             case "uint8_t":

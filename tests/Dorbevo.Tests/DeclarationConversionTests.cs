@@ -1,0 +1,108 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using JavaToCPlusLogic;
+using Xunit;
+
+namespace Dorbevo.Tests;
+
+// Declarations and types through the conversion as the snippet tab and a folder run call it.
+public class DeclarationConversionTests
+{
+	// The header-only conversion of the Java text holds each of the present texts and none of the absent ones.
+	private static async Task AssertHeader(string java, string[] present, string[] absent)
+	{
+		DorbevoOptions.ClearOptions();
+		OutputStructure.HeaderFilesOnly = true;
+		try
+		{
+			string converted = (await ConversionEngine._ConvertString(java, "", false)).ConvertedCode;
+			foreach (string text in present)
+				Assert.Contains(text, converted);
+			foreach (string text in absent)
+				Assert.DoesNotContain(text, converted);
+		}
+		finally
+		{
+			OutputStructure.HeaderFilesOnly = false;
+		}
+	}
+
+	[Fact]
+	public async Task FieldsWithModifiersGoThroughTheFieldConverter()
+	{
+		await AssertHeader("import java.util.List;\nimport java.util.Map;\npublic class Zoo {\n    public static final double PI = 3.14159;\n    private Dog buddy;\n    private static int counter;\n    private long total = 5L;\n    private byte b;\n    private Map<String, List<Integer>> index;\n}\n",
+			new[] { "static constexpr double PI = 3.14159;", "std::shared_ptr<Dog> buddy;", "static inline int counter = 0;", "long long total = 5L;", "signed char b = 0;", "std::unordered_map<std::wstring, std::vector<int>> index;" },
+			new[] { "final", "shared_ptr<long long>" });
+	}
+
+	[Fact]
+	public async Task ArraysBecomeVectors()
+	{
+		await AssertHeader("public class Arrays1 {\n    private int[] slots = new int[10];\n    private String[] names;\n    public int sum(int[] values, int n) {\n        int[] local = new int[n];\n        short[] pair = {1,2};\n        return n;\n    }\n    public String[][] table() { return null; }\n}\n",
+			new[] { "std::vector<int> slots = std::vector<int>(10);", "std::vector<std::wstring> names;", "std::vector<short> pair = {1, 2};", "sum(std::vector<int>& values, int n)", "std::vector<int> local = std::vector<int>(n);", "std::vector<std::vector<std::wstring>> table()" },
+			new[] { "array<", "[]" });
+	}
+
+	[Fact]
+	public async Task BasesArePublicAndSuperCallsBecomeInitializers()
+	{
+		DorbevoOptions.ClearOptions();
+		OutputStructure.HeaderFilesOnly = false;
+		string converted = (await ConversionEngine._ConvertString("public class Puppy extends Dog implements Cloneable, Runnable {\n    public Puppy(String name) {\n        super(name, 4);\n    }\n    public String sound() { String s = \"yip \" + super.sound(); return s; }\n}\n", "", false)).ConvertedCode;
+		Assert.Contains("class Puppy : public Dog, public Cloneable, public Runnable", converted);
+		Assert.Contains("Puppy::Puppy(const std::wstring& name) : Dog(name, 4)", converted);
+		Assert.Contains("L\"yip \" + Dog::sound();", converted);
+		Assert.DoesNotContain("super", converted);
+	}
+
+	[Fact]
+	public async Task FolderRunKeepsEachFilesIncludesAndDropsMappedImports()
+	{
+		string root = Directory.CreateTempSubdirectory("dorbevo").FullName;
+		string source = Path.Combine(root, "src"), target = Path.Combine(root, "out");
+		Directory.CreateDirectory(source);
+		File.WriteAllText(Path.Combine(source, "Animal.java"), "package zoo;\nimport java.util.List;\nimport java.util.ArrayList;\npublic abstract class Animal implements Comparable<Animal> {\n    private List<String> names = new ArrayList<String>();\n    public int compareTo(Animal other) { return 0; }\n}\n");
+		File.WriteAllText(Path.Combine(source, "Plain.java"), "package zoo;\npublic class Plain {\n    private int x;\n    public int get() { return x; }\n}\n");
+		DorbevoOptions.ClearOptions();
+		Options.CPlusOptions.IncludeReferencedTypes = true;
+		try
+		{
+			Assert.True(await FolderConverter.Convert(source, target, true, false));
+		}
+		finally
+		{
+			DorbevoOptions.ClearOptions();
+		}
+
+		string animalHeader = File.ReadAllText(Path.Combine(target, "Animal.h"));
+		Assert.Contains("#include \"Comparable.h\"", animalHeader);
+		Assert.Contains("public Comparable<std::shared_ptr<Animal>>", animalHeader);
+		Assert.DoesNotContain("Comparable.h", File.ReadAllText(Path.Combine(target, "Plain.h")));
+		Assert.DoesNotContain("java::util", File.ReadAllText(Path.Combine(target, "Animal.cpp")));
+		Assert.DoesNotContain("java::util", animalHeader);
+	}
+
+	// The samples of the snippet tab's Samples menu that convert to their expected text.
+	[Theory]
+	[InlineData(Sample.Inheritance, false)]
+	[InlineData(Sample.Inheritance, true)]
+	[InlineData(Sample.GenericClasses, false)]
+	[InlineData(Sample.GenericClasses, true)]
+	public async Task SampleConvertsToItsExpectedText(Sample sample, bool headerFilesOnly)
+	{
+		DorbevoOptions.ClearOptions();
+		OutputStructure.HeaderFilesOnly = headerFilesOnly;
+		try
+		{
+			Samples.GetSourceAndTarget(sample, out string source, out string expected, headerFilesOnly);
+			string converted = (await ConversionEngine._ConvertString(source, "", false)).ConvertedCode;
+			string[] Lines(string text) => text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n').Select(l => l.TrimEnd()).ToArray();
+			Assert.Equal(Lines(expected), Lines(converted));
+		}
+		finally
+		{
+			OutputStructure.HeaderFilesOnly = false;
+		}
+	}
+}
