@@ -596,6 +596,7 @@ public static class MainPass
 			NamespaceTracker.Initialize();
 			JavaToCPlusTranslator.JavaConversion.ClearUsingSection();
 			NamespaceTracker.Attach(l.Output, 0);
+			Preamble.Clear();
 		}
 
 		bool debugTimes = Timing.TimeSubmodules;

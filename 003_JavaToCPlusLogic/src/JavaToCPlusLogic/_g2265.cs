@@ -779,6 +779,7 @@ namespace JavaToCPlusLogic
 					}
 					else
 					{
+						_g643.ConvertArrays(ref line, lines, lineIndex);
 						if (Options.CPlusOptions.UseSmartPointers)
 						{
 							_g643.ConvertPointersToSharedPointers(ref line, this._g2284);
@@ -791,6 +792,10 @@ namespace JavaToCPlusLogic
 						this._g2284.AddIncludesFor(line);
 						bool isTypeHeader = lineType == _g1087.ClassHeader || lineType == _g1087.InterfaceHeader;
 						_g643.ProcessAccessModifier(ref line, _g1090.IsInterfaceType(lineType), isTypeHeader, false, false, false, this._g2282, ref this.currentAccessModifier);
+						if (isTypeHeader)
+						{
+							_g643.MakeBaseClassesPublic(ref line);
+						}
 					}
 				}
 
@@ -3681,7 +3686,7 @@ namespace JavaToCPlusLogic
 					}
 					else
 					{
-						string arrayType = ArrayLogic.VectorTypeName(typeName, brackets, generics, pointerKind);
+						string arrayType = _g643.ArrayTypeName(typeName, brackets, generics, pointerKind);
 						if (dimensions > 1)
 						{
 							int lastClose = brackets.LastIndexOf(']');

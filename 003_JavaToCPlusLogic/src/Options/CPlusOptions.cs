@@ -136,7 +136,8 @@ public static class CPlusOptions
 
 	private const string IncludeReferencedTypesKey = "include_referenced_types";
 	/// <summary>
-	/// Adds include lines for the types a file refers to.
+	/// Adds include lines for the types a file refers to that the converted code does not define
+	/// (off by default, as the option dialog's help says).
 	/// </summary>
 	public static bool IncludeReferencedTypes
 	{
