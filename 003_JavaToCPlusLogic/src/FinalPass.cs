@@ -266,6 +266,7 @@ public static class FinalPass
                                     ConversionHelpers.ConvertAccessModifiers(ref conditionalStatement);
                                 }
                                 CastConversion.ConvertCasts(ref conditionalStatement);
+                                JavaConversion.MakeBaseClassesPublic(ref conditionalStatement);
                                 JavaConversion.ConvertObjectPointers(ref conditionalStatement);
                                 JavaConversion.RemoveVirtualFromOverrides(ref conditionalStatement);
                                 JavaConversion.RemoveRedundantContainerConstruction(ref conditionalStatement);

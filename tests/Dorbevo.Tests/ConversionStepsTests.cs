@@ -8,7 +8,7 @@ namespace Dorbevo.Tests;
 public class ConversionStepsTests
 {
 	[Theory]
-	[InlineData("class Sample {\n    class Inner extends Sample {\n        void f() { }\n    }\n}\n", "\tclass Inner;\n", "class Sample::Inner : Sample")]
+	[InlineData("class Sample {\n    class Inner extends Sample {\n        void f() { }\n    }\n}\n", "\tclass Inner;\n", "class Sample::Inner : public Sample")]
 	[InlineData("class A {\n    void f() { float x = 1F; double y = 2D; }\n}\n", "float x = 1.0F;", "double y = 2.0D;")]
 	[InlineData("class A {\n    void f() { }\n}\nclass B extends A {\n    @Override\n    void f() { }\n}\n", "\tvoid f() override", "\tvirtual void f()")]
 	[InlineData("class C {\n    void f() {\n        java.util.ArrayList<Integer> l = new java.util.ArrayList<Integer>();\n        java.util.HashMap<Integer, Integer> m = new java.util.HashMap<Integer, Integer>();\n    }\n}\n", "std::vector<int> l;", "std::unordered_map<int, int> m;")]

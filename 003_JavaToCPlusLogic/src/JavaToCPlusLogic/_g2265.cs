@@ -792,10 +792,6 @@ namespace JavaToCPlusLogic
 						this._g2284.AddIncludesFor(line);
 						bool isTypeHeader = lineType == _g1087.ClassHeader || lineType == _g1087.InterfaceHeader;
 						_g643.ProcessAccessModifier(ref line, _g1090.IsInterfaceType(lineType), isTypeHeader, false, false, false, this._g2282, ref this.currentAccessModifier);
-						if (isTypeHeader)
-						{
-							_g643.MakeBaseClassesPublic(ref line);
-						}
 					}
 				}
 
