@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
+using JavaToCPlus;
 using JavaToCPlusLogic;
+using JavaToCPlusTranslator;
 using JavaToCS.Code.Statements;
 using LorriVik;
 
@@ -20,11 +22,12 @@ public enum Copyright_LorriVik_g0
 
 /// <summary>
 /// The analysis pass: it reads the cleaned code of a file and fills the tables that the main pass
-/// reads; the code itself is left as it is. Library types and members are the ones the project does
-/// not declare, so the first mode registers every type the file declares; the exception classes the
-/// project declares are then found through the same table. Exception handling, iteration and
-/// selection statements are converted line by line by the main pass, so their modes have nothing to
-/// gather ahead of it.
+/// reads; the code itself is left as it is. A folder conversion runs each mode over every file before
+/// the next mode, so the first mode registers every type the project declares (library types are the
+/// ones it does not declare), with its header, nested types, type parameters and method signatures;
+/// the second mode, with all types known, declares the fields, methods, constructors and enum values
+/// of each type. Exception handling, iteration and selection statements are converted line by line by
+/// the main pass, so the other modes have nothing to gather ahead of it.
 /// </summary>
 public static class Copyright_LorriVik_g1
 {
@@ -33,49 +36,160 @@ public static class Copyright_LorriVik_g1
 	public static void Copyright_LorriVik_g2(string code, Copyright_LorriVik_g0 mode, bool isSnippet, string outputFileName, string relativeOutputFolder)
 	{
 		if (mode == Copyright_LorriVik_g0.CommentWarningsForLibraryTypesAndMembersFolder)
-			RegisterDeclaredTypes(code);
+			Walk(code, (line, name, kind, typeParameters, isStatic) => RegisterType(line, name, kind, typeParameters, isStatic, outputFileName, relativeOutputFolder), RegisterSignature);
+		else if (mode == Copyright_LorriVik_g0.ConvertExceptionHandlingFolder)
+			Walk(code, null, DeclareMember);
 	}
 
-	private static void RegisterDeclaredTypes(string code)
+	/// <summary>
+	/// Walks the types of the file with EnclosingTypes set as the main pass sets it: onType gets each
+	/// type header once its type is entered, onMember each line directly inside a type body.
+	/// </summary>
+	private static void Walk(string code, System.Action<string, string, TypeKind, List<string>, bool> onType, System.Action<List<string>, int, TypeKind> onMember)
 	{
-		string packageName = "";
 		var braces = new BraceDepthCounter();
-		// The enclosing types, each with the brace depth of its body.
-		var enclosingTypes = new Stack<(string Name, int Depth)>();
-		string pendingType = null;
-		foreach (string line in StringHelper.SplitLines(code))
+		// The brace depth of each entered type's body; a type is entered at its header, before its
+		// body opens.
+		var bodyDepths = new Stack<int>();
+		bool pendingType = false;
+		// A namespace left by the file converted before is not this file's.
+		while (EnclosingTypes.Instance.NamespaceDepth > 0)
+			EnclosingTypes.Instance.PopNamespace();
+		List<string> lines = StringHelper.SplitLines(code);
+		for (int index = 0; index < lines.Count; index++)
 		{
-			string text = line;
+			string text = lines[index];
 			CommentHelper.Remove(ref text, out _);
 			text = text.Trim();
 			if (text.StartsWith("package "))
-				packageName = text.Substring("package ".Length).TrimEnd(';').Trim();
+				EnclosingTypes.Instance.SetNamespace(text.Substring("package ".Length).TrimEnd(';').Trim());
 			Match match = TypeDeclaration.Match(text);
 			if (match.Success)
 			{
-				string outer = enclosingTypes.Count > 0 ? enclosingTypes.Peek().Name : packageName;
 				string name = match.Groups["name"].Value;
-				string qualifiedName = outer.Length > 0 ? outer + "." + name : name;
 				var typeParameters = new List<string>();
 				if (match.Groups["parameters"].Success)
 					foreach (string parameter in StringHelper.Split(match.Groups["parameters"].Value, ',', true))
 						typeParameters.Add(parameter.Split(' ')[0]);
 				TypeKind kind = match.Groups[3].Value switch { "interface" or "@interface" => TypeKind.InterfaceType, "enum" => TypeKind.EnumType, "record" => TypeKind.RecordType, _ => TypeKind.ClassType };
 				bool isStatic = StringSearch.IndexOfWord(text, "static", 0, true) > -1;
-				// The last argument asks for the type's single method, which makes an interface a functional
-				// one; the members are only known to the main pass, so none is asked for here.
-				ElvaLin_g2456._g2420.AddDataType(name, new MiscellaneousStatements(qualifiedName, qualifiedName, kind, typeParameters, isStatic, false));
-				pendingType = qualifiedName;
+				EnclosingTypes.Instance.EnterType(name, typeParameters, null, kind, "", false, isStatic, false, System.Array.Empty<string>());
+				pendingType = true;
+				onType?.Invoke(text, name, kind, typeParameters, isStatic);
+			}
+			else if (!pendingType && bodyDepths.Count > 0 && braces.Depth == bodyDepths.Peek() && text.Length > 1)
+			{
+				onMember(lines, index, EnclosingTypes.Instance.CurrentClassKind);
 			}
 			int depthBefore = braces.Depth;
 			braces.ProcessLine(text, out _);
-			if (pendingType != null && braces.Depth > depthBefore)
+			if (pendingType && braces.Depth > depthBefore)
 			{
-				enclosingTypes.Push((pendingType, depthBefore + 1));
-				pendingType = null;
+				bodyDepths.Push(depthBefore + 1);
+				pendingType = false;
 			}
-			while (enclosingTypes.Count > 0 && braces.Depth < enclosingTypes.Peek().Depth)
-				enclosingTypes.Pop();
+			else if (pendingType && text.IndexOf('}') > -1)
+			{
+				// A type whose body opens and closes on its header line.
+				EnclosingTypes.Instance.PopClass();
+				pendingType = false;
+			}
+			while (bodyDepths.Count > 0 && braces.Depth < bodyDepths.Peek())
+			{
+				bodyDepths.Pop();
+				EnclosingTypes.Instance.PopClass();
+			}
 		}
+		while (bodyDepths.Count > 0)
+		{
+			bodyDepths.Pop();
+			EnclosingTypes.Instance.PopClass();
+		}
+		EnclosingTypes.Instance.PopNamespace();
+	}
+
+	/// <summary>
+	/// Registers a declared type: in the type table (an inner class, nested and not static, is told
+	/// from the others there), its header for the includes of a folder run, its package, its type
+	/// parameters, its base types for the signature checks, and a nested type for qualification.
+	/// </summary>
+	private static void RegisterType(string line, string name, TypeKind kind, List<string> typeParameters, bool isStatic, string outputFileName, string relativeOutputFolder)
+	{
+		string qualifiedName = EnclosingTypes.Instance.QualifiedClassName;
+		string packageName = EnclosingTypes.Instance.Namespace;
+		string outerPath = EnclosingTypes.Instance.OuterClassPath;
+		// The last argument asks for the type's single method, which makes an interface a functional
+		// one; none is asked for here.
+		ElvaLin_g2456._g2420.AddDataType(name, new MiscellaneousStatements(qualifiedName, qualifiedName, kind, typeParameters, isStatic || kind == TypeKind.RecordType, false));
+		ElvaLin_g2456._g2420._g2469(line, name, qualifiedName, typeParameters.Count);
+		foreach (string typeParameter in typeParameters)
+			JavaConversion.AddClassGenericParameter(typeParameter);
+		if (outputFileName.Length > 0)
+			TypeMaps.All.Add(new TypeHeaderInfo(name, System.IO.Path.GetFileNameWithoutExtension(outputFileName) + Options.CPlusOptions.HeaderFileExtension, relativeOutputFolder, packageName, outerPath, outerPath.Length > 0, typeParameters.Count > 0 ? typeParameters : null));
+		if (outerPath.Length > 0)
+			JavaConversion.AddNestedType(EnclosingTypes.Instance.QualifiedOuterClassName, name, line, "", "", isStatic, typeParameters);
+		else
+			ImportManager.RegisterPackageType(packageName, name);
+	}
+
+	/// <summary>
+	/// Records the signature of each method, so that a method of a derived type, in any file, finds
+	/// the one it overrides.
+	/// </summary>
+	private static void RegisterSignature(List<string> lines, int index, TypeKind kind)
+	{
+		if (GetMemberLine(lines, index, out string line, out _) == StatementCategory.StandardMethodHeader)
+			ElvaLin_g2456._g2420._g2470(line, EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
+	}
+
+	/// <summary>
+	/// Declares a member of the current type as the main pass will meet it: a field (on a copy of
+	/// the line), a method with its renames, a constructor, or an enum value.
+	/// </summary>
+	private static void DeclareMember(List<string> lines, int index, TypeKind kind)
+	{
+		StatementCategory lineType = GetMemberLine(lines, index, out string line, out bool isOverride);
+		// The method lookups of the main pass know a method by the line that declares it.
+		ConversionSettings.CurrentStatement = lines[index];
+		string className = EnclosingTypes.Instance.CurrentClassName();
+		if (kind == TypeKind.EnumType && IsEnumValueLine(lines, index))
+			ElvaLin_g2456._g2420.ElvaLin_g2461(IdentifierHelper.GetIdentifierForwards(line, 0), className, EnclosingTypes.Instance.QualifiedClassName);
+		else if (lineType == StatementCategory.FieldDeclaration)
+			ArrayHandling.ConvertFieldDeclaration(ref line, className, true, false, out _);
+		else if (lineType == StatementCategory.StandardMethodHeader)
+		{
+			MethodHelper.ParseParameters(line, out List<string> typeParameters, out _);
+			ElvaLin_g2456._g2420.AddMethod(line, className, false, false, isOverride, false, typeParameters != null);
+		}
+		else if (lineType == StatementCategory.ConstructorMethodHeader)
+			ElvaLin_g2456._g2420._g2465(line, className, StringHelper.IndexOfWord(line, Keywords.Private, 0, true) > -1);
+		ConversionSettings.CurrentStatement = "";
+	}
+
+	private static StatementCategory GetMemberLine(List<string> lines, int index, out string line, out bool isOverride)
+	{
+		line = lines[index].Trim();
+		CommentHelper.Remove(ref line, out _);
+		BlockHelper.ParseMethodHeader(ref line, false, false, out _, out isOverride, out _, out _);
+		isOverride |= index > 0 && lines[index - 1].Trim() == "@Override";
+		return MethodHelper.GetLineType(line, CodeBlockHelper.HasBlock(line, lines, index), EnclosingTypes.Instance.CurrentClassName());
+	}
+
+	/// <summary>
+	/// True for a line of an enum's values: those before the first member, which end at a ';'.
+	/// </summary>
+	private static bool IsEnumValueLine(List<string> lines, int index)
+	{
+		for (int previous = index - 1; previous > -1; previous--)
+		{
+			string text = lines[previous];
+			CommentHelper.Remove(ref text, out _);
+			text = text.Trim();
+			if (text == "{")
+				return TypeDeclaration.IsMatch(lines[previous - 1 < 0 ? 0 : previous - 1]);
+			if (text.EndsWith(';') || text.EndsWith('}'))
+				return false;
+		}
+		return false;
 	}
 }

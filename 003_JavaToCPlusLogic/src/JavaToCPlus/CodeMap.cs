@@ -313,7 +313,12 @@ namespace JavaToCPlus
             return declarations;
         }
 
-        public static void Initialize() => ClearAllReferencedTypesAndLocations();
+        public static void Initialize()
+        {
+            ClearAllReferencedTypesAndLocations();
+            // The analysis pass fills the project's type headers anew for each run.
+            TypeMaps.All.Clear();
+        }
 
         // The names MainPass (MPass.cs) calls these by.
         public static string BuildDeclarations(string currentFolder, HeaderFile headerFile, bool usesMathConstants, bool skipReferencedTypes) => GetHeaderIncludes(currentFolder, headerFile, usesMathConstants, skipReferencedTypes);

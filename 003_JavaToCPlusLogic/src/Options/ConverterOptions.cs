@@ -88,7 +88,7 @@ public static class ConverterOptions
     /// </summary>
     public static bool UseIncludeNames
     {
-        get => DorbevoOptions.GetOption(UseIncludeNamesKey, true);
+        get => DorbevoOptions.GetOption(UseIncludeNamesKey, false);
         set => DorbevoOptions.SetOption(UseIncludeNamesKey, value);
     }
 

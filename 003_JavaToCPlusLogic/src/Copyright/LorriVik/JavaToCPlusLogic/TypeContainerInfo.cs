@@ -259,7 +259,8 @@ internal abstract class TypeContainerInfo : ContainerInfo
     }
 
     /// <summary>
-    /// The simple names of the registered types declared directly inside this one.
+    /// The simple names of the inner types declared directly inside this one: the nested classes that
+    /// are not static (IsNested), whose creation takes an outer instance.
     /// </summary>
     public IReadOnlyList<string> InnerTypeNames
     {
@@ -269,7 +270,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
             string prefix = TypeName + ".";
             foreach (var dataType in ElvaLin_g2456._g2420.AllDataTypes)
             {
-                if (dataType.TypeName.StartsWith(prefix, StringComparison.Ordinal) && dataType.TypeName.IndexOf('.', prefix.Length) == -1)
+                if (dataType.IsNested && dataType.TypeName.StartsWith(prefix, StringComparison.Ordinal) && dataType.TypeName.IndexOf('.', prefix.Length) == -1)
                     names.Add(dataType.TypeName.Substring(prefix.Length));
             }
             return names;

@@ -331,9 +331,9 @@ namespace JavaToCS.Code.TypesAndMembers
 		public string TypeName => this.Type.TypeName;
 
 		/// <summary>
-		/// True for a field whose declaration gives it an initial value.
+		/// True for a field whose declaration gives it an initial value, as its class recorded it.
 		/// </summary>
-		public bool HasInitializer => this.IsField && SymbolTable.Current.InitializedFieldNames.Contains(this.Name);
+		public bool HasInitializer => this.IsField && SymbolTable.Current.FindDataTypeExact(this.ClassFullName) is { } owner && owner.InitializesField(this.Name);
 
 		/// <summary>
 		/// Releases the local at scope exits; null when its usage is not tracked.
