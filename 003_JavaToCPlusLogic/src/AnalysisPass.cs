@@ -120,7 +120,7 @@ public static class Copyright_LorriVik_g1
 		string outerPath = EnclosingTypes.Instance.OuterClassPath;
 		// The last argument asks for the type's single method, which makes an interface a functional
 		// one; none is asked for here.
-		ElvaLin_g2456._g2420.AddDataType(name, new MiscellaneousStatements(qualifiedName, qualifiedName, kind, typeParameters, isStatic || kind == TypeKind.RecordType, false));
+		ElvaLin_g2456._g2420.AddDataType(name, new MiscellaneousStatements(qualifiedName, qualifiedName, kind, typeParameters, isStatic, false));
 		ElvaLin_g2456._g2420._g2469(line, name, qualifiedName, typeParameters.Count);
 		foreach (string typeParameter in typeParameters)
 			JavaConversion.AddClassGenericParameter(typeParameter);
