@@ -38,7 +38,29 @@ public static class Copyright_LorriVik_g1
 		if (mode == Copyright_LorriVik_g0.CommentWarningsForLibraryTypesAndMembersFolder)
 			Walk(code, (line, name, kind, typeParameters, isStatic) => RegisterType(line, name, kind, typeParameters, isStatic, outputFileName, relativeOutputFolder), RegisterSignature);
 		else if (mode == Copyright_LorriVik_g0.ConvertExceptionHandlingFolder)
-			Walk(code, null, DeclareMember);
+		{
+			// The single-type imports of the project's types, by simple name: a header keeps the imports
+			// its declarations use (library types are written under their C++ names).
+			var imports = new Dictionary<string, string>();
+			foreach (Match import in Regex.Matches(code, @"^\s*import\s+(?<name>[\w.]+\.(?<simple>\w+))\s*;", RegexOptions.Multiline))
+				if (ElvaLin_g2456._g2420.IsDataType(import.Groups["name"].Value))
+					imports[import.Groups["simple"].Value] = import.Groups["name"].Value;
+			Walk(code, (line, name, kind, typeParameters, isStatic) => RecordImportedNames(line, imports, outputFileName), (lines, index, kind) =>
+			{
+				DeclareMember(lines, index, kind);
+				RecordImportedNames(lines[index], imports, outputFileName);
+			});
+		}
+	}
+
+	/// <summary>
+	/// Records the imported names a header line uses, the line written with their full names.
+	/// </summary>
+	private static void RecordImportedNames(string line, Dictionary<string, string> imports, string fileName)
+	{
+		foreach (var import in imports)
+			line = StringHelper.ReplaceWord(line, import.Key, import.Value);
+		ElvaLin_g2456._g2420._g2467(line, imports, fileName);
 	}
 
 	/// <summary>

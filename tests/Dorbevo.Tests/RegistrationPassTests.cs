@@ -60,6 +60,9 @@ public class RegistrationPassTests
 		Assert.True(await FolderConverter.Convert(source, target, true, false));
 
 		Assert.Contains("#include \"Shape.h\"", File.ReadAllText(Path.Combine(target, "shapes", "Circle.h")));
-		Assert.Contains("#include \"../Dog.h\"", File.ReadAllText(Path.Combine(target, "zoo", "sub", "Keeper.h")));
+		string keeper = File.ReadAllText(Path.Combine(target, "zoo", "sub", "Keeper.h"));
+		Assert.Contains("#include \"../Dog.h\"", keeper);
+		// The header keeps the import its declarations use.
+		Assert.Contains("using Dog = zoo::Dog;", keeper);
 	}
 }
