@@ -269,7 +269,6 @@ public static class FinalPass
                                 JavaConversion.MakeBaseClassesPublic(ref conditionalStatement);
                                 JavaConversion.ConvertObjectPointers(ref conditionalStatement);
                                 JavaConversion.RemoveVirtualFromOverrides(ref conditionalStatement);
-                                JavaConversion.RemoveRedundantContainerConstruction(ref conditionalStatement);
                                 JavaConversion.FixFloatLiterals(ref conditionalStatement);
                                 JavaConversion.FixDoubleLiterals(ref conditionalStatement);
                                 // Java digit separators become C++ ones: 1_000_000 becomes

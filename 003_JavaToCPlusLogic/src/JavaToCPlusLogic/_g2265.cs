@@ -780,6 +780,11 @@ namespace JavaToCPlusLogic
 					else
 					{
 						_g643.ConvertArrays(ref line, lines, lineIndex);
+						// A field keeps "= std::vector<int>(10)": a member can't be constructed with parentheses.
+						if (lineType == _g1087.MethodLogic)
+						{
+							_g643.RemoveRedundantContainerConstruction(ref line);
+						}
 						if (Options.CPlusOptions.UseSmartPointers)
 						{
 							_g643.ConvertPointersToSharedPointers(ref line, this._g2284);
