@@ -85,6 +85,10 @@ public class DeclarationConversionTests
 
 	// The samples of the snippet tab's Samples menu that convert to their expected text.
 	[Theory]
+	[InlineData(Sample.Arrays, false)]
+	[InlineData(Sample.Arrays, true)]
+	[InlineData(Sample.Interfaces, false)]
+	[InlineData(Sample.Interfaces, true)]
 	[InlineData(Sample.Inheritance, false)]
 	[InlineData(Sample.Inheritance, true)]
 	[InlineData(Sample.GenericClasses, false)]
