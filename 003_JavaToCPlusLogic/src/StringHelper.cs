@@ -482,9 +482,16 @@ public static class StringHelper
 		return Find(text, word, startIndex, int.MaxValue, matchCase, true, true);
 	}
 
+	/// <summary>
+	/// The last match at or before startIndex, outside literals, that starts a word; it may go on
+	/// as a longer word: the lambda pass finds "DorbevoLambdaToken1" by its prefix.
+	/// </summary>
 	public static int LastIndexOfWord(string text, string word, int startIndex = -1, bool matchCase = true)
 	{
-		return Find(text, word, 0, startIndex < 0 ? int.MaxValue : startIndex, matchCase, true, false);
+		int found = LastIndexOfCode(text, word, startIndex, matchCase);
+		while (found > 0 && IsIdentifierChar(word[0]) && IsIdentifierChar(text[found - 1]))
+			found = LastIndexOfCode(text, word, found - 1, matchCase);
+		return found;
 	}
 
 	public static bool ContainsWord(string text, string word)
@@ -859,7 +866,7 @@ public static class StringHelper
 	public static int IndexOfExpression(string text, string expression, int startIndex = 0) => IndexOfWord(text, expression, startIndex);
 	public static int FindIdentifier(string text, string word, int startIndex = 0, bool matchCase = true) => IndexOfWord(text, word, startIndex, matchCase);
 	public static int FindQualifiedIdentifier(string text, string word, int startIndex = 0, bool matchCase = true) => IndexOfWord(text, word, startIndex, matchCase);
-	public static int LastIndexOfWholeWord(string text, string word, int startIndex = -1, bool matchCase = true) => LastIndexOfWord(text, word, startIndex, matchCase);
+	public static int LastIndexOfWholeWord(string text, string word, int startIndex = -1, bool matchCase = true) => Find(text, word, 0, startIndex < 0 ? int.MaxValue : startIndex, matchCase, true, false);
 	public static char NextNonBlank(string text, int index) => NextNonSpaceChar(text, index);
 	public static char NextNonWhitespaceChar(string text, int index) => NextNonSpaceChar(text, index);
 	public static char NextNonWhiteSpaceChar(string text, int index) => NextNonSpaceChar(text, index);

@@ -12,8 +12,9 @@ internal static class CodeParser
 
     /// <summary>
     /// A C-style cast "(Type) operand" whose '(' is at index. castType is the trimmed type text;
-    /// expression is the operand as written, starting at expressionStart right after ')' (leading
-    /// white space included). The operand is a unary expression: a name or literal with its member
+    /// expression is the operand as written, right after ')' (leading white space included);
+    /// expressionStart is the ')', so expressionStart + expression.Length is the operand's last
+    /// character, the inclusive end ConvertCasts replaces up to. The operand is a unary expression: a name or literal with its member
     /// accesses, calls and indexers, a parenthesized expression, a creation or another cast.
     /// </summary>
     public static bool TryParseCast(ref string line, int index, out int expressionStart, out string castType, out string expression)
@@ -50,8 +51,8 @@ internal static class CodeParser
             return false;
 
         castType = type;
-        expressionStart = closeParen + 1;
-        expression = line.Substring(expressionStart, operandEnd - expressionStart);
+        expressionStart = closeParen;
+        expression = line.Substring(closeParen + 1, operandEnd - closeParen - 1);
         return true;
     }
 
@@ -105,7 +106,7 @@ internal static class CodeParser
         {
             string nested = line;
             if (TryParseCast(ref nested, position, out int nestedStart, out _, out string nestedExpression))
-                return nestedStart + nestedExpression.Length;
+                return nestedStart + nestedExpression.Length + 1;
 
             int close = FindClosing(line, position);
             if (close == -1)

@@ -736,6 +736,7 @@ namespace JavaToCPlusLogic
 									IdiomaticNaming.ConvertTypeNames(ref line);
 									ElvaLin_g2456._g2420.RevertTypeRenames(ref line, this._g2280);
 									HardCodedSolutions.ConvertParseAndValueOf(ref line);
+									HardCodedSolutions.ConvertStringClassMethods(ref line);
 
 									if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
 									{
@@ -4169,8 +4170,9 @@ namespace JavaToCPlusLogic
 		public _g2265 Root => this._g350;
 
 		/// <summary>
-		/// With reset, the per-file state starts empty: blocks, enum names, renames, the inner-class
-		/// flag, the indentation and the math-constants flag.
+		/// With reset, the per-file state starts empty: blocks, enum names, renames, the indentation
+		/// and the math-constants flag. The member-body flag _g2278 stays: a lambda body pass runs
+		/// on a copy taken inside a member body, and a new context starts without it.
 		/// </summary>
 		public void Initialize(bool reset)
 		{
@@ -4180,7 +4182,6 @@ namespace JavaToCPlusLogic
 			this._g2279 = new List<string>();
 			this._g2280 = new Dictionary<string, string>();
 			this.Copyright_LorriVik_g2281 = new Dictionary<string, string>();
-			this._g2287(false);
 			this._g2285 = "";
 			this.Copyright_LorriVik_g2286 = false;
 		}

@@ -2589,6 +2589,8 @@ namespace JavaToCPlusTranslator
         /// </summary>
         public static void ConvertIntegerTypes(ref string line)
         {
+            // HardCodedSolutions spells the same placeholders CvtCoreTemp...
+            line = line.Replace("CvtCoreTemp", "DorbevoCoreTemp");
             if (Options.CPlusOptions.UseFixedWidthIntegers)
             {
                 line = StringHelper.ReplaceWord(line, "short", "std::int16_t", true, true);

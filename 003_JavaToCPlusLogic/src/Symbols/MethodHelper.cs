@@ -289,7 +289,9 @@ internal static class MethodHelper
 
     /// <summary>
     /// How a line starts: a brace, or one of the statement keywords that the block handling treats
-    /// apart. In an enum, "}," closes a constant body, not a block.
+    /// apart, written bare ("else", "try", "return;", "break;"); "else if", "return x;", "break
+    /// label;" or "try (...)" are statements the caller converts. In an enum, "}," closes a
+    /// constant body, not a block.
     /// </summary>
     public static LineStartKind GetLineStartKind(string line, bool inEnum)
     {
@@ -298,7 +300,10 @@ internal static class MethodHelper
             return LineStartKind.OpeningBrace;
         if (trimmed.StartsWith('}'))
             return inEnum && trimmed.Substring(1).TrimStart().StartsWith(',') ? LineStartKind.None : LineStartKind.ClosingBrace;
-        switch (IdentifierHelper.GetIdentifierForwards(trimmed, 0))
+        string word = IdentifierHelper.GetIdentifierForwards(trimmed, 0);
+        if (trimmed.Substring(word.Length).Trim().TrimEnd(';').Length > 0)
+            return LineStartKind.None;
+        switch (word)
         {
             case "else":
                 return LineStartKind.Else;
@@ -438,14 +443,13 @@ internal static class MethodHelper
 
     /// <summary>
     /// True when the line at index opens an initializer block: a lone '{' that follows a complete
-    /// statement or member, or (with includeStatic set) "static {".
+    /// statement or member. None opens where the caller says it cannot (noInitializer: inside a
+    /// member body, in an interface or an enum); there a '{' opens a plain block.
     /// </summary>
-    public static bool IsInitializerBlock(List<string> lines, int index, bool includeStatic)
+    public static bool IsInitializerBlock(List<string> lines, int index, bool noInitializer)
     {
         string trimmed = lines[index].Trim();
-        if (includeStatic && (trimmed == "static" || trimmed.StartsWith("static{", System.StringComparison.Ordinal) || trimmed.StartsWith("static {", System.StringComparison.Ordinal)))
-            return true;
-        if (!trimmed.StartsWith('{'))
+        if (noInitializer || !trimmed.StartsWith('{'))
             return false;
         for (int previous = index - 1; previous > -1; previous--)
         {

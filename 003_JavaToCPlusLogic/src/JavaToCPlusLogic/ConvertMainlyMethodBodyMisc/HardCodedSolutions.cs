@@ -1292,6 +1292,7 @@ internal static class HardCodedSolutions
     /// </summary>
     public static void ConvertStringInstanceMethods(ref string mStr, string variableName, ref int startIndex, ref int endIndex, bool skipIdentityComparisons = false)
     {
+        JavaConversion.ConvertStringConcatenationOperands(ref mStr, variableName, ref startIndex, ref endIndex);
         CommonConversions.ConvertStringLength(ref mStr, variableName, ref startIndex, ref endIndex);
         // A variable at the end of the line has no call after it.
         if (endIndex >= mStr.Length)

@@ -24,7 +24,8 @@ internal static class IdentifierUtil
         return line[i] == '>' && line[i - 1] == '-' && i > 1;
     }
 
-    public static string GetIdentifierEndingAt(string line, int index) => IdentifierHelper.GetIdentifierBackwards(line, index);
+    // With its "::" qualifiers: ConvertParseAndValueOf compares it with "std::wstring".
+    public static string GetIdentifierEndingAt(string line, int index) => IdentifierHelper.IdentifierBefore(line, index);
 
     public static string GetDeclaredVariableName(string declaration, int index) => IdentifierHelper.GetIdentifierBackwards(declaration, index);
 

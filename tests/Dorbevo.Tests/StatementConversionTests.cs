@@ -1,0 +1,65 @@
+using System.Text.RegularExpressions;
+using JavaToCPlusLogic;
+using Xunit;
+
+namespace Dorbevo.Tests;
+
+// Method bodies converted through the library's passes (ConversionLogic, as a folder run calls them).
+public class StatementConversionTests
+{
+	private static string ConvertBody(string body)
+	{
+		OutputStructure.HeaderFilesOnly = false;
+		OutputStructure.HeaderModule = false;
+		var logic = new ConversionLogic("public class Body1 {\n    private int count;\n" + body + "\n}\n", false, "Body1", "", true);
+		logic.ConvertSnippetWithHeaderAndCppFile();
+		return logic.convertedCppCode;
+	}
+
+	[Fact]
+	public void StatementsStartingWithBlockKeywordsAreConverted()
+	{
+		string cpp = ConvertBody("    public static Body1 make() {\n        return new Body1();\n    }\n    public int run(String s, int n, double d) {\n        if (s.equals(\"a\")) {\n            return 1;\n        } else if (s.equals(\"b\")) {\n            throw new RuntimeException(\"x\");\n        }\n        outer:\n        for (int i = 0; i < n; i++) {\n            if (i == 3) break outer;\n        }\n        int k = (int) d;\n        {\n            int b = 2;\n            k += b;\n        }\n        return k;\n    }");
+		Assert.Contains("return std::make_shared<Body1>();", cpp);
+		Assert.Contains("else if (s == L\"b\")", cpp);
+		Assert.Contains("throw std::runtime_error(L\"x\");", cpp);
+		Assert.Contains("goto outer_break;", cpp);
+		Assert.Contains("int k = static_cast<int>(d);", cpp);
+		Assert.Contains("int b = 2;", cpp);
+	}
+
+	[Fact]
+	public void LambdasStringsAndPlaceholderTypesAreConverted()
+	{
+		string cpp = ConvertBody("    public String run(int n, double x) {\n        Runnable r = () -> System.out.println(\"hi\");\n        String t = \"value: \" + n;\n        String v = String.valueOf(n);\n        String u = t.substring(2);\n        long m = Math.round(x);\n        return t + v + u + m;\n    }");
+		Assert.DoesNotContain("DorbevoLambdaToken", cpp);
+		Assert.Contains("std::wcout << L\"hi\" << std::endl;", cpp);
+		Assert.Contains("L\"value: \" + std::to_wstring(n)", cpp);
+		Assert.Contains("std::wstring v = std::to_wstring(n);", cpp);
+		Assert.Contains("t.substr(2)", cpp);
+		Assert.Contains("static_cast<long long>(std::round(x))", cpp);
+		Assert.DoesNotContain("CoreTemp", cpp);
+	}
+
+	[Fact]
+	public void LocalsAreDeletedOnlyWithRawPointersAndOnlyWhenOwned()
+	{
+		const string body = "    public int run(String s) {\n        StringBuilder sb = new StringBuilder();\n        sb.append(s);\n        String r = sb.toString();\n        try {\n            return Integer.parseInt(r);\n        } catch (NumberFormatException e) {\n            System.out.println(e.getMessage());\n        }\n        Body1 kept = new Body1();\n        take(kept);\n        return 0;\n    }\n    public void take(Body1 b) {\n    }";
+		Assert.DoesNotContain("delete", ConvertBody(body));
+
+		bool smart = Options.CPlusOptions.UseSmartPointers;
+		Options.CPlusOptions.UseSmartPointers = false;
+		try
+		{
+			string cpp = ConvertBody(body);
+			Assert.Equal(2, Regex.Matches(cpp, @"delete sb;").Count);
+			Assert.Matches(@"\n\s*delete sb;\r?\n\s*return 0;", cpp);
+			Assert.DoesNotContain("delete e;", cpp);
+			Assert.DoesNotContain("delete kept;", cpp);
+		}
+		finally
+		{
+			Options.CPlusOptions.UseSmartPointers = smart;
+		}
+	}
+}
