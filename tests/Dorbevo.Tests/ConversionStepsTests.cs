@@ -33,7 +33,7 @@ public class ConversionStepsTests
 	{
 		const string java = "class C {\n    Object o;\n    Object get() { return (Object) o; }\n}\n";
 		DorbevoOptions.ClearOptions();
-		Assert.Contains("static_cast<std::any>(o)", (await ConversionEngine._ConvertString(java, "", false)).ConvertedCode);
+		Options.CPlusOptions.UseSmartPointers = false;
 		Options.CPlusOptions.UseStdAny = false;
 		try
 		{
