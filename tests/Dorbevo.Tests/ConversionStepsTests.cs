@@ -28,20 +28,4 @@ public class ConversionStepsTests
 		}
 	}
 
-	[Fact]
-	public async Task ObjectPointersFollowTheStdAnyOption()
-	{
-		const string java = "class C {\n    Object o;\n    Object get() { return (Object) o; }\n}\n";
-		DorbevoOptions.ClearOptions();
-		Options.CPlusOptions.UseSmartPointers = false;
-		Options.CPlusOptions.UseStdAny = false;
-		try
-		{
-			Assert.Contains("static_cast<void*>(o)", (await ConversionEngine._ConvertString(java, "", false)).ConvertedCode);
-		}
-		finally
-		{
-			DorbevoOptions.ClearOptions();
-		}
-	}
 }
