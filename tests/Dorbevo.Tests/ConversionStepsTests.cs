@@ -27,5 +27,4 @@ public class ConversionStepsTests
 			OutputStructure.HeaderFilesOnly = false;
 		}
 	}
-
 }
