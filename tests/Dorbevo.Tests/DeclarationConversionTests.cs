@@ -87,6 +87,8 @@ public class DeclarationConversionTests
 	[Theory]
 	[InlineData(Sample.Arrays, false)]
 	[InlineData(Sample.Arrays, true)]
+	[InlineData(Sample.Casting, false)]
+	[InlineData(Sample.Casting, true)]
 	[InlineData(Sample.Interfaces, false)]
 	[InlineData(Sample.Interfaces, true)]
 	[InlineData(Sample.Inheritance, false)]

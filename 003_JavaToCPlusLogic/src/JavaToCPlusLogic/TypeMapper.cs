@@ -3,9 +3,10 @@ namespace JavaToCPlusLogic;
 internal static class TypeMapper
 {
     /// <summary>
-    /// The C++ global namespace has no name: a qualifier built from it is just "::".
+    /// The qualifier of a member defined outside any type (a snippet's lone method): C++ has no
+    /// class to put there, so the definition names the missing one, as the samples show.
     /// </summary>
-    public const string GlobalNamespace = "";
+    public static string GlobalNamespace => JavaToCPlusTranslator.JavaConversion.MissingClassDefinition;
 
     public static string MapJavaType(string javaType) => JavaToCPlusTypes.ConvertTypeName(javaType);
 
