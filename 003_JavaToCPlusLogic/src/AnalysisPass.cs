@@ -36,7 +36,7 @@ public static class Copyright_LorriVik_g1
 	public static void Copyright_LorriVik_g2(string code, Copyright_LorriVik_g0 mode, bool isSnippet, string outputFileName, string relativeOutputFolder)
 	{
 		if (mode == Copyright_LorriVik_g0.CommentWarningsForLibraryTypesAndMembersFolder)
-			Walk(code, (line, name, kind, typeParameters, isStatic) => RegisterType(line, name, kind, typeParameters, isStatic, outputFileName, relativeOutputFolder), RegisterSignature);
+			Walk(code, (line, name, kind, typeParameters, isStatic, isFunctional) => RegisterType(line, name, kind, typeParameters, isStatic, isFunctional, outputFileName, relativeOutputFolder), RegisterSignature);
 		else if (mode == Copyright_LorriVik_g0.ConvertExceptionHandlingFolder)
 		{
 			// The single-type imports of the project's types, by simple name: a header keeps the imports
@@ -45,11 +45,14 @@ public static class Copyright_LorriVik_g1
 			foreach (Match import in Regex.Matches(code, @"^\s*import\s+(?<name>[\w.]+\.(?<simple>\w+))\s*;", RegexOptions.Multiline))
 				if (ElvaLin_g2456._g2420.IsDataType(import.Groups["name"].Value))
 					imports[import.Groups["simple"].Value] = import.Groups["name"].Value;
-			Walk(code, (line, name, kind, typeParameters, isStatic) => RecordImportedNames(line, imports, outputFileName), (lines, index, kind) =>
+			Walk(code, (line, name, kind, typeParameters, isStatic, _) => RecordImportedNames(line, imports, outputFileName), (lines, index, kind) =>
 			{
 				DeclareMember(lines, index, kind);
 				RecordImportedNames(lines[index], imports, outputFileName);
 			});
+			// With the methods declared, a functional interface finds its single method.
+			foreach (var dataType in ElvaLin_g2456._g2420.AllDataTypes)
+				dataType.ResolveContainedMembers();
 		}
 	}
 
@@ -65,9 +68,10 @@ public static class Copyright_LorriVik_g1
 
 	/// <summary>
 	/// Walks the types of the file with EnclosingTypes set as the main pass sets it: onType gets each
-	/// type header once its type is entered, onMember each line directly inside a type body.
+	/// type header (its annotations removed, and whether @FunctionalInterface was among them) once its type
+	/// is entered, onMember each line directly inside a type body.
 	/// </summary>
-	private static void Walk(string code, System.Action<string, string, TypeKind, List<string>, bool> onType, System.Action<List<string>, int, TypeKind> onMember)
+	private static void Walk(string code, System.Action<string, string, TypeKind, List<string>, bool, bool> onType, System.Action<List<string>, int, TypeKind> onMember)
 	{
 		var braces = new BraceDepthCounter();
 		// The brace depth of each entered type's body; a type is entered at its header, before its
@@ -83,6 +87,7 @@ public static class Copyright_LorriVik_g1
 			string text = lines[index];
 			CommentHelper.Remove(ref text, out _);
 			text = text.Trim();
+			BlockHelper.ParseMethodHeader(ref text, false, false, out _, out _, out _, out bool isFunctional);
 			if (text.StartsWith("package "))
 				EnclosingTypes.Instance.SetNamespace(text.Substring("package ".Length).TrimEnd(';').Trim());
 			Match match = TypeDeclaration.Match(text);
@@ -97,7 +102,7 @@ public static class Copyright_LorriVik_g1
 				bool isStatic = StringSearch.IndexOfWord(text, "static", 0, true) > -1;
 				EnclosingTypes.Instance.EnterType(name, typeParameters, null, kind, "", false, isStatic, false, System.Array.Empty<string>());
 				pendingType = true;
-				onType?.Invoke(text, name, kind, typeParameters, isStatic);
+				onType?.Invoke(text, name, kind, typeParameters, isStatic, isFunctional);
 			}
 			else if (!pendingType && bodyDepths.Count > 0 && braces.Depth == bodyDepths.Peek() && text.Length > 1)
 			{
@@ -135,14 +140,14 @@ public static class Copyright_LorriVik_g1
 	/// from the others there), its header for the includes of a folder run, its package, its type
 	/// parameters, its base types for the signature checks, and a nested type for qualification.
 	/// </summary>
-	private static void RegisterType(string line, string name, TypeKind kind, List<string> typeParameters, bool isStatic, string outputFileName, string relativeOutputFolder)
+	private static void RegisterType(string line, string name, TypeKind kind, List<string> typeParameters, bool isStatic, bool isFunctional, string outputFileName, string relativeOutputFolder)
 	{
 		string qualifiedName = EnclosingTypes.Instance.QualifiedClassName;
 		string packageName = EnclosingTypes.Instance.Namespace;
 		string outerPath = EnclosingTypes.Instance.OuterClassPath;
 		// The last argument asks for the type's single method, which makes an interface a functional
-		// one; none is asked for here.
-		ElvaLin_g2456._g2420.AddDataType(name, new MiscellaneousStatements(qualifiedName, qualifiedName, kind, typeParameters, isStatic, false));
+		// one.
+		ElvaLin_g2456._g2420.AddDataType(name, new MiscellaneousStatements(qualifiedName, qualifiedName, kind, typeParameters, isStatic, isFunctional));
 		ElvaLin_g2456._g2420._g2469(line, name, qualifiedName, typeParameters.Count);
 		foreach (string typeParameter in typeParameters)
 			JavaConversion.AddClassGenericParameter(typeParameter);
