@@ -24,7 +24,8 @@ public enum Copyright_LorriVik_g0
 /// The analysis pass: it reads the cleaned code of a file and fills the tables that the main pass
 /// reads; the code itself is left as it is. A folder conversion runs each mode over every file before
 /// the next mode, so the first mode registers every type the project declares (library types are the
-/// ones it does not declare), with its header, nested types, type parameters and method signatures;
+/// ones it does not declare), with its header, nested types, type parameters, method signatures and
+/// the lock objects of its synchronized statements;
 /// the second mode, with all types known, declares the fields, methods, constructors and enum values
 /// of each type. Exception handling, iteration and selection statements are converted line by line by
 /// the main pass, so the other modes have nothing to gather ahead of it.
@@ -36,7 +37,7 @@ public static class Copyright_LorriVik_g1
 	public static void Copyright_LorriVik_g2(string code, Copyright_LorriVik_g0 mode, bool isSnippet, string outputFileName, string relativeOutputFolder)
 	{
 		if (mode == Copyright_LorriVik_g0.CommentWarningsForLibraryTypesAndMembersFolder)
-			Walk(code, (line, name, kind, typeParameters, isStatic, isFunctional) => RegisterType(line, name, kind, typeParameters, isStatic, isFunctional, outputFileName, relativeOutputFolder), RegisterSignature);
+			Walk(code, (line, name, kind, typeParameters, isStatic, isFunctional) => RegisterType(line, name, kind, typeParameters, isStatic, isFunctional, outputFileName, relativeOutputFolder), RegisterSignature, RegisterLocking);
 		else if (mode == Copyright_LorriVik_g0.ConvertExceptionHandlingFolder)
 		{
 			// The single-type imports of the project's types, by simple name: a header keeps the imports
@@ -57,6 +58,19 @@ public static class Copyright_LorriVik_g1
 	}
 
 	/// <summary>
+	/// The lock objects of the type, the fields synchronized (x) names, which become std::mutex members;
+	/// synchronized (this) and synchronized methods ask the type for its lock_object.
+	/// </summary>
+	private static void RegisterLocking(List<string> lines, int index, string text, bool inMember)
+	{
+		Match target = Regex.Match(text, @"^synchronized\s*\(\s*(?<name>\w+)\s*\)");
+		bool isLockObject = target.Success && target.Groups["name"].Value != Keywords.ThisKeyword;
+		if (isLockObject && !JavaConversion.IsClassGenericParameter(target.Groups["name"].Value))
+			JavaConversion.AddClassGenericParameter(target.Groups["name"].Value);
+		ElvaLin_g2456._g2420.CurrentDataType?.GetStatementInformation(text, isLockObject);
+	}
+
+	/// <summary>
 	/// Records the imported names a header line uses, the line written with their full names.
 	/// </summary>
 	private static void RecordImportedNames(string line, Dictionary<string, string> imports, string fileName)
@@ -71,7 +85,7 @@ public static class Copyright_LorriVik_g1
 	/// type header (its annotations removed, and whether @FunctionalInterface was among them) once its type
 	/// is entered, onMember each line directly inside a type body.
 	/// </summary>
-	private static void Walk(string code, System.Action<string, string, TypeKind, List<string>, bool, bool> onType, System.Action<List<string>, int, TypeKind> onMember)
+	private static void Walk(string code, System.Action<string, string, TypeKind, List<string>, bool, bool> onType, System.Action<List<string>, int, TypeKind> onMember, System.Action<List<string>, int, string, bool> onLine = null, System.Action onTypeEnd = null)
 	{
 		var braces = new BraceDepthCounter();
 		// The brace depth of each entered type's body; a type is entered at its header, before its
@@ -108,6 +122,8 @@ public static class Copyright_LorriVik_g1
 			{
 				onMember(lines, index, EnclosingTypes.Instance.CurrentClassKind);
 			}
+			if (!match.Success && !pendingType && bodyDepths.Count > 0 && text.Length > 1)
+				onLine?.Invoke(lines, index, text, braces.Depth > bodyDepths.Peek());
 			int depthBefore = braces.Depth;
 			braces.ProcessLine(text, out _);
 			if (pendingType && braces.Depth > depthBefore)
@@ -119,12 +135,14 @@ public static class Copyright_LorriVik_g1
 			{
 				// A type whose body opens and closes on its header line.
 				EnclosingTypes.Instance.PopClass();
+				onTypeEnd?.Invoke();
 				pendingType = false;
 			}
 			while (bodyDepths.Count > 0 && braces.Depth < bodyDepths.Peek())
 			{
 				bodyDepths.Pop();
 				EnclosingTypes.Instance.PopClass();
+				onTypeEnd?.Invoke();
 			}
 		}
 		while (bodyDepths.Count > 0)
@@ -149,8 +167,6 @@ public static class Copyright_LorriVik_g1
 		// one.
 		ElvaLin_g2456._g2420.AddDataType(name, new MiscellaneousStatements(qualifiedName, qualifiedName, kind, typeParameters, isStatic, isFunctional));
 		ElvaLin_g2456._g2420._g2469(line, name, qualifiedName, typeParameters.Count);
-		foreach (string typeParameter in typeParameters)
-			JavaConversion.AddClassGenericParameter(typeParameter);
 		if (outputFileName.Length > 0)
 			TypeMaps.All.Add(new TypeHeaderInfo(name, System.IO.Path.GetFileNameWithoutExtension(outputFileName) + Options.CPlusOptions.HeaderFileExtension, relativeOutputFolder, packageName, outerPath, outerPath.Length > 0, typeParameters.Count > 0 ? typeParameters : null));
 		if (outerPath.Length > 0)

@@ -24,35 +24,10 @@ internal static class Transformations
 	public static void ApplyClassName(ref string line, string className) => JavaToCPlusLogic._g370.Copyright_LorriVik_g371(ref line, className);
 
 	/// <summary>
-	/// True when a code line stands outside every type body: anything at brace depth 0 other than
-	/// a type header, a package, import or using line, an annotation or a brace.
+	/// True when the code uses "this" as a value (JavaConversion.UsesThisPointer): a snippet's classes then
+	/// derive from std::enable_shared_from_this.
 	/// </summary>
-	public static bool HasStatementsOutsideClass(List<string> lines)
-	{
-		int depth = 0;
-		for (int i = 0; i < lines.Count; i++)
-		{
-			string line = lines[i].Trim();
-			CommentHelper.SplitTrailingComment(ref line, out _);
-			line = line.Trim();
-			if (line.Length == 0 || line == "ignore" || line.StartsWith("/*", System.StringComparison.Ordinal) || line.StartsWith("*", System.StringComparison.Ordinal))
-				continue;
-
-			if (depth == 0 && line[0] != '{' && line[0] != '}' && line[0] != '@' && !MethodHelper.IsTypeHeader(line, "", out _)
-				&& !line.StartsWith("package ", System.StringComparison.Ordinal) && !line.StartsWith("import ", System.StringComparison.Ordinal)
-				&& !line.StartsWith("using ", System.StringComparison.Ordinal) && !line.StartsWith("namespace ", System.StringComparison.Ordinal))
-				return true;
-
-			for (int j = 0; j < line.Length; j++)
-			{
-				if (line[j] == '{' && !StringHelper.IsInStringLiteral(line, j))
-					depth++;
-				else if (line[j] == '}' && !StringHelper.IsInStringLiteral(line, j))
-					depth--;
-			}
-		}
-		return false;
-	}
+	public static bool HasStatementsOutsideClass(List<string> lines) => JavaToCPlusTranslator.JavaConversion.UsesThisPointer(lines);
 }
 
 internal static class LineAnalyzer

@@ -27,4 +27,25 @@ public class ConversionStepsTests
 			OutputStructure.HeaderFilesOnly = false;
 		}
 	}
+
+	// The fields synchronized (x) names become std::mutex members, and a type's one lock object is what
+	// synchronized (this) locks; a type parameter is no lock object.
+	[Fact]
+	public async Task SynchronizedFieldsBecomeTheTypesMutexes()
+	{
+		OutputStructure.HeaderFilesOnly = true;
+		try
+		{
+			string java = "class Box<T> {\n    private T value;\n    private final Object guard = new Object();\n    void set(T v) {\n        synchronized (this) {\n            value = v;\n        }\n        synchronized (guard) {\n        }\n    }\n}\n";
+			string converted = (await ConversionEngine._ConvertString(java, "", false)).ConvertedCode.Replace("\r\n", "\n");
+			Assert.Contains("\tstd::mutex guard;", converted);
+			Assert.Contains("std::scoped_lock<std::mutex> lock(guard);", converted);
+			Assert.DoesNotContain("lock(T)", converted);
+			Assert.DoesNotContain("lock_object", converted);
+		}
+		finally
+		{
+			OutputStructure.HeaderFilesOnly = false;
+		}
+	}
 }

@@ -83,6 +83,16 @@ public class DeclarationConversionTests
 		Assert.DoesNotContain("java::util", animalHeader);
 	}
 
+	// The Locking sample (its expected text but for the order of its includes): synchronized (this) and a
+	// synchronized method lock the type's lock_object, the locked fields become mutexes, and the use of
+	// "this" gives the std::enable_shared_from_this base.
+	[Fact]
+	public async Task LockingSampleLocksItsMutexes()
+	{
+		Samples.GetSourceAndTarget(Sample.Locking, out string source, out _, true);
+		await AssertHeader(source, new[] { "class FooSync : public std::enable_shared_from_this<FooSync>", "\tstd::mutex lock_object;", "\tstd::mutex myInstanceObject;", "\tstatic std::mutex myStaticObject;", "\t\tstd::scoped_lock<std::mutex> lock(lock_object);\r\n\t\t// ..." }, new[] { "std::any" });
+	}
+
 	// The samples of the snippet tab's Samples menu that convert to their expected text.
 	[Theory]
 	[InlineData(Sample.Arrays, false)]
