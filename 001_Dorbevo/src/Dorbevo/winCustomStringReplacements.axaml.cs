@@ -42,6 +42,49 @@ namespace Dorbevo
 				_viewModel._stringReplacementList.Remove(selected);
 		}
 
+		private void cmdUp_Click(object sender, RoutedEventArgs e)
+		{
+			MoveSelected(-1);
+		}
+
+		private void cmdDown_Click(object sender, RoutedEventArgs e)
+		{
+			MoveSelected(1);
+		}
+
+		/// <summary>
+		/// Moves the selected rule one place up (-1) or down (1); the list order is the order the
+		/// rules are applied in.
+		/// </summary>
+		private void MoveSelected(int offset)
+		{
+			if (grdStringReplacements.SelectedItem is StringReplacement selected)
+			{
+				int index = _viewModel._stringReplacementList.IndexOf(selected);
+				if (index + offset >= 0 && index + offset < _viewModel._stringReplacementList.Count)
+				{
+					// Removed and inserted rather than moved: the grid does not redraw its rows on a move.
+					_viewModel._stringReplacementList.RemoveAt(index);
+					_viewModel._stringReplacementList.Insert(index + offset, selected);
+					grdStringReplacements.SelectedItem = selected;
+				}
+			}
+		}
+
+		/// <summary>
+		/// A rule's values are fixed at construction and the list holds the stored rules until OK,
+		/// so the ticked or unticked rule is replaced by a copy with the new Active state.
+		/// </summary>
+		private void chkActive_Click(object sender, RoutedEventArgs e)
+		{
+			if (sender is CheckBox { DataContext: StringReplacement rule } checkBox)
+			{
+				int index = _viewModel._stringReplacementList.IndexOf(rule);
+				if (index > -1)
+					_viewModel._stringReplacementList[index] = new StringReplacement(rule._find, rule._replace, checkBox.IsChecked == true, rule._postConversion, rule._matchCase, rule._matchWholeWord, rule._matchInComments, rule._matchInStringLiterals, rule._regex);
+			}
+		}
+
 		private void cmdOK_Click(object sender, RoutedEventArgs e)
 		{
 			JavaToCPlusLogic.DorbevoOptions.SetStringReplacements(new List<StringReplacement>(_viewModel._stringReplacementList));
@@ -52,6 +95,11 @@ namespace Dorbevo
 		private void cmdCancel_Click(object sender, RoutedEventArgs e)
 		{
 			Close();
+		}
+
+		public async void cmdHelp_Click(object sender, RoutedEventArgs e)
+		{
+			await new winHelp(Title, CustomReplacements.HelpText).ShowDialog(this);
 		}
 	}
 }

@@ -293,7 +293,7 @@ public class OptionDialogTests
 		return window;
 	}
 
-	private static string OutputText(winMain window) => GuiTestApp.Find<TextBox>(window, "txtSnippetOutput").Text ?? "";
+	internal static string OutputText(winMain window) => GuiTestApp.Find<TextBox>(window, "txtSnippetOutput").Text ?? "";
 
 	// The Conversion Options menu's items have no names; they are found by their captions.
 	internal static void OpenOptionDialog(winMain window, string caption)
@@ -313,7 +313,7 @@ public class OptionDialogTests
 		return text;
 	}
 
-	private static void WaitFor(Func<bool> condition)
+	internal static void WaitFor(Func<bool> condition)
 	{
 		for (int i = 0; i < 100 && !condition(); i++)
 			GuiTestApp.Settle();
