@@ -326,8 +326,8 @@ internal sealed class BlockState
 
 	public void AppendOpeningBrace(string openingBrace, List<string> lines, int idx, StringBuilder @out, ref string suffix)
 	{
-		// Output order: the comments, the dll line for definition blocks, the brace, then the dll
-		// line after the brace.
+		// Called with the block's closing brace. Output order: the comments, the continue label of a
+		// labelled loop (the end of its body), the brace, then the break label after the brace.
 		if (_multilineComments.Length > 0)
 		{
 			@out.Append(_multilineComments);
@@ -519,9 +519,12 @@ internal sealed class BlockState
 		}
 	}
 
+	/// <summary>
+	/// True for a loop: a labelled loop's continue label is written at the end of its body.
+	/// </summary>
 	private static bool IsDefinitionState(_g2148 state)
 	{
-		if (state == _g2148.FieldDefinitions || state == _g2148.MethodDefinitions || state == _g2148.TopOfTreeMethodDefinitions)
+		if (state == _g2148.ForBlock || state == _g2148.WhileBlock || state == _g2148.DoWhileBlock)
 		{
 			return true;
 		}

@@ -83,6 +83,35 @@ public class DeclarationConversionTests
 		Assert.DoesNotContain("java::util", animalHeader);
 	}
 
+	// A labelled continue goes to a label at the end of its loop's body (the break label follows the loop), and the
+	// access labels of a class indented with spaces stand at the class's indentation.
+	[Fact]
+	public async Task LabelledContinueReachesItsLabelAndAccessLabelsAreNotIndented()
+	{
+		await AssertHeader("public class Grid {\n    private int count;\n    public int scan(int[][] grid) {\n        int found = 0;\n        outer:\n        for (int i = 0; i < grid.length; i++) {\n            for (int j = 0; j < count; j++) {\n                if (grid[i][j] < 0) {\n                    continue outer;\n                }\n                found++;\n            }\n        }\n        return found;\n    }\n}\n",
+			new[] { "goto outer_continue;", "\t\t\touter_continue:;\r\n\t\t}\r\n\t\touter_break:", "{\r\nprivate:\r\n", "\r\npublic:\r\n" },
+			new[] { " private:", " public:" });
+	}
+
+	// With "Add #include statements for unknown types" ticked, a field of an unknown type gets the type's header;
+	// unticked (the default), it gets none.
+	[Fact]
+	public async Task UnknownFieldTypeIsIncludedOnlyWithTheOption()
+	{
+		const string java = "public class Holder {\n    private Foo foo;\n    public int get() { return 1; }\n}\n";
+		DorbevoOptions.ClearOptions();
+		Assert.DoesNotContain("Foo.h", (await ConversionEngine._ConvertString(java, "", false)).ConvertedCode);
+		Options.CPlusOptions.IncludeReferencedTypes = true;
+		try
+		{
+			Assert.Contains("#include \"Foo.h\"", (await ConversionEngine._ConvertString(java, "", false)).ConvertedCode);
+		}
+		finally
+		{
+			DorbevoOptions.ClearOptions();
+		}
+	}
+
 	// The samples of the snippet tab's Samples menu that convert to their expected text.
 	[Theory]
 	[InlineData(Sample.Arrays, false)]

@@ -135,7 +135,7 @@ internal sealed class Type
         this.skipArrayLength = skipArrayLength;
 
         if (Usage.DeclarationIndex == -1 && !ImportRegistry.Instance.IsKnownType(ConvertedType))
-            UnknownTypes.Add(ConvertedType, typeArgumentCount);
+            JavaToCPlus.CodeMap.AddReferencedType(ConvertedType, typeArgumentCount);
 
         if (ArraySuffix.Length == 0)
         {

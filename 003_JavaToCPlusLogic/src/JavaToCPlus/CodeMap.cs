@@ -47,6 +47,9 @@ namespace JavaToCPlus
                 return;
             if (TypeHelper.IsBuiltInType(typeName))
                 return;
+            // A library type of the converted code (std::vector for a List), as AddHeaderReferencedType skips it.
+            if (StringHelper.StartsWith(typeName, "std::"))
+                return;
             if (CurrentFile.Instance.IsGenericParameter(typeName) || CurrentFile.Instance.IsNestedType(typeName))
                 return;
             if (TypeResolver.Instance.IsDeclaredLocally(typeName, position))

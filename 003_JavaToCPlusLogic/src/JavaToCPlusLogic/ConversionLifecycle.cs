@@ -40,6 +40,8 @@ namespace JavaToCPlusLogic
 			InputCode.Initialize();
 			Paths.Initialize();
 			Comments.Initialize();
+			// The Object entry follows the std::any option as it stands when the conversion starts.
+			ConvertMainlyMethodBodyMisc.HardCodedSolutions.AddObjectEntryToJavaToCHardCodedEntries();
 		}
 
 		public static void Release()

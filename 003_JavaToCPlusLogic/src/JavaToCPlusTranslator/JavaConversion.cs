@@ -1961,7 +1961,8 @@ namespace JavaToCPlusTranslator
                     if (writeLabel)
                     {
                         var indentation = StringHelper.LeadingWhitespace(line);
-                        var unitLength = Formatting.IndentUnit.Length;
+                        // One indent unit of the line's own indentation: a tab, or TabSize spaces.
+                        var unitLength = indentation.StartsWith('\t') ? 1 : Options.ConverterOptions.TabSize;
 
                         // The label is outdented one indent unit. With doubleIndent it is
                         // outdented two, or one if the line is indented by less than two units.

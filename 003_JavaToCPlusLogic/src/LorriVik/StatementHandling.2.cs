@@ -85,9 +85,6 @@ namespace LorriVik
         TryBlock,
         CatchBlock,
         FinallyBlock,
-        FieldDefinitions,
-        MethodDefinitions,
-        TopOfTreeMethodDefinitions,
         TryWithResourceManagementBlock
     }
 

@@ -282,6 +282,29 @@ public class OptionDialogTests
 		Assert.False(Options.CPlusOptions.UseSmartPointers);
 	}
 
+	[AvaloniaFact]
+	public void ImportedStdAnyOptionChangesHowTheNextConversionWritesObject()
+	{
+		winMain window = GuiTestApp.OpenMainWindow();
+		string file = Path.Combine(FileUtility.AppDataDirectoryPath, "no std any.opt");
+		Options.CPlusOptions.UseStdAny = false;
+		OptionsFile.SaveOptions(file);
+		Options.CPlusOptions.UseStdAny = true;
+		GuiTestApp.Find<TabControl>(window, "tabMain").SelectedIndex = 1;
+		GuiTestApp.Find<TextBox>(window, "txtSnippetSource").Text = "public class Box\n{\n\tprivate Object item;\n}\n";
+		GuiTestApp.Click(window, "cmdConvertSnippet");
+		WaitFor(() => OutputText(window).Length > 0);
+		Assert.Contains("std::any item;", OutputText(window));
+
+		FilePickers.WithPickedFile(file, () => GuiTestApp.Click(window, "mnuImportOptions"));
+		Assert.Equal("The existing options will be overwritten - continue?", CloseMessageBox("OK"));
+		GuiTestApp.Click(window, "cmdConvertSnippet");
+		WaitFor(() => !OutputText(window).Contains("std::any"));
+
+		Assert.False(Options.CPlusOptions.UseStdAny);
+		Assert.DoesNotContain("std::any", OutputText(window));
+	}
+
 	// The snippet box holds Snippet, converted.
 	private static winMain ConvertedSnippet()
 	{

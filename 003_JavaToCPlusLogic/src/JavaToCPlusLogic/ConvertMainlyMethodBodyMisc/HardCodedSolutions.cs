@@ -72,8 +72,8 @@ internal static class HardCodedSolutions
     private const string StringBuilderToStringName = "stringBuilderToString";
 
     /// <summary>
-    /// The Object entry reads Options.CPlusOptions.UseStdAny, so its value at first use of this class
-    /// decides the entry. A later call to AddObjectEntryToJavaToCHardCodedEntries replaces it.
+    /// The Object entry reads Options.CPlusOptions.UseStdAny. ConversionLifecycle.Initialize calls
+    /// AddObjectEntryToJavaToCHardCodedEntries at the start of each conversion, which replaces it.
     /// </summary>
     static HardCodedSolutions()
     {
