@@ -26,8 +26,9 @@ public enum Copyright_LorriVik_g0
 /// the next mode, so the first mode registers every type the project declares (library types are the
 /// ones it does not declare), with its header, nested types, type parameters and method signatures;
 /// the second mode, with all types known, declares the fields, methods, constructors and enum values
-/// of each type. Exception handling, iteration and selection statements are converted line by line by
-/// the main pass, so the other modes have nothing to gather ahead of it.
+/// of each type; the third registers the anonymous classes the main pass writes as nested classes.
+/// Exception handling, iteration and selection statements are converted line by line by the main
+/// pass, so the other modes have nothing to gather ahead of it.
 /// </summary>
 public static class Copyright_LorriVik_g1
 {
@@ -54,6 +55,21 @@ public static class Copyright_LorriVik_g1
 			foreach (var dataType in ElvaLin_g2456._g2420.AllDataTypes)
 				dataType.ResolveContainedMembers();
 		}
+		else if (mode == Copyright_LorriVik_g0.NonExceptionLogicAfterExceptionHandlingFolder)
+		{
+			// The anonymous classes the main pass writes as nested classes (not those it writes as
+			// lambdas), with their members and outerInstance, in the order it meets them and with what it
+			// passes: inside a member body, in a static member, the header line. The names are numbered
+			// as the main pass numbers them: afresh at each type's end.
+			bool isStaticMember = false;
+			Walk(code, null, (lines, index, kind) => isStaticMember = StringSearch.IndexOfWord(lines[index], Keywords.Static, 0, true) > -1, (lines, index, text, inMember) =>
+			{
+				var copy = new List<string>(lines);
+				if (AnonymousInnerClassConverter.IsAnonymousClassStart(text, copy, index, out string baseType, out _, out _, out int bodyStart, out int bodyEnd)
+					&& !(Options.JavaToCSharpConversionOptions.FunctionalInterfacesToFunctionPointers && JavaTypeInfo.IsFunctionalInterface(baseType) && _g1073._g1080(copy, bodyStart, bodyEnd, out _)))
+					AnonymousInnerClassConverter.RegisterAnonymousClass(text, inMember, isStaticMember, null, null, baseType, copy, index, bodyEnd);
+			}, AnonymousInnerClassConverter.ResetNameCounts);
+		}
 	}
 
 	/// <summary>
@@ -69,9 +85,11 @@ public static class Copyright_LorriVik_g1
 	/// <summary>
 	/// Walks the types of the file with EnclosingTypes set as the main pass sets it: onType gets each
 	/// type header (its annotations removed, and whether @FunctionalInterface was among them) once its type
-	/// is entered, onMember each line directly inside a type body.
+	/// is entered, onMember each line directly inside a type body, onLine each other code line inside a
+	/// type (its text, and whether it lies deeper than the type body, in a member), onTypeEnd each type
+	/// left.
 	/// </summary>
-	private static void Walk(string code, System.Action<string, string, TypeKind, List<string>, bool, bool> onType, System.Action<List<string>, int, TypeKind> onMember)
+	private static void Walk(string code, System.Action<string, string, TypeKind, List<string>, bool, bool> onType, System.Action<List<string>, int, TypeKind> onMember, System.Action<List<string>, int, string, bool> onLine = null, System.Action onTypeEnd = null)
 	{
 		var braces = new BraceDepthCounter();
 		// The brace depth of each entered type's body; a type is entered at its header, before its
@@ -108,6 +126,8 @@ public static class Copyright_LorriVik_g1
 			{
 				onMember(lines, index, EnclosingTypes.Instance.CurrentClassKind);
 			}
+			if (!match.Success && !pendingType && bodyDepths.Count > 0 && text.Length > 1)
+				onLine?.Invoke(lines, index, text, braces.Depth > bodyDepths.Peek());
 			int depthBefore = braces.Depth;
 			braces.ProcessLine(text, out _);
 			if (pendingType && braces.Depth > depthBefore)
@@ -119,12 +139,14 @@ public static class Copyright_LorriVik_g1
 			{
 				// A type whose body opens and closes on its header line.
 				EnclosingTypes.Instance.PopClass();
+				onTypeEnd?.Invoke();
 				pendingType = false;
 			}
 			while (bodyDepths.Count > 0 && braces.Depth < bodyDepths.Peek())
 			{
 				bodyDepths.Pop();
 				EnclosingTypes.Instance.PopClass();
+				onTypeEnd?.Invoke();
 			}
 		}
 		while (bodyDepths.Count > 0)

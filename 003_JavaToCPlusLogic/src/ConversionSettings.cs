@@ -24,12 +24,13 @@ public static class ConversionSettings
 	public static bool PutHelperClassesInNamespace { get; set; }
 
 	/// <summary>
-	/// Code written ahead of the main pass is Java: it calls "super(...)", keeps 'final' and has no
-	/// C# "using (...)" statement.
+	/// Code written ahead of the main pass is Java: it calls "super(...)" and has no C# "using (...)"
+	/// statement; the outerInstance field it writes for an anonymous class has no 'final' (no const
+	/// member in the C++ text).
 	/// </summary>
 	public static bool UsesSuperCall => true;
 	public static bool UsesUsingStatements => false;
-	public static bool OmitsFinalModifier => false;
+	public static bool OmitsFinalModifier => true;
 
 	public static string NamespaceName => CurrentStatement;
 }

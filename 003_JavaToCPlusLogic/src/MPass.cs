@@ -72,9 +72,14 @@ internal static class LambdaConverter
 
 				string tempstr = "";
 				bool curliesFound = false;
+				// The body's lines keep their place under the statement, whose indentation the
+				// conversion may have changed (the .cpp text, a namespace), as def2 places them.
+				string sourceIndentation = StringUtil.GetIndentation(sourceLines[index]);
 				for (int j = index + 1; j < sourceLines.Count; j++)
 				{
 					string line = sourceLines[j].TrimEnd();
+					if (line.StartsWith(sourceIndentation, StringComparison.Ordinal))
+						line = StringUtil.GetIndentation(text) + line.Substring(sourceIndentation.Length);
 					if (!curliesFound && StringUtil.StartsWithAfterIndent(line, 0, '{', true))
 						curliesFound = true;
 					if (curliesFound)

@@ -203,13 +203,15 @@ internal static class _g1073
 	/// <summary>
 	/// An anonymous class whose body (the lines between bodyStart and bodyEnd, its braces) declares
 	/// nothing but one method can be written as a lambda: lambdaParameters is that method's
-	/// parameter list. A field or a second method makes it false.
+	/// parameter list, and the method's header and braces are unwrapped (_g1083), so its statements
+	/// become the lambda's body. A field or a second method makes it false.
 	/// </summary>
 	public static bool _g1080(List<string> lines, int bodyStart, int bodyEnd, out string lambdaParameters)
 	{
 		lambdaParameters = "";
 		int methods = 0;
 		int depth = 0;
+		int methodIndex = -1;
 		for (int index = bodyStart + 1; index < bodyEnd && index < lines.Count; index++)
 		{
 			string line = lines[index].Trim();
@@ -228,6 +230,7 @@ internal static class _g1073
 				methods++;
 				if (methods > 1)
 					return false;
+				methodIndex = index;
 				lambdaParameters = line.Substring(openParen + 1, closeParen - openParen - 1).Trim();
 			}
 
@@ -239,6 +242,8 @@ internal static class _g1073
 					depth--;
 			}
 		}
+		if (methods == 1)
+			_g1083(lines, methodIndex);
 		return methods == 1;
 	}
 

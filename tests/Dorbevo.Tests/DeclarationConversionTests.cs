@@ -95,6 +95,8 @@ public class DeclarationConversionTests
 	[InlineData(Sample.Inheritance, true)]
 	[InlineData(Sample.GenericClasses, false)]
 	[InlineData(Sample.GenericClasses, true)]
+	[InlineData(Sample.FunctionalInterfaces, false)]
+	[InlineData(Sample.FunctionalInterfaces, true)]
 	public async Task SampleConvertsToItsExpectedText(Sample sample, bool headerFilesOnly)
 	{
 		DorbevoOptions.ClearOptions();

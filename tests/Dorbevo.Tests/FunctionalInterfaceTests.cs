@@ -16,4 +16,23 @@ public class FunctionalInterfaceTests
 		Assert.Contains("virtual void a() = 0;", converted);
 		Assert.Contains("virtual void one() = 0;", converted);
 	}
+
+	// A lambda's body is converted on a copy of its method's blocks, so the locals declared before it stay known.
+	[Fact]
+	public async Task LocalsDeclaredBeforeALambdaStayKnownAfterIt()
+	{
+		string converted = (await ConversionEngine._ConvertString("@FunctionalInterface\ninterface Scorer\n{\n\tint score(int value);\n}\npublic class Use\n{\n\tint apply(Scorer s)\n\t{\n\t\tScorer twice = v -> s.score(v) * 2;\n\t\tScorer once = v -> s.score(v);\n\t\treturn twice.score(3) + once.score(3);\n\t}\n}\n", "", false)).ConvertedCode;
+		Assert.Contains("return twice(3) + once(3);", converted);
+	}
+
+	// An anonymous class: with one method of a functional interface it becomes a lambda of that method's statements;
+	// otherwise a nested class, registered ahead of the main pass, whose outerInstance is set in the member init list.
+	[Fact]
+	public async Task AnonymousClassBecomesALambdaOrANestedClass()
+	{
+		string converted = (await ConversionEngine._ConvertString("@FunctionalInterface\ninterface Functional\n{\n\tvoid method();\n}\ninterface Two\n{\n\tvoid a();\n\tvoid b();\n}\npublic class Outer\n{\n\tvoid test()\n\t{\n\t\tFunctional f = new Functional()\n\t\t{\n\t\t\tpublic void method()\n\t\t\t{\n\t\t\t\twork();\n\t\t\t}\n\t\t};\n\t\tTwo t = new Two()\n\t\t{\n\t\t\tpublic void a()\n\t\t\t{\n\t\t\t}\n\t\t\tpublic void b()\n\t\t\t{\n\t\t\t}\n\t\t};\n\t}\n}\n", "", false)).ConvertedCode.Replace("\r\n", "\n");
+		Assert.Contains("\tFunctional f = [&] ()\n\t{\n\t\twork();\n\t};", converted);
+		Assert.Contains("\tprivate:\n\t\tstd::shared_ptr<Outer> outerInstance;", converted);
+		Assert.Contains("Outer::TwoAnonymousInnerClass::TwoAnonymousInnerClass(std::shared_ptr<Outer> outerInstance) : outerInstance(outerInstance)\n{\n}", converted);
+	}
 }

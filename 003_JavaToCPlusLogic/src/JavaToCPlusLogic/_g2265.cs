@@ -798,6 +798,9 @@ namespace JavaToCPlusLogic
 						this._g2284.AddIncludesFor(line);
 						bool isTypeHeader = lineType == _g1087.ClassHeader || lineType == _g1087.InterfaceHeader;
 						_g643.ProcessAccessModifier(ref line, _g1090.IsInterfaceType(lineType), isTypeHeader, false, false, false, this._g2282, ref this.currentAccessModifier);
+						// A type's body starts without a label, as after a type's end: its first member writes one.
+						if (isTypeHeader)
+							this.currentAccessModifier = "";
 					}
 				}
 
@@ -4177,15 +4180,15 @@ namespace JavaToCPlusLogic
 		public _g2265 Root => this._g350;
 
 		/// <summary>
-		/// With reset, the per-file state starts empty: blocks, enum names, renames, the indentation
-		/// and the math-constants flag. The member-body flag _g2278 stays: a lambda body pass runs
-		/// on a copy taken inside a member body, and a new context starts without it.
+		/// With reset, the per-file state starts empty: enum names, renames, the indentation and the
+		/// math-constants flag. The blocks and the member-body flag _g2278 stay: a lambda body pass runs
+		/// on a copy taken inside a member body (its block stack copied), so the locals declared before
+		/// the lambda keep their levels; a new context starts without either.
 		/// </summary>
 		public void Initialize(bool reset)
 		{
 			if (!reset)
 				return;
-			this._g2283 = new Stack<_g2149>();
 			this._g2279 = new List<string>();
 			this._g2280 = new Dictionary<string, string>();
 			this.Copyright_LorriVik_g2281 = new Dictionary<string, string>();

@@ -361,7 +361,7 @@ internal abstract class ScopeTracker : global::ScopeTracker
 
     public string CurrentClassPath => ClassPath;
 
-    public string GetOuterClassName() => OuterClassPath;
+    public string GetOuterClassName() => ClassPath;
 
     public string CurrentPackage => Namespace;
 

@@ -86,11 +86,6 @@ namespace JavaToCS.Code.Statements
 			}
 		}
 
-		/// <summary>
-		/// True when a declaration of the field gave it a value: "count(5)" or "count = 5;".
-		/// </summary>
-		public bool InitializesField(string fieldName) => this.Initializers.Exists(entry => entry.StartsWith(fieldName + "(")) || this.FieldDeclarations.Exists(entry => entry.TrimStart().StartsWith(fieldName + " = "));
-
 		public bool HasInitializers
 		{
 			get

@@ -331,9 +331,10 @@ namespace JavaToCS.Code.TypesAndMembers
 		public string TypeName => this.Type.TypeName;
 
 		/// <summary>
-		/// True for a field whose declaration gives it an initial value, as its class recorded it.
+		/// True for a final field: the fields whose constructor assignments the default option ("Move final
+		/// instance field initializations to constructor member init list") moves to the init list.
 		/// </summary>
-		public bool HasInitializer => this.IsField && SymbolTable.Current.FindDataTypeExact(this.ClassFullName) is { } owner && owner.InitializesField(this.Name);
+		public bool HasInitializer => this.IsField && this.IsFinal;
 
 		/// <summary>
 		/// Releases the local at scope exits; null when its usage is not tracked.
