@@ -2052,7 +2052,7 @@ internal static class ExpressionHelper {
             }
         } else {
             typeName = firstWord;
-            spaceIndex = StringHelper.IndexOfCode(line, ' ', 0);
+            spaceIndex = StringHelper.IndexOfCode(line, ' ', typeName.Length);
         }
         // The type must be a single word followed directly by a space.
         if (spaceIndex != typeName.Length) {

@@ -15,7 +15,7 @@ public class RegistrationPassTests
 	{
 		// Member access on fields follows their declared types.
 		string fields = await Convert("public class Acc {\n    java.util.List<String> names;\n    Acc other;\n    int b;\n    public void run() {\n        names.add(\"q\");\n        int k = other.b;\n        other.run();\n    }\n}\n", "Acc.java");
-		Assert.Contains("names.add(L\"q\");", fields);
+		Assert.Contains("names.push_back(L\"q\");", fields);
 		Assert.Contains("int k = other->b;", fields);
 		Assert.Contains("other->run();", fields);
 

@@ -62,4 +62,16 @@ public class StatementConversionTests
 			Options.CPlusOptions.UseSmartPointers = smart;
 		}
 	}
+
+	[Fact]
+	public void CollectionAndOptionalUsesFollowTheirGenericTypes()
+	{
+		string cpp = ConvertBody("    public boolean run(String s) {\n        java.util.ArrayList<Integer> list = new java.util.ArrayList<Integer>();\n        list.add(1);\n        list.set(0, count);\n        java.util.HashMap<String, Integer> map = new java.util.HashMap<String, Integer>();\n        map.put(s, list.get(0));\n        Integer current = map.get(s);\n        if (current == null) {\n            current = 0;\n        }\n        map.remove(s);\n        return map.isEmpty();\n    }");
+		Assert.Contains("list.push_back(1);", cpp);
+		Assert.Contains("list[0] = count;", cpp);
+		Assert.Contains("map.emplace(s, list[0]);", cpp);
+		Assert.Contains("if (!current)", cpp);
+		Assert.Contains("map.erase(s);", cpp);
+		Assert.Contains("return map.empty();", cpp);
+	}
 }

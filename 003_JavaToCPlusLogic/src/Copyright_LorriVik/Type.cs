@@ -139,14 +139,15 @@ internal sealed class Type
 
         if (ArraySuffix.Length == 0)
         {
-            // Registered classes and generic types are never classified. Only plain unregistered
-            // names can become string, object or Other, and only Other resolves a collection
-            // element type below.
+            // Registered classes are never classified. A generic type is a class type (Other), so
+            // its name sets the collection and optional flags; a plain unregistered name can
+            // become string, object or Other, and only Other resolves a collection element type
+            // below.
             BasicTypeKind basicKind;
             if (classInfo != null)
                 basicKind = BasicTypeKind.None;
             else if (TypeArguments.Length > 0)
-                basicKind = BasicTypeKind.None;
+                basicKind = BasicTypeKind.Other;
             else
                 basicKind = BasicTypes.Classify(ConvertedType);
 
