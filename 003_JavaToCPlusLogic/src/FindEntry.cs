@@ -29,10 +29,11 @@ internal sealed class FindEntry
 	}
 
 	// The names a member signature uses for the same slots: name, static flag, return-type flag,
-	// count and skip flag.
+	// count and skip flag. The return-type flag is the second slot, set for a method that returns
+	// a value (as the known library methods are); the seventh lets surplus arguments pass.
 	public string Name => FullFind;
 	public bool IsStatic => PostConversion;
-	public bool HasReturnType => MatchInStringLiterals;
+	public bool HasReturnType => MatchCase;
 	public int GenericParameterCount => FindLength;
 	public bool SkipConversion => Regex;
 }

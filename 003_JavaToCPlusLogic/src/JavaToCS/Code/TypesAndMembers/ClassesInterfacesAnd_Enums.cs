@@ -404,7 +404,9 @@ namespace JavaToCS.Code.TypesAndMembers
 		public string Name => this.Signature.Name;
 		public bool IsPrivate => !this.IsPublic;
 		public string MemberKind => this.Signature.IsStatic ? "static" : "instance";
-		public string TypeName => this.HasReturnType ? this.ReturnType.TypeName : "";
+		// The type that declares the method: a call on a value of a value type keeps its '.' (the
+		// return type is ReturnType).
+		public string TypeName => this.ClassFullName;
 
 		/// <summary>
 		/// An excluded entry only holds a place; it takes no part in conversion.
