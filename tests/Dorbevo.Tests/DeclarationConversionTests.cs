@@ -95,6 +95,8 @@ public class DeclarationConversionTests
 	[InlineData(Sample.Inheritance, true)]
 	[InlineData(Sample.GenericClasses, false)]
 	[InlineData(Sample.GenericClasses, true)]
+	[InlineData(Sample.Enums, false)]
+	[InlineData(Sample.Enums, true)]
 	public async Task SampleConvertsToItsExpectedText(Sample sample, bool headerFilesOnly)
 	{
 		DorbevoOptions.ClearOptions();

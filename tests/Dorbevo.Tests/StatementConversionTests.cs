@@ -22,7 +22,7 @@ public class StatementConversionTests
 		string cpp = ConvertBody("    public static Body1 make() {\n        return new Body1();\n    }\n    public int run(String s, int n, double d) {\n        if (s.equals(\"a\")) {\n            return 1;\n        } else if (s.equals(\"b\")) {\n            throw new RuntimeException(\"x\");\n        }\n        outer:\n        for (int i = 0; i < n; i++) {\n            if (i == 3) break outer;\n        }\n        int k = (int) d;\n        {\n            int b = 2;\n            k += b;\n        }\n        return k;\n    }");
 		Assert.Contains("return std::make_shared<Body1>();", cpp);
 		Assert.Contains("else if (s == L\"b\")", cpp);
-		Assert.Contains("throw std::runtime_error(L\"x\");", cpp);
+		Assert.Contains("throw std::runtime_error(\"x\");", cpp);
 		Assert.Contains("goto outer_break;", cpp);
 		Assert.Contains("int k = static_cast<int>(d);", cpp);
 		Assert.Contains("int b = 2;", cpp);

@@ -50,7 +50,7 @@ namespace JavaToCPlusLogic
 				// A text with no code gives no code, though the .cpp text would hold its #include; a .cpp
 				// text that holds only its #include lines is left out, and the header stands alone.
 				bool sourceHasCode = source.Split('\n').Any(l => l.Trim().Length > 0 && !l.TrimStart().StartsWith("#include", StringComparison.Ordinal));
-				string converted = header.Trim().Length == 0 ? "" : sourceHasCode ? "// .h file code:\r\n\r\n" + header.TrimEnd() + "\r\n\r\n// .cpp file code:\r\n\r\n" + source : header;
+				string converted = header.Trim().Length == 0 ? "" : sourceHasCode ? "// .h file code:\r\n\r\n" + header.TrimEnd() + "\r\n\r\n// .cpp file code:\r\n\r\n" + source : header.TrimEnd();
 				return new ConversionResult { ConvertedCode = converted };
 			});
 		}

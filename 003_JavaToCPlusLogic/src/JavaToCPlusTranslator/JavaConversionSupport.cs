@@ -44,7 +44,9 @@ namespace JavaToCPlusTranslator
     }
 
     /// <summary>
-    /// The C formatting functions take narrow character strings, so their literals get no prefix.
+    /// The C formatting functions take narrow character strings, so their literals get no prefix;
+    /// so do the standard exceptions' message constructors (Exceptions.IsSystemException), as
+    /// "std::runtime_error(\"...\")".
     /// </summary>
     internal static class FormatMethods
     {
@@ -52,6 +54,9 @@ namespace JavaToCPlusTranslator
 
         public static bool IsFormatMethod(string methodName)
         {
+            if (Exceptions.IsSystemException(methodName))
+                return true;
+
             if (methodName.StartsWith("std::", System.StringComparison.Ordinal))
                 methodName = methodName.Substring("std::".Length);
 

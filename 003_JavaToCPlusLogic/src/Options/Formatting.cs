@@ -23,9 +23,10 @@ public static class Formatting
 	}
 
 	/// <summary>
-	/// Breaks a long statement as the line-breaking options say (ConverterOptions.BreakLongLine).
-	/// The pieces stay in the one statement, joined by line breaks, so they are not converted a
-	/// second time as statements of their own.
+	/// Writes a one-line initializer list one item a line (ExpressionHelper.SplitInitializerList,
+	/// e.g. "return { {a, 1}, {b, 2} };"), or else breaks a long statement as the line-breaking
+	/// options say (ConverterOptions.BreakLongLine). The pieces stay in the one statement, joined by
+	/// line breaks, so they are not converted a second time as statements of their own.
 	/// </summary>
 	public static void FormatStatement(ref string statement, List<string> blockStatements, int index, bool keepOnOneLine)
 	{
@@ -33,6 +34,12 @@ public static class Formatting
 			return;
 
 		var pieces = new List<string> { statement };
+		int lastPiece = 0;
+		if (ExpressionHelper.SplitInitializerList(statement, pieces, ref lastPiece, ""))
+		{
+			statement = string.Join("\r\n", pieces.GetRange(1, lastPiece));
+			return;
+		}
 		ConverterOptions.BreakLongLine(ref statement, pieces, 0);
 		for (int i = 1; i < pieces.Count; i++)
 			statement += "\r\n" + pieces[i];
