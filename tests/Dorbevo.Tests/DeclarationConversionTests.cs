@@ -136,6 +136,8 @@ public class DeclarationConversionTests
 	[InlineData(Sample.GenericClasses, true)]
 	[InlineData(Sample.FunctionalInterfaces, false)]
 	[InlineData(Sample.FunctionalInterfaces, true)]
+	[InlineData(Sample.Enums, false)]
+	[InlineData(Sample.Enums, true)]
 	public async Task SampleConvertsToItsExpectedText(Sample sample, bool headerFilesOnly)
 	{
 		DorbevoOptions.ClearOptions();
