@@ -83,16 +83,6 @@ public class DeclarationConversionTests
 		Assert.DoesNotContain("java::util", animalHeader);
 	}
 
-	// The Locking sample (its expected text but for the order of its includes): synchronized (this) and a
-	// synchronized method lock the type's lock_object, the locked fields become mutexes, and the use of
-	// "this" gives the std::enable_shared_from_this base.
-	[Fact]
-	public async Task LockingSampleLocksItsMutexes()
-	{
-		Samples.GetSourceAndTarget(Sample.Locking, out string source, out _, true);
-		await AssertHeader(source, new[] { "class FooSync : public std::enable_shared_from_this<FooSync>", "\tstd::mutex lock_object;", "\tstd::mutex myInstanceObject;", "\tstatic std::mutex myStaticObject;", "\t\tstd::scoped_lock<std::mutex> lock(lock_object);\r\n\t\t// ..." }, new[] { "std::any" });
-	}
-
 	// A labelled continue goes to a label at the end of its loop's body (the break label follows the loop), and the
 	// access labels of a class indented with spaces stand at the class's indentation.
 	[Fact]
@@ -122,7 +112,8 @@ public class DeclarationConversionTests
 		}
 	}
 
-	// The samples of the snippet tab's Samples menu that convert to their expected text.
+	// The samples of the snippet tab's Samples menu that convert to their expected text, but for the order of the
+	// #include lines.
 	[Theory]
 	[InlineData(Sample.Arrays, false)]
 	[InlineData(Sample.Arrays, true)]
@@ -138,6 +129,10 @@ public class DeclarationConversionTests
 	[InlineData(Sample.FunctionalInterfaces, true)]
 	[InlineData(Sample.Enums, false)]
 	[InlineData(Sample.Enums, true)]
+	[InlineData(Sample.Collections, false)]
+	[InlineData(Sample.Collections, true)]
+	[InlineData(Sample.Locking, false)]
+	[InlineData(Sample.Locking, true)]
 	public async Task SampleConvertsToItsExpectedText(Sample sample, bool headerFilesOnly)
 	{
 		DorbevoOptions.ClearOptions();
@@ -147,7 +142,9 @@ public class DeclarationConversionTests
 			Samples.GetSourceAndTarget(sample, out string source, out string expected, headerFilesOnly);
 			string converted = (await ConversionEngine._ConvertString(source, "", false)).ConvertedCode;
 			string[] Lines(string text) => text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n').Select(l => l.TrimEnd()).ToArray();
-			Assert.Equal(Lines(expected), Lines(converted));
+			bool IsInclude(string line) => line.StartsWith("#include", StringComparison.Ordinal);
+			Assert.Equal(Lines(expected).Where(l => !IsInclude(l)), Lines(converted).Where(l => !IsInclude(l)));
+			Assert.Equal(Lines(expected).Where(IsInclude).Order(), Lines(converted).Where(IsInclude).Order());
 		}
 		finally
 		{
