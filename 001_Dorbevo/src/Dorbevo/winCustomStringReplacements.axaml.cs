@@ -81,7 +81,11 @@ namespace Dorbevo
 			{
 				int index = _viewModel._stringReplacementList.IndexOf(rule);
 				if (index > -1)
+				{
 					_viewModel._stringReplacementList[index] = new StringReplacement(rule._find, rule._replace, checkBox.IsChecked == true, rule._postConversion, rule._matchCase, rule._matchWholeWord, rule._matchInComments, rule._matchInStringLiterals, rule._regex);
+					// The copy stays the selected rule, so Delete, Up and Down act on it.
+					grdStringReplacements.SelectedItem = _viewModel._stringReplacementList[index];
+				}
 			}
 		}
 

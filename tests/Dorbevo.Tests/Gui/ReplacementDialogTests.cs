@@ -83,6 +83,7 @@ public class ReplacementDialogTests
 			Point middle = active.TranslatePoint(new Point(active.Bounds.Width / 2, active.Bounds.Height / 2), dialog)!.Value;
 			dialog.MouseDown(middle, MouseButton.Left);
 			dialog.MouseUp(middle, MouseButton.Left);
+			Assert.Equal("Counter", ((FindReplaceOption)GuiTestApp.Find<DataGrid>(dialog, "grdStringReplacements").SelectedItem)._find);
 			GuiTestApp.Click(dialog, "cmdOK");
 			OptionDialogTests.WaitFor(() => OptionDialogTests.OutputText(window).Contains("int Counter ="));
 
