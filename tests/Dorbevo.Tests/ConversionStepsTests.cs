@@ -33,19 +33,7 @@ public class ConversionStepsTests
 	[Fact]
 	public async Task SynchronizedFieldsBecomeTheTypesMutexes()
 	{
-		OutputStructure.HeaderFilesOnly = true;
-		try
-		{
-			string java = "class Box<T> {\n    private T value;\n    private final Object guard = new Object();\n    void set(T v) {\n        synchronized (this) {\n            value = v;\n        }\n        synchronized (guard) {\n        }\n    }\n}\n";
-			string converted = (await ConversionEngine._ConvertString(java, "", false)).ConvertedCode.Replace("\r\n", "\n");
-			Assert.Contains("\tstd::mutex guard;", converted);
-			Assert.Contains("std::scoped_lock<std::mutex> lock(guard);", converted);
-			Assert.DoesNotContain("lock(T)", converted);
-			Assert.DoesNotContain("lock_object", converted);
-		}
-		finally
-		{
-			OutputStructure.HeaderFilesOnly = false;
-		}
+		await DeclarationConversionTests.AssertHeader("class Box<T> {\n    private T value;\n    private final Object guard = new Object();\n    void set(T v) {\n        synchronized (this) {\n            value = v;\n        }\n        synchronized (guard) {\n        }\n    }\n}\n",
+			new[] { "\tstd::mutex guard;", "std::scoped_lock<std::mutex> lock(guard);" }, new[] { "lock(T)", "lock_object" });
 	}
 }

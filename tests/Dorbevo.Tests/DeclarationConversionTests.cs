@@ -10,7 +10,7 @@ namespace Dorbevo.Tests;
 public class DeclarationConversionTests
 {
 	// The header-only conversion of the Java text holds each of the present texts and none of the absent ones.
-	private static async Task AssertHeader(string java, string[] present, string[] absent)
+	internal static async Task AssertHeader(string java, string[] present, string[] absent)
 	{
 		DorbevoOptions.ClearOptions();
 		OutputStructure.HeaderFilesOnly = true;
