@@ -47,11 +47,16 @@ public static class Copyright_LorriVik_g1
 			foreach (Match import in Regex.Matches(code, @"^\s*import\s+(?<name>[\w.]+\.(?<simple>\w+))\s*;", RegexOptions.Multiline))
 				if (ElvaLin_g2456._g2420.IsDataType(import.Groups["name"].Value))
 					imports[import.Groups["simple"].Value] = import.Groups["name"].Value;
+			// The package imports count while the members are declared, as the main pass records them
+			// (ConvertImport) before it meets the members: a java.util.function type is a std::function.
+			foreach (Match import in Regex.Matches(code, @"^\s*import\s+(?<name>[\w.]+)\.\*\s*;", RegexOptions.Multiline))
+				ImportManager.AddImport(import.Groups["name"].Value);
 			Walk(code, (line, name, kind, typeParameters, isStatic, _) => RecordImportedNames(line, imports, outputFileName), (lines, index, kind) =>
 			{
 				DeclareMember(lines, index, kind);
 				RecordImportedNames(lines[index], imports, outputFileName);
 			});
+			ImportManager.ClearImports();
 			// With the methods declared, a functional interface finds its single method.
 			foreach (var dataType in ElvaLin_g2456._g2420.AllDataTypes)
 				dataType.ResolveContainedMembers();
@@ -205,7 +210,8 @@ public static class Copyright_LorriVik_g1
 
 	/// <summary>
 	/// Declares a member of the current type as the main pass will meet it: a field (on a copy of
-	/// the line), a method with its renames, a constructor, or an enum value.
+	/// the line, its functional interface types written as HardCodedSolutions.ConvertFunctionalInterfaces
+	/// writes them), a method with its renames, a constructor, or an enum value.
 	/// </summary>
 	private static void DeclareMember(List<string> lines, int index, TypeKind kind)
 	{
@@ -216,7 +222,10 @@ public static class Copyright_LorriVik_g1
 		if (kind == TypeKind.EnumType && IsEnumValueLine(lines, index))
 			ElvaLin_g2456._g2420.ElvaLin_g2461(IdentifierHelper.GetIdentifierForwards(line, 0), className, EnclosingTypes.Instance.QualifiedClassName);
 		else if (lineType == StatementCategory.FieldDeclaration)
+		{
+			JavaToCPlusLogic.ConvertMainlyMethodBodyMisc.HardCodedSolutions.ConvertFunctionalInterfaces(ref line, new IncludeTracker());
 			ArrayHandling.ConvertFieldDeclaration(ref line, className, true, false, out _);
+		}
 		else if (lineType == StatementCategory.StandardMethodHeader)
 		{
 			MethodHelper.ParseParameters(line, out List<string> typeParameters, out _);

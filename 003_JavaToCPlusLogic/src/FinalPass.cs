@@ -266,7 +266,11 @@ public static class FinalPass
                                     ConversionHelpers.ConvertAccessModifiers(ref conditionalStatement);
                                 }
                                 CastConversion.ConvertCasts(ref conditionalStatement);
-                                JavaConversion.MakeBaseClassesPublic(ref conditionalStatement);
+                                // Only a type header's bases: "Foo::class" in a statement is no header.
+                                if (HeaderVariableScopeAdjustment.IsTypeHeader(conditionalStatement.Trim()))
+                                {
+                                    JavaConversion.MakeBaseClassesPublic(ref conditionalStatement);
+                                }
                                 JavaConversion.ConvertObjectPointers(ref conditionalStatement);
                                 JavaConversion.RemoveVirtualFromOverrides(ref conditionalStatement);
                                 JavaConversion.FixFloatLiterals(ref conditionalStatement);

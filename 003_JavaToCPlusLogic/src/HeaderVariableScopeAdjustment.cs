@@ -57,7 +57,10 @@ internal static class HeaderVariableScopeAdjustment
         }
     }
 
-    private static bool IsTypeHeader(string code)
+    /// <summary>
+    /// True for a class or struct header, exported or not, as a trimmed line of the converted text.
+    /// </summary>
+    internal static bool IsTypeHeader(string code)
     {
         string text = code;
         if (text.StartsWith("export ", StringComparison.Ordinal))

@@ -13,7 +13,7 @@ internal static class JavaConversionMessages
 		messages.Add(ConversionIssue.IdentifierIsKeyword, new ConvertComment("This identifier is a C++ keyword:", ConversionCommentKind.Task, false));
 		messages.Add(ConversionIssue.NoCallToBaseClassDestructor, new ConvertComment("There is no explicit call to the base class destructor in C++:", ConversionCommentKind.Note, false));
 		messages.Add(ConversionIssue.RectangularVectorInitialization, new ConvertComment("The following call to the '" + RectangularVectors.ClassName + "' helper class reproduces the rectangular array initialization that is automatic in Java:", ConversionCommentKind.Note, true));
-		messages.Add(ConversionIssue.NoEquivalentToFinallyClause, new ConvertComment("There is no C++ equivalent to the 'finally' clause; its code runs after the 'try' block here:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentToFinallyClause, new ConvertComment("There is no C++ equivalent to the exception 'finally' clause:", ConversionCommentKind.Task, false));
 		messages.Add(ConversionIssue.CantUseSharedThisPointerInConstructor, new ConvertComment("'shared_from_this()' cannot be used in a constructor:", ConversionCommentKind.Task, false));
 		messages.Add(ConversionIssue.NoDeleteSinceAssignedToUnknown, new ConvertComment("No 'delete' is written since the pointer is assigned to an unknown target:", ConversionCommentKind.Note, false));
 		messages.Add(ConversionIssue.NoDeleteSinceAssignedToField, new ConvertComment("No 'delete' is written since the pointer is assigned to a field:", ConversionCommentKind.Note, false));

@@ -2193,17 +2193,14 @@ abstract class SymbolTableBase
     public bool RequiresQualifier(string name) => IsLocalVariable(name);
 
     /// <summary>
-    /// Inside a non-static nested class, a member of another (enclosing) class named without a
-    /// qualifier is reached through the outer instance, so "outerInstance->" goes in front of it.
+    /// Called by Local_ and ClassesInterfacesAnd_Enums.ReplaceReferences for a class-level reference
+    /// whose name is still at position after their ConvertReference. That step has already put
+    /// "outerInstance->" in front of an instance member of an enclosing type, once per level (the
+    /// position moves past it); what it leaves bare is a member of the current type or a static
+    /// member, which a nested class reaches by its name. So no qualifier is added here.
     /// </summary>
     public void QualifyWithOuterInstance(ref string text, int position, string qualifier, bool isStatement)
     {
-        if (!EnclosingTypes.Instance.IsNestedNonStaticType || qualifier.Length == 0)
-            return;
-        string currentClass = EnclosingTypes.Instance.QualifiedClassName;
-        if (currentClass == qualifier || currentClass.EndsWith("." + qualifier, StringComparison.Ordinal))
-            return;
-        text = text.Insert(position, "outerInstance->");
     }
 
     public MiscellaneousStatements FindClass(string typeName) => FindDataType(typeName);

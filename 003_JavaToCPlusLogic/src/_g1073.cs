@@ -84,7 +84,9 @@ internal static class _g1073
 
 	/// <summary>
 	/// A static initializer block, "static" or "static {" alone on the line, is taken out of the
-	/// line: the caller moves its body into a static constructor class. True when the line was one.
+	/// line: the caller moves its body into a static constructor class, indented as the source line
+	/// (its leading whitespace is left; the namespace unit comes when the inserted lines are
+	/// converted). True when the line was one.
 	/// </summary>
 	public static bool _g1077(ref string line, List<string> lines, int lineIndex)
 	{
@@ -99,7 +101,7 @@ internal static class _g1073
 				return false;
 		}
 
-		line = "";
+		line = StringHelper.GetLeadingWhitespace(lines[lineIndex]);
 		return true;
 	}
 

@@ -87,6 +87,20 @@ public class ConsoleTests
 		Assert.False(File.Exists(Path.ChangeExtension(target, ".cpp")));
 	}
 
+	// Post-conversion rules run once each, in the order of the list: Beta -> Gamma above Alpha -> Beta leaves Beta.
+	[Fact]
+	public async Task PostConversionRulesRunOnceInTheirOrder()
+	{
+		DorbevoOptions.SetStringReplacements(new() { new FindReplaceOption("Beta", "Gamma", true, true, true, false, false, false, false), new FindReplaceOption("Alpha", "Beta", true, true, true, false, false, false, false) });
+		string source = Path.Combine(folder, "Alpha.java");
+		File.WriteAllText(source, "public class Alpha {\n    public int alpha() {\n        return 1;\n    }\n}\n");
+		string target = Path.Combine(folder, "Alpha.h");
+		await ConsoleProgram.PerformCommandLineConversion(new[] { source, target });
+
+		Assert.Contains("class Beta", File.ReadAllText(target));
+		Assert.Contains("int Beta::alpha()", File.ReadAllText(Path.ChangeExtension(target, ".cpp")));
+	}
+
 	[Fact]
 	public async Task UnreadableOptionsFileStopsTheStart()
 	{

@@ -12,6 +12,7 @@ public class ConversionStepsTests
 	[InlineData("class A {\n    void f() { float x = 1F; double y = 2D; }\n}\n", "float x = 1.0F;", "double y = 2.0D;")]
 	[InlineData("class A {\n    void f() { }\n}\nclass B extends A {\n    @Override\n    void f() { }\n}\n", "\tvoid f() override", "\tvirtual void f()")]
 	[InlineData("class C {\n    void f() {\n        java.util.ArrayList<Integer> l = new java.util.ArrayList<Integer>();\n        java.util.HashMap<Integer, Integer> m = new java.util.HashMap<Integer, Integer>();\n    }\n}\n", "std::vector<int> l;", "std::unordered_map<int, int> m;")]
+	[InlineData("class F {\n    static synchronized int c() { return 1; }\n}\nclass G extends F {\n}\n", "std::scoped_lock<std::mutex> lock(F::class);", "class G : public F")]
 	public async Task FinalPassStepsRewriteTheirForms(string java, string expected, string alsoExpected)
 	{
 		OutputStructure.HeaderFilesOnly = true;

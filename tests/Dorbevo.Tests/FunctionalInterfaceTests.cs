@@ -26,6 +26,16 @@ public class FunctionalInterfaceTests
 		Assert.Contains("return twice(3) + once(3);", converted);
 	}
 
+	// A field initialised with a lambda keeps its body, and a call through a functional-interface field is a call.
+	[Fact]
+	public async Task FunctionFieldsKeepTheirLambdaBodiesAndAreCalledDirectly()
+	{
+		string converted = (await ConversionEngine._ConvertString("import java.util.function.*;\npublic class Funcs {\n    private Function<Integer, Integer> inc = x -> x + 1;\n    private BiFunction<Integer, Integer, Integer> add = (a, b) -> {\n        int s = a + b;\n        return s;\n    };\n    private Supplier<Integer> one = () -> 1;\n    public int apply(int v) {\n        return inc.apply(v) + add.apply(v, v) + one.get();\n    }\n}\n", "Funcs.java", false)).ConvertedCode;
+		Assert.Contains("return x + 1;", converted);
+		Assert.Contains("int s = a + b;", converted);
+		Assert.Contains("return inc(v) + add(v, v) + one();", converted);
+	}
+
 	// An anonymous class: with one method of a functional interface it becomes a lambda of that method's statements;
 	// otherwise a nested class, registered ahead of the main pass, whose outerInstance is set in the member init list.
 	[Fact]

@@ -39,10 +39,16 @@ public class RegistrationPassTests
 	[Fact]
 	public async Task NestedTypesAreQualifiedAndOnlyInnerClassesTakeTheOuterInstance()
 	{
-		string converted = await Convert("package inn;\npublic class Nest {\n    public static class Node {\n        public Node(int v) { }\n    }\n    public class Helper {\n        public Helper(int v) { }\n    }\n    public enum Color { RED, GREEN }\n    private Color c = Color.RED;\n    public Color get() { return c; }\n    public void make() {\n        Node n = new Node(1);\n        Helper h = new Helper(2);\n    }\n}\n", "Nest.java");
+		string converted = await Convert("package inn;\npublic class Nest {\n    public static class Node {\n        public Node(int v) { }\n    }\n    public class Helper {\n        public Helper(int v) { }\n        int read() { return total + count; }\n    }\n    private int total;\n    private static int count;\n    static {\n        count = 0;\n    }\n    public enum Color { RED, GREEN }\n    private Color c = Color.RED;\n    public Color get() { return c; }\n    public void make() {\n        Node n = new Node(1);\n        Helper h = new Helper(2);\n    }\n}\n", "Nest.java");
 		Assert.Contains("Nest::Color Nest::get()", converted);
 		Assert.Contains("std::make_shared<Node>(1);", converted);
 		Assert.Contains("std::make_shared<Helper>(shared_from_this(), 2);", converted);
+		// An outer instance field is reached through outerInstance once, a static one by its name, also from the
+		// static initializer's class, which sits among the members (in the namespace).
+		Assert.Contains("return outerInstance->total + count;", converted);
+		Assert.Contains("\n\t\tclass StaticConstructor", converted);
+		Assert.Contains("\tcount = 0;", converted);
+		Assert.DoesNotContain("outerInstance->count", converted);
 	}
 
 	[Fact]

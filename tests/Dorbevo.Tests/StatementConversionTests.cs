@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using JavaToCPlusLogic;
 using Xunit;
@@ -39,6 +40,17 @@ public class StatementConversionTests
 		Assert.Contains("t.substr(2)", cpp);
 		Assert.Contains("static_cast<long long>(std::round(x))", cpp);
 		Assert.DoesNotContain("CoreTemp", cpp);
+	}
+
+	// A try-with-resources with catch and finally: the catch and finally stay inside the resource's scope, which
+	// closes after the finally block (then the method's block closes).
+	[Fact]
+	public void ResourceScopeClosesAfterTheCatchAndFinallyBlocks()
+	{
+		string cpp = ConvertBody("    public void read(String path) {\n        try (BufferedReader r = new BufferedReader(new FileReader(path))) {\n            count = 1;\n        } catch (IOException ex) {\n            count = 2;\n        } finally {\n            count = 3;\n        }\n    }");
+		string[] lines = cpp.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
+		Assert.Equal(new[] { "count = 3;", "}", "}", "}" }, lines[^4..]);
+		Assert.Contains("There is no C++ equivalent to the exception 'finally' clause:", cpp);
 	}
 
 	[Fact]

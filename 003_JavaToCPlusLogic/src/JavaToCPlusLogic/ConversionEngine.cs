@@ -87,7 +87,6 @@ namespace JavaToCPlusLogic
 		private static string FinishText(string code)
 		{
 			DorbevoStringReplacements.UnstubBypassConversionTypes(ref code);
-			CustomReplacements.ApplyPostConversion(ref code);
 			return CommentSettings.ApplyTo(code).TrimStart('\n', '\r');
 		}
 

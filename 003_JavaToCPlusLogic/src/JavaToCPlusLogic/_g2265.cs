@@ -4181,9 +4181,10 @@ namespace JavaToCPlusLogic
 
 		/// <summary>
 		/// With reset, the per-file state starts empty: enum names, renames, the indentation and the
-		/// math-constants flag. The blocks and the member-body flag _g2278 stay: a lambda body pass runs
-		/// on a copy taken inside a member body (its block stack copied), so the locals declared before
-		/// the lambda keep their levels; a new context starts without either.
+		/// math-constants flag. The blocks stay: a lambda body pass runs on a copy taken inside a member
+		/// body (its block stack copied), so the locals declared before the lambda keep their levels; a
+		/// new context starts without any. The lines converted are a member body's (_g2287 sets _g2278),
+		/// also for a field's lambda, whose body would otherwise be taken for an initializer block.
 		/// </summary>
 		public void Initialize(bool reset)
 		{
@@ -4194,6 +4195,7 @@ namespace JavaToCPlusLogic
 			this.Copyright_LorriVik_g2281 = new Dictionary<string, string>();
 			this._g2285 = "";
 			this.Copyright_LorriVik_g2286 = false;
+			this._g2287(true);
 		}
 
 		public string ClassName => EnclosingTypes.Instance.CurrentClassName();

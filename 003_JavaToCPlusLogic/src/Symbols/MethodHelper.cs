@@ -265,8 +265,10 @@ internal static class MethodHelper
             }
         }
 
-        // A field is read after its modifiers, with the spaces inside its type arguments closed up.
-        if (!hasBlock && ExpressionHelper.IsJavaVariableDeclaration(System.Text.RegularExpressions.Regex.Replace(rest, @"(?<=<[^;=]*)\s+(?=[^;=]*>)", "")))
+        // A field is read after its modifiers, with the spaces inside its type arguments closed up. A
+        // field whose lambda body opens on the next line ("f = (a, b) ->") is one despite the block, as
+        // the anonymous class registration reads it.
+        if ((!hasBlock || trimmed.EndsWith("->")) && ExpressionHelper.IsJavaVariableDeclaration(System.Text.RegularExpressions.Regex.Replace(rest, @"(?<=<[^;=]*)\s+(?=[^;=]*>)", "")))
             return StatementCategory.FieldDeclaration;
         return StatementCategory.MethodLogic;
     }
@@ -513,8 +515,9 @@ internal static class MethodHelper
 
     /// <summary>
     /// Finds the block of the try statement at lineIndex and what follows it: the line of its '{',
-    /// the line of the first catch (-1 when none), the line of its closing '}', and whether catch
-    /// and finally clauses follow.
+    /// the line of the first catch (-1 when none), the line of the '}' that ends the statement (the
+    /// last catch or finally block's, else the try block's), and whether catch and finally clauses
+    /// follow.
     /// </summary>
     public static void FindTryBlock(List<string> lines, int lineIndex, out int braceIndex, out int catchIndex, out int closingBraceIndex, out bool hasCatch, out bool hasFinally)
     {
@@ -558,7 +561,6 @@ internal static class MethodHelper
             else if (word == "finally")
             {
                 hasFinally = true;
-                break;
             }
             else
             {
@@ -570,6 +572,10 @@ internal static class MethodHelper
             if (clauseBrace == lines.Count)
                 break;
             blockEnd = CodeBlockHelper.FindBlockEnd(lines, clauseBrace);
+            if (blockEnd > -1)
+                closingBraceIndex = blockEnd;
+            if (hasFinally)
+                break;
         }
     }
 
