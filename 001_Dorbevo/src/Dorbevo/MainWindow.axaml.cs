@@ -673,8 +673,9 @@ namespace Dorbevo
 				// outermost caller first and the failing method last.
 				for (int i = st.FrameCount - 1; i >= 0; i--)
 				{
-					MethodBase? mb = st.GetFrame(i)!.GetMethod();
-					debugData += "\n\t" + mb!.DeclaringType!.Name + "." + mb.Name;
+					MethodBase? mb = st.GetFrame(i)?.GetMethod();
+					if (mb != null)
+						debugData += "\n\t" + mb.DeclaringType?.Name + "." + mb.Name;
 				}
 			}
 
