@@ -238,6 +238,8 @@ public static bool RegisterAnonymousClass(string sourceLine, bool isInstanceCont
                         }
 
                         ignoreAdded = true;
+                        // The line after the removed block now sits at x, so x is stepped back.
+                        x--;
                         continue;
                     }
 
@@ -266,7 +268,7 @@ public static bool RegisterAnonymousClass(string sourceLine, bool isInstanceCont
                                 if (MethodHelper.GetMethodName(line).Length > 0)
                                 {
                                     MethodHelper.ParseParameters(line, out List<string> modifierList, out Dictionary<string, List<string>> _);
-                                    bool constructor = StringHelper.StartsWithAt(line, 0, ModifierKeywords.Public, true, true);
+                                    bool constructor = lineType == LineType.ConstructorMethodHeader;
                                     bool hasParameter = modifierList != null;
 
                                     TypeRegistry.Instance.AddMethod(line, qualifiedBaseType, constructor, false, hasBody, false,
@@ -518,6 +520,8 @@ public static bool ConvertAnonymousClass(ref string sourceLine, bool isInstanceC
                         }
 
                         ignoreAdded = true;
+                        // The line after the removed block now sits at x, so x is stepped back.
+                        x--;
                         continue;
                     }
 
