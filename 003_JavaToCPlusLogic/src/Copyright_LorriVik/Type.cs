@@ -533,9 +533,9 @@ internal sealed class Type
                     // that is 11 + 7 - 10 = 8 characters.
                     string lengthExpression = ArrayLogic.ConvertLength(variable);
                     source = StringFunctions.ReplaceAt(source, start, end + ".length".Length - start, lengthExpression);
-                    // The variable is searched again from the start of the source, not from its
-                    // old position.
-                    start = CodeScanner.IndexOfWord(source, variable, 0, true);
+                    // The variable is searched again from its old position, inside the replaced
+                    // expression.
+                    start = CodeScanner.IndexOfWord(source, variable, start, true);
                     end = start + variable.Length;
                     return;
                 }
