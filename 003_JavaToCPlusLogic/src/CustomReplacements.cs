@@ -157,7 +157,7 @@ public static class CustomReplacements
                 ApplyPostConversionToLine(ref line, ref comment);
             }
 
-            if (builder.Length == 0)
+            if (index == 0)
                 builder.Append(line);
             else
                 builder.Append("\r\n" + line);
