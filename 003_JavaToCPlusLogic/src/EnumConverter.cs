@@ -215,9 +215,9 @@ internal sealed class EnumConverter
             else if (statementKind == StatementKind.StandardMethodHeader || statementKind == StatementKind.ConstructorMethodHeader) // method in enum
             {
                 StatisticsCollector.StatisticsCollector.IncrementResultFlagCount(ConversionProblemType.EnumMethod);
-                // For a static method only this line is commented out. Any other method or
+                // For a method without a body only this line is commented out. Any other method or
                 // constructor has the whole block starting here commented out.
-                if (DeclarationParser.IsStatic(statement))
+                if (statement.TrimEnd().EndsWith(';'))
                 {
                     statement = CommentHandling.CommentOutLine(statement);
                 }
