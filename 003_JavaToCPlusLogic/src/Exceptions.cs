@@ -199,6 +199,7 @@ internal static class Exceptions
                 int nextIsoIndex = IndexOf(source, statement, isoIndex) + statement.Length;
                 if (GetCharAtIndex(source, nextIsoIndex) == '(')
                 {
+                beginCtorArgListIndex = nextIsoIndex;
                 int endCtorArgListIndex = ConvertMethodHelper.IndexOfEndArgList(source, beginCtorArgListIndex);
                 if (endCtorArgListIndex > -1)
                 {
