@@ -451,7 +451,7 @@ internal static class ExpressionHelper {
     /// '(' must not be a name character, ')' or '&gt;'.
     /// </summary>
     public static bool IsEnclosedInParentheses(string text, int start, int end) {
-        if (start - 1 > 0 && text[start - 1] == '(' && end < text.Length && text[end] == ')') {
+        if (start - 1 >= 0 && text[start - 1] == '(' && end < text.Length && text[end] == ')') {
             if (start - 1 == 0) {
                 return true;
             }
@@ -2439,7 +2439,7 @@ internal static class ExpressionHelper {
         blockEnd++;
         lines.Insert(index + 1, indent + "{");
         blockEnd++;
-        for (int n = index + 1; n <= blockEnd; n++) {
+        for (int n = index + 2; n <= blockEnd; n++) {
             if (!lines[n].StartsWith('#')) {
                 lines[n] = CodeFormat.Indent + lines[n];
             }
