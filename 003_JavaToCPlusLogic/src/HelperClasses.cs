@@ -145,18 +145,19 @@ internal static class HelperClasses
                    "#include <string>\r" +
                    "#include <sstream>\r" +
                    "#include <vector>\r" +
-                   "#include <algorithm>\r\r" +
+                   "#include <algorithm>\r" +
+                   "#include <cwctype>\r\r" +
                    "class " + StringHelperClassName + "\r" +
                    "{\r" +
                    "public:\r" +
                    "\tstatic std::wstring toLower(std::wstring source)\r" +
                    "\t{\r" +
-                   "\t\tstd::transform(source.begin(), source.end(), source.begin(), [](unsigned char c){ return std::tolower(c); });\r" +
+                   "\t\tstd::transform(source.begin(), source.end(), source.begin(), [](wchar_t c){ return static_cast<wchar_t>(std::towlower(c)); });\r" +
                    "\t\treturn source;\r" +
                    "\t}\r\r" +
                    "\tstatic std::wstring toUpper(std::wstring source)\r" +
                    "\t{\r" +
-                   "\t\tstd::transform(source.begin(), source.end(), source.begin(), [](unsigned char c){ return std::toupper(c); });\r" +
+                   "\t\tstd::transform(source.begin(), source.end(), source.begin(), [](wchar_t c){ return static_cast<wchar_t>(std::towupper(c)); });\r" +
                    "\t\treturn source;\r" +
                    "\t}\r\r" +
                    "\tstatic std::wstring trimStart(std::wstring source, const std::wstring &trimChars = L\" \\t\\n\\r\\v\\f\")\r" +
@@ -370,7 +371,7 @@ internal static class HelperClasses
     /// In this variant toString writes into a narrow std::ostringstream, because operator&lt;&lt;
     /// produces char output. wstring_convert then turns that UTF-8 text into UTF-16. from_bytes
     /// throws std::range_error when the bytes are not valid UTF-8. The extra includes
-    /// &lt;codecvt&gt; and &lt;locale&gt; exist only for this conversion and for split.
+    /// &lt;codecvt&gt; and &lt;locale&gt; exist only for this conversion and for split and fromString.
     /// </summary>
     public static string StringHelperClassTextForU16StringOption
     {
@@ -396,18 +397,19 @@ internal static class HelperClasses
                    "#include <vector>\r" +
                    "#include <algorithm>\r" +
                    "#include <codecvt>\r" +
-                   "#include <locale>\r\r" +
+                   "#include <locale>\r" +
+                   "#include <cwctype>\r\r" +
                    "class " + StringHelperClassName + "\r" +
                    "{\r" +
                    "public:\r" +
                    "\tstatic std::u16string toLower(std::u16string source)\r" +
                    "\t{\r" +
-                   "\t\tstd::transform(source.begin(), source.end(), source.begin(), [](unsigned char c){ return std::tolower(c); });\r" +
+                   "\t\tstd::transform(source.begin(), source.end(), source.begin(), [](char16_t c){ return static_cast<char16_t>(std::towlower(c)); });\r" +
                    "\t\treturn source;\r" +
                    "\t}\r\r" +
                    "\tstatic std::u16string toUpper(std::u16string source)\r" +
                    "\t{\r" +
-                   "\t\tstd::transform(source.begin(), source.end(), source.begin(), [](unsigned char c){ return std::toupper(c); });\r" +
+                   "\t\tstd::transform(source.begin(), source.end(), source.begin(), [](char16_t c){ return static_cast<char16_t>(std::towupper(c)); });\r" +
                    "\t\treturn source;\r" +
                    "\t}\r\r" +
                    "\tstatic std::u16string trimStart(std::u16string source, const std::u16string &trimChars = u\" \\t\\n\\r\\v\\f\")\r" +
@@ -472,7 +474,8 @@ internal static class HelperClasses
                    "\ttemplate<typename T>\r" +
                    "\tstatic T fromString(const std::u16string &subject)\r" +
                    "\t{\r" +
-                   "\t\tstd::istringstream ss(subject);\r" +
+                   "\t\tstd::wstring_convert<std::codecvt_utf8_utf16<char16_t>, char16_t> convert;\r" +
+                   "\t\tstd::istringstream ss(convert.to_bytes(subject));\r" +
                    "\t\tT target;\r" +
                    "\t\tss >> target;\r" +
                    "\t\treturn target;\r" +
@@ -520,18 +523,19 @@ internal static class HelperClasses
                    "#include <vector>\r" +
                    "#include <algorithm>\r" +
                    "#include <codecvt>\r" +
-                   "#include <locale>\r\r" +
+                   "#include <locale>\r" +
+                   "#include <cwctype>\r\r" +
                    "class " + StringHelperClassName + "\r" +
                    "{\r" +
                    "public:\r" +
                    "\tstatic std::u32string toLower(std::u32string source)\r" +
                    "\t{\r" +
-                   "\t\tstd::transform(source.begin(), source.end(), source.begin(), [](unsigned char c){ return std::tolower(c); });\r" +
+                   "\t\tstd::transform(source.begin(), source.end(), source.begin(), [](char32_t c){ return static_cast<char32_t>(static_cast<std::wint_t>(c)) == c ? static_cast<char32_t>(std::towlower(static_cast<std::wint_t>(c))) : c; });\r" +
                    "\t\treturn source;\r" +
                    "\t}\r\r" +
                    "\tstatic std::u32string toUpper(std::u32string source)\r" +
                    "\t{\r" +
-                   "\t\tstd::transform(source.begin(), source.end(), source.begin(), [](unsigned char c){ return std::toupper(c); });\r" +
+                   "\t\tstd::transform(source.begin(), source.end(), source.begin(), [](char32_t c){ return static_cast<char32_t>(static_cast<std::wint_t>(c)) == c ? static_cast<char32_t>(std::towupper(static_cast<std::wint_t>(c))) : c; });\r" +
                    "\t\treturn source;\r" +
                    "\t}\r\r" +
                    "\tstatic std::u32string trimStart(std::u32string source, const std::u32string &trimChars = U\" \\t\\n\\r\\v\\f\")\r" +
@@ -596,7 +600,8 @@ internal static class HelperClasses
                    "\ttemplate<typename T>\r" +
                    "\tstatic T fromString(const std::u32string &subject)\r" +
                    "\t{\r" +
-                   "\t\tstd::istringstream ss(subject);\r" +
+                   "\t\tstd::wstring_convert<std::codecvt_utf8<char32_t>, char32_t> convert;\r" +
+                   "\t\tstd::istringstream ss(convert.to_bytes(subject));\r" +
                    "\t\tT target;\r" +
                    "\t\tss >> target;\r" +
                    "\t\treturn target;\r" +
@@ -691,15 +696,14 @@ internal static class HelperClasses
                    "\t}\r\r" +
                    "\tstatic std::vector<std::u8string> split(const std::u8string &source, char8_t delimiter)\r" +
                    "\t{\r" +
-                   "\t\tstd::wstring_convert<std::codecvt_utf8<char8_t>, char8_t> convert;\r" +
-                   "\t\tstd::string stdstring = convert.to_bytes(source);\r" +
+                   "\t\tstd::string stdstring(source.begin(), source.end());\r" +
                    "\t\tstd::vector<std::u8string> output;\r" +
                    "\t\tstd::istringstream ss(stdstring);\r" +
                    "\t\tstd::string nextItem;\r" +
                    "\t\tchar charDelimiter(delimiter);\r\r" +
                    "\t\twhile (std::getline(ss, nextItem, charDelimiter))\r" +
                    "\t\t{\r" +
-                   "\t\t\tstd::u8string convertedString = convert.from_bytes(nextItem);\r" +
+                   "\t\t\tstd::u8string convertedString(nextItem.begin(), nextItem.end());\r" +
                    "\t\t\toutput.push_back(convertedString);\r" +
                    "\t\t}\r\r" +
                    "\t\treturn output;\r" +
@@ -709,13 +713,13 @@ internal static class HelperClasses
                    "\t{\r" +
                    "\t\tstd::ostringstream ss;\r" +
                    "\t\tss << subject;\r" +
-                   "\t\tstd::wstring_convert<std::codecvt_utf8<char8_t>, char8_t> convert;\r" +
-                   "\t\treturn convert.from_bytes(ss.str());\r" +
+                   "\t\tstd::string stdstring = ss.str();\r" +
+                   "\t\treturn std::u8string(stdstring.begin(), stdstring.end());\r" +
                    "\t}\r\r" +
                    "\ttemplate<typename T>\r" +
                    "\tstatic T fromString(const std::u8string &subject)\r" +
                    "\t{\r" +
-                   "\t\tstd::istringstream ss(subject);\r" +
+                   "\t\tstd::istringstream ss(std::string(subject.begin(), subject.end()));\r" +
                    "\t\tT target;\r" +
                    "\t\tss >> target;\r" +
                    "\t\treturn target;\r" +
@@ -1679,8 +1683,8 @@ internal static class HelperClasses
                    "\t{\r" +
                    "\t\tstd::ostringstream ss;\r" +
                    "\t\tss << subject;\r" +
-                   "\t\tstd::wstring_convert<std::codecvt_utf8<char8_t>, char8_t> convert;\r" +
-                   "\t\treturn convert.from_bytes(ss.str());\r" +
+                   "\t\tstd::string stdstring = ss.str();\r" +
+                   "\t\treturn std::u8string(stdstring.begin(), stdstring.end());\r" +
                    "\t}\r" +
                    "};";
         }
