@@ -1026,7 +1026,7 @@ public static class CodeBlockHelper
                         isLambda = true;
             }
 
-            if (isLambda)
+            if (isLambda && !line.EndsWith(';'))
             {
                 //Check if the next section has a code block immediately after it.
                 int lambdaBlockIndex = LineNavigator.NextCodeLine(lines, currentIndex + 1, true);
