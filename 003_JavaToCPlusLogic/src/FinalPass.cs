@@ -225,12 +225,12 @@ public static class FinalPass
                                 {
                                     conditionalStatement = TextUtility.ReplaceName(conditionalStatement, "java::io::Closeable", "Closeable", true, true);
                                 }
-                                conditionalStatement = TextUtility.ReplaceName(conditionalStatement, "OptionalInt", "std::optional<int>", true, true);
                                 conditionalStatement = TextUtility.ReplaceName(conditionalStatement, "java::util::OptionalInt", "std::optional<int>", true, true);
-                                conditionalStatement = TextUtility.ReplaceName(conditionalStatement, "OptionalLong", "std::optional<DorbevoCoreTempLong>", true, true);
+                                conditionalStatement = TextUtility.ReplaceName(conditionalStatement, "OptionalInt", "std::optional<int>", true, true);
                                 conditionalStatement = TextUtility.ReplaceName(conditionalStatement, "java::util::OptionalLong", "std::optional<DorbevoCoreTempLong>", true, true);
-                                conditionalStatement = TextUtility.ReplaceName(conditionalStatement, "OptionalDouble", "std::optional<double>", true, true);
+                                conditionalStatement = TextUtility.ReplaceName(conditionalStatement, "OptionalLong", "std::optional<DorbevoCoreTempLong>", true, true);
                                 conditionalStatement = TextUtility.ReplaceName(conditionalStatement, "java::util::OptionalDouble", "std::optional<double>", true, true);
+                                conditionalStatement = TextUtility.ReplaceName(conditionalStatement, "OptionalDouble", "std::optional<double>", true, true);
                                 conditionalStatement = TextUtility.ReplaceToken(conditionalStatement, "=>", "->", true, true);
 
                                 // A documentation comment right after a template line is written

@@ -450,7 +450,7 @@ internal static class HardCodedSolutions
 
     public static void ConvertCharacterMethods(ref string mStr, bool usingStaticCharacterImplied)
     {
-        if (mStr.IndexOf('.') == -1)
+        if (mStr.IndexOf('.') == -1 && !usingStaticCharacterImplied)
             return;
 
         if (Util.IndexOfWholeWord(mStr, "Character.", 0, true) > -1 || usingStaticCharacterImplied)
@@ -460,7 +460,7 @@ internal static class HardCodedSolutions
                 // With a static import, bare names are qualified first, so isDigit(c) also becomes
                 // std::isdigit(c).
                 if (usingStaticCharacterImplied)
-                    mStr = Util.ReplaceWholeWord(mStr, key, "Character." + key, true, true);
+                    mStr = Util.ReplaceWholeWord(mStr, key + "(", "Character." + key + "(", true, true);
                 if (Util.IndexOfWholeWord(mStr, "Character." + key, 0, true) > -1)
                     mStr = Util.ReplaceWholeWord(mStr, "Character." + key, CharacterMethodsDictionary[key], true, true);
             }
@@ -589,11 +589,12 @@ internal static class HardCodedSolutions
                     conversionSpecifier += ":";
 
                     // Zero fill, or a conversion that CommonConversions counts as numeric, gets
-                    // fill '0' followed by '<' for left-justified or '>' otherwise. The width and
-                    // precision then follow the std::format fill-and-align part.
+                    // '<' for left-justified or '>' otherwise, preceded by fill '0' only for zero
+                    // fill. The width and precision then follow the std::format fill-and-align part.
                     if (fillWithZeroes || CommonConversions.IsNumericConversion(conversion2))
                     {
-                        conversionSpecifier += "0";
+                        if (fillWithZeroes)
+                            conversionSpecifier += "0";
                         if (leftJust)
                             conversionSpecifier += "<";
                         else
@@ -655,7 +656,7 @@ internal static class HardCodedSolutions
 
     public static void ConvertMathMethods(ref string mStr, bool usingStaticMathImplied, IncludeTracker includes, ref bool requiresMathDefines)
     {
-        if (mStr.IndexOf('.') == -1)
+        if (mStr.IndexOf('.') == -1 && !usingStaticMathImplied)
             return;
 
         // These names come from <cmath>, so the include is recorded.
@@ -670,7 +671,7 @@ internal static class HardCodedSolutions
 
         // With a static import, bare round is qualified so the loop below handles it.
         if (usingStaticMathImplied)
-            mStr = Util.ReplaceWholeWord(mStr, "round", "Math.round", true, true);
+            mStr = Util.ReplaceWholeWord(mStr, "round(", "Math.round(", true, true);
 
         int roundIndex = -1;
         while ((roundIndex = Util.IndexOfWholeWord(mStr, "Math.round(", roundIndex + 1, true)) > -1)
@@ -747,7 +748,7 @@ internal static class HardCodedSolutions
             foreach (string key in MathOneToOneMethodsDictionary.Keys)
             {
                 if (usingStaticMathImplied)
-                    mStr = Util.ReplaceWholeWord(mStr, key, "Math." + key, true, true);
+                    mStr = Util.ReplaceWholeWord(mStr, key + "(", "Math." + key + "(", true, true);
                 if (Util.IndexOfWholeWord(mStr, "Math." + key, 0, true) > -1)
                 {
                     // max and min are not <cmath> functions, so they do not record that include.
@@ -860,10 +861,10 @@ internal static class HardCodedSolutions
 
         mStr = Util.ReplaceWholeWord(mStr, "java.time.Instant.now().getEpochSecond()", "time(NULL)", true, true);
         mStr = Util.ReplaceWholeWord(mStr, "Instant.now().getEpochSecond()", "time(NULL)", true, true);
-        mStr = Util.ReplaceWholeWord(mStr, "Optional.empty()", "std::nullopt", true, true);
         mStr = Util.ReplaceWholeWord(mStr, "java.util.Optional.empty()", "std::nullopt", true, true);
-        mStr = Util.ReplaceWholeWord(mStr, "Optional.of", "std::make_optional", true, true);
+        mStr = Util.ReplaceWholeWord(mStr, "Optional.empty()", "std::nullopt", true, true);
         mStr = Util.ReplaceWholeWord(mStr, "java.util.Optional.of", "std::make_optional", true, true);
+        mStr = Util.ReplaceWholeWord(mStr, "Optional.of", "std::make_optional", true, true);
         mStr = Util.ReplaceText(mStr, ".iterator()", ".begin()", true, true);
         mStr = Util.ReplaceText(mStr, ".listIterator()", ".begin()", true, true);
         ConvertOptionalGetters(ref mStr);
@@ -1792,7 +1793,7 @@ internal static class HardCodedSolutions
         if (argsEnd < mStr.Length && Util.StartsWith(mStr, argsEnd, ".contains(", false, true))
         {
             int m = mStr.IndexOf('(', argsEnd);
-            int endingParenIndex = mStr.IndexOf(')', argsEnd);
+            int endingParenIndex = MiscUtil.IndexOfEndingParen(mStr, m);
             if (endingParenIndex > -1)
             {
                 string parameters = MiscUtil.GetTextWithin(mStr, m, endingParenIndex);
