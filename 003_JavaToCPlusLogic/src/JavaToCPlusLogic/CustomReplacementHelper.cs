@@ -476,7 +476,8 @@ namespace JavaToCPlusLogic
 							{
 								return;
 							}
-							if (!MatchTypeArguments(code, position + shortName.Length, originalArguments, replacementArguments, out argumentsStart, out argumentsEnd, out newArguments, out isDiamond))
+							if (ASTUtility.IsExcludedOccurrence(code, position, shortName, false)
+								|| !MatchTypeArguments(code, position + shortName.Length, originalArguments, replacementArguments, out argumentsStart, out argumentsEnd, out newArguments, out isDiamond))
 							{
 								continue;
 							}
@@ -494,12 +495,6 @@ namespace JavaToCPlusLogic
 							else if (argumentsStart > -1 && argumentsEnd > -1)
 							{
 								code = code.Remove(argumentsStart, 1 + argumentsEnd - argumentsStart);
-							}
-							// Unlike the passes above, exclusion is checked only after the
-							// argument list has been edited.
-							if (ASTUtility.IsExcludedOccurrence(code, position, shortName, false))
-							{
-								continue;
 							}
 							bool hasTypeDeclaration = false;
 							if (LanguageSettings.IsJava)
