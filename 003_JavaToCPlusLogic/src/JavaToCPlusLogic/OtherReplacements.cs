@@ -187,6 +187,7 @@ internal static class OtherReplacements
                 {
                     var formatted = FormatGenericArguments(typeArguments);
                     returnValue = TextHelper.ReplaceRange(returnValue, index, length, formatted);
+                    closingIndex = index + formatted.Length - 1;
                 }
 
                 // Scanning resumes after this bracket group, so nested groups inside it are not
@@ -991,6 +992,11 @@ internal static class OtherReplacements
                 var openIndex = StringUtilities.IndexOfCode(line, '(', nameIndex);
                 var closeIndex = BracketHelper.GetClosingIndex(line, openIndex);
                 hasUnconvertedAnnotation = true;
+                if (closeIndex == -1)
+                {
+                    break;
+                }
+
                 index = closeIndex + 1;
             }
             else
