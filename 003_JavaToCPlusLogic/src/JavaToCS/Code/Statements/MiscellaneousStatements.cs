@@ -65,7 +65,7 @@ namespace JavaToCS.Code.Statements
 				{
 					string declarationIndent = Helpers.GetTabIndent(declaration);
 					string tempName = "temp_" + fieldName;
-					string tempDeclaration = declarationIndent + typeName + typeModifier + arraySuffix + " " + tempName + " " + declaration.Substring(equalsIndex);
+					string tempDeclaration = declarationIndent + typeName + typeModifier + " " + tempName + arraySuffix + " " + declaration.Substring(equalsIndex);
 					string loopHeader = declarationIndent + "for (int element = 0; element < sizeof(" + tempName + ") / sizeof(" + tempName + "[0]); element++)";
 					string loopBody = declarationIndent + Constants.Access + fieldName + "[element] = " + tempName + "[element];";
 					this.FieldDeclarations.Add(tempDeclaration);
