@@ -115,8 +115,8 @@ public static class JavaTypeInfo
 		{
 			string classType = "java.lang.Class";
 			knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType("getSuperclass", classType, false, 0, classType));
-			knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType("getDeclaringclass", classType, false, 0, classType));
-			knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType("getEnclosingclass", classType, false, 0, classType));
+			knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType("getDeclaringClass", classType, false, 0, classType));
+			knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType("getEnclosingClass", classType, false, 0, classType));
 			knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType("getClass", "", false, 0, classType));
 			knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType("currentThread", "java.lang.Thread", true, 0, "java.lang.Thread"));
 			knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType("valueOf", "java.math.BigDecimal", true, 1, "java.math.BigDecimal"));
