@@ -29,9 +29,9 @@ internal static class LambdaConverter
 				return;
 			int end = x + LAMBDA.Length;
 			// If the arrow is the last non-blank text, the body starts on a later line (def1). If
-			// '{' comes directly after the arrow, the body is on this line (def2).
+			// '{' follows the arrow, after any blanks, the body is on this line (def2).
 			bool def1 = end == text.AsSpan().TrimEnd().Length;
-			bool def2 = !def1 && end < text.Length && StringUtil.CharAt(text, end) == '{';
+			bool def2 = !def1 && end < text.Length && text.Substring(end).TrimStart().StartsWith('{');
 
 			if (AppCore.CancelRequested)
 				return;
