@@ -776,7 +776,7 @@ internal static class MethodSignatureConverter
                     // The parameter is registered at scope 0 unless useScopeLevel is set. When the
                     // symbol table assigns a new name, the output uses it.
                     VariableInfo variable = SymbolTable.Current.AddVariable(name, type, useScopeLevel ? scopeLevel : 0, false, typeArguments, arraySuffix, false, rawType, false, false, false, true, isCopyConstructor);
-                    if (isDeclarationOnly)
+                    if (isDeclarationOnly && variable != null && variable.NewName != name)
                     {
                         Notes.AddComment("The parameter " + name + " was renamed since it is a keyword");
                     }
