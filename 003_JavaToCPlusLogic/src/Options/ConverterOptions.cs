@@ -759,7 +759,7 @@ public static class ConverterOptions
                                 // nested call or a grouped sub-expression stays within its piece.
                                 // For "} while (" the depth is measured on the trimmed line with
                                 // its leading brace dropped.
-                                if ((!isDoWhile && TypeConverter.GetParenthesisDepth(line, operatorIndex) == 1) || (isDoWhile && TypeConverter.GetParenthesisDepth(line.Trim()[1..], operatorIndex) == 1))
+                                if ((!isDoWhile && TypeConverter.GetParenthesisDepth(line, operatorIndex) == 1) || (isDoWhile && TypeConverter.GetParenthesisDepth(line.Trim()[1..], operatorIndex - indent.Length - 1) == 1))
                                 {
                                     conditionCount++;
                                     // The first top-level operator decides the first line. In "if
@@ -794,9 +794,9 @@ public static class ConverterOptions
                                         // previous "&&" or "||"; otherwise it begins after the
                                         // previous operator and ends with this one.
                                         if (BreakControlStructuresLogicalOpsAtStart)
-                                            middleLines.Add(indent + Indentation.IndentString + line.Substring(previousOperator, operatorIndex - previousOperator - 1).TrimEnd());
+                                            middleLines.Add(indent + Indentation.IndentString + line.Substring(previousOperator, operatorIndex - previousOperator).TrimEnd());
                                         else
-                                            middleLines.Add(indent + Indentation.IndentString + line.Substring(previousOperator + 2, 1 + (operatorIndex + 2) - (previousOperator + 2)).TrimStart().TrimEnd());
+                                            middleLines.Add(indent + Indentation.IndentString + line.Substring(previousOperator + 2, (operatorIndex + 2) - (previousOperator + 2)).TrimStart().TrimEnd());
                                     }
 
                                     previousOperator = operatorIndex;
