@@ -372,7 +372,9 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
             int objectStartIndex = TextPosition.StartOfBefore(line, objectName, newIndex);
 
             // The extra character removed is the dot between the object and "new".
+            string lineBeforeRemoval = line;
             line = line.Remove(objectStartIndex, objectName.Length + 1);
+            bool objectInserted = false;
 
             int typeIndex = TextPosition.IndexOfFrom(line, "new", objectStartIndex);
             string type = NameReader.ReadTypeName(line, typeIndex + "new".Length);
@@ -400,6 +402,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
                     int closeIndex = Brackets.FindClosingParenthesis(line, openIndex);
                     if (closeIndex > -1)
                     {
+                        objectInserted = true;
                         // The outer object becomes the first constructor argument, and an empty
                         // argument list gets no trailing comma. This insert comes before the type
                         // prefix is added, so typeStartIndex is still valid below. Example: "o.new
@@ -420,6 +423,9 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
                     }
                 }
             }
+
+            if (!objectInserted)
+                line = lineBeforeRemoval;
         }
     }
 
@@ -807,8 +813,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
         List<MethodSignature> currentNamespaceMethodSignatures;
         // This is the live list, not a copy, so a method added for an earlier import is found by
         // the duplicate check for later imports. When the current type has no list on entry this
-        // stays null, and every import's methods are then added, even ones with the same name and
-        // parameters.
+        // starts as null and refers to the new list once the first method is added.
         if (this.MethodSignatures.ContainsKey(ConversionState.Current.CurrentTypeName))
             currentNamespaceMethodSignatures = this.MethodSignatures[ConversionState.Current.CurrentTypeName];
         else
@@ -848,6 +853,7 @@ internal abstract class ProjectSignatureCache : TypeSignatureCache
                         string currentNamespace = ConversionState.Current.CurrentTypeName;
                         this.MethodSignatures.TryAdd(currentNamespace, new List<MethodSignature>());
                         this.MethodSignatures[currentNamespace].Add(clonedMethodSignature);
+                        currentNamespaceMethodSignatures = this.MethodSignatures[currentNamespace];
                     }
                 }
             }
