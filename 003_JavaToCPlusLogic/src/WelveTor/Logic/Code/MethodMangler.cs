@@ -305,7 +305,7 @@ namespace WelveTor.Logic.Code
                         }
 
                         _csharp = StringFunctions.ReplaceSubstring(_csharp, _start, _end - _start, mangled);
-                        _end = _start + _reference.Length;
+                        _end = _start + mangled.Length;
                         return;
                     }
                 }
@@ -403,14 +403,17 @@ namespace WelveTor.Logic.Code
 
                     if (closingAngleIndex + 1 >= _csharp.Length || ConversionSupport.NextNonWhitespaceChar(_csharp, closingAngleIndex + 1) != '(')
                         return false;
+
+                    openParenthesisIndex = _csharp.IndexOf('(', closingAngleIndex + 1);
                 }
                 else if (!ConversionSupport.MatchExists(_csharp, _end, "." + MethodName + "(", false, true))
                 {
                     return false;
                 }
 
-                // Position of "(" right after ".MethodName".
-                openParenthesisIndex = _end + 1 + MethodName.Length;
+                // Position of "(" right after ".MethodName" when no type arguments precede it.
+                if (openParenthesisIndex == -1)
+                    openParenthesisIndex = _end + 1 + MethodName.Length;
                 string parameters = CodeSnippetInfo.GetTextBetweenDelimiters(_csharp, openParenthesisIndex);
                 // The argument count must equal Parameters exactly, with an empty list counting as
                 // zero.
