@@ -278,7 +278,7 @@ public static class @__Support
 		{
 			assumeBuildIsMostRecent = true;
 		}
-		else
+		else if (@LatestBuildVersion != null)
 		{
 			int @myProductPos = @LatestBuildVersion.IndexOf__Dorbevo__(@productId.Substring(0, 7) + "-");
 
