@@ -35,7 +35,13 @@ public static class _g1033
 
     private static readonly HashSet<string> EscapableKeywords = new HashSet<string>();
 
-    private static readonly Dictionary<string, string> ParseMethodReplacements;
+    private static readonly Dictionary<string, string> ParseMethodReplacements = new Dictionary<string, string>
+    {
+        { "Byte.parseByte", "sbyte.Parse" },
+        { "Integer.parseInt", "int.Parse" },
+        { "Long.parseLong", "long.Parse" },
+        { "Short.parseShort", "short.Parse" },
+    };
 
     /// <summary>
     /// Maps each text-block token to its stored literal lines. The map is shared by all calls until
@@ -1183,7 +1189,7 @@ public static class _g1033
                 string combinedLine = line;
                 for (int i = lineIndex + 1; i < lines.Count; i++)
                 {
-                    combinedLine += lines[i].Trim();
+                    combinedLine += " " + lines[i].Trim();
                     lines[i] = "ignore";
 
                     if (combinedLine.EndsWith(',') || combinedLine.EndsWith(';'))
@@ -1983,16 +1989,16 @@ public static class _g1033
 
                 string whiteSpaceStart = StringHelper.GetLeadingWhitespace(contentLine);
 
-                // scopeStart ends as the smallest leading-whitespace width among the scanned
-                // lines, the closing line included. Example: content lines indented 12 and 16 with
+                // scopeStart ends as the smallest leading-whitespace width among the non-blank
+                // scanned lines, the closing line included. Example: content lines indented 12 and 16 with
                 // the closing delimiter at 12 give 12, and the line at 16 keeps 4 spaces.
-                if (scopeStart == -1)
+                if (scopeStart == -1 && contentLine.Length > 0)
                 {
                     scopeStart = whiteSpaceStart.Length;
                 }
                 else
                 {
-                    if (whiteSpaceStart.Length < scopeStart)
+                    if (contentLine.Length > 0 && whiteSpaceStart.Length < scopeStart)
                     {
                         scopeStart = whiteSpaceStart.Length;
                     }
@@ -2065,7 +2071,7 @@ public static class _g1033
                             }
                             iCount++;
                         }
-                        else if (contentLine[i] == '\\' && contentLine[i + 1] == '"')
+                        else if (contentLine[i] == '\\' && i + 1 < contentLine.Length && contentLine[i + 1] == '"')
                         {
                             if (i + 1 == idxOfBlock)
                             {
