@@ -112,6 +112,16 @@ public class DeclarationConversionTests
 		}
 	}
 
+	// A method of an enum is commented out with its body, and a bodiless one alone: the enum's closing brace and the
+	// members after the enum stay code.
+	[Fact]
+	public async Task EnumMethodsAreCommentedOutWithTheirBodiesOnly()
+	{
+		await AssertHeader("public class Holder {\n    public enum Kind {\n        A, B;\n        public static Kind first() { return A; }\n        public abstract void go();\n    }\n    private int x;\n    public int get() { return x; }\n}\n",
+			new[] { "//        \treturn A;", "\tint x = 0;", "virtual int get()" },
+			new[] { "\t\t{\r\n\t\t\t}" });
+	}
+
 	// The samples of the snippet tab's Samples menu that convert to their expected text, but for the order of the
 	// #include lines.
 	[Theory]

@@ -46,4 +46,14 @@ public class FunctionalInterfaceTests
 		Assert.Contains("\tprivate:\n\t\tstd::shared_ptr<Outer> outerInstance;", converted);
 		Assert.Contains("Outer::TwoAnonymousInnerClass::TwoAnonymousInnerClass(std::shared_ptr<Outer> outerInstance) : outerInstance(outerInstance)\n{\n}", converted);
 	}
+
+	// An anonymous class's initializer block goes into its constructor; the member after it is still declared, so a
+	// List field there is used as the vector it becomes.
+	[Fact]
+	public async Task AnonymousClassMemberAfterAnInitializerBlockIsDeclared()
+	{
+		string converted = (await ConversionEngine._ConvertString("import java.util.*;\ninterface Two\n{\n\tvoid a();\n\tint b();\n}\npublic class Outer\n{\n\tvoid init()\n\t{\n\t}\n\tTwo make()\n\t{\n\t\treturn new Two()\n\t\t{\n\t\t\t{\n\t\t\t\tinit();\n\t\t\t}\n\t\t\tList<String> items = new ArrayList<String>();\n\t\t\tpublic void a()\n\t\t\t{\n\t\t\t\titems.add(\"x\");\n\t\t\t}\n\t\t\tpublic int b()\n\t\t\t{\n\t\t\t\treturn items.size();\n\t\t\t}\n\t\t};\n\t}\n}\n", "", false)).ConvertedCode;
+		Assert.Contains("items.push_back(L\"x\");", converted);
+		Assert.Contains("return items.size();", converted);
+	}
 }

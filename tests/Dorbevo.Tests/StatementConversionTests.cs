@@ -86,4 +86,80 @@ public class StatementConversionTests
 		Assert.Contains("map.erase(s);", cpp);
 		Assert.Contains("return map.empty();", cpp);
 	}
+
+	// A condition broken at its "&&" with no spaces around them loses and repeats no character, with the
+	// operators at the start of the lines or at their end.
+	[Fact]
+	public void BrokenConditionKeepsEachPieceWhole()
+	{
+		bool breakLines = Options.ConverterOptions.BreakControlStructures;
+		bool atStart = Options.ConverterOptions.BreakControlStructuresLogicalOpsAtStart;
+		Options.ConverterOptions.BreakControlStructures = true;
+		try
+		{
+			const string body = "    public void run(int a, int b, int c) {\n        if (a>0&&b>0&&c>0) {\n            count = 1;\n        }\n    }";
+			Options.ConverterOptions.BreakControlStructuresLogicalOpsAtStart = true;
+			Assert.Matches(@"if \(a>0\r?\n\s*&&b>0\r?\n\s*&&c>0\)", ConvertBody(body));
+			Options.ConverterOptions.BreakControlStructuresLogicalOpsAtStart = false;
+			Assert.Matches(@"if \(a>0&&\r?\n\s*b>0&&\r?\n\s*c>0\)", ConvertBody(body));
+		}
+		finally
+		{
+			Options.ConverterOptions.BreakControlStructures = breakLines;
+			Options.ConverterOptions.BreakControlStructuresLogicalOpsAtStart = atStart;
+		}
+	}
+
+	// A text block line that ends in a quote and Java's line-continuation backslash is converted with the
+	// rest of the method.
+	[Fact]
+	public void TextBlockLineEndingInQuoteAndContinuationIsConverted()
+	{
+		string cpp = ConvertBody("    public String run() {\n        String s = \"\"\"\n            He said \"\\\n            hello\" ok\n            \"\"\";\n        return s;\n    }");
+		Assert.DoesNotContain("could not be converted", cpp);
+		Assert.Contains("return s;", cpp);
+	}
+
+	[Fact]
+	public void ContainsKeepsAWholeCallArgument()
+	{
+		string cpp = ConvertBody("    public boolean run(int n) {\n        java.util.ArrayList<Integer> list = new java.util.ArrayList<Integer>();\n        return list.contains(twice(n));\n    }\n    public int twice(int n) {\n        return n * 2;\n    }");
+		Assert.Contains("return std::find(list.begin(), list.end(), twice(n)) != list.end();", cpp);
+	}
+
+	[Fact]
+	public void FormatWidthsPadWithSpacesUnlessZeroFilled()
+	{
+		string cpp = ConvertBody("    public String run(int n) {\n        return String.format(\"%5d|%-5d|%05d\", n, n, n);\n    }");
+		Assert.Contains("std::format(\"{0:>5d}|{1:<5d}|{2:0>5d}\", n, n, n)", cpp);
+	}
+
+	[Fact]
+	public void QualifiedOptionalFactoriesBecomeStdNames()
+	{
+		string cpp = ConvertBody("    public void run() {\n        java.util.Optional<Integer> e = java.util.Optional.empty();\n        java.util.Optional<Integer> p = java.util.Optional.of(3);\n    }");
+		Assert.Contains("std::optional<int> e = std::nullopt;", cpp);
+		Assert.Contains("std::optional<int> p = std::make_optional(3);", cpp);
+	}
+
+	[Fact]
+	public void StaticallyImportedMathCallsAreConvertedButSameNamedLocalsStay()
+	{
+		var logic = new ConversionLogic("import static java.lang.Math.*;\npublic class Body1 {\n    public double run(double x, double y) {\n        double max = 0;\n        max = max(x, y);\n        return sqrt(max);\n    }\n}\n", false, "Body1", "", true);
+		logic.ConvertSnippetWithHeaderAndCppFile();
+		Assert.Contains("double max = 0;", logic.convertedCppCode);
+		Assert.Contains("max = std::max(x, y);", logic.convertedCppCode);
+		Assert.Contains("return std::sqrt(max);", logic.convertedCppCode);
+	}
+
+	// A braceless if whose statement holds a one-line lambda gets braces around that statement alone, and the
+	// statements after it stay outside the if.
+	[Fact]
+	public void BracelessStatementHoldingALambdaIsBracedAlone()
+	{
+		string cpp = ConvertBody("    public void run(Runnable r, boolean c) {\n        if (c)\n            r = () -> System.out.println(\"x\");\n        count = 1;\n    }\n    public void other() {\n        count = 3;\n    }");
+		string[] lines = cpp.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
+		int assignment = System.Array.IndexOf(lines, "count = 1;");
+		Assert.Equal(new[] { "}", "count = 1;", "}" }, lines[(assignment - 1)..(assignment + 2)]);
+	}
 }

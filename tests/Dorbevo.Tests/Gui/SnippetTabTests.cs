@@ -10,6 +10,7 @@ using Avalonia.Controls.Platform;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.Platform.Storage;
+using Avalonia.VisualTree;
 using Xunit;
 
 namespace Dorbevo.Tests.Gui;
@@ -158,6 +159,29 @@ public class SnippetTabTests : IDisposable
 
 		Assert.Equal("", Named<TextBox>(window, "txtSnippetOutput").Text);
 		Assert.Single(GuiTestApp.OpenWindows);
+	}
+
+	// With synchronized scrolling, a scroll of the source that the shorter output cannot follow leaves nothing behind
+	// that swallows the next scroll of the output.
+	[AvaloniaFact]
+	public void SynchronizedScrollingFollowsTheOutputAfterTheSourceScrolledPastItsEnd()
+	{
+		winMain window = OpenSnippetTab();
+		Named<ToggleSwitch>(window, "chkSyncScrolling").IsChecked = true;
+		Named<TextBox>(window, "txtSnippetSource").Text = "class Point\n{\n" + string.Concat(Enumerable.Range(0, 60).Select(i => "\tint x" + i + ";\n\n\n\n\n")) + "}";
+		Press(window, "cmdConvertSnippet");
+		WaitForOutput(window);
+		ScrollViewer source = Named<TextBox>(window, "txtSnippetSource").GetVisualDescendants().OfType<ScrollViewer>().First();
+		ScrollViewer output = Named<TextBox>(window, "txtSnippetOutput").GetVisualDescendants().OfType<ScrollViewer>().First();
+
+		source.Offset = new Vector(0, source.Extent.Height);
+		GuiTestApp.Settle();
+		source.Offset = new Vector(0, source.Offset.Y - 20);
+		GuiTestApp.Settle();
+		output.Offset = new Vector(0, 0);
+		GuiTestApp.Settle();
+
+		Assert.Equal(0, source.Offset.Y);
 	}
 
 	private static winMain OpenSnippetTab()
