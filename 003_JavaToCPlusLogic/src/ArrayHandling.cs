@@ -416,7 +416,7 @@ internal static class ArrayHandling
                             // Rank is one more than the number of "][" pairs: "[]" gives 1 and
                             // "[][]" gives 2.
                             int rank = 1 + StringHelper.SubstringCount(arrayBrackets, "][");
-                            _g1073.Copyright_LorriVik_g1086(ref initializer, typeName, generics, _g148.ArrayType, rank, openBraceIndex, ref closeBraceIndex);
+                            _g1073.Copyright_LorriVik_g1086(ref initializer, typeName, generics, CollectionKind.ArrayType, rank, openBraceIndex, ref closeBraceIndex);
                             initializers[index] = initializer;
                         }
                     }
@@ -505,7 +505,7 @@ internal static class ArrayHandling
             // and static are kept. The method returns early, so no field registration happens.
             if (!declaringField && arrayBrackets.Length == 0 && declaredGenerics.Length == 0 && Options.CPlusOptions._g776 && TypeLookup.GetPrimitiveType(typeName) == PrimitiveType.Object && names.Count == 1 && JavaConversion.IsClassGenericParameter(names[0]))
             {
-                string accessModifier = _g1090.GetAccessModifier(line);
+                string accessModifier = MethodHelper.GetAccessModifier(line);
                 line = StringHelper.GetLeadingWhitespace(line) + (accessModifier.Length > 0 ? accessModifier + " " : "") + (isStatic ? Keywords.Static + " " : "") + "std::mutex " + names[0] + ";";
                 return;
             }
@@ -758,7 +758,7 @@ internal static class ArrayHandling
                 else
                 {
                     string knownType;
-                    _g2455 knownKind;
+                    NameConflictKind knownKind;
                     if (ElvaLin_g2456._g2420.TryGetFieldAlias(names[index], out knownType, out knownKind) && knownKind != NameConflictKind.None)
                         ElvaLin_g2456._g2420._g2483(names[index], knownKind);
                 }

@@ -163,11 +163,11 @@ internal static class CollectionInitializerConverter
                                 {
                                     variableDefaultValue = "0";
                                 }
-                                else if (elementKind == _g152.Boolean)
+                                else if (elementKind == PrimitiveType.Boolean)
                                 {
                                     variableDefaultValue = "False";
                                 }
-                                else if (elementKind == _g152.Char)
+                                else if (elementKind == PrimitiveType.Char)
                                 {
                                     variableDefaultValue = "'\\0'";
                                 }

@@ -66,7 +66,7 @@ internal static class Copyright_LorriVik_g1241
 		{
 			return false;
 		}
-		if (_g1262(line, position, name, qualifier, false, restrictToAssignment, _g149.UserCode, Copyright_LorriVik_g151.ClassLevel, method, argumentTypes, compareArgumentTypes, false, strictMode, false))
+		if (_g1262(line, position, name, qualifier, false, restrictToAssignment, CodeOrigin.UserCode, VariableScope.ClassLevel, method, argumentTypes, compareArgumentTypes, false, strictMode, false))
 		{
 			return false;
 		}
@@ -143,7 +143,7 @@ internal static class Copyright_LorriVik_g1241
 	/// recognises it. isKnownType is set only on the known-type path, which returns an empty
 	/// suffix.
 	/// </summary>
-	public static _g177 _g1252(string typeName, out bool isKnownType)
+	public static ReturnTypeInfo _g1252(string typeName, out bool isKnownType)
 	{
 		isKnownType = false;
 		string baseName;
@@ -181,16 +181,16 @@ internal static class Copyright_LorriVik_g1241
 		if (!excluded && ElvaLin_g2456._g2420.IsDataType(baseName, arity, out var knownType))
 		{
 			isKnownType = true;
-			return new _g177(knownType.TypeName, genericArguments, "");
+			return new ReturnTypeInfo(knownType.TypeName, genericArguments, "");
 		}
 		if (TypeLookup.TryGetExpressionType(typeName, out string parsedName, out string parsedArguments, out string parsedSuffix, false, AppCore._g28))
 		{
 			if (parsedArguments.Length == 0)
 			{
-				return new _g177(TypeLookup.ResolveTypeName(parsedName, 0), parsedArguments, parsedSuffix);
+				return new ReturnTypeInfo(TypeLookup.ResolveTypeName(parsedName, 0), parsedArguments, parsedSuffix);
 			}
 			int parsedArity = TypeArgumentLogic.CountArguments(parsedArguments);
-			return new _g177(TypeLookup.ResolveTypeName(parsedName, parsedArity), parsedArguments, parsedSuffix);
+			return new ReturnTypeInfo(TypeLookup.ResolveTypeName(parsedName, parsedArity), parsedArguments, parsedSuffix);
 		}
 		return null;
 	}
@@ -248,7 +248,7 @@ internal static class Copyright_LorriVik_g1241
 			return false;
 		}
 		// A bare name at Global scope is never taken as this member.
-		if (qualifier.Length == 0 && scope == Copyright_LorriVik_g151.Global)
+		if (qualifier.Length == 0 && scope == VariableScope.Global)
 		{
 			return false;
 		}
@@ -285,7 +285,7 @@ internal static class Copyright_LorriVik_g1241
 		return true;
 	}
 
-	public static bool _g1254(string line, string name, int position, Copyright_LorriVik_g151 scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, _g149 codeOrigin, bool allowParentheses = false)
+	public static bool _g1254(string line, string name, int position, VariableScope scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, CodeOrigin codeOrigin, bool allowParentheses = false)
 	{
 		if (IdentifierHelper.IsPrecededByScopeResolution(line, position))
 		{
@@ -313,7 +313,7 @@ internal static class Copyright_LorriVik_g1241
 		}
 		// A field reference ends at the name itself.
 		referenceEnd = position + name.Length;
-		if (qualifier.Length == 0 && scope == Copyright_LorriVik_g151.Global)
+		if (qualifier.Length == 0 && scope == VariableScope.Global)
 		{
 			return false;
 		}
@@ -346,14 +346,14 @@ internal static class Copyright_LorriVik_g1241
 
 	public static bool _g1255(string line, string name, int position, bool restrictToAssignment, bool allowParentheses = false)
 	{
-		if (_g1262(line, position, name, "", true, restrictToAssignment, _g149.UserCode, Copyright_LorriVik_g151.Local, null, null, false, false, false, allowParentheses))
+		if (_g1262(line, position, name, "", true, restrictToAssignment, CodeOrigin.UserCode, VariableScope.Local, null, null, false, false, false, allowParentheses))
 		{
 			return false;
 		}
 		return true;
 	}
 
-	private static bool IsPrecededByModifier(string line, string previousWord, _g163 method, string name, int position)
+	private static bool IsPrecededByModifier(string line, string previousWord, FindEntry method, string name, int position)
 	{
 		if (Keywords.IsKeyword(previousWord))
 		{
@@ -508,7 +508,7 @@ internal static class Copyright_LorriVik_g1241
 		return false;
 	}
 
-	private static bool FailsFieldChecks(string line, char nextChar, bool allowParentheses, int position, int referenceStart, string qualifier, string name, Copyright_LorriVik_g151 scope)
+	private static bool FailsFieldChecks(string line, char nextChar, bool allowParentheses, int position, int referenceStart, string qualifier, string name, VariableScope scope)
 	{
 		if (nextChar == '(')
 		{
@@ -543,7 +543,7 @@ internal static class Copyright_LorriVik_g1241
 		return false;
 	}
 
-	private static bool IsTypeUsage(string line, _g163 method, bool isField, char nextChar, int position, string name, int nameEnd, string previousWord)
+	private static bool IsTypeUsage(string line, FindEntry method, bool isField, char nextChar, int position, string name, int nameEnd, string previousWord)
 	{
 		// For methods this check applies only to MatchInComments methods.
 		if (!isField)
@@ -1048,7 +1048,7 @@ internal static class Copyright_LorriVik_g1241
 		return false;
 	}
 
-	public static bool Copyright_LorriVik_g1271(Copyright_LorriVik_g151 scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, bool isStatic, string qualifier, string outerType, _g149 codeOrigin, _g163 method)
+	public static bool Copyright_LorriVik_g1271(VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, bool isStatic, string qualifier, string outerType, CodeOrigin codeOrigin, FindEntry method)
 	{
 		if (qualifier.Length == 0)
 		{
@@ -1060,7 +1060,7 @@ internal static class Copyright_LorriVik_g1241
 			return false;
 		}
 		bool checkQualifierType = true;
-		if (scope == Copyright_LorriVik_g151.ClassLevel)
+		if (scope == VariableScope.ClassLevel)
 		{
 			if (isStatic)
 			{

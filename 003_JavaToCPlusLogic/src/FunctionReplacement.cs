@@ -89,7 +89,7 @@ internal static class FunctionReplacement
 		}
 	}
 
-	public static void ReplaceFunctionWithMethod(ref string line, string functionName, string methodName, _g152 argumentType, string wrapper)
+	public static void ReplaceFunctionWithMethod(ref string line, string functionName, string methodName, PrimitiveType argumentType, string wrapper)
 	{
 		int searchBeginPos = -1;
 
@@ -132,7 +132,7 @@ internal static class FunctionReplacement
 		}
 	}
 
-	public static void ReplaceFunctionWithMember(ref string line, string functionName, string memberName, _g152 argumentType, string wrapper)
+	public static void ReplaceFunctionWithMember(ref string line, string functionName, string memberName, PrimitiveType argumentType, string wrapper)
 	{
 		int searchBeginPos = -1;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using JavaToCPlusLogic.ConvertMainlyMethodBodyMisc;
+using LorriVik;
 
 internal static class JavaToCPlusMessages
 {
@@ -9,59 +10,59 @@ internal static class JavaToCPlusMessages
 	/// Dictionary.Add throws on a duplicate key, so every key added here must differ from every key
 	/// the three registries above have already added.
 	/// </summary>
-	public static void AddMessages(Dictionary<Copyright_LorriVik_g186, _g187> messages)
+	public static void AddMessages(Dictionary<ConversionIssue, ConvertComment> messages)
 	{
 		ConversionNotes.RegisterMessages(messages);
 		JavaConversionMessages.AddMessages(messages);
 		LanguageFeatureMessages.AddMessages(messages);
 
-		messages.Add(Copyright_LorriVik_g186.NotAllowedToSpecifyArgumentIndexInFormatSpecifiers, new _g187("Unlike Java, C++ does not allow you to specify the argument index (e.g., ...) in format specifiers:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.EnumMemberValueSpecificClassBody, new _g187("Enum value-specific class bodies are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.EnumMemberLambdaInConstructorCall, new _g187("Enum value constructions containing lambdas are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.StaticInitializerButNoClass, new _g187("This static initializer block is converted to a static constructor, but there is no current class:", _g1315.Note, false));
-		messages.Add(Copyright_LorriVik_g186.RecordsNotConverted, new _g187("Java 'records' are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.MembersCannotBeNamedSameAsEnclosingType, new _g187("Members cannot have the same name as their enclosing type:", _g1315.Note, false));
-		messages.Add(Copyright_LorriVik_g186.FieldCannotBeNamedSameAsMethod, new _g187("Field name conflicts with a method name of the current type:", _g1315.Note, false));
-		messages.Add(Copyright_LorriVik_g186.MethodNameConflictsWithOtherMethodName, new _g187("Method name conflicts with another method's changed name:", _g1315.Note, false));
-		messages.Add(Copyright_LorriVik_g186.StringIdentityNotConverted, new _g187("Cannot test for object identity between 2 string objects in C++:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.WildcardGenericsInConstructorParametersSimplified, new _g187("Wildcard generics in method parameters are not converted:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.MethodReferenceConstructorSyntax, new _g187("Method reference constructor syntax is not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.MethodReferenceArbitraryObjectSyntax, new _g187("Method reference arbitrary object instance method syntax is not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.RectangularArrayInitialization, new _g187("The following call to the '" + RectangularVectors.ClassName + "' helper class reproduces the rectangular array initialization that is automatic in Java:", _g1315.Note, true));
-		messages.Add(Copyright_LorriVik_g186.IteratorContext, new _g187("Java iterators are only converted within the context of 'while' and 'for' loops:", _g1315.Task, false));
+		messages.Add(ConversionIssue.NotAllowedToSpecifyArgumentIndexInFormatSpecifiers, new ConvertComment("Unlike Java, C++ does not allow you to specify the argument index (e.g., ...) in format specifiers:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.EnumMemberValueSpecificClassBody, new ConvertComment("Enum value-specific class bodies are not converted by " + AppCore.CurrentProductName + ":", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.EnumMemberLambdaInConstructorCall, new ConvertComment("Enum value constructions containing lambdas are not converted by " + AppCore.CurrentProductName + ":", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.StaticInitializerButNoClass, new ConvertComment("This static initializer block is converted to a static constructor, but there is no current class:", ConversionCommentKind.Note, false));
+		messages.Add(ConversionIssue.RecordsNotConverted, new ConvertComment("Java 'records' are not converted by " + AppCore.CurrentProductName + ":", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.MembersCannotBeNamedSameAsEnclosingType, new ConvertComment("Members cannot have the same name as their enclosing type:", ConversionCommentKind.Note, false));
+		messages.Add(ConversionIssue.FieldCannotBeNamedSameAsMethod, new ConvertComment("Field name conflicts with a method name of the current type:", ConversionCommentKind.Note, false));
+		messages.Add(ConversionIssue.MethodNameConflictsWithOtherMethodName, new ConvertComment("Method name conflicts with another method's changed name:", ConversionCommentKind.Note, false));
+		messages.Add(ConversionIssue.StringIdentityNotConverted, new ConvertComment("Cannot test for object identity between 2 string objects in C++:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.WildcardGenericsInConstructorParametersSimplified, new ConvertComment("Wildcard generics in method parameters are not converted:", ConversionCommentKind.Task, true));
+		messages.Add(ConversionIssue.MethodReferenceConstructorSyntax, new ConvertComment("Method reference constructor syntax is not converted by " + AppCore.CurrentProductName + ":", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.MethodReferenceArbitraryObjectSyntax, new ConvertComment("Method reference arbitrary object instance method syntax is not converted by " + AppCore.CurrentProductName + ":", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.RectangularArrayInitialization, new ConvertComment("The following call to the '" + RectangularVectors.ClassName + "' helper class reproduces the rectangular array initialization that is automatic in Java:", ConversionCommentKind.Note, true));
+		messages.Add(ConversionIssue.IteratorContext, new ConvertComment("Java iterators are only converted within the context of 'while' and 'for' loops:", ConversionCommentKind.Task, false));
 		// Registered here because ProcessSwitchLine reports this note whenever it rewrites a
 		// switch on a string.
-		messages.Add(Copyright_LorriVik_g186.SwitchOnString, new _g187("The following 'switch' operated on a string and was converted to C++ 'if-else' logic:", _g1315.Note, false));
-		messages.Add(Copyright_LorriVik_g186.MultiCatch, new _g187("There is no equivalent in C++ to Java 'multi-catch' syntax:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.WildcardGenerics, new _g187("Java wildcard generics are not converted to C++:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.MostJavaAnnotationsWillNotHaveDirectEquivalents, new _g187("Most Java annotations will not have direct C++ equivalents:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.SwitchExpressionNotConverted, new _g187("The following 'switch expression' was not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.AnnotationDefinitions, new _g187("Annotation types are not converted:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentToThisGenericConstraint, new _g187("There is no C++ template equivalent to this generic constraint:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentToCompareParameterOfSort, new _g187("The 'Compare' parameter of std::sort produces a boolean value, while the Java Comparator parameter produces a tri-state result:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.ReadOnlyCollection, new _g187("C++ has no equivalent to a 'final' collection which allows modification of internal state:", _g1315.Warning, true));
-		messages.Add(Copyright_LorriVik_g186.EnumField, new _g187("Enum fields are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.EnumMethod, new _g187("Enum methods are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NonOrdinalEnumValueConstruction, new _g187("Non-ordinal enum value constructions are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.MultithreadLocking, new _g187("Multithread locking is not converted to C++ unless you choose one of the options on the 'Standard Library Options' dialog:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.JavaFormatSpecifierCannotBeConverted, new _g187("The following line has a Java format specifier which cannot be directly translated to C++:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentToClassMethod, new _g187("There is no C++ equivalent to the Java 'class' method:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.StringCaseInsensitiveMethodsNotConverted, new _g187("The following Java case-insensitive String method call is not converted:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.OnlySingleArgumentParseAndValueOfMethodsConverted, new _g187("Only single-argument parse and valueOf methods are converted:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.JavaCollectionRemoveObjectMethodNotConverted, new _g187("The Java Collection 'remove(Object)' method is not converted:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentToVolatileVariables, new _g187("'volatile' has a different meaning in C++:", _g1315.Task, true));
-		messages.Add(Copyright_LorriVik_g186.TryWithResourcesBlockReplaced, new _g187("The following 'try with resources' block is replaced by its C++ equivalent:", _g1315.Note, true));
-		messages.Add(Copyright_LorriVik_g186.ConstructorOutsideOfClass, new _g187("The following constructor is declared outside of its associated class:", _g1315.Warning, true));
-		messages.Add(Copyright_LorriVik_g186.DestructorOutsideOfClass, new _g187("This method is a C++ destructor, but the class cannot be determined:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentForToString, new _g187("There is no C++ equivalent to 'toString':", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentForStringInsertUnlessAssigningToString, new _g187("There is no C++ equivalent to the Java String 'insert' method unless assigning to the string instance:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoEquivalentToJavaStringMethod, new _g187("There is no direct C++ equivalent to this Java String method:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.JavaNativeDeclarationConvertedViaDeclspec, new _g187("The following Java 'native' declaration was converted using the Microsoft-specific __declspec(dllimport):", _g1315.Note, false));
-		messages.Add(Copyright_LorriVik_g186.ReplaceUnknownWithDllName, new _g187("Replace 'unknown' with the appropriate dll name:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.ImportStaticCannotBeConverted, new _g187("The Java 'import static' statement cannot be converted to C++:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.LocalClasses, new _g187("Local classes are not converted by " + AppCore.CurrentProductName + ":", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoCurrentClassCanBeDetermined, new _g187("No current class can be determined:", _g1315.Task, false));
-		messages.Add(Copyright_LorriVik_g186.NoBaseClassCanBeDetermined, new _g187("No base class can be determined:", _g1315.Task, false));
+		messages.Add(ConversionIssue.SwitchOnString, new ConvertComment("The following 'switch' operated on a string and was converted to C++ 'if-else' logic:", ConversionCommentKind.Note, false));
+		messages.Add(ConversionIssue.MultiCatch, new ConvertComment("There is no equivalent in C++ to Java 'multi-catch' syntax:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.WildcardGenerics, new ConvertComment("Java wildcard generics are not converted to C++:", ConversionCommentKind.Task, true));
+		messages.Add(ConversionIssue.MostJavaAnnotationsWillNotHaveDirectEquivalents, new ConvertComment("Most Java annotations will not have direct C++ equivalents:", ConversionCommentKind.Task, true));
+		messages.Add(ConversionIssue.SwitchExpressionNotConverted, new ConvertComment("The following 'switch expression' was not converted by " + AppCore.CurrentProductName + ":", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.AnnotationDefinitions, new ConvertComment("Annotation types are not converted:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentToThisGenericConstraint, new ConvertComment("There is no C++ template equivalent to this generic constraint:", ConversionCommentKind.Task, true));
+		messages.Add(ConversionIssue.NoEquivalentToCompareParameterOfSort, new ConvertComment("The 'Compare' parameter of std::sort produces a boolean value, while the Java Comparator parameter produces a tri-state result:", ConversionCommentKind.Task, true));
+		messages.Add(ConversionIssue.ReadOnlyCollection, new ConvertComment("C++ has no equivalent to a 'final' collection which allows modification of internal state:", ConversionCommentKind.Warning, true));
+		messages.Add(ConversionIssue.EnumField, new ConvertComment("Enum fields are not converted by " + AppCore.CurrentProductName + ":", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.EnumMethod, new ConvertComment("Enum methods are not converted by " + AppCore.CurrentProductName + ":", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.NonOrdinalEnumValueConstruction, new ConvertComment("Non-ordinal enum value constructions are not converted by " + AppCore.CurrentProductName + ":", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.MultithreadLocking, new ConvertComment("Multithread locking is not converted to C++ unless you choose one of the options on the 'Standard Library Options' dialog:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.JavaFormatSpecifierCannotBeConverted, new ConvertComment("The following line has a Java format specifier which cannot be directly translated to C++:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentToClassMethod, new ConvertComment("There is no C++ equivalent to the Java 'class' method:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.StringCaseInsensitiveMethodsNotConverted, new ConvertComment("The following Java case-insensitive String method call is not converted:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.OnlySingleArgumentParseAndValueOfMethodsConverted, new ConvertComment("Only single-argument parse and valueOf methods are converted:", ConversionCommentKind.Task, true));
+		messages.Add(ConversionIssue.JavaCollectionRemoveObjectMethodNotConverted, new ConvertComment("The Java Collection 'remove(Object)' method is not converted:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentToVolatileVariables, new ConvertComment("'volatile' has a different meaning in C++:", ConversionCommentKind.Task, true));
+		messages.Add(ConversionIssue.TryWithResourcesBlockReplaced, new ConvertComment("The following 'try with resources' block is replaced by its C++ equivalent:", ConversionCommentKind.Note, true));
+		messages.Add(ConversionIssue.ConstructorOutsideOfClass, new ConvertComment("The following constructor is declared outside of its associated class:", ConversionCommentKind.Warning, true));
+		messages.Add(ConversionIssue.DestructorOutsideOfClass, new ConvertComment("This method is a C++ destructor, but the class cannot be determined:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentForToString, new ConvertComment("There is no C++ equivalent to 'toString':", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentForStringInsertUnlessAssigningToString, new ConvertComment("There is no C++ equivalent to the Java String 'insert' method unless assigning to the string instance:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.NoEquivalentToJavaStringMethod, new ConvertComment("There is no direct C++ equivalent to this Java String method:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.JavaNativeDeclarationConvertedViaDeclspec, new ConvertComment("The following Java 'native' declaration was converted using the Microsoft-specific __declspec(dllimport):", ConversionCommentKind.Note, false));
+		messages.Add(ConversionIssue.ReplaceUnknownWithDllName, new ConvertComment("Replace 'unknown' with the appropriate dll name:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.ImportStaticCannotBeConverted, new ConvertComment("The Java 'import static' statement cannot be converted to C++:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.LocalClasses, new ConvertComment("Local classes are not converted by " + AppCore.CurrentProductName + ":", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.NoCurrentClassCanBeDetermined, new ConvertComment("No current class can be determined:", ConversionCommentKind.Task, false));
+		messages.Add(ConversionIssue.NoBaseClassCanBeDetermined, new ConvertComment("No base class can be determined:", ConversionCommentKind.Task, false));
 	}
 }
 
@@ -93,7 +94,7 @@ internal static class JavaToCPlusTypes
 
 	public static bool IsValueType(string typeName)
 	{
-		if (_g845.IsStackAllocatedType(typeName))
+		if (StackAllocatedTypes.IsStackAllocatedType(typeName))
 		{
 			return true;
 		}
@@ -128,11 +129,11 @@ internal static class JavaToCPlusTypes
 		// listed under None. Every other category falls through to true.
 		switch (TypeLookup.GetPrimitiveType(typeName))
 		{
-			case _g152.String:
+			case PrimitiveType.String:
 				return false;
-			case _g152.Object:
+			case PrimitiveType.Object:
 				return false;
-			case _g152.None:
+			case PrimitiveType.None:
 				if (EnclosingTypes.Instance.IsAnyClassTypeParameter(typeName) || EnclosingTypes.Instance.IsMethodTypeParameter(typeName))
 				{
 					return true;
@@ -276,16 +277,16 @@ internal sealed class BlockState
 	private string _enumTypeName = "";
 	private bool _firstCase;
 
-	public _g2148 State { get; private set; }
-	public _g850 Status { get; private set; }
+	public BlockType State { get; private set; }
+	public TypeParseState Status { get; private set; }
 	public bool IsSwitchOnString { get; private set; }
 
 	public string IndentString { get; } = "";
 
-	public BlockState(_g2148 state, _g2265 methodList, string normalIndentString)
+	public BlockState(BlockType state, _g2265 methodList, string normalIndentString)
 	{
 		State = state;
-		Status = _g850.HeaderState;
+		Status = TypeParseState.HeaderState;
 		IndentString = normalIndentString;
 		// With no method list, the dll name stays empty and no dll lines are written.
 		if (methodList != null)
@@ -296,12 +297,12 @@ internal sealed class BlockState
 		}
 	}
 
-	public BlockState(_g2148 state, string multilineComments, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
+	public BlockState(BlockType state, string multilineComments, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
 	{
 		_multilineComments = multilineComments;
 	}
 
-	public BlockState(_g2148 state, _g850 kind, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
+	public BlockState(BlockType state, TypeParseState kind, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
 	{
 		Status = kind;
 	}
@@ -313,14 +314,14 @@ internal sealed class BlockState
 
 	public void WaitForClosingBrace()
 	{
-		Status = _g850.WaitingForClosingBrace;
+		Status = TypeParseState.WaitingForClosingBrace;
 	}
 
 	public void ChangeElseIfToElse()
 	{
-		if (State == _g2148.ElseIfBlock)
+		if (State == BlockType.ElseIfBlock)
 		{
-			State = _g2148.ElseBlock;
+			State = BlockType.ElseBlock;
 		}
 	}
 
@@ -335,14 +336,14 @@ internal sealed class BlockState
 
 		if (IsDefinitionState(State) && _dllName.Length > 0)
 		{
-			AppendLine(@out, Indentation.IndentString + _dllName + _g1090.ContinueLabelSuffix + ":", true, lines, idx);
+			AppendLine(@out, Indentation.IndentString + _dllName + MethodHelper.ContinueLabelSuffix + ":", true, lines, idx);
 		}
 
 		@out.Append("\r\n" + openingBrace);
 
 		if (_dllName.Length > 0)
 		{
-			AppendLine(@out, _dllName + _g1090.BreakLabelSuffix + ":", false, lines, idx);
+			AppendLine(@out, _dllName + MethodHelper.BreakLabelSuffix + ":", false, lines, idx);
 		}
 
 		if (suffix.Length > 0)
@@ -397,7 +398,7 @@ internal sealed class BlockState
 						// The switch's own opening brace is dropped. The block then waits for its
 						// closing brace.
 						lines[i] = "ignore";
-						Status = _g850.WaitingForClosingBrace;
+						Status = TypeParseState.WaitingForClosingBrace;
 					}
 				}
 			}
@@ -522,9 +523,9 @@ internal sealed class BlockState
 	/// <summary>
 	/// True for a loop: a labelled loop's continue label is written at the end of its body.
 	/// </summary>
-	private static bool IsDefinitionState(_g2148 state)
+	private static bool IsDefinitionState(BlockType state)
 	{
-		if (state == _g2148.ForBlock || state == _g2148.WhileBlock || state == _g2148.DoWhileBlock)
+		if (state == BlockType.ForBlock || state == BlockType.WhileBlock || state == BlockType.DoWhileBlock)
 		{
 			return true;
 		}

@@ -18,7 +18,7 @@ public static class JavaTypeInfo
 		private readonly string declaringType;
 		private readonly string returnType;
 		private readonly FindEntry methodSignature;
-		private readonly _g2344 typeReplacement;
+		private readonly Copyright_LorriVik.Type typeReplacement;
 		/// <summary>
 		/// The argument count is used as both the minimum and the maximum, so only calls with
 		/// exactly that many arguments are matched.
@@ -29,7 +29,7 @@ public static class JavaTypeInfo
 			this.returnType = returnType;
 			methodSignature = new FindEntry(methodName, true, false, false, parameterCount, parameterCount, false, isStatic, false);
 			string returnTypeText = JavaToCPlusTypes.ConvertTypeName(this.returnType);
-			typeReplacement = new _g2344(this.returnType, returnTypeText, "", "", false, false, false, false, false);
+			typeReplacement = new Copyright_LorriVik.Type(this.returnType, returnTypeText, "", "", false, false, false, false, false);
 			// Static methods with a declaring type also get a second entry under the name with
 			// "DorbevoNameManglePostfix" appended. An empty declaring type never gets this extra
 			// entry.

@@ -204,13 +204,13 @@ static class OverloadResolution
 
         var firstType = parameter.TypeInfo.Primitive;
 
-        _g152 secondType;
+        PrimitiveType secondType;
 
         // A built-in kind is looked up only for a plain name. Anything carrying either extra part
         // stays None and is matched by name below.
         if (firstArgNoNamespaces.Length > 0 || leftNamespace.Length > 0)
         {
-            secondType = _g152.None;
+            secondType = PrimitiveType.None;
         }
         else
         {
@@ -220,7 +220,7 @@ static class OverloadResolution
         // Each wider target defers to narrower candidates in PossibleTypes, in the order integral, Float,
         // Double, Object. For example, an int argument to a double parameter is refused when
         // another overload takes float.
-        if (secondType != _g152.None && firstType != _g152.None)
+        if (secondType != PrimitiveType.None && firstType != PrimitiveType.None)
         {
             if (secondType == firstType)
             {
@@ -241,7 +241,7 @@ static class OverloadResolution
                     return true;
                 }
             }
-            else if (firstType == _g152.Float)
+            else if (firstType == PrimitiveType.Float)
             {
                 if (TypeLookup.IsIntegralType(secondType))
                 {
@@ -255,7 +255,7 @@ static class OverloadResolution
                     return true;
                 }
             }
-            else if (firstType == _g152.Double)
+            else if (firstType == PrimitiveType.Double)
             {
                 if (TypeLookup.IsIntegralType(secondType))
                 {
@@ -264,7 +264,7 @@ static class OverloadResolution
                         return true;
                     }
                 }
-                else if (secondType == _g152.Float)
+                else if (secondType == PrimitiveType.Float)
                 {
                     if (!ContainsType(PrimitiveType.Float, parameter.PossibleTypes))
                     {
@@ -276,7 +276,7 @@ static class OverloadResolution
                     return true;
                 }
             }
-            else if (firstType == _g152.Object)
+            else if (firstType == PrimitiveType.Object)
             {
                 if (TypeLookup.IsIntegralType(secondType))
                 {
@@ -285,21 +285,21 @@ static class OverloadResolution
                         return true;
                     }
                 }
-                else if (secondType == _g152.Float)
+                else if (secondType == PrimitiveType.Float)
                 {
                     if (!ContainsType(PrimitiveType.Float, parameter.PossibleTypes) && !ContainsType(PrimitiveType.Double, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
-                else if (secondType == _g152.Double)
+                else if (secondType == PrimitiveType.Double)
                 {
                     if (!ContainsType(PrimitiveType.Double, parameter.PossibleTypes))
                     {
                         return true;
                     }
                 }
-                else if (secondType == _g152.Char)
+                else if (secondType == PrimitiveType.Char)
                 {
                     if (!ContainsType(PrimitiveType.Char, parameter.PossibleTypes) && !ContainsCharWideningType(parameter.PossibleTypes) && !ContainsType(PrimitiveType.Float, parameter.PossibleTypes) && !ContainsType(PrimitiveType.Double, parameter.PossibleTypes))
                     {
@@ -312,13 +312,13 @@ static class OverloadResolution
                 }
             }
         }
-        else if (secondType == _g152.None)
+        else if (secondType == PrimitiveType.None)
         {
-            if (firstType == _g152.Object)
+            if (firstType == PrimitiveType.Object)
             {
                 return true;
             }
-            if (firstType == _g152.None)
+            if (firstType == PrimitiveType.None)
             {
                 if (leftNameNoNamespaces.Length == parameter.TypeName.Length)
                 {
@@ -404,7 +404,7 @@ static class OverloadResolution
         return false;
     }
 
-    static bool ContainsType(_g152 typeToFind, HashSet<_g152> types)
+    static bool ContainsType(PrimitiveType typeToFind, HashSet<PrimitiveType> types)
     {
         if (types != null)
         {
@@ -424,13 +424,13 @@ static class OverloadResolution
     /// These are the integral types char converts to implicitly in C#. Float and double are checked
     /// separately by the callers.
     /// </summary>
-    static bool ContainsCharWideningType(HashSet<_g152> types)
+    static bool ContainsCharWideningType(HashSet<PrimitiveType> types)
     {
         if (types != null)
         {
             foreach (var type in types)
             {
-                if (type == _g152.UnsignedShort || type == _g152.Int || type == _g152.UnsignedInt || type == _g152.Long || type == _g152.UnsignedLong)
+                if (type == PrimitiveType.UnsignedShort || type == PrimitiveType.Int || type == PrimitiveType.UnsignedInt || type == PrimitiveType.Long || type == PrimitiveType.UnsignedLong)
                 {
                     return true;
                 }
@@ -444,7 +444,7 @@ static class OverloadResolution
     /// True when another overload's integral type also receives sourceType through _g2039, which
     /// makes the current target a weaker choice.
     /// </summary>
-    static bool ContainsIntegralWidening(_g152 sourceType, HashSet<_g152> types)
+    static bool ContainsIntegralWidening(PrimitiveType sourceType, HashSet<PrimitiveType> types)
     {
         if (types != null)
         {
@@ -465,7 +465,7 @@ static class OverloadResolution
     /// if another integral type in otherTypes also receives sourceType and _g1996 of that type and
     /// targetType yields targetType.
     /// </summary>
-    static bool IsBestIntegralConversion(_g152 sourceType, _g152 targetType, HashSet<_g152> otherTypes)
+    static bool IsBestIntegralConversion(PrimitiveType sourceType, PrimitiveType targetType, HashSet<PrimitiveType> otherTypes)
     {
         if (TypeLookup.IsWideningConversion(sourceType, targetType))
         {

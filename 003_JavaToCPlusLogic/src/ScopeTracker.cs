@@ -437,7 +437,7 @@ internal abstract class ScopeTracker
     {
         List<string> parameters;
         Dictionary<string, List<string>> bounds;
-        _g1090.ParseParameters(declaration, out parameters, out bounds);
+        MethodHelper.ParseParameters(declaration, out parameters, out bounds);
         methodTypeParameters = parameters;
         if (bounds == null)
         {

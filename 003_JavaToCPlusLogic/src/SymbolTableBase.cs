@@ -920,7 +920,7 @@ abstract class SymbolTableBase
         }
     }
 
-    public bool TryGetCurrentMethodAlias(out string alias, out _g2455 aliasKind)
+    public bool TryGetCurrentMethodAlias(out string alias, out NameConflictKind aliasKind)
     {
         var method = CurrentMethod;
         if (method != null && method.ReplacementName.Length > 0) {
@@ -930,7 +930,7 @@ abstract class SymbolTableBase
         }
         else {
             alias = "";
-            aliasKind = _g2455.None;
+            aliasKind = NameConflictKind.None;
             return false;
         }
     }
@@ -938,7 +938,7 @@ abstract class SymbolTableBase
     /// <summary>
     /// aliasKind is reported even when the alias is empty and false is returned.
     /// </summary>
-    public bool TryGetFieldAlias(string name, out string alias, out _g2455 aliasKind)
+    public bool TryGetFieldAlias(string name, out string alias, out NameConflictKind aliasKind)
     {
         var variable = FindField(name);
         if (variable != null) {
@@ -947,7 +947,7 @@ abstract class SymbolTableBase
             return alias.Length > 0;
         }
         else {
-            aliasKind = _g2455.None;
+            aliasKind = NameConflictKind.None;
             alias = "";
             return false;
         }
@@ -1411,7 +1411,7 @@ abstract class SymbolTableBase
 
     /// <summary>
     /// Indexing a non-array string yields a character. The target form gets the literal "char", and
-    /// the source form gets what _g1945._g2012 returns for _g152.Char. Other types are left as they
+    /// the source form gets what _g1945._g2012 returns for PrimitiveType.Char. Other types are left as they
     /// are. This runs only when the helper lookup has failed.
     /// </summary>
     private void AdjustIndexedStringType(ref string typeName, string arrayRanks, string expression, bool isIndexerAccess, bool targetType = false)

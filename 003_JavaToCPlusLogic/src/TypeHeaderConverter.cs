@@ -53,7 +53,7 @@ internal static class TypeHeaderConverter
 						}
 						interfaceName = "Closeable";
 
-						HelperClassManager.AddHelperClass(_g2175.CloseableInterface);
+						HelperClassManager.AddHelperClass(HelperClass.CloseableInterface);
 					}
 					implementedInterfaces.Add(interfaceName);
 

@@ -173,7 +173,7 @@ public static class _g1033
                     Logger.LogStatement(line, "CleanupPass", sourceName, false);
                 }
 
-                Copyright_LorriVik_g2071.NormalizeIndentation(ref line);
+                Keywords.NormalizeIndentation(ref line);
 
                 bool isIgnoreLine;
                 // ignoreLines is set through the split step further down. While it counts down,
@@ -364,7 +364,7 @@ public static class _g1033
                                 {
                                     perserveEmbeddedConditional = false;
                                 }
-                                else if (line.TrimEnd().EndsWith(';') && !_g1090.IsMethodDeclaration(line) && !ExpressionHelper.IsJavaVariableDeclaration(line))
+                                else if (line.TrimEnd().EndsWith(';') && !MethodHelper.IsMethodDeclaration(line) && !ExpressionHelper.IsJavaVariableDeclaration(line))
                                 {
                                     int indexOfLineEnd = line.AsSpan().TrimEnd().Length - 1;
                                     if (!BracketHelper.IsInsideBrackets(line, indexOfLineEnd, BracketType.Curly))
@@ -373,7 +373,7 @@ public static class _g1033
                                     }
                                 }
                             }
-                            else if (_g1090.IsEnumHeader(line))
+                            else if (MethodHelper.IsEnumHeader(line))
                             {
                                 if (CodeBlockHelper.HasBlock(line, lines, i))
                                 {
@@ -625,21 +625,21 @@ public static class _g1033
                                 // headerImportsAdded records that a type-level declaration exists.
                                 // headerHandled records a bare void main(), which later wraps
                                 // everything in a class.
-                                if (_g1090._g1108(line, isNonBlockLine))
+                                if (MethodHelper._g1108(line, isNonBlockLine))
                                 {
                                     headerImportsAdded = true;
                                 }
                                 else if (isNonBlockLine)
                                 {
-                                    if (_g1090.IsClassHeader(line))
+                                    if (MethodHelper.IsClassHeader(line))
                                     {
                                         headerImportsAdded = true;
                                     }
-                                    else if (_g1090.IsInterfaceHeader(line))
+                                    else if (MethodHelper.IsInterfaceHeader(line))
                                     {
                                         headerImportsAdded = true;
                                     }
-                                    else if (_g1090.IsEnumHeader(line))
+                                    else if (MethodHelper.IsEnumHeader(line))
                                     {
                                         headerImportsAdded = true;
                                     }
@@ -736,7 +736,7 @@ public static class _g1033
                             else
                             {
                                 bool isClassStatement;
-                                if (_g1090.IsTypeHeader(line, "", out isClassStatement))
+                                if (MethodHelper.IsTypeHeader(line, "", out isClassStatement))
                                 {
                                     bool noIndent = (commentAndIndent.Length == 0);
                                     line = (noIndent ? Indentation.IndentString : commentAndIndent) + line;
@@ -1273,7 +1273,7 @@ public static class _g1033
             if (nextLine.EndsWith(';'))
             {
                 bool isClassStatement;
-                if (_g1090.IsTypeHeader(line, "", out isClassStatement))
+                if (MethodHelper.IsTypeHeader(line, "", out isClassStatement))
                 {
                     combineWithNextLine = true;
                     return;

@@ -2,10 +2,10 @@
 global using DialogResultValues = Dorbevo.DialogResult;
 global using ExitType = Dorbevo.DialogResult;
 global using EnumCloseReason = Dorbevo.DialogResult;
-global using _g2797 = Dorbevo.DialogResult;
+global using DialogResult = Dorbevo.DialogResult;
 global using IExitTypeWindow = Dorbevo.IDialogResultWindow;
 global using ICloseReasonWindow = Dorbevo.IDialogResultWindow;
-global using _g2799 = Dorbevo.IDialogResultWindow;
+global using IDialogResultWindow = Dorbevo.IDialogResultWindow;
 global using DialogWindow = Dorbevo.IDialogResultWindow;
 // frmMain is the older name of the main window.
 global using frmMain = Dorbevo.winMain;
@@ -47,12 +47,11 @@ namespace Dorbevo
 
 	partial class winAdditionalStackAllocationTypes
 	{
-		public DialogResult Result => _g2797;
+		public DialogResult Result => DialogResult;
 	}
 
 	partial class winAdditionalStackAllocationTypeItem
 	{
 		public DialogResult Result => DialogResult;
-		public DialogResult _g2797 => DialogResult;
 	}
 }

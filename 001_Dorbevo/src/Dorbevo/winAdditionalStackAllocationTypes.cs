@@ -14,9 +14,9 @@ using Dorbevo;
 
 namespace Dorbevo;
 
-partial class winAdditionalStackAllocationTypes : Window, _g2799
+partial class winAdditionalStackAllocationTypes : Window, IDialogResultWindow
 	{
-		public _g2797 _g2797 {get; private set;} = _g2797.Cancel;
+		public DialogResult DialogResult {get; private set;} = DialogResult.Cancel;
 
 		private readonly AdditionalStackAllocationTypesViewModel _viewModel;
 
@@ -41,24 +41,24 @@ partial class winAdditionalStackAllocationTypes : Window, _g2799
 			base.OnOpened(e);
 			if (Avalonia.Controls.Design.IsDesignMode)
 				return;
-			_g2545._g2558(this);
+			MyPreferences._g2558(this);
 		}
 
 		protected override void OnClosing(WindowClosingEventArgs e)
 		{
 			base.OnClosing(e);
 
-			_g2545._g2559(this);
+			MyPreferences._g2559(this);
 		}
 
 		private async void cmdAdd_Click(object sender, RoutedEventArgs e)
 		{
-			_g843 newStackAllocation = new _g843("", false, false, false);
+			StackAllocatedType newStackAllocation = new StackAllocatedType("", false, false, false);
 
 			var inst = new winAdditionalStackAllocationTypeItem(newStackAllocation);
 			await inst.ShowDialog((Window)this);
 
-			if (inst._g2797 == _g2797.OK)
+			if (inst.DialogResult == DialogResult.OK)
 			{
 				_viewModel._forcedStackAllocationList.Add(inst.NewStackAllocation);
 				_viewModel.SortList();
@@ -85,12 +85,12 @@ partial class winAdditionalStackAllocationTypes : Window, _g2799
 		{
 			if (grdAdditionalStackAllocationTypes.SelectedItem != null)
 			{
-				var selectedItem = grdAdditionalStackAllocationTypes.SelectedItem as _g843;
+				var selectedItem = grdAdditionalStackAllocationTypes.SelectedItem as StackAllocatedType;
 
 				var inst = new winAdditionalStackAllocationTypeItem(selectedItem);
 				await inst.ShowDialog((Window)this);
 
-				if (inst._g2797 == _g2797.OK)
+				if (inst.DialogResult == DialogResult.OK)
 				{
 					int selectedIndex = grdAdditionalStackAllocationTypes.SelectedIndex;
 					_viewModel._forcedStackAllocationList.RemoveAt(selectedIndex);
@@ -109,7 +109,7 @@ partial class winAdditionalStackAllocationTypes : Window, _g2799
 		{
 			if (grdAdditionalStackAllocationTypes.SelectedItem != null)
 			{
-				_viewModel._forcedStackAllocationList.Remove(grdAdditionalStackAllocationTypes.SelectedItem as _g843);
+				_viewModel._forcedStackAllocationList.Remove(grdAdditionalStackAllocationTypes.SelectedItem as StackAllocatedType);
 				EnableOrDisableEditAndDeleteAbility();
 			}
 		}
@@ -121,9 +121,9 @@ partial class winAdditionalStackAllocationTypes : Window, _g2799
 
 		public void cmdOK_Click(object sender, RoutedEventArgs e)
 		{
-			_g1805._g1863(new List<_g843>(_viewModel._forcedStackAllocationList));
+			DorbevoOptions._g1863(new List<StackAllocatedType>(_viewModel._forcedStackAllocationList));
 
-			_g2797 = _g2797.OK;
+			DialogResult = DialogResult.OK;
 			this.Close();
 		}
 
@@ -140,6 +140,6 @@ partial class winAdditionalStackAllocationTypes : Window, _g2799
 
 		public async void cmdHelp_Click(object sender, RoutedEventArgs e)
 		{
-			await new winHelp(this.Title, _g845.ElvaLin_g521).ShowDialog((Window)this);
+			await new winHelp(this.Title, StackAllocatedTypes.ElvaLin_g521).ShowDialog((Window)this);
 		}
 	}

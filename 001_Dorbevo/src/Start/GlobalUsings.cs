@@ -3,6 +3,6 @@
 // The folder conversion link compares the same way as the history's context menu.
 global using OutputFileComparer = Dorbevo.CompareWindow;
 
-// The library's StackAllocatedTypes (_g845) is internal to it; the desktop program's part of it
+// The library's StackAllocatedTypes is internal to it; the desktop program's part of it
 // is the text its list dialog shows as help.
-global using _g845 = Dorbevo.StackAllocatedTypes;
+global using StackAllocatedTypes = Dorbevo.StackAllocatedTypes;

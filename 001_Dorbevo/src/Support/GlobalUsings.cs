@@ -17,7 +17,6 @@ global using WindowManager = Notification;
 global using FolderSettings = MyPreferences;
 global using FontSettings = MyPreferences;
 global using WindowLayout = MyPreferences;
-global using _g2545 = MyPreferences;
 global using HistorySortState = MyPreferences;
 global using JavaToCsharpConverter = UserSettings;
 global using Folders = AvaloniaMVVM.Data.Folders;
@@ -43,7 +42,7 @@ global using SnippetFinder = TextSearch;
 global using OptionKeywords = MenuOptions;
 global using OptionDefaults = JavaToCPlusLogic.DorbevoOptions;
 global using ConverterOptions = JavaToCPlusLogic.DorbevoOptions;
-global using _g1805 = JavaToCPlusLogic.DorbevoOptions;
+global using DorbevoOptions = JavaToCPlusLogic.DorbevoOptions;
 global using CPlusOptions = Options.CPlusOptions;
 global using ThrowsClauseConversion = Options.ThrowsClauseConversion;
 global using FieldInitializationMode = Options.FieldInitializationMode;
@@ -51,7 +50,6 @@ global using FieldInitializationMode = Options.FieldInitializationMode;
 // Entries of the options store.
 global using StackAllocatedClass = StackAllocatedType;
 global using AdditionalStackAllocationType = StackAllocatedType;
-global using _g843 = StackAllocatedType;
 global using StringReplacement = FindReplaceOption;
 global using CommentMessageID = LorriVik.ConversionIssue;
 

@@ -110,7 +110,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		string mappedName = Options.ConverterOptions.GetLocalRename(name, convertedName, conflict != NameConflictKind.None);
 
 		// A conflict is reported, but the member is still recorded with its conflict value.
-		if (conflict != _g2455.None)
+		if (conflict != NameConflictKind.None)
 		{
 			_g2483(name, conflict);
 		}
@@ -162,7 +162,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 			return;
 		}
 
-		string name = _g1090.GetMethodName(declaration);
+		string name = MethodHelper.GetMethodName(declaration);
 
 		bool chainsConstructor = StringHelper.IndexOfWord(declaration, Keywords.Void, 0, true) > -1; //constructor chaining
 
@@ -196,7 +196,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		string arrayPart = "";
 		if (includeReturnType)
 		{
-			string fullReturnType = _g1090.GetReturnType(declaration);
+			string fullReturnType = MethodHelper.GetReturnType(declaration);
 			if (fullReturnType.Length > 0)
 			{
 				// The array suffix is split off before the generic part, because the brackets
@@ -394,7 +394,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		{
 			GetParameterSignature(declaration, out var parameterCount, out var parameterTypes);
 
-			_g1090.SplitMethodHeader(declaration, out var methodName, out var returnType, out var isTuple);
+			MethodHelper.SplitMethodHeader(declaration, out var methodName, out var returnType, out var isTuple);
 			if (isTuple)
 			{
 				// A backtick marks a tuple return type, so it gets a different key from a plain
@@ -835,21 +835,21 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public void _g2483(string name, _g2455 conflict)
+	public void _g2483(string name, NameConflictKind conflict)
 	{
 		switch (conflict)
 		{
-			case _g2455.MemberSameNameAsEnclosingType:
+			case NameConflictKind.MemberSameNameAsEnclosingType:
 			{
 				ConversionNotes.Add(ConversionIssue.MembersCannotBeNamedSameAsEnclosingType);
 				break;
 			}
-			case _g2455.FieldSameNameAsClassMethod:
+			case NameConflictKind.FieldSameNameAsClassMethod:
 			{
 				ConversionNotes.Add(ConversionIssue.FieldCannotBeNamedSameAsMethod);
 				break;
 			}
-			case _g2455.MethodSameNameAsChangedMethodName:
+			case NameConflictKind.MethodSameNameAsChangedMethodName:
 			{
 				ConversionNotes.Add(ConversionIssue.MethodNameConflictsWithOtherMethodName);
 				break;

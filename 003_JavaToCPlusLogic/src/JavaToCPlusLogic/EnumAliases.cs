@@ -15,12 +15,9 @@ global using HelperClassType = LorriVik.HelperClass;
 global using CollectionType = LorriVik.CollectionTypeKind;
 global using LineNavigator = ExpressionHelper;
 // Numbered names _g2265.cs uses for existing types.
-global using _g1087 = LorriVik.StatementCategory;
-global using _g1089 = LorriVik.LineStartKind;
-global using _g2148 = LorriVik.BlockType;
-global using _g850 = LorriVik.TypeParseState;
-global using _g2149 = BlockState;
-global using _g417 = StaticImportInfo;
+global using StatementCategory = LorriVik.StatementCategory;
+global using LineStartKind = LorriVik.LineStartKind;
+global using TypeParseState = LorriVik.TypeParseState;
 global using _g643 = JavaToCPlusTranslator.JavaConversion;
 global using Copyright_LorriVik_g2456 = JavaToCPlusLogic.ElvaLin_g2456;
 // CodeMap and JavaConversion call CustomReplacementHelper's type-replacement lookups TypeMappings.

@@ -1,4 +1,3 @@
-global using _g845 = StackAllocatedTypes;
 
 /// <summary>
 /// The types the user has chosen to allocate on the stack (DorbevoOptions.StackAllocatedTypes).

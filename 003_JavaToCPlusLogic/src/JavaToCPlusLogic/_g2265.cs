@@ -22,21 +22,21 @@ namespace JavaToCPlusLogic
 		private int catchCounter = 0;
 		private string currentAccessModifier = "";
 		private bool isStaticMember = false;
-		private _g2167 enumConverter = new _g2167();
+		private EnumConverter enumConverter = new EnumConverter();
 		private string pendingLabel = "";
 		private bool hasOverrideAnnotation = false;
 		private IdentifierType returnType = null;
 		private bool inConstructor = false;
 		private bool inEnum = false;
-		private _g417 typeMappings = new _g417();
+		private StaticImportInfo typeMappings = new StaticImportInfo();
 		private bool inNamespace = false;
 		public bool _g2278 {get; private set;} = false;
 		public List<string> _g2279 {get; private set;} = new List<string>();
 		public Dictionary<string, string> _g2280 {get; private set;} = new Dictionary<string, string>();
 		public Dictionary<string, string> Copyright_LorriVik_g2281 {get; private set;} = new Dictionary<string, string>();
 		public StringBuilder _g2282 {get; private set;}
-		public Stack<_g2149> _g2283 {get; private set;} = new Stack<_g2149>();
-		public _g200 _g2284 {get; private set;} = new _g200();
+		public Stack<BlockState> _g2283 {get; private set;} = new Stack<BlockState>();
+		public IncludeTracker _g2284 {get; private set;} = new IncludeTracker();
 		public string _g2285 {get; private set;} = "";
 		public bool Copyright_LorriVik_g2286 {get; private set;} = false;
 
@@ -103,7 +103,7 @@ namespace JavaToCPlusLogic
 			string templateDeclaration = "";
 			var openCaseBrace = false;
 			var closeDoWhile = false;
-			var lineType = _g1087.MethodLogic;
+			var lineType = StatementCategory.MethodLogic;
 
 			try
 			{
@@ -268,21 +268,21 @@ namespace JavaToCPlusLogic
 										line = line.TrimEnd();
 										if (this._g2278 || string.IsNullOrWhiteSpace(line))
 										{
-											lineType = _g1087.MethodLogic;
+											lineType = StatementCategory.MethodLogic;
 										}
 										else
 										{
-											lineType = _g1090.GetLineType(line, CodeBlockHelper.HasBlock(line, lines, lineIndex), EnclosingTypes.Instance.CurrentClassName());
+											lineType = MethodHelper.GetLineType(line, CodeBlockHelper.HasBlock(line, lines, lineIndex), EnclosingTypes.Instance.CurrentClassName());
 
 											switch (lineType)
 											{
-												case _g1087.APIDeclaration:
+												case StatementCategory.APIDeclaration:
 
 													this.ConvertNativeDeclaration(ref line, lines, lineIndex, ref templateDeclaration);
 													break;
-												case _g1087.StandardMethodHeader:
+												case StatementCategory.StandardMethodHeader:
 
-													if (_g1090.IsAbstractMethod(line))
+													if (MethodHelper.IsAbstractMethod(line))
 													{
 														this.ConvertAbstractMethodDeclaration(ref line, lines, lineIndex, ref templateDeclaration);
 													}
@@ -292,29 +292,29 @@ namespace JavaToCPlusLogic
 													}
 
 													break;
-												case _g1087.ConstructorMethodHeader:
+												case StatementCategory.ConstructorMethodHeader:
 
 													this.ConvertConstructorHeader(ref line, lines, lineIndex, ref splitHeaderAndSource, splitByDefault, ref isMethodHeader, ref trailingComment, ref templateDeclaration, ref initializerList);
 													break;
-												case _g1087.ClassHeader:
+												case StatementCategory.ClassHeader:
 
 													this.ConvertClassHeader(ref line, lines, lineIndex, splitByDefault, ref splitHeaderAndSource, ref trailingComment);
 													break;
-												case _g1087.InterfaceHeader:
+												case StatementCategory.InterfaceHeader:
 
 													this.ConvertInterfaceHeader(ref line, lines, lineIndex);
 													break;
-												case _g1087.RecordHeader:
+												case StatementCategory.RecordHeader:
 
 													ConversionNotes.Add(ConversionIssue.RecordsNotConverted);
 													CodeBlockHelper.CommentOutBlock(ref line, lines, lineIndex);
 													goto WriteLine;
-												case _g1087.EnumHeader:
+												case StatementCategory.EnumHeader:
 
 													this.inEnum = true;
 													this.enumConverter.ConvertEnumHeader(ref line, this);
 													break;
-												case _g1087.FieldDeclaration:
+												case StatementCategory.FieldDeclaration:
 
 													if (StringHelper.IndexOfWord(line, Keywords.Static, 0, true) > -1)
 													{
@@ -325,7 +325,7 @@ namespace JavaToCPlusLogic
 													isDeclaration = true;
 													AnonymousInnerClassConverter.InsertConvertedClasses(lines, ref currentIndex);
 													break;
-												case _g1087.ImportStatement:
+												case StatementCategory.ImportStatement:
 
 													bool skipImport;
 													this.ConvertImport(ref line, splitHeaderAndSource, sourceBuilder, fileName, out skipImport);
@@ -336,7 +336,7 @@ namespace JavaToCPlusLogic
 
 													Copyright_LorriVik_g2456._g2420._g2484(ref line);
 													goto WriteLine;
-												case _g1087.PackageStatement:
+												case StatementCategory.PackageStatement:
 
 													bool packageHandled;
 													this.ConvertPackage(ref line, splitHeaderAndSource, sourceBuilder, isSubLine, ref openNamespaceBrace, out packageHandled);
@@ -349,7 +349,7 @@ namespace JavaToCPlusLogic
 											}
 										}
 
-										if (lineType == _g1087.MethodLogic)
+										if (lineType == StatementCategory.MethodLogic)
 										{
 											if (StringHelper.StartsWithAt(line, 0, Keywords.ClassKeyword, true, true))
 											{
@@ -511,12 +511,12 @@ namespace JavaToCPlusLogic
 												// of the two keywords, is appended to the label
 												// before the ';'.
 												line = StringHelper.ReplaceWord(line, Keywords.Break, "goto", false, true);
-												line = line.TrimEnd(';').TrimEnd() + _g1090.BreakLabelSuffix + ";";
+												line = line.TrimEnd(';').TrimEnd() + MethodHelper.BreakLabelSuffix + ";";
 											}
 											else if (StringHelper.StartsWithAt(line, 0, Keywords.Continue + " ", true, true))
 											{
 												line = StringHelper.ReplaceWord(line, Keywords.Continue, "goto", false, true);
-												line = line.TrimEnd(';').TrimEnd() + _g1090.ContinueLabelSuffix + ";";
+												line = line.TrimEnd(';').TrimEnd() + MethodHelper.ContinueLabelSuffix + ";";
 											}
 											else if (StringHelper.StartsWithAt(line, 0, "synchronized", true, true))
 											{
@@ -623,7 +623,7 @@ namespace JavaToCPlusLogic
 											this.ConvertGenericCreations(ref line);
 										}
 
-										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 										{
 											bool isUnsupportedReference;
 											this.ConvertMethodReferences(ref line, out isUnsupportedReference);
@@ -644,12 +644,12 @@ namespace JavaToCPlusLogic
 											HardCodedSolutions.ConvertSizeConstantsAndSystemMethods(ref line);
 										}
 
-										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration || lineType == _g1087.StandardMethodHeader || lineType == _g1087.ConstructorMethodHeader)
+										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration || lineType == StatementCategory.StandardMethodHeader || lineType == StatementCategory.ConstructorMethodHeader)
 										{
 											ImportManager.ApplyToLine(ref line, isDeclaration);
 										}
 
-										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 										{
 											this.ConvertUnsignedRightShift(ref line);
 											this.ConvertEnumMethods(ref line);
@@ -662,7 +662,7 @@ namespace JavaToCPlusLogic
 											CodeMap.CollectTypeMapIncludes(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, lineType == StatementCategory.StandardMethodHeader || lineType == StatementCategory.ConstructorMethodHeader);
 										}
 
-										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 										{
 											OtherReplacements.ConvertGenericArguments(ref line);
 											OtherReplacements.ReplaceInstanceOf(ref line, lines, lineIndex, this);
@@ -675,7 +675,7 @@ namespace JavaToCPlusLogic
 											this.ParenthesizeCasts(ref line);
 										}
 
-										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 										{
 											string className = EnclosingTypes.Instance.CurrentClassName();
 											Copyright_LorriVik_g2456._g2420._g2478(ref line, className, isDeclaration);
@@ -699,7 +699,7 @@ namespace JavaToCPlusLogic
 												return;
 											}
 
-											if (lineType == _g1087.MethodLogic)
+											if (lineType == StatementCategory.MethodLogic)
 											{
 												ElvaLin_g2456._g2420.ElvaLin_g2481(ref line, className, isDeclaration);
 												if (line.Length == 0)
@@ -716,7 +716,7 @@ namespace JavaToCPlusLogic
 											Copyright_LorriVik_g2456._g2420._g2477(ref line, className, isDeclaration);
 										}
 
-										if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 										{
 											HardCodedSolutions.ConvertUtilityMethods(ref line);
 										}
@@ -728,7 +728,7 @@ namespace JavaToCPlusLogic
 									}
 
 									OtherReplacements.ConvertTypeName(ref line);
-									if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+									if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 									{
 										_g1073._g1084(ref line);
 										this.ConvertNewExpressions(ref line);
@@ -739,7 +739,7 @@ namespace JavaToCPlusLogic
 									HardCodedSolutions.ConvertParseAndValueOf(ref line);
 									HardCodedSolutions.ConvertStringClassMethods(ref line);
 
-									if (lineType == _g1087.MethodLogic || lineType == _g1087.FieldDeclaration)
+									if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 									{
 										_g643.ConvertThisIndexer(ref line);
 										if (!isSubLine)
@@ -782,7 +782,7 @@ namespace JavaToCPlusLogic
 					{
 						_g643.ConvertArrays(ref line, lines, lineIndex);
 						// A field keeps "= std::vector<int>(10)": a member can't be constructed with parentheses.
-						if (lineType == _g1087.MethodLogic)
+						if (lineType == StatementCategory.MethodLogic)
 						{
 							_g643.RemoveRedundantContainerConstruction(ref line);
 						}
@@ -796,8 +796,8 @@ namespace JavaToCPlusLogic
 						}
 
 						this._g2284.AddIncludesFor(line);
-						bool isTypeHeader = lineType == _g1087.ClassHeader || lineType == _g1087.InterfaceHeader;
-						_g643.ProcessAccessModifier(ref line, _g1090.IsInterfaceType(lineType), isTypeHeader, false, false, false, this._g2282, ref this.currentAccessModifier);
+						bool isTypeHeader = lineType == StatementCategory.ClassHeader || lineType == StatementCategory.InterfaceHeader;
+						_g643.ProcessAccessModifier(ref line, MethodHelper.IsInterfaceType(lineType), isTypeHeader, false, false, false, this._g2282, ref this.currentAccessModifier);
 						// A type's body starts without a label, as after a type's end: its first member writes one.
 						if (isTypeHeader)
 							this.currentAccessModifier = "";
@@ -990,7 +990,7 @@ namespace JavaToCPlusLogic
 			EnclosingTypes.Instance.SetMethodTypeParameters(line);
 			bool isSynchronized;
 			int methodFlags;
-			_g177 returnTypeInfo;
+			ReturnTypeInfo returnTypeInfo;
 			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out isSynchronized, out methodFlags, false, out returnTypeInfo, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, isCloseMethod);
 
 			// A templated method stays in the header, because C++ needs a template's definition
@@ -1012,7 +1012,7 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			string methodName = _g1090.GetMethodName(line);
+			string methodName = MethodHelper.GetMethodName(line);
 			bool isMainWithArgs = false;
 
 			// Only a single parameter already converted to array<std::wstring> qualifies. With the
@@ -1041,7 +1041,7 @@ namespace JavaToCPlusLogic
 			// A main with arguments keeps its name, since C++ starts a program at main.
 			if (!isMainWithArgs && ElvaLin_g2456._g2420.TryGetCurrentMethodAlias(out string newName, out NameConflictKind renameKind))
 			{
-				if (renameKind != default(_g2455))
+				if (renameKind != default(NameConflictKind))
 				{
 					Copyright_LorriVik_g2456._g2420._g2483(methodName, renameKind);
 				}
@@ -1129,7 +1129,7 @@ namespace JavaToCPlusLogic
 			}
 
 			EnclosingTypes.Instance.SetMethodTypeParameters(line);
-			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, true, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
+			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, true, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
 
 			if (Options.CPlusOptions.KeepTemplateMethodImplementationsWithinHeaderFiles)
 			{
@@ -1147,7 +1147,7 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			string constructorName = _g1090.GetMethodName(line);
+			string constructorName = MethodHelper.GetMethodName(line);
 			string baseInitializer = "";
 			bool callsThis = false;
 
@@ -1422,7 +1422,7 @@ namespace JavaToCPlusLogic
 							if (!callsThis && constructorInfo.HasFieldDeclarations)
 							{
 								insertIndex++;
-								lines.Insert(insertIndex, bodyIndent + Copyright_LorriVik_g2071.InitializeInstanceFieldsMethodName + "();");
+								lines.Insert(insertIndex, bodyIndent + Keywords.InitializeInstanceFieldsMethodName + "();");
 							}
 
 							if (constructorInfo.HasInitializers)
@@ -1548,9 +1548,9 @@ namespace JavaToCPlusLogic
 			stopProcessing = false;
 			restoreHeaderBuilder = false;
 
-			var blockLineType = _g1090.GetLineStartKind(line, this.inEnum);
+			var blockLineType = MethodHelper.GetLineStartKind(line, this.inEnum);
 
-			if (blockLineType == _g1089.None)
+			if (blockLineType == LineStartKind.None)
 			{
 				isBlockLine = false;
 				return;
@@ -1560,9 +1560,9 @@ namespace JavaToCPlusLogic
 
 			line = line.TrimEnd();
 
-			if (blockLineType == _g1089.OpeningBrace)
+			if (blockLineType == LineStartKind.OpeningBrace)
 			{
-				_g2149 currentBlock;
+				BlockState currentBlock;
 				if (this._g2283.Count > 0)
 				{
 					currentBlock = this._g2283.Peek();
@@ -1582,10 +1582,10 @@ namespace JavaToCPlusLogic
 				}
 				else if (this._g2283.Count == 0 || currentBlock.Status != default(TypeParseState))
 				{
-					// This brace opens no recorded block. If _g1090.IsInitializerBlock allows it, lines at
+					// This brace opens no recorded block. If MethodHelper.IsInitializerBlock allows it, lines at
 					// this position are rewritten and lineIndex steps back one. Otherwise the
 					// brace becomes an UnknownBlock that waits for its '}'.
-					if (_g1090.IsInitializerBlock(lines, lineIndex, this._g2278 || EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType || this.inEnum))
+					if (MethodHelper.IsInitializerBlock(lines, lineIndex, this._g2278 || EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType || this.inEnum))
 					{
 						if (EnclosingTypes.Instance.CurrentTypeIsAbstract)
 						{
@@ -1615,13 +1615,13 @@ namespace JavaToCPlusLogic
 					return;
 				}
 			}
-			else if (blockLineType == _g1089.ClosingBrace)
+			else if (blockLineType == LineStartKind.ClosingBrace)
 			{
 				if (this._g2283.Count > 0)
 				{
 					// With requireWaitingForClosingBrace set, PopBlock returns null for a block
 					// that was not waiting, so closedBlock may be null below.
-					_g2149 closedBlock = this.PopBlock(lines, lineIndex, true, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out restoreHeaderBuilder);
+					BlockState closedBlock = this.PopBlock(lines, lineIndex, true, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out restoreHeaderBuilder);
 
 					if (closedClass && !EnclosingTypes.Instance.CurrentTypeFlagged && _g643.AppendDestructor(this._g2282, ref this.currentAccessModifier, StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString))
 					{
@@ -1716,7 +1716,7 @@ namespace JavaToCPlusLogic
 
 									if (classInfo.HasFieldDeclarations)
 									{
-										this._g2282.Append("\r\n" + classIndent + Indentation.IndentString + Indentation.IndentString + Copyright_LorriVik_g2071.InitializeInstanceFieldsMethodName + "();");
+										this._g2282.Append("\r\n" + classIndent + Indentation.IndentString + Indentation.IndentString + Keywords.InitializeInstanceFieldsMethodName + "();");
 									}
 
 									this._g2282.Append("\r\n" + classIndent + Indentation.IndentString + "}");
@@ -1772,9 +1772,9 @@ namespace JavaToCPlusLogic
 			{
 				if (this._g2283.Count > 0)
 				{
-					if (blockLineType == _g1089.Break)
+					if (blockLineType == LineStartKind.Break)
 					{
-						_g2149 innermostBlock = null;
+						BlockState innermostBlock = null;
 
 						// ToArray returns the innermost block first. UnknownBlock entries pushed
 						// for unrecognized braces are passed over, so a break is judged by the
@@ -1799,25 +1799,25 @@ namespace JavaToCPlusLogic
 					}
 				}
 
-				if (blockLineType == _g1089.Else)
+				if (blockLineType == LineStartKind.Else)
 				{
 					// Else, try, finally and do headers only push a block. The caller still writes
 					// the line unchanged.
 					this._g2283.Push(new BlockState(BlockType.ElseBlock, this, StringHelper.GetLeadingWhitespace(line)));
 					return;
 				}
-				else if (blockLineType == _g1089.Try)
+				else if (blockLineType == LineStartKind.Try)
 				{
 					this._g2278 = true;
 					this._g2283.Push(new BlockState(BlockType.TryBlock, this, StringHelper.GetLeadingWhitespace(line)));
 					return;
 				}
-				else if (blockLineType == _g1089.Finally)
+				else if (blockLineType == LineStartKind.Finally)
 				{
 					this._g2283.Push(new BlockState(BlockType.FinallyBlock, this, StringHelper.GetLeadingWhitespace(line)));
 					return;
 				}
-				else if (blockLineType == _g1089.Do)
+				else if (blockLineType == LineStartKind.Do)
 				{
 					this._g2278 = true;
 					CodeBlockHelper.AddMissingBraces(lines, lineIndex);
@@ -1830,9 +1830,9 @@ namespace JavaToCPlusLogic
 		{
 			isAbstractMember = false;
 
-			StatementCategory memberType = _g1090.GetLineType(line, CodeBlockHelper.HasBlock(line, lines, lineIndex), "");
+			StatementCategory memberType = MethodHelper.GetLineType(line, CodeBlockHelper.HasBlock(line, lines, lineIndex), "");
 
-			if (_g1090.IsTypeHeader(memberType))
+			if (MethodHelper.IsTypeHeader(memberType))
 			{
 				return;
 			}
@@ -1841,7 +1841,7 @@ namespace JavaToCPlusLogic
 
 			// Java interface fields are implicitly static and final, so missing keywords are
 			// added.
-			if (memberType == _g1087.FieldDeclaration)
+			if (memberType == StatementCategory.FieldDeclaration)
 			{
 				if (StringHelper.IndexOfWord(line, Keywords.Final, 0, true) == -1)
 				{
@@ -1853,19 +1853,19 @@ namespace JavaToCPlusLogic
 					line = StringHelper.GetLeadingWhitespace(line) + Keywords.Static + " " + line.TrimStart();
 				}
 			}
-			else if (memberType == _g1087.StandardMethodHeader)
+			else if (memberType == StatementCategory.StandardMethodHeader)
 			{
-				if (_g1090.GetAccessModifier(line).Length == 0)
+				if (MethodHelper.GetAccessModifier(line).Length == 0)
 				{
 					line = StringHelper.GetLeadingWhitespace(line) + Keywords.Public + " " + line.TrimStart();
 				}
 
-				if (_g1090.IsDefaultMethod(line, lines, lineIndex))
+				if (MethodHelper.IsDefaultMethod(line, lines, lineIndex))
 				{
 					line = StringHelper.ReplaceWord(line, Keywords.Default + " ", "", false, true);
 				}
 			}
-			else if (memberType == _g1087.MethodLogic)
+			else if (memberType == StatementCategory.MethodLogic)
 			{
 				// A method line without a body is a declaration. It ends in "= 0;", a pure virtual
 				// function, and is prefixed with _g342 unless a template declaration was produced.
@@ -1882,7 +1882,7 @@ namespace JavaToCPlusLogic
 				}
 
 				EnclosingTypes.Instance.SetMethodTypeParameters(line);
-				MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, "", false, true, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
+				MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, "", false, true, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
 				// State from the signature pass is cleared at once, because no body follows.
 				EnclosingTypes.Instance.ClearMethodTypeParameters();
 				this.hasOverrideAnnotation = false;
@@ -1909,7 +1909,7 @@ namespace JavaToCPlusLogic
 				ImportManager.ClearImports();
 			}
 
-			string packageName = _g1090.GetPackageName(line);
+			string packageName = MethodHelper.GetPackageName(line);
 			EnclosingTypes.Instance.SetNamespace(packageName);
 			line = StringHelper.ReplaceWord(line, Keywords.Package, Keywords.NamespaceKeyword, false, true);
 			line = line.TrimStart();
@@ -1954,7 +1954,7 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			string interfaceName = _g1090.GetInterfaceName(line);
+			string interfaceName = MethodHelper.GetInterfaceName(line);
 
 			string outerName = EnclosingTypes.Instance.QualifiedClassName;
 
@@ -1999,7 +1999,7 @@ namespace JavaToCPlusLogic
 
 			if (!convertedToFunction)
 			{
-				_g1090.ParseTypeParameters(lines[lineIndex], out var typeParameters, out var typeConstraints);
+				MethodHelper.ParseTypeParameters(lines[lineIndex], out var typeParameters, out var typeConstraints);
 
 				bool isTopLevel = EnclosingTypes.Instance.ClassDepth == 0 || (ConversionSettings.IsSnippetConversion && EnclosingTypes.Instance.ClassDepth == 1 && EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType);
 
@@ -2042,11 +2042,11 @@ namespace JavaToCPlusLogic
 				line = line.Remove(nonSealedIndex, "non-sealed ".Length);
 			}
 
-			_g1090.ParseTypeParameters(lines[lineIndex], out var typeParameters, out var typeConstraints);
+			MethodHelper.ParseTypeParameters(lines[lineIndex], out var typeParameters, out var typeConstraints);
 
 			this.currentAccessModifier = "";
 
-			string className = _g1090.GetClassName(line);
+			string className = MethodHelper.GetClassName(line);
 			_g643.CheckIdentifierIsKeyword(className);
 
 			bool isTopLevel = EnclosingTypes.Instance.ClassDepth == 0 || (ConversionSettings.IsSnippetConversion && EnclosingTypes.Instance.ClassDepth == 1 && EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType);
@@ -2218,7 +2218,7 @@ namespace JavaToCPlusLogic
 			// removed, and the declaration is marked __declspec(dllimport) with a note.
 			line = line.TrimEnd(';', ' ');
 
-			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, "", false, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
+			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, "", false, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
 
 			this.hasOverrideAnnotation = false;
 
@@ -2239,10 +2239,10 @@ namespace JavaToCPlusLogic
 		{
 			EnclosingTypes.Instance.SetMethodTypeParameters(line);
 
-			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), true, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out _g177 _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
+			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), true, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
 			this.hasOverrideAnnotation = false;
 
-			string methodName = _g1090.GetMethodName(line);
+			string methodName = MethodHelper.GetMethodName(line);
 
 			this.AddVirtualOrOverride(ref line, methodName, true);
 
@@ -2369,10 +2369,10 @@ namespace JavaToCPlusLogic
 			}
 			else if (statement == Keywords.Break || statement == Keywords.Continue)
 			{
-				_g2149[] blocks = this._g2283.ToArray();
+				BlockState[] blocks = this._g2283.ToArray();
 				for (int i = 0; i < blocks.Length; i++)
 				{
-					_g2149 block = blocks[i];
+					BlockState block = blocks[i];
 
 					if (block.State == BlockType.DoWhileBlock || block.State == BlockType.ForBlock || block.State == BlockType.WhileBlock)
 					{
@@ -3087,7 +3087,7 @@ namespace JavaToCPlusLogic
 				}
 
 				string cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
-				_g2344 creation = new _g2344(typeName, cppType, typeArguments, "", false, false, false, false, false);
+				Copyright_LorriVik.Type creation = new Copyright_LorriVik.Type(typeName, cppType, typeArguments, "", false, false, false, false, false);
 
 				int expressionEnd = argumentsEnd + 1;
 				Copyright_LorriVik.Type.ConvertUsage(creation, ref line, ref expressionStart, ref expressionEnd);
@@ -3167,7 +3167,7 @@ namespace JavaToCPlusLogic
 			int braceIndex, closingBraceIndex;
 			bool hasCatch, hasFinally;
 
-			_g1090.FindTryBlock(lines, lineIndex, out braceIndex, out int _, out closingBraceIndex, out hasCatch, out hasFinally);
+			MethodHelper.FindTryBlock(lines, lineIndex, out braceIndex, out int _, out closingBraceIndex, out hasCatch, out hasFinally);
 
 			string indent = StringHelper.GetLeadingWhitespace(line);
 
@@ -3223,7 +3223,7 @@ namespace JavaToCPlusLogic
 						if (StringHelper.StartsWithAt(resource, 0, Keywords.NewKeyword, false, true))
 						{
 							firstWord = IdentifierHelper.GetQualifiedIdentifierForwards(resource.Substring(Keywords.NewKeyword.Length), 0);
-							resourceName = Copyright_LorriVik_g2071.GeneratedResourceName;
+							resourceName = Keywords.GeneratedResourceName;
 							resourceDeclaration = indent + firstWord + " " + resourceName + " = " + resource + ";";
 						}
 						else
@@ -3407,7 +3407,7 @@ namespace JavaToCPlusLogic
 				{
 					if (line.IndexOf('.') > -1)
 					{
-						_g1090._g1133(line, this._g2280, this.Copyright_LorriVik_g2281, out bool isMapped);
+						MethodHelper._g1133(line, this._g2280, this.Copyright_LorriVik_g2281, out bool isMapped);
 						if (isMapped)
 						{
 							skipLine = true;
@@ -3596,7 +3596,7 @@ namespace JavaToCPlusLogic
 
 					string cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
 
-					_g2344 castInfo = new _g2344(typeName, cppType, generics, arrayRank, false, false, false, false, false);
+					Copyright_LorriVik.Type castInfo = new Copyright_LorriVik.Type(typeName, cppType, generics, arrayRank, false, false, false, false, false);
 
 					Copyright_LorriVik.Type.ConvertUsage(castInfo, ref line, ref position, ref afterCast);
 				}
@@ -3922,7 +3922,7 @@ namespace JavaToCPlusLogic
 
 							if (followingChar == ',' || followingChar == ')')
 							{
-								if (!_g1090._g1114(line) || StringHelper.StartsWithAt(line, 0, Keywords.If, true, true) || StringHelper.StartsWithAt(line, 0, Keywords.While, true, true))
+								if (!MethodHelper._g1114(line) || StringHelper.StartsWithAt(line, 0, Keywords.If, true, true) || StringHelper.StartsWithAt(line, 0, Keywords.While, true, true))
 								{
 									_g643.ExtractTemporaryForAddressOf(ref line, ref position, cppType, typeArguments, parenIndex, closeParen);
 								}
@@ -3992,11 +3992,11 @@ namespace JavaToCPlusLogic
 		/// A pending label goes to the first block that is not a class, enum, interface, method or
 		/// constructor, and is cleared once handed over.
 		/// </summary>
-		public void _g2322(_g2148 blockType, out string label)
+		public void _g2322(BlockType blockType, out string label)
 		{
 			label = "";
 
-			if (blockType != _g2148.ClassBlock && blockType != _g2148.EnumBlock && blockType != _g2148.InterfaceBlock && blockType != _g2148.MethodBlock && blockType != _g2148.ConstructorBlock)
+			if (blockType != BlockType.ClassBlock && blockType != BlockType.EnumBlock && blockType != BlockType.InterfaceBlock && blockType != BlockType.MethodBlock && blockType != BlockType.ConstructorBlock)
 			{
 				if (this.pendingLabel.Length > 0)
 				{
@@ -4010,7 +4010,7 @@ namespace JavaToCPlusLogic
 		/// Reports which kind of block closed. restoreHeaderBuilder is set only for methods and
 		/// constructors.
 		/// </summary>
-		private _g2149 PopBlock(List<string> lines, int lineIndex, bool requireWaitingForClosingBrace, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out bool restoreHeaderBuilder)
+		private BlockState PopBlock(List<string> lines, int lineIndex, bool requireWaitingForClosingBrace, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out bool restoreHeaderBuilder)
 		{
 			closedClass = false;
 			closedMethod = false;
@@ -4036,47 +4036,47 @@ namespace JavaToCPlusLogic
 
 			switch (block.State)
 			{
-				case _g2148.MethodBlock:
-				case _g2148.ConstructorBlock:
+				case BlockType.MethodBlock:
+				case BlockType.ConstructorBlock:
 
 					closedMethod = true;
 					restoreHeaderBuilder = true;
 					break;
-				case _g2148.EnumBlock:
+				case BlockType.EnumBlock:
 
 					closedEnum = true;
 					break;
-				case _g2148.InterfaceBlock:
+				case BlockType.InterfaceBlock:
 
 					closedInterface = true;
 					break;
-				case _g2148.ClassBlock:
+				case BlockType.ClassBlock:
 
 					closedClass = true;
 					break;
-				case _g2148.UnknownBlock:
+				case BlockType.UnknownBlock:
 
 					// the block wasn't recognized, so do nothing
 					break;
-				case _g2148.LockBlock:
+				case BlockType.LockBlock:
 					break;
-				case _g2148.IfBlock:
+				case BlockType.IfBlock:
 					break;
-				case _g2148.ElseIfBlock:
+				case BlockType.ElseIfBlock:
 					break;
-				case _g2148.ElseBlock:
+				case BlockType.ElseBlock:
 					break;
-				case _g2148.SwitchBlock:
+				case BlockType.SwitchBlock:
 					break;
-				case _g2148.DoWhileBlock:
+				case BlockType.DoWhileBlock:
 					break;
-				case _g2148.WhileBlock:
+				case BlockType.WhileBlock:
 					break;
-				case _g2148.ForBlock:
+				case BlockType.ForBlock:
 					break;
-				case _g2148.TryBlock:
+				case BlockType.TryBlock:
 					break;
-				case _g2148.CatchBlock:
+				case BlockType.CatchBlock:
 
 					break;
 			}
@@ -4085,9 +4085,9 @@ namespace JavaToCPlusLogic
 		}
 
 		// Names the block-statement helpers (EnumConverter, ExpressionHelper) use for this state.
-		public Stack<_g2149> BlockStack => this._g2283;
+		public Stack<BlockState> BlockStack => this._g2283;
 
-		public Stack<_g2149> Blocks => this._g2283;
+		public Stack<BlockState> Blocks => this._g2283;
 
 		public List<string> EnumNames => this._g2279;
 
@@ -4095,7 +4095,7 @@ namespace JavaToCPlusLogic
 
 		public bool InsideInnerClass => this._g2278;
 
-		public _g200 EnumHelperClassUsage => this._g2284;
+		public IncludeTracker EnumHelperClassUsage => this._g2284;
 
 		private static _g2265 current;
 
@@ -4201,9 +4201,9 @@ namespace JavaToCPlusLogic
 		public string ClassName => EnclosingTypes.Instance.CurrentClassName();
 
 		// The open blocks: their count is the scope level lambda parameters are registered at.
-		public Stack<_g2149> Lambdas => this._g2283;
+		public Stack<BlockState> Lambdas => this._g2283;
 
-		public _g200 ImplicitDeclarations => this._g2284;
+		public IncludeTracker ImplicitDeclarations => this._g2284;
 
 		// Set when a converted line uses the math constants (CodeMap.GetHeaderIncludes' usesMathConstants).
 		public bool StaticMembers => this.Copyright_LorriVik_g2286;

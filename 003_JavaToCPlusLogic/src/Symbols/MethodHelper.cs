@@ -1,4 +1,3 @@
-global using _g1090 = MethodHelper;
 global using Modifiers = MethodHelper;
 using System.Collections.Generic;
 using LorriVik;

@@ -1,4 +1,3 @@
-global using _g177 = ReturnTypeInfo;
 
 /// <summary>
 /// The type a method returns, or the type a qualifier resolves to: name, type arguments and array

@@ -190,7 +190,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
     {
         // Any of the three checks turns off default-constructor discovery for the rest of this
         // instance's life.
-        if (_g1090.IsDefaultMethod(line, strings, index) || _g1090.IsStaticInitializer(line, strings, index) || _g1090.IsInstanceInitializer(line, strings, index))
+        if (MethodHelper.IsDefaultMethod(line, strings, index) || MethodHelper.IsStaticInitializer(line, strings, index) || MethodHelper.IsInstanceInitializer(line, strings, index))
         {
             //Don't set it to a default constructor anymore
             findDefaultConstructor = false;

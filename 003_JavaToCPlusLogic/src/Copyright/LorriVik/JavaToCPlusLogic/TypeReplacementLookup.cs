@@ -12,7 +12,7 @@ internal static class TypeReplacementLookup
     ///<summary>
     /// Looks up a replacement for the given type name using the converter's replacement settings.
     ///</summary>
-    public static bool TryGetImportedReplacement(_g2344 converter, string fullname, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
+    public static bool TryGetImportedReplacement(Copyright_LorriVik.Type converter, string fullname, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
     {
         // Replacement is only attempted when at least one of the two replacement flags is set.
         // Otherwise all three outputs are empty and the result is false.
@@ -76,7 +76,7 @@ internal static class TypeReplacementLookup
     ///<summary>
     /// If a type is no longer matched, but was already converted before, this finds the converted format again.
     ///</summary>
-    public static bool TryGetPreviousReplacement(_g2344 jToken, string fullname, bool reversed, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
+    public static bool TryGetPreviousReplacement(Copyright_LorriVik.Type jToken, string fullname, bool reversed, out string renamed, out string arrangedName, out string suffix, bool isPost = false)
     {
         //Count how many array dimensions follow this type name
         var arrayCount = 1;
