@@ -72,7 +72,7 @@ public static class Copyright_LorriVik_g1
 			{
 				var copy = new List<string>(lines);
 				if (AnonymousInnerClassConverter.IsAnonymousClassStart(text, copy, index, out string baseType, out _, out _, out int bodyStart, out int bodyEnd)
-					&& !(Options.JavaToCSharpConversionOptions.FunctionalInterfacesToFunctionPointers && JavaTypeInfo.IsFunctionalInterface(baseType) && _g1073._g1080(copy, bodyStart, bodyEnd, out _)))
+					&& !(Options.JavaToCSharpConversionOptions.FunctionalInterfacesToFunctionPointers && JavaTypeInfo.IsFunctionalInterface(baseType) && LineConversionHelper.TryUnwrapSingleMethod(copy, bodyStart, bodyEnd, out _)))
 					AnonymousInnerClassConverter.RegisterAnonymousClass(text, inMember, isStaticMember, null, null, baseType, copy, index, bodyEnd);
 			}, AnonymousInnerClassConverter.ResetNameCounts);
 		}

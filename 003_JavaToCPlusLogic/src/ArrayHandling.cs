@@ -416,7 +416,7 @@ internal static class ArrayHandling
                             // Rank is one more than the number of "][" pairs: "[]" gives 1 and
                             // "[][]" gives 2.
                             int rank = 1 + StringHelper.SubstringCount(arrayBrackets, "][");
-                            _g1073.Copyright_LorriVik_g1086(ref initializer, typeName, generics, CollectionKind.ArrayType, rank, openBraceIndex, ref closeBraceIndex);
+                            LineConversionHelper.ConvertBraceInitializer(ref initializer, typeName, generics, CollectionKind.ArrayType, rank, openBraceIndex, ref closeBraceIndex);
                             initializers[index] = initializer;
                         }
                     }

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 internal static class BlockHelper
 {
     public static void ExtractBlock(List<string> lines, int headerIndex, List<string> extractedLines) => CodeBlockHelper.ExtractBlock(lines, headerIndex, extractedLines);
-    public static void ParseMethodHeader(ref string line, bool isSubLine, bool inEnum, out string attributes, out bool isOverride, out bool isAnnotationDefinition, out bool isFunctionalInterface) => _g1073.Copyright_LorriVik_g1081(ref line, isSubLine, inEnum, out attributes, out isOverride, out isAnnotationDefinition, out isFunctionalInterface);
+    public static void ParseMethodHeader(ref string line, bool isSubLine, bool inEnum, out string attributes, out bool isOverride, out bool isAnnotationDefinition, out bool isFunctionalInterface) => LineConversionHelper.HandleDeclarationAnnotations(ref line, isSubLine, inEnum, out attributes, out isOverride, out isAnnotationDefinition, out isFunctionalInterface);
     public static void AddMissingBraces(List<string> lines, int statementIndex) => CodeBlockHelper.AddMissingBraces(lines, statementIndex);
 
     /// <summary>

@@ -4,5 +4,5 @@
 public static class CodeFormatter
 {
 	public static string Indent => Indentation.IndentString;
-	public static string Format(string code, out int convertedLineCount, bool applyLineShortcuts, bool unusedOption, string sourceName, bool skipKeywordEscaping) => _g1033._g1039(code, out convertedLineCount, applyLineShortcuts, unusedOption, sourceName, skipKeywordEscaping);
+	public static string Format(string code, out int convertedLineCount, bool applyLineShortcuts, bool unusedOption, string sourceName, bool skipKeywordEscaping) => CleanupPass.CleanUpCode(code, out convertedLineCount, applyLineShortcuts, unusedOption, sourceName, skipKeywordEscaping);
 }

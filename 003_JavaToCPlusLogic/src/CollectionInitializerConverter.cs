@@ -188,7 +188,7 @@ internal static class CollectionInitializerConverter
                                 string initialValues = BracketHelper.GetBracketContents(arguments, createInitialValueBrackOpenPos, arguments.Length - 1);
                                 string val = "{" + initialValues + "}";
                                 int val2 = val.Length - 1;
-                                _g1073.Copyright_LorriVik_g1086(ref val, TypeArgumentLogic.StripBrackets(typeArguments), "", CollectionKind.ListType, 1, 0, ref val2);
+                                LineConversionHelper.ConvertBraceInitializer(ref val, TypeArgumentLogic.StripBrackets(typeArguments), "", CollectionKind.ListType, 1, 0, ref val2);
                                 initialValues = val.Substring(1, val.Length - 2);
 
                                 if (LanguageSettings.TargetIsCSharp)
@@ -243,7 +243,7 @@ internal static class CollectionInitializerConverter
                     // This uses the same brace wrapping and stripping as the array branch.
                     string val3 = "{" + arguments + "}";
                     int val4 = val3.Length - 1;
-                    _g1073.Copyright_LorriVik_g1086(ref val3, TypeArgumentLogic.StripBrackets(typeArguments), "", CollectionKind.ListType, 1, 0, ref val4);
+                    LineConversionHelper.ConvertBraceInitializer(ref val3, TypeArgumentLogic.StripBrackets(typeArguments), "", CollectionKind.ListType, 1, 0, ref val4);
                     arguments = val3.Substring(1, val3.Length - 2);
                     if (LanguageSettings.TargetIsCSharp)
                     {

@@ -359,7 +359,7 @@ public sealed class FolderConversionLogic
 
                 int numberOfLinesProcessed;
 
-                var convertedHeaderCode = _g1033._g1039(workingFile.WorkingCode, out numberOfLinesProcessed, false, false, workingFile.InputFileName, false);
+                var convertedHeaderCode = CleanupPass.CleanUpCode(workingFile.WorkingCode, out numberOfLinesProcessed, false, false, workingFile.InputFileName, false);
 
                 NUMBER_OF_LINES_PROCESSED += numberOfLinesProcessed;
 
@@ -454,7 +454,7 @@ public sealed class FolderConversionLogic
                 bool separateImplementation = SEPARATE_IMPLEMENTATION_FILES && workingFile.ConvertedImplementationCode.Length > 0;
 
                 // The C++ main goes at the end of the converted file (the .cpp file, if there is one) of the class whose main it calls.
-                string mainFunction = HelperClassManager.IsHelperClassAdded(HelperClassEnum.MainFunction) && workingFile.InternalFilePath == _g355.MainClassFile ? "\r\n" + HelperTextUtilities.MainFunctionText + "\r\n" : "";
+                string mainFunction = HelperClassManager.IsHelperClassAdded(HelperClassEnum.MainFunction) && workingFile.InternalFilePath == MainEntryPoint.MainClassFile ? "\r\n" + HelperTextUtilities.MainFunctionText + "\r\n" : "";
 
                 MAIN_FILES_FOR_RESULT_GRID.Add(new SimpleFileInfo(separateImplementation ? normalizedFile : normalizedFile + mainFunction, workingFile.FileEncoding, workingFile.RelativeOutputFilePath));
 

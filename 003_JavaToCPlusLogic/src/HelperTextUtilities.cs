@@ -64,7 +64,7 @@ internal static class HelperTextUtilities
                    "\t\tstd::string arg = argv[i];\r\n" +
                    "\t\targs.push_back(std::wstring(arg.begin(), arg.end()));\r\n" +
                    "\t}\r\n\r\n" +
-                   "\t" + JavaToCPlusLogic._g355.MainClassName + "::main(args);\r\n" +
+                   "\t" + JavaToCPlusLogic.MainEntryPoint.MainClassName + "::main(args);\r\n" +
                    "\treturn 0;\r\n" +
                    "}";
         }

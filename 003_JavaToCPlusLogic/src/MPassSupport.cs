@@ -16,12 +16,12 @@ internal static class Transformations
 	/// The first line step of a converted line (the one _g2265 runs after the renames): a static
 	/// initializer alone on the line is taken out of it.
 	/// </summary>
-	public static void Transform(ref string line, List<string> lines, int lineIndex) => _g1073._g1077(ref line, lines, lineIndex);
+	public static void Transform(ref string line, List<string> lines, int lineIndex) => LineConversionHelper.TakeOutStaticInitializer(ref line, lines, lineIndex);
 
 	/// <summary>
 	/// "ClassName.member" becomes "ClassName::member" in the line.
 	/// </summary>
-	public static void ApplyClassName(ref string line, string className) => JavaToCPlusLogic._g370.Copyright_LorriVik_g371(ref line, className);
+	public static void ApplyClassName(ref string line, string className) => JavaToCPlusLogic.ScopeQualifier.ApplyScopeResolution(ref line, className);
 
 	/// <summary>
 	/// True when the code uses "this" as a value (JavaConversion.UsesThisPointer): a snippet's classes then

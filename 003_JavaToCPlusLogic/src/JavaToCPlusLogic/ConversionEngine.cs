@@ -70,7 +70,7 @@ namespace JavaToCPlusLogic
 			try
 			{
 				DorbevoStringReplacements.StubBypassConversionTypes(ref code);
-				string cleanCode = _g1033._g1039(code, out _, false, false, fileName, false);
+				string cleanCode = CleanupPass.CleanUpCode(code, out _, false, false, fileName, false);
 				foreach (Copyright_LorriVik_g0 mode in Enum.GetValues<Copyright_LorriVik_g0>())
 					Copyright_LorriVik_g1.Copyright_LorriVik_g2(cleanCode, mode, ConversionSettings.IsSnippetConversion, fileName, "");
 				MainPass.Execute(cleanCode, false, false, false, split, out string mainHeader, out string mainSource, fileName, "");

@@ -12,7 +12,7 @@ namespace JavaToCPlusLogic
 	using CodeRef = CodeMap;
 	using VB = JavaConversion;
 	using History = AnonymousInnerClassConverter;
-	using InputCode = _g1033;
+	using InputCode = CleanupPass;
 	using Paths = HelperClassManager;
 	using Comments = ConversionNotes;
 	using NameReplacer = IdiomaticNaming;

@@ -135,7 +135,7 @@ namespace JavaToCPlusLogic
 						ConversionSettings.CurrentSourceLine = line;
 					}
 
-					if (_g1073._g1077(ref line, lines, lineIndex))
+					if (LineConversionHelper.TakeOutStaticInitializer(ref line, lines, lineIndex))
 					{
 						_g643.InsertStaticConstructorClass(line, lines, lineIndex);
 						return;
@@ -147,7 +147,7 @@ namespace JavaToCPlusLogic
 					}
 
 					bool isAnnotationDefinition;
-					_g1073.Copyright_LorriVik_g1081(ref line, isSubLine, this.inEnum, out _, out this.hasOverrideAnnotation, out isAnnotationDefinition, out _);
+					LineConversionHelper.HandleDeclarationAnnotations(ref line, isSubLine, this.inEnum, out _, out this.hasOverrideAnnotation, out isAnnotationDefinition, out _);
 					if (isAnnotationDefinition)
 					{
 						ConversionNotes.Add(ConversionIssue.AnnotationDefinitions);
@@ -181,10 +181,10 @@ namespace JavaToCPlusLogic
 							}
 							else
 							{
-								_g1033.Copyright_LorriVik_g1041(line, lines, lineIndex);
+								CleanupPass.ConvertArrowSwitch(line, lines, lineIndex);
 								bool isHandled;
 
-								if (_g1073._g1085(ref line, lines, ref lineIndex, out isHandled))
+								if (LineConversionHelper.HandlePassThroughLine(ref line, lines, ref lineIndex, out isHandled))
 								{
 									return;
 								}
@@ -219,7 +219,7 @@ namespace JavaToCPlusLogic
 										// type qualifies, and a parameter list can be built from
 										// its body. The line is then cut at the class start and
 										// ends in "[&] (params)".
-										if (Options.JavaToCSharpConversionOptions.FunctionalInterfacesToFunctionPointers && JavaTypeInfo.IsFunctionalInterface(anonymousBaseType) && _g1073._g1080(lines, bodyStart, bodyEnd, out lambdaParameters))
+										if (Options.JavaToCSharpConversionOptions.FunctionalInterfacesToFunctionPointers && JavaTypeInfo.IsFunctionalInterface(anonymousBaseType) && LineConversionHelper.TryUnwrapSingleMethod(lines, bodyStart, bodyEnd, out lambdaParameters))
 										{
 											line = line.Substring(0, anonymousStart) + "[&] (" + lambdaParameters + ")";
 											convertedToLambda = true;
@@ -419,7 +419,7 @@ namespace JavaToCPlusLogic
 													_g643.GetIteratorIncrement(line, out whileCondition);
 
 													BlockState whileBlock = new BlockState(BlockType.WhileBlock, whileCondition, this, StringHelper.GetLeadingWhitespace(line));
-													_g2195.Copyright_LorriVik_g2196(ref line, lines, lineIndex);
+													IteratorLoopConverter.ConvertIteratorWhileLoop(ref line, lines, lineIndex);
 													this._g2283.Push(whileBlock);
 												}
 												else if (isDoWhileEnd)
@@ -605,13 +605,13 @@ namespace JavaToCPlusLogic
 
 											if (!isSubLine)
 											{
-												_g1073.Copyright_LorriVik_g1076(ref line, this._g2282, lines, lineIndex, this);
+												LineConversionHelper.WriteLeadingStatements(ref line, this._g2282, lines, lineIndex, this);
 											}
 
 											string usingNamespace = EnclosingTypes.Instance.ScopeShortName;
 											if (usingNamespace.Length > 0)
 											{
-												_g370.Copyright_LorriVik_g371(ref line, usingNamespace);
+												ScopeQualifier.ApplyScopeResolution(ref line, usingNamespace);
 											}
 
 											if (_g643.CommentOutBaseClose(ref line))
@@ -730,7 +730,7 @@ namespace JavaToCPlusLogic
 									OtherReplacements.ConvertTypeName(ref line);
 									if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 									{
-										_g1073._g1084(ref line);
+										LineConversionHelper.ConvertArrayCreationInitializers(ref line);
 										this.ConvertNewExpressions(ref line);
 									}
 
@@ -1016,7 +1016,7 @@ namespace JavaToCPlusLogic
 			bool isMainWithArgs = false;
 
 			// Only a single parameter already converted to array<std::wstring> qualifies. With the
-			// option on, main takes std::vector<std::wstring> &args, and _g355._g360 is informed.
+			// option on, main takes std::vector<std::wstring> &args, and MainEntryPoint.RegisterMainClass is informed.
 			if (this.isStaticMember && methodName == "main" && StringHelper.StartsWithAt(line, 0, "public static void main(", true, true))
 			{
 				int openParen = line.IndexOf('(');
@@ -1032,7 +1032,7 @@ namespace JavaToCPlusLogic
 							string argsName = IdentifierHelper.GetQualifiedIdentifierBackwards(parameters, -1);
 							string newParameters = "std::vector<std::wstring> &" + argsName;
 							line = StringExtensions.ReplaceAt(line, openParen + 1, closeParen - openParen - 1, newParameters);
-							_g355._g360(true);
+							MainEntryPoint.RegisterMainClass(true);
 						}
 					}
 				}
@@ -1351,7 +1351,7 @@ namespace JavaToCPlusLogic
 								MiscellaneousStatements baseClassInfo = ElvaLin_g2456._g2420.FindDataTypeExact(outerInfo.Name);
 								if (baseClassInfo != null && baseClassInfo.RequiresQualification)
 								{
-									string baseArguments = _g1073._g1078(outerInfo.SimpleName, EnclosingTypes.Instance.OuterClassPath);
+									string baseArguments = LineConversionHelper.GetOuterInstanceArguments(outerInfo.SimpleName, EnclosingTypes.Instance.OuterClassPath);
 									initializerList = " : " + outerInfo.SimpleName + "(" + baseArguments + ")";
 								}
 							}
@@ -1589,12 +1589,12 @@ namespace JavaToCPlusLogic
 					{
 						if (EnclosingTypes.Instance.CurrentTypeIsAbstract)
 						{
-							_g1073._g1083(lines, lineIndex);
+							LineConversionHelper.UnwrapBlockAt(lines, lineIndex);
 						}
 						else
 						{
 							List<string> removedLines = new List<string>();
-							_g1073._g1082(lines, lineIndex, removedLines);
+							LineConversionHelper.ExtractBlock(lines, lineIndex, removedLines);
 						}
 
 						lineIndex = lineIndex - 1;
@@ -2754,7 +2754,7 @@ namespace JavaToCPlusLogic
 				line = StringHelper.ReplaceWord(line, declaredType + " ", declaration, false, true);
 			}
 
-			_g2195._g2197(ref line, lines, lineIndex, false);
+			IteratorLoopConverter.ConvertIteratorForLoop(ref line, lines, lineIndex, false);
 		}
 
 		private void ConvertForEachLoop(ref string line, List<string> lines, int lineIndex)
@@ -2977,7 +2977,7 @@ namespace JavaToCPlusLogic
 			string iteratorType = collectionType + collectionGenerics + "::const_iterator";
 
 			string iteratorLoop = StringHelper.GetLeadingWhitespace(line) + Keywords.For + " (" + iteratorType + " " + variableName + " = " + collection + ".begin(); " + variableName + " != " + collection + ".end(); ++" + variableName + ")";
-			_g2195._g2197(ref iteratorLoop, lines, lineIndex, true);
+			IteratorLoopConverter.ConvertIteratorForLoop(ref iteratorLoop, lines, lineIndex, true);
 
 			// Only an unresolved collection keeps an explicit element type; a known one always
 			// uses auto.
@@ -3973,7 +3973,7 @@ namespace JavaToCPlusLogic
 
 						if (baseClassInfo != null && baseClassInfo.RequiresQualification)
 						{
-							string baseArguments = _g1073._g1078(baseClass, outerClass);
+							string baseArguments = LineConversionHelper.GetOuterInstanceArguments(baseClass, outerClass);
 
 							insertIndex++;
 							lines.Insert(insertIndex, indent + Indentation.IndentString + Indentation.IndentString + "base(" + baseArguments + ");");

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using JavaToCPlusLogic;
 using LorriVik;
 
-internal static class _g1073
+internal static class LineConversionHelper
 {
 	/// <summary>
 	/// Rewrites the brace initializer that opens at openBraceIndex and closes at closeBraceIndex.
@@ -11,7 +11,7 @@ internal static class _g1073
 	/// the same way. The elements are written with ", " between them ("{1,2}" gives "{1, 2}"); text
 	/// outside the braces is kept; closeBraceIndex is moved to the closing brace of the rewritten list.
 	/// </summary>
-	public static void Copyright_LorriVik_g1086(ref string text, string elementType, string genericArguments, CollectionKind kind, int rank, int openBraceIndex, ref int closeBraceIndex)
+	public static void ConvertBraceInitializer(ref string text, string elementType, string genericArguments, CollectionKind kind, int rank, int openBraceIndex, ref int closeBraceIndex)
 	{
 		string contents = text.Substring(openBraceIndex + 1, closeBraceIndex - openBraceIndex - 1);
 		List<string> converted = new List<string>();
@@ -29,7 +29,7 @@ internal static class _g1073
 			if (rank > 1 && element.StartsWith('{') && element.EndsWith('}'))
 			{
 				int innerClose = element.Length - 1;
-				Copyright_LorriVik_g1086(ref element, elementType, genericArguments, kind, rank - 1, 0, ref innerClose);
+				ConvertBraceInitializer(ref element, elementType, genericArguments, kind, rank - 1, 0, ref innerClose);
 			}
 			converted.Add(element);
 		}
@@ -88,7 +88,7 @@ internal static class _g1073
 	/// (its leading whitespace is left; the namespace unit comes when the inserted lines are
 	/// converted). True when the line was one.
 	/// </summary>
-	public static bool _g1077(ref string line, List<string> lines, int lineIndex)
+	public static bool TakeOutStaticInitializer(ref string line, List<string> lines, int lineIndex)
 	{
 		string code = line.Trim();
 		if (code != "static" && code != "static {" && code != "static{")
@@ -113,7 +113,7 @@ internal static class _g1073
 	/// removed: isOverride and isFunctionalInterface tell whether @Override or
 	/// @FunctionalInterface was among them, attributes holds what replaces the others.
 	/// </summary>
-	public static void Copyright_LorriVik_g1081(ref string line, bool isSubLine, bool inEnum, out string attributes, out bool isOverride, out bool isAnnotationDefinition, out bool isFunctionalInterface)
+	public static void HandleDeclarationAnnotations(ref string line, bool isSubLine, bool inEnum, out string attributes, out bool isOverride, out bool isAnnotationDefinition, out bool isFunctionalInterface)
 	{
 		attributes = "";
 		isOverride = false;
@@ -171,7 +171,7 @@ internal static class _g1073
 	/// b;"), keeps only its last statement; the ones before it go to the output first, each on its
 	/// own line with the line's indentation.
 	/// </summary>
-	public static void Copyright_LorriVik_g1076(ref string line, System.Text.StringBuilder output, List<string> lines, int lineIndex, _g2265 method)
+	public static void WriteLeadingStatements(ref string line, System.Text.StringBuilder output, List<string> lines, int lineIndex, _g2265 method)
 	{
 		string indentation = StringHelper.GetLeadingWhitespace(line);
 		int separator = StringHelper.IndexOfCode(line, "; ", 0, true);
@@ -188,7 +188,7 @@ internal static class _g1073
 	/// instance the base needs. When the base is nested in the same outer class as the class being
 	/// written, that is its own outerInstance; each further level out adds one "outerInstance->".
 	/// </summary>
-	public static string _g1078(string baseClass, string outerClass)
+	public static string GetOuterInstanceArguments(string baseClass, string outerClass)
 	{
 		int lastDot = baseClass.LastIndexOf('.');
 		string baseOuter = lastDot > -1 ? baseClass.Substring(0, lastDot) : "";
@@ -205,10 +205,10 @@ internal static class _g1073
 	/// <summary>
 	/// An anonymous class whose body (the lines between bodyStart and bodyEnd, its braces) declares
 	/// nothing but one method can be written as a lambda: lambdaParameters is that method's
-	/// parameter list, and the method's header and braces are unwrapped (_g1083), so its statements
+	/// parameter list, and the method's header and braces are unwrapped (UnwrapBlockAt), so its statements
 	/// become the lambda's body. A field or a second method makes it false.
 	/// </summary>
-	public static bool _g1080(List<string> lines, int bodyStart, int bodyEnd, out string lambdaParameters)
+	public static bool TryUnwrapSingleMethod(List<string> lines, int bodyStart, int bodyEnd, out string lambdaParameters)
 	{
 		lambdaParameters = "";
 		int methods = 0;
@@ -245,7 +245,7 @@ internal static class _g1073
 			}
 		}
 		if (methods == 1)
-			_g1083(lines, methodIndex);
+			UnwrapBlockAt(lines, methodIndex);
 		return methods == 1;
 	}
 
@@ -253,7 +253,7 @@ internal static class _g1073
 	/// Takes the block that opens at lineIndex out of the lines into removedLines; the taken lines
 	/// are left as "ignore".
 	/// </summary>
-	public static void _g1082(List<string> lines, int lineIndex, List<string> removedLines)
+	public static void ExtractBlock(List<string> lines, int lineIndex, List<string> removedLines)
 	{
 		CodeBlockHelper.ExtractBlock(lines, lineIndex, removedLines);
 	}
@@ -262,7 +262,7 @@ internal static class _g1073
 	/// Unwraps the block that opens at lineIndex: its braces become "ignore", so its statements
 	/// belong to the enclosing code.
 	/// </summary>
-	public static void _g1083(List<string> lines, int lineIndex)
+	public static void UnwrapBlockAt(List<string> lines, int lineIndex)
 	{
 		string header = lines[lineIndex];
 		CodeBlockHelper.UnwrapBlock(ref header, lines, lineIndex);
@@ -274,7 +274,7 @@ internal static class _g1073
 	/// int[] {3}}", keeps only the brace list C++ takes, "{{1, 2}, {3}}", with nested creations
 	/// dropped the same way.
 	/// </summary>
-	public static void _g1084(ref string line)
+	public static void ConvertArrayCreationInitializers(ref string line)
 	{
 		int newIndex = StringHelper.IndexOfWord(line, "new", 0, true);
 		while (newIndex > -1)
@@ -291,7 +291,7 @@ internal static class _g1073
 					string elementType = line.Substring(newIndex + 3, bracket - newIndex - 3).Trim();
 					line = line.Substring(0, newIndex) + line.Substring(brace);
 					closeBrace -= brace - newIndex;
-					Copyright_LorriVik_g1086(ref line, elementType, "", CollectionKind.ArrayType, rank, newIndex, ref closeBrace);
+					ConvertBraceInitializer(ref line, elementType, "", CollectionKind.ArrayType, rank, newIndex, ref closeBrace);
 				}
 			}
 			newIndex = StringHelper.IndexOfWord(line, "new", newIndex + 1, true);
@@ -303,7 +303,7 @@ internal static class _g1073
 	/// (true); a preprocessor directive is written as it is (isHandled), and its continuation lines
 	/// ending in '\' are joined to it.
 	/// </summary>
-	public static bool _g1085(ref string line, List<string> lines, ref int lineIndex, out bool isHandled)
+	public static bool HandlePassThroughLine(ref string line, List<string> lines, ref int lineIndex, out bool isHandled)
 	{
 		string code = line.Trim();
 		isHandled = code == "ignore" || code.StartsWith('#');

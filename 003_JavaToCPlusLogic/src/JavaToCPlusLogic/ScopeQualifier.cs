@@ -3,14 +3,14 @@ namespace JavaToCPlusLogic
 	/// <summary>
 	/// Qualifier rewrite for the scope a line is converted in.
 	/// </summary>
-	internal static class _g370
+	internal static class ScopeQualifier
 	{
 		/// <summary>
 		/// A member access qualified with scopeName ("Base.CONSTANT", "Base.create()") becomes a scope
 		/// resolution ("Base::CONSTANT"). Occurrences that are themselves qualified ("a.Base.x",
 		/// "ns::Base.x") and those in literals are left alone.
 		/// </summary>
-		public static void Copyright_LorriVik_g371(ref string line, string scopeName)
+		public static void ApplyScopeResolution(ref string line, string scopeName)
 		{
 			int index = -1;
 			while ((index = StringHelper.IndexOfWord(line, scopeName, index + 1, true)) > -1)

@@ -5,7 +5,7 @@ namespace JavaToCPlusLogic
 	/// <summary>
 	/// The C++ entry point for a converted Java main method.
 	/// </summary>
-	internal static class _g355
+	internal static class MainEntryPoint
 	{
 		/// <summary>
 		/// The class whose main the C++ main calls, qualified with its namespace.
@@ -22,7 +22,7 @@ namespace JavaToCPlusLogic
 		/// with the "generate a C++ main function" option on, the MainFunction helper then supplies
 		/// int main(argc, argv), which builds that vector and calls the current class's main.
 		/// </summary>
-		public static void _g360(bool mainTakesArguments)
+		public static void RegisterMainClass(bool mainTakesArguments)
 		{
 			if (mainTakesArguments && Options.MiscUtil.GenerateMainFunction)
 			{

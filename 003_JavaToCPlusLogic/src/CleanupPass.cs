@@ -5,9 +5,9 @@ using System.Text;
 using System.Collections;
 using JavaToCPlusLogic.ConvertMainlyMethodBodyMisc;
 
-public static class _g1033
+public static class CleanupPass
 {
-    static _g1033()
+    static CleanupPass()
     {
         // EscapableKeywords holds each entry of Keywords.CppReservedWords that is not in Keywords.JavaReservedWords; the
         // set drops duplicates.
@@ -59,7 +59,7 @@ public static class _g1033
     /// </summary>
     private static readonly char[] StatementStopChars = new char[] { '"', '\'', ';', '}', '{', '[', '(' };
 
-    internal static void Copyright_LorriVik_g26()
+    internal static void ResetTextBlocks()
     {
         TextBlocks.Clear();
     }
@@ -87,7 +87,7 @@ public static class _g1033
     /// empty string when AppCore.CancellationRequested is set. convertedLineCount is the number of lines minus blank
     /// ones.
     /// </summary>
-    public static string _g1039(string code, out int convertedLineCount, bool applyLineShortcuts, bool unusedOption, string sourceName, bool skipKeywordEscaping = false)
+    public static string CleanUpCode(string code, out int convertedLineCount, bool applyLineShortcuts, bool unusedOption, string sourceName, bool skipKeywordEscaping = false)
     {
         int executionTime = Environment.TickCount;
 
@@ -791,7 +791,7 @@ public static class _g1033
     /// The original lines are marked ignore and the rebuilt ones are inserted after the opening
     /// brace line, so the markers end up after the new lines and are skipped later.
     /// </summary>
-    internal static void Copyright_LorriVik_g1041(string line, List<string> lines, int lineIndex)
+    internal static void ConvertArrowSwitch(string line, List<string> lines, int lineIndex)
     {
         if (StringHelper.StartsWithAt(line, 0, Keywords.Switch, true, true))
         {
@@ -2118,7 +2118,7 @@ public static class _g1033
             string token = "DorbevoTextBlockTemp" + TextBlocks.Count.ToString();
             TextBlocks.TryAdd(token, new List<string>());
             // The delimiter is replaced by the token. The literal text stays in TextBlocks until
-            // _g1050 expands the token again.
+            // ExpandTextBlocks expands the token again.
             line = StringExtensions.ReplaceAt(line, index, TextBlockDelimiter.Length, token);
 
             for (int i = lineIndex + 1; i <= keywordLineIndex; i++)
@@ -2293,7 +2293,7 @@ public static class _g1033
         }
     }
 
-    internal static System.Collections.Generic.IEnumerable<string> _g1049
+    internal static System.Collections.Generic.IEnumerable<string> TextBlockTokens
     {
         get
         {
@@ -2307,7 +2307,7 @@ public static class _g1033
     /// restarts at 0 on what follows the token. When nothing matches, output is untouched and false
     /// is returned, so the caller has to write line itself.
     /// </summary>
-    internal static bool _g1050(string line, StringBuilder output)
+    internal static bool ExpandTextBlocks(string line, StringBuilder output)
     {
         bool replaceHappened = false;
         foreach (string key in TextBlocks.Keys)
@@ -2351,7 +2351,7 @@ public static class _g1033
         return replaceHappened;
     }
 
-    internal static bool Copyright_LorriVik_g1051(string token)
+    internal static bool IsTextBlockToken(string token)
     {
         return TextBlocks.ContainsKey(token);
     }
@@ -2415,6 +2415,6 @@ public static class _g1033
         return prevCharIsBackSlash;
     }
 
-    internal static void Initialize() => Copyright_LorriVik_g26();
-    internal static void Finish() => Copyright_LorriVik_g26();
+    internal static void Initialize() => ResetTextBlocks();
+    internal static void Finish() => ResetTextBlocks();
 }

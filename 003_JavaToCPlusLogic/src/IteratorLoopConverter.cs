@@ -1,9 +1,9 @@
 using LorriVik;
 using JavaToCPlusLogic.ConvertMainlyMethodBodyMisc;
 
-internal static class _g2195
+internal static class IteratorLoopConverter
 {
-public static void Copyright_LorriVik_g2196(ref string line, System.Collections.Generic.List<string> lines, int lineIndex)
+public static void ConvertIteratorWhileLoop(ref string line, System.Collections.Generic.List<string> lines, int lineIndex)
     {
     //performs only for regular loops, not enhanced for loops
 
@@ -74,7 +74,7 @@ public static void Copyright_LorriVik_g2196(ref string line, System.Collections.
     }
   }
 
-  public static void _g2197(ref string line, System.Collections.Generic.List<string> lines, int lineIndex, bool isBeginEndLoop)
+  public static void ConvertIteratorForLoop(ref string line, System.Collections.Generic.List<string> lines, int lineIndex, bool isBeginEndLoop)
     {
     //performs only for regular format for loops, not enhanced for loops
 
