@@ -179,7 +179,7 @@ internal static class ArrayHandling
         return true;
     }
 
-    public static void ConvertLocalDeclaration(ref string line, _g2265 currentMethod, List<string> lines, int lineIndex)
+    public static void ConvertLocalDeclaration(ref string line, ConversionContext currentMethod, List<string> lines, int lineIndex)
     {
         bool isFinal = StringHelper.IndexOfWord(line, Keywords.Final, 0) > -1;
 
@@ -358,7 +358,7 @@ internal static class ArrayHandling
                     else if (brackets.Length > 0)
                     {
                         if (Options.CPlusOptions.UseVectorsForArrays)
-                            line = line + _g643.ArrayTypeName(typeName, brackets, generics, pointerSuffix);
+                            line = line + JavaConversion.ArrayTypeName(typeName, brackets, generics, pointerSuffix);
                         else
                         {
                             convertedToPointer = true;
@@ -427,7 +427,7 @@ internal static class ArrayHandling
                 if (index < names.Count - 1 && !separateStatements)
                     line = line + ",";
 
-                ElvaLin_g2456._g2420._g2462(names[index], typeName, currentMethod._g2283.Count, isConst, declaredGenerics, brackets, convertedToPointer, rawType, false, false, false, false, false);
+                ElvaLin_g2456._g2420._g2462(names[index], typeName, currentMethod.OpenBlocks.Count, isConst, declaredGenerics, brackets, convertedToPointer, rawType, false, false, false, false, false);
             }
 
             // Restores the terminating ';' only when the input line had one.
@@ -577,7 +577,7 @@ internal static class ArrayHandling
                         if (Options.CPlusOptions.UseVectorsForArrays)
                         {
                             line = StringHelper.ReplaceWord(line, Keywords.Final, Keywords.Const);
-                            line = line + _g643.ArrayTypeName(typeName, brackets, generics, pointerSuffix);
+                            line = line + JavaConversion.ArrayTypeName(typeName, brackets, generics, pointerSuffix);
                         }
                         else
                         {

@@ -497,8 +497,8 @@ public static class CleanupPass
                                     line = StringHelper.ReplaceWord(line, "Enumeration <", "java.util.Iterator<", true, true);
                                 }
 
-                                _g643.SpaceAroundAmpersands(ref line);
-                                _g643.SpaceAroundAsterisks(ref line);
+                                JavaConversion.SpaceAroundAmpersands(ref line);
+                                JavaConversion.SpaceAroundAsterisks(ref line);
 
                                 OtherReplacements.ReplaceThisKeywords(ref line);
                                 OtherReplacements.ReplaceSuperKeywords(ref line);

@@ -5,7 +5,7 @@ using JavaToCPlusLogic;
 using LorriVik;
 using BlockKind = LorriVik.BlockType;
 using BlockInfo = BlockState;
-using FinalPassContext = JavaToCPlusLogic._g2265;
+using FinalPassContext = JavaToCPlusLogic.ConversionContext;
 using StatementKind = LorriVik.StatementCategory;
 using ConversionProblemType = LorriVik.ConversionIssue;
 using BlockHandling = JavaToCPlusLogic.CodeBlockHelper;

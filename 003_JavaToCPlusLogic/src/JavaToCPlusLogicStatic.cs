@@ -120,7 +120,7 @@ internal static class JavaToCPlusTypes
 			return true;
 		}
 
-		if (typeName == _g643.StaticConstructorClassName || StringExtensions.EndsWithOrdinal(typeName, "." + _g643.StaticConstructorClassName))
+		if (typeName == JavaConversion.StaticConstructorClassName || StringExtensions.EndsWithOrdinal(typeName, "." + JavaConversion.StaticConstructorClassName))
 		{
 			return true;
 		}
@@ -246,7 +246,7 @@ internal static class JavaToCPlusTypes
 		if (typeName.IndexOf('.') == -1 && ElvaLin_g2456._g2420.IsMethod(typeName))
 		{
 			bool caseDiffers;
-			string fullName = _g643.ResolveOuterType(typeName, out caseDiffers);
+			string fullName = JavaConversion.ResolveOuterType(typeName, out caseDiffers);
 			// An unqualified name is qualified only when a full name exists and its case differs.
 			// For example, "Foo" with the full name "ns" becomes "ns::Foo".
 			if (caseDiffers && fullName.Length > 0)
@@ -283,7 +283,7 @@ internal sealed class BlockState
 
 	public string IndentString { get; } = "";
 
-	public BlockState(BlockType state, _g2265 methodList, string normalIndentString)
+	public BlockState(BlockType state, ConversionContext methodList, string normalIndentString)
 	{
 		State = state;
 		Status = TypeParseState.HeaderState;
@@ -292,17 +292,17 @@ internal sealed class BlockState
 		if (methodList != null)
 		{
 			string dll;
-			methodList._g2322(State, out dll);
+			methodList.TakePendingLabel(State, out dll);
 			_dllName = dll;
 		}
 	}
 
-	public BlockState(BlockType state, string multilineComments, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
+	public BlockState(BlockType state, string multilineComments, ConversionContext methodList, string normalIndentString) : this(state, methodList, normalIndentString)
 	{
 		_multilineComments = multilineComments;
 	}
 
-	public BlockState(BlockType state, TypeParseState kind, _g2265 methodList, string normalIndentString) : this(state, methodList, normalIndentString)
+	public BlockState(BlockType state, TypeParseState kind, ConversionContext methodList, string normalIndentString) : this(state, methodList, normalIndentString)
 	{
 		Status = kind;
 	}
@@ -405,7 +405,7 @@ internal sealed class BlockState
 		}
 	}
 
-	public void ProcessCaseLine(ref string line, _g2265 methodList, List<string> lines, int idx, ref bool doNotAppendCurrentLine)
+	public void ProcessCaseLine(ref string line, ConversionContext methodList, List<string> lines, int idx, ref bool doNotAppendCurrentLine)
 	{
 		if (_enumTypeName.Length > 0)
 		{
@@ -432,7 +432,7 @@ internal sealed class BlockState
 			}
 			else
 			{
-				methodList._g2282.Append("\r\n" + IndentString + "}");
+				methodList.CurrentOutput.Append("\r\n" + IndentString + "}");
 				prefix = Keywords.ElseIf;
 			}
 
@@ -499,7 +499,7 @@ internal sealed class BlockState
 		}
 	}
 
-	public void ProcessDefaultLine(ref string line, _g2265 methodList, ref bool ignoreLine, out bool closeCurlys)
+	public void ProcessDefaultLine(ref string line, ConversionContext methodList, ref bool ignoreLine, out bool closeCurlys)
 	{
 		closeCurlys = false;
 		if (IsSwitchOnString)
@@ -514,7 +514,7 @@ internal sealed class BlockState
 			}
 
 			// The previous branch is closed before the default becomes the final else.
-			methodList._g2282.Append("\r\n" + IndentString + "}");
+			methodList.CurrentOutput.Append("\r\n" + IndentString + "}");
 			line = IndentString + Keywords.Else;
 			ignoreLine = true;
 		}

@@ -171,7 +171,7 @@ internal static class LineConversionHelper
 	/// b;"), keeps only its last statement; the ones before it go to the output first, each on its
 	/// own line with the line's indentation.
 	/// </summary>
-	public static void WriteLeadingStatements(ref string line, System.Text.StringBuilder output, List<string> lines, int lineIndex, _g2265 method)
+	public static void WriteLeadingStatements(ref string line, System.Text.StringBuilder output, List<string> lines, int lineIndex, ConversionContext method)
 	{
 		string indentation = StringHelper.GetLeadingWhitespace(line);
 		int separator = StringHelper.IndexOfCode(line, "; ", 0, true);

@@ -13,7 +13,7 @@ internal static class Transformations
 	public static string PointerSuffix(string pointer) => JavaToCPlusTranslator.JavaConversion.PointerSpacing(pointer);
 
 	/// <summary>
-	/// The first line step of a converted line (the one _g2265 runs after the renames): a static
+	/// The first line step of a converted line (the one ConversionContext runs after the renames): a static
 	/// initializer alone on the line is taken out of it.
 	/// </summary>
 	public static void Transform(ref string line, List<string> lines, int lineIndex) => LineConversionHelper.TakeOutStaticInitializer(ref line, lines, lineIndex);

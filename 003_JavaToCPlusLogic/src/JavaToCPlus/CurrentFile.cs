@@ -18,7 +18,7 @@ namespace JavaToCPlus
         {
             get
             {
-                string fileName = _g2265.Current.FileName;
+                string fileName = ConversionContext.Current.FileName;
                 if (fileName.Length == 0)
                     return "";
 

@@ -14,11 +14,11 @@ global using HelperType = LorriVik.HelperClass;
 global using HelperClassType = LorriVik.HelperClass;
 global using CollectionType = LorriVik.CollectionTypeKind;
 global using LineNavigator = ExpressionHelper;
-// Numbered names _g2265.cs uses for existing types.
+// Names ConversionContext.cs uses for existing types.
 global using StatementCategory = LorriVik.StatementCategory;
 global using LineStartKind = LorriVik.LineStartKind;
 global using TypeParseState = LorriVik.TypeParseState;
-global using _g643 = JavaToCPlusTranslator.JavaConversion;
+global using JavaConversion = JavaToCPlusTranslator.JavaConversion;
 global using Copyright_LorriVik_g2456 = JavaToCPlusLogic.ElvaLin_g2456;
 // CodeMap and JavaConversion call CustomReplacementHelper's type-replacement lookups TypeMappings.
 global using TypeMappings = JavaToCPlusLogic.CustomReplacementHelper;
@@ -27,6 +27,6 @@ global using ConvertString = JavaToCPlusLogic.MemberReplacement;
 global using ConvertStrings = JavaToCPlusLogic.MemberReplacementRegistry;
 global using ConvertStringLogic = JavaToCPlusLogic.MemberReplacementRegistry;
 // MPass.cs, the JavaToCS records, HardCodedSolutions, CustomReplacementHelper and OtherReplacements
-// call the per-file conversion pass (_g2265) ConversionContext / ParameterPatterns.
-global using ConversionContext = JavaToCPlusLogic._g2265;
-global using ParameterPatterns = JavaToCPlusLogic._g2265;
+// call the per-file conversion pass as ConversionContext or ParameterPatterns.
+global using ConversionContext = JavaToCPlusLogic.ConversionContext;
+global using ParameterPatterns = JavaToCPlusLogic.ConversionContext;

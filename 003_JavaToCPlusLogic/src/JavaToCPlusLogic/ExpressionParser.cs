@@ -248,7 +248,7 @@ internal static class ExpressionParser
     /// </summary>
     public static LorriVik.ControlBlockType SplitStatement(string line) => ExpressionHelper.GetBlockType(line);
 
-    public static void InsertStatementBefore(ref string line, LorriVik.ControlBlockType blockType, System.Text.StringBuilder output, string text, List<string>? lines, int index, out bool convertedElseIf, _g2265 state, string loopStatement, string prefix) => ExpressionHelper.PrepareBlockStatement(ref line, blockType, output, text, lines, index, out convertedElseIf, state, loopStatement, prefix);
+    public static void InsertStatementBefore(ref string line, LorriVik.ControlBlockType blockType, System.Text.StringBuilder output, string text, List<string>? lines, int index, out bool convertedElseIf, ConversionContext state, string loopStatement, string prefix) => ExpressionHelper.PrepareBlockStatement(ref line, blockType, output, text, lines, index, out convertedElseIf, state, loopStatement, prefix);
 
     private static int SkipSpaces(string line, int position)
     {

@@ -6,5 +6,5 @@ internal static class VariableAssignmentHelper
     /// Converts a Java statement written by a rewrite (such as the declaration of an instanceof
     /// pattern variable) through a nested main pass on context.
     /// </summary>
-    public static string ReplaceAssignmentExpression(string statement, bool resetContext, _g2265 context, bool insideClass) => MainPass.Convert(statement, resetContext, context, insideClass);
+    public static string ReplaceAssignmentExpression(string statement, bool resetContext, ConversionContext context, bool insideClass) => MainPass.Convert(statement, resetContext, context, insideClass);
 }

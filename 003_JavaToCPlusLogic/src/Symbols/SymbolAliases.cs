@@ -35,5 +35,5 @@ global using FieldSymbol = JavaToCS.Code.TypesAndMembers.Local_;
 global using TypeDefaults = JavaToCPlusTranslator.JavaConversion;
 global using HandleInnerClassMemberAccess = MainPass;
 global using VariableInfo = JavaToCS.Code.TypesAndMembers.Local_;
-global using ConversionState = JavaToCPlusLogic._g2265;
+global using ConversionState = JavaToCPlusLogic.ConversionContext;
 global using ConverterSettings = ConversionSettings;

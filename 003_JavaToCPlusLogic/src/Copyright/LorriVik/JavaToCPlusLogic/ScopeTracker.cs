@@ -365,5 +365,5 @@ internal abstract class ScopeTracker : global::ScopeTracker
 
     public string CurrentPackage => Namespace;
 
-    public string CurrentFile => _g2265.Current.FileName;
+    public string CurrentFile => ConversionContext.Current.FileName;
 }

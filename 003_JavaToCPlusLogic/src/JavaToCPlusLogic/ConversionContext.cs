@@ -13,12 +13,12 @@ namespace JavaToCPlusLogic
 {
 	/// <summary>
 	/// Converts Java source one line at a time into header and source text. State carries over
-	/// between lines: the block stack _g2283, the flag _g2278, the current access modifier, and the
-	/// builder _g2282, which split mode switches between header and source output.
+	/// between lines: the block stack OpenBlocks, the flag InMethodBody, the current access modifier, and the
+	/// builder CurrentOutput, which split mode switches between header and source output.
 	/// </summary>
-	internal sealed class _g2265
+	internal sealed class ConversionContext
 	{
-		public const string Copyright_LorriVik_g2266 = "Dorbevo note: chained constructor call";
+		public const string ChainedConstructorCallNote = "Dorbevo note: chained constructor call";
 		private int catchCounter = 0;
 		private string currentAccessModifier = "";
 		private bool isStaticMember = false;
@@ -30,49 +30,49 @@ namespace JavaToCPlusLogic
 		private bool inEnum = false;
 		private StaticImportInfo typeMappings = new StaticImportInfo();
 		private bool inNamespace = false;
-		public bool _g2278 {get; private set;} = false;
-		public List<string> _g2279 {get; private set;} = new List<string>();
-		public Dictionary<string, string> _g2280 {get; private set;} = new Dictionary<string, string>();
-		public Dictionary<string, string> Copyright_LorriVik_g2281 {get; private set;} = new Dictionary<string, string>();
-		public StringBuilder _g2282 {get; private set;}
-		public Stack<BlockState> _g2283 {get; private set;} = new Stack<BlockState>();
-		public IncludeTracker _g2284 {get; private set;} = new IncludeTracker();
-		public string _g2285 {get; private set;} = "";
-		public bool Copyright_LorriVik_g2286 {get; private set;} = false;
+		public bool InMethodBody {get; private set;} = false;
+		public List<string> DeclaredTypeNames {get; private set;} = new List<string>();
+		public Dictionary<string, string> TypeRenames {get; private set;} = new Dictionary<string, string>();
+		public Dictionary<string, string> QualifiedTypeRenames {get; private set;} = new Dictionary<string, string>();
+		public StringBuilder CurrentOutput {get; private set;}
+		public Stack<BlockState> OpenBlocks {get; private set;} = new Stack<BlockState>();
+		public IncludeTracker Includes {get; private set;} = new IncludeTracker();
+		public string MethodIndent {get; private set;} = "";
+		public bool UsesMathConstants {get; private set;} = false;
 
-		public void _g2287(bool value)
+		public void SetInMethodBody(bool value)
 		{
-			this._g2278 = value;
+			this.InMethodBody = value;
 		}
 
-		public void _g2288(StringBuilder builder)
+		public void SetCurrentOutput(StringBuilder builder)
 		{
-			this._g2282 = builder;
+			this.CurrentOutput = builder;
 		}
 
 		/// <summary>
-		/// Each read of _g350 builds a new clone. The block stack, both dictionaries, the list and
+		/// Each read of StateCopy builds a new clone. The block stack, both dictionaries, the list and
 		/// the enum converter are copied, so the clone can change them without affecting this
-		/// instance. Other reference fields, such as typeMappings, _g2284, returnType and the
+		/// instance. Other reference fields, such as typeMappings, Includes, returnType and the
 		/// builder, stay shared, because MemberwiseClone copies only references.
 		/// </summary>
-		public _g2265 _g350 => new Func<_g2265>(() => {var clone = (_g2265) this.MemberwiseClone();
-			clone._g2283 = CollectionHelper.DeepCopy<BlockState>(this._g2283, c => c.Copy);
-			clone._g2280 = CollectionHelper.DeepCopy<string, string>(this._g2280);
-			clone.Copyright_LorriVik_g2281 = CollectionHelper.DeepCopy<string, string>(this.Copyright_LorriVik_g2281);
-			clone._g2279 = CollectionHelper.DeepCopy<string>(this._g2279, null);
+		public ConversionContext StateCopy => new Func<ConversionContext>(() => {var clone = (ConversionContext) this.MemberwiseClone();
+			clone.OpenBlocks = CollectionHelper.DeepCopy<BlockState>(this.OpenBlocks, c => c.Copy);
+			clone.TypeRenames = CollectionHelper.DeepCopy<string, string>(this.TypeRenames);
+			clone.QualifiedTypeRenames = CollectionHelper.DeepCopy<string, string>(this.QualifiedTypeRenames);
+			clone.DeclaredTypeNames = CollectionHelper.DeepCopy<string>(this.DeclaredTypeNames, null);
 			clone.enumConverter = this.enumConverter.DeepCopy;
 			return clone;
 		}) ();
 
 		/// <summary>
-		/// Converts one line and appends the result to _g2282. line, lineIndex and
+		/// Converts one line and appends the result to CurrentOutput. line, lineIndex and
 		/// splitHeaderAndSource are passed by ref because steps may rewrite the line, reposition
 		/// within lines, or change whether the current member is split. With isSubLine set, the
 		/// steps tied to a top-level line are skipped: recording its text, the ConversionNotes.CollectStatementResults calls,
 		/// closing at end of input, and writing the source definition.
 		/// </summary>
-		public void _g2289(ref string line, List<string> lines, ref int lineIndex, bool isSubLine, bool updateIndentation, StringBuilder sourceBuilder, StringBuilder headerBuilder, ref bool splitHeaderAndSource, bool splitByDefault, string fileName)
+		public void ConvertLine(ref string line, List<string> lines, ref int lineIndex, bool isSubLine, bool updateIndentation, StringBuilder sourceBuilder, StringBuilder headerBuilder, ref bool splitHeaderAndSource, bool splitByDefault, string fileName)
 		{
 			current = this;
 			this.FileName = fileName;
@@ -116,9 +116,9 @@ namespace JavaToCPlusLogic
 						line = Indentation.IndentString + line;
 					}
 
-					if (splitHeaderAndSource && this._g2282 == sourceBuilder)
+					if (splitHeaderAndSource && this.CurrentOutput == sourceBuilder)
 					{
-						_g643.Reindent(ref line, this._g2285);
+						JavaConversion.Reindent(ref line, this.MethodIndent);
 					}
 				}
 
@@ -128,8 +128,8 @@ namespace JavaToCPlusLogic
 					// The trailing comment is split off so the conversion steps see only code. It
 					// is appended again after the line is written.
 					CommentHelper.Remove(ref line, out trailingComment);
-					ElvaLin_g2456._g2420.ApplyTypeRenames(ref line, this._g2280);
-					ElvaLin_g2456._g2420.ApplyTypeRenames(ref line, this.Copyright_LorriVik_g2281);
+					ElvaLin_g2456._g2420.ApplyTypeRenames(ref line, this.TypeRenames);
+					ElvaLin_g2456._g2420.ApplyTypeRenames(ref line, this.QualifiedTypeRenames);
 					if (!isSubLine)
 					{
 						ConversionSettings.CurrentSourceLine = line;
@@ -137,11 +137,11 @@ namespace JavaToCPlusLogic
 
 					if (LineConversionHelper.TakeOutStaticInitializer(ref line, lines, lineIndex))
 					{
-						_g643.InsertStaticConstructorClass(line, lines, lineIndex);
+						JavaConversion.InsertStaticConstructorClass(line, lines, lineIndex);
 						return;
 					}
 
-					if (!this._g2278)
+					if (!this.InMethodBody)
 					{
 						Copyright_LorriVik_g851.Copyright_LorriVik_g871(ref line, out _);
 					}
@@ -169,12 +169,12 @@ namespace JavaToCPlusLogic
 						}
 						else if (!isBlockLine)
 						{
-							// A line holding only ';' is cleared unless _g2278 is set. Method,
+							// A line holding only ';' is cleared unless InMethodBody is set. Method,
 							// constructor and control headers set that flag, and EndMethod clears
 							// it.
 							if (line.EndsWith(';') && line.Trim() == ";")
 							{
-								if (!this._g2278)
+								if (!this.InMethodBody)
 								{
 									line = "";
 								}
@@ -190,9 +190,9 @@ namespace JavaToCPlusLogic
 								}
 								else if (!isHandled)
 								{
-									if (!this.inEnum || this._g2278)
+									if (!this.inEnum || this.InMethodBody)
 									{
-										_g643.ConvertExpressionBodiedLambda(ref line, lines, lineIndex);
+										JavaConversion.ConvertExpressionBodiedLambda(ref line, lines, lineIndex);
 									}
 
 									LambdaConverter.ExtractLambdas(ref line, lines, lineIndex, ref currentIndex, this);
@@ -205,7 +205,7 @@ namespace JavaToCPlusLogic
 										MethodManglers.UnmangleReferences(ref line, lines, lineIndex);
 										MethodManglers.ManglePerfectMethodMatches(ref line);
 										CustomReplacementHelper.ReplaceTypes(ref line);
-										HardCodedSolutions.ConvertFunctionalInterfaces(ref line, _g2284);
+										HardCodedSolutions.ConvertFunctionalInterfaces(ref line, Includes);
 									}
 
 									string anonymousBaseType, anonymousArguments;
@@ -228,7 +228,7 @@ namespace JavaToCPlusLogic
 										// If neither the lambda nor the regular conversion
 										// succeeds, the line goes to CodeBlockHelper.CommentOutBlock, the note is
 										// added, and all remaining steps are skipped.
-										if (!convertedToLambda && !AnonymousInnerClassConverter.ConvertAnonymousClass(ref line, this._g2278, this.isStaticMember, anonymousBaseType, anonymousArguments, lines, lineIndex, anonymousStart, bodyEnd))
+										if (!convertedToLambda && !AnonymousInnerClassConverter.ConvertAnonymousClass(ref line, this.InMethodBody, this.isStaticMember, anonymousBaseType, anonymousArguments, lines, lineIndex, anonymousStart, bodyEnd))
 										{
 											CodeBlockHelper.CommentOutBlock(ref line, lines, lineIndex);
 											ConversionNotes.Add(ConversionIssue.AnonymousInnerClassCouldNotBeConverted);
@@ -251,12 +251,12 @@ namespace JavaToCPlusLogic
 											goto WriteLine;
 										}
 									}
-									else if (EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType && !this._g2278)
+									else if (EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType && !this.InMethodBody)
 									{
 										this.ConvertInterfaceMember(ref line, lines, lineIndex, ref templateDeclaration, out isAbstractMember);
 										if (!isSubLine)
 										{
-											CodeMap.CollectTypeMapIncludes(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, isAbstractMember);
+											CodeMap.CollectTypeMapIncludes(line, splitHeaderAndSource, this.CurrentOutput == sourceBuilder, this.DeclaredTypeNames, isAbstractMember);
 										}
 									}
 
@@ -266,7 +266,7 @@ namespace JavaToCPlusLogic
 									if (!isAbstractMember)
 									{
 										line = line.TrimEnd();
-										if (this._g2278 || string.IsNullOrWhiteSpace(line))
+										if (this.InMethodBody || string.IsNullOrWhiteSpace(line))
 										{
 											lineType = StatementCategory.MethodLogic;
 										}
@@ -318,7 +318,7 @@ namespace JavaToCPlusLogic
 
 													if (StringHelper.IndexOfWord(line, Keywords.Static, 0, true) > -1)
 													{
-														_g643.SplitMultipleDeclarations(ref line, ref currentIndex, lines);
+														JavaConversion.SplitMultipleDeclarations(ref line, ref currentIndex, lines);
 													}
 
 													ArrayHandling.ConvertFieldDeclaration(ref line, EnclosingTypes.Instance.CurrentClassName(), false, false, out _);
@@ -364,23 +364,23 @@ namespace JavaToCPlusLogic
 											}
 											else if (BlockFinder.IsIfStatement(line))
 											{
-												this._g2278 = true;
+												this.InMethodBody = true;
 												CodeBlockHelper.AddMissingBraces(lines, lineIndex);
 												this.ConvertCondition(ref line);
 
 												BlockState ifBlock = new BlockState(BlockType.IfBlock, this, StringHelper.GetLeadingWhitespace(line));
-												this._g2283.Push(ifBlock);
+												this.OpenBlocks.Push(ifBlock);
 											}
 											else if (BlockFinder.IsElseIfStatement(line))
 											{
-												this._g2278 = true;
+												this.InMethodBody = true;
 												this.ConvertCondition(ref line);
-												this._g2283.Push(new BlockState(BlockType.ElseIfBlock, this, StringHelper.GetLeadingWhitespace(line)));
+												this.OpenBlocks.Push(new BlockState(BlockType.ElseIfBlock, this, StringHelper.GetLeadingWhitespace(line)));
 											}
 											else if (Copyright_LorriVik_g851.IsForStatement(line))
 											{
 												CodeBlockHelper.AddMissingBraces(lines, lineIndex);
-												this._g2278 = true;
+												this.InMethodBody = true;
 												// A ';' inside the for parentheses marks a classic
 												// three-part loop. Without one, the header is a
 												// for-each.
@@ -395,11 +395,11 @@ namespace JavaToCPlusLogic
 												}
 
 												var forBlock = new BlockState(BlockType.ForBlock, this, StringHelper.GetLeadingWhitespace(line));
-												this._g2283.Push(forBlock);
+												this.OpenBlocks.Push(forBlock);
 											}
 											else if (BlockFinder.IsWhileStatement(line, out bool isWhileLoop, out bool isDoWhileEnd))
 											{
-												this._g2278 = true;
+												this.InMethodBody = true;
 												if (isWhileLoop)
 												{
 													this.ConvertCondition(ref line);
@@ -416,16 +416,16 @@ namespace JavaToCPlusLogic
 													CodeBlockHelper.AddMissingBraces(lines, lineIndex);
 
 													string whileCondition;
-													_g643.GetIteratorIncrement(line, out whileCondition);
+													JavaConversion.GetIteratorIncrement(line, out whileCondition);
 
 													BlockState whileBlock = new BlockState(BlockType.WhileBlock, whileCondition, this, StringHelper.GetLeadingWhitespace(line));
 													IteratorLoopConverter.ConvertIteratorWhileLoop(ref line, lines, lineIndex);
-													this._g2283.Push(whileBlock);
+													this.OpenBlocks.Push(whileBlock);
 												}
 												else if (isDoWhileEnd)
 												{
 													this.ConvertCondition(ref line);
-													if (this._g2283.Count > 0 && this._g2283.Peek().State == BlockType.DoWhileBlock)
+													if (this.OpenBlocks.Count > 0 && this.OpenBlocks.Peek().State == BlockType.DoWhileBlock)
 													{
 														// This only marks the block for closing. The pop
 														// happens after the line is written, so the closing
@@ -443,7 +443,7 @@ namespace JavaToCPlusLogic
 													{
 														string returnValue = line.Substring(returnPosition + Keywords.Return.Length).TrimStart().TrimEnd(';', ' ');
 														// The line is rebuilt from indent, keyword, value
-														// and ';' only when _g2399 changed the value.
+														// and ';' only when ConvertValue changed the value.
 														// Without a recorded return type, the line is left
 														// as it is.
 														if (this.returnType.ConvertValue(ref returnValue, false))
@@ -457,24 +457,24 @@ namespace JavaToCPlusLogic
 											{
 												this.ConvertCatch(ref line);
 
-												this._g2283.Push(new BlockState(BlockType.CatchBlock, this, StringHelper.GetLeadingWhitespace(line)));
+												this.OpenBlocks.Push(new BlockState(BlockType.CatchBlock, this, StringHelper.GetLeadingWhitespace(line)));
 											}
 											else if (StringHelper.StartsWithAt(line, 0, Keywords.Case, true, true))
 											{
-												this._g2278 = true;
-												_g643.WrapCaseSectionInBraces(line, lines, lineIndex, ref currentIndex);
+												this.InMethodBody = true;
+												JavaConversion.WrapCaseSectionInBraces(line, lines, lineIndex, ref currentIndex);
 												this.CheckCasePattern(ref line);
 
-												if (this._g2283.Count > 0)
+												if (this.OpenBlocks.Count > 0)
 												{
-													this._g2283.Peek().ProcessCaseLine(ref line, this, lines, lineIndex, ref openCaseBrace);
+													this.OpenBlocks.Peek().ProcessCaseLine(ref line, this, lines, lineIndex, ref openCaseBrace);
 												}
 											}
 											else if (StringHelper.StartsWithAt(line, 0, Keywords.Switch, true, true))
 											{
-												this._g2278 = true;
+												this.InMethodBody = true;
 												BlockState switchBlock = new BlockState(BlockType.SwitchBlock, this, StringHelper.GetLeadingWhitespace(line));
-												this._g2283.Push(switchBlock);
+												this.OpenBlocks.Push(switchBlock);
 												switchBlock.ProcessSwitchLine(ref line, lines, lineIndex);
 
 												if (switchBlock.IsSwitchOnString)
@@ -484,11 +484,11 @@ namespace JavaToCPlusLogic
 											}
 											else if (StringExtensions.RemoveSpaces(line) == Keywords.Default + ":")
 											{
-												this._g2278 = true;
-												if (this._g2283.Count > 0)
+												this.InMethodBody = true;
+												if (this.OpenBlocks.Count > 0)
 												{
 													bool isCaseHandled;
-													this._g2283.Peek().ProcessDefaultLine(ref line, this, ref openCaseBrace, out isCaseHandled);
+													this.OpenBlocks.Peek().ProcessDefaultLine(ref line, this, ref openCaseBrace, out isCaseHandled);
 													if (isCaseHandled)
 													{
 														goto WriteLine;
@@ -497,7 +497,7 @@ namespace JavaToCPlusLogic
 											}
 											else if (line.EndsWith(':') && IdentifierHelper.IsIdentifier(line.TrimEnd(':').Trim()))
 											{
-												// A label is held back and not written. _g2322 hands
+												// A label is held back and not written. TakePendingLabel hands
 												// it to the next block that is not a type, method or
 												// constructor, then clears it, so each label is used
 												// once.
@@ -520,9 +520,9 @@ namespace JavaToCPlusLogic
 											}
 											else if (StringHelper.StartsWithAt(line, 0, "synchronized", true, true))
 											{
-												this._g2278 = true;
+												this.InMethodBody = true;
 												var lockBlock = new BlockState(BlockType.LockBlock, this, StringHelper.GetLeadingWhitespace(line));
-												this._g2283.Push(lockBlock);
+												this.OpenBlocks.Push(lockBlock);
 
 												// With the option on, a scoped_lock becomes the
 												// first line after the block's '{', and the
@@ -542,7 +542,7 @@ namespace JavaToCPlusLogic
 															string lockTarget = BracketHelper.GetBracketContents(line, openParen, closeParen);
 															if (lockTarget == Keywords.ThisKeyword)
 															{
-																string lockField = _g643.SingleClassGenericParameter;
+																string lockField = JavaConversion.SingleClassGenericParameter;
 																if (lockField.Length > 0)
 																{
 																	lockTarget = lockField;
@@ -575,29 +575,29 @@ namespace JavaToCPlusLogic
 											}
 											else if (StringHelper.StartsWithAt(line, 0, Keywords.Try, true, true) && StringExtensions.StartsWithOrdinal(StringExtensions.RemoveSpaces(line), Keywords.Try + "("))
 											{
-												this._g2278 = true;
+												this.InMethodBody = true;
 												if (CodeBlockHelper.HasBlock(line, lines, lineIndex))
 												{
 													this.ConvertTryWithResources(line, lines, lineIndex, out string resourceCode, out bool _);
 
 													BlockState tryBlock = new BlockState(BlockType.TryWithResourceManagementBlock, this, StringHelper.GetLeadingWhitespace(line));
-													this._g2283.Push(tryBlock);
+													this.OpenBlocks.Push(tryBlock);
 													tryBlock.WaitForClosingBrace();
 
 													// The resource setup is appended directly, and the
 													// try line itself is never written.
 													// ConvertTryWithResources has already rewritten the
 													// following lines.
-													ConversionNotes.CollectStatementResults(this._g2282);
+													ConversionNotes.CollectStatementResults(this.CurrentOutput);
 													if (resourceCode.Length > 0)
 													{
-														this._g2282.Append(resourceCode);
+														this.CurrentOutput.Append(resourceCode);
 													}
 
 													return;
 												}
 											}
-											else if (this._g2278 && ExpressionHelper.IsJavaVariableDeclaration(line))
+											else if (this.InMethodBody && ExpressionHelper.IsJavaVariableDeclaration(line))
 											{
 												isDeclaration = true;
 												ArrayHandling.ConvertLocalDeclaration(ref line, this, lines, lineIndex);
@@ -605,7 +605,7 @@ namespace JavaToCPlusLogic
 
 											if (!isSubLine)
 											{
-												LineConversionHelper.WriteLeadingStatements(ref line, this._g2282, lines, lineIndex, this);
+												LineConversionHelper.WriteLeadingStatements(ref line, this.CurrentOutput, lines, lineIndex, this);
 											}
 
 											string usingNamespace = EnclosingTypes.Instance.ScopeShortName;
@@ -614,7 +614,7 @@ namespace JavaToCPlusLogic
 												ScopeQualifier.ApplyScopeResolution(ref line, usingNamespace);
 											}
 
-											if (_g643.CommentOutBaseClose(ref line))
+											if (JavaConversion.CommentOutBaseClose(ref line))
 											{
 												goto WriteLine;
 											}
@@ -633,14 +633,14 @@ namespace JavaToCPlusLogic
 											}
 
 											HardCodedSolutions.ConvertSystemOutPrint(ref line, this.typeMappings.ImportsSystemAll);
-											HardCodedSolutions.ConvertSystemInRead(ref line, this.typeMappings.ImportsSystemAll, isDeclaration, this._g2282);
+											HardCodedSolutions.ConvertSystemInRead(ref line, this.typeMappings.ImportsSystemAll, isDeclaration, this.CurrentOutput);
 											HardCodedSolutions.ConvertStringFormat(ref line);
 											HardCodedSolutions.ConvertCharacterMethods(ref line, this.typeMappings.ImportsCharacterAll);
 											// A property cannot be passed by ref, so the flag goes
 											// through a local and is then written back.
-											bool flag = this.Copyright_LorriVik_g2286;
-											HardCodedSolutions.ConvertMathMethods(ref line, this.typeMappings.ImportsMathAll, this._g2284, ref flag);
-											this.Copyright_LorriVik_g2286 = flag;
+											bool flag = this.UsesMathConstants;
+											HardCodedSolutions.ConvertMathMethods(ref line, this.typeMappings.ImportsMathAll, this.Includes, ref flag);
+											this.UsesMathConstants = flag;
 											HardCodedSolutions.ConvertSizeConstantsAndSystemMethods(ref line);
 										}
 
@@ -656,10 +656,10 @@ namespace JavaToCPlusLogic
 											HardCodedSolutions.ConvertFileMethods(ref line);
 										}
 
-										_g643.ParenthesizeNewExpressions(ref line);
+										JavaConversion.ParenthesizeNewExpressions(ref line);
 										if (!isSubLine)
 										{
-											CodeMap.CollectTypeMapIncludes(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, lineType == StatementCategory.StandardMethodHeader || lineType == StatementCategory.ConstructorMethodHeader);
+											CodeMap.CollectTypeMapIncludes(line, splitHeaderAndSource, this.CurrentOutput == sourceBuilder, this.DeclaredTypeNames, lineType == StatementCategory.StandardMethodHeader || lineType == StatementCategory.ConstructorMethodHeader);
 										}
 
 										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
@@ -724,7 +724,7 @@ namespace JavaToCPlusLogic
 										JavaTypeInfo.ApplyKnownReturnTypes(ref line, isDeclaration);
 										HardCodedSolutions.ConvertHardCodedEntries(ref line);
 										HardCodedSolutions.ConvertStringMethods(ref line);
-										_g643.ConvertMemberAccessOperators(ref line);
+										JavaConversion.ConvertMemberAccessOperators(ref line);
 									}
 
 									OtherReplacements.ConvertTypeName(ref line);
@@ -735,16 +735,16 @@ namespace JavaToCPlusLogic
 									}
 
 									IdiomaticNaming.ConvertTypeNames(ref line);
-									ElvaLin_g2456._g2420.RevertTypeRenames(ref line, this._g2280);
+									ElvaLin_g2456._g2420.RevertTypeRenames(ref line, this.TypeRenames);
 									HardCodedSolutions.ConvertParseAndValueOf(ref line);
 									HardCodedSolutions.ConvertStringClassMethods(ref line);
 
 									if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 									{
-										_g643.ConvertThisIndexer(ref line);
+										JavaConversion.ConvertThisIndexer(ref line);
 										if (!isSubLine)
 										{
-											_g643.ConvertThisToSharedFromThis(ref line, this.inConstructor);
+											JavaConversion.ConvertThisToSharedFromThis(ref line, this.inConstructor);
 										}
 									}
 
@@ -757,7 +757,7 @@ namespace JavaToCPlusLogic
 
 									if (!isSubLine)
 									{
-										_g643.ConvertBaseReferences(ref line);
+										JavaConversion.ConvertBaseReferences(ref line);
 									}
 
 									Copyright_LorriVik_g2456._g2420._g2484(ref line);
@@ -775,29 +775,29 @@ namespace JavaToCPlusLogic
 					{
 						if (StringHelper.StartsWithAt(line, 0, CommentHelper.MultiLineCommentStart + "static_assert", true, true))
 						{
-							this._g2284._g237();
+							this.Includes._g237();
 						}
 					}
 					else
 					{
-						_g643.ConvertArrays(ref line, lines, lineIndex);
+						JavaConversion.ConvertArrays(ref line, lines, lineIndex);
 						// A field keeps "= std::vector<int>(10)": a member can't be constructed with parentheses.
 						if (lineType == StatementCategory.MethodLogic)
 						{
-							_g643.RemoveRedundantContainerConstruction(ref line);
+							JavaConversion.RemoveRedundantContainerConstruction(ref line);
 						}
 						if (Options.CPlusOptions.UseSmartPointers)
 						{
-							_g643.ConvertPointersToSharedPointers(ref line, this._g2284);
+							JavaConversion.ConvertPointersToSharedPointers(ref line, this.Includes);
 						}
 						else
 						{
 							this.HandleScopeExit(line);
 						}
 
-						this._g2284.AddIncludesFor(line);
+						this.Includes.AddIncludesFor(line);
 						bool isTypeHeader = lineType == StatementCategory.ClassHeader || lineType == StatementCategory.InterfaceHeader;
-						_g643.ProcessAccessModifier(ref line, MethodHelper.IsInterfaceType(lineType), isTypeHeader, false, false, false, this._g2282, ref this.currentAccessModifier);
+						JavaConversion.ProcessAccessModifier(ref line, MethodHelper.IsInterfaceType(lineType), isTypeHeader, false, false, false, this.CurrentOutput, ref this.currentAccessModifier);
 						// A type's body starts without a label, as after a type's end: its first member writes one.
 						if (isTypeHeader)
 							this.currentAccessModifier = "";
@@ -806,20 +806,20 @@ namespace JavaToCPlusLogic
 
 				if (!isSubLine)
 				{
-					ConversionNotes.CollectStatementResults(this._g2282);
+					ConversionNotes.CollectStatementResults(this.CurrentOutput);
 				}
 
 				// LambdaConverter.ExpandLambdas may write the line itself. Otherwise lines are joined with CRLF,
 				// and the first line in an empty builder gets no leading break.
 				if (!LambdaConverter.ExpandLambdas(ref line, this, splitHeaderAndSource))
 				{
-					if (this._g2282.Length == 0)
+					if (this.CurrentOutput.Length == 0)
 					{
-						this._g2282.Append(line);
+						this.CurrentOutput.Append(line);
 					}
 					else
 					{
-						this._g2282.Append("\r\n" + line);
+						this.CurrentOutput.Append("\r\n" + line);
 					}
 				}
 
@@ -827,22 +827,22 @@ namespace JavaToCPlusLogic
 				// The definition is written to the source builder after the try block.
 				if (splitHeaderAndSource && isMethodHeader && !isSubLine)
 				{
-					this._g2282.Append(';');
+					this.CurrentOutput.Append(';');
 				}
 
 				if (trailingComment.Length > 0)
 				{
-					this._g2282.Append(" " + CommentHelper.MultiLineCommentStart + trailingComment);
+					this.CurrentOutput.Append(" " + CommentHelper.MultiLineCommentStart + trailingComment);
 				}
 
-				if (openCaseBrace && this._g2283.Count > 0)
+				if (openCaseBrace && this.OpenBlocks.Count > 0)
 				{
-					this._g2282.Append("\r\n" + this._g2283.Peek().IndentString + "{");
+					this.CurrentOutput.Append("\r\n" + this.OpenBlocks.Peek().IndentString + "{");
 				}
 
 				if (openNamespaceBrace)
 				{
-					this._g2282.Append("\r\n{");
+					this.CurrentOutput.Append("\r\n{");
 					if (splitHeaderAndSource)
 					{
 						sourceBuilder.Append("\r\n{");
@@ -850,20 +850,20 @@ namespace JavaToCPlusLogic
 				}
 
 				// The do block is popped only now, after its closing while line has been written.
-				if (closeDoWhile && this._g2283.Count > 0)
+				if (closeDoWhile && this.OpenBlocks.Count > 0)
 				{
 					this.PopBlock(lines, lineIndex, false, out _, out _, out _, out _, out restoreHeaderBuilder);
 
-					Copyright_LorriVik_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
+					Copyright_LorriVik_g2456._g2420._g273(this.OpenBlocks.Count + 1, this.CurrentOutput);
 				}
 
 				// When ConversionSettings.IsSnippetConversion is set and no further line follows, an open method or constructor
 				// that is the only block left is closed here with '}'.
 				if (lineType == StatementCategory.MethodLogic && !isSubLine && ConversionSettings.IsSnippetConversion && ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1) == -1)
 				{
-					if (this._g2278 && this._g2283.Count == 1 && (this._g2283.Peek().State == BlockType.MethodBlock || this._g2283.Peek().State == BlockType.ConstructorBlock))
+					if (this.InMethodBody && this.OpenBlocks.Count == 1 && (this.OpenBlocks.Peek().State == BlockType.MethodBlock || this.OpenBlocks.Peek().State == BlockType.ConstructorBlock))
 					{
-						this._g2282.Append("\r\n}");
+						this.CurrentOutput.Append("\r\n}");
 						this.EndMethod(lines, ref currentIndex);
 					}
 					else
@@ -874,20 +874,20 @@ namespace JavaToCPlusLogic
 			}
 			catch (Exception ex)
 			{
-				ConversionNotes.WriteException(this._g2282, isSubLine, ex);
+				ConversionNotes.WriteException(this.CurrentOutput, isSubLine, ex);
 			}
 
 			if (splitHeaderAndSource && isMethodHeader && !isSubLine)
 			{
-				this._g2284.AddIncludesFor(initializerList);
+				this.Includes.AddIncludesFor(initializerList);
 				this.WriteSourceDefinition(ref line, sourceBuilder, initializerList, templateDeclaration);
 			}
 
-			// WriteSourceDefinition switched _g2282 to the source builder. Closing a method sets
+			// WriteSourceDefinition switched CurrentOutput to the source builder. Closing a method sets
 			// restoreHeaderBuilder, so the lines that follow go to the header again.
 			if (splitHeaderAndSource && restoreHeaderBuilder && !isSubLine)
 			{
-				this._g2282 = headerBuilder;
+				this.CurrentOutput = headerBuilder;
 			}
 		}
 
@@ -896,14 +896,14 @@ namespace JavaToCPlusLogic
 		/// nothing outside a namespace. A new package statement calls it before opening its own
 		/// namespace.
 		/// </summary>
-		public void _g2290(bool splitHeaderAndSource, StringBuilder sourceBuilder)
+		public void CloseNamespace(bool splitHeaderAndSource, StringBuilder sourceBuilder)
 		{
 			if (!this.inNamespace)
 			{
 				return;
 			}
 
-			this._g2282.Append("\r\n}");
+			this.CurrentOutput.Append("\r\n}");
 			if (splitHeaderAndSource)
 			{
 				sourceBuilder.Append("\r\n}");
@@ -916,19 +916,19 @@ namespace JavaToCPlusLogic
 		/// </summary>
 		private void EndMethod(List<string> lines, ref int lineIndex)
 		{
-			this._g2278 = false;
+			this.InMethodBody = false;
 			this.isStaticMember = false;
 			this.hasOverrideAnnotation = false;
 			this.returnType = null;
 			this.inConstructor = false;
-			ConversionLifecycle.Finish(this._g2282, this._g2283.Count + 1);
+			ConversionLifecycle.Finish(this.CurrentOutput, this.OpenBlocks.Count + 1);
 			EnclosingTypes.Instance.ClearMethodTypeParameters();
 			AnonymousInnerClassConverter.InsertConvertedClasses(lines, ref lineIndex);
 		}
 
 		private void ConvertMethodHeader(ref string line, List<string> lines, int lineIndex, ref bool splitHeaderAndSource, bool splitByDefault, ref bool isMethodHeader, ref string templateDeclaration)
 		{
-			this._g2278 = true;
+			this.InMethodBody = true;
 			this.isStaticMember = StringHelper.IndexOfWord(line, Keywords.Static, 0, true) > -1;
 			this.inConstructor = false;
 			this.catchCounter = 0;
@@ -938,10 +938,10 @@ namespace JavaToCPlusLogic
 			// res;" is skipped when "res.close();" is present. insertIndex advances with each
 			// insert, so the statements keep the list's order.
 			bool isCloseMethod = false;
-			if (_g643.DestructorGenerated && line.Contains("void close()"))
+			if (JavaConversion.DestructorGenerated && line.Contains("void close()"))
 			{
 				isCloseMethod = true;
-				if (_g643.ShouldGenerateDestructor && EnclosingTypes.Instance.ClassDepth > 0)
+				if (JavaConversion.ShouldGenerateDestructor && EnclosingTypes.Instance.ClassDepth > 0)
 				{
 					int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
 					if (braceIndex > -1 && StringHelper.StartsWithAt(lines[braceIndex], 0, '{', true))
@@ -975,9 +975,9 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			// _g665 is tried only while CurrentTypeFlagged is unset. If it returns false, FlagCurrentType still runs
+			// AppendDestructor is tried only while CurrentTypeFlagged is unset. If it returns false, FlagCurrentType still runs
 			// through the second check.
-			if (!EnclosingTypes.Instance.CurrentTypeFlagged && _g643.AppendDestructor(this._g2282, ref this.currentAccessModifier, StringHelper.GetLeadingWhitespace(line)))
+			if (!EnclosingTypes.Instance.CurrentTypeFlagged && JavaConversion.AppendDestructor(this.CurrentOutput, ref this.currentAccessModifier, StringHelper.GetLeadingWhitespace(line)))
 			{
 				EnclosingTypes.Instance.FlagCurrentType();
 			}
@@ -991,7 +991,7 @@ namespace JavaToCPlusLogic
 			bool isSynchronized;
 			int methodFlags;
 			ReturnTypeInfo returnTypeInfo;
-			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out isSynchronized, out methodFlags, false, out returnTypeInfo, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, isCloseMethod);
+			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this.CurrentOutput, true, out templateDeclaration, this.hasOverrideAnnotation, out isSynchronized, out methodFlags, false, out returnTypeInfo, EnclosingTypes.Instance.CurrentGenericParameters, this.Includes, isCloseMethod);
 
 			// A templated method stays in the header, because C++ needs a template's definition
 			// wherever it is used. Otherwise the option may keep the method in the header, or the
@@ -1055,7 +1055,7 @@ namespace JavaToCPlusLogic
 				string typeText = returnTypeInfo.ArraySuffix, typeName = returnTypeInfo.TypeName, typeGenerics = returnTypeInfo.TypeArguments;
 				if (Options.CPlusOptions.UseVectorsForArrays && typeText.Length > 0)
 				{
-					_g643.ConvertArrayToVector(ref typeText, ref typeName, ref typeGenerics);
+					JavaConversion.ConvertArrayToVector(ref typeText, ref typeName, ref typeGenerics);
 				}
 
 				this.returnType = new IdentifierType(typeName, typeGenerics, typeText);
@@ -1095,9 +1095,9 @@ namespace JavaToCPlusLogic
 			}
 
 			isMethodHeader = true;
-			// The value stored here is passed to _g643 for the lines later written to the source
+			// The value stored here is passed to JavaConversion for the lines later written to the source
 			// builder.
-			this._g2285 = StringHelper.GetLeadingWhitespace(line);
+			this.MethodIndent = StringHelper.GetLeadingWhitespace(line);
 
 			if (isSynchronized)
 			{
@@ -1107,18 +1107,18 @@ namespace JavaToCPlusLogic
 			}
 
 			var methodBlock = new BlockState(BlockType.MethodBlock, this, StringHelper.GetLeadingWhitespace(line));
-			this._g2283.Push(methodBlock);
+			this.OpenBlocks.Push(methodBlock);
 		}
 
 		private void ConvertConstructorHeader(ref string line, List<string> lines, int lineIndex, ref bool splitHeaderAndSource, bool splitByDefault, ref bool isMethodHeader, ref string comment, ref string templateDeclaration, ref string initializerList)
 		{
-			this._g2278 = true;
+			this.InMethodBody = true;
 			this.isStaticMember = StringHelper.IndexOfWord(line, Keywords.Static, 0, true) > -1;
 			this.inConstructor = true;
 			this.returnType = null;
 			this.catchCounter = 0;
 
-			if (!EnclosingTypes.Instance.CurrentTypeFlagged && _g643.AppendDestructor(this._g2282, ref this.currentAccessModifier, StringHelper.GetLeadingWhitespace(line)))
+			if (!EnclosingTypes.Instance.CurrentTypeFlagged && JavaConversion.AppendDestructor(this.CurrentOutput, ref this.currentAccessModifier, StringHelper.GetLeadingWhitespace(line)))
 			{
 				EnclosingTypes.Instance.FlagCurrentType();
 			}
@@ -1129,7 +1129,7 @@ namespace JavaToCPlusLogic
 			}
 
 			EnclosingTypes.Instance.SetMethodTypeParameters(line);
-			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this._g2282, true, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, true, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
+			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), false, false, this.CurrentOutput, true, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, true, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this.Includes, false);
 
 			if (Options.CPlusOptions.KeepTemplateMethodImplementationsWithinHeaderFiles)
 			{
@@ -1151,7 +1151,7 @@ namespace JavaToCPlusLogic
 			string baseInitializer = "";
 			bool callsThis = false;
 
-			if (EnclosingTypes.Instance.CurrentClassName() != _g643.StaticConstructorClassName)
+			if (EnclosingTypes.Instance.CurrentClassName() != JavaConversion.StaticConstructorClassName)
 			{
 				if (IdiomaticNaming.TryConvertTypeName(constructorName, out string newName))
 				{
@@ -1209,7 +1209,7 @@ namespace JavaToCPlusLogic
 							// A chained call that holds a lambda or an anonymous class is not
 							// moved into the initializer list. It stays in the body with the
 							// chained-constructor note, and only this or base is renamed.
-							comment = comment + Copyright_LorriVik_g2266;
+							comment = comment + ChainedConstructorCallNote;
 
 							if (callsThis)
 							{
@@ -1371,14 +1371,14 @@ namespace JavaToCPlusLogic
 							string outerParameter;
 							// The outer-instance parameter is a shared_ptr when the option applies
 							// to '*'. Otherwise it is the outer type in the '*' form given by
-							// _g643.PointerSpacing.
+							// JavaConversion.PointerSpacing.
 							if (Options.CPlusOptions.UseSharedPtrFor(pointerKind))
 							{
 								outerParameter = "std::shared_ptr<" + EnclosingTypes.Instance.OuterClassPath.Replace(".", "::") + outerGenerics + "> outerInstance";
 							}
 							else
 							{
-								outerParameter = EnclosingTypes.Instance.OuterClassPath + outerGenerics + _g643.PointerSpacing(pointerKind) + "outerInstance";
+								outerParameter = EnclosingTypes.Instance.OuterClassPath + outerGenerics + JavaConversion.PointerSpacing(pointerKind) + "outerInstance";
 							}
 
 							if (parameters.Length == 0)
@@ -1443,7 +1443,7 @@ namespace JavaToCPlusLogic
 					// list.
 					if (closingIndex > -1 && !callsThis)
 					{
-						_g643.BuildInitializerList(ref line, lines, lineIndex + 1, closingIndex, out string fieldInitializers);
+						JavaConversion.BuildInitializerList(ref line, lines, lineIndex + 1, closingIndex, out string fieldInitializers);
 						if (fieldInitializers.Length > 0)
 						{
 							if (initializerList.Length > 0)
@@ -1465,7 +1465,7 @@ namespace JavaToCPlusLogic
 			}
 
 			isMethodHeader = true;
-			this._g2285 = StringHelper.GetLeadingWhitespace(line);
+			this.MethodIndent = StringHelper.GetLeadingWhitespace(line);
 
 			// The base initializer is skipped for a this(...) delegation for the same reason: a
 			// delegating initializer list holds only the delegation.
@@ -1489,15 +1489,15 @@ namespace JavaToCPlusLogic
 			}
 
 			var constructorBlock = new BlockState(BlockType.ConstructorBlock, this, StringHelper.GetLeadingWhitespace(line));
-			this._g2283.Push(constructorBlock);
+			this.OpenBlocks.Push(constructorBlock);
 		}
 
 		private void WriteSourceDefinition(ref string line, StringBuilder sourceBuilder, string initializerList, string templateDeclaration)
 		{
-			this._g2282 = sourceBuilder;
+			this.CurrentOutput = sourceBuilder;
 
 			line = line.TrimStart();
-			_g643.RemoveMethodModifiers(ref line);
+			JavaConversion.RemoveMethodModifiers(ref line);
 			string classQualifier = EnclosingTypes.Instance.QualifiedTypePrefix;
 			if (line.StartsWith('~'))
 			{
@@ -1507,7 +1507,7 @@ namespace JavaToCPlusLogic
 			{
 				if (!StringHelper.StartsWithAt(line, 0, EnclosingTypes.Instance.CurrentClassName() + "(", true, true))
 				{
-					_g643.QualifyNestedTypeName(ref line);
+					JavaConversion.QualifyNestedTypeName(ref line);
 				}
 
 				int openParen = line.IndexOf('(');
@@ -1518,7 +1518,7 @@ namespace JavaToCPlusLogic
 
 					if (initializerList.Length > 0)
 					{
-						_g643.ConvertMemberAccessOperators(ref initializerList);
+						JavaConversion.ConvertMemberAccessOperators(ref initializerList);
 						line = line + initializerList;
 					}
 				}
@@ -1563,9 +1563,9 @@ namespace JavaToCPlusLogic
 			if (blockLineType == LineStartKind.OpeningBrace)
 			{
 				BlockState currentBlock;
-				if (this._g2283.Count > 0)
+				if (this.OpenBlocks.Count > 0)
 				{
-					currentBlock = this._g2283.Peek();
+					currentBlock = this.OpenBlocks.Peek();
 				}
 				else
 				{
@@ -1574,18 +1574,18 @@ namespace JavaToCPlusLogic
 
 				// The '{' after a try-with-resources header is not written; only its block state
 				// is advanced.
-				if (this._g2283.Count > 0 && currentBlock.Status != TypeParseState.WaitingForClosingBrace && currentBlock.State == BlockType.TryWithResourceManagementBlock)
+				if (this.OpenBlocks.Count > 0 && currentBlock.Status != TypeParseState.WaitingForClosingBrace && currentBlock.State == BlockType.TryWithResourceManagementBlock)
 				{
 					currentBlock.WaitForClosingBrace();
 					stopProcessing = true;
 					return;
 				}
-				else if (this._g2283.Count == 0 || currentBlock.Status != default(TypeParseState))
+				else if (this.OpenBlocks.Count == 0 || currentBlock.Status != default(TypeParseState))
 				{
 					// This brace opens no recorded block. If MethodHelper.IsInitializerBlock allows it, lines at
 					// this position are rewritten and lineIndex steps back one. Otherwise the
 					// brace becomes an UnknownBlock that waits for its '}'.
-					if (MethodHelper.IsInitializerBlock(lines, lineIndex, this._g2278 || EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType || this.inEnum))
+					if (MethodHelper.IsInitializerBlock(lines, lineIndex, this.InMethodBody || EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType || this.inEnum))
 					{
 						if (EnclosingTypes.Instance.CurrentTypeIsAbstract)
 						{
@@ -1603,7 +1603,7 @@ namespace JavaToCPlusLogic
 					}
 					else
 					{
-						this._g2283.Push(new BlockState(BlockType.UnknownBlock, TypeParseState.WaitingForClosingBrace, this, StringHelper.GetLeadingWhitespace(line)));
+						this.OpenBlocks.Push(new BlockState(BlockType.UnknownBlock, TypeParseState.WaitingForClosingBrace, this, StringHelper.GetLeadingWhitespace(line)));
 						return;
 					}
 				}
@@ -1617,13 +1617,13 @@ namespace JavaToCPlusLogic
 			}
 			else if (blockLineType == LineStartKind.ClosingBrace)
 			{
-				if (this._g2283.Count > 0)
+				if (this.OpenBlocks.Count > 0)
 				{
 					// With requireWaitingForClosingBrace set, PopBlock returns null for a block
 					// that was not waiting, so closedBlock may be null below.
 					BlockState closedBlock = this.PopBlock(lines, lineIndex, true, out bool closedClass, out bool closedMethod, out bool closedEnum, out bool closedInterface, out restoreHeaderBuilder);
 
-					if (closedClass && !EnclosingTypes.Instance.CurrentTypeFlagged && _g643.AppendDestructor(this._g2282, ref this.currentAccessModifier, StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString))
+					if (closedClass && !EnclosingTypes.Instance.CurrentTypeFlagged && JavaConversion.AppendDestructor(this.CurrentOutput, ref this.currentAccessModifier, StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString))
 					{
 						EnclosingTypes.Instance.FlagCurrentType();
 					}
@@ -1653,7 +1653,7 @@ namespace JavaToCPlusLogic
 						{
 							if (closedBlock != null)
 							{
-								closedBlock.AppendOpeningBrace(line, lines, lineIndex, this._g2282, ref trailingComment);
+								closedBlock.AppendOpeningBrace(line, lines, lineIndex, this.CurrentOutput, ref trailingComment);
 							}
 
 							// The enum converter finishes the enum and writes its output, so
@@ -1683,10 +1683,10 @@ namespace JavaToCPlusLogic
 						{
 							if (!ConversionSettings.IsSnippetConversion || MainPass.HasStatementsOutsideClass)
 							{
-								this._g2284.RequireMemoryHeader();
+								this.Includes.RequireMemoryHeader();
 								string baseClass = EnclosingTypes.Instance.ScopeParentName;
 								OtherReplacements.ConvertTypeName(ref baseClass);
-								_g643.AppendSharedFromThisOverride(StringHelper.GetLeadingWhitespace(line), this._g2282, EnclosingTypes.Instance.CurrentClassName(), baseClass, lines, lineIndex);
+								JavaConversion.AppendSharedFromThisOverride(StringHelper.GetLeadingWhitespace(line), this.CurrentOutput, EnclosingTypes.Instance.CurrentClassName(), baseClass, lines, lineIndex);
 							}
 						}
 
@@ -1698,28 +1698,28 @@ namespace JavaToCPlusLogic
 							if (!EnclosingTypes.Instance.CurrentTypeHandled)
 							{
 								// In this case a public no-argument constructor is generated. It
-								// gets an initializer list when _g2509 is set, and a call to the
-								// instance initializer when _g2508 is set.
+								// gets an initializer list when HasInitializers is set, and a call to the
+								// instance initializer when HasFieldDeclarations is set.
 								if (classInfo.HasFieldDeclarations || classInfo.HasInitializers)
 								{
 									var classIndent = StringHelper.GetLeadingWhitespace(line);
 
-									this._g2282.Append("\r\n\r\npublic:");
-									this._g2282.Append("\r\n" + classIndent + Indentation.IndentString + EnclosingTypes.Instance.CurrentClassName() + "()");
+									this.CurrentOutput.Append("\r\n\r\npublic:");
+									this.CurrentOutput.Append("\r\n" + classIndent + Indentation.IndentString + EnclosingTypes.Instance.CurrentClassName() + "()");
 
 									if (classInfo.HasInitializers)
 									{
-										this._g2282.Append(" : " + classInfo.InitializersString);
+										this.CurrentOutput.Append(" : " + classInfo.InitializersString);
 									}
 
-									this._g2282.Append("\r\n" + classIndent + Indentation.IndentString + "{");
+									this.CurrentOutput.Append("\r\n" + classIndent + Indentation.IndentString + "{");
 
 									if (classInfo.HasFieldDeclarations)
 									{
-										this._g2282.Append("\r\n" + classIndent + Indentation.IndentString + Indentation.IndentString + Keywords.InitializeInstanceFieldsMethodName + "();");
+										this.CurrentOutput.Append("\r\n" + classIndent + Indentation.IndentString + Indentation.IndentString + Keywords.InitializeInstanceFieldsMethodName + "();");
 									}
 
-									this._g2282.Append("\r\n" + classIndent + Indentation.IndentString + "}");
+									this.CurrentOutput.Append("\r\n" + classIndent + Indentation.IndentString + "}");
 								}
 							}
 						}
@@ -1727,14 +1727,14 @@ namespace JavaToCPlusLogic
 
 					if (!isSubLine)
 					{
-						ConversionNotes.CollectStatementResults(this._g2282);
+						ConversionNotes.CollectStatementResults(this.CurrentOutput);
 					}
 
-					Copyright_LorriVik_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
+					Copyright_LorriVik_g2456._g2420._g273(this.OpenBlocks.Count + 1, this.CurrentOutput);
 
 					if (closedBlock != null)
 					{
-						closedBlock.AppendOpeningBrace(line, lines, lineIndex, this._g2282, ref trailingComment);
+						closedBlock.AppendOpeningBrace(line, lines, lineIndex, this.CurrentOutput, ref trailingComment);
 					}
 
 					if (closedClass || closedInterface)
@@ -1757,7 +1757,7 @@ namespace JavaToCPlusLogic
 
 					if (splitHeaderAndSource && restoreHeaderBuilder && !isSubLine)
 					{
-						this._g2282 = headerBuilder;
+						this.CurrentOutput = headerBuilder;
 					}
 
 					stopProcessing = true;
@@ -1765,12 +1765,12 @@ namespace JavaToCPlusLogic
 				}
 				else
 				{
-					Copyright_LorriVik_g2456._g2420._g273(this._g2283.Count + 1, this._g2282);
+					Copyright_LorriVik_g2456._g2420._g273(this.OpenBlocks.Count + 1, this.CurrentOutput);
 				}
 			}
 			else
 			{
-				if (this._g2283.Count > 0)
+				if (this.OpenBlocks.Count > 0)
 				{
 					if (blockLineType == LineStartKind.Break)
 					{
@@ -1780,7 +1780,7 @@ namespace JavaToCPlusLogic
 						// for unrecognized braces are passed over, so a break is judged by the
 						// nearest recognized block. When that block has IsSwitchOnString set, the break line
 						// is not written.
-						var blocks = this._g2283.ToArray();
+						var blocks = this.OpenBlocks.ToArray();
 
 						for (var i = 0; i < blocks.Length; i++)
 						{
@@ -1803,25 +1803,25 @@ namespace JavaToCPlusLogic
 				{
 					// Else, try, finally and do headers only push a block. The caller still writes
 					// the line unchanged.
-					this._g2283.Push(new BlockState(BlockType.ElseBlock, this, StringHelper.GetLeadingWhitespace(line)));
+					this.OpenBlocks.Push(new BlockState(BlockType.ElseBlock, this, StringHelper.GetLeadingWhitespace(line)));
 					return;
 				}
 				else if (blockLineType == LineStartKind.Try)
 				{
-					this._g2278 = true;
-					this._g2283.Push(new BlockState(BlockType.TryBlock, this, StringHelper.GetLeadingWhitespace(line)));
+					this.InMethodBody = true;
+					this.OpenBlocks.Push(new BlockState(BlockType.TryBlock, this, StringHelper.GetLeadingWhitespace(line)));
 					return;
 				}
 				else if (blockLineType == LineStartKind.Finally)
 				{
-					this._g2283.Push(new BlockState(BlockType.FinallyBlock, this, StringHelper.GetLeadingWhitespace(line)));
+					this.OpenBlocks.Push(new BlockState(BlockType.FinallyBlock, this, StringHelper.GetLeadingWhitespace(line)));
 					return;
 				}
 				else if (blockLineType == LineStartKind.Do)
 				{
-					this._g2278 = true;
+					this.InMethodBody = true;
 					CodeBlockHelper.AddMissingBraces(lines, lineIndex);
-					this._g2283.Push(new BlockState(BlockType.DoWhileBlock, this, StringHelper.GetLeadingWhitespace(line)));
+					this.OpenBlocks.Push(new BlockState(BlockType.DoWhileBlock, this, StringHelper.GetLeadingWhitespace(line)));
 				}
 			}
 		}
@@ -1868,7 +1868,7 @@ namespace JavaToCPlusLogic
 			else if (memberType == StatementCategory.MethodLogic)
 			{
 				// A method line without a body is a declaration. It ends in "= 0;", a pure virtual
-				// function, and is prefixed with _g342 unless a template declaration was produced.
+				// function, and is prefixed with virtual unless a template declaration was produced.
 				isAbstractMember = true;
 
 				if (line.Contains(Keywords.Public))
@@ -1882,7 +1882,7 @@ namespace JavaToCPlusLogic
 				}
 
 				EnclosingTypes.Instance.SetMethodTypeParameters(line);
-				MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, "", false, true, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
+				MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, "", false, true, this.CurrentOutput, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this.Includes, false);
 				// State from the signature pass is cleared at once, because no body follows.
 				EnclosingTypes.Instance.ClearMethodTypeParameters();
 				this.hasOverrideAnnotation = false;
@@ -1917,7 +1917,7 @@ namespace JavaToCPlusLogic
 			if (!isSubLine)
 			{
 				// A package statement closes any namespace opened by an earlier one.
-				this._g2290(splitHeaderAndSource, sourceBuilder);
+				this.CloseNamespace(splitHeaderAndSource, sourceBuilder);
 			}
 
 			this.inNamespace = true;
@@ -1983,11 +1983,11 @@ namespace JavaToCPlusLogic
 						if (genericStart > -1)
 						{
 							string templateLine = OtherReplacements.ConvertTypeParameters(line.Substring(genericStart), lines, lineIndex);
-							this._g2282.Append("\r\n" + StringHelper.GetLeadingWhitespace(line) + templateLine);
+							this.CurrentOutput.Append("\r\n" + StringHelper.GetLeadingWhitespace(line) + templateLine);
 						}
 					}
 
-					// For return type int and parameter int, this builds "<_g339> Name =
+					// For return type int and parameter int, this builds "using Name =
 					// std::function<int(int)>;". An empty return type falls back to Keywords.Void.
 					line = StringHelper.GetLeadingWhitespace(line) + Keywords.Using + " " + interfaceName + " = std::function<" + (functionReturnType.Length > 0 ? functionReturnType : Keywords.Void) + "(" + functionParameters + ")>;";
 					convertedToFunction = true;
@@ -1995,7 +1995,7 @@ namespace JavaToCPlusLogic
 			}
 
 			// Interfaces are recorded by their outer-qualified name, for example "Outer.Listener".
-			this._g2279.Add((EnclosingTypes.Instance.QualifiedClassName.Length > 0 ? EnclosingTypes.Instance.QualifiedClassName + "." : "") + interfaceName);
+			this.DeclaredTypeNames.Add((EnclosingTypes.Instance.QualifiedClassName.Length > 0 ? EnclosingTypes.Instance.QualifiedClassName + "." : "") + interfaceName);
 
 			if (!convertedToFunction)
 			{
@@ -2003,7 +2003,7 @@ namespace JavaToCPlusLogic
 
 				bool isTopLevel = EnclosingTypes.Instance.ClassDepth == 0 || (ConversionSettings.IsSnippetConversion && EnclosingTypes.Instance.ClassDepth == 1 && EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType);
 
-				_g643.CheckIdentifierIsKeyword(interfaceName);
+				JavaConversion.CheckIdentifierIsKeyword(interfaceName);
 
 				string genericPart, baseInterfaces;
 				TypeHeaderConverter.ConvertInterfaceHeader(ref line, isTopLevel, out genericPart, out baseInterfaces);
@@ -2013,10 +2013,10 @@ namespace JavaToCPlusLogic
 				if (genericPart.Length > 0)
 				{
 					string templateLine = OtherReplacements.ConvertTypeParameters(genericPart, lines, lineIndex);
-					this._g2282.Append("\r\n" + StringHelper.GetLeadingWhitespace(line) + templateLine);
+					this.CurrentOutput.Append("\r\n" + StringHelper.GetLeadingWhitespace(line) + templateLine);
 				}
 
-				this._g2283.Push(new BlockState(BlockType.InterfaceBlock, this, StringHelper.GetLeadingWhitespace(line)));
+				this.OpenBlocks.Push(new BlockState(BlockType.InterfaceBlock, this, StringHelper.GetLeadingWhitespace(line)));
 
 				if (baseInterfaces.Length > 0)
 				{
@@ -2047,7 +2047,7 @@ namespace JavaToCPlusLogic
 			this.currentAccessModifier = "";
 
 			string className = MethodHelper.GetClassName(line);
-			_g643.CheckIdentifierIsKeyword(className);
+			JavaConversion.CheckIdentifierIsKeyword(className);
 
 			bool isTopLevel = EnclosingTypes.Instance.ClassDepth == 0 || (ConversionSettings.IsSnippetConversion && EnclosingTypes.Instance.ClassDepth == 1 && EnclosingTypes.Instance.CurrentClassKind == TypeKind.InterfaceType);
 
@@ -2060,11 +2060,11 @@ namespace JavaToCPlusLogic
 				templateLine = OtherReplacements.ConvertTypeParameters(genericPart, lines, lineIndex);
 				if (templateLine.Length > 0)
 				{
-					this._g2282.Append("\r\n" + StringHelper.GetLeadingWhitespace(line) + templateLine);
+					this.CurrentOutput.Append("\r\n" + StringHelper.GetLeadingWhitespace(line) + templateLine);
 
 					if (HardCodedSolutions.UndefinedRequiresMethodForBase(templateLine))
 					{
-						this._g2284._g239();
+						this.Includes._g239();
 					}
 				}
 
@@ -2087,7 +2087,7 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			this._g2283.Push(new BlockState(BlockType.ClassBlock, this, StringHelper.GetLeadingWhitespace(line)));
+			this.OpenBlocks.Push(new BlockState(BlockType.ClassBlock, this, StringHelper.GetLeadingWhitespace(line)));
 
 			EnclosingTypes.Instance.EnterType(className, typeParameters, typeConstraints, TypeKind.ClassType, templateLine, isFinal, isStaticClass, className.Contains("AnonymousInnerClass"), interfaces);
 
@@ -2101,7 +2101,7 @@ namespace JavaToCPlusLogic
 
 			if (baseClass.Length > 0 && EnclosingTypes.Instance.OuterClassPath == baseClass)
 			{
-				_g643.MarkInnerClassExtendingOuter(ref trailingComment);
+				JavaConversion.MarkInnerClassExtendingOuter(ref trailingComment);
 			}
 
 			CustomReplacementHelper.LoadMemberReplacements(className, TypeArgumentLogic.FormatTypeArguments(typeParameters));
@@ -2116,12 +2116,12 @@ namespace JavaToCPlusLogic
 				CustomReplacementHelper.LoadMemberReplacements(interfaces);
 			}
 
-			if (!isTopLevel && !isStaticClass && className != _g643.StaticConstructorClassName)
+			if (!isTopLevel && !isStaticClass && className != JavaConversion.StaticConstructorClassName)
 			{
 				this.AddOuterInstanceMembers(line, className, lines, lineIndex, baseClass);
 			}
 
-			this._g2279.Add(EnclosingTypes.Instance.QualifiedClassName);
+			this.DeclaredTypeNames.Add(EnclosingTypes.Instance.QualifiedClassName);
 
 			if (isFinal)
 			{
@@ -2140,7 +2140,7 @@ namespace JavaToCPlusLogic
 				if (Options.CPlusOptions.UseSmartPointers && EnclosingTypes.Instance.CurrentTypeExtendsStdType && (!ConversionSettings.IsSnippetConversion || MainPass.HasStatementsOutsideClass))
 				{
 					inheritance = inheritance + ", std::enable_shared_from_this<" + className + genericPart + ">";
-					this._g2284.RequireMemoryHeader();
+					this.Includes.RequireMemoryHeader();
 				}
 			}
 			else if (Options.CPlusOptions.UseSmartPointers)
@@ -2148,7 +2148,7 @@ namespace JavaToCPlusLogic
 				if (!ConversionSettings.IsSnippetConversion || MainPass.HasStatementsOutsideClass)
 				{
 					inheritance = inheritance + " : std::enable_shared_from_this<" + className + genericPart + ">";
-					this._g2284.RequireMemoryHeader();
+					this.Includes.RequireMemoryHeader();
 				}
 			}
 
@@ -2194,7 +2194,7 @@ namespace JavaToCPlusLogic
 			if (classInfo != null && classInfo.ContainsNonParameterSynchronized)
 			{
 				int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
-				if (braceIndex > -1 && StringHelper.StartsWithAt(lines[braceIndex], 0, '{', true) && _g643.SingleClassGenericParameter.Length == 0)
+				if (braceIndex > -1 && StringHelper.StartsWithAt(lines[braceIndex], 0, '{', true) && JavaConversion.SingleClassGenericParameter.Length == 0)
 				{
 					if (ExpressionHelper.NextNonCommentLine(lines, braceIndex + 1) > -1)
 					{
@@ -2218,7 +2218,7 @@ namespace JavaToCPlusLogic
 			// removed, and the declaration is marked __declspec(dllimport) with a note.
 			line = line.TrimEnd(';', ' ');
 
-			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, "", false, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
+			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, "", false, false, this.CurrentOutput, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this.Includes, false);
 
 			this.hasOverrideAnnotation = false;
 
@@ -2226,8 +2226,8 @@ namespace JavaToCPlusLogic
 
 			line = StringHelper.ReplaceWord(line, "native ", "", false, true);
 
-			ConversionNotes.Write(this._g2282, ConversionIssue.JavaNativeDeclarationConvertedViaDeclspec);
-			this._g2282.Append("\r\n" + CommentHelper.ReplaceWithEmptyMultiLineComment(ConversionSettings.CurrentSourceLine));
+			ConversionNotes.Write(this.CurrentOutput, ConversionIssue.JavaNativeDeclarationConvertedViaDeclspec);
+			this.CurrentOutput.Append("\r\n" + CommentHelper.ReplaceWithEmptyMultiLineComment(ConversionSettings.CurrentSourceLine));
 			line = StringHelper.GetLeadingWhitespace(line) + "__declspec(dllimport) " + line.TrimStart();
 		}
 
@@ -2239,7 +2239,7 @@ namespace JavaToCPlusLogic
 		{
 			EnclosingTypes.Instance.SetMethodTypeParameters(line);
 
-			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), true, false, this._g2282, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this._g2284, false);
+			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), true, false, this.CurrentOutput, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this.Includes, false);
 			this.hasOverrideAnnotation = false;
 
 			string methodName = MethodHelper.GetMethodName(line);
@@ -2263,7 +2263,7 @@ namespace JavaToCPlusLogic
 				List<Identifier> parameterTypes;
 
 				// Parameter types are read from ConversionSettings.CurrentStatement, the raw line stored at the start of
-				// _g2289, not from the partly converted header.
+				// ConvertLine, not from the partly converted header.
 				ElvaLin_g2456._g2420.ElvaLin_g2466(ConversionSettings.CurrentStatement, out parameterCount, out int _, out bool _, out parameterTypes);
 
 				foreach (ClassesInterfacesAnd_Enums baseMethod in baseMethods)
@@ -2281,8 +2281,8 @@ namespace JavaToCPlusLogic
 		}
 
 		/// <summary>
-		/// Adds _g342 or _g322 depending on whether the method overrides a base method. For a full
-		/// header, final is kept only on an override. isDeclarationOnly puts _g322 before the ';'.
+		/// Adds virtual or override depending on whether the method overrides a base method. For a full
+		/// header, final is kept only on an override. isDeclarationOnly puts override before the ';'.
 		/// </summary>
 		private void AddVirtualOrOverride(ref string line, string methodName, bool isDeclarationOnly)
 		{
@@ -2347,29 +2347,29 @@ namespace JavaToCPlusLogic
 
 			if (statement == "return")
 			{
-				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !MainPass.IsLambdaBodyPass, "", false);
+				ElvaLin_g2456._g2420._g660(this.OpenBlocks.Count, this.CurrentOutput, !MainPass.IsLambdaBodyPass, "", false);
 				return;
 			}
 			else if (StringHelper.StartsWithAt(statement, 0, "return", false, true))
 			{
 				string returnValue = statement.Substring("return".Length).TrimStart();
-				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !MainPass.IsLambdaBodyPass, returnValue, false);
+				ElvaLin_g2456._g2420._g660(this.OpenBlocks.Count, this.CurrentOutput, !MainPass.IsLambdaBodyPass, returnValue, false);
 				return;
 			}
 			else if (statement == Keywords.Throw)
 			{
-				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !MainPass.IsLambdaBodyPass, "", false);
+				ElvaLin_g2456._g2420._g660(this.OpenBlocks.Count, this.CurrentOutput, !MainPass.IsLambdaBodyPass, "", false);
 				return;
 			}
 			else if (StringHelper.StartsWithAt(statement, 0, Keywords.Throw, false, true))
 			{
 				string thrownValue = statement.Substring(Keywords.Throw.Length).TrimStart();
-				ElvaLin_g2456._g2420._g660(this._g2283.Count, this._g2282, !MainPass.IsLambdaBodyPass, thrownValue, false);
+				ElvaLin_g2456._g2420._g660(this.OpenBlocks.Count, this.CurrentOutput, !MainPass.IsLambdaBodyPass, thrownValue, false);
 				return;
 			}
 			else if (statement == Keywords.Break || statement == Keywords.Continue)
 			{
-				BlockState[] blocks = this._g2283.ToArray();
+				BlockState[] blocks = this.OpenBlocks.ToArray();
 				for (int i = 0; i < blocks.Length; i++)
 				{
 					BlockState block = blocks[i];
@@ -2379,9 +2379,9 @@ namespace JavaToCPlusLogic
 						// Stack.ToArray lists the top block first, so i counts the blocks above
 						// the loop. With [if, for, method] from the top, the for is found at i =
 						// 1, and loopDepth is 3 - 1 = 2.
-						int loopDepth = this._g2283.Count - i;
+						int loopDepth = this.OpenBlocks.Count - i;
 
-						Copyright_LorriVik_g2456._g2420._g660(loopDepth, this._g2282, false, "", true);
+						Copyright_LorriVik_g2456._g2420._g660(loopDepth, this.CurrentOutput, false, "", true);
 
 						return;
 					}
@@ -2564,7 +2564,7 @@ namespace JavaToCPlusLogic
 			}
 			else if (Options.CPlusOptions._g776)
 			{
-				string lockField = _g643.SingleClassGenericParameter;
+				string lockField = JavaConversion.SingleClassGenericParameter;
 
 				if (lockField.Length > 0)
 				{
@@ -2731,7 +2731,7 @@ namespace JavaToCPlusLogic
 				}
 
 				// The loop variable is registered one level deeper than the current block depth.
-				Copyright_LorriVik_g2456._g2420._g2462(variableName, cppType, this._g2283.Count + 1, false, generics, "", false, typeName, false, false, false, false, false);
+				Copyright_LorriVik_g2456._g2420._g2462(variableName, cppType, this.OpenBlocks.Count + 1, false, generics, "", false, typeName, false, false, false, false, false);
 
 				if (isVar)
 				{
@@ -2739,7 +2739,7 @@ namespace JavaToCPlusLogic
 				}
 				else
 				{
-					string pointerKind = _g643.PointerSuffix(cppType, false);
+					string pointerKind = JavaConversion.PointerSuffix(cppType, false);
 
 					if (Options.CPlusOptions.UseSharedPtrFor(pointerKind))
 					{
@@ -2747,7 +2747,7 @@ namespace JavaToCPlusLogic
 					}
 					else
 					{
-						declaration = cppType + generics + _g643.PointerSpacing(pointerKind);
+						declaration = cppType + generics + JavaConversion.PointerSpacing(pointerKind);
 					}
 				}
 
@@ -2843,7 +2843,7 @@ namespace JavaToCPlusLogic
 			}
 			else
 			{
-				pointerKind = _g643.PointerSuffix(elementType, false);
+				pointerKind = JavaConversion.PointerSuffix(elementType, false);
 			}
 
 			string foundType, foundGenerics, foundRank;
@@ -2972,7 +2972,7 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			Copyright_LorriVik_g2456._g2420._g2462(variableName, elementType, this._g2283.Count + 1, false, elementGenerics, elementArrayRank, false, javaElementType, true, iteratesKeys, iteratesValues, false, false);
+			Copyright_LorriVik_g2456._g2420._g2462(variableName, elementType, this.OpenBlocks.Count + 1, false, elementGenerics, elementArrayRank, false, javaElementType, true, iteratesKeys, iteratesValues, false, false);
 
 			string iteratorType = collectionType + collectionGenerics + "::const_iterator";
 
@@ -2995,7 +2995,7 @@ namespace JavaToCPlusLogic
 					}
 					else
 					{
-						string elementDeclaration = elementType + typeSuffix + elementArrayRank + _g643.PointerSpacing(pointerKind);
+						string elementDeclaration = elementType + typeSuffix + elementArrayRank + JavaConversion.PointerSpacing(pointerKind);
 						line = StringHelper.GetLeadingWhitespace(line) + Keywords.For + " (" + elementDeclaration + variableName + " : " + dereference + collection + ")";
 					}
 				}
@@ -3205,7 +3205,7 @@ namespace JavaToCPlusLogic
 					if (StringExtensions.StartsWithOrdinal(StringExtensions.RemoveSpaces(resource), firstWord + "="))
 					{
 						resourceName = firstWord;
-						_g643.AddUsingAlias(resourceName);
+						JavaConversion.AddUsingAlias(resourceName);
 
 						IReadOnlyList<string> convertedLines = StringHelper.SplitLines(MainPass.Convert(indent + resource + ";", true, null, false));
 
@@ -3232,7 +3232,7 @@ namespace JavaToCPlusLogic
 							resourceDeclaration = indent + resource + ";";
 						}
 
-						_g643.AddUsingAlias(resourceName);
+						JavaConversion.AddUsingAlias(resourceName);
 
 						IReadOnlyList<string> convertedLines = StringHelper.SplitLines(MainPass.Convert(resourceDeclaration, true, this, false));
 						foreach (string convertedLine in convertedLines)
@@ -3299,10 +3299,10 @@ namespace JavaToCPlusLogic
 
 						// Unnamed catch parameters become e1, e2, and so on within a member,
 						// because each method or constructor header resets the counter.
-						string newParameter = Keywords.Const + " " + cppType + generics + arrayRank + _g643.PointerSpacing("&") + "e" + this.catchCounter.ToString();
+						string newParameter = Keywords.Const + " " + cppType + generics + arrayRank + JavaConversion.PointerSpacing("&") + "e" + this.catchCounter.ToString();
 
 						line = StringExtensions.ReplaceAt(line, openParen + 1, parameter.Length, newParameter);
-						Exceptions.AddIfSystemOrCustomException(ref line, cppType, this._g2284, "");
+						Exceptions.AddIfSystemOrCustomException(ref line, cppType, this.Includes, "");
 					}
 					else
 					{
@@ -3313,13 +3313,13 @@ namespace JavaToCPlusLogic
 
 						string cppType = JavaToCPlusTypes.ConvertTypeName(typeName);
 
-						string newType = Keywords.Const + " " + cppType + generics + arrayRank + _g643.PointerSpacing("&");
+						string newType = Keywords.Const + " " + cppType + generics + arrayRank + JavaConversion.PointerSpacing("&");
 						string exceptionName = parameter.Substring(spaceIndex + 1);
 
 						line = StringHelper.ReplaceWord(line, typeText + " " + exceptionName, newType + exceptionName, false, true);
 
-						Exceptions.AddIfSystemOrCustomException(ref line, cppType, this._g2284, "");
-						Copyright_LorriVik_g2456._g2420._g2462(exceptionName, cppType, this._g2283.Count + 1, false, generics, arrayRank, false, typeName, false, false, false, false, false);
+						Exceptions.AddIfSystemOrCustomException(ref line, cppType, this.Includes, "");
+						Copyright_LorriVik_g2456._g2420._g2462(exceptionName, cppType, this.OpenBlocks.Count + 1, false, generics, arrayRank, false, typeName, false, false, false, false, false);
 					}
 				}
 			}
@@ -3356,7 +3356,7 @@ namespace JavaToCPlusLogic
 					if (ImportManager.TryRegisterType(IdentifierHelper.GetQualifiedIdentifierBackwards(line.TrimEnd(';', '.', '*'), -1), out namespaceName) && namespaceName.Length > 0 && !ImportManager.IsKnownPackage(namespaceName))
 					{
 						string usingDirective = StringHelper.GetLeadingWhitespace(line) + "using namespace " + namespaceName.Replace(".", "::") + ";";
-						this._g2282.Append("\r\n" + usingDirective);
+						this.CurrentOutput.Append("\r\n" + usingDirective);
 						if (splitHeaderAndSource)
 						{
 							sourceBuilder.Append("\r\n" + usingDirective);
@@ -3398,7 +3398,7 @@ namespace JavaToCPlusLogic
 							return;
 						}
 
-						// Each package is written once. Repeats and packages that _g414 or the
+						// Each package is written once. Repeats and packages that ImportManager.IsKnownPackage or the
 						// option reject are dropped.
 						line = StringHelper.ReplaceWord(line, "import", Keywords.Using + " " + Keywords.NamespaceKeyword, false, true);
 					}
@@ -3407,7 +3407,7 @@ namespace JavaToCPlusLogic
 				{
 					if (line.IndexOf('.') > -1)
 					{
-						MethodHelper._g1133(line, this._g2280, this.Copyright_LorriVik_g2281, out bool isMapped);
+						MethodHelper._g1133(line, this.TypeRenames, this.QualifiedTypeRenames, out bool isMapped);
 						if (isMapped)
 						{
 							skipLine = true;
@@ -3430,14 +3430,14 @@ namespace JavaToCPlusLogic
 
 						qualifiedName = IdentifierHelper.GetQualifiedIdentifierBackwards(line.TrimEnd(';'), -1);
 
-						CodeMap.CollectTypeMapIncludes(line, splitHeaderAndSource, this._g2282 == sourceBuilder, this._g2279, false);
+						CodeMap.CollectTypeMapIncludes(line, splitHeaderAndSource, this.CurrentOutput == sourceBuilder, this.DeclaredTypeNames, false);
 
 						typeParameterCount = 0;
 						CodeMap.AddHeaderReferencedType(qualifiedName, typeParameterCount);
 						alias = ExpressionHelper.GetSimpleTypeName(qualifiedName);
 
 						// A single-type import becomes an alias, as in "import a.b.Foo;" turning
-						// into "<_g339> <alias> = a::b::Foo;". The alias comes from ExpressionHelper.GetSimpleTypeName.
+						// into "using <alias> = a::b::Foo;". The alias comes from ExpressionHelper.GetSimpleTypeName.
 						line = StringHelper.GetLeadingWhitespace(line) + Keywords.Using + " " + alias + " = " + qualifiedName.Replace(".", "::") + ";";
 					}
 
@@ -3630,7 +3630,7 @@ namespace JavaToCPlusLogic
 				{
 					//It's a newly initialized full array.
 
-					string pointerKind = _g643.PointerSuffix(typeName, false);
+					string pointerKind = JavaConversion.PointerSuffix(typeName, false);
 
 					int bracketsEnd = BracketHelper.FindClosingSquareBracket(line, bracketIndex);
 
@@ -3648,7 +3648,7 @@ namespace JavaToCPlusLogic
 
 					if (brackets == "[]" && initializerStart > -1 && !Options.CPlusOptions.UseVectorsForArrays)
 					{
-						string sizedBrackets = _g643.InitializerRank(line, initializerStart);
+						string sizedBrackets = JavaConversion.InitializerRank(line, initializerStart);
 
 						line = StringExtensions.ReplaceAt(line, bracketIndex, brackets.Length, sizedBrackets);
 						brackets = sizedBrackets;
@@ -3683,15 +3683,15 @@ namespace JavaToCPlusLogic
 
 					if (Options.CPlusOptions.UseVectorsForArrays & hasSecondDimension)
 					{
-						_g643.ConvertRectangularArrayCreation(ref line, position, brackets, bracketIndex, bracketsEnd, typeName, generics);
+						JavaConversion.ConvertRectangularArrayCreation(ref line, position, brackets, bracketIndex, bracketsEnd, typeName, generics);
 					}
 					else if (!Options.CPlusOptions.UseVectorsForArrays && !hasSecondDimension)
 					{
-						_g643.ConvertJaggedArrayCreation(ref line, position, brackets, bracketIndex, bracketsEnd, typeName, generics);
+						JavaConversion.ConvertJaggedArrayCreation(ref line, position, brackets, bracketIndex, bracketsEnd, typeName, generics);
 					}
 					else
 					{
-						string arrayType = _g643.ArrayTypeName(typeName, brackets, generics, pointerKind);
+						string arrayType = JavaConversion.ArrayTypeName(typeName, brackets, generics, pointerKind);
 						if (dimensions > 1)
 						{
 							int lastClose = brackets.LastIndexOf(']');
@@ -3861,14 +3861,14 @@ namespace JavaToCPlusLogic
 								}
 								else
 								{
-									Exceptions.AddIfSystemOrCustomException(ref line, createdType, this._g2284, arguments);
+									Exceptions.AddIfSystemOrCustomException(ref line, createdType, this.Includes, arguments);
 								}
 							}
 						}
 
 						line = line.Remove(position, Keywords.NewKeyword.Length + 1);
 					}
-					else if (_g643.FollowsUsingAliasAssignment(line, position))
+					else if (JavaConversion.FollowsUsingAliasAssignment(line, position))
 					{
 						line = line.Remove(position, Keywords.NewKeyword.Length + 1);
 					}
@@ -3912,7 +3912,7 @@ namespace JavaToCPlusLogic
 
 						line = StringExtensions.ReplaceAt(line, position, 1 + typeEnd - position, "std::make_shared<" + fullType + ">");
 					}
-					else if (this._g2278 && BracketHelper.IsInsideBrackets(line, position, BracketType.Round) && !Options.CPlusOptions.UseSmartPointers)
+					else if (this.InMethodBody && BracketHelper.IsInsideBrackets(line, position, BracketType.Round) && !Options.CPlusOptions.UseSmartPointers)
 					{
 						int closeParen = BracketHelper.FindClosingBracket(line, parenIndex);
 
@@ -3924,7 +3924,7 @@ namespace JavaToCPlusLogic
 							{
 								if (!MethodHelper._g1114(line) || StringHelper.StartsWithAt(line, 0, Keywords.If, true, true) || StringHelper.StartsWithAt(line, 0, Keywords.While, true, true))
 								{
-									_g643.ExtractTemporaryForAddressOf(ref line, ref position, cppType, typeArguments, parenIndex, closeParen);
+									JavaConversion.ExtractTemporaryForAddressOf(ref line, ref position, cppType, typeArguments, parenIndex, closeParen);
 								}
 							}
 						}
@@ -3935,7 +3935,7 @@ namespace JavaToCPlusLogic
 
 		/// <summary>
 		/// Inserts a private outerInstance field and a blank line after the class's '{'. Unless
-		/// _g492 is set, it also inserts a public no-argument constructor, which calls base(...)
+		/// HasContainedMembers is set, it also inserts a public no-argument constructor, which calls base(...)
 		/// when the base class qualifies.
 		/// </summary>
 		private void AddOuterInstanceMembers(string line, string className, List<string> lines, int lineIndex, string baseClass)
@@ -3945,7 +3945,7 @@ namespace JavaToCPlusLogic
 				string indent = StringHelper.GetLeadingWhitespace(line);
 				if (EnclosingTypes.Instance.NamespaceDepth > 0 && indent.Length > Indentation.IndentString.Length)
 				{
-					// One indent unit is taken off because inserted lines pass through _g2289
+					// One indent unit is taken off because inserted lines pass through ConvertLine
 					// later. That method adds the namespace unit again when the same counter is
 					// positive.
 					indent = indent.Substring(Indentation.IndentString.Length);
@@ -3992,7 +3992,7 @@ namespace JavaToCPlusLogic
 		/// A pending label goes to the first block that is not a class, enum, interface, method or
 		/// constructor, and is cleared once handed over.
 		/// </summary>
-		public void _g2322(BlockType blockType, out string label)
+		public void TakePendingLabel(BlockType blockType, out string label)
 		{
 			label = "";
 
@@ -4018,14 +4018,14 @@ namespace JavaToCPlusLogic
 			closedInterface = false;
 			restoreHeaderBuilder = false;
 
-			if (this._g2283.Count == 0)
+			if (this.OpenBlocks.Count == 0)
 			{
 				return null;
 			}
 
 			// The block is popped before its state is checked. A block that is not waiting for its
 			// closing brace is still removed, and the caller only gets null.
-			var block = this._g2283.Pop();
+			var block = this.OpenBlocks.Pop();
 			if (requireWaitingForClosingBrace)
 			{
 				if (block.Status != TypeParseState.WaitingForClosingBrace)
@@ -4085,34 +4085,34 @@ namespace JavaToCPlusLogic
 		}
 
 		// Names the block-statement helpers (EnumConverter, ExpressionHelper) use for this state.
-		public Stack<BlockState> BlockStack => this._g2283;
+		public Stack<BlockState> BlockStack => this.OpenBlocks;
 
-		public Stack<BlockState> Blocks => this._g2283;
+		public Stack<BlockState> Blocks => this.OpenBlocks;
 
-		public List<string> EnumNames => this._g2279;
+		public List<string> EnumNames => this.DeclaredTypeNames;
 
-		public StringBuilder Output => this._g2282;
+		public StringBuilder Output => this.CurrentOutput;
 
-		public bool InsideInnerClass => this._g2278;
+		public bool InsideInnerClass => this.InMethodBody;
 
-		public IncludeTracker EnumHelperClassUsage => this._g2284;
+		public IncludeTracker EnumHelperClassUsage => this.Includes;
 
-		private static _g2265 current;
+		private static ConversionContext current;
 
 		/// <summary>
-		/// The file whose lines _g2289 converts (its fileName argument).
+		/// The file whose lines ConvertLine converts (its fileName argument).
 		/// </summary>
 		public string FileName { get; private set; } = "";
 
 		private List<MemberReplacement> activeMemberReplacements;
 
 		/// <summary>
-		/// The pass whose _g2289 runs, or ran last. ConversionContext.Current/Instance and
+		/// The pass whose ConvertLine runs, or ran last. ConversionContext.Current/Instance and
 		/// ConversionState.Current read the current type and symbols through it.
 		/// </summary>
-		public static _g2265 Current => current ??= new _g2265();
+		public static ConversionContext Current => current ??= new ConversionContext();
 
-		public static _g2265 Instance => Current;
+		public static ConversionContext Instance => Current;
 
 		public int ClassLevel => EnclosingTypes.Instance.ClassDepth;
 
@@ -4159,58 +4159,58 @@ namespace JavaToCPlusLogic
 		}
 
 		// MainPass drives the pass through these names.
-		public void SetOutput(StringBuilder builder) => this._g2288(builder);
+		public void SetOutput(StringBuilder builder) => this.SetCurrentOutput(builder);
 
-		public void ProcessLine(ref string line, List<string> lines, ref int lineIndex, bool isSubLine, bool updateIndentation, StringBuilder sourceBuilder, StringBuilder headerBuilder, ref bool splitHeaderAndSource, bool splitByDefault, string fileName) => this._g2289(ref line, lines, ref lineIndex, isSubLine, updateIndentation, sourceBuilder, headerBuilder, ref splitHeaderAndSource, splitByDefault, fileName);
+		public void ProcessLine(ref string line, List<string> lines, ref int lineIndex, bool isSubLine, bool updateIndentation, StringBuilder sourceBuilder, StringBuilder headerBuilder, ref bool splitHeaderAndSource, bool splitByDefault, string fileName) => this.ConvertLine(ref line, lines, ref lineIndex, isSubLine, updateIndentation, sourceBuilder, headerBuilder, ref splitHeaderAndSource, splitByDefault, fileName);
 
-		public void Finish(bool splitHeaderAndSource, StringBuilder sourceBuilder) => this._g2290(splitHeaderAndSource, sourceBuilder);
+		public void Finish(bool splitHeaderAndSource, StringBuilder sourceBuilder) => this.CloseNamespace(splitHeaderAndSource, sourceBuilder);
 
 		/// <summary>
-		/// The output the statement being converted is written to (_g2282); ReplaceInstanceOf passes
+		/// The output the statement being converted is written to (CurrentOutput); ReplaceInstanceOf passes
 		/// it on when it puts a declaration before the statement.
 		/// </summary>
-		public StringBuilder FinalValueTypeIndex => this._g2282;
+		public StringBuilder FinalValueTypeIndex => this.CurrentOutput;
 
 		// MainPass (MPass.cs) reads the pass through these names.
 
 		/// <summary>
-		/// The state a nested pass (lambda body) runs on: a copy (_g350), so resetting it leaves this
+		/// The state a nested pass (lambda body) runs on: a copy (StateCopy), so resetting it leaves this
 		/// pass's blocks and renames untouched while the output builder stays shared.
 		/// </summary>
-		public _g2265 Root => this._g350;
+		public ConversionContext Root => this.StateCopy;
 
 		/// <summary>
 		/// With reset, the per-file state starts empty: enum names, renames, the indentation and the
 		/// math-constants flag. The blocks stay: a lambda body pass runs on a copy taken inside a member
 		/// body (its block stack copied), so the locals declared before the lambda keep their levels; a
-		/// new context starts without any. The lines converted are a member body's (_g2287 sets _g2278),
+		/// new context starts without any. The lines converted are a member body's (SetInMethodBody sets InMethodBody),
 		/// also for a field's lambda, whose body would otherwise be taken for an initializer block.
 		/// </summary>
 		public void Initialize(bool reset)
 		{
 			if (!reset)
 				return;
-			this._g2279 = new List<string>();
-			this._g2280 = new Dictionary<string, string>();
-			this.Copyright_LorriVik_g2281 = new Dictionary<string, string>();
-			this._g2285 = "";
-			this.Copyright_LorriVik_g2286 = false;
-			this._g2287(true);
+			this.DeclaredTypeNames = new List<string>();
+			this.TypeRenames = new Dictionary<string, string>();
+			this.QualifiedTypeRenames = new Dictionary<string, string>();
+			this.MethodIndent = "";
+			this.UsesMathConstants = false;
+			this.SetInMethodBody(true);
 		}
 
 		public string ClassName => EnclosingTypes.Instance.CurrentClassName();
 
 		// The open blocks: their count is the scope level lambda parameters are registered at.
-		public Stack<BlockState> Lambdas => this._g2283;
+		public Stack<BlockState> Lambdas => this.OpenBlocks;
 
-		public IncludeTracker ImplicitDeclarations => this._g2284;
+		public IncludeTracker ImplicitDeclarations => this.Includes;
 
 		// Set when a converted line uses the math constants (CodeMap.GetHeaderIncludes' usesMathConstants).
-		public bool StaticMembers => this.Copyright_LorriVik_g2286;
+		public bool StaticMembers => this.UsesMathConstants;
 
-		public Dictionary<string, string> LocalScope => this._g2280;
+		public Dictionary<string, string> LocalScope => this.TypeRenames;
 
-		public Dictionary<string, string> ClassScope => this.Copyright_LorriVik_g2281;
+		public Dictionary<string, string> ClassScope => this.QualifiedTypeRenames;
 
 		public static bool CStyleOutput { get; set; }
 
