@@ -12,7 +12,7 @@ internal static class FolderConversion
     {
         if (AppState.IsSlowOperation)
         {
-            await Notification.ShowMessage(Copyright_LorriVik_g2603.Copyright_LorriVik_g2604);
+            await Notification.ShowMessage(FolderConversionMessages.ConversionAlreadyRunning);
 
             return false;
         }
@@ -93,7 +93,7 @@ internal static class FolderConversion
 
             if (AppCore.CancellationRequested)
             {
-                await Notification.ShowMessage(Copyright_LorriVik_g2603.Copyright_LorriVik_g2605);
+                await Notification.ShowMessage(FolderConversionMessages.ConversionCancelled);
 
                 return false;
             }
@@ -113,7 +113,7 @@ internal static class FolderConversion
 
             if (!suppressCompletionMessage)
             {
-                await Notification.ShowMessage(Copyright_LorriVik_g2603.Copyright_LorriVik_g2606(startTime, numberOfLinesConverted));
+                await Notification.ShowMessage(FolderConversionMessages.ConversionComplete(startTime, numberOfLinesConverted));
             }
 
             int numberOfCommentaryWarnings = 0, numberOfProcessingWarnings = 0, numberOfErrors = 0;

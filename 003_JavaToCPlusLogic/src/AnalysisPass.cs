@@ -11,7 +11,7 @@ using LorriVik;
 /// What one run of the analysis pass looks for. A folder conversion runs every mode over every file
 /// before the main pass converts any of them.
 /// </summary>
-public enum Copyright_LorriVik_g0
+public enum AnalysisMode
 {
 	CommentWarningsForLibraryTypesAndMembersFolder,
 	ConvertExceptionHandlingFolder,
@@ -31,21 +31,21 @@ public enum Copyright_LorriVik_g0
 /// Exception handling, iteration and selection statements are converted line by line by the main
 /// pass, so the other modes have nothing to gather ahead of it.
 /// </summary>
-public static class Copyright_LorriVik_g1
+public static class AnalysisPass
 {
 	private static readonly Regex TypeDeclaration = new Regex(@"^\s*((public|protected|private|static|abstract|final|strictfp|sealed|non-sealed)\s+)*(class|interface|enum|record|@interface)\s+(?<name>\w+)\s*(<(?<parameters>[^{]*)>)?");
 
-	public static void Copyright_LorriVik_g2(string code, Copyright_LorriVik_g0 mode, bool isSnippet, string outputFileName, string relativeOutputFolder)
+	public static void RunMode(string code, AnalysisMode mode, bool isSnippet, string outputFileName, string relativeOutputFolder)
 	{
-		if (mode == Copyright_LorriVik_g0.CommentWarningsForLibraryTypesAndMembersFolder)
+		if (mode == AnalysisMode.CommentWarningsForLibraryTypesAndMembersFolder)
 			Walk(code, (line, name, kind, typeParameters, isStatic, isFunctional) => RegisterType(line, name, kind, typeParameters, isStatic, isFunctional, outputFileName, relativeOutputFolder), RegisterSignature, RegisterLocking);
-		else if (mode == Copyright_LorriVik_g0.ConvertExceptionHandlingFolder)
+		else if (mode == AnalysisMode.ConvertExceptionHandlingFolder)
 		{
 			// The single-type imports of the project's types, by simple name: a header keeps the imports
 			// its declarations use (library types are written under their C++ names).
 			var imports = new Dictionary<string, string>();
 			foreach (Match import in Regex.Matches(code, @"^\s*import\s+(?<name>[\w.]+\.(?<simple>\w+))\s*;", RegexOptions.Multiline))
-				if (ElvaLin_g2456._g2420.IsDataType(import.Groups["name"].Value))
+				if (ConversionSymbolTable.Instance.IsDataType(import.Groups["name"].Value))
 					imports[import.Groups["simple"].Value] = import.Groups["name"].Value;
 			// The package imports count while the members are declared, as the main pass records them
 			// (ConvertImport) before it meets the members: a java.util.function type is a std::function.
@@ -58,10 +58,10 @@ public static class Copyright_LorriVik_g1
 			});
 			ImportManager.ClearImports();
 			// With the methods declared, a functional interface finds its single method.
-			foreach (var dataType in ElvaLin_g2456._g2420.AllDataTypes)
+			foreach (var dataType in ConversionSymbolTable.Instance.AllDataTypes)
 				dataType.ResolveContainedMembers();
 		}
-		else if (mode == Copyright_LorriVik_g0.NonExceptionLogicAfterExceptionHandlingFolder)
+		else if (mode == AnalysisMode.NonExceptionLogicAfterExceptionHandlingFolder)
 		{
 			// The anonymous classes the main pass writes as nested classes (not those it writes as
 			// lambdas), with their members and outerInstance, in the order it meets them and with what it
@@ -88,7 +88,7 @@ public static class Copyright_LorriVik_g1
 		bool isLockObject = target.Success && target.Groups["name"].Value != Keywords.ThisKeyword;
 		if (isLockObject && !JavaConversion.IsClassGenericParameter(target.Groups["name"].Value))
 			JavaConversion.AddClassGenericParameter(target.Groups["name"].Value);
-		ElvaLin_g2456._g2420.CurrentDataType?.GetStatementInformation(text, isLockObject);
+		ConversionSymbolTable.Instance.CurrentDataType?.GetStatementInformation(text, isLockObject);
 	}
 
 	/// <summary>
@@ -98,7 +98,7 @@ public static class Copyright_LorriVik_g1
 	{
 		foreach (var import in imports)
 			line = StringHelper.ReplaceWord(line, import.Key, import.Value);
-		ElvaLin_g2456._g2420._g2467(line, imports, fileName);
+		ConversionSymbolTable.Instance.RecordImportsUsed(line, imports, fileName);
 	}
 
 	/// <summary>
@@ -188,8 +188,8 @@ public static class Copyright_LorriVik_g1
 		string outerPath = EnclosingTypes.Instance.OuterClassPath;
 		// The last argument asks for the type's single method, which makes an interface a functional
 		// one.
-		ElvaLin_g2456._g2420.AddDataType(name, new MiscellaneousStatements(qualifiedName, qualifiedName, kind, typeParameters, isStatic, isFunctional));
-		ElvaLin_g2456._g2420._g2469(line, name, qualifiedName, typeParameters.Count);
+		ConversionSymbolTable.Instance.AddDataType(name, new MiscellaneousStatements(qualifiedName, qualifiedName, kind, typeParameters, isStatic, isFunctional));
+		ConversionSymbolTable.Instance.AddTypeEntry(line, name, qualifiedName, typeParameters.Count);
 		if (outputFileName.Length > 0)
 			TypeMaps.All.Add(new TypeHeaderInfo(name, System.IO.Path.GetFileNameWithoutExtension(outputFileName) + Options.CPlusOptions.HeaderFileExtension, relativeOutputFolder, packageName, outerPath, outerPath.Length > 0, typeParameters.Count > 0 ? typeParameters : null));
 		if (outerPath.Length > 0)
@@ -205,7 +205,7 @@ public static class Copyright_LorriVik_g1
 	private static void RegisterSignature(List<string> lines, int index, TypeKind kind)
 	{
 		if (GetMemberLine(lines, index, out string line, out _) == StatementCategory.StandardMethodHeader)
-			ElvaLin_g2456._g2420._g2470(line, EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
+			ConversionSymbolTable.Instance.AddMethodSignature(line, EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
 	}
 
 	/// <summary>
@@ -220,7 +220,7 @@ public static class Copyright_LorriVik_g1
 		ConversionSettings.CurrentStatement = lines[index];
 		string className = EnclosingTypes.Instance.CurrentClassName();
 		if (kind == TypeKind.EnumType && IsEnumValueLine(lines, index))
-			ElvaLin_g2456._g2420.ElvaLin_g2461(IdentifierHelper.GetIdentifierForwards(line, 0), className, EnclosingTypes.Instance.QualifiedClassName);
+			ConversionSymbolTable.Instance.AddEnumValue(IdentifierHelper.GetIdentifierForwards(line, 0), className, EnclosingTypes.Instance.QualifiedClassName);
 		else if (lineType == StatementCategory.FieldDeclaration)
 		{
 			JavaToCPlusLogic.ConvertMainlyMethodBodyMisc.HardCodedSolutions.ConvertFunctionalInterfaces(ref line, new IncludeTracker());
@@ -229,10 +229,10 @@ public static class Copyright_LorriVik_g1
 		else if (lineType == StatementCategory.StandardMethodHeader)
 		{
 			MethodHelper.ParseParameters(line, out List<string> typeParameters, out _);
-			ElvaLin_g2456._g2420.AddMethod(line, className, false, false, isOverride, false, typeParameters != null);
+			ConversionSymbolTable.Instance.AddMethod(line, className, false, false, isOverride, false, typeParameters != null);
 		}
 		else if (lineType == StatementCategory.ConstructorMethodHeader)
-			ElvaLin_g2456._g2420._g2465(line, className, StringHelper.IndexOfWord(line, Keywords.Private, 0, true) > -1);
+			ConversionSymbolTable.Instance.AddConstructor(line, className, StringHelper.IndexOfWord(line, Keywords.Private, 0, true) > -1);
 		ConversionSettings.CurrentStatement = "";
 	}
 

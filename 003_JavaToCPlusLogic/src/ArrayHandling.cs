@@ -71,7 +71,7 @@ internal static class ArrayHandling
         }
         else
         {
-            // In local mode only the _g296 keyword is stripped, and it sets isFinal. Any other
+            // In local mode only the const keyword is stripped, and it sets isFinal. Any other
             // first word ends the loop and is left for the type parser.
             string word;
             while ((position = StringHelper.IndexOfCode(line, ' ')) > -1)
@@ -251,7 +251,7 @@ internal static class ArrayHandling
             bool convertedToPointer = false;
             bool usesSharedPtr = false;
             string inferredType, inferredGenerics, inferredBrackets;
-            // With auto, type, generics and brackets come from the first initializer when _g1649
+            // With auto, type, generics and brackets come from the first initializer when TryGetExpressionType
             // can infer them. The registration at the end then records a concrete type instead of
             // "var".
             if (useAuto && TypeLookup.TryGetExpressionType(initializers[0], out inferredType, out inferredGenerics, out inferredBrackets))
@@ -272,7 +272,7 @@ internal static class ArrayHandling
                     brackets = arrayBrackets;
 
                 // A nullptr initializer is dropped for non-String types that start with "std::",
-                // or for arrays when _g804 is set.
+                // or for arrays when UseVectorsForArrays is set.
                 if (initializers[index].Length > 0 && initializers[index] == "nullptr" && TypeLookup.GetPrimitiveType(rawType) != PrimitiveType.String)
                     if (StringExtensions.StartsWithOrdinal(typeName, "std::") || (arrayBrackets.Length > 0 && Options.CPlusOptions.UseVectorsForArrays))
                         initializers[index] = "";
@@ -427,7 +427,7 @@ internal static class ArrayHandling
                 if (index < names.Count - 1 && !separateStatements)
                     line = line + ",";
 
-                ElvaLin_g2456._g2420._g2462(names[index], typeName, currentMethod.OpenBlocks.Count, isConst, declaredGenerics, brackets, convertedToPointer, rawType, false, false, false, false, false);
+                ConversionSymbolTable.Instance.AddVariable(names[index], typeName, currentMethod.OpenBlocks.Count, isConst, declaredGenerics, brackets, convertedToPointer, rawType, false, false, false, false, false);
             }
 
             // Restores the terminating ';' only when the input line had one.
@@ -447,8 +447,8 @@ internal static class ArrayHandling
             ConversionNotes.Add(ConversionIssue.NoEquivalentToVolatileVariables);
         }
 
-        // Normalises modifier order so the access-style keywords always come before _g306 and
-        // _g168. The adjacency replacements further down depend on this order.
+        // Normalises modifier order so the access-style keywords always come before final and
+        // static. The adjacency replacements further down depend on this order.
         line = StringHelper.ReplaceWord(line, Keywords.Final + " " + Keywords.Public, Keywords.Public + " " + Keywords.Final);
         line = StringHelper.ReplaceWord(line, Keywords.Final + " " + Keywords.Protected, Keywords.Protected + " " + Keywords.Final);
         line = StringHelper.ReplaceWord(line, Keywords.Final + " " + Keywords.Private, Keywords.Private + " " + Keywords.Final);
@@ -462,8 +462,8 @@ internal static class ArrayHandling
         bool isFinal = StringHelper.IndexOfWord(line, Keywords.Final, 0) > -1;
         // Any '=' on the line counts as a value, so this is decided before parsing.
         bool staticFinalWithValue = isStatic & isFinal && line.IndexOf('=') > -1;
-        // Puts _g168 in front of _g306 so the later replacements of the exact sequence "_g168
-        // _g306 " can match. Without this, constexpr or const would never be substituted.
+        // Puts static in front of final so the later replacements of the exact sequence "static
+        // final " can match. Without this, constexpr or const would never be substituted.
         if (isStatic & isFinal)
             line = StringHelper.ReplaceWord(line, Keywords.Final + " " + Keywords.Static, Keywords.Static + " " + Keywords.Final);
 
@@ -543,8 +543,8 @@ internal static class ArrayHandling
 
                     if (modifiers.Length > 0)
                     {
-                        // Later separate statements repeat the modifiers without the _g326 and
-                        // _g324 tokens.
+                        // Later separate statements repeat the modifiers without the public and
+                        // private tokens.
                         if (separateStatements && index > 0)
                         {
                             string repeatedModifiers = modifiers;
@@ -690,7 +690,7 @@ internal static class ArrayHandling
                         string defaultValue = JavaConversion.GetDefaultValue(typeName, generics, false);
                         if (defaultValue.Length > 0)
                         {
-                            MiscellaneousStatements currentClass = ElvaLin_g2456._g2420.CurrentDataType;
+                            MiscellaneousStatements currentClass = ConversionSymbolTable.Instance.CurrentDataType;
                             if (currentClass != null)
                                 currentClass.AddFieldDeclaration(names[index], names[index] + " = " + defaultValue + ";", isReadOnlyField, rawType, declaredGenerics, arrayBrackets);
                         }
@@ -713,12 +713,12 @@ internal static class ArrayHandling
                     {
                         // For instance fields of a named owner, the initializer is left off this
                         // line. While the field is being declared, it is recorded on the current
-                        // class through _g2507 instead.
+                        // class through AddFieldDeclaration instead.
                         if (index == names.Count - 1)
                             line = line + ";";
                         if (declaringField)
                         {
-                            MiscellaneousStatements currentClass = ElvaLin_g2456._g2420.CurrentDataType;
+                            MiscellaneousStatements currentClass = ConversionSymbolTable.Instance.CurrentDataType;
                             if (currentClass != null)
                                 currentClass.AddFieldDeclaration(names[index], names[index] + " = " + initializers[index] + ";", isReadOnlyField, rawType, declaredGenerics, arrayBrackets);
                         }
@@ -747,10 +747,10 @@ internal static class ArrayHandling
                 if (declaringField)
                 {
                     bool hasAccessModifier = StringHelper.IndexOfWord(line, Keywords.Private + " ", 0) > -1;
-                    ElvaLin_g2456._g2420._g2463(names[index], hasAccessModifier, ownerName, typeName, isConstexpr, isStatic, isReadOnlyField, declaredGenerics, brackets, convertedToPointer, rawType);
+                    ConversionSymbolTable.Instance.AddField(names[index], hasAccessModifier, ownerName, typeName, isConstexpr, isStatic, isReadOnlyField, declaredGenerics, brackets, convertedToPointer, rawType);
                     if (isStatic)
                     {
-                        MiscellaneousStatements currentClass = ElvaLin_g2456._g2420.CurrentDataType;
+                        MiscellaneousStatements currentClass = ConversionSymbolTable.Instance.CurrentDataType;
                         if (currentClass != null)
                             currentClass.AddImplementedSpecifier(names[index], (brackets.Length > 0), CodeOrigin.UserCode, hasAccessModifier);
                     }
@@ -759,8 +759,8 @@ internal static class ArrayHandling
                 {
                     string knownType;
                     NameConflictKind knownKind;
-                    if (ElvaLin_g2456._g2420.TryGetFieldAlias(names[index], out knownType, out knownKind) && knownKind != NameConflictKind.None)
-                        ElvaLin_g2456._g2420._g2483(names[index], knownKind);
+                    if (ConversionSymbolTable.Instance.TryGetFieldAlias(names[index], out knownType, out knownKind) && knownKind != NameConflictKind.None)
+                        ConversionSymbolTable.Instance.ReportNameConflict(names[index], knownKind);
                 }
             }
 

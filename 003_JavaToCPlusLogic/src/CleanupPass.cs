@@ -326,7 +326,7 @@ public static class CleanupPass
                             // A split takes precedence over joining.
                             if (indexOfStatementSemicolonToRemove > -1)
                             {
-                                Copyright_LorriVik_g851._g853(ref line, indexOfStatementSemicolonToRemove, lines, i, ref ignoreLines, ref comment, bracketsStack);
+                                StatementHelpers.SplitLineAfter(ref line, indexOfStatementSemicolonToRemove, lines, i, ref ignoreLines, ref comment, bracketsStack);
                             }
                             else if (lines.Count > (i + 1) && nextLine.Length > 0)
                             {
@@ -409,7 +409,7 @@ public static class CleanupPass
                                 }
                                 #endregion
 
-                                Copyright_LorriVik_g851.MoveArrayBracketsToType(ref line, lines, ref startIndex);
+                                StatementHelpers.MoveArrayBracketsToType(ref line, lines, ref startIndex);
 
                                 // The spacing rules run in this order on purpose. a==true becomes
                                 // a == true. a ==true first becomes a  == true with two spaces,
@@ -521,7 +521,7 @@ public static class CleanupPass
                                 {
                                     if (AppCore.CancellationRequested) { return ""; }
 
-                                    if (!IdentifierHelper.IsPrecededByScopeResolution(line, classIndex) || Copyright_LorriVik_g1241.Copyright_LorriVik_g1251(line, classIndex) == "java.lang")
+                                    if (!IdentifierHelper.IsPrecededByScopeResolution(line, classIndex) || ReferenceFinder.GetReferenceQualifier(line, classIndex) == "java.lang")
                                     {
                                         int startResult = classIndex + "Class".Length;
                                         if (StringHelper.NextNonSpaceChar(line, startResult) == '<')

@@ -22,7 +22,7 @@ public static class CustomReplacements
             if (rule._active && rule._find.Length > 0 && !rule.PostConversion && StringExtensions.IndexOfOrdinal(rule._find, "\\n") == -1 && rule._find.IndexOf('\n') == -1)
             {
                 string replacement = Unescape(rule._replace);
-                // Where the _g1558 check holds for the line, only rules with _matchInComments set
+                // Where the StartsWithAt check holds for the line, only rules with _matchInComments set
                 // are applied.
                 if (!StringHelper.StartsWithAt(line, 0, CommentHelper.CurrentCommentStart, true, true) || rule._matchInComments)
                 {

@@ -61,7 +61,7 @@ public static class FolderConverter
     {
         if (AppState.IsSlowOperation)
         {
-            Console.WriteLine(Copyright_LorriVik_g2603.Copyright_LorriVik_g2604);
+            Console.WriteLine(FolderConversionMessages.ConversionAlreadyRunning);
             return false;
         }
 
@@ -92,7 +92,7 @@ public static class FolderConverter
         await conversionLogic.ConvertFilesAsync();
         if (AppCore.CancellationRequested)
         {
-            Console.WriteLine(Copyright_LorriVik_g2603.Copyright_LorriVik_g2605);
+            Console.WriteLine(FolderConversionMessages.ConversionCancelled);
             return false;
         }
 
@@ -103,7 +103,7 @@ public static class FolderConverter
             FileUtility.CopyNonCodeFiles(sourceFolder, targetFolder, filePaths);
 
         if (!suppressCompletionMessage)
-            Console.WriteLine(Copyright_LorriVik_g2603.Copyright_LorriVik_g2606(startTime, conversionLogic.NUMBER_OF_LINES_PROCESSED));
+            Console.WriteLine(FolderConversionMessages.ConversionComplete(startTime, conversionLogic.NUMBER_OF_LINES_PROCESSED));
         return conversionLogic.NUMBER_OF_LINES_PROCESSED > 0;
     }
 
@@ -375,7 +375,7 @@ public sealed class FolderConversionLogic
 
                 AppState.FileBeingConverted = workingFile.InternalFilePath;
 
-                Copyright_LorriVik_g1.Copyright_LorriVik_g2(workingFile.WorkingCode, Copyright_LorriVik_g0.CommentWarningsForLibraryTypesAndMembersFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
+                AnalysisPass.RunMode(workingFile.WorkingCode, AnalysisMode.CommentWarningsForLibraryTypesAndMembersFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
             }
 
             foreach (var workingFile in FILES_TO_BE_PROCESSED)
@@ -387,7 +387,7 @@ public sealed class FolderConversionLogic
 
                 AppState.FileBeingConverted = workingFile.InternalFilePath;
 
-                Copyright_LorriVik_g1.Copyright_LorriVik_g2(workingFile.WorkingCode, Copyright_LorriVik_g0.ConvertExceptionHandlingFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
+                AnalysisPass.RunMode(workingFile.WorkingCode, AnalysisMode.ConvertExceptionHandlingFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
             }
 
             foreach (var workingFile in FILES_TO_BE_PROCESSED)
@@ -399,7 +399,7 @@ public sealed class FolderConversionLogic
 
                 AppState.FileBeingConverted = workingFile.InternalFilePath;
 
-                Copyright_LorriVik_g1.Copyright_LorriVik_g2(workingFile.WorkingCode, Copyright_LorriVik_g0.NonExceptionLogicAfterExceptionHandlingFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
+                AnalysisPass.RunMode(workingFile.WorkingCode, AnalysisMode.NonExceptionLogicAfterExceptionHandlingFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
             }
 
             foreach (var workingFile in FILES_TO_BE_PROCESSED)
@@ -411,7 +411,7 @@ public sealed class FolderConversionLogic
 
                 AppState.FileBeingConverted = workingFile.InternalFilePath;
 
-                Copyright_LorriVik_g1.Copyright_LorriVik_g2(workingFile.WorkingCode, Copyright_LorriVik_g0.ConvertIterationStatementsFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
+                AnalysisPass.RunMode(workingFile.WorkingCode, AnalysisMode.ConvertIterationStatementsFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
             }
 
             foreach (var workingFile in FILES_TO_BE_PROCESSED)
@@ -423,7 +423,7 @@ public sealed class FolderConversionLogic
 
                 AppState.FileBeingConverted = workingFile.InternalFilePath;
 
-                Copyright_LorriVik_g1.Copyright_LorriVik_g2(workingFile.WorkingCode, Copyright_LorriVik_g0.ConvertSelectionStatementsFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
+                AnalysisPass.RunMode(workingFile.WorkingCode, AnalysisMode.ConvertSelectionStatementsFolder, false, workingFile.OutputFileName, workingFile.RelativeOutputFolder);
             }
 
             foreach (var workingFile in FILES_TO_BE_PROCESSED)

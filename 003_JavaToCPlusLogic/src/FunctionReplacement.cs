@@ -199,7 +199,7 @@ internal static class FunctionReplacement
 				{
 					// This returns false as soon as the name fails this check. Any replacements
 					// already made earlier in this call stay in the line.
-					if (functionName.IndexOf('.') == -1 && (!LanguageSettings.IsCpp || functionName.IndexOf(':') <= -1) && ElvaLin_g2456._g2420.IsMethod(functionName))
+					if (functionName.IndexOf('.') == -1 && (!LanguageSettings.IsCpp || functionName.IndexOf(':') <= -1) && ConversionSymbolTable.Instance.IsMethod(functionName))
 						return false;
 
 					line = StringExtensions.ReplaceAt(line, searchBeginPos, functionName.Length, replacement);
@@ -444,7 +444,7 @@ internal static class FunctionReplacement
 					return;
 
 				int nextPos = searchBeginPos + functionName.Length;
-				// The call is rewritten only when _g1597 gives '(' at the position right after the
+				// The call is rewritten only when NextNonSpaceChar gives '(' at the position right after the
 				// name.
 				if (nextPos < line.Length && StringHelper.NextNonSpaceChar(line, nextPos) == '(')
 				{

@@ -38,19 +38,19 @@ internal static class ImportManager
     /// <summary>
     /// Entries are applied by ApplyToLine and ApplyToText in the order they were registered.
     /// </summary>
-    private static readonly List<Copyright_LorriVik_g361> usingInformationList = new List<Copyright_LorriVik_g361>();
+    private static readonly List<ImportedType> usingInformationList = new List<ImportedType>();
     internal static void ApplyToLine(ref string line, bool flag)
     {
         for (int index = 0; index < usingInformationList.Count; index++)
         {
-            usingInformationList[index]._g368(ref line, flag);
+            usingInformationList[index].QualifyMemberNames(ref line, flag);
         }
     }
     internal static void ApplyToText(ref string text)
     {
         for (int index = 0; index < usingInformationList.Count; index++)
         {
-            usingInformationList[index]._g369(ref text);
+            usingInformationList[index].AddMissingIncludes(ref text);
         }
     }
     /// <summary>
@@ -60,7 +60,7 @@ internal static class ImportManager
     private static List<string>? GetAssemblyReferences(string packageName, int genericArgCount, string typeName)
     {
         string fullName = (packageName.Length > 0 ? packageName + "." : "") + typeName;
-        MiscellaneousStatements typeInfo = ElvaLin_g2456._g2420.FindDataTypeExact(fullName);
+        MiscellaneousStatements typeInfo = ConversionSymbolTable.Instance.FindDataTypeExact(fullName);
         if (typeInfo != null && typeInfo.TryGetVariableNames(out List<string> assemblyFiles))
         {
             return assemblyFiles;
@@ -92,7 +92,7 @@ internal static class ImportManager
                     int genericArgCount = genericArgs.Length > 0 ? TypeArgumentLogic.CountArguments(genericArgs) : 0;
                     string fullName = (candidatePackage.Length > 0 ? candidatePackage + "." : "") + simpleName;
                     List<NestedTypeReference>? typeMembers;
-                    MiscellaneousStatements typeInfo = ElvaLin_g2456._g2420.FindDataTypeExact(fullName, genericArgCount);
+                    MiscellaneousStatements typeInfo = ConversionSymbolTable.Instance.FindDataTypeExact(fullName, genericArgCount);
                     if (typeInfo != null)
                     {
                         typeMembers = typeInfo.AccessSpecifiers;
@@ -101,10 +101,10 @@ internal static class ImportManager
                     {
                         typeMembers = null;
                     }
-                    var usingInformation = new Copyright_LorriVik_g361(simpleName, genericArgs, typeMembers, GetAssemblyReferences(candidatePackage, genericArgCount, simpleName), candidatePackage);
+                    var usingInformation = new ImportedType(simpleName, genericArgs, typeMembers, GetAssemblyReferences(candidatePackage, genericArgCount, simpleName), candidatePackage);
                     // Only entries with either flag set are kept for later rewriting. The type
                     // still counts as known when neither flag is set.
-                    if (usingInformation.Copyright_LorriVik_g366 || usingInformation._g367)
+                    if (usingInformation.HasMemberNames || usingInformation.HasReferencedFiles)
                     {
                         usingInformationList.Add(usingInformation);
                     }
@@ -117,7 +117,7 @@ internal static class ImportManager
         if (!packageFound && !StringExtensions.StartsWithOrdinal(typeName, "System"))
         {
             int genericArgCount = genericArgs.Length > 0 ? TypeArgumentLogic.CountArguments(genericArgs) : 0;
-            bool nameFound = ElvaLin_g2456._g2420.IsDataType(typeName, genericArgCount, out MiscellaneousStatements typeInfo);
+            bool nameFound = ConversionSymbolTable.Instance.IsDataType(typeName, genericArgCount, out MiscellaneousStatements typeInfo);
             // A non-generic name can also pass the second check when the lookup failed, leaving
             // typeInfo null.
             if (nameFound || (genericArgCount == 0 && TypeLookup.IsBuiltInType(typeName)))
@@ -131,8 +131,8 @@ internal static class ImportManager
                 {
                     typeMembers = null;
                 }
-                var usingInformation = new Copyright_LorriVik_g361(typeName, genericArgs, typeMembers, GetAssemblyReferences("", genericArgCount, typeName), "");
-                if (usingInformation.Copyright_LorriVik_g366 || usingInformation._g367)
+                var usingInformation = new ImportedType(typeName, genericArgs, typeMembers, GetAssemblyReferences("", genericArgCount, typeName), "");
+                if (usingInformation.HasMemberNames || usingInformation.HasReferencedFiles)
                 {
                     usingInformationList.Add(usingInformation);
                 }

@@ -19,7 +19,7 @@ public static void ConvertIteratorWhileLoop(ref string line, System.Collections.
       return;
 
     //determine if iterator type
-    var typeInfo = ElvaLin_g2456._g2420.FindVariable(iteratorName);
+    var typeInfo = ConversionSymbolTable.Instance.FindVariable(iteratorName);
 
     if (typeInfo == null || !typeInfo.Type.IsIterator)
       return;
@@ -95,7 +95,7 @@ public static void ConvertIteratorWhileLoop(ref string line, System.Collections.
         return;
 
       //determine if iterator type
-      var typeInfo = ElvaLin_g2456._g2420.FindVariable(iteratorName);
+      var typeInfo = ConversionSymbolTable.Instance.FindVariable(iteratorName);
 
       if (typeInfo == null || !typeInfo.Type.IsIterator)
         return;

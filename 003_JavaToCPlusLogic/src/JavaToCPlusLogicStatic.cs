@@ -142,7 +142,7 @@ internal static class JavaToCPlusTypes
 				{
 					return true;
 				}
-				if (ElvaLin_g2456._g2420.IsEnumType(typeName))
+				if (ConversionSymbolTable.Instance.IsEnumType(typeName))
 				{
 					return true;
 				}
@@ -243,7 +243,7 @@ internal static class JavaToCPlusTypes
 			return convertedType;
 		}
 
-		if (typeName.IndexOf('.') == -1 && ElvaLin_g2456._g2420.IsMethod(typeName))
+		if (typeName.IndexOf('.') == -1 && ConversionSymbolTable.Instance.IsMethod(typeName))
 		{
 			bool caseDiffers;
 			string fullName = JavaConversion.ResolveOuterType(typeName, out caseDiffers);
@@ -369,7 +369,7 @@ internal sealed class BlockState
 			// switch into if-else. A string type marks a string switch directly.
 			if (TypeLookup.TryGetExpressionType(_switchExpression, out typeName, out scope, out methodName, false, false))
 			{
-				if (ElvaLin_g2456._g2420.IsEnumType(typeName))
+				if (ConversionSymbolTable.Instance.IsEnumType(typeName))
 				{
 					_enumTypeName = typeName;
 				}

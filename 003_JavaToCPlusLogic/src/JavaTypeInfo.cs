@@ -45,8 +45,8 @@ public static class JavaTypeInfo
 						argumentCount = 0;
 					else
 						argumentCount = StringHelper.SplitTopLevel(typeDetails.NewArguments, ',', false).Count;
-					// When _g1279 is set, the extra entry is an instance method on the same
-					// declaring type. Otherwise it is static on _g1282, and that constructor
+					// When NewIsInstance is set, the extra entry is an instance method on the same
+					// declaring type. Otherwise it is static on NewQualifier, and that constructor
 					// repeats this lookup for the new entry.
 					if (typeDetails.NewIsInstance)
 						JavaTypeInfo.knownMethods.Add(new JavaTypeInfo.KnownMethodReturnType(typeDetails.NewName + "DorbevoNameManglePostfix", this.declaringType, false, argumentCount, this.returnType));
@@ -64,14 +64,14 @@ public static class JavaTypeInfo
 			int position=-1;
 			while ((position = StringHelper.IndexOfCode(code, methodSignature.FullFind, position + 1, true)) > -1)
 			{
-				// Stops at once when _g43 is set, leaving any rewrites already made in code.
+				// Stops at once when CancellationRequested is set, leaving any rewrites already made in code.
 				if (AppCore.CancellationRequested)
 					return;
 				string match;
 				int start;
 				int end;
 				string extra;
-				if (Copyright_LorriVik_g1241._g1253(code, methodSignature.FullFind, position, VariableScope.Global, declaringType, 0, null, out match, out start, out end, out extra, false, scope, methodSignature, option, CodeOrigin.UserCode, null, false, false, false, false))
+				if (ReferenceFinder.IsMethodReference(code, methodSignature.FullFind, position, VariableScope.Global, declaringType, 0, null, out match, out start, out end, out extra, false, scope, methodSignature, option, CodeOrigin.UserCode, null, false, false, false, false))
 					Copyright_LorriVik.Type.ConvertUsage(typeReplacement, ref code, ref start, ref end);
 			}
 		}
@@ -180,7 +180,7 @@ public static class JavaTypeInfo
 		parameters = "";
 		if (LanguageSettings.TargetIsCPlusPlus)
 		{
-			// With _g57 set, std::function counts as functional without naming a method. Other
+			// With TargetIsCPlusPlus set, std::function counts as functional without naming a method. Other
 			// names still go through the shared cases below.
 			if (typeName == "std::function")
 				return true;
@@ -214,7 +214,7 @@ public static class JavaTypeInfo
 				return true;
 			default:
 				// Any other type is looked up through FindDataType. An unknown type gives false.
-				MiscellaneousStatements interfaceInfo = ElvaLin_g2456._g2420.FindDataType(typeName);
+				MiscellaneousStatements interfaceInfo = ConversionSymbolTable.Instance.FindDataType(typeName);
 				if (!(interfaceInfo is null))
 					return interfaceInfo.TryGetDefaultConstructor(out methodName, out returnType, out parameters);
 				break;

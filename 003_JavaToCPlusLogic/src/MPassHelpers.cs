@@ -14,17 +14,17 @@ internal sealed class TaggedCodeAnalyser
 	/// <summary>
 	/// Applies the pass's renames (old name to new name) to the line.
 	/// </summary>
-	public void ReplaceIdentifiers(ref string line, IReadOnlyDictionary<string, string> renames) => ElvaLin_g2456._g2420.ApplyTypeRenames(ref line, renames);
+	public void ReplaceIdentifiers(ref string line, IReadOnlyDictionary<string, string> renames) => ConversionSymbolTable.Instance.ApplyTypeRenames(ref line, renames);
 
-	public bool IsVariableName(string name) => ElvaLin_g2456._g2420.IsVariable(name);
+	public bool IsVariableName(string name) => ConversionSymbolTable.Instance.IsVariable(name);
 
 	/// <summary>
 	/// The declared variable of that name, or null if there is none.
 	/// </summary>
 	public CodeTag? FindTag(string name)
 	{
-		var variable = ElvaLin_g2456._g2420.FindVariable(name);
-		if (variable == null || !ElvaLin_g2456._g2420.TryGetVariableType(name, out string typeName, out string typeArguments, out string arrayRanks))
+		var variable = ConversionSymbolTable.Instance.FindVariable(name);
+		if (variable == null || !ConversionSymbolTable.Instance.TryGetVariableType(name, out string typeName, out string typeArguments, out string arrayRanks))
 			return null;
 		if (typeArguments.Length > 0 && typeArguments[0] != '<')
 			typeArguments = "<" + typeArguments + ">";

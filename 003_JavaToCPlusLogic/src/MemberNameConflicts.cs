@@ -26,7 +26,7 @@ static class MemberNameConflicts
         if (nmspace.Length == 0 && name.TrimStart('@') == clsFullName.TrimStart('@')) { return true; }
 
         // Each outer enclosing name is tested with the same two rules, and the first match wins.
-        if (ElvaLin_g2456._g2420.CurrentDataType is MiscellaneousStatements outerEncType && outerEncType.TryGetVariableNames(out var outerEncFullNamesList))
+        if (ConversionSymbolTable.Instance.CurrentDataType is MiscellaneousStatements outerEncType && outerEncType.TryGetVariableNames(out var outerEncFullNamesList))
         {
             foreach (string outerEncFullName in outerEncFullNamesList)
             {
@@ -55,13 +55,13 @@ static class MemberNameConflicts
         // searched.
         if (EnclosingTypes.Instance.ScopeParentName.Length > 0)
         {
-            if (ElvaLin_g2456._g2420.FindDataType(EnclosingTypes.Instance.ScopeParentName) is MiscellaneousStatements enclosingOrThisType)
+            if (ConversionSymbolTable.Instance.FindDataType(EnclosingTypes.Instance.ScopeParentName) is MiscellaneousStatements enclosingOrThisType)
             {
-                if (ElvaLin_g2456._g2420.GetMethods(enclosingOrThisType.TypeName) is IReadOnlyList<ClassesInterfacesAnd_Enums> list)
+                if (ConversionSymbolTable.Instance.GetMethods(enclosingOrThisType.TypeName) is IReadOnlyList<ClassesInterfacesAnd_Enums> list)
                 {
                     foreach (var methodInfo in list)
                     {
-                        if (methodInfo.Signature.FullFind == methodName && ElvaLin_g2456._g2420.ParametersMatch(parameters, methodInfo.Parameters))
+                        if (methodInfo.Signature.FullFind == methodName && ConversionSymbolTable.Instance.ParametersMatch(parameters, methodInfo.Parameters))
                         {
                             return true;
                         }
@@ -72,15 +72,15 @@ static class MemberNameConflicts
 
         // Filled by CollectBaseTypesExact; the set means each interface is searched at most once.
         HashSet<TypeReference> prevInterfaceFullNames = new();
-        ElvaLin_g2456._g2420.CollectBaseTypesExact(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount, prevInterfaceFullNames);
+        ConversionSymbolTable.Instance.CollectBaseTypesExact(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount, prevInterfaceFullNames);
 
         foreach (var interfaceFullName in prevInterfaceFullNames)
         {
-            if (ElvaLin_g2456._g2420.GetInterfaceMethodSignatures(interfaceFullName.Name) is IReadOnlyList<ClassesInterfacesAnd_Enums> list)
+            if (ConversionSymbolTable.Instance.GetInterfaceMethodSignatures(interfaceFullName.Name) is IReadOnlyList<ClassesInterfacesAnd_Enums> list)
             {
                 foreach (var methodInfo in list)
                 {
-                    if (methodInfo.Signature.FullFind == methodName && ElvaLin_g2456._g2420.ParametersMatch(parameters, methodInfo.Parameters))
+                    if (methodInfo.Signature.FullFind == methodName && ConversionSymbolTable.Instance.ParametersMatch(parameters, methodInfo.Parameters))
                     {
                         return true;
                     }
@@ -102,19 +102,19 @@ static class MemberNameConflicts
 
         if (newName.Length > 0)
         {
-            if (ElvaLin_g2456._g2420.IsLocalVariableWithoutAlias(newName))
+            if (ConversionSymbolTable.Instance.IsLocalVariableWithoutAlias(newName))
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420.IsAliasOfOtherLocalVariable(memberName, newName))
+            else if (ConversionSymbolTable.Instance.IsAliasOfOtherLocalVariable(memberName, newName))
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420.IsFieldWithoutAlias(newName))
+            else if (ConversionSymbolTable.Instance.IsFieldWithoutAlias(newName))
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420.IsFieldAlias(newName))
+            else if (ConversionSymbolTable.Instance.IsFieldAlias(newName))
             {
                 hasConflict = true;
             }
@@ -143,9 +143,9 @@ static class MemberNameConflicts
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420.IsMethodWithoutAlias(newName, out ClassesInterfacesAnd_Enums method))
+            else if (ConversionSymbolTable.Instance.IsMethodWithoutAlias(newName, out ClassesInterfacesAnd_Enums method))
             {
-                if (ElvaLin_g2456._g2420.ParametersMatch(parameters, method.Parameters))
+                if (ConversionSymbolTable.Instance.ParametersMatch(parameters, method.Parameters))
                 {
                     // A static rename always conflicts. An override, virtual or abstract rename
                     // marks the other method instead, unless that method has any of its three
@@ -167,7 +167,7 @@ static class MemberNameConflicts
                     }
                 }
             }
-            else if (ElvaLin_g2456._g2420.IsFieldWithoutAlias(newName, out Local_ field))
+            else if (ConversionSymbolTable.Instance.IsFieldWithoutAlias(newName, out Local_ field))
             {
                 if (isStatic)
                 {
@@ -182,7 +182,7 @@ static class MemberNameConflicts
                     hasConflict = true;
                 }
             }
-            else if (ElvaLin_g2456._g2420.IsFieldAlias(newName, out field))
+            else if (ConversionSymbolTable.Instance.IsFieldAlias(newName, out field))
             {
                 // A static rename conflicts with this field unless the field's IsPublic is set; every
                 // other case marks the field instead.
@@ -195,7 +195,7 @@ static class MemberNameConflicts
                     field.ClearReplacement();
                 }
             }
-            else if (ElvaLin_g2456._g2420.IsMethodAlias(newName, out method) && memberName != method.Signature.FullFind && ElvaLin_g2456._g2420.ParametersMatch(parameters, method.Parameters))
+            else if (ConversionSymbolTable.Instance.IsMethodAlias(newName, out method) && memberName != method.Signature.FullFind && ConversionSymbolTable.Instance.ParametersMatch(parameters, method.Parameters))
             {
                 if (isStatic)
                 {
@@ -222,15 +222,15 @@ static class MemberNameConflicts
             {
                 conflictKind = NameConflictKind.MemberSameNameAsEnclosingType;
             }
-            else if (ElvaLin_g2456._g2420.IsFieldWithoutAlias(memberName, out Local_ field))
+            else if (ConversionSymbolTable.Instance.IsFieldWithoutAlias(memberName, out Local_ field))
             {
                 field.SetReplacement(NameConflictKind.FieldSameNameAsClassMethod, isStatic);
             }
-            else if (ElvaLin_g2456._g2420.IsFieldAlias(memberName, out field))
+            else if (ConversionSymbolTable.Instance.IsFieldAlias(memberName, out field))
             {
                 field.ClearReplacement();
             }
-            else if (ElvaLin_g2456._g2420.IsMethodAlias(memberName, out ClassesInterfacesAnd_Enums method) && ElvaLin_g2456._g2420.ParametersMatch(parameters, method.Parameters))
+            else if (ConversionSymbolTable.Instance.IsMethodAlias(memberName, out ClassesInterfacesAnd_Enums method) && ConversionSymbolTable.Instance.ParametersMatch(parameters, method.Parameters))
             {
                 if (method.IsPublic)
                 {
@@ -266,15 +266,15 @@ static class MemberNameConflicts
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420.IsFieldWithoutAlias(newName))
+            else if (ConversionSymbolTable.Instance.IsFieldWithoutAlias(newName))
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420.IsMethodWithoutAlias(newName))
+            else if (ConversionSymbolTable.Instance.IsMethodWithoutAlias(newName))
             {
                 hasConflict = true;
             }
-            else if (ElvaLin_g2456._g2420.IsFieldAlias(newName, out Local_ field))
+            else if (ConversionSymbolTable.Instance.IsFieldAlias(newName, out Local_ field))
             {
                 // The only tolerated clash with this kind of field is a non-static rename against
                 // a field whose IsPublic is set. All other combinations conflict.
@@ -287,7 +287,7 @@ static class MemberNameConflicts
                     hasConflict = true;
                 }
             }
-            else if (ElvaLin_g2456._g2420.IsMethodAlias(newName))
+            else if (ConversionSymbolTable.Instance.IsMethodAlias(newName))
             {
                 hasConflict = true;
             }
@@ -298,15 +298,15 @@ static class MemberNameConflicts
             {
                 conflictKind = NameConflictKind.MemberSameNameAsEnclosingType;
             }
-            else if (ElvaLin_g2456._g2420.IsMethodWithoutAlias(memberName))
+            else if (ConversionSymbolTable.Instance.IsMethodWithoutAlias(memberName))
             {
                 conflictKind = NameConflictKind.FieldSameNameAsClassMethod;
             }
-            else if (ElvaLin_g2456._g2420.IsFieldAlias(memberName, out Local_ field))
+            else if (ConversionSymbolTable.Instance.IsFieldAlias(memberName, out Local_ field))
             {
                 field.ClearReplacement();
             }
-            else if (ElvaLin_g2456._g2420.IsMethodAlias(memberName, out ClassesInterfacesAnd_Enums method))
+            else if (ConversionSymbolTable.Instance.IsMethodAlias(memberName, out ClassesInterfacesAnd_Enums method))
             {
                 // A method with any of the three flags cannot be marked, so the clash is reported
                 // back through conflictKind.

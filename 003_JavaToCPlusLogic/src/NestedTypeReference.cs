@@ -43,10 +43,10 @@ internal sealed class NestedTypeReference
         {
             if (AppCore.CancellationRequested)
                 return;
-            if (!Copyright_LorriVik_g1241._g1262(text, position, Name, "", skipMatcher, option, context, VariableScope.Global, matcher, null, false, false, false, false))
+            if (!ReferenceFinder.FailsReferenceChecks(text, position, Name, "", skipMatcher, option, context, VariableScope.Global, matcher, null, false, false, false, false))
             {
                 // Stops the whole pass for these names, leaving later occurrences unqualified.
-                if (ElvaLin_g2456._g2420.IsMethod(Name) || ElvaLin_g2456._g2420.IsVariableReference(Name))
+                if (ConversionSymbolTable.Instance.IsMethod(Name) || ConversionSymbolTable.Instance.IsVariableReference(Name))
                     break;
                 text = StringExtensions.ReplaceAt(text, position, Name.Length, prefix + qualifier + "." + Name);
                 position += prefix.Length + qualifier.Length + 1;

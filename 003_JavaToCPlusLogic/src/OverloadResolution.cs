@@ -12,7 +12,7 @@ static class OverloadResolution
 {
     /// <summary>
     /// An empty typeName means the current type's QualifiedClassName is used. Null or empty parameter lists are
-    /// ignored. Only same-named entries whose [g171, _g170] ranges overlap are compared; for
+    /// ignored. Only same-named entries whose [FindLength, ReplacementIndexInSource] ranges overlap are compared; for
     /// example, [1,3] and [2,4] overlap, but [1,2] and [3,4] do not.
     /// </summary>
     public static void MarkMethodParameterChanges(ClassesInterfacesAnd_Enums method, IReadOnlyDictionary<string, List<ClassesInterfacesAnd_Enums>> methodsByType, string typeName = "")
@@ -135,8 +135,8 @@ static class OverloadResolution
             return false;
         }
 
-        // This argument matches every parameter except one that has no _g2375 or _g178 text, has a
-        // known kind, and is Boolean, Char, IntPtr, UIntPtr, Date or a kind accepted by _g2003.
+        // This argument matches every parameter except one that has no TemplateArguments or ArraySuffix text, has a
+        // known kind, and is Boolean, Char, IntPtr, UIntPtr, Date or a kind accepted by IsNumericType.
         if (argument == Keywords.Null)
         {
             if (parameter.TemplateArguments.Length == 0 && parameter.Postfix.Length == 0 && parameter.TypeInfo.Primitive != PrimitiveType.None)
@@ -183,7 +183,7 @@ static class OverloadResolution
         }
 
         // The argument and the parameter must agree on whether each extra part is present. IsFinal
-        // lets a parameter with _g178 accept an argument lacking it.
+        // lets a parameter with ArraySuffix accept an argument lacking it.
         if (firstArgNoNamespaces.Length == 0 && parameter.Postfix.Length > 0 && !parameter.IsFinal)
         {
             return false;
@@ -355,9 +355,9 @@ static class OverloadResolution
                 int leftArity = leftNamespace.Length > 0 ? TypeArgumentLogic.CountArguments(leftNamespace) : 0;
                 int firstIdentArity = parameter.TemplateArguments.Length > 0 ? TypeArgumentLogic.CountArguments(parameter.TemplateArguments) : 0;
 
-                if (ElvaLin_g2456._g2420.FindDataType(leftNameNoNamespaces, leftArity) is MiscellaneousStatements leftType)
+                if (ConversionSymbolTable.Instance.FindDataType(leftNameNoNamespaces, leftArity) is MiscellaneousStatements leftType)
                 {
-                    if (ElvaLin_g2456._g2420.FindDataType(parameter.TypeName, firstIdentArity) is MiscellaneousStatements firstIdentType)
+                    if (ConversionSymbolTable.Instance.FindDataType(parameter.TypeName, firstIdentArity) is MiscellaneousStatements firstIdentType)
                     {
                         if (leftType.TypeName == firstIdentType.TypeName)
                         {
@@ -372,7 +372,7 @@ static class OverloadResolution
                             {
                                 return true;
                             }
-                            else if (ElvaLin_g2456._g2420.FindDataType(leftType.BaseType.Name, leftType.BaseType.GenericCount) is MiscellaneousStatements leftBaseType && leftBaseType.ConstructorArguments != null)
+                            else if (ConversionSymbolTable.Instance.FindDataType(leftType.BaseType.Name, leftType.BaseType.GenericCount) is MiscellaneousStatements leftBaseType && leftBaseType.ConstructorArguments != null)
                             {
                                 foreach (var interfaceInfo in leftBaseType.ConstructorArguments)
                                 {
@@ -441,7 +441,7 @@ static class OverloadResolution
     }
 
     /// <summary>
-    /// True when another overload's integral type also receives sourceType through _g2039, which
+    /// True when another overload's integral type also receives sourceType through IsWideningConversion, which
     /// makes the current target a weaker choice.
     /// </summary>
     static bool ContainsIntegralWidening(PrimitiveType sourceType, HashSet<PrimitiveType> types)
@@ -461,8 +461,8 @@ static class OverloadResolution
     }
 
     /// <summary>
-    /// False when sourceType does not reach targetType through _g2039. Otherwise it is false only
-    /// if another integral type in otherTypes also receives sourceType and _g1996 of that type and
+    /// False when sourceType does not reach targetType through IsWideningConversion. Otherwise it is false only
+    /// if another integral type in otherTypes also receives sourceType and GetWiderType of that type and
     /// targetType yields targetType.
     /// </summary>
     static bool IsBestIntegralConversion(PrimitiveType sourceType, PrimitiveType targetType, HashSet<PrimitiveType> otherTypes)
@@ -495,8 +495,8 @@ static class OverloadResolution
     {
         int count = arguments.Count;
 
-        // With _g172 set there is no upper bound on the count. Arguments from position _g170 on
-        // are not checked, so with g171 = 1, _g170 = 2 and 5 arguments, only the first 2 are
+        // With MatchInStringLiterals set there is no upper bound on the count. Arguments from position ReplacementIndexInSource on
+        // are not checked, so with FindLength = 1, ReplacementIndexInSource = 2 and 5 arguments, only the first 2 are
         // compared.
         if (signature.MatchInStringLiterals)
         {

@@ -8,6 +8,6 @@ internal static class SuperClass
     /// </summary>
     public static bool IsTypeOrSubType(string typeName)
     {
-        return ElvaLin_g2456._g2420.IsDataType(typeName);
+        return ConversionSymbolTable.Instance.IsDataType(typeName);
     }
 }

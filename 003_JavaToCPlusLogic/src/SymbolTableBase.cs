@@ -111,9 +111,9 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
-    /// The bucket key comes from typeName through ExpressionHelper.GetSimpleTypeName, and _g1945._g2044 picks one entry
+    /// The bucket key comes from typeName through ExpressionHelper.GetSimpleTypeName, and TypeLookup.SelectDataType picks one entry
     /// from the bucket using the argument count as given. nameSpace reports the chosen type's
-    /// _g478, and it is "" whenever null is returned.
+    /// TypeName, and it is "" whenever null is returned.
     /// </summary>
     public MiscellaneousStatements FindDataType(string typeName, int typeArgumentCount, out string nameSpace)
     {
@@ -141,7 +141,7 @@ abstract class SymbolTableBase
 
     public MiscellaneousStatements FindDataTypeExact(string typeName, int typeArgumentCount)
     {
-        // With -1 the bucket is scanned for a type whose _g478 equals typeName exactly, and the
+        // With -1 the bucket is scanned for a type whose TypeName equals typeName exactly, and the
         // first in registration order wins. Any other count looks up the name-plus-count key
         // directly.
         if (typeArgumentCount == -1) {
@@ -207,7 +207,7 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
-    /// names doubles as the visited set. A resolved interface is walked only when its _g478 was not
+    /// names doubles as the visited set. A resolved interface is walked only when its TypeName was not
     /// already in names, which stops the walk on cycles. Unresolved interfaces add their raw name
     /// and are not walked. names must not be null.
     /// </summary>
@@ -236,7 +236,7 @@ abstract class SymbolTableBase
     /// <summary>
     /// A type is never reported as implementing itself. Depth first, it searches the interface list
     /// (what GetInterfaces returns) and the base reference (what GetBaseType returns). At each
-    /// interface, _g1945._g2048 is tried with its arguments in both orders.
+    /// interface, TypeLookup.NamesMatch is tried with its arguments in both orders.
     /// </summary>
     public bool ImplementsType(string typeName, int typeArgumentCount, string otherTypeName)
     {
@@ -252,7 +252,7 @@ abstract class SymbolTableBase
                     }
                     else if (dataTypeFrom.DeclaredName != typeName) {
                         if (AppCore.CancellationRequested) return false;
-                        // Recursion is skipped when the entry's _g180 equals the type's _g257. It
+                        // Recursion is skipped when the entry's SimpleName equals the type's FullName. It
                         // is also skipped when an interface carries the type's own name.
                         if (dataTypeFrom.SimpleName != dataType.FullName) {
                             if (ImplementsType(dataTypeFrom.Name, dataTypeFrom.GenericCount, otherTypeName))
@@ -370,10 +370,10 @@ abstract class SymbolTableBase
 
     /// <summary>
     /// Lists match when both are null, or when their counts are equal and each pair passes three
-    /// checks in order. First, the _g178 strings must be equal. Second, differing _g2375 strings
+    /// checks in order. First, the ArraySuffix strings must be equal. Second, differing TemplateArguments strings
     /// must both be non-empty, and their comma-split parts must match pairwise through
     /// TypeNamesMatch. Third, differing type names must differ in length, and the shorter must pass
-    /// _g1945._g2048 against the longer. Two empty lists match.
+    /// TypeLookup.NamesMatch against the longer. Two empty lists match.
     /// </summary>
     public bool ParametersMatch(IReadOnlyList<Identifier> parameters1, IReadOnlyList<Identifier> parameters2)
     {
@@ -408,7 +408,7 @@ abstract class SymbolTableBase
                     }
                     if (parameters1[index].TypeName != parameters2[index].TypeName) {
                         // Example: for "Foo" against "a.Foo" the longer is "a.Foo", so
-                        // _g1945._g2048("Foo", "a.Foo") decides. Two different names of the same
+                        // TypeLookup.NamesMatch("Foo", "a.Foo") decides. Two different names of the same
                         // length are rejected.
                         if (parameters1[index].TypeName.Length > parameters2[index].TypeName.Length) {
                             if (!TypeLookup.NamesMatch(parameters2[index].TypeName, parameters1[index].TypeName)) {
@@ -434,7 +434,7 @@ abstract class SymbolTableBase
     /// <summary>
     /// Splits each name into name, type arguments and array ranks, then compares the parts. Ranks
     /// must be equal. Type arguments are compared part by part through recursion. Differing names
-    /// are checked shorter against longer with _g1945._g2048.
+    /// are checked shorter against longer with TypeLookup.NamesMatch.
     /// </summary>
     private bool TypeNamesMatch(string typeName1, string typeName2)
     {
@@ -640,7 +640,7 @@ abstract class SymbolTableBase
     public bool IsLocalArrayVariable(string name)
     {
         var variable = FindLocalVariable(name);
-        // Type._g178 is what TryGetVariableType reports as arrayRanks. Non-empty means the local
+        // Type.ArraySuffix is what TryGetVariableType reports as arrayRanks. Non-empty means the local
         // has array ranks.
         return variable != null && variable.Type.ArraySuffix.Length > 0;
     }
@@ -1188,7 +1188,7 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
-    /// Lists only methods with _g165 set that are not static and not flagged as FindMethod skips.
+    /// Lists only methods with MatchCase set that are not static and not flagged as FindMethod skips.
     /// Null when none qualify.
     /// </summary>
     public IReadOnlyList<string> GetInstanceMethodNames(string typeName)
@@ -1227,7 +1227,7 @@ abstract class SymbolTableBase
     }
 
     /// <summary>
-    /// False for an indexed access, and otherwise true only for a method with _g165 set.
+    /// False for an indexed access, and otherwise true only for a method with MatchCase set.
     /// </summary>
     public bool IsMethodReference(string expression)
     {
@@ -1411,7 +1411,7 @@ abstract class SymbolTableBase
 
     /// <summary>
     /// Indexing a non-array string yields a character. The target form gets the literal "char", and
-    /// the source form gets what _g1945._g2012 returns for PrimitiveType.Char. Other types are left as they
+    /// the source form gets what TypeLookup.CppTypeName returns for PrimitiveType.Char. Other types are left as they
     /// are. This runs only when the helper lookup has failed.
     /// </summary>
     private void AdjustIndexedStringType(ref string typeName, string arrayRanks, string expression, bool isIndexerAccess, bool targetType = false)
@@ -1532,7 +1532,7 @@ abstract class SymbolTableBase
         bool isArrayAccess, isIndexerAccess;
         var variable = FindVariable(operand, out isArrayAccess, out isIndexerAccess);
         if (variable != null) {
-            // For an element access, the element flag _g2384 decides, otherwise _g2370.
+            // For an element access, the element flag HasEnumElements decides, otherwise IsEnum.
             if (isArrayAccess) {
                 return variable.Type.HasEnumElements;
             }
@@ -1604,7 +1604,7 @@ abstract class SymbolTableBase
             isTypeName = true;
             return;
         }
-        // A registered type is searched in its own bucket under its _g478. typeArguments is
+        // A registered type is searched in its own bucket under its TypeName. typeArguments is
         // carried on for the generic check in FindMethodCall.
         if (IsDataType(dataType1, numberOfTypeArguments, out var dataType)) {
             isTypeName = true;
@@ -1612,7 +1612,7 @@ abstract class SymbolTableBase
             typeArguments = dataType2;
             return;
         }
-        // Last resort: _g1945._g1649 parses the qualifier and _g1945._g2043 adjusts the name by
+        // Last resort: TypeLookup.TryGetExpressionType parses the qualifier and TypeLookup.ResolveTypeName adjusts the name by
         // its type argument count. If the result is neither the current type nor one that encloses
         // it, classType stays set but useMember stays false. Lookup then goes to classType's own
         // bucket, and instance members are included.
@@ -1686,7 +1686,7 @@ abstract class SymbolTableBase
         // cache without being parsed again.
         string methodCallForCaching = expression;
         bool typeIdentifierParsed = false;
-        Copyright_LorriVik_g1241._g1263(ref expression, out var methodName, out var dataType, out typeIdentifierParsed, out isArrayAccess);
+        ReferenceFinder.SplitMemberExpression(ref expression, out var methodName, out var dataType, out typeIdentifierParsed, out isArrayAccess);
         if (methodName.Length == 0) {
             return null;
         }
@@ -1737,7 +1737,7 @@ abstract class SymbolTableBase
                     // With matchArgumentCount set, the argument-count test runs first and also
                     // sets isIndexerAccess for the filters below. With it off, isIndexerAccess
                     // keeps the false it was given at entry.
-                    if (matchArgumentCount == false || Copyright_LorriVik_g1241._g1267(expression, methods[methodIndex].Signature.ReplacementIndexInSource, methods[methodIndex].Signature.ReplacementIndexInSource, false, out isIndexerAccess)) {
+                    if (matchArgumentCount == false || ReferenceFinder.HasArgumentCountInRange(expression, methods[methodIndex].Signature.ReplacementIndexInSource, methods[methodIndex].Signature.ReplacementIndexInSource, false, out isIndexerAccess)) {
                         if (isArrayAccess == false || methods[methodIndex].HasReturnType == false || methods[methodIndex].ReturnType.HasElementType) {
                             if (isIndexerAccess == false || methods[methodIndex].HasReturnType == false || methods[methodIndex].ReturnType.IsIndexedCollection) {
                                 bool compareMethodName = methods[methodIndex].Signature.FullFind == methodName;
@@ -1757,7 +1757,7 @@ abstract class SymbolTableBase
                                                     if (arguments.Length > 0) {
                                                         if (methods[methodIndex].ParametersComplete) {
                                                             var argumentList = StringHelper.SplitTopLevel(arguments, ',');
-                                                            // A true result from OverloadResolution._g452 rejects this
+                                                            // A true result from OverloadResolution.ArgumentsMismatch rejects this
                                                             // overload and moves on to the next candidate. Among
                                                             // methods with the same name, the first whose
                                                             // arguments pass wins. The test only runs when the
@@ -1800,7 +1800,7 @@ abstract class SymbolTableBase
                             isMethodNameEqual = method.ReplacementName == methodName; // e.g. public override void Method() { base.Method(); }
                         }
                         if (isMethodNameEqual) {
-                            if (matchArgumentCount == false || Copyright_LorriVik_g1241._g1267(expression, method.Signature.ReplacementIndexInSource, method.Signature.ReplacementIndexInSource, false, out isIndexerAccess)) {
+                            if (matchArgumentCount == false || ReferenceFinder.HasArgumentCountInRange(expression, method.Signature.ReplacementIndexInSource, method.Signature.ReplacementIndexInSource, false, out isIndexerAccess)) {
                                 if (isIndexerAccess == false || method.HasReturnType == false || method.ReturnType.IsIndexedCollection) {
                                     // Non-static methods must agree with the qualifier on
                                     // generics. If ClassLevel is above 0 the qualifier must carry type
@@ -1908,14 +1908,14 @@ abstract class SymbolTableBase
         // original text.
         string variableIdentifierForCaching = expression;
         bool typeIdentifierParsed = false;
-        Copyright_LorriVik_g1241._g1263(ref expression, out var variableName, out var dataType, out typeIdentifierParsed, out isArrayAccess);
+        ReferenceFinder.SplitMemberExpression(ref expression, out var variableName, out var dataType, out typeIdentifierParsed, out isArrayAccess);
         if (variableName.Length == 0) {
             variableResolutionCache.TryAdd(variableIdentifierForCaching, new VariableLookupResult(null, isArrayAccess, isIndexerAccess));
             return null;
         }
-        // _g1269 sets isIndexerAccess. When it fails, null is returned without a cache entry,
+        // IsNonCallExpression sets isIndexerAccess. When it fails, null is returned without a cache entry,
         // unlike the other misses in this method.
-        if (!Copyright_LorriVik_g1241._g1269(expression, out isIndexerAccess)) {
+        if (!ReferenceFinder.IsNonCallExpression(expression, out isIndexerAccess)) {
             return null;
         }
         // Locals are tried only for names without a parsed qualifier. A qualified name goes

@@ -25,7 +25,7 @@ internal sealed class TypeUsage
     public TypeUsage(string convertedType, string javaTypeArguments)
     {
         string simpleName = ExpressionHelper.GetSimpleTypeName(convertedType);
-        var declared = ElvaLin_g2456._g2420.AllDataTypes;
+        var declared = ConversionSymbolTable.Instance.AllDataTypes;
         DeclarationIndex = -1;
         for (int i = 0; i < declared.Count; i++)
         {

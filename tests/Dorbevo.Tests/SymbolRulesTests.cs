@@ -11,13 +11,13 @@ public class SymbolRulesTests
     [Fact]
     public void RenamingOntoADeclaredLocalIsAConflictAndRegisteringItTwiceIsRefused()
     {
-        var symbols = ElvaLin_g2456._g2420;
+        var symbols = ConversionSymbolTable.Instance;
         symbols.Reset();
         try
         {
-            Assert.NotNull(symbols._g2462("count", "int", 1, false, "", "", false, "int count = 0;", false, false, false, false, false));
+            Assert.NotNull(symbols.AddVariable("count", "int", 1, false, "", "", false, "int count = 0;", false, false, false, false, false));
             Assert.True(symbols.IsLocalVariable("count"));
-            Assert.Null(symbols._g2462("count", "int", 1, false, "", "", false, "int count = 0;", false, false, false, false, false));
+            Assert.Null(symbols.AddVariable("count", "int", 1, false, "", "", false, "int count = 0;", false, false, false, false, false));
 
             MemberNameConflicts.CheckRenameConflict("total", "count", out _, out bool conflict);
             Assert.True(conflict);

@@ -23,7 +23,7 @@ internal static class SnippetConverter
 
 		if (AppState.IsSlowOperation)
 		{
-			await Notification.ShowMessage(mainWindow, Copyright_LorriVik_g2603.Copyright_LorriVik_g2604);
+			await Notification.ShowMessage(mainWindow, FolderConversionMessages.ConversionAlreadyRunning);
 			return;
 		}
 

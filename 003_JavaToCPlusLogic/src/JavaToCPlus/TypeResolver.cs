@@ -11,6 +11,6 @@ namespace JavaToCPlus
         /// Such a type is written to the project's own headers, so CodeMap does not record it as a
         /// referenced type (callers pass the type-argument count).
         /// </summary>
-        public bool IsDeclaredLocally(string typeName, int typeArgumentCount) => ElvaLin_g2456._g2420.IsDataType(typeName, typeArgumentCount);
+        public bool IsDeclaredLocally(string typeName, int typeArgumentCount) => ConversionSymbolTable.Instance.IsDataType(typeName, typeArgumentCount);
     }
 }

@@ -128,8 +128,8 @@ namespace JavaToCPlusLogic
 					// The trailing comment is split off so the conversion steps see only code. It
 					// is appended again after the line is written.
 					CommentHelper.Remove(ref line, out trailingComment);
-					ElvaLin_g2456._g2420.ApplyTypeRenames(ref line, this.TypeRenames);
-					ElvaLin_g2456._g2420.ApplyTypeRenames(ref line, this.QualifiedTypeRenames);
+					ConversionSymbolTable.Instance.ApplyTypeRenames(ref line, this.TypeRenames);
+					ConversionSymbolTable.Instance.ApplyTypeRenames(ref line, this.QualifiedTypeRenames);
 					if (!isSubLine)
 					{
 						ConversionSettings.CurrentSourceLine = line;
@@ -143,7 +143,7 @@ namespace JavaToCPlusLogic
 
 					if (!this.InMethodBody)
 					{
-						Copyright_LorriVik_g851.Copyright_LorriVik_g871(ref line, out _);
+						StatementHelpers.RemoveEmptyDeclaration(ref line, out _);
 					}
 
 					bool isAnnotationDefinition;
@@ -334,7 +334,7 @@ namespace JavaToCPlusLogic
 														return;
 													}
 
-													Copyright_LorriVik_g2456._g2420._g2484(ref line);
+													ConversionSymbolTable.Instance.QualifyPackageScopeNames(ref line);
 													goto WriteLine;
 												case StatementCategory.PackageStatement:
 
@@ -377,7 +377,7 @@ namespace JavaToCPlusLogic
 												this.ConvertCondition(ref line);
 												this.OpenBlocks.Push(new BlockState(BlockType.ElseIfBlock, this, StringHelper.GetLeadingWhitespace(line)));
 											}
-											else if (Copyright_LorriVik_g851.IsForStatement(line))
+											else if (StatementHelpers.IsForStatement(line))
 											{
 												CodeBlockHelper.AddMissingBraces(lines, lineIndex);
 												this.InMethodBody = true;
@@ -678,7 +678,7 @@ namespace JavaToCPlusLogic
 										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
 										{
 											string className = EnclosingTypes.Instance.CurrentClassName();
-											Copyright_LorriVik_g2456._g2420._g2478(ref line, className, isDeclaration);
+											ConversionSymbolTable.Instance.ConvertClassFieldReferences(ref line, className, isDeclaration);
 											// Each of these passes may clear the line to show it
 											// has been consumed. Nothing is written then, not even
 											// an empty line.
@@ -687,13 +687,13 @@ namespace JavaToCPlusLogic
 												return;
 											}
 
-											Copyright_LorriVik_g2456._g2420._g2480(ref line, className, isDeclaration);
+											ConversionSymbolTable.Instance.ConvertOuterFieldReferences(ref line, className, isDeclaration);
 											if (line.Length == 0)
 											{
 												return;
 											}
 
-											Copyright_LorriVik_g2456._g2420._g2482(ref line, className, isDeclaration);
+											ConversionSymbolTable.Instance.ConvertQualifiedFieldReferences(ref line, className, isDeclaration);
 											if (line.Length == 0)
 											{
 												return;
@@ -701,19 +701,19 @@ namespace JavaToCPlusLogic
 
 											if (lineType == StatementCategory.MethodLogic)
 											{
-												ElvaLin_g2456._g2420.ElvaLin_g2481(ref line, className, isDeclaration);
+												ConversionSymbolTable.Instance.ConvertLocalVariableReferences(ref line, className, isDeclaration);
 												if (line.Length == 0)
 												{
 													return;
 												}
 											}
 
-											ElvaLin_g2456._g2420.AddOuterInstanceArguments(ref line, false);
-											ElvaLin_g2456._g2420.ReplaceOuterThis(ref line, false);
-											Copyright_LorriVik_g2456._g2420._g2474(ref line, className, isDeclaration);
-											Copyright_LorriVik_g2456._g2420._g2475(ref line, className, isDeclaration);
-											ElvaLin_g2456._g2420.ElvaLin_g2476(ref line, isDeclaration);
-											Copyright_LorriVik_g2456._g2420._g2477(ref line, className, isDeclaration);
+											ConversionSymbolTable.Instance.AddOuterInstanceArguments(ref line, false);
+											ConversionSymbolTable.Instance.ReplaceOuterThis(ref line, false);
+											ConversionSymbolTable.Instance.ConvertClassMethodReferences(ref line, className, isDeclaration);
+											ConversionSymbolTable.Instance.ConvertOuterMethodReferences(ref line, className, isDeclaration);
+											ConversionSymbolTable.Instance.ConvertConstructorCalls(ref line, isDeclaration);
+											ConversionSymbolTable.Instance.ConvertQualifiedMethodReferences(ref line, className, isDeclaration);
 										}
 
 										if (lineType == StatementCategory.MethodLogic || lineType == StatementCategory.FieldDeclaration)
@@ -735,7 +735,7 @@ namespace JavaToCPlusLogic
 									}
 
 									IdiomaticNaming.ConvertTypeNames(ref line);
-									ElvaLin_g2456._g2420.RevertTypeRenames(ref line, this.TypeRenames);
+									ConversionSymbolTable.Instance.RevertTypeRenames(ref line, this.TypeRenames);
 									HardCodedSolutions.ConvertParseAndValueOf(ref line);
 									HardCodedSolutions.ConvertStringClassMethods(ref line);
 
@@ -760,7 +760,7 @@ namespace JavaToCPlusLogic
 										JavaConversion.ConvertBaseReferences(ref line);
 									}
 
-									Copyright_LorriVik_g2456._g2420._g2484(ref line);
+									ConversionSymbolTable.Instance.QualifyPackageScopeNames(ref line);
 								}
 							}
 						}
@@ -854,7 +854,7 @@ namespace JavaToCPlusLogic
 				{
 					this.PopBlock(lines, lineIndex, false, out _, out _, out _, out _, out restoreHeaderBuilder);
 
-					Copyright_LorriVik_g2456._g2420._g273(this.OpenBlocks.Count + 1, this.CurrentOutput);
+					ConversionSymbolTable.Instance.CloseLocalScope(this.OpenBlocks.Count + 1, this.CurrentOutput);
 				}
 
 				// When ConversionSettings.IsSnippetConversion is set and no further line follows, an open method or constructor
@@ -949,7 +949,7 @@ namespace JavaToCPlusLogic
 						string bodyIndent = StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString;
 						int insertIndex = braceIndex;
 
-						IReadOnlyList<string> deleteStatements = ElvaLin_g2456._g2420.ElvaLin_g661;
+						IReadOnlyList<string> deleteStatements = ConversionSymbolTable.Instance.FieldDeletions;
 						if (deleteStatements != null)
 						{
 							List<string> closeCalls = new List<string>();
@@ -1039,11 +1039,11 @@ namespace JavaToCPlusLogic
 			}
 
 			// A main with arguments keeps its name, since C++ starts a program at main.
-			if (!isMainWithArgs && ElvaLin_g2456._g2420.TryGetCurrentMethodAlias(out string newName, out NameConflictKind renameKind))
+			if (!isMainWithArgs && ConversionSymbolTable.Instance.TryGetCurrentMethodAlias(out string newName, out NameConflictKind renameKind))
 			{
 				if (renameKind != default(NameConflictKind))
 				{
-					Copyright_LorriVik_g2456._g2420._g2483(methodName, renameKind);
+					ConversionSymbolTable.Instance.ReportNameConflict(methodName, renameKind);
 				}
 
 				line = StringHelper.ReplaceWord(line, methodName, newName, false, true);
@@ -1282,7 +1282,7 @@ namespace JavaToCPlusLogic
 						{
 							if (needsOuterInstance)
 							{
-								TypeReference outerInfo = ElvaLin_g2456._g2420.GetBaseType(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
+								TypeReference outerInfo = ConversionSymbolTable.Instance.GetBaseType(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
 								if (outerInfo != null)
 								{
 									int openParen = firstStatement.IndexOf('(');
@@ -1295,7 +1295,7 @@ namespace JavaToCPlusLogic
 										// adjust them. Only the text from the first '(' onward is
 										// kept and placed after base.
 										string newExpression = "x = new " + outerInfo.Name + outerInfo.TypeArguments + arguments;
-										ElvaLin_g2456._g2420.AddOuterInstanceArguments(ref newExpression, false);
+										ConversionSymbolTable.Instance.AddOuterInstanceArguments(ref newExpression, false);
 										int newExpressionParen = newExpression.IndexOf('(');
 
 										if (newExpressionParen > -1)
@@ -1345,10 +1345,10 @@ namespace JavaToCPlusLogic
 					{
 						if (needsOuterInstance)
 						{
-							TypeReference outerInfo = ElvaLin_g2456._g2420.GetBaseType(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
+							TypeReference outerInfo = ConversionSymbolTable.Instance.GetBaseType(EnclosingTypes.Instance.QualifiedClassName, EnclosingTypes.Instance.ClassTypeParameterCount);
 							if (outerInfo != null)
 							{
-								MiscellaneousStatements baseClassInfo = ElvaLin_g2456._g2420.FindDataTypeExact(outerInfo.Name);
+								MiscellaneousStatements baseClassInfo = ConversionSymbolTable.Instance.FindDataTypeExact(outerInfo.Name);
 								if (baseClassInfo != null && baseClassInfo.RequiresQualification)
 								{
 									string baseArguments = LineConversionHelper.GetOuterInstanceArguments(outerInfo.SimpleName, EnclosingTypes.Instance.OuterClassPath);
@@ -1396,8 +1396,8 @@ namespace JavaToCPlusLogic
 							// body statement.
 							lines.Insert(insertIndex, StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString + "this.outerInstance = outerInstance;");
 
-							ElvaLin_g2456._g2420._g2462("outerInstance", EnclosingTypes.Instance.OuterClassPath, 0, false, outerGenerics, "", false, EnclosingTypes.Instance.OuterClassPath, false, false, false, false, false);
-							MiscellaneousStatements classInfo = ElvaLin_g2456._g2420.CurrentDataType;
+							ConversionSymbolTable.Instance.AddVariable("outerInstance", EnclosingTypes.Instance.OuterClassPath, 0, false, outerGenerics, "", false, EnclosingTypes.Instance.OuterClassPath, false, false, false, false, false);
+							MiscellaneousStatements classInfo = ConversionSymbolTable.Instance.CurrentDataType;
 
 							if (classInfo != null)
 							{
@@ -1413,7 +1413,7 @@ namespace JavaToCPlusLogic
 
 					if (!this.isStaticMember)
 					{
-						MiscellaneousStatements constructorInfo = ElvaLin_g2456._g2420.CurrentDataType;
+						MiscellaneousStatements constructorInfo = ConversionSymbolTable.Instance.CurrentDataType;
 						if (constructorInfo != null)
 						{
 							// This call is not added when the constructor delegates with
@@ -1690,7 +1690,7 @@ namespace JavaToCPlusLogic
 							}
 						}
 
-						MiscellaneousStatements classInfo = ElvaLin_g2456._g2420.CurrentDataType;
+						MiscellaneousStatements classInfo = ConversionSymbolTable.Instance.CurrentDataType;
 						if (classInfo != null)
 						{
 							classInfo.InsertFieldDeclarations(line, headerBuilder, sourceBuilder, splitHeaderAndSource, this.GetNamespaceIndent(this.inNamespace));
@@ -1730,7 +1730,7 @@ namespace JavaToCPlusLogic
 						ConversionNotes.CollectStatementResults(this.CurrentOutput);
 					}
 
-					Copyright_LorriVik_g2456._g2420._g273(this.OpenBlocks.Count + 1, this.CurrentOutput);
+					ConversionSymbolTable.Instance.CloseLocalScope(this.OpenBlocks.Count + 1, this.CurrentOutput);
 
 					if (closedBlock != null)
 					{
@@ -1765,7 +1765,7 @@ namespace JavaToCPlusLogic
 				}
 				else
 				{
-					Copyright_LorriVik_g2456._g2420._g273(this.OpenBlocks.Count + 1, this.CurrentOutput);
+					ConversionSymbolTable.Instance.CloseLocalScope(this.OpenBlocks.Count + 1, this.CurrentOutput);
 				}
 			}
 			else
@@ -2190,7 +2190,7 @@ namespace JavaToCPlusLogic
 				line = StringHelper.ReplaceWord(line, className, newName, false, true);
 			}
 
-			var classInfo = ElvaLin_g2456._g2420.CurrentDataType;
+			var classInfo = ConversionSymbolTable.Instance.CurrentDataType;
 			if (classInfo != null && classInfo.ContainsNonParameterSynchronized)
 			{
 				int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
@@ -2247,7 +2247,7 @@ namespace JavaToCPlusLogic
 			this.AddVirtualOrOverride(ref line, methodName, true);
 
 			EnclosingTypes.Instance.ClearMethodTypeParameters();
-			if (ElvaLin_g2456._g2420.TryGetCurrentMethodAlias(out string newName))
+			if (ConversionSymbolTable.Instance.TryGetCurrentMethodAlias(out string newName))
 			{
 				line = StringHelper.ReplaceWord(line, methodName + "(", newName + "(", false, true);
 			}
@@ -2264,13 +2264,13 @@ namespace JavaToCPlusLogic
 
 				// Parameter types are read from ConversionSettings.CurrentStatement, the raw line stored at the start of
 				// ConvertLine, not from the partly converted header.
-				ElvaLin_g2456._g2420.ElvaLin_g2466(ConversionSettings.CurrentStatement, out parameterCount, out int _, out bool _, out parameterTypes);
+				ConversionSymbolTable.Instance.ParseParameterList(ConversionSettings.CurrentStatement, out parameterCount, out int _, out bool _, out parameterTypes);
 
 				foreach (ClassesInterfacesAnd_Enums baseMethod in baseMethods)
 				{
 					// A base method matches by name, parameter count and parameter types. Entries
 					// with Signature.PostConversion set are skipped.
-					if (!baseMethod.Signature.PostConversion && baseMethod.Signature.FullFind == methodName && baseMethod.Signature.ReplacementIndexInSource == parameterCount && ElvaLin_g2456._g2420.ParametersMatch(parameterTypes, baseMethod.Parameters))
+					if (!baseMethod.Signature.PostConversion && baseMethod.Signature.FullFind == methodName && baseMethod.Signature.ReplacementIndexInSource == parameterCount && ConversionSymbolTable.Instance.ParametersMatch(parameterTypes, baseMethod.Parameters))
 					{
 						return true;
 					}
@@ -2338,7 +2338,7 @@ namespace JavaToCPlusLogic
 		}
 
 		/// <summary>
-		/// Passes return, throw, break and continue to _g660 with a block depth. Return and throw
+		/// Passes return, throw, break and continue to WriteScopeExitCode with a block depth. Return and throw
 		/// use every open block. Break and continue use only the blocks down to the nearest loop.
 		/// </summary>
 		private void HandleScopeExit(string line)
@@ -2347,24 +2347,24 @@ namespace JavaToCPlusLogic
 
 			if (statement == "return")
 			{
-				ElvaLin_g2456._g2420._g660(this.OpenBlocks.Count, this.CurrentOutput, !MainPass.IsLambdaBodyPass, "", false);
+				ConversionSymbolTable.Instance.WriteScopeExitCode(this.OpenBlocks.Count, this.CurrentOutput, !MainPass.IsLambdaBodyPass, "", false);
 				return;
 			}
 			else if (StringHelper.StartsWithAt(statement, 0, "return", false, true))
 			{
 				string returnValue = statement.Substring("return".Length).TrimStart();
-				ElvaLin_g2456._g2420._g660(this.OpenBlocks.Count, this.CurrentOutput, !MainPass.IsLambdaBodyPass, returnValue, false);
+				ConversionSymbolTable.Instance.WriteScopeExitCode(this.OpenBlocks.Count, this.CurrentOutput, !MainPass.IsLambdaBodyPass, returnValue, false);
 				return;
 			}
 			else if (statement == Keywords.Throw)
 			{
-				ElvaLin_g2456._g2420._g660(this.OpenBlocks.Count, this.CurrentOutput, !MainPass.IsLambdaBodyPass, "", false);
+				ConversionSymbolTable.Instance.WriteScopeExitCode(this.OpenBlocks.Count, this.CurrentOutput, !MainPass.IsLambdaBodyPass, "", false);
 				return;
 			}
 			else if (StringHelper.StartsWithAt(statement, 0, Keywords.Throw, false, true))
 			{
 				string thrownValue = statement.Substring(Keywords.Throw.Length).TrimStart();
-				ElvaLin_g2456._g2420._g660(this.OpenBlocks.Count, this.CurrentOutput, !MainPass.IsLambdaBodyPass, thrownValue, false);
+				ConversionSymbolTable.Instance.WriteScopeExitCode(this.OpenBlocks.Count, this.CurrentOutput, !MainPass.IsLambdaBodyPass, thrownValue, false);
 				return;
 			}
 			else if (statement == Keywords.Break || statement == Keywords.Continue)
@@ -2381,7 +2381,7 @@ namespace JavaToCPlusLogic
 						// 1, and loopDepth is 3 - 1 = 2.
 						int loopDepth = this.OpenBlocks.Count - i;
 
-						Copyright_LorriVik_g2456._g2420._g660(loopDepth, this.CurrentOutput, false, "", true);
+						ConversionSymbolTable.Instance.WriteScopeExitCode(loopDepth, this.CurrentOutput, false, "", true);
 
 						return;
 					}
@@ -2485,9 +2485,9 @@ namespace JavaToCPlusLogic
 								continue;
 							}
 
-							if (ElvaLin_g2456._g2420.IsDataType(qualifier, out MiscellaneousStatements typeInfo))
+							if (ConversionSymbolTable.Instance.IsDataType(qualifier, out MiscellaneousStatements typeInfo))
 							{
-								IReadOnlyList<string> methodNames = ElvaLin_g2456._g2420.GetInstanceMethodNames(typeInfo.TypeName);
+								IReadOnlyList<string> methodNames = ConversionSymbolTable.Instance.GetInstanceMethodNames(typeInfo.TypeName);
 
 								// Type::method, where the type itself has that method, is the
 								// arbitrary-object form. It is reported and left unchanged.
@@ -2679,11 +2679,11 @@ namespace JavaToCPlusLogic
 
 		private void ConvertForLoop(ref string line, List<string> lines, int lineIndex)
 		{
-			Copyright_LorriVik_g851.SplitForStatement(line, out string initializer, out string _, out string _);
+			StatementHelpers.SplitForStatement(line, out string initializer, out string _, out string _);
 
-			Copyright_LorriVik_g851.SplitVariableDeclaration(initializer, out string variableName, out string declaredType);
+			StatementHelpers.SplitVariableDeclaration(initializer, out string variableName, out string declaredType);
 
-			if (declaredType.Length > 0 && !(ElvaLin_g2456._g2420.IsLocalVariable(variableName)))
+			if (declaredType.Length > 0 && !(ConversionSymbolTable.Instance.IsLocalVariable(variableName)))
 			{
 				ExpressionHelper.SplitTypeName(declaredType, out string typeName, out string generics, out string arrayRank);
 
@@ -2731,7 +2731,7 @@ namespace JavaToCPlusLogic
 				}
 
 				// The loop variable is registered one level deeper than the current block depth.
-				Copyright_LorriVik_g2456._g2420._g2462(variableName, cppType, this.OpenBlocks.Count + 1, false, generics, "", false, typeName, false, false, false, false, false);
+				ConversionSymbolTable.Instance.AddVariable(variableName, cppType, this.OpenBlocks.Count + 1, false, generics, "", false, typeName, false, false, false, false, false);
 
 				if (isVar)
 				{
@@ -2964,7 +2964,7 @@ namespace JavaToCPlusLogic
 				string rootName = IdentifierHelper.GetIdentifierForwards(collection, 0);
 				if (rootName.Length > 0)
 				{
-					Local_ variableInfo = ElvaLin_g2456._g2420.FindVariable(rootName);
+					Local_ variableInfo = ConversionSymbolTable.Instance.FindVariable(rootName);
 					if (variableInfo != null && variableInfo.Type.RequiresPointer)
 					{
 						dereference = "*";
@@ -2972,7 +2972,7 @@ namespace JavaToCPlusLogic
 				}
 			}
 
-			Copyright_LorriVik_g2456._g2420._g2462(variableName, elementType, this.OpenBlocks.Count + 1, false, elementGenerics, elementArrayRank, false, javaElementType, true, iteratesKeys, iteratesValues, false, false);
+			ConversionSymbolTable.Instance.AddVariable(variableName, elementType, this.OpenBlocks.Count + 1, false, elementGenerics, elementArrayRank, false, javaElementType, true, iteratesKeys, iteratesValues, false, false);
 
 			string iteratorType = collectionType + collectionGenerics + "::const_iterator";
 
@@ -3106,9 +3106,9 @@ namespace JavaToCPlusLogic
 
 				if (IdentifierHelper.IsPrecededByScopeResolution(line, valuesIndex))
 				{
-					string enumName = Copyright_LorriVik_g1241.Copyright_LorriVik_g1251(line, valuesIndex);
+					string enumName = ReferenceFinder.GetReferenceQualifier(line, valuesIndex);
 
-					if (ElvaLin_g2456._g2420.IsEnumType(enumName))
+					if (ConversionSymbolTable.Instance.IsEnumType(enumName))
 					{
 						int nameStart = StringExtensions.LastIndexOfOrdinal(line, enumName, valuesIndex);
 						int closeParen = line.IndexOf(')', valuesIndex);
@@ -3134,9 +3134,9 @@ namespace JavaToCPlusLogic
 						// Only a valueOf with exactly one argument maps to enumFromString.
 						if (argument.Length > 0 && StringHelper.SplitTopLevel(argument, ',', false).Count == 1)
 						{
-							string enumName = Copyright_LorriVik_g1241.Copyright_LorriVik_g1251(line, valueOfIndex);
+							string enumName = ReferenceFinder.GetReferenceQualifier(line, valueOfIndex);
 
-							if (ElvaLin_g2456._g2420.IsEnumType(enumName))
+							if (ConversionSymbolTable.Instance.IsEnumType(enumName))
 							{
 								int nameStart = StringExtensions.LastIndexOfOrdinal(line, enumName, valueOfIndex);
 								line = StringExtensions.ReplaceAt(line, nameStart, 1 + closeParen - nameStart, HelperClasses.EnumHelperClassName(enumName) + "::enumFromString(" + argument + ")");
@@ -3319,7 +3319,7 @@ namespace JavaToCPlusLogic
 						line = StringHelper.ReplaceWord(line, typeText + " " + exceptionName, newType + exceptionName, false, true);
 
 						Exceptions.AddIfSystemOrCustomException(ref line, cppType, this.Includes, "");
-						Copyright_LorriVik_g2456._g2420._g2462(exceptionName, cppType, this.OpenBlocks.Count + 1, false, generics, arrayRank, false, typeName, false, false, false, false, false);
+						ConversionSymbolTable.Instance.AddVariable(exceptionName, cppType, this.OpenBlocks.Count + 1, false, generics, arrayRank, false, typeName, false, false, false, false, false);
 					}
 				}
 			}
@@ -3422,7 +3422,7 @@ namespace JavaToCPlusLogic
 						{
 							string importedName = IdentifierHelper.GetQualifiedIdentifierBackwards(line.TrimEnd(';', ' '), -1);
 
-							if (!Copyright_LorriVik_g2456._g2420._g2468(importedName, fileName))
+							if (!ConversionSymbolTable.Instance.IsImportUsed(importedName, fileName))
 							{
 								suppressOriginal = true;
 							}
@@ -3453,7 +3453,7 @@ namespace JavaToCPlusLogic
 			}
 
 			// In split mode the import still goes to the source builder. The header copy is
-			// dropped when _g2468 returns false.
+			// dropped when IsImportUsed returns false.
 			if (suppressOriginal)
 			{
 				skipLine = true;
@@ -3701,7 +3701,7 @@ namespace JavaToCPlusLogic
 							{
 								if (hasSecondDimension && BracketHelper.GetBracketContents(brackets, lastOpen) != "0")
 								{
-									IReadOnlyList<string> sizes = Copyright_LorriVik_g851.GetArrayDimensions(brackets);
+									IReadOnlyList<string> sizes = StatementHelpers.GetArrayDimensions(brackets);
 									ExpressionHelper.SplitTypeName(line.Substring(typeStart, bracketIndex - typeStart).Trim(), out string elementTypeName, out string elementGenerics, out string _);
 									string elementType = JavaToCPlusTypes.ConvertTypeName(elementTypeName);
 
@@ -3872,7 +3872,7 @@ namespace JavaToCPlusLogic
 					{
 						line = line.Remove(position, Keywords.NewKeyword.Length + 1);
 					}
-					else if (JavaToCPlusTypes.IsValueType(cppType) && !(ElvaLin_g2456._g2420.IsEnumType(cppType)))
+					else if (JavaToCPlusTypes.IsValueType(cppType) && !(ConversionSymbolTable.Instance.IsEnumType(cppType)))
 					{
 						//Remove the 'new' keyword when the object type is a value type.
 						line = line.Remove(position, Keywords.NewKeyword.Length + 1);
@@ -3959,7 +3959,7 @@ namespace JavaToCPlusLogic
 				insertIndex++;
 				lines.Insert(insertIndex, "");
 
-				MiscellaneousStatements classInfo = ElvaLin_g2456._g2420.CurrentDataType;
+				MiscellaneousStatements classInfo = ConversionSymbolTable.Instance.CurrentDataType;
 				if (classInfo == null || !(classInfo.HasContainedMembers))
 				{
 					insertIndex++;
@@ -3969,7 +3969,7 @@ namespace JavaToCPlusLogic
 
 					if (baseClass.Length > 0)
 					{
-						MiscellaneousStatements baseClassInfo = ElvaLin_g2456._g2420.FindDataType(baseClass);
+						MiscellaneousStatements baseClassInfo = ConversionSymbolTable.Instance.FindDataType(baseClass);
 
 						if (baseClassInfo != null && baseClassInfo.RequiresQualification)
 						{
@@ -4140,11 +4140,11 @@ namespace JavaToCPlusLogic
 
 		public string GetTypeParameterDeclaration(int index) => EnclosingTypes.Instance.GetScopeGeneric(index);
 
-		public bool IsUserClass(string typeName) => ElvaLin_g2456._g2420.IsDataType(typeName);
+		public bool IsUserClass(string typeName) => ConversionSymbolTable.Instance.IsDataType(typeName);
 
-		public bool IsUserValueType(string typeName) => ElvaLin_g2456._g2420.IsEnumType(typeName);
+		public bool IsUserValueType(string typeName) => ConversionSymbolTable.Instance.IsEnumType(typeName);
 
-		public void GetVariableType(string name, out string typeName, out string typeArguments, out string arrayRanks) => ElvaLin_g2456._g2420.TryGetVariableType(name, out typeName, out typeArguments, out arrayRanks);
+		public void GetVariableType(string name, out string typeName, out string typeArguments, out string arrayRanks) => ConversionSymbolTable.Instance.TryGetVariableType(name, out typeName, out typeArguments, out arrayRanks);
 
 		/// <summary>
 		/// The member rules of the types the class being converted extends or implements (loaded at

@@ -14,7 +14,7 @@ namespace JavaToCPlusLogic
 	{
 		internal static ConversionEngine Instance { get; } = new ConversionEngine();
 
-		private static ElvaLin_g2456 Symbols => ElvaLin_g2456._g2420;
+		private static ConversionSymbolTable Symbols => ConversionSymbolTable.Instance;
 
 		private ConversionEngine()
 		{
@@ -29,7 +29,7 @@ namespace JavaToCPlusLogic
 		internal void Complete() => Symbols.ClearResolutionCaches();
 
 		// The scope-exit code of the method's locals.
-		internal void WriteCode(int indentLevel, StringBuilder output, bool option1, string text, bool option2) => Symbols._g660(indentLevel, output, option1, text, option2);
+		internal void WriteCode(int indentLevel, StringBuilder output, bool option1, string text, bool option2) => Symbols.WriteScopeExitCode(indentLevel, output, option1, text, option2);
 
 		internal void Finish() => Symbols.ClearLocalVariables();
 
@@ -71,8 +71,8 @@ namespace JavaToCPlusLogic
 			{
 				DorbevoStringReplacements.StubBypassConversionTypes(ref code);
 				string cleanCode = CleanupPass.CleanUpCode(code, out _, false, false, fileName, false);
-				foreach (Copyright_LorriVik_g0 mode in Enum.GetValues<Copyright_LorriVik_g0>())
-					Copyright_LorriVik_g1.Copyright_LorriVik_g2(cleanCode, mode, ConversionSettings.IsSnippetConversion, fileName, "");
+				foreach (AnalysisMode mode in Enum.GetValues<AnalysisMode>())
+					AnalysisPass.RunMode(cleanCode, mode, ConversionSettings.IsSnippetConversion, fileName, "");
 				MainPass.Execute(cleanCode, false, false, false, split, out string mainHeader, out string mainSource, fileName, "");
 				header = FinishText(FinalPass.Execute(mainHeader, false, fileName, false));
 				HelperClassManager.WriteAddedHelperClasses(ref header);

@@ -17,7 +17,7 @@ namespace JavaToCPlusLogic
 	using Comments = ConversionNotes;
 	using NameReplacer = IdiomaticNaming;
 	using Linq = LambdaConverter;
-	using CSyntaxUtility = Copyright_LorriVik_g1241;
+	using CSyntaxUtility = ReferenceFinder;
 	using EntitySymbolTable = SymbolTable;
 	using ExpressionTree = LambdaConverter;
 

@@ -19,7 +19,7 @@ global using StatementCategory = LorriVik.StatementCategory;
 global using LineStartKind = LorriVik.LineStartKind;
 global using TypeParseState = LorriVik.TypeParseState;
 global using JavaConversion = JavaToCPlusTranslator.JavaConversion;
-global using Copyright_LorriVik_g2456 = JavaToCPlusLogic.ElvaLin_g2456;
+global using ConversionSymbolTable = JavaToCPlusLogic.ConversionSymbolTable;
 // CodeMap and JavaConversion call CustomReplacementHelper's type-replacement lookups TypeMappings.
 global using TypeMappings = JavaToCPlusLogic.CustomReplacementHelper;
 // Copyright_LorriVik/Type.cs names the custom member rules of a replaced type ConvertString(s).

@@ -10,7 +10,7 @@ internal static class ParameterMatcher
     public static bool FindAndCommitParameterMatch(string methodName, string parameterName, string className,
         ref string cPlusName, ref string cPlusOriginal, ref string defaultValue, bool ignoreCase)
     {
-        var methods = ElvaLin_g2456._g2420.GetMethods(className);
+        var methods = ConversionSymbolTable.Instance.GetMethods(className);
         if (methods == null)
             return false;
 

@@ -586,7 +586,7 @@ internal static class MethodHelper
     {
         var scope = EnclosingTypes.Instance;
         IReadOnlyList<string> typeParameters = baseClass.GenericParameters != null && baseClass.GenericParameters.Count > 0 ? baseClass.GenericParameters : null;
-        ElvaLin_g2456._g2420.InheritMembers(baseClass.QualifiedName, typeParameters, scope.CurrentClassName(), scope.ClassDepth, scope.OuterClassPath, scope.CurrentPackage);
+        ConversionSymbolTable.Instance.InheritMembers(baseClass.QualifiedName, typeParameters, scope.CurrentClassName(), scope.ClassDepth, scope.OuterClassPath, scope.CurrentPackage);
     }
 
     /// <summary>

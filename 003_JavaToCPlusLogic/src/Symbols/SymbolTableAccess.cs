@@ -1,34 +1,34 @@
 /// <summary>
 /// The symbol table of the conversion in progress, under the names the passes use for it. There is
-/// one table, ElvaLin_g2456._g2420.
+/// one table, ConversionSymbolTable.Instance.
 /// </summary>
 internal static class TypeRegistry
 {
-    public static ElvaLin_g2456 Current => ElvaLin_g2456._g2420;
+    public static ConversionSymbolTable Current => ConversionSymbolTable.Instance;
 
-    public static ElvaLin_g2456 Instance => ElvaLin_g2456._g2420;
+    public static ConversionSymbolTable Instance => ConversionSymbolTable.Instance;
 }
 
 internal static class SymbolTable
 {
-    public static ElvaLin_g2456 Current => ElvaLin_g2456._g2420;
+    public static ConversionSymbolTable Current => ConversionSymbolTable.Instance;
 
     public static void Initialize() => Current.ClearTypeInformation();
 }
 
 internal static class MemberRegistry
 {
-    public static ElvaLin_g2456 Current => ElvaLin_g2456._g2420;
+    public static ConversionSymbolTable Current => ConversionSymbolTable.Instance;
 }
 
 internal static class VariableRegistry
 {
-    public static ElvaLin_g2456 Instance => ElvaLin_g2456._g2420;
+    public static ConversionSymbolTable Instance => ConversionSymbolTable.Instance;
 }
 
 internal static class ClassRegistry
 {
-    public static ElvaLin_g2456 Instance => ElvaLin_g2456._g2420;
+    public static ConversionSymbolTable Instance => ConversionSymbolTable.Instance;
 }
 
 /// <summary>
@@ -36,5 +36,5 @@ internal static class ClassRegistry
 /// </summary>
 internal static class LocalVariables
 {
-    public static IEnumerable<string> StringVariableNames => ElvaLin_g2456._g2420.StringVariableNames;
+    public static IEnumerable<string> StringVariableNames => ConversionSymbolTable.Instance.StringVariableNames;
 }

@@ -335,7 +335,7 @@ internal sealed class TypeLookup
     /// </summary>
     public static string ResolveTypeName(string typeName, int typeArgumentCount)
     {
-        if (ElvaLin_g2456._g2420.FindDataType(typeName, typeArgumentCount, out string registeredName) != null)
+        if (ConversionSymbolTable.Instance.FindDataType(typeName, typeArgumentCount, out string registeredName) != null)
             return registeredName;
         return typeName;
     }
@@ -428,8 +428,8 @@ internal sealed class TypeLookup
         }
 
         if (targetType)
-            return ElvaLin_g2456._g2420.TryGetTargetExpressionType(text, out typeName, out typeArguments, out arrayRanks);
-        return ElvaLin_g2456._g2420.TryGetExpressionType(text, out typeName, out typeArguments, out arrayRanks);
+            return ConversionSymbolTable.Instance.TryGetTargetExpressionType(text, out typeName, out typeArguments, out arrayRanks);
+        return ConversionSymbolTable.Instance.TryGetExpressionType(text, out typeName, out typeArguments, out arrayRanks);
     }
 
     public static string GetExpressionTypeName(string expression, bool targetType)
@@ -577,7 +577,7 @@ internal sealed class TypeLookup
 
     private static bool IsPointerVariable(string expression)
     {
-        var variable = ElvaLin_g2456._g2420.FindVariable(expression.Trim());
+        var variable = ConversionSymbolTable.Instance.FindVariable(expression.Trim());
         return variable != null && variable.Type != null && variable.Type.RequiresPointer;
     }
 

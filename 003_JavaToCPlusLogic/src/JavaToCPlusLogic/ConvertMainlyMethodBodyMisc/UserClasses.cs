@@ -8,7 +8,7 @@ internal static class UserClasses
     /// </summary>
     public static string GetDefinition(string qualifiedName)
     {
-        var dataType = ElvaLin_g2456._g2420.FindDataTypeExact(qualifiedName) ?? ElvaLin_g2456._g2420.FindDataTypeExact(qualifiedName.Replace(".", "::"));
+        var dataType = ConversionSymbolTable.Instance.FindDataTypeExact(qualifiedName) ?? ConversionSymbolTable.Instance.FindDataTypeExact(qualifiedName.Replace(".", "::"));
         return dataType != null ? dataType.TypeName : "";
     }
 }

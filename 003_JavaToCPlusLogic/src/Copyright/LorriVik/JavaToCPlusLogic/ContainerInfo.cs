@@ -6,7 +6,7 @@ namespace Copyright.LorriVik.JavaToCPlusLogic;
 /// Specifiers are appended in call order with no duplicate check, so callers use ContainsSpecifier
 /// first when that matters.
 /// </summary>
-internal abstract class ContainerInfo : Copyright_LorriVik_g1936
+internal abstract class ContainerInfo : ContainerRecord
 {
     /// <summary>
     /// The access specifiers recorded for this container.

@@ -193,12 +193,12 @@ internal abstract class ScopeTracker : global::ScopeTracker
                 // base type.
                 ExpressionHelper.SplitGenericType(type, out var baseType, out var modifiers);
 
-                var match = ElvaLin_g2456._g2420.FindDataType(baseType, TypeArgumentLogic.CountArguments(modifiers), out var resolvedName);
+                var match = ConversionSymbolTable.Instance.FindDataType(baseType, TypeArgumentLogic.CountArguments(modifiers), out var resolvedName);
 
                 if (match != null)
                 {
                     ClassStack.Peek().CollectedNames.Add(resolvedName);
-                    ElvaLin_g2456._g2420.CollectInterfaceNames(match.ConstructorArguments, ClassStack.Peek().CollectedNames);
+                    ConversionSymbolTable.Instance.CollectInterfaceNames(match.ConstructorArguments, ClassStack.Peek().CollectedNames);
                 }
                 else
                 {
@@ -243,19 +243,19 @@ internal abstract class ScopeTracker : global::ScopeTracker
             // finds nothing.
             List<string> scopeReturns = new();
 
-            var type = ElvaLin_g2456._g2420.FindDataType(typeName, arrayCount);
+            var type = ConversionSymbolTable.Instance.FindDataType(typeName, arrayCount);
 
             if (type != null)
             {
                 scopeReturns.Add(type.TypeName);
 
-                ElvaLin_g2456._g2420.CollectInterfaceNames(type.ConstructorArguments, scopeReturns);
+                ConversionSymbolTable.Instance.CollectInterfaceNames(type.ConstructorArguments, scopeReturns);
 
-                foreach (var childType in ElvaLin_g2456._g2420.GetBaseTypes(type))
+                foreach (var childType in ConversionSymbolTable.Instance.GetBaseTypes(type))
                 {
                     scopeReturns.Add(childType.TypeName);
 
-                    ElvaLin_g2456._g2420.CollectInterfaceNames(childType.ConstructorArguments, scopeReturns);
+                    ConversionSymbolTable.Instance.CollectInterfaceNames(childType.ConstructorArguments, scopeReturns);
                 }
             }
 
@@ -316,7 +316,7 @@ internal abstract class ScopeTracker : global::ScopeTracker
 
             var count = Generics != null ? Generics.Count : 0;
 
-            var arrayType = ElvaLin_g2456._g2420.FindDataType(parentName, count);
+            var arrayType = ConversionSymbolTable.Instance.FindDataType(parentName, count);
 
             if (arrayType != null)
             {

@@ -74,12 +74,12 @@ internal abstract class TypeContainerInfo : ContainerInfo
     {
         if (BaseType != null)
         {
-            var parentInterfaceJToken = ElvaLin_g2456._g2420.FindDataTypeExact(BaseType.Name, BaseType.GenericCount);
+            var parentInterfaceJToken = ConversionSymbolTable.Instance.FindDataTypeExact(BaseType.Name, BaseType.GenericCount);
             if (parentInterfaceJToken != null)
             {
                 foreach (var managed in parentInterfaceJToken.AccessSpecifiers)
                 {
-                    // Entries with _g1524 set are skipped. The rest are appended without a
+                    // Entries with IsFlagged set are skipped. The rest are appended without a
                     // duplicate check.
                     if (!managed.IsFlagged)
                     {
@@ -122,7 +122,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
     ///</summary>
     public void ResolveContainedMembers()
     {
-        var containedMethods = ElvaLin_g2456._g2420.GetMethodReferences(TypeName);
+        var containedMethods = ConversionSymbolTable.Instance.GetMethodReferences(TypeName);
 
         // A null lookup leaves HasContainedMembers unchanged.
         if (containedMethods != null)
@@ -133,7 +133,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
         if (findDefaultConstructor)
         {
             //Retrieve the default constructor if there is one
-            var containedConstructors = ElvaLin_g2456._g2420.GetMethods(TypeName);
+            var containedConstructors = ConversionSymbolTable.Instance.GetMethods(TypeName);
 
             if (containedConstructors != null)
             {
@@ -215,7 +215,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
 
         var attributeStart = StringHelper.IndexOfWord(line, Keywords.Implements, 0, true);
 
-        // A hit from _g119 with Angle cancels the start, so no arguments are parsed.
+        // A hit from IsInsideBrackets with Angle cancels the start, so no arguments are parsed.
         if (BracketHelper.IsInsideBrackets(line, attributeStart, BracketType.Angle))
         {
             attributeStart = -1;
@@ -268,7 +268,7 @@ internal abstract class TypeContainerInfo : ContainerInfo
         {
             var names = new List<string>();
             string prefix = TypeName + ".";
-            foreach (var dataType in ElvaLin_g2456._g2420.AllDataTypes)
+            foreach (var dataType in ConversionSymbolTable.Instance.AllDataTypes)
             {
                 if (dataType.IsNested && dataType.TypeName.StartsWith(prefix, StringComparison.Ordinal) && dataType.TypeName.IndexOf('.', prefix.Length) == -1)
                     names.Add(dataType.TypeName.Substring(prefix.Length));

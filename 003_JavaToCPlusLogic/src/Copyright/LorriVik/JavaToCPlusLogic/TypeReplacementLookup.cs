@@ -35,7 +35,7 @@ internal static class TypeReplacementLookup
 
             string oldName, replacementName, arranged;
 
-            // isPost chooses which pair of names seeds the lookup. The suffix seed is _g178 in
+            // isPost chooses which pair of names seeds the lookup. The suffix seed is ArraySuffix in
             // both cases.
             if (isPost)
             {
@@ -50,7 +50,7 @@ internal static class TypeReplacementLookup
                 arranged = converter.ArraySuffix;
             }
 
-            // _g948 may overwrite all three values through ref, and on success those overwritten
+            // TryGetTypeReplacement may overwrite all three values through ref, and on success those overwritten
             // values become the outputs.
             if (TypeArgumentLogic.TryGetTypeReplacement(startName, converter.Usage, endingName, ref oldName, ref replacementName, ref arranged, isPost))
             {
@@ -81,7 +81,7 @@ internal static class TypeReplacementLookup
         //Count how many array dimensions follow this type name
         var arrayCount = 1;
 
-        // arrayCount is one more than what _g1594 returns for "][", so a name without a trailing
+        // arrayCount is one more than what SubstringCount returns for "][", so a name without a trailing
         // ']' and a one-dimensional array both leave it at 1.
         if (fullname.EndsWith(']'))
         {
@@ -108,8 +108,8 @@ internal static class TypeReplacementLookup
 
                 var removedArrays = false;
 
-                // Removes suffixArrayCount trailing groups, cutting at the index from _g113 and
-                // trimming trailing spaces each time. When _g113 returns -1, removedArrays is set
+                // Removes suffixArrayCount trailing groups, cutting at the index from FindOpeningBracket and
+                // trimming trailing spaces each time. When FindOpeningBracket returns -1, removedArrays is set
                 // and the recursive lookup is skipped.
                 for (var index = 1; index <= suffixArrayCount; index++)
                 {
@@ -180,7 +180,7 @@ internal static class TypeReplacementLookup
                         var next = typeName;
 
                         // Splits once per dimension. Each pass feeds renamed + arrangedName back
-                        // in when a suffix came out, otherwise _g959 of arrangedName. An empty
+                        // in when a suffix came out, otherwise StripBrackets of arrangedName. An empty
                         // arrangedName stops early, and the outputs are those of the last split.
                         for (var index = 1; index <= arrayCount; index++)
                         {
@@ -231,7 +231,7 @@ internal static class TypeReplacementLookup
     #region ResolveGenericTypes
 
     /// <summary>
-    /// Names pass straight to _g1307 when Flag is set or when _g528 yields no split results.
+    /// Names pass straight to GetMangledMethodNames when Flag is set or when GetOriginalTypes yields no split results.
     /// </summary>
     public static IReadOnlyList<MethodMangler> ResolveGenericTypes(string startName, string endingName, TypeReference source)
     {

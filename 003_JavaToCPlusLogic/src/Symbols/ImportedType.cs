@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// One imported type whose uses need rewriting: its member names are qualified with the type name
 /// on each converted line, and the files it comes from are included in the converted text.
 /// </summary>
-internal sealed class Copyright_LorriVik_g361
+internal sealed class ImportedType
 {
     private readonly string typeName;
     private readonly List<string> referencedFiles;
@@ -18,7 +18,7 @@ internal sealed class Copyright_LorriVik_g361
     /// The type arguments and the package are part of the import; the rewrites need only the
     /// type name.
     /// </summary>
-    public Copyright_LorriVik_g361(string typeName, string typeArguments, List<NestedTypeReference> members, List<string> referencedFiles, string packageName)
+    public ImportedType(string typeName, string typeArguments, List<NestedTypeReference> members, List<string> referencedFiles, string packageName)
     {
         this.typeName = typeName;
         AccessSpecifiers = members;
@@ -28,20 +28,20 @@ internal sealed class Copyright_LorriVik_g361
     /// <summary>
     /// True when the type has member names that lines must qualify.
     /// </summary>
-    public bool Copyright_LorriVik_g366 => AccessSpecifiers != null && AccessSpecifiers.Count > 0;
+    public bool HasMemberNames => AccessSpecifiers != null && AccessSpecifiers.Count > 0;
 
     /// <summary>
     /// True when the type comes from files that the converted text must include.
     /// </summary>
-    public bool _g367 => referencedFiles != null && referencedFiles.Count > 0;
+    public bool HasReferencedFiles => referencedFiles != null && referencedFiles.Count > 0;
 
     /// <summary>
     /// Qualifies the unqualified uses of the type's members in the line with the type name, for
     /// example "Inner" becomes "Outer.Inner".
     /// </summary>
-    public void _g368(ref string line, bool option)
+    public void QualifyMemberNames(ref string line, bool option)
     {
-        if (!Copyright_LorriVik_g366)
+        if (!HasMemberNames)
             return;
         foreach (NestedTypeReference member in AccessSpecifiers)
         {
@@ -53,9 +53,9 @@ internal sealed class Copyright_LorriVik_g361
     /// <summary>
     /// Adds an include line for each file of the type that the text does not include yet.
     /// </summary>
-    public void _g369(ref string text)
+    public void AddMissingIncludes(ref string text)
     {
-        if (!_g367)
+        if (!HasReferencedFiles)
             return;
         string includes = "";
         foreach (string file in referencedFiles)

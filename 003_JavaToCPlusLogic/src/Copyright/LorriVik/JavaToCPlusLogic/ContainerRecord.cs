@@ -3,6 +3,6 @@ namespace Copyright.LorriVik.JavaToCPlusLogic;
 /// <summary>
 /// Root of the container records (ContainerInfo and the type records derived from it).
 /// </summary>
-internal abstract class Copyright_LorriVik_g1936
+internal abstract class ContainerRecord
 {
 }

@@ -5,18 +5,18 @@ using PridaLin;
 
 namespace JavaToCPlusLogic;
 
-internal sealed class ElvaLin_g2456 : ProjectSignatureCache
+internal sealed class ConversionSymbolTable : ProjectSignatureCache
 {
 	/// <summary>
 	/// Single shared instance; the private constructor keeps it the only one, and Reset
 	/// resets its tables between runs.
 	/// </summary>
-	public static ElvaLin_g2456 _g2420 { get; } = new ElvaLin_g2456();
+	public static ConversionSymbolTable Instance { get; } = new ConversionSymbolTable();
 
 	private readonly Dictionary<string, List<string>> _matchedNames = new Dictionary<string, List<string>>();
 	private readonly Dictionary<string, List<TypeEntry>> _typeEntries = new Dictionary<string, List<TypeEntry>>();
 
-	private ElvaLin_g2456()
+	private ConversionSymbolTable()
 	{
 	}
 
@@ -41,7 +41,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		public void AddSignature(string methodName, int parameterCount, string parameterTypes, string returnType)
 		{
 			// Key is the four parts joined with no separator, e.g. "get" + 2 + "intString" +
-			// "void" gives "get2intStringvoid". _g2473 builds the same string, so both must stay
+			// "void" gives "get2intStringvoid". HasMatchingMethod builds the same string, so both must stay
 			// in step. A repeated signature is stored once.
 			string key = methodName + parameterCount + parameterTypes + returnType;
 			if (!Signatures.Contains(key))
@@ -51,7 +51,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public void ElvaLin_g2461(string name, string text, string typeName)
+	public void AddEnumValue(string name, string text, string typeName)
 	{
 		// Empty names are ignored.
 		if (name.Length == 0)
@@ -80,7 +80,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public Local_? _g2462(string name, string declaredType, int level,
+	public Local_? AddVariable(string name, string declaredType, int level,
 		bool isStatic, string prefix, string suffix, bool option1,
 		string declaration, bool option2, bool option3, bool option4, bool option5, bool track)
 	{
@@ -112,19 +112,19 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		// A conflict is reported, but the member is still recorded with its conflict value.
 		if (conflict != NameConflictKind.None)
 		{
-			_g2483(name, conflict);
+			ReportNameConflict(name, conflict);
 		}
 
 		var member = new Local_(name, false, "", "", declaredType, conflict, level, isStatic, false, false, prefix, suffix, option1, declaration, option2, option3, option4, mappedName, option5, false, track);
 		if (IsLocalVariable(name))
 		{
-			ElvaLin_g851._g877(name, LocalVariables);
+			StatementHelpers.RemoveShadowedLocals(name, LocalVariables);
 		}
 		LocalVariables.Add(member);
 		return member;
 	}
 
-	public Local_? _g2463(string name, bool option1, string text, string declaredType, bool isStatic, bool option2,
+	public Local_? AddField(string name, bool option1, string text, string declaredType, bool isStatic, bool option2,
 		bool option3, string prefix, string suffix, bool option4, string declaration)
 	{
 		if (name.Length == 0)
@@ -155,7 +155,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		return member;
 	}
 
-	public void _g2464(string declaration, string text, bool isConstructor, bool option1, bool option2, bool option3, bool option4)
+	public void AddMethod(string declaration, string text, bool isConstructor, bool option1, bool option2, bool option3, bool option4)
 	{
 		if (declaration.EndsWith(']')) //anonymous array construct
 		{
@@ -166,7 +166,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 
 		bool chainsConstructor = StringHelper.IndexOfWord(declaration, Keywords.Void, 0, true) > -1; //constructor chaining
 
-		ElvaLin_g2466(declaration, out var parameterCount, out var requiredCount, out var hasVarArgs, out var parameters);
+		ParseParameterList(declaration, out var parameterCount, out var requiredCount, out var hasVarArgs, out var parameters);
 
 		// Void and nullable tests apply only to plain methods. A nullable method must also be
 		// non-void.
@@ -249,7 +249,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		Methods[typeKey].Add(method);
 	}
 
-	public void _g2465(string declaration, string name, bool option)
+	public void AddConstructor(string declaration, string name, bool option)
 	{
 		if (name.Length == 0)
 		{
@@ -257,7 +257,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 		string currentType = EnclosingTypes.Instance.QualifiedClassName;
 
-		ElvaLin_g2466(declaration, out var parameterCount, out var requiredCount, out _, out var parameters);
+		ParseParameterList(declaration, out var parameterCount, out var requiredCount, out _, out var parameters);
 
 		var constructor = new MethodCallContext(name, currentType, option, parameterCount, requiredCount, parameters);
 
@@ -278,7 +278,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 	/// Parses the parameter list of a declaration. All outputs are zero, false or null when there
 	/// is no parameter list.
 	/// </summary>
-	public void ElvaLin_g2466(string declaration, out int parameterCount, out int requiredCount,
+	public void ParseParameterList(string declaration, out int parameterCount, out int requiredCount,
 		out bool hasVarArgs,
 		out List<Identifier> parameters)
 	{
@@ -307,7 +307,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 				{
 					string parameterText = parameterTexts[index].Trim();
 
-					_g2325Parts(ref parameterText, out var part1, out var part2, out var typeName, out var tupleType, out var isVarArgs);
+					ParseParameterParts(ref parameterText, out var part1, out var part2, out var typeName, out var tupleType, out var isVarArgs);
 					if (isVarArgs)
 					{
 						hasVarArgs = true;
@@ -322,7 +322,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	private static void _g2325Parts(ref string parameterText, out string part1, out string part2, out string typeName, out string tupleType, out bool isVarArgs)
+	private static void ParseParameterParts(ref string parameterText, out string part1, out string part2, out string typeName, out string tupleType, out bool isVarArgs)
 	{
 		MethodSignatureConverter.ParseParameter(ref parameterText, out part1, out part2, out typeName, out _, out tupleType, out _, out isVarArgs, out _);
 	}
@@ -335,13 +335,13 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		base.Reset();
 	}
 
-	public void _g273(int indent, StringBuilder builder)
+	public void CloseLocalScope(int indent, StringBuilder builder)
 	{
-		_g660(indent, builder, false, "", false);
+		WriteScopeExitCode(indent, builder, false, "", false);
 		CodeBlockHelper.RemoveLevelsFrom(indent, LocalVariables);
 	}
 
-	public void _g2467(string line, IReadOnlyDictionary<string, string> names, string key)
+	public void RecordImportsUsed(string line, IReadOnlyDictionary<string, string> names, string key)
 	{
 		foreach (string nameKey in names.Keys)
 		{
@@ -355,15 +355,15 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public bool _g2468(string name, string key)
+	public bool IsImportUsed(string name, string key)
 	{
 		// False when nothing was recorded under key.
 		return _matchedNames.ContainsKey(key) && _matchedNames[key].Contains(name);
 	}
 
-	public void _g2469(string declaration, string key, string name, int arity)
+	public void AddTypeEntry(string declaration, string key, string name, int arity)
 	{
-		// The key is created even when no base types are found, so _g2470 can record signatures
+		// The key is created even when no base types are found, so AddMethodSignature can record signatures
 		// for it.
 		_typeEntries.TryAdd(key, new List<TypeEntry>());
 
@@ -386,7 +386,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		var entry = new TypeEntry(name, baseTypes, arity);
 		_typeEntries[key].Add(entry);
 	}
-	public void _g2470(string declaration, string typeName, int arity)
+	public void AddMethodSignature(string declaration, string typeName, int arity)
 	{
 		string key = ExpressionHelper.GetSimpleTypeName(typeName);
 
@@ -404,7 +404,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 
 			foreach (TypeEntry entry in _typeEntries[key])
 			{
-				// Recording needs an exact name and arity match, while lookups also accept _g2048
+				// Recording needs an exact name and arity match, while lookups also accept NamesMatch
 				// matches.
 				if (arity == entry.Arity && entry.Name == typeName)
 				{
@@ -453,7 +453,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public bool _g2472(string typeName)
+	public bool IsKnownBaseType(string typeName)
 	{
 		string key = ExpressionHelper.GetSimpleTypeName(typeName);
 
@@ -471,7 +471,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		return false;
 	}
 
-	public bool _g2473(string typeName, int arity, string methodName, int parameterCount, string parameterTypes, string returnType,
+	public bool HasMatchingMethod(string typeName, int arity, string methodName, int parameterCount, string parameterTypes, string returnType,
 		bool isBase)
 	{
 		string key = ExpressionHelper.GetSimpleTypeName(typeName);
@@ -495,7 +495,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 						// forever. The top-level call still follows it once.
 						if (!isBase || typeName != baseType)
 						{
-							if (_g2473(baseType, arity, methodName, parameterCount, parameterTypes, returnType, true))
+							if (HasMatchingMethod(baseType, arity, methodName, parameterCount, parameterTypes, returnType, true))
 							{
 								return true;
 							}
@@ -507,17 +507,17 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		return false;
 	}
 
-	public IReadOnlyList<string> _g702 => JavaConversion.GetInitializedInstanceFields(Fields);
-	public IReadOnlyList<string> _g703 => JavaConversion.GetInstanceFields(Fields);
+	public IReadOnlyList<string> InitializedFieldNames => JavaConversion.GetInitializedInstanceFields(Fields);
+	public IReadOnlyList<string> InstanceFieldNames => JavaConversion.GetInstanceFields(Fields);
 
-	public void _g660(int indent, StringBuilder builder, bool option1, string text, bool option2)
+	public void WriteScopeExitCode(int indent, StringBuilder builder, bool option1, string text, bool option2)
 	{
 		JavaConversion.WriteProperties(LocalVariables, indent, builder, option1, text, option2);
 	}
 
-	public IReadOnlyList<string> ElvaLin_g661 => JavaConversion.GetFieldDeletions(Fields);
+	public IReadOnlyList<string> FieldDeletions => JavaConversion.GetFieldDeletions(Fields);
 
-	public void _g2474(ref string line, string context, bool option)
+	public void ConvertClassMethodReferences(ref string line, string context, bool option)
 	{
 		if (Methods.Count == 0)
 		{
@@ -536,7 +536,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public void _g2475(ref string line, string context, bool option)
+	public void ConvertOuterMethodReferences(ref string line, string context, bool option)
 	{
 		if (Methods.Count == 0)
 		{
@@ -563,7 +563,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public void ElvaLin_g2476(ref string line, bool option)
+	public void ConvertConstructorCalls(ref string line, bool option)
 	{
 		if (ExtraMembers.Count > 0)
 		{
@@ -668,7 +668,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public void _g2477(ref string line, string context, bool option)
+	public void ConvertQualifiedMethodReferences(ref string line, string context, bool option)
 	{
 		int dotPosition = -1;
 		while ((dotPosition = StringHelper.IndexOfCode(line, '.', dotPosition + 1)) > -1)
@@ -692,7 +692,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 				continue;
 			}
 
-			var qualifierType = Copyright_LorriVik_g1241._g1252(qualifier, out bool isTypeName);
+			var qualifierType = ReferenceFinder.ResolveExpressionType(qualifier, out bool isTypeName);
 			if (qualifierType != null && qualifierType.TypeName != EnclosingTypes.Instance.QualifiedClassName && Methods.TryGetValue(qualifierType.TypeName, out var methods))
 			{
 				foreach (ClassesInterfacesAnd_Enums method in methods)
@@ -708,7 +708,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 			}
 		}
 	}
-	public void _g2478(ref string line, string context, bool option)
+	public void ConvertClassFieldReferences(ref string line, string context, bool option)
 	{
 		if (Fields.Count == 0)
 		{
@@ -723,7 +723,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 			}
 		}
 	}
-	public void _g2479(ref string line, int position, string context, bool option)
+	public void ConvertFieldReferenceAt(ref string line, int position, string context, bool option)
 	{
 		if (Fields.Count == 0)
 		{
@@ -759,7 +759,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public void _g2480(ref string line, string context, bool option)
+	public void ConvertOuterFieldReferences(ref string line, string context, bool option)
 	{
 		if (Fields.Count == 0)
 		{
@@ -784,7 +784,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public void ElvaLin_g2481(ref string line, string context, bool option)
+	public void ConvertLocalVariableReferences(ref string line, string context, bool option)
 	{
 		foreach (Local_ member in LocalVariables)
 		{
@@ -795,7 +795,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public void _g2482(ref string line, string context, bool option)
+	public void ConvertQualifiedFieldReferences(ref string line, string context, bool option)
 	{
 		int dotPosition = -1;
 		while ((dotPosition = StringHelper.IndexOfCode(line, '.', dotPosition + 1)) > -1)
@@ -819,14 +819,14 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 				continue;
 			}
 
-			var qualifierType = Copyright_LorriVik_g1241._g1252(qualifier, out bool isTypeName);
+			var qualifierType = ReferenceFinder.ResolveExpressionType(qualifier, out bool isTypeName);
 			if (qualifierType != null && qualifierType.TypeName != EnclosingTypes.Instance.QualifiedClassName && Fields.TryGetValue(qualifierType.TypeName, out var members))
 			{
 				foreach (Local_ member in members)
 				{
 					if ((!isTypeName || member.IsStatic) && member.Name == memberName && member.ConvertGlobalReference(ref line, context, ref memberStart, option))
 					{
-						// Resume after the rewritten text, as in _g2477.
+						// Resume after the rewritten text, as in ConvertQualifiedMethodReferences.
 						dotPosition = memberStart;
 						break;
 					}
@@ -835,7 +835,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public void _g2483(string name, NameConflictKind conflict)
+	public void ReportNameConflict(string name, NameConflictKind conflict)
 	{
 		switch (conflict)
 		{
@@ -857,7 +857,7 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 		}
 	}
 
-	public void _g2484(ref string line)
+	public void QualifyPackageScopeNames(ref string line)
 	{
 		string fullTypeName = EnclosingTypes.Instance.Namespace;
 		if (fullTypeName.Length > 0)
@@ -897,43 +897,26 @@ internal sealed class ElvaLin_g2456 : ProjectSignatureCache
 	}
 
 	// The names other passes use for the members above.
-	public Local_? AddField(string name, bool option1, string text, string declaredType, bool isStatic, bool option2,
-		bool option3, string prefix, string suffix, bool option4, string declaration) => _g2463(name, option1, text, declaredType, isStatic, option2, option3, prefix, suffix, option4, declaration);
 
 	/// <summary>
 	/// As AddField, with the type arguments given as a list of names: "K" and "V" give "&lt;K, V&gt;".
 	/// </summary>
 	public Local_? AddField(string name, bool option1, string text, string declaredType, bool isStatic, bool option2,
-		bool option3, IReadOnlyList<string> typeArguments, string suffix, bool option4, string declaration) => _g2463(name, option1, text, declaredType, isStatic, option2, option3, typeArguments != null && typeArguments.Count > 0 ? "<" + string.Join(", ", typeArguments) + ">" : "", suffix, option4, declaration);
-
-	public void AddMethod(string declaration, string text, bool isConstructor, bool option1, bool option2, bool option3, bool option4) => _g2464(declaration, text, isConstructor, option1, option2, option3, option4);
+		bool option3, IReadOnlyList<string> typeArguments, string suffix, bool option4, string declaration) => AddField(name, option1, text, declaredType, isStatic, option2, option3, typeArguments != null && typeArguments.Count > 0 ? "<" + string.Join(", ", typeArguments) + ">" : "", suffix, option4, declaration);
 
 	/// <summary>
-	/// Rewrites the references to fields of the enclosing types, as _g2480 does with no global
+	/// Rewrites the references to fields of the enclosing types, as ConvertOuterFieldReferences does with no global
 	/// qualifier.
 	/// </summary>
-	public void QualifyOuterFields(ref string line, bool option) => _g2480(ref line, "", option);
+	public void QualifyOuterFields(ref string line, bool option) => ConvertOuterFieldReferences(ref line, "", option);
 
 	/// <summary>
-	/// Rewrites the references to methods of the enclosing types, as _g2475 does with no global
+	/// Rewrites the references to methods of the enclosing types, as ConvertOuterMethodReferences does with no global
 	/// qualifier.
 	/// </summary>
-	public void QualifyOuterMethods(ref string line, bool option) => _g2475(ref line, "", option);
-
-	public IReadOnlyList<string> FieldDeletions => ElvaLin_g661;
-
-	public IReadOnlyList<string> InstanceFieldNames => _g703;
-
-	public IReadOnlyList<string> InitializedFieldNames => _g702;
+	public void QualifyOuterMethods(ref string line, bool option) => ConvertOuterMethodReferences(ref line, "", option);
 
 	public bool IsEnum(string typeName) => IsEnumType(typeName);
 
 	public bool IsTypeName(string typeName) => IsDataType(typeName);
-
-	public bool IsKnownBaseType(string typeName) => _g2472(typeName);
-
-	public bool HasMatchingMethod(string typeName, int arity, string methodName, int parameterCount, string parameterTypes, string returnType, bool isBase) => _g2473(typeName, arity, methodName, parameterCount, parameterTypes, returnType, isBase);
-
-	public Local_? AddVariable(string name, string declaredType, int level, bool isStatic, string prefix, string suffix, bool option1,
-		string declaration, bool option2, bool option3, bool option4, bool option5, bool track) => _g2462(name, declaredType, level, isStatic, prefix, suffix, option1, declaration, option2, option3, option4, option5, track);
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-internal static class Copyright_LorriVik_g1241
+internal static class ReferenceFinder
 {
 	private sealed class ReferenceParts
 	{
@@ -26,17 +26,17 @@ internal static class Copyright_LorriVik_g1241
 	/// <summary>
 	/// Empties both caches; entries otherwise persist across calls.
 	/// </summary>
-	public static void _g539()
+	public static void ClearCaches()
 	{
 		referenceCache.Clear();
 		qualifierCache.Clear();
 	}
 
-	public static bool _g1248(string line, string name, int position, out string qualifier, out int referenceStart, out int referenceEnd, bool restrictToAssignment, FindEntry method, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool strictMode = false)
+	public static bool FindConstructorInvocation(string line, string name, int position, out string qualifier, out int referenceStart, out int referenceEnd, bool restrictToAssignment, FindEntry method, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool strictMode = false)
 	{
 		if (IdentifierHelper.IsPrecededByScopeResolution(line, position))
 		{
-			qualifier = Copyright_LorriVik_g1251(line, position);
+			qualifier = GetReferenceQualifier(line, position);
 			if (qualifier.Length > 0)
 			{
 				referenceStart = StringExtensions.LastIndexOfOrdinal(line, qualifier, position - 1);
@@ -66,16 +66,16 @@ internal static class Copyright_LorriVik_g1241
 		{
 			return false;
 		}
-		if (_g1262(line, position, name, qualifier, false, restrictToAssignment, CodeOrigin.UserCode, VariableScope.ClassLevel, method, argumentTypes, compareArgumentTypes, false, strictMode, false))
+		if (FailsReferenceChecks(line, position, name, qualifier, false, restrictToAssignment, CodeOrigin.UserCode, VariableScope.ClassLevel, method, argumentTypes, compareArgumentTypes, false, strictMode, false))
 		{
 			return false;
 		}
 		return true;
 	}
 
-	public static string Copyright_LorriVik_g1251(string line, int position)
+	public static string GetReferenceQualifier(string line, int position)
 	{
-		// The cache key is the line text with the position appended. Entries stay until _g539
+		// The cache key is the line text with the position appended. Entries stay until ClearCaches
 		// clears them.
 		if (qualifierCache.TryGetValue(line + position, out var value))
 		{
@@ -128,7 +128,7 @@ internal static class Copyright_LorriVik_g1241
 			qualifierCache.TryAdd(line + position, result);
 			return result.Substring(closeParen + 1).TrimStart();
 		}
-		// Drops a leading _g1234 word and its space, so the qualifier starts at the expression
+		// Drops a leading new word and its space, so the qualifier starts at the expression
 		// itself.
 		if (StringExtensions.StartsWithOrdinal(result, Keywords.NewKeyword + " "))
 		{
@@ -143,7 +143,7 @@ internal static class Copyright_LorriVik_g1241
 	/// recognises it. isKnownType is set only on the known-type path, which returns an empty
 	/// suffix.
 	/// </summary>
-	public static ReturnTypeInfo _g1252(string typeName, out bool isKnownType)
+	public static ReturnTypeInfo ResolveExpressionType(string typeName, out bool isKnownType)
 	{
 		isKnownType = false;
 		string baseName;
@@ -174,11 +174,11 @@ internal static class Copyright_LorriVik_g1241
 				excluded = true;
 			}
 		}
-		else if (ElvaLin_g2456._g2420.IsField(baseName) || ElvaLin_g2456._g2420.IsLocalVariable(baseName))
+		else if (ConversionSymbolTable.Instance.IsField(baseName) || ConversionSymbolTable.Instance.IsLocalVariable(baseName))
 		{
 			excluded = true;
 		}
-		if (!excluded && ElvaLin_g2456._g2420.IsDataType(baseName, arity, out var knownType))
+		if (!excluded && ConversionSymbolTable.Instance.IsDataType(baseName, arity, out var knownType))
 		{
 			isKnownType = true;
 			return new ReturnTypeInfo(knownType.TypeName, genericArguments, "");
@@ -195,11 +195,11 @@ internal static class Copyright_LorriVik_g1241
 		return null;
 	}
 
-	public static bool _g1253(string line, string name, int position, VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, out string arguments, bool skipTypeCheck, string outerType, FindEntry method, bool restrictToAssignment, CodeOrigin codeOrigin, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false)
+	public static bool IsMethodReference(string line, string name, int position, VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, out string arguments, bool skipTypeCheck, string outerType, FindEntry method, bool restrictToAssignment, CodeOrigin codeOrigin, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false)
 	{
 		if (IdentifierHelper.IsPrecededByScopeResolution(line, position))
 		{
-			qualifier = Copyright_LorriVik_g1251(line, position);
+			qualifier = GetReferenceQualifier(line, position);
 			if (qualifier.Length > 0)
 			{
 				referenceStart = StringExtensions.LastIndexOfOrdinal(line, qualifier, position - 1);
@@ -256,7 +256,7 @@ internal static class Copyright_LorriVik_g1241
 		// true. A failing check therefore leaves the reference accepted.
 		try
 		{
-			if (_g1262(line, position, name, qualifier, false, restrictToAssignment, codeOrigin, scope, method, argumentTypes, compareArgumentTypes, compareUnqualifiedArgumentTypes, strictMode, allowParentheses))
+			if (FailsReferenceChecks(line, position, name, qualifier, false, restrictToAssignment, codeOrigin, scope, method, argumentTypes, compareArgumentTypes, compareUnqualifiedArgumentTypes, strictMode, allowParentheses))
 			{
 				return false;
 			}
@@ -272,7 +272,7 @@ internal static class Copyright_LorriVik_g1241
 				else
 				{
 					bool isStatic = method.PostConversion;
-					if (!skipTypeCheck && !Copyright_LorriVik_g1271(scope, containingType, typeParameterCount, typeParameters, isStatic, qualifier, outerType, codeOrigin, method))
+					if (!skipTypeCheck && !IsQualifierOfContainingType(scope, containingType, typeParameterCount, typeParameters, isStatic, qualifier, outerType, codeOrigin, method))
 					{
 						return false;
 					}
@@ -285,11 +285,11 @@ internal static class Copyright_LorriVik_g1241
 		return true;
 	}
 
-	public static bool _g1254(string line, string name, int position, VariableScope scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, CodeOrigin codeOrigin, bool allowParentheses = false)
+	public static bool IsFieldReference(string line, string name, int position, VariableScope scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, CodeOrigin codeOrigin, bool allowParentheses = false)
 	{
 		if (IdentifierHelper.IsPrecededByScopeResolution(line, position))
 		{
-			qualifier = Copyright_LorriVik_g1251(line, position);
+			qualifier = GetReferenceQualifier(line, position);
 			if (qualifier.Length > 0)
 			{
 				referenceStart = StringExtensions.LastIndexOfOrdinal(line, qualifier, position - 1);
@@ -319,7 +319,7 @@ internal static class Copyright_LorriVik_g1241
 		}
 		try
 		{
-			if (_g1262(line, position, name, qualifier, true, restrictToAssignment, codeOrigin, scope, null, null, false, false, false, allowParentheses))
+			if (FailsReferenceChecks(line, position, name, qualifier, true, restrictToAssignment, codeOrigin, scope, null, null, false, false, false, allowParentheses))
 			{
 				return false;
 			}
@@ -332,7 +332,7 @@ internal static class Copyright_LorriVik_g1241
 						return false;
 					}
 				}
-				else if (!skipTypeCheck && !Copyright_LorriVik_g1271(scope, containingType, typeParameterCount, typeParameters, isStatic, qualifier, outerType, codeOrigin, null))
+				else if (!skipTypeCheck && !IsQualifierOfContainingType(scope, containingType, typeParameterCount, typeParameters, isStatic, qualifier, outerType, codeOrigin, null))
 				{
 					return false;
 				}
@@ -344,9 +344,9 @@ internal static class Copyright_LorriVik_g1241
 		return true;
 	}
 
-	public static bool _g1255(string line, string name, int position, bool restrictToAssignment, bool allowParentheses = false)
+	public static bool IsLocalReference(string line, string name, int position, bool restrictToAssignment, bool allowParentheses = false)
 	{
-		if (_g1262(line, position, name, "", true, restrictToAssignment, CodeOrigin.UserCode, VariableScope.Local, null, null, false, false, false, allowParentheses))
+		if (FailsReferenceChecks(line, position, name, "", true, restrictToAssignment, CodeOrigin.UserCode, VariableScope.Local, null, null, false, false, false, allowParentheses))
 		{
 			return false;
 		}
@@ -418,18 +418,18 @@ internal static class Copyright_LorriVik_g1241
 				if (qualifier.Length > 0)
 				{
 					string reference = line.Substring(referenceStart, nameEnd - referenceStart).Replace("::", ".").Replace("->", ".");
-					if (ElvaLin_g2456._g2420.IsVariableReference(reference))
+					if (ConversionSymbolTable.Instance.IsVariableReference(reference))
 					{
 						return true;
 					}
 				}
 				else
 				{
-					if (ElvaLin_g2456._g2420.IsLocalVariable(name))
+					if (ConversionSymbolTable.Instance.IsLocalVariable(name))
 					{
 						return true;
 					}
-					if (ElvaLin_g2456._g2420.IsField(name, out bool _))
+					if (ConversionSymbolTable.Instance.IsField(name, out bool _))
 					{
 						return true;
 					}
@@ -520,7 +520,7 @@ internal static class Copyright_LorriVik_g1241
 				{
 					int statementEnd = BracketHelper.FindClosingSquareBracket(line, openParen);
 					// Only lengths are compared. Equal lengths mean the text from referenceStart
-					// through the statement end found by _g128 spans the whole trimmed line, so
+					// through the statement end found by FindClosingSquareBracket spans the whole trimmed line, so
 					// the parenthesized reference is the entire statement.
 					ReadOnlySpan<char> span = line.AsSpan().Slice(referenceStart, 1 + statementEnd - referenceStart);
 					int length = span.Length;
@@ -536,7 +536,7 @@ internal static class Copyright_LorriVik_g1241
 				return true;
 			}
 		}
-		if (qualifier.Length == 0 && scope == VariableScope.ClassLevel && ElvaLin_g2456._g2420.IsLocalVariable(name))
+		if (qualifier.Length == 0 && scope == VariableScope.ClassLevel && ConversionSymbolTable.Instance.IsLocalVariable(name))
 		{
 			return true;
 		}
@@ -553,7 +553,7 @@ internal static class Copyright_LorriVik_g1241
 				return false;
 			}
 		}
-		if (nextChar == '.' && ElvaLin_g2456._g2420.IsDataType(name, out var knownType))
+		if (nextChar == '.' && ConversionSymbolTable.Instance.IsDataType(name, out var knownType))
 		{
 			string nextWord = IdentifierHelper.GetIdentifierForwards(line, nameEnd + 1);
 			if (nextWord.Length > 0 && knownType.ContainsSpecifier(nextWord))
@@ -561,7 +561,7 @@ internal static class Copyright_LorriVik_g1241
 				return true;
 			}
 		}
-		if (position > 1 && Copyright_LorriVik_g851._g865(line, name, position))
+		if (position > 1 && StatementHelpers.IsForVariableType(line, name, position))
 		{
 			return true;
 		}
@@ -662,7 +662,7 @@ internal static class Copyright_LorriVik_g1241
 	/// the result, so true here means rejection. It works on a local copy of line: the
 	/// generic-argument and '*' removals below never reach the caller's string.
 	/// </summary>
-	public static bool _g1262(string line, int position, string name, string qualifier, bool isField, bool restrictToAssignment, CodeOrigin codeOrigin, VariableScope scope, FindEntry method, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false)
+	public static bool FailsReferenceChecks(string line, int position, string name, string qualifier, bool isField, bool restrictToAssignment, CodeOrigin codeOrigin, VariableScope scope, FindEntry method, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false)
 	{
 		int nameEnd = position + name.Length;
 		char nextChar = StringHelper.NextNonSpaceChar(line, nameEnd);
@@ -778,7 +778,7 @@ internal static class Copyright_LorriVik_g1241
 		return false;
 	}
 
-	public static void _g1263(ref string expression, out string memberName, out string qualifier, out bool isQualified, out bool isGetterCall)
+	public static void SplitMemberExpression(ref string expression, out string memberName, out string qualifier, out bool isQualified, out bool isGetterCall)
 	{
 		memberName = "";
 		qualifier = "";
@@ -914,7 +914,7 @@ internal static class Copyright_LorriVik_g1241
 	/// is positive. Non-empty ones fail when maxArguments is 0, when there are fewer than
 	/// minArguments, or when there are more than maxArguments without isVariadic.
 	/// </summary>
-	public static bool _g1267(string expression, int maxArguments, int minArguments, bool isVariadic, out bool isIndexed)
+	public static bool HasArgumentCountInRange(string expression, int maxArguments, int minArguments, bool isVariadic, out bool isIndexed)
 	{
 		isIndexed = false;
 		if (expression.Length == 0)
@@ -975,7 +975,7 @@ internal static class Copyright_LorriVik_g1241
 	/// A trailing call is accepted only when StartsWithOrdinal matches name with "get" or "Get". Anything not
 	/// ending in ')' is accepted.
 	/// </summary>
-	public static bool _g1268(string expression, string name, out bool isIndexed)
+	public static bool IsGetterOrNonCall(string expression, string name, out bool isIndexed)
 	{
 		isIndexed = false;
 		if (expression.Length == 0)
@@ -1005,7 +1005,7 @@ internal static class Copyright_LorriVik_g1241
 	/// <summary>
 	/// Accepts only expressions that are not calls, after a trailing index is stripped.
 	/// </summary>
-	public static bool _g1269(string expression, out bool isIndexed)
+	public static bool IsNonCallExpression(string expression, out bool isIndexed)
 	{
 		isIndexed = false;
 		if (expression.Length == 0)
@@ -1039,7 +1039,7 @@ internal static class Copyright_LorriVik_g1241
 		default:
 			// Reached unless '(' or '=' follows. position > 1 guards the read two characters back.
 			// A ')' there, or the names ToString and GetEnumerator, keep the reference.
-			if (position > 1 && line[position - 2] != ')' && name != "ToString" && name != "GetEnumerator" && ElvaLin_g2456._g2420.IsEnumType(qualifier))
+			if (position > 1 && line[position - 2] != ')' && name != "ToString" && name != "GetEnumerator" && ConversionSymbolTable.Instance.IsEnumType(qualifier))
 			{
 				return true;
 			}
@@ -1048,7 +1048,7 @@ internal static class Copyright_LorriVik_g1241
 		return false;
 	}
 
-	public static bool Copyright_LorriVik_g1271(VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, bool isStatic, string qualifier, string outerType, CodeOrigin codeOrigin, FindEntry method)
+	public static bool IsQualifierOfContainingType(VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, bool isStatic, string qualifier, string outerType, CodeOrigin codeOrigin, FindEntry method)
 	{
 		if (qualifier.Length == 0)
 		{
@@ -1096,7 +1096,7 @@ internal static class Copyright_LorriVik_g1241
 			{
 				return true;
 			}
-			// Outside the static path, _g1237 qualifies only when type parameters exist.
+			// Outside the static path, super qualifies only when type parameters exist.
 			if (qualifier == Keywords.BaseName && typeParameters.Count > 0)
 			{
 				return true;
@@ -1108,7 +1108,7 @@ internal static class Copyright_LorriVik_g1241
 					return true;
 				}
 				int arity = ((parsedArguments.Length <= 0) ? 0 : TypeArgumentLogic.CountArguments(parsedSuffix));
-				if (ElvaLin_g2456._g2420.InheritsFrom(parsedName, arity, outerType, typeParameterCount))
+				if (ConversionSymbolTable.Instance.InheritsFrom(parsedName, arity, outerType, typeParameterCount))
 				{
 					return true;
 				}
@@ -1145,7 +1145,7 @@ internal static class Copyright_LorriVik_g1241
 			{
 				return true;
 			}
-			if (ElvaLin_g2456._g2420.InheritsFrom(baseName, 0, containingType, typeParameterCount))
+			if (ConversionSymbolTable.Instance.InheritsFrom(baseName, 0, containingType, typeParameterCount))
 			{
 				return true;
 			}
@@ -1178,11 +1178,11 @@ internal static class Copyright_LorriVik_g1241
 				{
 					return true;
 				}
-				if (ElvaLin_g2456._g2420.InheritsFrom(typeName, arity, containingType, typeParameterCount))
+				if (ConversionSymbolTable.Instance.InheritsFrom(typeName, arity, containingType, typeParameterCount))
 				{
 					return true;
 				}
-				if (ElvaLin_g2456._g2420.ImplementsType(typeName, arity, containingType))
+				if (ConversionSymbolTable.Instance.ImplementsType(typeName, arity, containingType))
 				{
 					return true;
 				}
@@ -1193,14 +1193,10 @@ internal static class Copyright_LorriVik_g1241
 	}
 
 	// ConversionLifecycle ends a conversion with Complete.
-	public static void Complete() => _g539();
+	public static void Complete() => ClearCaches();
 
 	// Names the symbol records and the method manglers use for the reference tests above.
-	public static bool IsMethodReference(string line, string name, int position, VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, out string arguments, bool skipTypeCheck, string outerType, FindEntry method, bool restrictToAssignment, CodeOrigin codeOrigin, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false) => _g1253(line, name, position, scope, containingType, typeParameterCount, typeParameters, out qualifier, out referenceStart, out referenceEnd, out arguments, skipTypeCheck, outerType, method, restrictToAssignment, codeOrigin, argumentTypes, compareArgumentTypes, compareUnqualifiedArgumentTypes, strictMode, allowParentheses);
-	public static bool FindMethodInvocation(string line, string name, int position, VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, out string arguments, bool skipTypeCheck, string outerType, FindEntry method, bool restrictToAssignment, CodeOrigin codeOrigin, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false) => _g1253(line, name, position, scope, containingType, typeParameterCount, typeParameters, out qualifier, out referenceStart, out referenceEnd, out arguments, skipTypeCheck, outerType, method, restrictToAssignment, codeOrigin, argumentTypes, compareArgumentTypes, compareUnqualifiedArgumentTypes, strictMode, allowParentheses);
-	public static bool IsFieldReference(string line, string name, int position, VariableScope scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, CodeOrigin codeOrigin, bool allowParentheses = false) => _g1254(line, name, position, scope, isStatic, containingType, typeParameterCount, typeParameters, out qualifier, out referenceStart, out referenceEnd, skipTypeCheck, outerType, restrictToAssignment, codeOrigin, allowParentheses);
-	public static bool FindFieldReference(string line, string name, int position, VariableScope scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, CodeOrigin codeOrigin, bool allowParentheses = false) => _g1254(line, name, position, scope, isStatic, containingType, typeParameterCount, typeParameters, out qualifier, out referenceStart, out referenceEnd, skipTypeCheck, outerType, restrictToAssignment, codeOrigin, allowParentheses);
-	public static bool IsLocalReference(string line, string name, int position, bool restrictToAssignment, bool allowParentheses = false) => _g1255(line, name, position, restrictToAssignment, allowParentheses);
-	public static bool IsReferenceAt(string line, string name, int position, bool restrictToAssignment, bool allowParentheses = false) => _g1255(line, name, position, restrictToAssignment, allowParentheses);
-	public static bool FindConstructorInvocation(string line, string name, int position, out string qualifier, out int referenceStart, out int referenceEnd, bool restrictToAssignment, FindEntry method, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool strictMode = false) => _g1248(line, name, position, out qualifier, out referenceStart, out referenceEnd, restrictToAssignment, method, argumentTypes, compareArgumentTypes, strictMode);
+	public static bool FindMethodInvocation(string line, string name, int position, VariableScope scope, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, out string arguments, bool skipTypeCheck, string outerType, FindEntry method, bool restrictToAssignment, CodeOrigin codeOrigin, IReadOnlyList<Identifier> argumentTypes, bool compareArgumentTypes, bool compareUnqualifiedArgumentTypes, bool strictMode = false, bool allowParentheses = false) => IsMethodReference(line, name, position, scope, containingType, typeParameterCount, typeParameters, out qualifier, out referenceStart, out referenceEnd, out arguments, skipTypeCheck, outerType, method, restrictToAssignment, codeOrigin, argumentTypes, compareArgumentTypes, compareUnqualifiedArgumentTypes, strictMode, allowParentheses);
+	public static bool FindFieldReference(string line, string name, int position, VariableScope scope, bool isStatic, string containingType, int typeParameterCount, IReadOnlyList<string> typeParameters, out string qualifier, out int referenceStart, out int referenceEnd, bool skipTypeCheck, string outerType, bool restrictToAssignment, CodeOrigin codeOrigin, bool allowParentheses = false) => IsFieldReference(line, name, position, scope, isStatic, containingType, typeParameterCount, typeParameters, out qualifier, out referenceStart, out referenceEnd, skipTypeCheck, outerType, restrictToAssignment, codeOrigin, allowParentheses);
+	public static bool IsReferenceAt(string line, string name, int position, bool restrictToAssignment, bool allowParentheses = false) => IsLocalReference(line, name, position, restrictToAssignment, allowParentheses);
 }

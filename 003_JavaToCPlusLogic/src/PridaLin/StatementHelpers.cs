@@ -1,6 +1,4 @@
-global using ElvaLin_g851 = PridaLin.Copyright_LorriVik_g851;
-global using _g851 = PridaLin.Copyright_LorriVik_g851;
-global using Copyright_LorriVik_g851 = PridaLin.Copyright_LorriVik_g851;
+global using StatementHelpers = PridaLin.StatementHelpers;
 using System.Collections.Generic;
 
 namespace PridaLin;
@@ -9,12 +7,12 @@ namespace PridaLin;
 /// Statement helpers: for statements, declarations in them, array dimensions, and the locals a
 /// redeclaration replaces.
 /// </summary>
-internal static class Copyright_LorriVik_g851
+internal static class StatementHelpers
 {
     /// <summary>
     /// Drops every earlier local of that name, so a redeclared local replaces the one it shadows.
     /// </summary>
-    public static void _g877(string name, List<Local_> locals)
+    public static void RemoveShadowedLocals(string name, List<Local_> locals)
     {
         locals.RemoveAll(local => local.Name == name);
     }
@@ -87,7 +85,7 @@ internal static class Copyright_LorriVik_g851
     /// brace), takes the trailing comment with it, and is counted in ignoreLines, so it skips the
     /// steps the line has already passed. The indentation stack is left as the caller set it.
     /// </summary>
-    public static void _g853(ref string line, int splitIndex, List<string> lines, int lineIndex, ref int ignoreLines, ref string comment, Stack<string> indentStack)
+    public static void SplitLineAfter(ref string line, int splitIndex, List<string> lines, int lineIndex, ref int ignoreLines, ref string comment, Stack<string> indentStack)
     {
         string rest = line.Substring(splitIndex + 1).Trim();
         line = line.Substring(0, splitIndex + 1).TrimEnd();
@@ -112,7 +110,7 @@ internal static class Copyright_LorriVik_g851
     /// True when the name at position is the declared type of the variable in a for statement's
     /// header, as "Item" in "for (Item item : items)".
     /// </summary>
-    public static bool _g865(string line, string name, int position)
+    public static bool IsForVariableType(string line, string name, int position)
     {
         if (!IsForStatement(line))
             return false;
@@ -130,7 +128,7 @@ internal static class Copyright_LorriVik_g851
     /// A class-level line that is only an empty declaration (Java allows a stray ';' between
     /// members) is emptied; removed tells whether that happened. Other lines are left as they are.
     /// </summary>
-    public static void Copyright_LorriVik_g871(ref string line, out bool removed)
+    public static void RemoveEmptyDeclaration(ref string line, out bool removed)
     {
         removed = line.Trim().Length > 0 && line.Replace(";", "").Trim().Length == 0;
         if (removed)
