@@ -226,7 +226,7 @@ internal static class ArrayHandling
             bool useAuto = false;
             if (isVar) // Declared as "var name"
                 useAuto = true;
-            else if (hasInitializer && arrayBrackets.Length == 0 && TypeLookup.GetPrimitiveType(typeName) == PrimitiveType.Object && !Options.CPlusOptions._g778)
+            else if (hasInitializer && arrayBrackets.Length == 0 && TypeLookup.GetPrimitiveType(typeName) == PrimitiveType.Object && !Options.CPlusOptions.KeepObjectLocalType)
             {
                 // Only an initializer other than "new Object()" or "new java.lang.Object()"
                 // switches an Object-typed local to auto.
@@ -503,7 +503,7 @@ internal static class ArrayHandling
             // A single, non-array, non-generic field typed as Object, with a name accepted by
             // IsClassGenericParameter, is replaced outright by a std::mutex declaration. Only the access modifier
             // and static are kept. The method returns early, so no field registration happens.
-            if (!declaringField && arrayBrackets.Length == 0 && declaredGenerics.Length == 0 && Options.CPlusOptions._g776 && TypeLookup.GetPrimitiveType(typeName) == PrimitiveType.Object && names.Count == 1 && JavaConversion.IsClassGenericParameter(names[0]))
+            if (!declaringField && arrayBrackets.Length == 0 && declaredGenerics.Length == 0 && Options.CPlusOptions.SynchronizedToMutex && TypeLookup.GetPrimitiveType(typeName) == PrimitiveType.Object && names.Count == 1 && JavaConversion.IsClassGenericParameter(names[0]))
             {
                 string accessModifier = MethodHelper.GetAccessModifier(line);
                 line = StringHelper.GetLeadingWhitespace(line) + (accessModifier.Length > 0 ? accessModifier + " " : "") + (isStatic ? Keywords.Static + " " : "") + "std::mutex " + names[0] + ";";
@@ -788,8 +788,8 @@ internal static class ArrayHandling
 
         line = line + typeName.Replace(".", "::") + generics;
 
-        // The array note is recorded only for locals, and only when _g788 is not set.
-        if (!isField && !Options.CPlusOptions._g788)
+        // The array note is recorded only for locals, and only when NoArrayPointerNotes is not set.
+        if (!isField && !Options.CPlusOptions.NoArrayPointerNotes)
             ConversionNotes.Add(ConversionIssue.ArrayConvertedToPointer);
     }
 

@@ -625,7 +625,7 @@ public static class CleanupPass
                                 // headerImportsAdded records that a type-level declaration exists.
                                 // headerHandled records a bare void main(), which later wraps
                                 // everything in a class.
-                                if (MethodHelper._g1108(line, isNonBlockLine))
+                                if (MethodHelper.IsRecordOrAnnotationHeader(line, isNonBlockLine))
                                 {
                                     headerImportsAdded = true;
                                 }

@@ -58,7 +58,7 @@ public static class CustomReplacements
     /// </summary>
     private static string ReplaceIncludingStringLiterals(string text, string find, string replacement, bool replaceAll, bool allowPartialWord, bool matchCase)
     {
-        int position = StringHelper._g1582(text, find, 0, allowPartialWord, matchCase);
+        int position = StringHelper.IndexOfIncludingLiterals(text, find, 0, allowPartialWord, matchCase);
         if (position > -1)
         {
             if (replaceAll)
@@ -66,7 +66,7 @@ public static class CustomReplacements
                 do
                 {
                     text = text.Remove(position, find.Length).Insert(position, replacement);
-                    position = StringHelper._g1582(text, find, position + replacement.Length, allowPartialWord, matchCase);
+                    position = StringHelper.IndexOfIncludingLiterals(text, find, position + replacement.Length, allowPartialWord, matchCase);
                 }
                 while (position > -1);
 

@@ -67,7 +67,7 @@ internal sealed class IncludeTracker
 	/// <summary>
 	/// A generic constraint written as static_assert(std::is_base_of...) needs the type traits.
 	/// </summary>
-	public void _g237()
+	public void RequireTypeTraitsHeader()
 	{
 		Add("<type_traits>");
 	}
@@ -80,7 +80,7 @@ internal sealed class IncludeTracker
 	/// <summary>
 	/// A requires clause naming a standard concept needs the concepts header.
 	/// </summary>
-	public void _g239()
+	public void RequireConceptsHeader()
 	{
 		Add("<concepts>");
 	}

@@ -186,7 +186,7 @@ public static class StringHelper
 	/// <summary>
 	/// Drops the line-comment marker that follows the indentation, keeping the indentation.
 	/// </summary>
-	public static string _g1606(string line)
+	public static string UncommentLine(string line)
 	{
 		string indent = GetLeadingWhitespace(line);
 		if (line.Length >= indent.Length + 2 && line[indent.Length] == '/' && line[indent.Length + 1] == '/')
@@ -519,7 +519,7 @@ public static class StringHelper
 	/// <summary>
 	/// Search that includes literals and comments, optionally for whole words only.
 	/// </summary>
-	public static int _g1582(string text, string find, int startIndex, bool allowPartialWord, bool matchCase)
+	public static int IndexOfIncludingLiterals(string text, string find, int startIndex, bool allowPartialWord, bool matchCase)
 	{
 		for (int i = IndexOfText(text, find, startIndex, matchCase); i > -1; i = IndexOfText(text, find, i + 1, matchCase))
 		{

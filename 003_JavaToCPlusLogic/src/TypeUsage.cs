@@ -9,12 +9,12 @@ internal sealed class TypeUsage
     /// <summary>
     /// A type replacement is keyed by the type's own name, as "Foo".
     /// </summary>
-    public bool _g352 { get; private set; }
+    public bool HasSimpleNameReplacement { get; private set; }
 
     /// <summary>
     /// A type replacement is keyed by a qualified name ending in the type's name, as "pkg.Foo".
     /// </summary>
-    public bool _g353 { get; private set; }
+    public bool HasQualifiedNameReplacement { get; private set; }
 
     /// <summary>
     /// Position of the type among the data types declared in the converted code, or -1 when the
@@ -37,8 +37,8 @@ internal sealed class TypeUsage
         }
 
         var replacedTypes = DorbevoOptions.TypeReplacements.Keys;
-        _g352 = replacedTypes.Contains(simpleName);
-        _g353 = replacedTypes.Any(key => key.EndsWith("." + simpleName, System.StringComparison.Ordinal));
+        HasSimpleNameReplacement = replacedTypes.Contains(simpleName);
+        HasQualifiedNameReplacement = replacedTypes.Any(key => key.EndsWith("." + simpleName, System.StringComparison.Ordinal));
     }
 
     /// <summary>
@@ -47,7 +47,7 @@ internal sealed class TypeUsage
     /// </summary>
     public void MarkAsVector()
     {
-        _g352 = false;
-        _g353 = false;
+        HasSimpleNameReplacement = false;
+        HasQualifiedNameReplacement = false;
     }
 }

@@ -41,14 +41,14 @@ partial class winAdditionalStackAllocationTypes : Window, IDialogResultWindow
 			base.OnOpened(e);
 			if (Avalonia.Controls.Design.IsDesignMode)
 				return;
-			MyPreferences._g2558(this);
+			MyPreferences.Restore(this);
 		}
 
 		protected override void OnClosing(WindowClosingEventArgs e)
 		{
 			base.OnClosing(e);
 
-			MyPreferences._g2559(this);
+			MyPreferences.Save(this);
 		}
 
 		private async void cmdAdd_Click(object sender, RoutedEventArgs e)
@@ -121,7 +121,7 @@ partial class winAdditionalStackAllocationTypes : Window, IDialogResultWindow
 
 		public void cmdOK_Click(object sender, RoutedEventArgs e)
 		{
-			DorbevoOptions._g1863(new List<StackAllocatedType>(_viewModel._forcedStackAllocationList));
+			DorbevoOptions.SetStackAllocatedTypes(new List<StackAllocatedType>(_viewModel._forcedStackAllocationList));
 
 			DialogResult = DialogResult.OK;
 			this.Close();
@@ -140,6 +140,6 @@ partial class winAdditionalStackAllocationTypes : Window, IDialogResultWindow
 
 		public async void cmdHelp_Click(object sender, RoutedEventArgs e)
 		{
-			await new winHelp(this.Title, StackAllocatedTypes.ElvaLin_g521).ShowDialog((Window)this);
+			await new winHelp(this.Title, StackAllocatedTypes.HelpText).ShowDialog((Window)this);
 		}
 	}

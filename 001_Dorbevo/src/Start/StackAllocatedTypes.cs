@@ -9,7 +9,7 @@ namespace Dorbevo
 		/// <summary>
 		/// Help for the dialog that lists the additional stack allocation types.
 		/// </summary>
-		internal static string ElvaLin_g521 =>
+		internal static string HelpText =>
 			"• Additional stack allocation types: Instances of the types in this list are allocated on the stack rather than with 'new'. Variables, fields and parameters of these types are converted to C++ values instead of pointers.\n\n"
 			+ "• Add, Edit, Delete: 'Add...' enters a new type, 'Edit...' (or a double-click on a row) changes the selected type, and 'Delete' removes it from the list.\n\n"
 			+ "• Variables are references, if possible: Local variables of the type are converted to C++ reference variables where the variable is only assigned once from an existing instance.\n\n"

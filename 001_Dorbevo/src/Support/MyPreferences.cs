@@ -226,8 +226,6 @@ internal static class MyPreferences
 	}
 
 	// The same members under the names other callers use.
-	public static void _g2558(Window window) => Restore(window);
-	public static void _g2559(Window window) => Save(window);
 	public static int ColumnIndex { get => HistorySortColumnIndex; set => HistorySortColumnIndex = value; }
 	public static bool Reverse { get => HistorySortReverse; set => HistorySortReverse = value; }
 }

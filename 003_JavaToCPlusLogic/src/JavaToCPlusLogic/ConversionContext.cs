@@ -530,7 +530,7 @@ namespace JavaToCPlusLogic
 												// LockBlock pushed above is popped by the matching
 												// '}'. A lock target of this becomes the lock field,
 												// or lock_object when none is known.
-												if (Options.CPlusOptions._g776)
+												if (Options.CPlusOptions.SynchronizedToMutex)
 												{
 													int braceIndex = ExpressionHelper.NextNonCommentLine(lines, lineIndex + 1);
 													if (braceIndex > -1 && StringHelper.StartsWithAt(lines[braceIndex], 0, '{', true))
@@ -775,7 +775,7 @@ namespace JavaToCPlusLogic
 					{
 						if (StringHelper.StartsWithAt(line, 0, CommentHelper.MultiLineCommentStart + "static_assert", true, true))
 						{
-							this.Includes._g237();
+							this.Includes.RequireTypeTraitsHeader();
 						}
 					}
 					else
@@ -1027,7 +1027,7 @@ namespace JavaToCPlusLogic
 					if (parameters.Length > 0 && StringHelper.SplitTopLevel(parameters, ',', false).Count == 1 && StringExtensions.StartsWithOrdinal(parameters, "array<std::wstring>"))
 					{
 						isMainWithArgs = true;
-						if (Options.CPlusOptions._g759)
+						if (Options.CPlusOptions.MainArgsAsVector)
 						{
 							string argsName = IdentifierHelper.GetQualifiedIdentifierBackwards(parameters, -1);
 							string newParameters = "std::vector<std::wstring> &" + argsName;
@@ -2064,7 +2064,7 @@ namespace JavaToCPlusLogic
 
 					if (HardCodedSolutions.UndefinedRequiresMethodForBase(templateLine))
 					{
-						this.Includes._g239();
+						this.Includes.RequireConceptsHeader();
 					}
 				}
 
@@ -2204,7 +2204,7 @@ namespace JavaToCPlusLogic
 						lines.Insert(braceIndex + 1, "");
 					}
 
-					if (Options.CPlusOptions._g776)
+					if (Options.CPlusOptions.SynchronizedToMutex)
 					{
 						lines.Insert(braceIndex + 1, StringHelper.GetLeadingWhitespace(line) + Indentation.IndentString + "private std::mutex lock_object;");
 					}
@@ -2562,7 +2562,7 @@ namespace JavaToCPlusLogic
 					lockTarget = className + ".class";
 				}
 			}
-			else if (Options.CPlusOptions._g776)
+			else if (Options.CPlusOptions.SynchronizedToMutex)
 			{
 				string lockField = JavaConversion.SingleClassGenericParameter;
 
@@ -2584,7 +2584,7 @@ namespace JavaToCPlusLogic
 
 			if (braceIndex > -1)
 			{
-				if (Options.CPlusOptions._g776)
+				if (Options.CPlusOptions.SynchronizedToMutex)
 				{
 					lines.Insert(braceIndex + 1, StringHelper.CurrentIndentation + Indentation.IndentString + "std::scoped_lock<std::mutex> lock(" + lockTarget + ");");
 				}
@@ -2825,7 +2825,7 @@ namespace JavaToCPlusLogic
 			{
 				useAuto = true;
 			}
-			else if (canUseVar && elementArrayRank.Length == 0 && TypeLookup.GetPrimitiveType(elementType) == PrimitiveType.Object && !Options.CPlusOptions._g778)
+			else if (canUseVar && elementArrayRank.Length == 0 && TypeLookup.GetPrimitiveType(elementType) == PrimitiveType.Object && !Options.CPlusOptions.KeepObjectLocalType)
 			{
 				elementType = "var";
 				useAuto = true;
@@ -3407,7 +3407,7 @@ namespace JavaToCPlusLogic
 				{
 					if (line.IndexOf('.') > -1)
 					{
-						MethodHelper._g1133(line, this.TypeRenames, this.QualifiedTypeRenames, out bool isMapped);
+						MethodHelper.RecordImportRenames(line, this.TypeRenames, this.QualifiedTypeRenames, out bool isMapped);
 						if (isMapped)
 						{
 							skipLine = true;
@@ -3922,7 +3922,7 @@ namespace JavaToCPlusLogic
 
 							if (followingChar == ',' || followingChar == ')')
 							{
-								if (!MethodHelper._g1114(line) || StringHelper.StartsWithAt(line, 0, Keywords.If, true, true) || StringHelper.StartsWithAt(line, 0, Keywords.While, true, true))
+								if (!MethodHelper.HasParenthesizedHeader(line) || StringHelper.StartsWithAt(line, 0, Keywords.If, true, true) || StringHelper.StartsWithAt(line, 0, Keywords.While, true, true))
 								{
 									JavaConversion.ExtractTemporaryForAddressOf(ref line, ref position, cppType, typeArguments, parenIndex, closeParen);
 								}

@@ -773,6 +773,5 @@ public static class DorbevoOptions
 	public static void SetListOption<T>(string option, T value) => SetOption(option, value);
 	public static IReadOnlyList<StackAllocatedType> _forcedStackAllocationList => StackAllocatedTypes;
 	public static IReadOnlyList<StringReplacement> _userReplacementStringList => StringReplacements;
-	public static void _g1863(List<StackAllocatedType> value) => SetStackAllocatedTypes(value);
 	public static void ResetOptionsToDefaults() => ClearOptions();
 }

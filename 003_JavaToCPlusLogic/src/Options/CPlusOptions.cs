@@ -309,7 +309,7 @@ public static class CPlusOptions
 	/// <summary>
 	/// main(String[] args) takes a std::vector of strings.
 	/// </summary>
-	public static bool _g759
+	public static bool MainArgsAsVector
 	{
 		get => DorbevoOptions.GetOption(MainArgsAsVectorKey, true);
 		set => DorbevoOptions.SetOption(MainArgsAsVectorKey, value);
@@ -319,7 +319,7 @@ public static class CPlusOptions
 	/// <summary>
 	/// Object lock fields and 'synchronized' blocks become std::mutex locks.
 	/// </summary>
-	public static bool _g776
+	public static bool SynchronizedToMutex
 	{
 		get => DorbevoOptions.GetOption(SynchronizedToMutexKey, true);
 		set => DorbevoOptions.SetOption(SynchronizedToMutexKey, value);
@@ -329,7 +329,7 @@ public static class CPlusOptions
 	/// <summary>
 	/// An Object-typed local with an initializer keeps its type instead of becoming auto.
 	/// </summary>
-	public static bool _g778
+	public static bool KeepObjectLocalType
 	{
 		get => DorbevoOptions.GetOption(KeepObjectLocalTypeKey, false);
 		set => DorbevoOptions.SetOption(KeepObjectLocalTypeKey, value);
@@ -339,7 +339,7 @@ public static class CPlusOptions
 	/// <summary>
 	/// Local arrays converted to pointers get no note.
 	/// </summary>
-	public static bool _g788
+	public static bool NoArrayPointerNotes
 	{
 		get => DorbevoOptions.GetOption(NoArrayPointerNotesKey, false);
 		set => DorbevoOptions.SetOption(NoArrayPointerNotesKey, value);

@@ -308,7 +308,7 @@ namespace Options
                         {
                             // uncomment code without conversion
 
-                            nextString = StringHelper._g1606(nextString);
+                            nextString = StringHelper.UncommentLine(nextString);
 
                             var closingTag = "</" + UncommentCodeInCommentsWithoutConversionTag + ">";
                             var closingTagIndex =

@@ -593,7 +593,7 @@ internal static class MethodHelper
     /// True for a record or annotation type header; class, interface and enum headers are tested
     /// separately.
     /// </summary>
-    public static bool _g1108(string line, bool hasBlock)
+    public static bool IsRecordOrAnnotationHeader(string line, bool hasBlock)
     {
         StatementCategory category = GetLineType(line, hasBlock, "");
         return category == StatementCategory.RecordHeader || category == StatementCategory.AnnotationType;
@@ -605,7 +605,7 @@ internal static class MethodHelper
     /// True for a statement whose parenthesised header holds the expression: if, else if, for,
     /// while, switch, catch and synchronized.
     /// </summary>
-    public static bool _g1114(string line)
+    public static bool HasParenthesizedHeader(string line)
     {
         string trimmed = line.TrimStart();
         string word = IdentifierHelper.GetIdentifierForwards(trimmed, 0);
@@ -623,7 +623,7 @@ internal static class MethodHelper
     /// import itself is dropped. An import of a Java library type the converter maps, or one the
     /// options ignore, is dropped too.
     /// </summary>
-    public static void _g1133(string line, Dictionary<string, string> typeRenames, Dictionary<string, string> qualifiedTypeRenames, out bool isMapped)
+    public static void RecordImportRenames(string line, Dictionary<string, string> typeRenames, Dictionary<string, string> qualifiedTypeRenames, out bool isMapped)
     {
         isMapped = false;
         string qualifiedName = IdentifierHelper.GetQualifiedIdentifierBackwards(line.Trim().TrimEnd(';').TrimEnd(), -1);

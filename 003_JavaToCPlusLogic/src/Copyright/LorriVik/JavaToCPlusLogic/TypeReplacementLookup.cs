@@ -16,19 +16,19 @@ internal static class TypeReplacementLookup
     {
         // Replacement is only attempted when at least one of the two replacement flags is set.
         // Otherwise all three outputs are empty and the result is false.
-        if (converter.Usage._g352 || converter.Usage._g353)
+        if (converter.Usage.HasSimpleNameReplacement || converter.Usage.HasQualifiedNameReplacement)
         {
             var startName = string.Empty;
             var endingName = string.Empty;
 
             // At most one of startName and endingName gets filled. A dotted name takes the ending
-            // path only when _g353 is set, and otherwise falls back to the start path if _g352 is
+            // path only when HasQualifiedNameReplacement is set, and otherwise falls back to the start path if HasSimpleNameReplacement is
             // set.
-            if (converter.Usage._g353 && fullname.IndexOf('.') > -1)
+            if (converter.Usage.HasQualifiedNameReplacement && fullname.IndexOf('.') > -1)
             {
                 endingName = ExpressionHelper.GetQualifier(fullname);
             }
-            else if (converter.Usage._g352)
+            else if (converter.Usage.HasSimpleNameReplacement)
             {
                 startName = TypeArgumentLogic.GetBaseName(fullname);
             }
