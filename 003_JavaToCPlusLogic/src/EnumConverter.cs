@@ -47,7 +47,7 @@ internal sealed class EnumConverter
     {
         if (this.EnumMemberList.Count > 0)
         {
-            finalPass.EnumHelperClassUsage.MarkUsed();
+            finalPass.Includes.MarkUsed();
 
             string outerWhiteSpace = TextUtility.GetLeadingWhiteSpace(leadingWhiteSpace);
 
@@ -183,7 +183,7 @@ internal sealed class EnumConverter
 
         // The enum is recorded under its dotted qualified name. For Color inside a type qualified
         // as a.B the entry is "a.B.Color". An empty qualified name gives just "Color".
-        finalPass.EnumNames.Add((TypeContext.Current.QualifiedName.Length > 0 ? TypeContext.Current.QualifiedName + "." : "") + enumName);
+        finalPass.DeclaredTypeNames.Add((TypeContext.Current.QualifiedName.Length > 0 ? TypeContext.Current.QualifiedName + "." : "") + enumName);
 
         string qualifiedEnumName;
         if (QualifiedNames.TryGetQualifiedName(enumName, out qualifiedEnumName))
@@ -200,7 +200,7 @@ internal sealed class EnumConverter
     /// </summary>
     public void ProcessEnumBodyStatement(ref string statement, FinalPassContext finalPass, List<string> blockStatements, int blockIndex, ref string pendingComment, ref bool conversionComplete, ref bool skipFurtherConversion)
     {
-        if (finalPass.InsideInnerClass == false)
+        if (finalPass.InMethodBody == false)
         {
             StatementKind statementKind;
             bool isClassInitialization, isLambdaInInitialization;

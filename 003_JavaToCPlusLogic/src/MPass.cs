@@ -90,8 +90,8 @@ internal static class LambdaConverter
 							Comments.Extract(ref line, out comment);
 							if (AppCore.CancelRequested)
 								return;
-							TaggedCodeAnalyser.Instance.ReplaceIdentifiers(ref line, context.LocalScope);
-							TaggedCodeAnalyser.Instance.ReplaceIdentifiers(ref line, context.ClassScope);
+							TaggedCodeAnalyser.Instance.ReplaceIdentifiers(ref line, context.TypeRenames);
+							TaggedCodeAnalyser.Instance.ReplaceIdentifiers(ref line, context.QualifiedTypeRenames);
 							Transformations.Transform(ref line, sourceLines, j);
 							// Nested lambdas inside the block are tokenised first, so their braces
 							// no longer count in the matching below.
@@ -250,8 +250,8 @@ internal static class LambdaConverter
 					string parameterList = Brackets.GetInside(text, pClPos);
 					string replacement = "";
 					string outParams;
-					outParams = ParameterConverter.ConvertParameters(parameterList, out int count, false, false, "", ref replacement, true, true, context.Lambdas.Count, false, null);
-					context.ImplicitDeclarations.Register(outParams);
+					outParams = ParameterConverter.ConvertParameters(parameterList, out int count, false, false, "", ref replacement, true, true, context.OpenBlocks.Count, false, null);
+					context.Includes.Register(outParams);
 					text = text.Substring(0, pClPos) + "[&] (" + outParams + ")";
 					def = true;
 				}
@@ -629,7 +629,7 @@ public static class MainPass
 		string str1 = "", str2 = "", str5 = "";
 		if (!nested)
 		{
-			str1 = Preamble.BuildDeclarations(mainName, l.ImplicitDeclarations, l.StaticMembers, endWithReturn);
+			str1 = Preamble.BuildDeclarations(mainName, l.Includes, l.UsesMathConstants, endWithReturn);
 			str5 = Preamble.BuildHeader(endWithReturn);
 			// The callback header is added only when the output ends with a return, and, for
 			// C-style output, only if there are callback statements.

@@ -4089,13 +4089,10 @@ namespace JavaToCPlusLogic
 
 		public Stack<BlockState> Blocks => this.OpenBlocks;
 
-		public List<string> EnumNames => this.DeclaredTypeNames;
 
 		public StringBuilder Output => this.CurrentOutput;
 
-		public bool InsideInnerClass => this.InMethodBody;
 
-		public IncludeTracker EnumHelperClassUsage => this.Includes;
 
 		private static ConversionContext current;
 
@@ -4165,12 +4162,6 @@ namespace JavaToCPlusLogic
 
 		public void Finish(bool splitHeaderAndSource, StringBuilder sourceBuilder) => this.CloseNamespace(splitHeaderAndSource, sourceBuilder);
 
-		/// <summary>
-		/// The output the statement being converted is written to (CurrentOutput); ReplaceInstanceOf passes
-		/// it on when it puts a declaration before the statement.
-		/// </summary>
-		public StringBuilder FinalValueTypeIndex => this.CurrentOutput;
-
 		// MainPass (MPass.cs) reads the pass through these names.
 
 		/// <summary>
@@ -4199,18 +4190,6 @@ namespace JavaToCPlusLogic
 		}
 
 		public string ClassName => EnclosingTypes.Instance.CurrentClassName();
-
-		// The open blocks: their count is the scope level lambda parameters are registered at.
-		public Stack<BlockState> Lambdas => this.OpenBlocks;
-
-		public IncludeTracker ImplicitDeclarations => this.Includes;
-
-		// Set when a converted line uses the math constants (CodeMap.GetHeaderIncludes' usesMathConstants).
-		public bool StaticMembers => this.UsesMathConstants;
-
-		public Dictionary<string, string> LocalScope => this.TypeRenames;
-
-		public Dictionary<string, string> ClassScope => this.QualifiedTypeRenames;
 
 		public static bool CStyleOutput { get; set; }
 

@@ -516,7 +516,7 @@ internal static class OtherReplacements
                         {
                             var split = ExpressionParser.SplitStatement(returnValue);
                             var newLine = VariableAssignmentHelper.ReplaceAssignmentExpression($"{type} {nextWordPatternVariable} = dynamic_cast<{typeCPlusOriginal}>({instanceExpression.Trim()});", true, parameterPatterns, false);
-                            ExpressionParser.InsertStatementBefore(ref returnValue, split, parameterPatterns.FinalValueTypeIndex, newLine, parameterList, parameterIndex, out _, parameterPatterns, "", "");
+                            ExpressionParser.InsertStatementBefore(ref returnValue, split, parameterPatterns.CurrentOutput, newLine, parameterList, parameterIndex, out _, parameterPatterns, "", "");
 
                             var patternVariableOperandStart = TextHelper.IndexOfExpression(returnValue, instanceExpression.Trim(), index);
                             var patternVariableOperandEnd = TextHelper.IndexOf(returnValue, nextWordPatternVariable, afterPatternVariable) + nextWordPatternVariable.Length;
