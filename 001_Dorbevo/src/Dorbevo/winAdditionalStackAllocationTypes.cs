@@ -56,7 +56,7 @@ partial class winAdditionalStackAllocationTypes : Window, IDialogResultWindow
 			StackAllocatedType newStackAllocation = new StackAllocatedType("", false, false, false);
 
 			var inst = new winAdditionalStackAllocationTypeItem(newStackAllocation);
-			await inst.ShowDialog((Window)this);
+			await inst.ShowDialog(this);
 
 			if (inst.DialogResult == DialogResult.OK)
 			{
@@ -88,7 +88,7 @@ partial class winAdditionalStackAllocationTypes : Window, IDialogResultWindow
 				var selectedItem = grdAdditionalStackAllocationTypes.SelectedItem as StackAllocatedType;
 
 				var inst = new winAdditionalStackAllocationTypeItem(selectedItem);
-				await inst.ShowDialog((Window)this);
+				await inst.ShowDialog(this);
 
 				if (inst.DialogResult == DialogResult.OK)
 				{
@@ -140,6 +140,6 @@ partial class winAdditionalStackAllocationTypes : Window, IDialogResultWindow
 
 		public async void cmdHelp_Click(object sender, RoutedEventArgs e)
 		{
-			await new winHelp(this.Title, StackAllocatedTypes.HelpText).ShowDialog((Window)this);
+			await new winHelp(this.Title, StackAllocatedTypes.HelpText).ShowDialog(this);
 		}
 	}

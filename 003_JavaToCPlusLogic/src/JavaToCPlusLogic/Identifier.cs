@@ -244,7 +244,7 @@ internal sealed class IdentifierType
     private bool ConvertOperands(ref string expression)
     {
         if (ExpressionParser.TrySplitBinary(expression, out var startIndex, out var leftOperand,
-                out var operatorIndex, out var rightOperand))
+                out var rightStart, out var rightOperand))
         {
             // The right operand is replaced first because it lies after the left one. A length
             // change there leaves startIndex still pointing at the left operand.
@@ -255,7 +255,7 @@ internal sealed class IdentifierType
                 if (ConvertValue(ref rightOperand, false))
                 {
                     changedRight = true;
-                    expression = StringSearch.ReplaceRange(expression, operatorIndex, rightLength,
+                    expression = StringSearch.ReplaceRange(expression, rightStart, rightLength,
                         rightOperand);
                 }
             }
