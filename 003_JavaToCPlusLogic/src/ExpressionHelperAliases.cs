@@ -1,3 +1,3 @@
-// Names under which other files reach ExpressionHelper's and EnumConverter's types.
+// Names under which other files reach ExpressionHelper and the operator precedence enum.
 global using OperatorPrecedence = LorriVik.OperatorPrecedence;
 global using TypeNameUtility = ExpressionHelper;
