@@ -136,11 +136,8 @@ internal partial class winMain
             {
                 _originalScrollEventActive = true;
 
-                double? previousConvertedOffset = _convertedScrollViewer?.Offset.Y;
-                ScrollSynchronizer.SynchronizeVerticalOffset(_originalScrollViewer, _convertedScrollViewer);
-
                 // When the output view cannot move, no echo event arrives to clear the flag.
-                if (_convertedScrollViewer?.Offset.Y == previousConvertedOffset)
+                if (!ScrollSynchronizer.SynchronizeVerticalOffset(_originalScrollViewer, _convertedScrollViewer))
                 {
                     _originalScrollEventActive = false;
                 }
@@ -164,11 +161,8 @@ internal partial class winMain
             {
                 _convertedScrollEventActive = true;
 
-                double? previousOriginalOffset = _originalScrollViewer?.Offset.Y;
-                ScrollSynchronizer.SynchronizeVerticalOffset(_convertedScrollViewer, _originalScrollViewer);
-
                 // When the source view cannot move, no echo event arrives to clear the flag.
-                if (_originalScrollViewer?.Offset.Y == previousOriginalOffset)
+                if (!ScrollSynchronizer.SynchronizeVerticalOffset(_convertedScrollViewer, _originalScrollViewer))
                 {
                     _convertedScrollEventActive = false;
                 }

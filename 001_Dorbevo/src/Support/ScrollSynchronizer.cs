@@ -9,13 +9,16 @@ internal static class ScrollSynchronizer
 	/// <summary>
 	/// Scrolls the second viewer to the vertical offset of the first, as far as its own text
 	/// reaches; its horizontal offset stays. Does nothing while either viewer is not yet found.
+	/// True when the second viewer moved: only then does it raise a scroll event of its own.
 	/// </summary>
-	public static void SynchronizeVerticalOffset(ScrollViewer source, ScrollViewer target)
+	public static bool SynchronizeVerticalOffset(ScrollViewer source, ScrollViewer target)
 	{
 		if (source == null || target == null)
-			return;
+			return false;
 
+		double previousOffset = target.Offset.Y;
 		double maximum = System.Math.Max(0, target.Extent.Height - target.Viewport.Height);
 		target.Offset = new Vector(target.Offset.X, System.Math.Min(source.Offset.Y, maximum));
+		return target.Offset.Y != previousOffset;
 	}
 }
