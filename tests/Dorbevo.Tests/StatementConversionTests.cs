@@ -40,6 +40,10 @@ public class StatementConversionTests
 		Assert.Contains("t.substr(2)", cpp);
 		Assert.Contains("static_cast<long long>(std::round(x))", cpp);
 		Assert.DoesNotContain("CoreTemp", cpp);
+
+		// A nested lambda whose block closes on a line of its own keeps the arguments on the lines after it.
+		cpp = ConvertBody("    public void run() {\n        register(x -> () ->\n        {\n            count = x;\n        }\n        , () ->\n        {\n        });\n    }\n    public void register(java.util.function.Function<Integer, Runnable> f, Runnable r) {\n    }");
+		Assert.Contains("{ [&] () { count = x; } }, [&] () { });", cpp);
 	}
 
 	// A try-with-resources with catch and finally: the catch and finally stay inside the resource's scope, which

@@ -420,23 +420,23 @@ namespace JavaToCPlusTranslator
 
                                         if (nextLine.EndsWith(';') && !StringHelper.StartsWithAt(nextLine, 0, CommentHelper.BlockCommentStart, true, true))
                                         {
-                                            var trimmed = nextLine.TrimStart();
+                                            var trimmed = continuation + nextLine.TrimStart();
                                             var combined = expression + joined + trimmed;
                                             var fullExpression = ExpressionHelper.ExpressionAfter(combined, -1, OperatorPrecedence.None);
 
                                             // ExpressionAfter stops where the expression ends. The
                                             // number of characters it leaves out is cut from the
-                                            // end of the last line as trailing text. If the
+                                            // end of the pulled-up lines as trailing text. If the
                                             // combined text is 12 characters longer than the
-                                            // expression, the last 12 characters of the trimmed
-                                            // line become trailing text.
+                                            // expression, the last 12 characters of the pulled-up
+                                            // lines become trailing text.
                                             if (fullExpression.Length < combined.Length)
                                             {
                                                 continuation = trimmed.Substring(0, trimmed.Length - (combined.Length - fullExpression.Length));
                                                 trailing = trimmed.Substring(continuation.Length);
                                             }
                                             else
-                                                continuation += trimmed;
+                                                continuation = trimmed;
 
                                             lines.RemoveAt(nextIndex);
 
