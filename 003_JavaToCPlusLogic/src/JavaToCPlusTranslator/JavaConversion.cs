@@ -3571,7 +3571,7 @@ namespace JavaToCPlusTranslator
                                     {
                                         line = line.Remove(openParen, 1 + closeParen - openParen);
 
-                                        if (int.TryParse(arguments[1].Trim(), out var initializedRank))
+                                        if (arguments.Count == 2 && int.TryParse(arguments[1].Trim(), out var initializedRank))
                                         {
                                             var vectorType = StringHelper.Repeat(initializedRank, "std::vector<") + arguments[0].Trim() + StringHelper.Repeat(initializedRank, ">");
                                             line = TextHelper.ReplaceAt(line, newIndex, 1 + closeAngle - newIndex, vectorType);
