@@ -3551,7 +3551,7 @@ namespace JavaToCPlusTranslator
                         {
                             var openBrace = line.IndexOf('{', closeAngle + 1);
                             var closeBrace = BracketHelper.ClosingBracketIndex(line, openBrace);
-                            if (closeBrace > -1 && !StringHelper.ConsistsOf(BracketHelper.BracketContents(line, openBrace, closeBrace), "{},"))
+                            if (closeBrace > -1 && StringHelper.ConsistsOf(BracketHelper.BracketContents(line, openBrace, closeBrace), "{},"))
                                 line = TextHelper.ReplaceAt(line, openBrace, 1 + closeBrace - openBrace, "()");
                         }
                         else if (nextChar == '(')
