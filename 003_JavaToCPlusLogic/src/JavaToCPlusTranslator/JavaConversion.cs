@@ -3829,6 +3829,7 @@ namespace JavaToCPlusTranslator
             if (expressionEnd >= line.Length)
                 return false;
 
+            var expression = line.Substring(expressionStart, expressionEnd - expressionStart);
             var next = StringHelper.NextNonSpaceChar(line, expressionEnd);
             if (next == '=')
             {
@@ -3854,9 +3855,9 @@ namespace JavaToCPlusTranslator
                         var fullType = typeName + genericPart + arrayPart;
 
                         if (Options.CPlusOptions.UseSmartPointers)
-                            line = TextHelper.ReplaceAt(line, expressionStart, operandEnd - expressionStart, "obj.type() == typeid(std::shared_ptr<" + fullType + ">) && std::any_cast<std::shared_ptr<" + fullType + ">>(obj) == " + operand);
+                            line = TextHelper.ReplaceAt(line, expressionStart, operandEnd - expressionStart, expression + ".type() == typeid(std::shared_ptr<" + fullType + ">) && std::any_cast<std::shared_ptr<" + fullType + ">>(" + expression + ") == " + operand);
                         else
-                            line = TextHelper.ReplaceAt(line, expressionStart, operandEnd - expressionStart, "obj.type() == typeid(" + fullType + ") && std::any_cast<" + fullType + ">(obj) == " + operand);
+                            line = TextHelper.ReplaceAt(line, expressionStart, operandEnd - expressionStart, expression + ".type() == typeid(" + fullType + ") && std::any_cast<" + fullType + ">(" + expression + ") == " + operand);
                     }
                 }
             }
@@ -3881,9 +3882,9 @@ namespace JavaToCPlusTranslator
                         var fullType = typeName + genericPart + arrayPart;
 
                         if (Options.CPlusOptions.UseSmartPointers)
-                            line = TextHelper.ReplaceAt(line, expressionStart, operandEnd - expressionStart, "obj.type() != typeid(std::shared_ptr<" + fullType + ">) || std::any_cast<std::shared_ptr<" + fullType + ">>(obj) != " + operand);
+                            line = TextHelper.ReplaceAt(line, expressionStart, operandEnd - expressionStart, expression + ".type() != typeid(std::shared_ptr<" + fullType + ">) || std::any_cast<std::shared_ptr<" + fullType + ">>(" + expression + ") != " + operand);
                         else
-                            line = TextHelper.ReplaceAt(line, expressionStart, operandEnd - expressionStart, "obj.type() != typeid(" + fullType + ") || std::any_cast<" + fullType + ">(obj) != " + operand);
+                            line = TextHelper.ReplaceAt(line, expressionStart, operandEnd - expressionStart, expression + ".type() != typeid(" + fullType + ") || std::any_cast<" + fullType + ">(" + expression + ") != " + operand);
                     }
                 }
             }
