@@ -245,6 +245,7 @@ internal static class ArrayHandling
                 pointerSuffix = "";
             else
                 pointerSuffix = JavaConversion.PointerSuffix(typeName, false);
+            string declaredPointerSuffix = pointerSuffix;
 
             line = StringHelper.GetLeadingWhitespace(line);
 
@@ -282,6 +283,14 @@ internal static class ArrayHandling
                 // it behaves like '||'.
                 if (index == 0 | separateStatements)
                 {
+                    // A separate statement starts from the declared type again, not from the stars
+                    // and pointer conversion of an earlier array declarator.
+                    if (index > 0)
+                    {
+                        pointerSuffix = declaredPointerSuffix;
+                        convertedToPointer = false;
+                    }
+
                     bool isNull = initializers[index] == "nullptr";
 
                     string assignedValue;

@@ -44,6 +44,27 @@ public class DeclarationConversionTests
 			new[] { "array<", "[]" });
 	}
 
+	// Without the vector option an array becomes a pointer; a plain declarator after an array one in the same
+	// declaration keeps its own type.
+	[Fact]
+	public async Task ArraysBecomePointersWithoutTheVectorOption()
+	{
+		DorbevoOptions.ClearOptions();
+		Options.CPlusOptions.UseVectorsForArrays = false;
+		OutputStructure.HeaderFilesOnly = true;
+		try
+		{
+			string converted = (await ConversionEngine._ConvertString("public class Arrays2 {\n    public int sum(int n) {\n        int a, b[] = new int[n], c = 5;\n        return c;\n    }\n}\n", "", false)).ConvertedCode;
+			Assert.Contains("int* b = new int[n];", converted);
+			Assert.Contains("\tint c = 5;", converted);
+		}
+		finally
+		{
+			OutputStructure.HeaderFilesOnly = false;
+			DorbevoOptions.ClearOptions();
+		}
+	}
+
 	[Fact]
 	public async Task BasesArePublicAndSuperCallsBecomeInitializers()
 	{
