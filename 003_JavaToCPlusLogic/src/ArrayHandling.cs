@@ -541,6 +541,14 @@ internal static class ArrayHandling
                 bool isConstexpr = false;
                 if (index == 0 | separateStatements)
                 {
+                    // A separate statement starts from the declared type again, not from the stars
+                    // and pointer conversion of an earlier array declarator.
+                    if (index > 0)
+                    {
+                        pointerSuffix = JavaConversion.PointerSuffix(typeName, false);
+                        convertedToPointer = false;
+                    }
+
                     if (initializers[index].Length > 0)
                     {
                         HardCodedSolutions.ConvertIteratorDeclarationType(ref typeName, ref generics, initializers[index]);

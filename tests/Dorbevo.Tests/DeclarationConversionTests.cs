@@ -54,9 +54,10 @@ public class DeclarationConversionTests
 		OutputStructure.HeaderFilesOnly = true;
 		try
 		{
-			string converted = (await ConversionEngine._ConvertString("public class Arrays2 {\n    public int sum(int n) {\n        int a, b[] = new int[n], c = 5;\n        return c;\n    }\n}\n", "", false)).ConvertedCode;
+			string converted = (await ConversionEngine._ConvertString("public class Arrays2 {\n    private int x, y[], z;\n    public int sum(int n) {\n        int a, b[] = new int[n], c = 5;\n        return c;\n    }\n}\n", "", false)).ConvertedCode;
 			Assert.Contains("int* b = new int[n];", converted);
 			Assert.Contains("\tint c = 5;", converted);
+			Assert.Contains("int x = 0; int* y; int z = 0;", converted);
 		}
 		finally
 		{
