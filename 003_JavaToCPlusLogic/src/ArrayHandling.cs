@@ -284,9 +284,11 @@ internal static class ArrayHandling
                 if (index == 0 | separateStatements)
                 {
                     // A separate statement starts from the declared type again, not from the stars
-                    // and pointer conversion of an earlier array declarator.
+                    // and pointer conversion of an earlier array declarator or the shared pointer
+                    // of an earlier plain one.
                     if (index > 0)
                     {
+                        usesSharedPtr = false;
                         pointerSuffix = declaredPointerSuffix;
                         convertedToPointer = false;
                     }
@@ -542,9 +544,11 @@ internal static class ArrayHandling
                 if (index == 0 | separateStatements)
                 {
                     // A separate statement starts from the declared type again, not from the stars
-                    // and pointer conversion of an earlier array declarator.
+                    // and pointer conversion of an earlier array declarator or the shared pointer
+                    // of an earlier plain one.
                     if (index > 0)
                     {
+                        usesSharedPtr = false;
                         pointerSuffix = JavaConversion.PointerSuffix(typeName, false);
                         convertedToPointer = false;
                     }

@@ -45,7 +45,7 @@ public class DeclarationConversionTests
 	}
 
 	// Without the vector option an array becomes a pointer; a plain declarator after an array one in the same
-	// declaration keeps its own type.
+	// declaration keeps its own type, and an array one after a plain one its own pointer.
 	[Fact]
 	public async Task ArraysBecomePointersWithoutTheVectorOption()
 	{
@@ -54,10 +54,11 @@ public class DeclarationConversionTests
 		OutputStructure.HeaderFilesOnly = true;
 		try
 		{
-			string converted = (await ConversionEngine._ConvertString("public class Arrays2 {\n    private int x, y[], z;\n    public int sum(int n) {\n        int a, b[] = new int[n], c = 5;\n        return c;\n    }\n}\n", "", false)).ConvertedCode;
+			string converted = (await ConversionEngine._ConvertString("public class Arrays2 {\n    private int x, y[], z;\n    private Dog d, ds[];\n    public int sum(int n) {\n        int a, b[] = new int[n], c = 5;\n        return c;\n    }\n}\n", "", false)).ConvertedCode;
 			Assert.Contains("int* b = new int[n];", converted);
 			Assert.Contains("\tint c = 5;", converted);
 			Assert.Contains("int x = 0; int* y; int z = 0;", converted);
+			Assert.Contains("std::shared_ptr<Dog> d; Dog** ds;", converted);
 		}
 		finally
 		{
