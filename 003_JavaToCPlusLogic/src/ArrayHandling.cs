@@ -503,7 +503,7 @@ internal static class ArrayHandling
                 isReadOnlyField = false;
                 isFinal = false;
                 line = StringHelper.ReplaceWord(line, Keywords.Final + " ", "");
-                modifiers = StringHelper.ReplaceWord(modifiers, " " + Keywords.Final, "");
+                modifiers = StringHelper.ReplaceWord(modifiers + " ", Keywords.Final + " ", "").TrimEnd();
                 ConversionNotes.Add(ConversionIssue.ReadOnlyCollection);
             }
 
