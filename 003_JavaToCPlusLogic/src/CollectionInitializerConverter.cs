@@ -413,6 +413,12 @@ internal static class CollectionInitializerConverter
                         valueConverter.ConvertValue(ref value, false);
                         convertedEntries = convertedEntries + "{" + key + ", " + value + "}";
                     }
+                    // An interface type cannot be constructed, so IDictionary becomes Dictionary
+                    // for this target.
+                    if (LanguageSettings.TargetIsCSharp && collectionType == "System.Collections.Generic.IDictionary")
+                    {
+                        collectionType = "System.Collections.Generic.Dictionary";
+                    }
 
                     if (LanguageSettings.TargetIsCSharp)
                     {
