@@ -75,7 +75,7 @@ internal static class TypeHeaderConverter
 		{
 			if (BracketHelper.IsInsideBrackets(header, extendsIndex, BracketType.Angle))
 			{ // the keyword is in a generic type parameter or bound
-				int closingIndex = header.IndexOf('>', extendsIndex);
+				int closingIndex = BracketHelper.FindClosingBracket(header, header.IndexOf('<'));
 				extendsIndex = StringHelper.IndexOfWord(header, Keywords.Extends, closingIndex, true);
 			}
 			if (extendsIndex > -1)
@@ -126,7 +126,7 @@ internal static class TypeHeaderConverter
 		{
 			if (BracketHelper.IsInsideBrackets(header, extendsIndex, BracketType.Angle))
 			{ // the keyword is in a generic type parameter or bound
-				int closingIndex = header.IndexOf('>', extendsIndex);
+				int closingIndex = BracketHelper.FindClosingBracket(header, header.IndexOf('<'));
 				extendsIndex = StringHelper.IndexOfWord(header, Keywords.Extends, closingIndex, true);
 			}
 

@@ -51,6 +51,16 @@ public class RegistrationPassTests
 		Assert.DoesNotContain("outerInstance->count", converted);
 	}
 
+	// A type registered with bounded type parameters keeps them, and its base type is the one after them, also when
+	// the first bound is itself generic.
+	[Fact]
+	public async Task GenericTypesKeepTheirParametersAndTheirBaseType()
+	{
+		string converted = await Convert("public class Base {\n}\npublic class Pair<A extends Comparable<A>, B extends Number> extends Base {\n    A a;\n    B b;\n}\ninterface Sorted<A extends Comparable<A>, B extends Number> extends Comparable<A> {\n}\n", "Pair.java");
+		Assert.Contains("template<typename A, typename B>\nclass Pair : public Base\n", converted.Replace("\r\n", "\n"));
+		Assert.Contains("template<typename A, typename B>\nclass Sorted : public Comparable<A>\n", converted.Replace("\r\n", "\n"));
+	}
+
 	[Fact]
 	public async Task FolderRunIncludesTheProjectsOwnTypes()
 	{
