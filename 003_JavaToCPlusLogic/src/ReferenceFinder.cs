@@ -1107,7 +1107,7 @@ internal static class ReferenceFinder
 				{
 					return true;
 				}
-				int arity = ((parsedArguments.Length <= 0) ? 0 : TypeArgumentLogic.CountArguments(parsedSuffix));
+				int arity = ((parsedArguments.Length <= 0) ? 0 : TypeArgumentLogic.CountArguments(parsedArguments));
 				if (ConversionSymbolTable.Instance.InheritsFrom(parsedName, arity, outerType, typeParameterCount))
 				{
 					return true;
