@@ -125,8 +125,9 @@ internal static class ReferenceFinder
 				qualifierCache.TryAdd(line + position, result);
 				return result;
 			}
+			result = result.Substring(closeParen + 1).TrimStart();
 			qualifierCache.TryAdd(line + position, result);
-			return result.Substring(closeParen + 1).TrimStart();
+			return result;
 		}
 		// Drops a leading new word and its space, so the qualifier starts at the expression
 		// itself.
