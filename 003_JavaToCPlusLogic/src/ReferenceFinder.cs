@@ -272,7 +272,7 @@ internal static class ReferenceFinder
 				}
 				else
 				{
-					bool isStatic = method.PostConversion;
+					bool isStatic = method != null && method.PostConversion;
 					if (!skipTypeCheck && !IsQualifierOfContainingType(scope, containingType, typeParameterCount, typeParameters, isStatic, qualifier, outerType, codeOrigin, method))
 					{
 						return false;
@@ -1098,7 +1098,7 @@ internal static class ReferenceFinder
 				return true;
 			}
 			// Outside the static path, super qualifies only when type parameters exist.
-			if (qualifier == Keywords.BaseName && typeParameters.Count > 0)
+			if (qualifier == Keywords.BaseName && typeParameters != null && typeParameters.Count > 0)
 			{
 				return true;
 			}
