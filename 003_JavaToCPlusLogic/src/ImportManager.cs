@@ -60,7 +60,7 @@ internal static class ImportManager
     private static List<string>? GetAssemblyReferences(string packageName, int genericArgCount, string typeName)
     {
         string fullName = (packageName.Length > 0 ? packageName + "." : "") + typeName;
-        MiscellaneousStatements typeInfo = ConversionSymbolTable.Instance.FindDataTypeExact(fullName);
+        MiscellaneousStatements typeInfo = ConversionSymbolTable.Instance.FindDataTypeExact(fullName, genericArgCount);
         if (typeInfo != null && typeInfo.TryGetVariableNames(out List<string> assemblyFiles))
         {
             return assemblyFiles;
