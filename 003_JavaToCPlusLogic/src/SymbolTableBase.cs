@@ -473,6 +473,9 @@ abstract class SymbolTableBase
                     return false;
                 }
             }
+            else {
+                return false;
+            }
         }
         return true;
     }

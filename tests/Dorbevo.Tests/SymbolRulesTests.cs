@@ -33,6 +33,22 @@ public class SymbolRulesTests
 
 public class OverloadRulesTests
 {
+    private static string ConvertHeader(string java, string name)
+    {
+        var logic = new ConversionLogic(java, false, name, "", true);
+        logic.ConvertSnippetWithHeaderAndCppFile();
+        return logic.convertedHeaderCode;
+    }
+
+    [Fact]
+    public void AMethodOverridesOnlyABaseMethodWhoseParameterTypesMatch()
+    {
+        string header = ConvertHeader("import java.util.List;\nclass Cat {\n}\nclass Dog {\n}\nclass Keeper {\n    public void feed(List<Cat> animals) {\n    }\n}\n"
+            + "class DogKeeper extends Keeper {\n    public void feed(List<Dog> animals) {\n    }\n    public void feed(List<Cat> animals) {\n    }\n}\n", "Keeper");
+        Assert.Contains("void feed(std::vector<std::shared_ptr<Cat>>& animals) override;", header);
+        Assert.DoesNotContain("void feed(std::vector<std::shared_ptr<Dog>>& animals) override;", header);
+    }
+
     [Fact]
     public void ArgumentCountOutsideTheSignaturesRangeIsAMismatchUnlessItTakesVarArgs()
     {
