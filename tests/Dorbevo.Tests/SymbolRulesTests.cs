@@ -41,12 +41,15 @@ public class OverloadRulesTests
     }
 
     [Fact]
-    public void AMethodOverridesOnlyABaseMethodWhoseParameterTypesMatch()
+    public void AMethodOverridesOnlyABaseMethodWhoseParameterTypesMatchAndGetsOneOverride()
     {
         string header = ConvertHeader("import java.util.List;\nclass Cat {\n}\nclass Dog {\n}\nclass Keeper {\n    public void feed(List<Cat> animals) {\n    }\n}\n"
             + "class DogKeeper extends Keeper {\n    public void feed(List<Dog> animals) {\n    }\n    public void feed(List<Cat> animals) {\n    }\n}\n", "Keeper");
         Assert.Contains("void feed(std::vector<std::shared_ptr<Cat>>& animals) override;", header);
         Assert.DoesNotContain("void feed(std::vector<std::shared_ptr<Dog>>& animals) override;", header);
+
+        header = ConvertHeader("abstract class Figure {\n    public abstract double area();\n}\nabstract class Polygon extends Figure {\n    @Override\n    public abstract double area();\n}\n", "Figure");
+        Assert.DoesNotContain("override override", header);
     }
 
     [Fact]

@@ -2240,11 +2240,11 @@ namespace JavaToCPlusLogic
 			EnclosingTypes.Instance.SetMethodTypeParameters(line);
 
 			MethodSignatureConverter.ConvertMethodHeader(ref line, lines, lineIndex, EnclosingTypes.Instance.CurrentClassName(), true, false, this.CurrentOutput, false, out templateDeclaration, this.hasOverrideAnnotation, out bool _, out int _, false, out ReturnTypeInfo _, EnclosingTypes.Instance.CurrentGenericParameters, this.Includes, false);
-			this.hasOverrideAnnotation = false;
 
 			string methodName = MethodHelper.GetMethodName(line);
 
 			this.AddVirtualOrOverride(ref line, methodName, true);
+			this.hasOverrideAnnotation = false;
 
 			EnclosingTypes.Instance.ClearMethodTypeParameters();
 			if (ConversionSymbolTable.Instance.TryGetCurrentMethodAlias(out string newName))
