@@ -1335,7 +1335,7 @@ abstract class SymbolTableBase
                 {
                     typeName = d1; typeArguments = d2; arrayRanks = d3;
                 }
-                else { typeName = method.ReturnType.ConvertedType; typeArguments = method.ReturnType.TypeArguments; arrayRanks = method.ReturnType.ArraySuffix; }
+                else { typeName = method.ReturnType.JavaTypeName; typeArguments = method.ReturnType.JavaTypeArguments; arrayRanks = method.ReturnType.ArraySuffix; }
             }
             else {
                 string d1, d2, d3;
