@@ -9,7 +9,7 @@ namespace Dorbevo.Tests;
 public class SymbolRulesTests
 {
     [Fact]
-    public void RenamingOntoADeclaredLocalIsAConflictAndRegisteringItTwiceIsRefused()
+    public void RenamingOntoADeclaredLocalIsAConflictAndRegisteringItAgainShadowsIt()
     {
         var symbols = ConversionSymbolTable.Instance;
         symbols.Reset();

@@ -84,10 +84,6 @@ internal sealed class ConversionSymbolTable : ProjectSignatureCache
 		bool isStatic, string prefix, string suffix, bool option1,
 		string declaration, bool option2, bool option3, bool option4, bool option5, bool track)
 	{
-		if (IsLocalVariable(name))
-		{
-			return null;
-		}
 		if (name.Length == 0)
 		{
 			return null;
