@@ -459,7 +459,9 @@ internal static class MethodSignatureConverter
         // current scope already declared it.
         if (isOverride && !TypeMapping.SkipsOverride(line, methodName) && !ClassScope.Current.IsOverrideDeclared(line))
         {
-            line = line + " " + Keywords.Override;
+            // The specifier goes before a pure specifier and the closing ';' of a declaration.
+            int specifierIndex = line.EndsWith(" = 0;") ? line.Length - 5 : line.EndsWith(';') ? line.Length - 1 : line.Length;
+            line = line.Insert(specifierIndex, " " + Keywords.Override);
         }
         // Mark an override even without isOverride when a known base type has a method matching
         // name, parameter count, parameter signature and return signature. The first match ends

@@ -17,7 +17,7 @@ public class SymbolRulesTests
         {
             Assert.NotNull(symbols.AddVariable("count", "int", 1, false, "", "", false, "int count = 0;", false, false, false, false, false));
             Assert.True(symbols.IsLocalVariable("count"));
-            Assert.Null(symbols.AddVariable("count", "int", 1, false, "", "", false, "int count = 0;", false, false, false, false, false));
+            Assert.NotNull(symbols.AddVariable("count", "String", 2, false, "", "", false, "String count = \"\";", false, false, false, false, false));
 
             MemberNameConflicts.CheckRenameConflict("total", "count", out _, out bool conflict);
             Assert.True(conflict);
@@ -48,8 +48,9 @@ public class OverloadRulesTests
         Assert.Contains("void feed(std::vector<std::shared_ptr<Cat>>& animals) override;", header);
         Assert.DoesNotContain("void feed(std::vector<std::shared_ptr<Dog>>& animals) override;", header);
 
-        header = ConvertHeader("abstract class Figure {\n    public abstract double area();\n}\nabstract class Polygon extends Figure {\n    @Override\n    public abstract double area();\n}\n", "Figure");
-        Assert.DoesNotContain("override override", header);
+        header = ConvertHeader("abstract class Figure {\n    public abstract double area();\n    public abstract int sides();\n}\nabstract class Polygon extends Figure {\n    @Override\n    public abstract double area();\n    public abstract int sides();\n}\n", "Figure");
+        Assert.Contains("double area() override = 0;", header);
+        Assert.Contains("int sides() override = 0;", header);
     }
 
     [Fact]

@@ -2318,7 +2318,10 @@ namespace JavaToCPlusLogic
 				{
 					if (isDeclarationOnly)
 					{
-						line = line.TrimEnd(';') + " " + Keywords.Override + ";";
+						// The specifier goes before a pure specifier.
+						string declaration = line.TrimEnd(';');
+						int specifierIndex = declaration.EndsWith(" = 0") ? declaration.Length - 4 : declaration.Length;
+						line = declaration.Insert(specifierIndex, " " + Keywords.Override) + ";";
 					}
 					else
 					{
