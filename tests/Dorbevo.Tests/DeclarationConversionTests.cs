@@ -39,8 +39,8 @@ public class DeclarationConversionTests
 	[Fact]
 	public async Task ArraysBecomeVectors()
 	{
-		await AssertHeader("public class Arrays1 {\n    private int[] slots = new int[10];\n    private String[] names;\n    public int sum(int[] values, int n) {\n        int[] local = new int[n];\n        short[] pair = {1,2};\n        return n;\n    }\n    public String[][] table() { return null; }\n}\n",
-			new[] { "std::vector<int> slots = std::vector<int>(10);", "std::vector<std::wstring> names;", "std::vector<short> pair = {1, 2};", "sum(std::vector<int>& values, int n)", "std::vector<int> local(n);", "std::vector<std::vector<std::wstring>> table()" },
+		await AssertHeader("public class Arrays1 {\n    private int[] slots = new int[10];\n    private String[] names;\n    public int sum(int[] values, int n) {\n        int[] local = new int[n];\n        short[] pair = {1,2};\n        int[][] grid = new int[n][2];\n        return n;\n    }\n    public String[][] table() { return null; }\n}\n",
+			new[] { "std::vector<int> slots = std::vector<int>(10);", "std::vector<std::wstring> names;", "std::vector<short> pair = {1, 2};", "sum(std::vector<int>& values, int n)", "std::vector<int> local(n);", "std::vector<std::vector<int>> grid = RectangularVectors::RectangularIntVector(n, 2);", "std::vector<std::vector<std::wstring>> table()" },
 			new[] { "array<", "[]" });
 	}
 

@@ -2218,9 +2218,9 @@ namespace JavaToCPlusTranslator
             var openBracket = BracketHelper.OpeningBracketIndex(line, bracketEnd);
             var contents = BracketHelper.BracketContents(line, openBracket, bracketEnd);
 
-            // Nothing changes when the line's last bracket pair holds anything but commas, or when
-            // a brace initializer follows.
-            if (contents.Length != 0 && !StringHelper.ConsistsOf(contents, ","))
+            // Nothing changes when the line's last bracket pair holds no size (nothing but commas),
+            // or when a brace initializer follows.
+            if (contents.Length == 0 || StringHelper.ConsistsOf(contents, ","))
                 return;
 
             if (bracketEnd + 1 != line.Length && StringHelper.NextNonSpaceChar(line, bracketEnd + 1) == '{')
