@@ -82,13 +82,17 @@ public class StatementConversionTests
 	[Fact]
 	public void CollectionAndOptionalUsesFollowTheirGenericTypes()
 	{
-		string cpp = ConvertBody("    public boolean run(String s) {\n        java.util.ArrayList<Integer> list = new java.util.ArrayList<Integer>();\n        list.add(1);\n        list.set(0, count);\n        java.util.HashMap<String, Integer> map = new java.util.HashMap<String, Integer>();\n        map.put(s, list.get(0));\n        Integer current = map.get(s);\n        if (current == null) {\n            current = 0;\n        }\n        map.remove(s);\n        return map.isEmpty();\n    }");
+		string cpp = ConvertBody("    public boolean run(String s) {\n        java.util.ArrayList<Integer> list = new java.util.ArrayList<Integer>();\n        list.add(1);\n        list.set(0, count);\n        java.util.HashMap<String, Integer> map = new java.util.HashMap<String, Integer>();\n        map.put(s, list.get(0));\n        Integer current = map.get(s);\n        if (current == null) {\n            current = 0;\n        }\n        map.remove(s);\n        java.util.Iterator<Integer> it = list.iterator();\n        while (it.hasNext()) {\n            count += it.next();\n        }\n        Body1 other = new Body1();\n        while (other.hasNext()) {\n            count++;\n        }\n        return map.isEmpty();\n    }\n    public boolean hasNext() {\n        return count < 3;\n    }");
 		Assert.Contains("list.push_back(1);", cpp);
 		Assert.Contains("list[0] = count;", cpp);
 		Assert.Contains("map.emplace(s, list[0]);", cpp);
 		Assert.Contains("if (!current)", cpp);
 		Assert.Contains("map.erase(s);", cpp);
 		Assert.Contains("return map.empty();", cpp);
+		// Only an iterator's hasNext loop steps the iterator.
+		Assert.Contains("while (it != list.end())", cpp);
+		Assert.Contains("it++;", cpp);
+		Assert.DoesNotContain("other++;", cpp);
 	}
 
 	// A condition broken at its "&&" with no spaces around them loses and repeats no character, with the

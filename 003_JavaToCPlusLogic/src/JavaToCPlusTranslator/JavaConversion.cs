@@ -3741,7 +3741,7 @@ namespace JavaToCPlusTranslator
         /// <summary>
         /// "while (it.MoveNext())" (Java "hasNext") gives the increment "it++;" indented one unit.
         /// Nothing is produced when the text between the first '(' and the call is not a plain
-        /// identifier.
+        /// identifier of an iterator variable.
         /// </summary>
         public static void GetIteratorIncrement(string line, out string increment)
         {
@@ -3759,7 +3759,8 @@ namespace JavaToCPlusTranslator
                 var openParen = line.IndexOf('(');
                 var iterator = line.Substring(openParen + 1, methodIndex - openParen - 1).Trim();
 
-                if (IdentifierHelper.IsIdentifier(iterator))
+                var typeInfo = ConversionSymbolTable.Instance.FindVariable(iterator);
+                if (IdentifierHelper.IsIdentifier(iterator) && typeInfo != null && typeInfo.Type.IsIterator)
                     increment = "\r\n" + StringHelper.LeadingWhitespace(line) + Formatting.IndentUnit + iterator + "++;";
             }
         }
