@@ -459,9 +459,7 @@ internal static class MethodSignatureConverter
         // current scope already declared it.
         if (isOverride && !TypeMapping.SkipsOverride(line, methodName) && !ClassScope.Current.IsOverrideDeclared(line))
         {
-            // The specifier goes before a pure specifier and the closing ';' of a declaration.
-            int specifierIndex = line.EndsWith(" = 0;") ? line.Length - 5 : line.EndsWith(';') ? line.Length - 1 : line.Length;
-            line = line.Insert(specifierIndex, " " + Keywords.Override);
+            line = AddOverrideSpecifier(line);
         }
         // Mark an override even without isOverride when a known base type has a method matching
         // name, parameter count, parameter signature and return signature. The first match ends
@@ -552,6 +550,16 @@ internal static class MethodSignatureConverter
                 line = line + " " + Keywords.Override;
             }
         }
+    }
+
+    /// <summary>
+    /// Adds the override specifier where C++ takes it: before a pure specifier and the closing ';' of
+    /// a declaration, else at the end.
+    /// </summary>
+    internal static string AddOverrideSpecifier(string line)
+    {
+        int specifierIndex = line.EndsWith(" = 0;") ? line.Length - 5 : line.EndsWith(';') ? line.Length - 1 : line.Length;
+        return line.Insert(specifierIndex, " " + Keywords.Override);
     }
 
     /// <summary>

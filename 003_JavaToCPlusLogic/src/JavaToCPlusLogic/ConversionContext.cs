@@ -2318,10 +2318,7 @@ namespace JavaToCPlusLogic
 				{
 					if (isDeclarationOnly)
 					{
-						// The specifier goes before a pure specifier.
-						string declaration = line.TrimEnd(';');
-						int specifierIndex = declaration.EndsWith(" = 0") ? declaration.Length - 4 : declaration.Length;
-						line = declaration.Insert(specifierIndex, " " + Keywords.Override) + ";";
+						line = MethodSignatureConverter.AddOverrideSpecifier(line.TrimEnd(';') + ";");
 					}
 					else
 					{
